@@ -1,0 +1,11 @@
+namespace garviNo.Cornerstone.Configuration
+{
+	/// <summary>
+	/// Steps reported to IPlatformHost.HandleInitializationStepComplete.
+	/// </summary>
+	public enum InitializationStep
+	{
+		AnnotationReady,
+		AllComplete
+	}
+}

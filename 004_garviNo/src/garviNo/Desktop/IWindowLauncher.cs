@@ -1,0 +1,10 @@
+namespace garviNo.Desktop
+{
+    /// <summary>
+    /// Sets up the window launchers.
+    /// </summary>
+    public interface IWindowLauncher
+    {
+        void InitWindowLaunchers();
+    }
+}

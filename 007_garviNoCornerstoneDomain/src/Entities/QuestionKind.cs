@@ -1,0 +1,12 @@
+namespace garviNo.Cornerstone.Domain.Entities
+{
+    /// <summary>
+    /// Where a question came from.
+    /// </summary>
+    public enum QuestionKind
+    {
+        Unknown,
+        ExamView,
+        ConstructedResponse
+    }
+}

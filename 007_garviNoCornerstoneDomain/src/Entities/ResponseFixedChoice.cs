@@ -1,0 +1,21 @@
+namespace garviNo.Cornerstone.Domain.Entities
+{
+    /// <summary>
+    /// Fixed answers a device can send.
+    /// </summary>
+    public enum ResponseFixedChoice
+    {
+        MultipleChoiceA,
+        MultipleChoiceB,
+        MultipleChoiceC,
+        MultipleChoiceD,
+        MultipleChoiceE,
+        MultipleChoiceF,
+        True,
+        False,
+        Yes,
+        No,
+        Correct,
+        Incorrect,
+    }
+}

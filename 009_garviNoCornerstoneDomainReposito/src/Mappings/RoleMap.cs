@@ -1,0 +1,26 @@
+using System;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.DomainLibrary.Protection;
+using garviNo.Cornerstone.Hibernate;
+using FluentNHibernate.Mapping;
+
+namespace garviNo.Cornerstone.Domain.Repositories.Mappings
+{
+    public class RoleMap : ClassMap<Role>
+    {
+        public RoleMap()
+        {
+            Table("CornerstoneRole");
+            Id(x => x.Id).GeneratedBy.Custom<EntityIdGenerator>();
+            // Version column drives optimistic concurrency on updates to a role.
+            Version(x => x.Version);
+            Map(x => x.CreatedTime);
+            Map(x => x.Name);
+            HasManyToMany(x => x.Privileges)
+                .Cascade.All()
+                .Table("RolePrivileges")
+                .ParentKeyColumn("RoleId")
+                .ChildKeyColumn("PrivilegeId");
+        }
+    }
+}

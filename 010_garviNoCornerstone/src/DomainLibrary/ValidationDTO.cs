@@ -1,0 +1,25 @@
+using System.Runtime.Serialization;
+
+namespace garviNo.Cornerstone.DomainLibrary
+{
+    [DataContract(Namespace = "http://schemas.garvino.com/cornerstone/servicemodel")]
+    public class ValidationDTO
+    {
+        public ValidationDTO()
+        {
+        }
+
+        [DataMember( IsRequired = false )]
+        public string PropertyName
+        {
+            get;
+            set;
+        }
+
+        public string ErrorMessage
+        {
+            get;
+            set;
+        }
+    }
+}

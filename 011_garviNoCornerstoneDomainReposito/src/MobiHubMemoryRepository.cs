@@ -1,0 +1,13 @@
+using garviNo.Cornerstone.DomainLibrary;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Repositories;
+
+namespace garviNo.Cornerstone.Domain.Repositories
+{
+    /// <summary>
+    /// In-memory store for MobiHub entities, using only the base repository behaviour.
+    /// </summary>
+    public class MobiHubMemoryRepository : MemoryRepository<IMobiHub>, IMobiHubRepository
+    {
+    }
+}

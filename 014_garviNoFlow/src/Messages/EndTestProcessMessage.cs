@@ -1,0 +1,11 @@
+using garviNo.Cornerstone.Messaging;
+
+namespace garviNo.Flow.Messages
+{
+    /// <summary>
+    /// Carries no data; signals the end of the test process.
+    /// </summary>
+    public class EndTestProcessMessage : Message
+    {
+    }
+}

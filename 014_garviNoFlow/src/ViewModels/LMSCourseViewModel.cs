@@ -1,0 +1,26 @@
+using garviNo.Cornerstone.Messaging;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Flow.Messages;
+using garviNo.Flow.Resources.lang;
+using garviNo.FlowUtils;
+using Spin = Spinnaker.Core;
+using garviNo.Flow.Services;
+using garviNo.Flow.Domain;
+
+namespace garviNo.Flow.ViewModels
+{
+    /// <summary>
+    /// Plain holder for a course's id and display name.
+    /// </summary>
+    public class LMSCourseViewModel: Spinnaker.Core.ViewModel
+    {
+        public LMSCourseViewModel()
+        {
+
+        }
+
+        public string Id { get; set; }
+        public string Name { get; set; }
+    }
+
+}

@@ -1,0 +1,11 @@
+namespace FlowDomain
+{
+    /// <summary>
+    /// Which help topic to open.
+    /// </summary>
+    public enum HelpType
+    {
+        Main,
+        StudentManagement
+    }
+}

@@ -1,0 +1,14 @@
+namespace FlowDomain
+{
+    /// <summary>
+    /// The zero default is System.
+    /// </summary>
+    public enum NotificationType
+    {
+        System,
+        vPad,
+        RaiseHand,
+        Others,
+        NewVersionAviable
+    }
+}

@@ -1,0 +1,43 @@
+namespace Lightwave.Core
+{
+    /// <summary>
+    /// Specifies annotation tools
+    /// </summary>
+    public enum AnnotationTool
+    {
+        /// <summary>
+        /// No tool
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// Pointer tool
+        /// </summary>
+        Pointer = 1,
+
+        /// <summary>
+        /// Pen tool
+        /// </summary>
+        Pen = 2,
+
+        /// <summary>
+        /// Highlighter tool
+        /// </summary>
+        Highlighter = 3,
+
+        /// <summary>
+        /// Line tool
+        /// </summary>
+        Line = 4,
+
+        /// <summary>
+        /// Shape tool
+        /// </summary>
+        Shape = 5,
+
+        /// <summary>
+        /// Eraser tool
+        /// </summary>
+        Eraser = 6,
+    }
+}

@@ -1,0 +1,28 @@
+namespace Lightwave.Core
+{
+    /// <summary>
+    /// Represents the MultiUser (MUL) modes that are being used in classroom
+    /// </summary>
+    public enum MultiUserMode
+    {
+        /// <summary>
+        /// Multi-user not enabled
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// One user
+        /// </summary>
+        OneUser,
+
+        /// <summary>
+        /// Two users
+        /// </summary>
+        TwoUsers,
+
+        /// <summary>
+        /// Four users
+        /// </summary>
+        FourUsers
+    }
+}

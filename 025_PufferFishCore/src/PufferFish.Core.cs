@@ -1,0 +1,10 @@
+namespace PufferFish.Core
+{
+    public class DummyPufferFishCore
+    {
+        public DummyPufferFishCore()
+        {
+            System.Console.WriteLine("REMOVE THIS CODE");
+        }
+    }
+}

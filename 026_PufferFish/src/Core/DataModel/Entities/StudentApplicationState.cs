@@ -1,0 +1,15 @@
+namespace PufferFish.Core.DataModel.Entities {
+    /// <summary>
+    /// Which screen the student application is showing.
+    /// </summary>
+    public enum StudentApplicationState {
+        Wait,
+        ConstructedTeaching,
+        VerbalQuestion,
+        SMA,
+        MultiUser,
+        Disconnect,
+        TMAResults,
+        SMAResults
+    }
+}

@@ -1,0 +1,12 @@
+namespace PufferFish.Core.DataModel.Entities {
+    /// <summary>
+    /// The order of these values is not the order in which a connection moves between them.
+    /// </summary>
+    public enum StudentConnectionState {
+        Disconnecting,
+        Registered,
+        Connected,
+        Disconnected,
+        RemovedFromRoster
+    }
+}

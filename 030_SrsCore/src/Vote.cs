@@ -1,0 +1,85 @@
+#region Using directives
+
+using System;
+
+
+#endregion
+
+namespace Srs.Core
+{
+    /// <summary>
+    /// Represents a single vote for a single student
+    /// </summary>
+    public class Vote : IVote
+    {
+        #region IVote Members
+
+        public Vote()
+        {
+        }
+
+        public string DeviceId { get; set; }
+        public int PadId { get; set; }
+        public int QuestionNumber { get; set; }
+        public string Answer { get; set; }
+        public bool IsCorrect { get; set; }
+
+        #endregion
+        
+        /// <summary>
+        /// Checks if the vote is equal based on the PadId and the QuestionNumber
+        /// </summary>
+        /// <param name="o">Vote to compare against</param>
+        /// <returns>True or False</returns>
+        public override bool Equals(object o)
+        {
+            bool result = false;
+
+            // With no == operator defined on Vote, this compares references, so the same instance
+            // always counts as equal.
+            result = this == o;
+
+            if (!result)
+            {
+                Vote v = o as Vote;
+
+                if (v != null)
+                {
+                    // Only this vote's DeviceId picks the key. When it is non-empty, votes match
+                    // by device and question, and otherwise they match by pad and question.
+                    if(!string.IsNullOrEmpty(DeviceId))
+                    {
+                        // A QuestionNumber of 0 on this vote matches any question number on the
+                        // other vote. For example, device "A" with question 0 equals device "A"
+                        // with question 5.
+                        result = ((DeviceId == v.DeviceId) && ((QuestionNumber == 0) || (QuestionNumber == v.QuestionNumber)));
+                    }
+                    else
+                    {
+                        result = ((PadId == v.PadId) && ((QuestionNumber == 0) || (QuestionNumber == v.QuestionNumber)));
+                    }
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Gets the Hashcode of the base object
+        /// </summary>
+        /// <returns>integer based on hashcode</returns>
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        /// <summary>
+        /// Displays the Vote in a string
+        /// </summary>
+        /// <returns>String representation of the vote</returns>
+        public override string ToString()
+        {
+            return string.Format("[Vote: DeviceId={0}, PadId={1}, QuestionNumber={2}, Answer={3}, IsCorrect={4}]", DeviceId, PadId, QuestionNumber, Answer, IsCorrect);
+        }
+    }
+}
