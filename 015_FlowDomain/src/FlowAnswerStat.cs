@@ -56,7 +56,7 @@ namespace FlowDomain
                 // For this type the stored choice is parsed as an invariant-culture number and
                 // reformatted for the UI culture, e.g. "2.5" becomes "2,5" in a comma-decimal
                 // culture; text that does not parse shows as "0".
-                if (choiceType == (int) QuestionTypes.MultipleAnswer)
+                if (choiceType == (int) garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleSelect)
                 {
                     string tempChoice = "0";
 

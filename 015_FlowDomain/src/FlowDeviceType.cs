@@ -17,6 +17,8 @@ namespace FlowDomain
         Cpsir,
         Prs,
         vPad2,
-        Other
+        Other,
+        FOCUS_SENMATIC,
+        EIBEAM_UID
     }
 }

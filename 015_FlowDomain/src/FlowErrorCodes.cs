@@ -19,6 +19,7 @@ namespace FlowDomain
         TooMuchOptions,                     //!< More Options that the hardware supports.
         EmptyRoster,
         MisconfiguredQuestion,
-        HWConnectionError
+        HWConnectionError,
+        FILE_NOT_FOUND
     }
 }

@@ -63,7 +63,7 @@ namespace FlowDomain
                     retVal.AnswerIsCorrect = new List<bool>();
                     retVal.AnswerIsCorrect = this.getIsCorrect(retVal.AnswerDistribution);
                     break;
-                case QuestionType.MultipleAnswer:
+                case QuestionType.MultipleSelect:
                     retVal.AnswerDistribution = this.getQuestionStatisticsMultipleSelect(ShowRightAnswer);
                     retVal.AnswerIsCorrect = new List<bool>();
                     retVal.AnswerIsCorrect = this.getIsCorrect(retVal.AnswerDistribution);
@@ -176,7 +176,7 @@ namespace FlowDomain
 
             // With ten numbered options, a "0" is put in front of the keys "1" to "9" so that
             // ordinal sorting puts "10" last: "01" … "09", "10".
-            if (!(this.getQuestionDefinition().UseLetters) && this.getQuestionDefinition().QuestionType == QuestionType.MultipleAnswer && this.getQuestionDefinition().Answers.Count == 10)
+            if (!(this.getQuestionDefinition().UseLetters) && this.getQuestionDefinition().QuestionType == QuestionType.MultipleSelect && this.getQuestionDefinition().Answers.Count == 10)
             {
                 var list = retList.Select(keyValuePair => keyValuePair.Key == "10" ? keyValuePair : new KeyValuePair<string, double>("0" + keyValuePair.Key, keyValuePair.Value)).ToList();
                 list = list.OrderBy(keyValuePair => keyValuePair.Key).ToList();
@@ -476,7 +476,7 @@ namespace FlowDomain
             var rightAnswers = new List<bool>();
             bool HaveMiss = false;
 
-            if (this.getQuestionDefinition().QuestionType == QuestionType.MultipleAnswer || this.getQuestionDefinition().QuestionType == QuestionType.Numeric || this.getQuestionDefinition().QuestionType == QuestionType.ShortAnswer)
+            if (this.getQuestionDefinition().QuestionType == QuestionType.MultipleSelect || this.getQuestionDefinition().QuestionType == QuestionType.Numeric || this.getQuestionDefinition().QuestionType == QuestionType.ShortAnswer)
             {
                 // When there are more stats than bars, only stats that have answers or are right
                 // are kept, which matches how the bars were built. The order of the stats must
@@ -626,7 +626,7 @@ namespace FlowDomain
         /// </summary>
         void updateHistogramStats(string response, bool isRight, bool decrease)
         {
-            if (this.getQuestionDefinition().QuestionType == QuestionType.MultipleAnswer)
+            if (this.getQuestionDefinition().QuestionType == QuestionType.MultipleSelect)
             {
                 if (response.Contains("10"))
                 {
@@ -820,7 +820,7 @@ namespace FlowDomain
             {
                 // For comment questions, only vPad2 devices send their text as Response. Every
                 // other device sends it as Comment.
-                if(this.getQuestionDefinition().QuestionType != QuestionType.Comments)
+                if(this.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse)
                 {
                 foreach (FlowResponse response in StudentResponses)
                     {
@@ -1005,7 +1005,7 @@ namespace FlowDomain
         {
             switch (this.getQuestionDefinition().QuestionType)
             {
-                case QuestionType.MultipleAnswer:
+                case QuestionType.MultipleSelect:
                     return rm.GetString("newq_qtype_ma");
                 case QuestionType.MultipleChoice:
                     return rm.GetString("newq_qtype_mc");
@@ -1015,9 +1015,9 @@ namespace FlowDomain
                     return rm.GetString("newq_qtype_st");
                 case QuestionType.TrueFalse:
                     return rm.GetString("newq_qtype_tf");
-                 case QuestionType.Comments:
+                 case QuestionType.ConstructedResponse:
                     return rm.GetString("newq_qtype_co");
-                case QuestionType.ShortInfo:
+                case QuestionType.Informative:
                     return rm.GetString("newq_qtype_Inf");
                 default:
                     return rm.GetString("newq_qtype_na");
@@ -1248,7 +1248,7 @@ namespace FlowDomain
                     // Multiple-answer questions get zero-based internal ids; all other types get
                     // one-based ids. For example, the third answer gets "2" in a multiple-answer
                     // question and "3" otherwise.
-                    answ.InternalId = getQuestionDefinition().QuestionType == QuestionType.MultipleAnswer ? (idx - 1).ToString() : idx.ToString();
+                    answ.InternalId = getQuestionDefinition().QuestionType == QuestionType.MultipleSelect ? (idx - 1).ToString() : idx.ToString();
                     answ.Answer = s;
                     answ.PercentValue = percentvalue;
                     answ.DisplayValue = displayV;
@@ -1283,7 +1283,7 @@ namespace FlowDomain
                                         getQuestionDefinition().QuestionType = QuestionType.MultipleChoice;
                                         break;
                                     case "2":
-                                        getQuestionDefinition().QuestionType = QuestionType.MultipleAnswer;
+                                        getQuestionDefinition().QuestionType = QuestionType.MultipleSelect;
                                         break;
                                     case "3":
                                         getQuestionDefinition().QuestionType = QuestionType.ShortAnswer;
@@ -1292,10 +1292,10 @@ namespace FlowDomain
                                         getQuestionDefinition().QuestionType = QuestionType.Numeric;
                                         break;
                                     case "5":
-                                        getQuestionDefinition().QuestionType = QuestionType.Comments;
+                                        getQuestionDefinition().QuestionType = QuestionType.ConstructedResponse;
                                         break;
                                     case "6":
-                                        getQuestionDefinition().QuestionType = QuestionType.ShortInfo;
+                                        getQuestionDefinition().QuestionType = QuestionType.Informative;
                                         break;
                                 }
                             }
@@ -1337,7 +1337,7 @@ namespace FlowDomain
                             getQuestionDefinition().QuestionType = QuestionType.MultipleChoice;
                             break;
                         case "2":
-                            getQuestionDefinition().QuestionType = QuestionType.MultipleAnswer;
+                            getQuestionDefinition().QuestionType = QuestionType.MultipleSelect;
                             break;
                         case "3":
                             getQuestionDefinition().QuestionType = QuestionType.ShortAnswer;
@@ -1346,10 +1346,10 @@ namespace FlowDomain
                             getQuestionDefinition().QuestionType = QuestionType.Numeric;
                             break;
                         case "5":
-                            getQuestionDefinition().QuestionType = QuestionType.Comments;
+                            getQuestionDefinition().QuestionType = QuestionType.ConstructedResponse;
                             break;
                         case "6":
-                            getQuestionDefinition().QuestionType = QuestionType.ShortInfo;
+                            getQuestionDefinition().QuestionType = QuestionType.Informative;
                             break;
                     }
                 }
@@ -1528,7 +1528,7 @@ namespace FlowDomain
                     }
                     this.getQuestionDefinition().Answers.Add(numericAnswer);
                     break;
-                case QuestionType.MultipleAnswer:
+                case QuestionType.MultipleSelect:
                     // With partial credit, each correct option is worth 100 divided by the length
                     // of the right-answer string. For example, "AC" gives 50 to each of A and C. A
                     // right answer containing "10" adds two characters to that length.
@@ -1772,7 +1772,7 @@ namespace FlowDomain
                     this.ModifyQuestionAnswersNumeric(value);
                     this.ModifyQuestionAnswersNumericAnswerStats(value);
                     break;
-                case QuestionType.MultipleAnswer:
+                case QuestionType.MultipleSelect:
                     this.ModifyQuestionAnswersMA(value);
                     this.ModifyQuestionAnswersMAAnswerStats(value);
                     break;

@@ -1,6 +1,5 @@
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Utility.Json;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -139,11 +138,11 @@ namespace FlowDomain
                     correctAnswerLabel = GetCorrectAnswerLabelMA();
                     break;
 
-                case QuestionType.NumericResponse:
+                case QuestionType.Numeric:
                     correctAnswerLabel = GetCorrectAnswerLabelNU();
                     break;
 
-                case QuestionType.ShortText:
+                case QuestionType.ShortAnswer:
                     correctAnswerLabel = GetCorrectAnswerLabelST();
                     break;
             }
@@ -391,13 +390,13 @@ namespace FlowDomain
                     return rm.GetString("newq_qtype_ma");
                 case QuestionType.MultipleChoice:
                     return rm.GetString("newq_qtype_mc");
-                case QuestionType.NumericResponse:
+                case QuestionType.Numeric:
                     return rm.GetString("newq_qtype_nu");
-                case QuestionType.ShortText:
+                case QuestionType.ShortAnswer:
                     return rm.GetString("newq_qtype_st");
                 case QuestionType.TrueFalse:
                     return rm.GetString("newq_qtype_tf");
-                case QuestionType.Constructed:
+                case QuestionType.ConstructedResponse:
                     return rm.GetString("newq_qtype_co");
                 case QuestionType.Informative:
                     return rm.GetString("newq_qtype_Inf");

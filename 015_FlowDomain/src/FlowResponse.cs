@@ -91,13 +91,13 @@ namespace FlowDomain
             // getQuestionDefinition(). Both are expected to describe the same question.
             switch (TeachingSessionQuestion.Question.QuestionType)
             {
-                case QuestionType.ShortText:
+                case QuestionType.ShortAnswer:
                     CorrectShortText(question);
                     break;
                 case QuestionType.TrueFalse:
                     CorrectTrueFalse(question);
                     break;
-                case QuestionType.NumericResponse:
+                case QuestionType.Numeric:
                     CorrectNumeric(question);
                     break;
                 case QuestionType.MultipleChoice:

@@ -6,8 +6,6 @@ using garviNo.Cornerstone.Domain.Entities;
 using System.Xml.Serialization;
 using garviNo.Cornerstone.Utility;
 using System.Security.Cryptography;
-using garviNo.Cornerstone.Domain.Services;
-using garviNo.Cornerstone.Utility.Contracts;
 
 
 namespace FlowDomain
@@ -819,7 +817,7 @@ namespace FlowDomain
         {
             // Free-response questions add nothing to the maximum. For example, values 2 and 3 plus
             // a free-response worth 5 give 5.
-            double aggregate = this.Questions.Cast<FlowQuestion>().Where(question => question.getQuestionDefinition().QuestionType != QuestionType.FreeResponse).Aggregate(0.0, (current, question) => current + question.getQuestionDefinition().Value);
+            double aggregate = this.Questions.Cast<FlowQuestion>().Where(question => question.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse).Aggregate(0.0, (current, question) => current + question.getQuestionDefinition().Value);
             return aggregate;
         }
 
@@ -833,7 +831,7 @@ namespace FlowDomain
         {
             double maxScore = 0;
 
-            maxScore = this.Questions.Cast<FlowQuestion>().Where(quest => quest.getQuestionDefinition().QuestionType != QuestionType.FreeResponse).Aggregate(maxScore, (current, quest) => current + quest.getQuestionDefinition().Value);
+            maxScore = this.Questions.Cast<FlowQuestion>().Where(quest => quest.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse).Aggregate(maxScore, (current, quest) => current + quest.getQuestionDefinition().Value);
 
             double userScore = GetUserTotalGrade(p);
             // For example, a user score of 4 out of a maximum of 5 with Grading_max 100 gives 80.
@@ -855,7 +853,7 @@ namespace FlowDomain
             lock (Questions)
             {
                 // The Where is deferred, so the filtering actually runs during the foreach below.
-                flowQuestions = Questions.Cast<FlowQuestion>().Where(question => question.getQuestionDefinition().QuestionType != QuestionType.FreeResponse);
+                flowQuestions = Questions.Cast<FlowQuestion>().Where(question => question.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse);
             }
 
             foreach (FlowQuestion quest in flowQuestions)
@@ -1063,7 +1061,7 @@ namespace FlowDomain
                 int questionCount = 0;
                 foreach (FlowQuestionDefinition qdef in newTest.QuestionDefinitions)
                 {
-                    if (qdef.QuestionType != QuestionType.FreeResponse)
+                    if (qdef.QuestionType != QuestionType.ConstructedResponse)
                         questionCount++;
                 }
                 this.currentTestStats = new FlowTestStats(questionCount);

@@ -101,7 +101,7 @@ namespace FlowDomain
 
         public bool HasAnyConstructed()
         {
-            return this.QuestionDefinitions.Any(qdef => qdef.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Constructed);
+            return this.QuestionDefinitions.Any(qdef => qdef.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.ConstructedResponse);
         }
     }
 }

@@ -80,12 +80,12 @@ namespace garviNo.FlowUtils.Services
 			{
 				Filter = new FileFilter();
 				switch (filterType) {
-				case FlowDomain.FlowFileFilterType.FlowFileFilterTypes.ImageAll:
+				case FlowDomain.FlowFileFilterType.FlowFileFilterTypes.allImages:
 						Filter.Name = resMgr.GetString("all_images_filter");
 						for (int j = 1; j < filteredTypes.Count; j++)
 						Filter.AddPattern("*." + filteredTypes [j].ToString());
 					break;
-				case FlowDomain.FlowFileFilterType.FlowFileFilterTypes.RosterArchives:
+				case FlowDomain.FlowFileFilterType.FlowFileFilterTypes.allRoster:
 					Filter.Name = resMgr.GetString("roster_archives_file_filter");
 					for (int j = 1; j < filteredTypes.Count; j++)
 						Filter.AddPattern("*." + filteredTypes [j].ToString());

@@ -20,7 +20,7 @@ namespace garviNo.FlowUtils.Services
 
 		public FlowDomain.FlowCommonElements.FlowOfficeVersion GetOfficeVersion(FlowDomain.FlowCommonElements.FlowOfficeComponent component)
         {
-			return FlowDomain.FlowCommonElements.FlowOfficeVersion.NotInstalled;
+			return FlowDomain.FlowCommonElements.FlowOfficeVersion.None;
 		}
 
 		public bool GetValueOfficeSecurityAdvise()

@@ -16,6 +16,6 @@ namespace garviNo.FlowUtils
         /// Window events the tool distinguishes. Member names are kept as spelled, since callers
         /// refer to them.
         /// </summary>
-        Open, Minimice, Pin, Maximice, Restore, Close, Redimension
+        Open, Minimice, Pin, Maximice, Restore, Close, Redimension, Move
     }
 }

@@ -141,11 +141,11 @@ public class MainWindow : BaseWindow, IPrintUtils
                 case EventWindows.Open:
                     _importWindow.ShowWindow(msg);
                     break;
-                case EventWindows.Iconify:
+                case EventWindows.Minimice:
                     break;
                 case EventWindows.Move:
                     break;
-                case EventWindows.Maximize:
+                case EventWindows.Maximice:
                     // Maximize acts as a toggle, checked against the live GDK state.
                     if (_importWindow.GdkWindow.State == Gdk.WindowState.Maximized)
                     {
@@ -156,7 +156,7 @@ public class MainWindow : BaseWindow, IPrintUtils
                         _importWindow.Maximize();
                     }
                     break;
-                case EventWindows.Resize:
+                case EventWindows.Redimension:
                     break;
                 case EventWindows.Close:
                     _importWindow.Hide();
@@ -177,11 +177,11 @@ public class MainWindow : BaseWindow, IPrintUtils
                 case EventWindows.Open:
                     _contentEditorWindow.ShowWindow(msg);
                     break;
-                case EventWindows.Iconify:
+                case EventWindows.Minimice:
                     break;
                 case EventWindows.Move:
                     break;
-                case EventWindows.Maximize:
+                case EventWindows.Maximice:
                     if (_contentEditorWindow.GdkWindow.State == Gdk.WindowState.Maximized)
                     {
                         _contentEditorWindow.Unmaximize();
@@ -191,7 +191,7 @@ public class MainWindow : BaseWindow, IPrintUtils
                         _contentEditorWindow.Maximize();
                     }
                     break;
-                case EventWindows.Resize:
+                case EventWindows.Redimension:
                     break;
                 case EventWindows.Close:
                     _contentEditorWindow.Hide();
@@ -210,12 +210,12 @@ public class MainWindow : BaseWindow, IPrintUtils
             {
                 case EventWindows.Open:
                     break;
-                case EventWindows.Iconify:
+                case EventWindows.Minimice:
                     Iconify();
                     break;
                 case EventWindows.Move:
                     break;
-                case EventWindows.Maximize:
+                case EventWindows.Maximice:
                     if (GdkWindow.State == Gdk.WindowState.Maximized)
                     {
                         Unmaximize();
@@ -225,7 +225,7 @@ public class MainWindow : BaseWindow, IPrintUtils
                         Maximize();
                     }
                     break;
-                case EventWindows.Resize:
+                case EventWindows.Redimension:
                     break;
                 case EventWindows.Close:
                     // Closing the main window ends the application, unlike child windows, which

@@ -1,6 +1,5 @@
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain;
-using garviNo.Cornerstone.Dto;
 using garviNo.Cornerstone.Messaging;
 using garviNo.TestBuilder.Services;
 using AlraNia;
@@ -14,7 +13,6 @@ using System.Threading;
 using System.Globalization;
 using System.Collections.Generic;
 using garviNo.FlowUtils.messages;
-using garviNo.FlowUtils.Mappers;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
 using System.IO;
@@ -217,10 +215,10 @@ namespace garviNo.TestBuilder
 
             //print
             capabilities = ApplicationContainer.Instance.ResolveConcrete<IPrintUtils>().GetPrintCapabilities();
-            TBGlobalConfig.PreviewAvailable = capabilities.Contains(FlowCapabilities.PreviewFile);
-            TBGlobalConfig.PrintAvailable = capabilities.Contains(FlowCapabilities.PrintFile);
+            TBGlobalConfig.PreviewAvailable = capabilities.Contains(FlowCapabilities.Preview);
+            TBGlobalConfig.PrintAvailable = capabilities.Contains(FlowCapabilities.Print);
             capabilities = ApplicationContainer.Instance.ResolveConcrete<IImportPPTUtils>().GetImportPPTCapabilities();
-            TBGlobalConfig.ImportFromPPTAvailable = capabilities.Contains(FlowCapabilities.Supported);
+            TBGlobalConfig.ImportFromPPTAvailable = capabilities.Contains(FlowCapabilities.ImportFromPPT);
             if ((capabilities != null) && (capabilities.Count > 0))
             {
                 ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().SetTempFolder(TBGlobalConfig.temp_folder);
@@ -237,10 +235,10 @@ namespace garviNo.TestBuilder
 
 			//print
 			capabilities = ApplicationContainer.Instance.ResolveConcrete<IPrintUtils>().GetPrintCapabilities();
-			TBGlobalConfig.PreviewAvailable = capabilities.Contains(FlowCapabilities.PreviewFile);
-			TBGlobalConfig.PrintAvailable = capabilities.Contains(FlowCapabilities.PrintFile);
+			TBGlobalConfig.PreviewAvailable = capabilities.Contains(FlowCapabilities.Preview);
+			TBGlobalConfig.PrintAvailable = capabilities.Contains(FlowCapabilities.Print);
 			capabilities = ApplicationContainer.Instance.ResolveConcrete<IImportPPTUtils>().GetImportPPTCapabilities();
-			TBGlobalConfig.ImportFromPPTAvailable = capabilities.Contains(FlowCapabilities.Supported);
+			TBGlobalConfig.ImportFromPPTAvailable = capabilities.Contains(FlowCapabilities.ImportFromPPT);
 
 			BaseImageUtils.TempImagePath = TBGlobalConfig.temp_folder;
 			BaseImageUtils.GalleryPath = TBGlobalConfig.GalleryFolder;

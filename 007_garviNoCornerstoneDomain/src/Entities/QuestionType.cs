@@ -17,6 +17,8 @@ namespace garviNo.Cornerstone.Domain.Entities
         Unknown,
         Unsupported,
         ConstructedResponse,
-        Informative
+        Informative,
+        Visual,
+        PowerPoint
     }
 }

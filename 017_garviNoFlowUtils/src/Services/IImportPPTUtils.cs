@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using garviNo.FlowDomain;
+using FlowDomain;
 
 namespace garviNo.FlowUtils.Services
 {

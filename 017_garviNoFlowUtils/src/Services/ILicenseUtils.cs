@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using garviNo.FlowDomain;
+using FlowDomain;
 
 namespace garviNo.FlowUtils.Services
 {

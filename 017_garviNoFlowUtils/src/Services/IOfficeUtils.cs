@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using garviNo.FlowDomain;
-using garviNo.FlowDomain.FlowCommonElements;
+using FlowDomain;
+using static FlowDomain.FlowCommonElements;
 
 namespace garviNo.FlowUtils.Services
 {

@@ -9,8 +9,6 @@ using System.IO;
 
 using FlowDomain;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Domain.MessageSupport;
-using garviNo.Cornerstone.Domain.Services.Messaging;
 
 using garviNo.FlowUtils.Services;
 

@@ -357,7 +357,7 @@ namespace garviNo.TestBuilder.Services
                 // An embedded image is queued for upload from its local path, and the question is
                 // pointed at the server URL from which it will be fetched. Example: homework "H7"
                 // with internal id 3 gives the parameter "H7_img_3".
-                if (destQ.QuestionExtContentType == FlowContentType.CONTENTTYPE_EMBEDDED_IMG_EQ)
+                if (destQ.QuestionExtContentType == FlowContentType.Image)
                 {
                     WebFileItem item = new WebFileItem();
                     String id = "img_"+destQ.InternalId;
@@ -372,7 +372,7 @@ namespace garviNo.TestBuilder.Services
                         + item.fileParamName;
                     // Once the content is changed to a plain image URL, the question no longer
                     // needs its embedded data.
-                    destQ.QuestionExtContentType = FlowContentType.CONTENTTYPE_IMAGE;
+                    destQ.QuestionExtContentType = FlowContentType.ImageURL;
                 }
 
                 // Question text and stem are encoded for the server on the copy only.

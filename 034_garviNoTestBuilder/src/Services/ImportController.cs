@@ -57,10 +57,10 @@ namespace garviNo.TestBuilder.Services
             // dialog can only return a test file otherwise.
             if (TBGlobalConfig.ImportFromPPTAvailable)
             {
-                fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.POWER_POINT_MAKER);
-                fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.POWER_POINT_FILE);
+                fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.pptFull);
+                fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.ppt);
             }
-            fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.TEST_FILE);
+            fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.fll);
 
             // send message to fileUtils to start the process
             string windowTitle = rm.GetString("main_loadfile_bff_window_title");
@@ -120,14 +120,14 @@ namespace garviNo.TestBuilder.Services
                 case FlowErrorCodes.FILE_NOT_FOUND:
                     messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.FILE_NOT_FOUND));
                     break;
-                case FlowErrorCodes.ERROR_LOADING_TEST_FILE:
-                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.ERROR_LOADING_TEST_FILE));
+                case FlowErrorCodes.FileError:
+                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.FileError));
                     break;
-                case FlowErrorCodes.OPERATION_NOT_ALLOWED:
-                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.OPERATION_NOT_ALLOWED));
+                case FlowErrorCodes.UnauthorizedAccessException:
+                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.UnauthorizedAccessException));
                     break;
                 default:
-                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.ERROR_LOADING_TEST_FILE));
+                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.FileError));
                     break;
             }
         }
@@ -150,7 +150,7 @@ namespace garviNo.TestBuilder.Services
         {
             // building type of file to look for
             FlowFileFilterType fileFilterType = new FlowFileFilterType();
-            fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.TEST_FILE);
+            fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.fll);
             //send message to fileUtils to start the process
             string windowTitle = rm.GetString("main_import_fll_bff_window_title");
             // build browse for file config
@@ -190,7 +190,7 @@ namespace garviNo.TestBuilder.Services
             //send message to close popup
             messageRouter.HandleMessage(new HidePopupMessage());
             //open ew windows with the loaded components
-            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.MAIN_WINDOW, testDefinition, false));
+            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.Open, testDefinition, false));
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace garviNo.TestBuilder.Services
         {
             // building type of file to look for
             FlowFileFilterType fileFilterType = new FlowFileFilterType();
-            fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.POWER_POINT_FILE);
+            fileFilterType.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.ppt);
             //send message to fileUtils to start the process
             string windowTitle = rm.GetString("main_import_ppt_bff_window_title");
             // build browse for file config
@@ -245,7 +245,7 @@ namespace garviNo.TestBuilder.Services
         public void ImportFromPPT_LoadTestCallback_Ok(FlowTestDefinition testDefinition)
         {
             //open ew windows with the loaded components
-            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.MAIN_WINDOW, testDefinition, true));
+            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.Open, testDefinition, true));
             //send message to close popup
             messageRouter.HandleMessage(new HidePopupMessage());
         }

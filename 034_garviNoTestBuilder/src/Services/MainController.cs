@@ -150,7 +150,7 @@ namespace garviNo.TestBuilder.Services
         {
             // Temp files are removed before the main window closes.
             ReleaseTempResources();
-            messageRouter.HandleMessage(new EventWindowsMainWindowMessage(EventWindows.CLOSE));
+            messageRouter.HandleMessage(new EventWindowsMainWindowMessage(EventWindows.Close));
         }
 
         public void CloseApplication_Ko()
@@ -267,7 +267,7 @@ namespace garviNo.TestBuilder.Services
         {
             log.Debug("send message to open ContentEditor");
             messageRouter.HandleMessage(new LockUnlockMainWindowMessage(true));
-            messageRouter.HandleMessage(new EventWindowsContentEditorMessage(EventWindows.OPEN, questionDefinition));
+            messageRouter.HandleMessage(new EventWindowsContentEditorMessage(EventWindows.Open, questionDefinition));
             log.Debug("message to open ContentEditor SENT");
         }
 
@@ -276,7 +276,7 @@ namespace garviNo.TestBuilder.Services
         {
             FlowFileFilterType imgFilters = new FlowFileFilterType();
 
-            imgFilters.setFileFilterTypes(FlowFileFilterType.FlowFileFilterTypeGroup.IMAGES);
+            imgFilters.setFileFilterTypes(FlowFileFilterType.FlowFileFilterTypeGroup.images);
             string title = rm.GetString("main_import_image_bff_windowtitle");
 
             BrowseForFileConfig config = new BrowseForFileConfig("Load Images", String.Empty, imgFilters, false, string.Empty);
@@ -447,7 +447,7 @@ namespace garviNo.TestBuilder.Services
             {
                 log.Error("OpenURL: UNABLE TO CALL PROCESS.START using path & ProcessStartInfo --> " + url);
                 log.Error("Stack trace --> ", e);
-                messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.CATCH_ALL));
+                messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.Exception));
             }
         }
 
@@ -527,7 +527,7 @@ namespace garviNo.TestBuilder.Services
                 _filePath = responseFile;
                 // The source is set to SITE before translating, so the written file always records
                 // SITE whatever the test was built as.
-                _testDefinition.Source = FlowTestSource.SITE;
+                _testDefinition.Source = FlowTestSource.TestBuilderTestFile;
                 FlowTestDefinitionDTO tdDTO = TDtranslator.StoreEntity(_testDefinition);
 
                 try
@@ -546,15 +546,15 @@ namespace garviNo.TestBuilder.Services
                 }
                 catch (UnauthorizedAccessException)
                 {
-                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.SAVE_FILE_ACCESS));
+                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.UnauthorizedAccessException));
                 }
                 catch (IOException)
                 {
-                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.SAVE_FILE_DISK_FULL));
+                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.FileError));
                 }
                 catch (Exception)
                 {
-                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.CATCH_ALL));
+                    messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.Exception));
                 }
 
                 // This event is tracked after the attempt whether the save succeeded or failed.
@@ -644,7 +644,7 @@ namespace garviNo.TestBuilder.Services
             _testDefinition.Title = rm.GetString("main_bb_new_Lesson");
             _testDefinition.ShuffleQuestions = false;
 
-            _testDefinition.Source = FlowTestSource.LOCAL;
+            _testDefinition.Source = FlowTestSource.Unknown;
             _testDefinition.TestId = Guid.NewGuid().ToString();
             _testDefinition.ExternalTestId = string.Empty;
             _testDefinition.Description = string.Empty;
@@ -669,7 +669,7 @@ namespace garviNo.TestBuilder.Services
             // The number in the default title is the list position it will take, so the fourth
             // added question is titled with 4.
             defQD.Stem = rm.GetString("main_qprops_default_title") + " " + (_testDefinition.QuestionDefinitions.Count + 1);
-            defQD.QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.MULTI_CHOICE;
+            defQD.QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleChoice;
             // Each default question gets 30 seconds, which counts toward GetTotalTime.
             defQD.MaxTime = new TimeSpan(0, 0, 30);
             defQD.Value = 1;
@@ -701,9 +701,9 @@ namespace garviNo.TestBuilder.Services
             defQD.Answers.Add(ans);
 
             defQD.QuestionContent = string.Empty;
-            defQD.QuestionContentType = FlowContentType.NONE;
+            defQD.QuestionContentType = FlowContentType.Unknown;
             defQD.QuestionExtContent = String.Empty;
-            defQD.QuestionExtContentType = FlowContentType.NONE;
+            defQD.QuestionExtContentType = FlowContentType.Unknown;
 
 
             return defQD;
@@ -725,7 +725,7 @@ namespace garviNo.TestBuilder.Services
         {
             FlowFileFilterType filters = new FlowFileFilterType();
 
-            filters.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.FLOW_OBJECT);
+            filters.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.fll);
             string title = rm.GetString("main_save_test_bff_window_title");
             string fileName = this._getSuggestedFileName();
 

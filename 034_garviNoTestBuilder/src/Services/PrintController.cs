@@ -7,7 +7,6 @@ using System.Threading;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
-using garviNo.FlowUtils.Mappers;
 using garviNo.FlowUtils.Services;
 using garviNo.TestBuilder.Messages;
 using garviNo.TestBuilder.Services;
@@ -98,7 +97,7 @@ namespace garviNo.TestBuilder.Services
             messageRouter.HandleMessage(new HidePopupMessage());
             if (failure)
             {
-                messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.ERR_UNKNOWN));
+                messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.Exception));
             }
             else
             {
@@ -133,7 +132,7 @@ namespace garviNo.TestBuilder.Services
             }
             catch (System.Exception ex)
             {
-                messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.ERR_UNKNOWN));
+                messageRouter.HandleMessage(new ShowGenericErrorMessage(FlowErrorCodes.Exception));
                 GenerationFinishedHandler(true);
             }
         }
@@ -260,13 +259,13 @@ namespace garviNo.TestBuilder.Services
             _textWriter.WriteLine("<div style='page-break-before:never;page-break-after:never;height:16px;'>");
             // Whiteboard questions show no value; whiteboard and free-response questions show no
             // penalty.
-            if (questionDefinition.QuestionType != QuestionType.WHITEBOARD)
+            if (questionDefinition.QuestionType != QuestionType.Informative)
             {
                 // Value is formatted with the UI culture, while the penalty below uses the
                 // formatting culture.
                 _textWriter.WriteLine(rm.GetString("printreport_l_value") + ": " + questionDefinition.Value.ToString((IFormatProvider)Thread.CurrentThread.CurrentUICulture));
             }
-            if (questionDefinition.QuestionType != QuestionType.WHITEBOARD && questionDefinition.QuestionType != QuestionType.FREE_RESPONSE)
+            if (questionDefinition.QuestionType != QuestionType.Informative && questionDefinition.QuestionType != QuestionType.ConstructedResponse)
             {
                 _textWriter.WriteLine(", ");
                 _textWriter.WriteLine(rm.GetString("printreport_l_penalty") + ": " + questionDefinition.Penalty.ToString((IFormatProvider)Thread.CurrentThread.CurrentCulture) + "%");
@@ -275,16 +274,16 @@ namespace garviNo.TestBuilder.Services
 
             switch (questionDefinition.QuestionExtContentType)
             {
-                case FlowContentType.IMAGE:
+                case FlowContentType.Image:
                     _textWriter.WriteLine(loadImg(questionDefinition.QuestionExtContent));
                     break;
-                case FlowContentType.WEB_IMAGE:
+                case FlowContentType.ImageURL:
                     _textWriter.WriteLine(loadImgUrl(questionDefinition.QuestionExtContent, _pictureSize));
                     break;
-                case FlowContentType.WEBPAGE:
+                case FlowContentType.HTMLURL:
                     _textWriter.WriteLine(loadUrl(questionDefinition.QuestionExtContent));
                     break;
-                case FlowContentType.VIDEO:
+                case FlowContentType.VideoURL:
                     _textWriter.WriteLine(loadUrl(questionDefinition.QuestionExtContent));
                     break;
             }
@@ -293,10 +292,10 @@ namespace garviNo.TestBuilder.Services
             {
                 // HTML content is written raw, without encoding, so its markup renders; plain text
                 // is encoded and wrapped in pre to keep line breaks.
-                case FlowContentType.HTML:
+                case FlowContentType.HTMLContent:
                     _textWriter.WriteLine(loadHTMLContent(questionDefinition.QuestionContent));
                     break;
-                case FlowContentType.TEXT:
+                case FlowContentType.Text:
                     _textWriter.WriteLine(loadText(questionDefinition.QuestionContent));
                     break;
             }

@@ -10,7 +10,6 @@ using garviNo.TestBuilder.Properties;
 using garviNo.TestBuilder.Services;
 using garviNo.FlowUtils.Services;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.FlowUtils.Mappers;
 using FlowDomain;
 
 namespace garviNo.TestBuilder.Services

@@ -4,7 +4,6 @@ using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using FlowDomain.Utils;
 using System.Text;
 namespace garviNo.TestBuilder.ViewModels
 {
@@ -89,7 +88,7 @@ namespace garviNo.TestBuilder.ViewModels
                         _contentImageVM.UpdateViewModel(questionDefinition);
                     }
                 }else
-                if (questionDefinition.QuestionExtContentType == FlowContentType.YouTube || questionDefinition.QuestionExtContentType == FlowContentType.HtmlPage || questionDefinition.QuestionExtContentType == FlowContentType.UrlImage)
+                if (questionDefinition.QuestionExtContentType == FlowContentType.YOUTUBEURL || questionDefinition.QuestionExtContentType == FlowContentType.HTMLURL || questionDefinition.QuestionExtContentType == FlowContentType.ImageURL)
                 {
                     _contentUrlVM.UpdateViewModel(questionDefinition);
                     SelectedTab = 2;
@@ -113,13 +112,13 @@ namespace garviNo.TestBuilder.ViewModels
         public void ImageClick()
         {
             SelectedTab = 0;            
-            _extContentType = FlowContentType.None;
+            _extContentType = FlowContentType.Unknown;
             RaisePropertyChanged("ExtContentType");
         }
         public void GalleryClick()
         {
            SelectedTab = 1;
-           _extContentType = FlowContentType.None;
+           _extContentType = FlowContentType.Unknown;
            RaisePropertyChanged("ExtContentType");
         }
         public void URLClick()

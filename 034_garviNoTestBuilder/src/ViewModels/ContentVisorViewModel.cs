@@ -108,7 +108,7 @@ namespace garviNo.TestBuilder.ViewModels
         /// </summary>
         public void SetExtContent(string extContent, FlowContentType extContentType)
         {
-            if (extContentType == FlowContentType.YouTube)
+            if (extContentType == FlowContentType.YOUTUBEURL)
             {
                 _extContent = getYoutubeUrlContent(extContent);
             }

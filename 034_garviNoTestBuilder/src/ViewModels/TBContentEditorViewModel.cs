@@ -2,10 +2,9 @@ using System;
 using System.Text;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.Services;
-using garviNo.TestBuilder.Entities;
 using garviNo.TestBuilder.Messages;
 using garviNo.TestBuilder.Services;
 using garviNo.Cornerstone.Configuration;
@@ -221,15 +220,15 @@ namespace garviNo.TestBuilder.ViewModels{
                // type not listed here, which includes HTML.
                switch (_externalContentType)
                {
-                   case FlowContentType.NONE:
+                   case FlowContentType.Unknown:
                        return false;
-                   case FlowContentType.IMAGE:
+                   case FlowContentType.Image:
                        return String.IsNullOrWhiteSpace(ContentImageVM.ExternalResource);
-                   case FlowContentType.URLIMAGE:
+                   case FlowContentType.ImageURL:
                        return !ContentUrlImageVM.IsValidUrl();
-                   case FlowContentType.URL:
+                   case FlowContentType.HTMLURL:
                        return !ContentUrlVM.IsValidUrl();
-                   case FlowContentType.UTUBE:
+                   case FlowContentType.YOUTUBEURL:
                        return !ContentUrlYTVM.IsValidUrl();
               }
 
@@ -280,12 +279,12 @@ namespace garviNo.TestBuilder.ViewModels{
 
         public void MinimizeApp()
         {
-            messageRouter.HandleMessage(new EventWindowsContentEditorMessage(EventWindows.Minimize));
+            messageRouter.HandleMessage(new EventWindowsContentEditorMessage(EventWindows.Minimice));
         }
 
         public void MaximizeApp()
         {
-            messageRouter.HandleMessage(new EventWindowsContentEditorMessage(EventWindows.Maximize));
+            messageRouter.HandleMessage(new EventWindowsContentEditorMessage(EventWindows.Maximice));
         }
 
                 
@@ -301,25 +300,25 @@ namespace garviNo.TestBuilder.ViewModels{
             switch (contentType)
             {
                 case CTTEXT: 
-                    _externalContentType = FlowContentType.NONE;
+                    _externalContentType = FlowContentType.Unknown;
                     break;
                 case CTIMAGE:
                     // The child editor is filled from the question before the type switches, so
                     // the tab opens showing the stored value.
                     ContentImageVM.UpdateViewModel(_questionDefinition);
-                    _externalContentType = FlowContentType.IMAGE;
+                    _externalContentType = FlowContentType.Image;
                     break;
                 case CTIMAGEURL:
                     ContentUrlImageVM.UpdateViewModel(_questionDefinition);
-                    _externalContentType =  FlowContentType.URLIMAGE;
+                    _externalContentType =  FlowContentType.ImageURL;
                     break;
                 case CTURL:
                     ContentUrlVM.UpdateViewModel(_questionDefinition);
-                    _externalContentType = FlowContentType.URL;
+                    _externalContentType = FlowContentType.HTMLURL;
                     break;
                 case CTYT:
                     ContentUrlYTVM.UpdateViewModel(_questionDefinition);
-                    _externalContentType = FlowContentType.UTUBE;
+                    _externalContentType = FlowContentType.YOUTUBEURL;
                     break;
             }
 
@@ -353,27 +352,27 @@ namespace garviNo.TestBuilder.ViewModels{
             _questionDefinition.QuestionContent = _questionContent;
             // Question text and attached content are stored apart: whitespace-only text is saved
             // as NONE, so a question can carry an attachment with no text.
-            _questionDefinition.QuestionContentType = String.IsNullOrWhiteSpace(_questionContent) ? FlowContentType.NONE : FlowContentType.TEXT;
+            _questionDefinition.QuestionContentType = String.IsNullOrWhiteSpace(_questionContent) ? FlowContentType.Unknown : FlowContentType.Text;
             _questionDefinition.QuestionExtContentType = _externalContentType;
 
             switch (_externalContentType)
             {
-                case FlowContentType.NONE:
+                case FlowContentType.Unknown:
                     break;
-                case FlowContentType.IMAGE:
+                case FlowContentType.Image:
                     _questionDefinition.QuestionExtContent = _contentImageVM.ExternalResource;
                     break;
-                case FlowContentType.URLIMAGE:
+                case FlowContentType.ImageURL:
                     _questionDefinition.QuestionExtContent = _contentUrlImageVM.ContentURL;
                     // For a linked image, the remote file is copied into a temp file at save time
                     // so the viewer can show a local copy; the viewer shows a placeholder when
                     // tempImageFile is empty.
                     _questionDefinition.tempImageFile = BaseImageUtils.UrlRemoteImageToTempImageFile(_questionDefinition.QuestionExtContent, null);
                     break;
-                case FlowContentType.URL:
+                case FlowContentType.HTMLURL:
                     _questionDefinition.QuestionExtContent = _contentUrlVM.ContentURL;
                     break;
-                case FlowContentType.UTUBE:
+                case FlowContentType.YOUTUBEURL:
                     // Only the video ID is stored, not the full link; the viewer rebuilds a
                     // playable URL from it with URLUtils.GetYoutubeUrl.
                     _questionDefinition.QuestionExtContent = URLUtils.GetYouTubeID(_contentUrlYTVM.ContentURL);
@@ -381,7 +380,7 @@ namespace garviNo.TestBuilder.ViewModels{
                 // Any other type, such as the HTML value set when the editor opens, is saved as no
                 // attachment and clears any earlier external content.
                 default:
-                    _questionDefinition.QuestionExtContentType = FlowContentType.NONE;
+                    _questionDefinition.QuestionExtContentType = FlowContentType.Unknown;
                     _questionDefinition.QuestionExtContent = String.Empty;
                     break;
             }
@@ -416,7 +415,7 @@ namespace garviNo.TestBuilder.ViewModels{
 
             _questionDefinition = questionDefinition;
             EnableGallery = false;            
-        	_externalContentType = FlowContentType.HTML;
+        	_externalContentType = FlowContentType.HTMLContent;
 
             _contentImageVM.resetVM();
             _contentUrlVM.resetVM();
@@ -432,9 +431,9 @@ namespace garviNo.TestBuilder.ViewModels{
 
                 
                 //Picture Choice Question
-                if (((garviNo.Cornerstone.Domain.Entities.Question)questionDefinition).QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.PICTURE_CHOICE)
+                if (((garviNo.Cornerstone.Domain.Entities.Question)questionDefinition).QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Visual)
     	        {
-        	        _externalContentType = FlowContentType.IMAGE;
+        	        _externalContentType = FlowContentType.Image;
         	        EnableGallery = true;        	        
                     ContentImageVM.UpdateViewModel(questionDefinition);
     	        }
@@ -445,16 +444,16 @@ namespace garviNo.TestBuilder.ViewModels{
 
                     switch (_externalContentType)
                     {
-                        case FlowContentType.IMAGE:
+                        case FlowContentType.Image:
                             ContentImageVM.UpdateViewModel(questionDefinition);
                             break;
-                        case FlowContentType.URLIMAGE:
+                        case FlowContentType.ImageURL:
                             ContentUrlImageVM.UpdateViewModel(questionDefinition);
                             break;
-                        case FlowContentType.URL:
+                        case FlowContentType.HTMLURL:
                             ContentUrlVM.UpdateViewModel(questionDefinition);
                             break;
-                        case FlowContentType.UTUBE:
+                        case FlowContentType.YOUTUBEURL:
                             ContentUrlYTVM.UpdateViewModel(questionDefinition);
                             break;
                         default:

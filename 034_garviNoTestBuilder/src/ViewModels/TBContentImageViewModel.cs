@@ -7,7 +7,6 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.TestBuilder.Services;
 using FlowDomain;
 using System.Resources;
-using DomainDTO.Exceptions;
 
 namespace garviNo.TestBuilder.ViewModels
 {

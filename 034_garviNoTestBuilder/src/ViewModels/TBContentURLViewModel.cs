@@ -3,7 +3,6 @@ using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using FlowDomain.Utils;
 using System;
 using System.Linq;
 using System.Text;
@@ -19,7 +18,7 @@ namespace garviNo.TestBuilder.ViewModels
         private string _contentURL = string.Empty;
         private TBContentEditorViewModel _parent;
         private QuestionType _questionType;
-        public FlowContentType _extContentType = FlowContentType.None;
+        public FlowContentType _extContentType = FlowContentType.Unknown;
         private bool _validUrl;
         public TBContentURLViewModel(TBContentEditorViewModel parent)
         {
@@ -96,7 +95,7 @@ namespace garviNo.TestBuilder.ViewModels
             _questionType = questionDefinition.QuestionType;
             _extContentType = questionDefinition.QuestionExtContentType;
             _externalResource = string.Empty;
-            if (questionDefinition.QuestionExtContentType == FlowContentType.HtmlPage)
+            if (questionDefinition.QuestionExtContentType == FlowContentType.HTMLURL)
             {
                 _externalResource = questionDefinition.QuestionExtContent;                  
             }

@@ -3,7 +3,6 @@ using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using FlowDomain.Utils;
 using System;
 using System.Linq;
 using System.Text;
@@ -19,7 +18,7 @@ namespace garviNo.TestBuilder.ViewModels
         private string _contentURL = string.Empty;
         private TBContentEditorViewModel _parent;
         private QuestionType _questionType;
-        public FlowContentType _extContentType = FlowContentType.YouTube;
+        public FlowContentType _extContentType = FlowContentType.YOUTUBEURL;
         private bool _validUrl;
         public TBContentURLYTViewModel(TBContentEditorViewModel parent)
         {
@@ -100,7 +99,7 @@ namespace garviNo.TestBuilder.ViewModels
         /// </summary>
         public void LoadPreview()
         { 
-            if(_extContentType == FlowContentType.YouTube)
+            if(_extContentType == FlowContentType.YOUTUBEURL)
                 _externalResource = URLUtils.GetYoutubeUrlContent(ContentURL); 
             RaisePropertyChanged("ExternalResource"); 
         }
@@ -114,7 +113,7 @@ namespace garviNo.TestBuilder.ViewModels
             _extContentType = questionDefinition.QuestionExtContentType;
             _contentURL = string.Empty;
             _externalResource = string.Empty;
-            if (questionDefinition.QuestionExtContentType == FlowContentType.YouTube)
+            if (questionDefinition.QuestionExtContentType == FlowContentType.YOUTUBEURL)
             {
                 _externalResource = URLUtils.GetYoutubeUrl(questionDefinition.QuestionExtContent);
                 _contentURL = _externalResource;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils.Services;
 using garviNo.FlowUtils.messages;
 using garviNo.TestBuilder.Messages;
@@ -113,12 +113,12 @@ namespace garviNo.TestBuilder.ViewModels
                 
                 setExtContentType(questionDefinition.QuestionExtContentType);
 
-                if (questionDefinition.QuestionExtContentType == FlowContentType.UTUBE)
+                if (questionDefinition.QuestionExtContentType == FlowContentType.YOUTUBEURL)
                 {
                     // Stored videos hold only the ID, so it is turned back into a URL for display.
                     _extContent = URLUtils.GetYoutubeUrl(questionDefinition.QuestionExtContent);
                 }
-                else if (questionDefinition.QuestionExtContentType == FlowContentType.URLIMAGE)
+                else if (questionDefinition.QuestionExtContentType == FlowContentType.ImageURL)
                 {
                     // Fills in the "image not available" placeholder and writes it back onto the
                     // question, so a missing temp copy never reaches the view as an empty path.

@@ -4,13 +4,10 @@ using System.Net.Mail;
 using System.Threading;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.FlowDomain.DomainDTO;
-using garviNo.FlowDomain.File;
 using garviNo.FlowUtils.Services;
 using garviNo.TestBuilder.Messages;
 using garviNo.TestBuilder.Services;
 using FlowDomain;
-using FlowUtils;
 
 namespace garviNo.TestBuilder.ViewModels
 {

@@ -1,19 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Mail;
-using App.Classes.Thumbnail;
-using garviNo.AlraNia.Tvp.Library;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.FlowDomain.DomainDTO;
-using garviNo.FlowDomain.File;
-using garviNo.FlowDomain.Files;
 using garviNo.FlowUtils.Services;
-using garviNo.TestBuilder.Models;
 using garviNo.TestBuilder.Messages;
 using garviNo.TestBuilder.Services;
 using FlowDomain;
-using FlowUtils;
 using System.Collections;
 using garviNo.FlowUtils;
 using System.Windows;
@@ -234,7 +227,7 @@ namespace garviNo.TestBuilder.ViewModels
             ApplicationContainer.Instance.ResolveConcrete<MainController>().ImportQuestions(selectedQuestions);
             // The window is closed first and the main window unlocked last; CancelAction does the
             // same without importing.
-            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.ClosePresentationWindow));
+            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.Close));
 
             //Unlock the main window
             messageRouter.HandleMessage(new LockUnlockMainWindowMessage(false));
@@ -243,7 +236,7 @@ namespace garviNo.TestBuilder.ViewModels
 
         public void CancelAction()
         {
-            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.ClosePresentationWindow));
+            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.Close));
             
             //Unlock the main window
             messageRouter.HandleMessage(new LockUnlockMainWindowMessage(false));
@@ -263,7 +256,7 @@ namespace garviNo.TestBuilder.ViewModels
         /// </summary>
         public void MinimizeApp()
         {
-            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.MinimizeAppWindow));
+            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.Minimice));
         }
 
         /// <summary>
@@ -271,7 +264,7 @@ namespace garviNo.TestBuilder.ViewModels
         /// </summary>
         public void MaximizeApp()
         {
-            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.MaximizeAppWindow));
+            messageRouter.HandleMessage(new EventWindowsImportMessage(EventWindows.Maximice));
         }
 
 

@@ -348,25 +348,25 @@ namespace garviNo.TestBuilder.ViewModels
             switch (questionType.Value)
             {
                 case 0:
-                    questionDefinitionSelected.QuestionType = QuestionType.TRUE_FALSE;
+                    questionDefinitionSelected.QuestionType = QuestionType.TrueFalse;
                     break;
                 case 1:
-                    questionDefinitionSelected.QuestionType = QuestionType.AB;
+                    questionDefinitionSelected.QuestionType = QuestionType.MultipleChoice;
                     break;
                 case 2:
-                    questionDefinitionSelected.QuestionType = QuestionType.AK;
+                    questionDefinitionSelected.QuestionType = QuestionType.MultipleSelect;
                     break;
                 case 3:
-                    questionDefinitionSelected.QuestionType = QuestionType.SHORT_TEXT;
+                    questionDefinitionSelected.QuestionType = QuestionType.ShortAnswer;
                     break;
                 case 4:
-                    questionDefinitionSelected.QuestionType = QuestionType.NUMERIC;
+                    questionDefinitionSelected.QuestionType = QuestionType.Numeric;
                     break;
                 case 5:
-                    questionDefinitionSelected.QuestionType = QuestionType.COMMENTS;
+                    questionDefinitionSelected.QuestionType = QuestionType.ConstructedResponse;
                     break;
                 case 6:
-                    questionDefinitionSelected.QuestionType = QuestionType.INK;
+                    questionDefinitionSelected.QuestionType = QuestionType.Informative;
                     break;
                 default:
                     break;
@@ -437,37 +437,37 @@ namespace garviNo.TestBuilder.ViewModels
         {
             switch (this._previewedQuestionViewModel._questionDefinition.QuestionType)
             {
-                case QuestionType.TRUE_FALSE:
+                case QuestionType.TrueFalse:
                     this.QuestionTFVM.UpdateVMValues(this._previewedQuestionViewModel._questionDefinition, restetAnswers);
                     this._questionTypeSelected = this.QuestionTFVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionTFVM");
                     break;
-                case QuestionType.AB:
+                case QuestionType.MultipleChoice:
                     this.QuestionMCVM.UpdateVMValues(this._previewedQuestionViewModel._questionDefinition, restetAnswers);
                     this._questionTypeSelected = this.QuestionMCVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionMCVM");
                     break;
-                case QuestionType.AK:
+                case QuestionType.MultipleSelect:
                     this.QuestionMAVM.UpdateVMValues(this._previewedQuestionViewModel._questionDefinition, restetAnswers);
                     this._questionTypeSelected = this.QuestionMAVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionMAVM");
                     break;
-                case QuestionType.SHORT_TEXT:
+                case QuestionType.ShortAnswer:
                     this.QuestionSTVM.UpdateVMValues(this._previewedQuestionViewModel._questionDefinition, restetAnswers);
                     this._questionTypeSelected = this.QuestionSTVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionSTVM");
                     break;
-                case QuestionType.NUMERIC:
+                case QuestionType.Numeric:
                     this.QuestionNUVM.UpdateVMValues(this._previewedQuestionViewModel._questionDefinition, restetAnswers);
                     this._questionTypeSelected = this.QuestionNUVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionNUVM");
                     break;
-                case QuestionType.COMMENTS:
+                case QuestionType.ConstructedResponse:
                     this.QuestionCOVM.UpdateVMValues(this._previewedQuestionViewModel._questionDefinition, restetAnswers);
                     this._questionTypeSelected = this.QuestionCOVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionCOVM");
                     break;
-                case QuestionType.INK:
+                case QuestionType.Informative:
                     this.QuestionINVM.UpdateVMValues(this._previewedQuestionViewModel._questionDefinition, restetAnswers);
                     this._questionTypeSelected = this.QuestionINVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionINVM");

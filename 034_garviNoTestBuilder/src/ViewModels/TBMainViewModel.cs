@@ -2,7 +2,6 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.TestBuilder.Messages;
 using garviNo.TestBuilder.Services;
 using garviNo.FlowUtils.messages;
-using Spinnaker.App.App2JS;
 using System;
 
 namespace garviNo.TestBuilder.ViewModels
@@ -157,7 +156,7 @@ namespace garviNo.TestBuilder.ViewModels
 
 		public void OnSpinnakerReady()
 		{
-			messageRouter.HandleMessage(new EventWindowsMainWindowMessage(FlowUtils.EventWindows.CREATE_MAIN_APP_WINDOW));
+			messageRouter.HandleMessage(new EventWindowsMainWindowMessage(FlowUtils.EventWindows.Open));
 		}
 
         public void CloseApp()
@@ -170,12 +169,12 @@ namespace garviNo.TestBuilder.ViewModels
 
 		public void MinimizeApp()
 		{
-			messageRouter.HandleMessage(new EventWindowsMainWindowMessage(FlowUtils.EventWindows.WINDOW_MINIMIZE_CLICK));
+			messageRouter.HandleMessage(new EventWindowsMainWindowMessage(FlowUtils.EventWindows.Minimice));
 		}
 
 		public void MaximizeApp()
 		{
-			messageRouter.HandleMessage(new EventWindowsMainWindowMessage(FlowUtils.EventWindows.WINDOW_MAXIMIZE_CLICK));
+			messageRouter.HandleMessage(new EventWindowsMainWindowMessage(FlowUtils.EventWindows.Maximice));
 		}
 
         public void NewTestClick()
@@ -212,7 +211,7 @@ namespace garviNo.TestBuilder.ViewModels
 			}
             else
             {
-				ShowGenericErrorMessageHandler(new ShowGenericErrorMessage(FlowDomain.FlowErrorCodes.REVIEW_MISCONFIGURED_QUESTION));
+				ShowGenericErrorMessageHandler(new ShowGenericErrorMessage(FlowDomain.FlowErrorCodes.MisconfiguredQuestion));
             }
 		}
 
@@ -233,7 +232,7 @@ namespace garviNo.TestBuilder.ViewModels
 			}
 			else
 			{
-				ShowGenericErrorMessageHandler(new ShowGenericErrorMessage(FlowDomain.FlowErrorCodes.REVIEW_MISCONFIGURED_QUESTION));
+				ShowGenericErrorMessageHandler(new ShowGenericErrorMessage(FlowDomain.FlowErrorCodes.MisconfiguredQuestion));
 			}
 		}
 
@@ -273,7 +272,7 @@ namespace garviNo.TestBuilder.ViewModels
 			}
 			else
 			{
-				ShowGenericErrorMessageHandler(new ShowGenericErrorMessage(FlowDomain.FlowErrorCodes.REVIEW_MISCONFIGURED_QUESTION));
+				ShowGenericErrorMessageHandler(new ShowGenericErrorMessage(FlowDomain.FlowErrorCodes.MisconfiguredQuestion));
 			}
 		}
 		public void OptionsClick()
@@ -355,22 +354,22 @@ namespace garviNo.TestBuilder.ViewModels
 			IsMainBlocked = false;
 			switch (message.errorCode)
             {
-				case FlowDomain.FlowErrorCodes.LOCKED_FILE:
+				case FlowDomain.FlowErrorCodes.UnauthorizedAccessException:
 					PopupViewModel.ContentMessage = rm.GetString("main_error_blocked_file");
 					break;
-				case FlowDomain.FlowErrorCodes.UNKNOWN:
+				case FlowDomain.FlowErrorCodes.Exception:
 					PopupViewModel.ContentMessage = rm.GetString("main_error_unknown");
 					break;
-				case FlowDomain.FlowErrorCodes.CORRUPT_FILE:
+				case FlowDomain.FlowErrorCodes.FileError:
 					PopupViewModel.ContentMessage = rm.GetString("main_error_corrupted_file");
 					break;
-				case FlowDomain.FlowErrorCodes.PPT_OPERATOP_EXCEPTION:
+				case FlowDomain.FlowErrorCodes.PowerPointBusy:
 					PopupViewModel.ContentMessage = rm.GetString("main_error_ppt_busy");
 					break;
-				case FlowDomain.FlowErrorCodes.PPT_EXCEPTION:
+				case FlowDomain.FlowErrorCodes.PowerPointException:
 					PopupViewModel.ContentMessage = rm.GetString("main_error_ppt_exception");
 					break;
-				case FlowDomain.FlowErrorCodes.REVIEW_MISCONFIGURED_QUESTION:
+				case FlowDomain.FlowErrorCodes.MisconfiguredQuestion:
                     PopupViewModel.ContentMessage = rm.GetString("main_error_review_misconfigured_question");
                     break;
                 default:

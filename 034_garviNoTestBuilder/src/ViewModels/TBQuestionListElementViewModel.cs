@@ -185,7 +185,7 @@ namespace garviNo.TestBuilder.ViewModels
             {
                 // Informative questions ignore value edits, so their value stays as set by the
                 // definition.
-                if (_questionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.INFORMATIVE)
+                if (_questionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Informative)
                     return;
 
                 // Validate as double;
@@ -291,7 +291,7 @@ namespace garviNo.TestBuilder.ViewModels
                 _rightAnswers = _questionDefinition.GetCorrectAnserwsLabel();
                 RaisePropertyChanged("RightAnswers");
 
-                IsInformative = (_questionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.INFORMATIVE);
+                IsInformative = (_questionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Informative);
             }
             RaisePropertyChanged("IsValid");
         }
@@ -430,7 +430,7 @@ namespace garviNo.TestBuilder.ViewModels
             {
 
                 // Only CHOICEONE questions refresh their correct-answer label here.
-                if (_questionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.CHOICEONE)
+                if (_questionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleChoice)
                 {
                     _rightAnswers = _questionDefinition.GetCorrectAnserwsLabel();
                     RaisePropertyChanged("RightAnswers");

@@ -4,10 +4,7 @@ namespace garviNo.TestBuilder.ViewModels
     using System.Collections.Generic;
     using System.Globalization;
     using garviNo.Cornerstone.Domain.Entities;
-    using garviNo.FlowUtils.interfaces;
-    using garviNo.FlowUtils.Message_Classes.Messaging;
     using garviNo.FlowUtils.messages;
-    using garviNo.FlowUtils.UC.User_Controls.TestBuilder;
     using garviNo.FlowUtils.Services;
 
     public class TBQuestionMCViewModel : TBQuestionViewModel

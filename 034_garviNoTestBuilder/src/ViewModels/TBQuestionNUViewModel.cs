@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;                                // Para poder convertir CulruteInfo a string
 using System.Linq;
 using System.Text;
-using garviNo.FlowDomain;
+using FlowDomain;
 
 namespace garviNo.TestBuilder.ViewModels
 {
