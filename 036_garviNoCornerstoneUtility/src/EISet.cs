@@ -17,7 +17,7 @@ namespace garviNo.Cornerstone.Utility
 	#endregion
 
 	#region public class EISet<T> : IEnumerable<T>, ICollection<T>, ISet<T>, ICloneable, IEnumerable, ICollection
-	public class EISet<T> : IEnumerable<T>, ICollection<T>, Iesi.Collections.Generic.ISet<T>, ICloneable, IEnumerable, ICollection
+	public class EISet<T> : IEnumerable<T>, ICollection<T>, ISet<T>, ICloneable, IEnumerable, ICollection
 	{
 		/// <summary>
 		/// Kept in ascending order by Comparer&lt;T&gt;.Default, so every lookup is a BinarySearch.
@@ -91,12 +91,12 @@ namespace garviNo.Cornerstone.Utility
 			return containsAllItems;
 		}
 
-		public Iesi.Collections.Generic.ISet<T> ExclusiveOr(Iesi.Collections.Generic.ISet<T> a)
+		public ISet<T> ExclusiveOr(ISet<T> a)
 		{
 			throw new NotSupportedException();
 		}
 
-		public Iesi.Collections.Generic.ISet<T> Intersect(Iesi.Collections.Generic.ISet<T> a)
+		public ISet<T> Intersect(ISet<T> a)
 		{
 			throw new NotSupportedException();
 		}
@@ -106,7 +106,7 @@ namespace garviNo.Cornerstone.Utility
 		    get { return (objects.Count == 0); }
 		}
 
-		public Iesi.Collections.Generic.ISet<T> Minus(Iesi.Collections.Generic.ISet<T> a)
+		public ISet<T> Minus(ISet<T> a)
 		{
 			throw new NotSupportedException();
 		}
@@ -161,9 +161,67 @@ namespace garviNo.Cornerstone.Utility
 			return containerChanged;
 		}
 
-		public Iesi.Collections.Generic.ISet<T> Union(Iesi.Collections.Generic.ISet<T> a)
+		public ISet<T> Union(ISet<T> a)
 		{
 			throw new NotSupportedException();
+		}
+
+		public void UnionWith(IEnumerable<T> other)
+		{
+			foreach (T o in other)
+				Add(o);
+		}
+
+		public void IntersectWith(IEnumerable<T> other)
+		{
+			RetainAll(new List<T>(other));
+		}
+
+		public void ExceptWith(IEnumerable<T> other)
+		{
+			RemoveAll(new List<T>(other));
+		}
+
+		public void SymmetricExceptWith(IEnumerable<T> other)
+		{
+			foreach (T o in new HashSet<T>(other))
+			{
+				if (!Remove(o))
+					Add(o);
+			}
+		}
+
+		public bool IsSubsetOf(IEnumerable<T> other)
+		{
+			return new HashSet<T>(other).IsSupersetOf(objects);
+		}
+
+		public bool IsSupersetOf(IEnumerable<T> other)
+		{
+			return new HashSet<T>(objects).IsSupersetOf(other);
+		}
+
+		public bool IsProperSubsetOf(IEnumerable<T> other)
+		{
+			return new HashSet<T>(other).IsProperSupersetOf(objects);
+		}
+
+		public bool IsProperSupersetOf(IEnumerable<T> other)
+		{
+			return new HashSet<T>(objects).IsProperSupersetOf(other);
+		}
+
+		public bool Overlaps(IEnumerable<T> other)
+		{
+			foreach (T o in other)
+				if (Contains(o))
+					return true;
+			return false;
+		}
+
+		public bool SetEquals(IEnumerable<T> other)
+		{
+			return new HashSet<T>(objects).SetEquals(other);
 		}
 
 		#endregion

@@ -1,14 +1,14 @@
 namespace garviNo.Cornerstone.Utility
 {
     /// <summary>
-    /// Values rise with severity, so DEBUG is 0 and FATAL is 4.
+    /// Values rise with severity, so Debug is 0 and Fatal is 4.
     /// </summary>
     public enum Log_Level
     {
-        DEBUG = 0,
-        INFO = 1,
-        WARN = 2,
-        ERROR = 3,
-        FATAL = 4
+        Debug = 0,
+        Info = 1,
+        Warn = 2,
+        Error = 3,
+        Fatal = 4
     }
 }

@@ -46,7 +46,7 @@ namespace garviNo.Cornerstone.Configuration
 				ApplicationContainer.log = new LogManagerWrapper().GetLogger(typeof(ApplicationContainer));
 				if (ApplicationContainer.log != null)
 				{
-					ApplicationContainer.log.SetLogLevel(LogLevel.Debug);
+					ApplicationContainer.log.SetLogLevel((int)Log_Level.Debug);
 				}
 				if (ApplicationContainer.log != null)
 				{

@@ -6,7 +6,7 @@ namespace garviNo.Cornerstone.InfrastructureUtility
 	/// Callers validate, then build, then call CanConnect on the same instance, because CanConnect
 	/// uses the string stored by the last build.
 	/// </summary>
-	public interface ISqlServerConnectionBuilder
+	public partial interface ISqlServerConnectionBuilder
 	{
 		/// <summary>
 		/// Checks the provided values to verify they are capable of connecting to a SQL server.
