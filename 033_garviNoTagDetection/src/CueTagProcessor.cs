@@ -28,10 +28,10 @@ namespace garviNo.TagDetection
         private Brush sentinel3Brush = new SolidBrush(Color.FromArgb(0, 0, 255));
 
         private List<TagInfo> foundTags = new List<TagInfo>();
-        private uint dataEnd;
+        private ulong dataEnd;
         private static MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-        private uint rowEnd;
-        private uint row2Start;
+        private ulong rowEnd;
+        private ulong row2Start;
 
         public CueTagProcessor()
         {
@@ -212,12 +212,12 @@ namespace garviNo.TagDetection
         }
 
         /// <summary>
-        /// This assumes 3 bytes per pixel and that the pointer lies inside currentBitmapData. The
-        /// pointer is cast to int, so this is only valid while addresses fit in 32 bits.
+        /// This assumes 3 bytes per pixel and that the pointer lies inside currentBitmapData.
+        /// The offset is taken on 64-bit addresses.
         /// </summary>
         private unsafe Point GetScreenPoint(byte* pPixel)
         {
-            int offsetFromStart = (int)pPixel - (int)currentBitmapData.Scan0;
+            int offsetFromStart = (int)((long)pPixel - (long)currentBitmapData.Scan0);
 
             return new Point(offsetFromStart % currentBitmapData.Stride / 3, offsetFromStart / currentBitmapData.Stride);
         }
@@ -258,7 +258,7 @@ namespace garviNo.TagDetection
                     byte* end = scan0 + bData.Height * bData.Stride;
                     // The start of the last row. The sentinel searches stop before this address so
                     // they never read past the buffer.
-                    dataEnd = (uint)end - (uint)bData.Stride;
+                    dataEnd = (ulong)end - (ulong)bData.Stride;
 
                     while (pixel < end)
                     {
@@ -266,7 +266,7 @@ namespace garviNo.TagDetection
                         // candidates. If the image is narrower than 160 pixels, this pointer comes
                         // before the row start and the row is skipped.
                         byte* rowEnd = pixel + bData.Width * 3 - 480;
-                        this.rowEnd = (uint)rowEnd;
+                        this.rowEnd = (ulong)rowEnd;
                         for (byte* data = pixel; data < rowEnd; data += 3)
                         {
                             //This is a fast screen to look for any starts that are reddish
@@ -455,7 +455,7 @@ namespace garviNo.TagDetection
                         log.Debug("Row 2 start at " + GetScreenPoint(row2StartPixel));
                     }
 
-                    this.row2Start = (uint)row2StartPixel;
+                    this.row2Start = (ulong)row2StartPixel;
 
                     // The green and blue sentinels are each searched for within 30 pixels to the
                     // right of the previous match. The extra channel check of 150 or more rejects
@@ -555,9 +555,9 @@ namespace garviNo.TagDetection
                     // The midpoint is computed on addresses divided by 3 and rounded up. For
                     // example, a tie 3 pixels after the first best gives ceil(1.5) = 2 pixels
                     // forward.
-                    int m1 = (int)darkestSpot2 / 3;
-                    int m2 = (int)darkestSpot / 3;
-                    int diff = m1 - m2;
+                    long m1 = (long)darkestSpot2 / 3;
+                    long m2 = (long)darkestSpot / 3;
+                    int diff = (int)(m1 - m2);
                     double diff2 = (double)diff / 2.0;
                     int midpoint = (int)Math.Ceiling(diff2);
                     return darkestSpot + (midpoint*3);
@@ -701,7 +701,7 @@ namespace garviNo.TagDetection
                                 this.tagEndPoint.Y = p.Y;
                                 // This sets rowEnd to one stride past the start of row 2. FindTags
                                 // uses that value when it resumes scanning.
-                                this.rowEnd = row2Start + (uint)this.currentBitmapData.Stride;
+                                this.rowEnd = row2Start + (ulong)this.currentBitmapData.Stride;
                             }
 
                             payload.Add(DecodeByte(ref pPixel));

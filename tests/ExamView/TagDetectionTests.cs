@@ -1,0 +1,43 @@
+using System.Drawing;
+using garviNo.TagDetection;
+using Xunit;
+
+namespace Tests.ExamView
+{
+    public class TagDetectionTests
+    {
+        private static Bitmap OnScreen(Bitmap tag)
+        {
+            var screen = new Bitmap(tag.Width + 240, tag.Height + 40);
+            using (var g = Graphics.FromImage(screen))
+            {
+                g.Clear(Color.White);
+                g.DrawImage(tag, 30, 20, tag.Width, tag.Height);
+            }
+            return screen;
+        }
+
+        [Fact]
+        public void SpectrumTagIsFoundAgainWithItsPayload()
+        {
+            var processor = new SpectrumTagProcessor();
+            byte[] payload = { 7, 0, 200, 42, 255, 1, 99 };
+            using (var screen = OnScreen(processor.CreateTag(payload, Color.White)))
+            {
+                var tags = processor.FindTags(screen, false);
+                Assert.Single(tags);
+                Assert.Equal(payload, tags[0].Payload);
+            }
+        }
+
+        [Fact]
+        public void SpectrumFindsNoTagInAPlainBitmap()
+        {
+            using (var screen = new Bitmap(300, 60))
+            {
+                using (var g = Graphics.FromImage(screen)) g.Clear(Color.White);
+                Assert.Null(new SpectrumTagProcessor().FindTags(screen, false));
+            }
+        }
+    }
+}
