@@ -1,5 +1,4 @@
 using System;
-using garviNo.Cornerstone.DomainLibrary.VersionManagement;
 
 namespace garviNo.Cornerstone.DomainLibrary.NativeDatabaseSupport
 {
