@@ -27,7 +27,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         {
             Student retval = null;
 
-            Entity.BeginValidationMode(DataEntryMode.Tolerant);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 retval = (Student)CreateCriteria().
@@ -53,7 +53,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public override IEnumerable<IStudent> GetAll()
         {
-            Entity.BeginValidationMode(DataEntryMode.Tolerant);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 ICriteria criteria = CreateCriteria();

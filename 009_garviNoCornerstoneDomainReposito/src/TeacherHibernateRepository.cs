@@ -15,7 +15,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
     {
         public override IEnumerable<ITeacher> GetAll()
         {
-            Entity.BeginValidationMode(DataEntryMode.Tolerant);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 // The distinct transformer removes duplicate root rows that join fetching may

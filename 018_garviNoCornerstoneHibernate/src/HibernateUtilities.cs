@@ -113,7 +113,7 @@ namespace garviNo.Cornerstone.Hibernate
         public void Configure(PersistenceScheme scheme)
         {
             // Other schemes leave the factory and configuration unchanged.
-            if (scheme == PersistenceScheme.Server || scheme == PersistenceScheme.Mobile)
+            if (scheme == PersistenceScheme.SqlServer || scheme == PersistenceScheme.Sqlite)
             {
                 string connectionString = null;
 
@@ -133,7 +133,7 @@ namespace garviNo.Cornerstone.Hibernate
                 log.Debug("Using configured database connection string");
                 fluentConfiguration = Fluently.Configure().ProxyFactoryFactory("NHibernate.Bytecode.DefaultProxyFactoryFactory, NHibernate");
                 // Mobile uses the embedded SQLite setup; Server uses SQL Server 2008.
-                if (scheme == PersistenceScheme.Mobile)
+                if (scheme == PersistenceScheme.Sqlite)
                     fluentConfiguration.Database(CornerstoneSQLiteConfiguration.Standard.ConnectionString(connectionString));
                 else
                     fluentConfiguration.Database(MsSqlConfiguration.MsSql2008.ConnectionString(connectionString));

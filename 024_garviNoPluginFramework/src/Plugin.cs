@@ -124,7 +124,7 @@ namespace garviNo.PluginFramework
 					try {
 						// call user's implementation of Sync Roster
 
-						ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.Nested, delegate(IPersistenceSession session) {
+						ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate(IPersistenceSession session) {
 							// The course is passed as null, so SyncRoster implementations must
 							// cope without one here.
 							SyncRoster( null );
@@ -152,7 +152,7 @@ namespace garviNo.PluginFramework
 							// Unsupported-question messages are muted while tests re-sync in bulk;
 							// the finally block always turns them back on.
 							showUnsupportedStatus = false;
-							ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.Nested, delegate(IPersistenceSession session) {
+							ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate(IPersistenceSession session) {
 								IEnumerable<IAnswerKey> answerKeys = ApplicationContainer.Instance.ResolveConcrete<IAnswerKeyRepository>().GetAll();
 
 								foreach (IAnswerKey answerKeyTest in answerKeys) {

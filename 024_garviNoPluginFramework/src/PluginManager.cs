@@ -333,7 +333,7 @@ namespace garviNo.PluginFramework
                     ApplicationContainer.Instance.ResolveConcrete<
                             IPersistenceSessionManager>()
                                 .DoTransactedWork(
-                                    SessionType.Shared,
+                                    SessionType.ReadAndWrite,
                                     delegate(IPersistenceSession session) {
                         // The course stays null when there is no current self-paced session, and
                         // SyncRoster is still called with null.
@@ -706,7 +706,7 @@ namespace garviNo.PluginFramework
             } else {
                 ApplicationContainer.Instance.ResolveConcrete<
                         IPersistenceSessionManager>()
-                            .DoTransactedWork(SessionType.Shared,
+                            .DoTransactedWork(SessionType.ReadAndWrite,
                                     delegate(IPersistenceSession session) {
                     ITeachingSession teachingSession =
                         ApplicationContainer.Instance.ResolveConcrete<

@@ -49,7 +49,7 @@ namespace garviNo.Starfish.UsageReporting
 				// All entries are saved in one thread-session transaction.
 				ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork
 				(
-					garviNo.Cornerstone.DomainLibrary.SessionType.ThreadSession,
+					garviNo.Cornerstone.DomainLibrary.SessionType.ReadAndWrite,
 					session =>
 					{
 						foreach (IUsage usage in usagearray)
@@ -79,7 +79,7 @@ namespace garviNo.Starfish.UsageReporting
 			{
 				ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork
 				(
-					garviNo.Cornerstone.DomainLibrary.SessionType.ThreadSession,
+					garviNo.Cornerstone.DomainLibrary.SessionType.ReadAndWrite,
 					session =>
 					{
 						foreach (IUsage usage in usagearray)
@@ -108,7 +108,7 @@ namespace garviNo.Starfish.UsageReporting
 					IProductRegistration reg = null;
 					ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork
 					(
-						garviNo.Cornerstone.DomainLibrary.SessionType.ThreadSession,
+						garviNo.Cornerstone.DomainLibrary.SessionType.ReadAndWrite,
 						session =>
 						{
 							IProductRegistrationRepository productRegistrationRepository = ApplicationContainer.Instance.ResolveConcrete<IProductRegistrationRepository>();

@@ -112,7 +112,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 			{
 				if (!ApplicationContainer.Instance.IsClient)
 				{
-					ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.DaoSession, session =>
+					ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
 					{
 						this.questionCount = ApplicationContainer.Instance.ResolveConcrete<IAnswerKeyRepository>().GetQuestionCount(this);
 					});					
@@ -300,7 +300,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 										{
 											// Import aborts with an exception rather than
 											// reporting a failed rule.
-											if (CurrentDataEntryMode == DataEntryMode.Import)
+											if (CurrentDataEntryMode == DataEntryMode.Headless)
 											{
 												throw new ValidationException(DomainStrings.AnswerKeyEntityValidationRuleNameUnique);
 											}

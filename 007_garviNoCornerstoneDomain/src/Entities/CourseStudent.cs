@@ -86,7 +86,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
 						  }
 						  // In Strong entry mode an out-of-range sticker throws. In other modes
 						  // the rule just returns false.
-						  if ( !returnValue && Entity.CurrentDataEntryMode == DataEntryMode.Strong ) {
+						  if ( !returnValue && Entity.CurrentDataEntryMode == DataEntryMode.Headless ) {
 							  throw new ValidationException( DomainStrings.CourseStudentEntityValidationRuleStickerIdRange );
 						  }
 						  return returnValue;

@@ -291,7 +291,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                     Validator.NumericAnswerValidationResult.Invalid);
                             }
                             if (!result &&
-                                Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                                Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                             {
                                 throw new ValidationException(DomainStrings.ErrorNumericInvalidCharacter);
                             }

@@ -113,7 +113,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                             }
                             catch (Exception)
                             {
-                                if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                                if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                 {
                                     throw;
                                 }
@@ -133,7 +133,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                             bool result = true;
                             // Uniqueness is checked only in Fast entry mode, and a clash throws
                             // instead of returning false. In other modes this rule always passes.
-                            if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                            if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                             {
                                 IRoleRepository roleRepository = ApplicationContainer.Instance.ResolveConcrete<IRoleRepository>();
                                 IList<IRole> roles= roleRepository.GetByProperty("Name", role.Name);
@@ -174,7 +174,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 if (roleRepository.IsFixedRole(role) && !roleRepository.IsFixedRoleName(role.Name))
                                 {
                                     result = false;
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                     {
                                         throw new ArgumentException("It is not possible to change any of the system defined roles");
                                     }
@@ -206,7 +206,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 if (roleRepository.IsFixedRole(role))
                                 {
                                     result = false;
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                     {
                                         throw new ArgumentException("It is not possible to use any of the system defined role names");
                                     }

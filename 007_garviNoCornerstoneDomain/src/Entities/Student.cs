@@ -281,7 +281,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 									// entry mode throws instead.
 									if (si.Id != student.Id)
 									{
-										if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+										if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
 										{
 											throw new ValidationException(DomainStrings.StudentEntityValidationRuleStudentIdUnique);
 										}

@@ -298,7 +298,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         public virtual void UpdateAnswers(string oldAnswer, ITeachingSessionResponse newAnswer)
         {
             // In Record mode the answer list is left unchanged.
-            if (CurrentDataEntryMode != DataEntryMode.Record)
+            if (CurrentDataEntryMode != DataEntryMode.Off)
             {
                 List<ITeachingSessionQuestionAnswer> answersToRemove = new List<ITeachingSessionQuestionAnswer>();
                 bool newAnswerFound = false;
@@ -340,7 +340,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
         public virtual void UpdateAnswers(string currentAnswer, bool newIsCorrect)
         {
-            if (CurrentDataEntryMode != DataEntryMode.Record && Answers != null)
+            if (CurrentDataEntryMode != DataEntryMode.Off && Answers != null)
             {
                 foreach (TeachingSessionQuestionAnswer answer in Answers)
                 {

@@ -73,7 +73,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 				{
 					// During restore the value is only stored; no grading events, aggregate
 					// invalidation or answer-list update happen.
-					if (CurrentDataEntryMode == DataEntryMode.Restore)
+					if (CurrentDataEntryMode == DataEntryMode.Off)
 					{
 						SetProperty("Response", ref this.response, value);
 					}
@@ -296,7 +296,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
 									// During import an invalid numeric answer aborts with an
 									// exception instead of returning a failed rule.
-									if (!retVal && CurrentDataEntryMode == DataEntryMode.Import)
+									if (!retVal && CurrentDataEntryMode == DataEntryMode.Headless)
 									{
 										throw new ValidationException("Invalid answer for numeric question");
 									}

@@ -250,15 +250,16 @@ namespace garviNo.Cornerstone.DomainLibrary
 		{
 			get
 			{
-				// The value is taken from DefaultDataEntryMode before the lock is entered. The try
-				// block is empty, so the mode stack set up by BeginValidationMode is not read
-				// here.
+				// The innermost mode set by BeginValidationMode wins; with none, DefaultDataEntryMode.
 				DataEntryMode mode = DefaultDataEntryMode;
 				if ( ApplicationContainer.Instance.IsClient )
 					Monitor.Enter( dataEntryModeMutex );
 
 				try
 				{
+					List<DataEntryMode> modes = ContextDataManager.Get( ContextDataManager.ContextDataName.DataEntryMode ) as List<DataEntryMode>;
+					if ( modes != null && modes.Count > 0 )
+						mode = modes[modes.Count - 1];
 				}
 				finally
 				{

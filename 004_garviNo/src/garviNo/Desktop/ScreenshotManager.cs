@@ -318,7 +318,7 @@ namespace garviNo.Desktop
                     // stored one. For example, with three stored captures at orders 0, 1 and 2,
                     // the new one gets order 3.
                     var ssOrder = 0;
-                    ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.FlushAlways, session =>
+                    ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
                          {
                              ssOrder = ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().GetNextOrder(srsSessionController.CurrentTeachingSession.Id);
                          });
@@ -329,7 +329,7 @@ namespace garviNo.Desktop
                     {
                         ILessonScreenshot screenshot = null;
                         //Create the screenshot and add a place in the data store
-                        ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.FlushAlways, session =>
+                        ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
                                                                          {
                                                                              screenshot = ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().Create();
                                                                              screenshot.BackgroundImageId = bkgImageFileId;
@@ -491,7 +491,7 @@ namespace garviNo.Desktop
                         //Save our annotations to the data store
                         IAnnotationManager annotationManager = ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>();
 
-                        ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.FlushAlways, session =>
+                        ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
                         {
                             ILessonScreenshot screenshot = ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().GetById(CurrentScreenshotId);
                             //Save our images to file
@@ -544,7 +544,7 @@ namespace garviNo.Desktop
             // With no teaching session there are no captures to count.
             if (srsSessionController.CurrentTeachingSession == null) return 0;
 
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.FlushIfDirty, session =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
                                                              {
                                                                                   try
                                                                                   {
@@ -702,7 +702,7 @@ namespace garviNo.Desktop
         /// </summary>
         private void GoToLastScreenshot()
         {
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.FlushAlways, session =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
                                                              {
                                                                                   try
                                                                                   {
@@ -730,7 +730,7 @@ namespace garviNo.Desktop
         /// </summary>
         private void SelectScreenshot(int order)
         {
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.FlushIfDirty, session =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
                                                              {
                                                                                   try
                                                                                   {

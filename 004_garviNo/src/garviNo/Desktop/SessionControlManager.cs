@@ -70,7 +70,7 @@ namespace garviNo.Desktop
                 serviceUri = null;
             }
 
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.LocalDatabase, (IPersistenceSession session) =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, (IPersistenceSession session) =>
             {
                 mobileSettings = ApplicationContainer.Instance.ResolveConcrete<IMobileSettingsRepository>().GetMobileSettings();
                 // && binds tighter than ||, so a changed URL clears the code even when it is
@@ -227,7 +227,7 @@ namespace garviNo.Desktop
                                                 // Reloads the settings inside the transaction and
                                                 // stores the code, fingerprint and URL together, so
                                                 // the check on the next start can match them.
-                                                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.LocalDatabase, delegate (IPersistenceSession session)
+                                                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate (IPersistenceSession session)
                                                 {
                                                     mobileSettings = ApplicationContainer.Instance.ResolveConcrete<IMobileSettingsRepository>().GetMobileSettings();
                                                     mobileSettings.SessionCode = serviceResult.Value;

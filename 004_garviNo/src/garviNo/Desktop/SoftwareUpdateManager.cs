@@ -675,7 +675,7 @@ namespace garviNo.Desktop
         IProductRegistration LoadProductRegistration()
         {
             IProductRegistration registration = null;
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.Nested, delegate(IPersistenceSession session)
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate(IPersistenceSession session)
             {
                 IProductRegistrationRepository productRegistrationRepository = ApplicationContainer.Instance.ResolveConcrete<IProductRegistrationRepository>();
 

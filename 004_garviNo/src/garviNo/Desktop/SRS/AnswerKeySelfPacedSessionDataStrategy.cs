@@ -43,7 +43,7 @@ namespace garviNo.Desktop.SRS
 
                 // The load and saves run as one transaction on a transient session, so an
                 // exception inside the work surfaces here.
-                persistenceSessionManager.DoTransactedWork(SessionType.Transient,
+                persistenceSessionManager.DoTransactedWork(SessionType.ReadAndWrite,
                                                            (session) =>
                                                            {
                                                                var teachingSession = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);

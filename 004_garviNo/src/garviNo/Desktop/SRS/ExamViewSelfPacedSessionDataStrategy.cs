@@ -75,7 +75,7 @@ namespace garviNo.Desktop.SRS
                 // Attaching, saving and omitting all run in one transaction; the exception is
                 // logged and rethrown, so the caller never gets a partial list back.
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                        SessionType.Transactional,
+                        SessionType.ReadAndWrite,
                         delegate
                         {
                             var ts = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
@@ -156,7 +156,7 @@ namespace garviNo.Desktop.SRS
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.Transactional,
+                    SessionType.ReadAndWrite,
                     delegate
                     {
                         // The counter gives both the visible description number and Order, so the

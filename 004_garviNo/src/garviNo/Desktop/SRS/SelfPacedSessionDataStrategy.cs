@@ -57,7 +57,7 @@ namespace garviNo.Desktop.SRS
             {
                 IPersistenceSessionManager persistenceSessionManager = ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>();
 
-                persistenceSessionManager.DoTransactedWork(SessionType.SelfPaced, new DoTransactedWork(session =>
+                persistenceSessionManager.DoTransactedWork(SessionType.ReadAndWrite, new DoTransactedWork(session =>
                 {
                     var repo = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>();
                     var openSelfPacedSessions = repo.GetOpenSelfPacedSessions();

@@ -437,7 +437,7 @@ namespace garviNo.Desktop.SRS
                 // All session creation and course-student enrollment runs in one transaction. On
                 // any exception it is logged, but teachingSession may still hold the created,
                 // unsaved object instead of null.
-                persistenceManager.DoTransactedWork(SessionType.Topshelf, (persistenceSession) =>
+                persistenceManager.DoTransactedWork(SessionType.ReadAndWrite, (persistenceSession) =>
                 {
                     IRepository<ITeachingSession> teachingSessionRepository = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>();
                     teachingSession = teachingSessionRepository.Create();
@@ -506,7 +506,7 @@ namespace garviNo.Desktop.SRS
         {
             // Reattaches each cached student to a fresh persistence session. Nothing is modified
             // here.
-            persistenceManager.DoTransactedWork(SessionType.Topshelf, (persistenceSession) =>
+            persistenceManager.DoTransactedWork(SessionType.ReadAndWrite, (persistenceSession) =>
             {
                 foreach (ITeachingSessionStudent tss in this.SessionStudents)
                 {
@@ -536,7 +536,7 @@ namespace garviNo.Desktop.SRS
 
             try
             {
-                persistenceManager.DoTransactedWork(SessionType.Topshelf, (persistenceSession) =>
+                persistenceManager.DoTransactedWork(SessionType.ReadAndWrite, (persistenceSession) =>
                 {
                     ITeachingSession teachingSession = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
                     if (teachingSession != null)
@@ -578,7 +578,7 @@ namespace garviNo.Desktop.SRS
                 // All votes in the batch share one transaction. sessionResponse is reassigned on
                 // every pass, so a vote whose question type has no case just leaves it null and is
                 // skipped.
-                persistenceManager.DoTransactedWork(SessionType.Topshelf, (session) =>
+                persistenceManager.DoTransactedWork(SessionType.ReadAndWrite, (session) =>
                 {
                     foreach (SessionResponseArgs sessionResponseArg in sessionResponseArgs)
                     {

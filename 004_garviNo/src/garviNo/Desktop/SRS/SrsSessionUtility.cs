@@ -37,7 +37,7 @@ namespace garviNo.Desktop.SRS
         {
             IPreferences preferences = null;
             // A stateless NHibernate session is enough here because the preferences are only read.
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.StatelessNHibernate, delegate(IPersistenceSession session)
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate(IPersistenceSession session)
             {
                 IPreferencesRepository reposipreferenceConfigitory = ApplicationContainer.Instance.ResolveConcrete<IPreferencesRepository>();
                 // Only the first preferences row is used; null comes back when the table is empty.
@@ -231,7 +231,7 @@ namespace garviNo.Desktop.SRS
                     {
                         // Runs in a stateful NHibernate session because it creates and saves the
                         // answer key.
-                        ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.NHibernate, delegate(IPersistenceSession session)
+                        ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate(IPersistenceSession session)
                         {
                             bool existing = false;
                             IAnswerKey answerKey = null;
@@ -335,7 +335,7 @@ namespace garviNo.Desktop.SRS
             if (!startTestMsg.IgnoreAnswerKeyTestFileError && startTestMsg.TestType == SelfPacedTestType.AppPaced)
             {
                 IAnswerKey answerKey = null;
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.StatelessNHibernate, delegate(IPersistenceSession session)
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate(IPersistenceSession session)
                 {
                     answerKey = ApplicationContainer.Instance.ResolveConcrete<IAnswerKeyRepository>().GetById(startTestMsg.SelectedAnswerKeyId);
                 }

@@ -100,7 +100,7 @@ namespace garviNo.Desktop.SRS
             {
                 IPersistenceSessionManager sessionManager = ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>();
 
-                sessionManager.DoTransactedWork(SessionType.ReadWrite,
+                sessionManager.DoTransactedWork(SessionType.ReadAndWrite,
                        session =>
                        {
                            ITeachingSessionRepository teachingSessionRepository = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>();
@@ -124,7 +124,7 @@ namespace garviNo.Desktop.SRS
         {
             try
             {
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.Write, 
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, 
                     delegate
                     {
                         ITeachingSession teachingSession = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
@@ -158,7 +158,7 @@ namespace garviNo.Desktop.SRS
             ITeachingSessionQuestion sessionQuestion = null;
             try
             {
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadWrite, 
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, 
                     delegate
                     {
                         IQuestion q = ApplicationContainer.Instance.ResolveConcrete<IQuestionRepository>().GetById(old.Question.Id) ?? old.Question;

@@ -368,7 +368,7 @@ namespace garviNo.Desktop.StudentApplication
                     //otherwise, all StudentEntity deltas will contain all data and not just the changes since last update
                     classroomEntity.CollectDeltas = false;
 
-                    ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.TransactionalStateless, session =>
+                    ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
                     {
                         // Runs inside a stateless transactional session so the settings repository
                         // has a session to read from. The flag is true only when the mobile

@@ -233,7 +233,7 @@ namespace garviNo.Desktop.StudentApplication
 
             // Reads the session that matches whichever mode flag is set. Self-paced takes
             // precedence when both flags are set, and the method returns null when neither is set.
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, session =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, session =>
             {
                 if (this.isSmaSessionStarted)
                 {
@@ -256,7 +256,7 @@ namespace garviNo.Desktop.StudentApplication
         {
             ClassroomEntity classroom = null;
 
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, session =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, session =>
 			{
 				ITeachingSession entity = this.GetCurrentTeachingSession();
                 SrsSessionState steateState = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>().State;
@@ -337,7 +337,7 @@ namespace garviNo.Desktop.StudentApplication
             // This will initialize the active class from the database.
             GetActiveClassSession();
 
-			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, session =>
+			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, session =>
 			{
 				ITeachingSession entity = this.GetCurrentTeachingSession();
 
@@ -632,7 +632,7 @@ namespace garviNo.Desktop.StudentApplication
 		private IStudent RetrieveStudentFromDBByStudentID(string studentID)
 		{
 			IStudent student = null;
-			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, session =>
+			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, session =>
 			{
 				student = ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().GetByStudentId(studentID);
 			});
@@ -804,7 +804,7 @@ namespace garviNo.Desktop.StudentApplication
                             }
                             else if (isSmaSessionStarted && currentSelfPacedTest != null && student.StudentClient != null)
                             {
-                                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, a =>
+                                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, a =>
                                 {
                                     ITeachingSession session = GetCurrentTeachingSession();
                                     if (currentSelfPacedTest.TestType == PufferFish.Domain.SelfPacedTestType.Scroll ||
@@ -1134,7 +1134,7 @@ namespace garviNo.Desktop.StudentApplication
 		{
 			bool rejoinActive = false;
 
-			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, a =>
+			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, a =>
 				{
 					IEnumerable<IPreferences> prefs = ApplicationContainer.Instance.ResolveConcrete<IPreferencesRepository>().GetAll();
 					// Only the first preferences record counts. With no record the setting is off.
@@ -1168,7 +1168,7 @@ namespace garviNo.Desktop.StudentApplication
         {
             string sessionCode = string.Empty;
 
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, a =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, a =>
                 {
                     IEnumerable<IMobileSettings> prefs = ApplicationContainer.Instance.ResolveConcrete<IMobileSettingsRepository>().GetAll();
                     foreach (IMobileSettings pref in prefs)
@@ -1190,7 +1190,7 @@ namespace garviNo.Desktop.StudentApplication
 		{
 			bool useSessionCode = false;
 
-			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, a =>
+			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, a =>
 					{
 						IEnumerable<IMobileSettings> prefs = ApplicationContainer.Instance.ResolveConcrete<IMobileSettingsRepository>().GetAll();
 						foreach (IMobileSettings pref in prefs)
@@ -1212,7 +1212,7 @@ namespace garviNo.Desktop.StudentApplication
 		{
 			bool useStickerID = false;
 
-			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, a =>
+			ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, a =>
 				{
 					IEnumerable<IPreferences> prefs = ApplicationContainer.Instance.ResolveConcrete<IPreferencesRepository>().GetAll();
 					foreach (IPreferences pref in prefs)
@@ -1871,7 +1871,7 @@ namespace garviNo.Desktop.StudentApplication
 
             Bitmap backgroundImage = this.CreateConstructedResponseBackgroundImage(this.currentConstructedResponseSession);
 
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadWriteSerialized, a =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, a =>
             {
                 ITeachingSession session = this.GetCurrentTeachingSession();
                 IQuestion question = ApplicationContainer.Instance.ResolveConcrete<IQuestionRepository>().Create();
@@ -2070,7 +2070,7 @@ namespace garviNo.Desktop.StudentApplication
                     clientContextManager.ChangeStudentApplicationState(StudentApplicationState.None);
                 }
 
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadWriteSerialized, a =>
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, a =>
                 {
                     ITeachingSession session = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
 
@@ -2223,7 +2223,7 @@ namespace garviNo.Desktop.StudentApplication
             this.isSmaSessionStarted = true;
             this.InitializeClassSession(false);
 
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, a =>
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, a =>
             {
                 ITeachingSession session = GetCurrentTeachingSession();
 
@@ -2384,7 +2384,7 @@ namespace garviNo.Desktop.StudentApplication
             {
                 ITeachingSession session = null;
 
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnlyReadCommitted, persistenceSession =>
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, persistenceSession =>
                 {
                     session = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(sessionId);
                     if (session != null && session.IsSelfPaced)

@@ -118,7 +118,7 @@ namespace garviNo.Desktop.Support
 
                 infrastructureSettings.DatabaseConnectionString = "Data Source=" + tempdatabaseFileName + ";Version=3;New=true;BinaryGUID=false";
 
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionFactory>().Configure(PersistenceScheme.NHibernate);
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionFactory>().Configure(PersistenceScheme.Sqlite);
                 log.Debug("creating database [" + tempdatabaseFileName + "] test data [" + createTestData + "]");
                 ApplicationContainer.Instance.ResolveConcrete<IDatabaseManager>().GenerateSchema(createTestData);
                 log.Debug("copying database from [" + tempdatabaseFileName + "] to [" + name + "]");
@@ -159,7 +159,7 @@ namespace garviNo.Desktop.Support
 
                 log.Debug("ConnectionString set to [" + infrastructureSettings.DatabaseConnectionString + "]");
 
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionFactory>().Configure(PersistenceScheme.NHibernate);
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionFactory>().Configure(PersistenceScheme.Sqlite);
                 log.Debug("NHibernate reconfigured");
 
                 IApplicationProperties versionInformation = DomainApplication.GetCornerstoneVersionInformation();

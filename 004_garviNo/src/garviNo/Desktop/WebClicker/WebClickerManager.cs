@@ -162,7 +162,7 @@ namespace garviNo.Desktop.WebClicker
                 {
                     if (!hasLoadedPrefs)
                     {
-                        this.persistenceSessionManager.DoTransactedWork(SessionType.WriteOnly, (session) =>
+                        this.persistenceSessionManager.DoTransactedWork(SessionType.ReadAndWrite, (session) =>
                             {
                                 this.prefsAllowWebStudents = this.mobileSettingsRepository.GetMobileSettings().AllowWebStudents;
                             });
@@ -1116,7 +1116,7 @@ namespace garviNo.Desktop.WebClicker
             if (this.sendScores)
             {
                 Dictionary<string, MultipleQuestionResultWebMessage> resultsToSend = new Dictionary<string, MultipleQuestionResultWebMessage>();
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.WriteOnly, (persistenseSession) =>
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, (persistenseSession) =>
                 {
                     ITeachingSession teachingSession = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(this.currentSmaSession.Id);
                     foreach (var question in teachingSession.Questions)

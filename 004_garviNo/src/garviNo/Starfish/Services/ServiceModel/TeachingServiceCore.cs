@@ -37,7 +37,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             {
                 var oldPageId = Guid.Empty;
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // The page is checked for a free slot before the favorite is touched. When
@@ -65,7 +65,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                 // Both pages are reloaded in a new session, so the returned DTOs reflect the
                 // committed move. The new page comes first and the old page second.
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         favoritePages = new List<FavoritePageDTO>
@@ -100,7 +100,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // Success is set only after all pages have been translated. An exception
@@ -134,7 +134,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // When no session is active, Success stays false and the list is empty.
@@ -176,7 +176,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // A new session has its EndTime set to the default date, which marks it as
@@ -217,7 +217,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // Every open session gets an end time and is ended. With none open,
@@ -248,7 +248,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         var srsFavorite = ApplicationContainer.Instance.ResolveConcrete<IFavoriteRepository>().GetById(favoriteId);
@@ -277,7 +277,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         var translator = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionTranslator>();
@@ -307,7 +307,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         var ts = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetCurrentSelfPacedSession();
@@ -344,7 +344,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // Only the open self-paced sessions are ended. Teacher-led sessions are
@@ -370,7 +370,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // The answer key is read in a new session and returned after that session
@@ -392,7 +392,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         var s = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
@@ -470,7 +470,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.NewSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // The update runs in a new session, so the question is fetched again there
@@ -553,7 +553,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         var ts = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
@@ -608,7 +608,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         var ts = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
@@ -662,7 +662,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         var ts = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
@@ -704,7 +704,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         var ts = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(teachingSessionId);
@@ -743,7 +743,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         foreach (var sra in sessionResponseArgs)
@@ -919,7 +919,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(
-                    SessionType.CurrentSession,
+                    SessionType.ReadAndWrite,
                     session =>
                     {
                         // Numbering starts at 1 and is used both for the generated description and
