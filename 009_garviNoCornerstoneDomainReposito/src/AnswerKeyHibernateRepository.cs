@@ -13,7 +13,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public int GetQuestionCount(IAnswerKey answerKey)
         {
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
 
             try
             {
@@ -41,7 +41,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         public bool HasTeachingSessions(IAnswerKey answerKey)
         {
             bool result = false;
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
 
             try
             {

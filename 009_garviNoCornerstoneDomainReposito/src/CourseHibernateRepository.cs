@@ -43,7 +43,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         {
             // Validation mode is held until the caller finishes enumerating, because the finally
             // only runs when the iterator ends or is disposed.
-            Entity.BeginValidationMode(DataEntryMode.SetOnly);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 // The distinct transformer folds the duplicate root rows produced by the joined
@@ -133,7 +133,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
 
         public IEnumerable<ICourse> GetFilteredCoursesForStudent(IStudent student, ICollection<IDataFilter> filters, IList<ISortOrder> sorts)
         {
-            Entity.BeginValidationMode(DataEntryMode.SetOnly);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 ICriteria criteria = CreateCriteria().SetResultTransformer(new NHibernate.Transform.DistinctRootEntityResultTransformer());
@@ -214,7 +214,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         public IEnumerable<ICourse> GetCurrentAndUpcomingClasses(int minutes)
         {
             // Assume that the current date/time is now.
-            Entity.BeginValidationMode(DataEntryMode.SetOnly);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             
             try
             {
@@ -248,7 +248,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         public IEnumerable<ICourse> GetCoursesInTimeOrder(int startIndex, int numberToFetch)
         {
             // Assume that the current date/time is now.
-            Entity.BeginValidationMode(DataEntryMode.SetOnly);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 DateTime currentDate = DateTime.Now;
@@ -287,7 +287,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
 
         public int GetNumberOfCoursesInCurrentTerm()
         {
-            Entity.BeginValidationMode(DataEntryMode.SetOnly);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             int courseCount = 0;
             try
             {

@@ -1,6 +1,5 @@
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Repositories.Filters;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Hibernate;
 using garviNo.Cornerstone.Utility;

@@ -5,7 +5,6 @@ using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Transform;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Service;
 using garviNo.Cornerstone.Hibernate;
 
 namespace garviNo.Cornerstone.Domain.Repositories

@@ -213,7 +213,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public bool IsRoleInUse(IRole role)
         {
-            Entity.BeginValidationMode(DataEntryMode.Tolerant);
+            Entity.BeginValidationMode(DataEntryMode.Headless);
             try
             {
                 bool retval = false;
@@ -254,7 +254,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         private IRole GetFixedRole(IPersistenceSession session, string name)
         {
-            Entity.BeginValidationMode(DataEntryMode.Tolerant);
+            Entity.BeginValidationMode(DataEntryMode.Headless);
             try
             {
                 IRole role = null;

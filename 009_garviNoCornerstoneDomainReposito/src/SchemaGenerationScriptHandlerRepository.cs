@@ -15,7 +15,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// <summary>
         /// Run the pre generation schema script
         /// </summary>
-        [SchemaGenerationMethodAttribute(Order = 1, SchemaGenerationEvent = SchemaGenerationEventType.PreGenSchema)]
+        [SchemaGenerationMethod(Order = 1, SchemaGenerationEvent = SchemaGenerationEventType.PreSchemaGeneration)]
         public static void RunPreGenSchemaScript()
         {
             ApplicationContainer.Instance.ResolveConcrete<INativeDatabaseSupport>().ExecuteScript("PreGenSchemaCommands.sql", ScriptParameterGenerator.GenerateParameters().ToString());
@@ -24,9 +24,9 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// <summary>
         /// Run the pre upgrade schema script
         /// </summary>
-        [SchemaGenerationMethodAttribute(Order = 1,
+        [SchemaGenerationMethod(Order = 1,
                          IsUpgrade = true,
-                         SchemaGenerationEvent = SchemaGenerationEventType.PreGenSchema)]
+                         SchemaGenerationEvent = SchemaGenerationEventType.PreSchemaGeneration)]
         public static void RunPreUpgradeSchemaScript()
         {
             // An upgrade builds the parameters from live version information, so
@@ -39,7 +39,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// <summary>
         /// Run the post generation schema script 
         /// </summary>
-        [SchemaGenerationMethodAttribute(Order = 3000, SchemaGenerationEvent = SchemaGenerationEventType.PostGenSchema)]
+        [SchemaGenerationMethod(Order = 3000, SchemaGenerationEvent = SchemaGenerationEventType.PostSchemaGeneration)]
         public static void RunPostGenSchemaScript()
         {
             ApplicationContainer.Instance.ResolveConcrete<INativeDatabaseSupport>().ExecuteScript("PostGenSchemaCommands.sql", ScriptParameterGenerator.GenerateParameters().ToString());
@@ -48,9 +48,9 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// <summary>
         /// Run the post upgrade schema script
         /// </summary>
-        [SchemaGenerationMethodAttribute(Order = 3000,
+        [SchemaGenerationMethod(Order = 3000,
                          IsUpgrade = true,
-                         SchemaGenerationEvent = SchemaGenerationEventType.PostGenSchema)]
+                         SchemaGenerationEvent = SchemaGenerationEventType.PostSchemaGeneration)]
         public static void RunPostUpgradeSchemaScript()
         {
             const bool isUpgrade = true;

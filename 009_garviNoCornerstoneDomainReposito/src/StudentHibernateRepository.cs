@@ -6,7 +6,6 @@ using NHibernate.Criterion;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Utility;
-using garviNo.Cornerstone.Domain.Query;
 using garviNo.Cornerstone.Hibernate;
 using garviNo.Cornerstone.DomainLibrary;
 
@@ -27,7 +26,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         {
             Student retval = null;
 
-            Entity.BeginValidationMode(DataEntryMode.Tolerant);
+            Entity.BeginValidationMode(DataEntryMode.Headless);
             try
             {
                 retval = (Student)CreateCriteria().
@@ -53,7 +52,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public override IEnumerable<IStudent> GetAll()
         {
-            Entity.BeginValidationMode(DataEntryMode.Tolerant);
+            Entity.BeginValidationMode(DataEntryMode.Headless);
             try
             {
                 ICriteria criteria = CreateCriteria();

@@ -3,7 +3,6 @@ using NHibernate;
 using NHibernate.Transform;
 using NHibernate.Criterion;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Domain.Query;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.DomainLibrary.Query;
@@ -15,7 +14,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
     {
         public override IEnumerable<ITeacher> GetAll()
         {
-            Entity.BeginValidationMode(DataEntryMode.Tolerant);
+            Entity.BeginValidationMode(DataEntryMode.Headless);
             try
             {
                 // The distinct transformer removes duplicate root rows that join fetching may

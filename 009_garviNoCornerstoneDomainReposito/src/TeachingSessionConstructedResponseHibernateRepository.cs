@@ -1,5 +1,4 @@
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Service;
 using garviNo.Cornerstone.Hibernate;
 
 namespace garviNo.Cornerstone.Domain.Repositories

@@ -72,7 +72,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         {
             ITeachingSession session = null;
             // Validation mode must be ended on every path, so the end call sits in finally.
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
                 
             try
             {
@@ -100,7 +100,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         private IEnumerable<ITeachingSession> GetOpenSessions(bool IsSelfPaced)
         {
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
     
             try
             {
@@ -129,7 +129,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public IEnumerable<ITeachingSession> GetAllOpenSessions()
         {
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
 
             try
             {
@@ -157,7 +157,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public IEnumerable<ITeachingSession> GetByCourseAndDateRange(ICourse course, DateTime minTime, DateTime maxTime)
         {
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
 
             try
             {
@@ -183,7 +183,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public IEnumerable<ITeachingSession> GetAllTeachingSessionsForCourse(ICourse course)
         {
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
 
             try
             {
@@ -205,7 +205,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public IEnumerable<ITeachingSession> GetAllSessionsForStudent(IStudent student)
         {
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
 
             try
             {

@@ -16,7 +16,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public ITeachingSessionResponse GetStudentResponseForQuestion(ITeachingSessionStudent sessionStudent, ITeachingSessionQuestion sessionQuestion)
         {
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
 
             try
             {

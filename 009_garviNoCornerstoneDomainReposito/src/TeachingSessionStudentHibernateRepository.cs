@@ -22,7 +22,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public IEnumerable<ITeachingSessionStudent> GetByStudent(IStudent student)
         {
-            Entity.BeginValidationMode(DataEntryMode.PureEntry);
+            Entity.BeginValidationMode(DataEntryMode.Off);
                 
             try
             {

@@ -2,7 +2,6 @@ using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Transform;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Service;
 using garviNo.Cornerstone.Hibernate;
 
 

@@ -4,7 +4,6 @@ using NHibernate.Criterion;
 using NHibernate.Transform;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Service;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Hibernate;
 using System;
@@ -32,7 +31,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
             // Validation mode is switched for the whole enumeration; because this is an iterator,
             // the finally only runs once the caller finishes or disposes the enumeration, so it
             // must be fully consumed or disposed.
-            Entity.BeginValidationMode(DataEntryMode.InternalDataImport);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 var criteria = CreateCriteria();
@@ -59,7 +58,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public IEnumerable<IUser> GetRecent(int numberOfMostRecentEntities)
         {
-            Entity.BeginValidationMode(DataEntryMode.InternalDataImport);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 var criteria = CreateCriteria();
@@ -122,7 +121,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public IUser GetByUsernameNoRestrictions(string username)
         {
-            Entity.BeginValidationMode(DataEntryMode.InternalDataImport);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 User user = null;

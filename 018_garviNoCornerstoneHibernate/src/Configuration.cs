@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using NHibernate;
 using NHibernate.Id;
 using garviNo.Cornerstone.Configuration;
@@ -41,6 +42,11 @@ namespace garviNo.Cornerstone.Hibernate
             // The comb guid is returned in its string form, so this generator suits only
             // identifiers mapped as strings.
             return new GuidCombGenerator().Generate(session, obj).ToString();
+        }
+
+        public Task<object> GenerateAsync(NHibernate.Engine.ISessionImplementor session, object obj, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(Generate(session, obj));
         }
     }
 
@@ -91,6 +97,11 @@ namespace garviNo.Cornerstone.Hibernate
             }
 
             return result;
+        }
+
+        public Task<object> GenerateAsync(NHibernate.Engine.ISessionImplementor session, object obj, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(Generate(session, obj));
         }
     }
 

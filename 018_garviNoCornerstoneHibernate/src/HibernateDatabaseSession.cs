@@ -130,17 +130,17 @@ namespace garviNo.Cornerstone.Hibernate
         {
             // The first run drops and recreates the schema on this session's connection; the
             // second, with drop only, runs after it.
-            new NHibernate.Tool.hbm2ddl.SchemaExport(HibernateUtilities.Instance.FluentConfiguration.Configuration).Execute(false, true, true, hibernateSession.Connection, null);
+            new NHibernate.Tool.hbm2ddl.SchemaExport(HibernateUtilities.Instance.Configuration).Execute(false, true, true, hibernateSession.Connection, null);
             // Both runs use the global configuration, so HibernateUtilities.Configure must have
             // succeeded first.
-            new NHibernate.Tool.hbm2ddl.SchemaExport(HibernateUtilities.Instance.FluentConfiguration.Configuration).Execute(false, true, false, hibernateSession.Connection, null);
+            new NHibernate.Tool.hbm2ddl.SchemaExport(HibernateUtilities.Instance.Configuration).Execute(false, true, false, hibernateSession.Connection, null);
         }
 
         internal void UpdateSchema()
         {
             // Updates the schema through the global configuration, opening its own connection
             // rather than this session's.
-            new NHibernate.Tool.hbm2ddl.SchemaUpdate(HibernateUtilities.Instance.FluentConfiguration.Configuration).Execute(false, true);
+            new NHibernate.Tool.hbm2ddl.SchemaUpdate(HibernateUtilities.Instance.Configuration).Execute(false, true);
         }
 
         public override void Reassociate(IEntity entity)

@@ -75,7 +75,7 @@ namespace garviNo.Cornerstone.Hibernate
         {
             // Validation mode is paired with EndValidationMode in finally, so the mode ends even
             // when the load throws.
-            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Get);
+            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 T result = default(T);
@@ -122,7 +122,7 @@ namespace garviNo.Cornerstone.Hibernate
         /// <returns>An instance of T, or null if no entity with that ID is found.</returns>
         public override T GetShallowById(Guid id)
         {
-            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Get);
+            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 T result = default(T);
@@ -159,7 +159,7 @@ namespace garviNo.Cornerstone.Hibernate
         /// <returns>An instance of T if a match is found, or null if there is no match.</returns>
         public override T GetByUniqueProperty(string propertyName, object val)
         {
-            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Get);
+            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 T result = default(T);
@@ -194,7 +194,7 @@ namespace garviNo.Cornerstone.Hibernate
             // This is an iterator, so nothing here runs, including BeginValidationMode and the
             // query, until enumeration starts. The finally block runs when enumeration ends or the
             // enumerator is disposed.
-            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Get);
+            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 // The whole result list is loaded before the first entity is yielded.
@@ -219,7 +219,7 @@ namespace garviNo.Cornerstone.Hibernate
         {
             // As an iterator, this begins validation mode only when enumeration starts, and loads
             // every row at that point.
-            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Get);
+            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 foreach (T entity in CreateCriteria().List<T>())
@@ -412,7 +412,7 @@ namespace garviNo.Cornerstone.Hibernate
 
             AbstractCriterion restriction = null;
             string propertyName = GetAliasedPropertyName(filter.FieldName);
-            if (filter.Operator == Operator.EqualTo)
+            if (filter.Operator == Operator.Equal)
             {
                 if (op1Time.HasValue)
                 {
@@ -429,7 +429,7 @@ namespace garviNo.Cornerstone.Hibernate
                     restriction = Restrictions.Eq(propertyName, op1);
                 }
             }
-            else if (filter.Operator == Operator.NotEqualTo)
+            else if (filter.Operator == Operator.NotEqual)
             {
                 if (op1Time.HasValue)
                 {
@@ -453,7 +453,7 @@ namespace garviNo.Cornerstone.Hibernate
                     restriction = Restrictions.Gt(propertyName, op1);
                 }
             }
-            else if (filter.Operator == Operator.GreaterThanOrEqualTo)
+            else if (filter.Operator == Operator.GreaterThanOrEqual)
             {
                 restriction = Restrictions.Ge(propertyName, op1);
             }
@@ -462,7 +462,7 @@ namespace garviNo.Cornerstone.Hibernate
                 restriction = Restrictions.Lt(propertyName, op1);
 
             }
-            else if (filter.Operator == Operator.LessThanOrEqualTo)
+            else if (filter.Operator == Operator.LessThanOrEqual)
             {
                 if (op1Time.HasValue)
                 {
@@ -499,7 +499,7 @@ namespace garviNo.Cornerstone.Hibernate
             {
                 restriction = Restrictions.IsNull(propertyName);
             }
-            else if (filter.Operator == Operator.ContainedInSet)
+            else if (filter.Operator == Operator.InStringList)
             {
                 // No In clause is built for a null or empty list, and restriction stays null.
                 if (opList != null && opList.Count > 0)
@@ -507,25 +507,25 @@ namespace garviNo.Cornerstone.Hibernate
                     restriction = Restrictions.In(propertyName, opList);
                 }
             }
-            else if (filter.Operator == Operator.StringLengthEqualTo)
+            else if (filter.Operator == Operator.Length)
             {
                 // This and the following length operators compare the database length() of the
                 // column with op1.
                 restriction = Restrictions.Eq(Projections.SqlFunction("length", NHibernateUtil.Int32, Projections.Property(propertyName)), op1);
             }
-            else if (filter.Operator == Operator.StringLengthGreaterThan)
+            else if (filter.Operator == Operator.LengthGreaterThan)
             {
                 restriction = Restrictions.Gt(Projections.SqlFunction("length", NHibernateUtil.Int32, Projections.Property(propertyName)), op1);
             }
-            else if (filter.Operator == Operator.StringLengthGreaterThanOrEqualTo)
+            else if (filter.Operator == Operator.LengthGreaterThanOrEqual)
             {
                 restriction = Restrictions.Ge(Projections.SqlFunction("length", NHibernateUtil.Int32, Projections.Property(propertyName)), op1);
             }
-            else if (filter.Operator == Operator.StringLengthLessThan)
+            else if (filter.Operator == Operator.LengthLessThan)
             {
                 restriction = Restrictions.Lt(Projections.SqlFunction("length", NHibernateUtil.Int32, Projections.Property(propertyName)), op1);
             }
-            else if (filter.Operator == Operator.StringLengthLessThanOrEqualTo)
+            else if (filter.Operator == Operator.LengthLessThanOrEqual)
             {
                 restriction = Restrictions.Le(Projections.SqlFunction("length", NHibernateUtil.Int32, Projections.Property(propertyName)), op1);
             }
@@ -631,7 +631,7 @@ namespace garviNo.Cornerstone.Hibernate
         /// <returns>Instances of T matching the filters and sorts.</returns>
         public override IEnumerable<T> GetShallowFiltered(ICollection<IDataFilter> filters, IList<ISortOrder> sorts, int maxNumberOfEntitiesToGet)
         {
-            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Get);
+            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 // Passing false skips DecorateCriteria for shallow loads.
@@ -663,7 +663,7 @@ namespace garviNo.Cornerstone.Hibernate
         public override IEnumerable<T> GetFiltered(ICollection<IDataFilter> filters, IList<ISortOrder> sorts)
         {
             // As an iterator, this builds and runs the query only when enumeration starts.
-            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Get);
+            DomainLibrary.Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 ICriteria criteria = BuildFilteredCriteria(filters, sorts);

@@ -51,7 +51,7 @@ namespace garviNo.Cornerstone.Hibernate
         {
             log.Debug("Reconfiguring...");
             // Other schemes leave the factory unconfigured, and CreateSession then returns null.
-            if (scheme == PersistenceScheme.Server || scheme == PersistenceScheme.Mobile)
+            if (scheme == PersistenceScheme.SqlServer || scheme == PersistenceScheme.Sqlite)
             {
                 try
                 {

@@ -9,6 +9,7 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone;
 using garviNo.Cornerstone.InfrastructureUtility;
 using garviNo.Cornerstone.Utility;
+using garviNo.Cornerstone.DomainLibrary;
 
 namespace garviNo.Cornerstone.Hibernate
 {
@@ -98,6 +99,11 @@ namespace garviNo.Cornerstone.Hibernate
         }
 
         /// <summary>
+        /// The NHibernate configuration the session factory was built from.
+        /// </summary>
+        public NHibernate.Cfg.Configuration Configuration { get; private set; }
+
+        /// <summary>
         /// Permits runtime configuration changes to be made to Hibernate.
         /// Pass in a lambda expression to invoke special Hibernate configuration
         /// </summary>
@@ -113,7 +119,7 @@ namespace garviNo.Cornerstone.Hibernate
         public void Configure(PersistenceScheme scheme)
         {
             // Other schemes leave the factory and configuration unchanged.
-            if (scheme == PersistenceScheme.Server || scheme == PersistenceScheme.Mobile)
+            if (scheme == PersistenceScheme.SqlServer || scheme == PersistenceScheme.Sqlite)
             {
                 string connectionString = null;
 
@@ -133,7 +139,7 @@ namespace garviNo.Cornerstone.Hibernate
                 log.Debug("Using configured database connection string");
                 fluentConfiguration = Fluently.Configure().ProxyFactoryFactory("NHibernate.Bytecode.DefaultProxyFactoryFactory, NHibernate");
                 // Mobile uses the embedded SQLite setup; Server uses SQL Server 2008.
-                if (scheme == PersistenceScheme.Mobile)
+                if (scheme == PersistenceScheme.Sqlite)
                     fluentConfiguration.Database(CornerstoneSQLiteConfiguration.Standard.ConnectionString(connectionString));
                 else
                     fluentConfiguration.Database(MsSqlConfiguration.MsSql2008.ConnectionString(connectionString));
@@ -143,7 +149,8 @@ namespace garviNo.Cornerstone.Hibernate
                 config.Configuration = fluentConfiguration;
                 config.MapEntities();
                 // Building must come last: mappings added after this are not in the factory.
-                sessionFactory = fluentConfiguration.BuildSessionFactory();
+                Configuration = fluentConfiguration.BuildConfiguration();
+                sessionFactory = Configuration.BuildSessionFactory();
             }
         }
         #endregion

@@ -14,9 +14,9 @@ namespace garviNo.Cornerstone.Hibernate
         /// </summary>
         public MonoSqliteDriver()
             : base(
-            "Mono.Data.Sqlite.Cornerstone",
-            "Mono.Data.Sqlite.Cornerstone.SqliteConnection",
-            "Mono.Data.Sqlite.Cornerstone.SqliteCommand")
+            "Mono.Data.Sqlite",
+            "Mono.Data.Sqlite.SqliteConnection",
+            "Mono.Data.Sqlite.SqliteCommand")
         {}
 
         /// <summary>

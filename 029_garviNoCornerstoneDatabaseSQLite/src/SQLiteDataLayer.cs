@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Mono.Data.Sqlite.Cornerstone;
+using Mono.Data.Sqlite;
 
 namespace garviNo.Cornerstone.Database.SQLite
 {

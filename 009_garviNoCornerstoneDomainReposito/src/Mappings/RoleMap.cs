@@ -1,6 +1,5 @@
 using System;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.DomainLibrary.Protection;
 using garviNo.Cornerstone.Hibernate;
 using FluentNHibernate.Mapping;
 

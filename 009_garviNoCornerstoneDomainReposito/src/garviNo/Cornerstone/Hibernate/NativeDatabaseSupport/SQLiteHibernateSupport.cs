@@ -8,8 +8,8 @@ using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.DomainLibrary.NativeDatabaseSupport;
 using garviNo.Cornerstone.InfrastructureUtility;
-using MonoData = Mono.Data.Sqlite.Cornerstone;
-using Mono.Data.Sqlite.Cornerstone;
+using MonoData = Mono.Data.Sqlite;
+using Mono.Data.Sqlite;
 
 namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 {
@@ -263,7 +263,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 
 			ISchemaGenerationAttributes schemaGenerationAttributes = ApplicationContainer.Instance.ResolveConcrete<ISchemaGenerationAttributes>();
 			schemaGenerationAttributes.IsUpgrade = true;
-			schemaGenerationAttributes.SchemaGenerationEvent = SchemaGenerationEventType.BeforeSchemaGeneration;
+			schemaGenerationAttributes.SchemaGenerationEvent = SchemaGenerationEventType.PreSchemaGeneration;
 
 			ApplicationContainer.Instance.ResolveConcrete<IDatabaseManager>().LoadDatabaseWithData(false, schemaGenerationAttributes);
 		}
@@ -277,7 +277,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 
 			ISchemaGenerationAttributes schemaGenerationAttributes = ApplicationContainer.Instance.ResolveConcrete<ISchemaGenerationAttributes>();
 			schemaGenerationAttributes.IsUpgrade = true;
-			schemaGenerationAttributes.SchemaGenerationEvent = SchemaGenerationEventType.AfterSchemaGeneration;
+			schemaGenerationAttributes.SchemaGenerationEvent = SchemaGenerationEventType.PostSchemaGeneration;
 
 			ApplicationContainer.Instance.ResolveConcrete<IDatabaseManager>().LoadDatabaseWithData(false, schemaGenerationAttributes);
 		}

@@ -323,7 +323,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
             // The same container-resolved attributes object is changed here; if the container
             // returns a shared instance, this also changes what other holders see.
             attributes.IsUpgrade = true;
-            attributes.SchemaGenerationEvent = SchemaGenerationEventType.PreGenSchema;
+            attributes.SchemaGenerationEvent = SchemaGenerationEventType.PreSchemaGeneration;
             ApplicationContainer.Instance.ResolveConcrete<IDatabaseManager>().LoadDatabaseWithData(false, attributes);
         }
 
@@ -337,7 +337,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 
             var attributes = ApplicationContainer.Instance.ResolveConcrete<ISchemaGenerationAttributes>();
             attributes.IsUpgrade = true;
-            attributes.SchemaGenerationEvent = SchemaGenerationEventType.PostGenSchema;
+            attributes.SchemaGenerationEvent = SchemaGenerationEventType.PostSchemaGeneration;
             ApplicationContainer.Instance.ResolveConcrete<IDatabaseManager>().LoadDatabaseWithData(false, attributes);
         }
 
