@@ -38,7 +38,7 @@ namespace garviNo.Cornerstone.Domain.Repositories.Mappings
             Map<ResponseChoiceMap, ResponseChoice>();
             Map<RoleMap, Role>();
             Map<ServerSettingsMap, ServerSettings>();
-            Map<StandardMap, Standard>();
+            Map<StandardMap, garviNo.Cornerstone.Domain.Entities.Standard>();
             Map<StudentImportMapMap, StudentImportMap>();
             Map<StudentMap, Student>();
             Map<TeacherMap, Teacher>();

@@ -4,7 +4,7 @@ using FluentNHibernate.Mapping;
 
 namespace garviNo.Cornerstone.Domain.Repositories.Mappings
 {
-    public class StandardMap : ClassMap<Standard>
+    public class StandardMap : ClassMap<garviNo.Cornerstone.Domain.Entities.Standard>
     {
         public StandardMap()
         {

@@ -79,6 +79,35 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 			}
 		}
 
+		/// <summary>
+		/// The folder of the database file; the scripts are read relative to the working directory.
+		/// </summary>
+		public string DataFilePath { get; set; }
+
+		/// <summary>
+		/// Rewrites one Guid with another in a column; the Guids travel as parameters.
+		/// </summary>
+		public void ReplaceColumnIdValue(string tableName, string columnName, Guid origValue, Guid newValue)
+		{
+			string commandText = "UPDATE " + tableName + " SET " + columnName + " = @newValue WHERE " + columnName + " = @origValue";
+			ExecuteSQLCommand(commandText, "Failed to replace " + columnName + " in " + tableName,
+				new SqliteParameter("@newValue", (object)newValue), new SqliteParameter("@origValue", (object)origValue));
+		}
+
+		/// <summary>
+		/// SQLite checks foreign keys only on a connection that turns them on, and the connections
+		/// opened here never do, so there is nothing to switch off.
+		/// </summary>
+		public void DisableConstraints(params string[] tableNames)
+		{
+			log.Debug("Foreign keys are not enforced on SQLite connections; nothing to disable");
+		}
+
+		public void EnableConstraints(params string[] tableNames)
+		{
+			log.Debug("Foreign keys are not enforced on SQLite connections; nothing to enable");
+		}
+
 		#region Schema Upgrade
 
 		public void UpgradeSchema()
