@@ -38,6 +38,8 @@ namespace garviNo.Cornerstone.Database
                 ISqlSession session = ApplicationContainer.Instance.ResolveConcrete<ISqlSession>();
                 session.Connection = conn;
                 session.CommandBehavior = CommandBehavior.Default;
+                // A transaction can only begin on an open connection.
+                conn.Open();
                 // The transaction is begun before work runs, so every repository resolved from
                 // this session shares it.
                 session.Transaction = session.Connection.BeginTransaction(IsolationLevel.ReadCommitted);
