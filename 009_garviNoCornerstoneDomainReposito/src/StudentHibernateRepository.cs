@@ -6,6 +6,7 @@ using NHibernate.Criterion;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Utility;
+using garviNo.Cornerstone.Domain.Query;
 using garviNo.Cornerstone.Hibernate;
 using garviNo.Cornerstone.DomainLibrary;
 
@@ -26,7 +27,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         {
             Student retval = null;
 
-            Entity.BeginValidationMode(DataEntryMode.Headless);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 retval = (Student)CreateCriteria().
@@ -52,7 +53,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         /// </summary>
         public override IEnumerable<IStudent> GetAll()
         {
-            Entity.BeginValidationMode(DataEntryMode.Headless);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 ICriteria criteria = CreateCriteria();

@@ -3,6 +3,7 @@ using NHibernate;
 using NHibernate.Transform;
 using NHibernate.Criterion;
 using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Domain.Query;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.DomainLibrary.Query;
@@ -14,7 +15,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
     {
         public override IEnumerable<ITeacher> GetAll()
         {
-            Entity.BeginValidationMode(DataEntryMode.Headless);
+            Entity.BeginValidationMode(DataEntryMode.Off);
             try
             {
                 // The distinct transformer removes duplicate root rows that join fetching may
