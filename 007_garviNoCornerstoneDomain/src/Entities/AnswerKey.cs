@@ -300,7 +300,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 										{
 											// Import aborts with an exception rather than
 											// reporting a failed rule.
-											if (CurrentDataEntryMode == DataEntryMode.Headless)
+											if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
 											{
 												throw new ValidationException(DomainStrings.AnswerKeyEntityValidationRuleNameUnique);
 											}

@@ -584,7 +584,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                                         {
                                                             // In batch mode a duplicate throws immediately
                                                             // instead of returning false as a rule failure.
-                                                            if (CurrentDataEntryMode == DataEntryMode.Headless)
+                                                            if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                                             {
                                                                 throw new ValidationException(DomainStrings.CourseEntityValidationRuleCourseIdUnique);
                                                             }
@@ -628,7 +628,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                                         course.AddError("StartDate", DomainStrings.CourseEntityValidationRuleEndDateCannotBeBeforeStartDate);
                                                         course.AddError("EndDate", DomainStrings.CourseEntityValidationRuleEndDateCannotBeBeforeStartDate);
 
-                                                        if (CurrentDataEntryMode == DataEntryMode.Headless)
+                                                        if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                                         {
                                                             // Batch mode throws ArgumentException here, unlike
                                                             // the ValidationException thrown by the CourseId

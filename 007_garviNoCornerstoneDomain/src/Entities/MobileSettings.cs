@@ -233,7 +233,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                 // minimum of 5.
                                 valid = (settings.ComputerName != null && settings.ComputerName.Trim().Length >= 5);
                             }
-                            if(!valid && CurrentDataEntryMode == DataEntryMode.UserInterface) {
+                            if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                 throw new ValidationException(DomainStrings.MobileSettingsEntityValidationComputerNameLength);
                             }
                             return valid;
@@ -252,7 +252,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                 // minimum of 6.
                                 valid = (settings.Password != null && settings.Password.Trim().Length >= 6);
                             }
-                            if(!valid && CurrentDataEntryMode == DataEntryMode.UserInterface) {
+                            if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                 throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordLength);
                             }
                             return valid;
@@ -272,7 +272,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                 // password is left to the length rule.
                                 valid = Regex.IsMatch(settings.Password, @"^.*(?=.*\d)(?=.*[a-zA-Z]).*$", RegexOptions.IgnorePatternWhitespace);
                             }
-                            if(!valid && CurrentDataEntryMode == DataEntryMode.UserInterface) {
+                            if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                 throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordCharacterAndNumberRule);
                             }
                             return valid;
@@ -290,7 +290,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                 // no space chars
                                 valid = !Regex.IsMatch(settings.Password, @"^.*(?=.*\s).*$", RegexOptions.IgnorePatternWhitespace);                                
                             }
-                            if(!valid && CurrentDataEntryMode == DataEntryMode.UserInterface) {
+                            if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                 throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordCannotContainSpaces);
                             }
                             return valid;
@@ -309,7 +309,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                             if(settings.Enabled && settings.Password != null && settings.ConfirmPassword != null) {
                                 // The comparison is culture-sensitive, not ordinal.
                                 valid = settings.Password.Equals(settings.ConfirmPassword, StringComparison.CurrentCulture);
-                                if(!valid && CurrentDataEntryMode == DataEntryMode.UserInterface) {
+                                if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                     throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordsMustMatch);
                                 }
                             }
@@ -326,7 +326,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                             bool valid = true;
                             if(settings.Enabled && settings.Password != null && settings.ConfirmPassword != null) {
                                 valid = settings.Password.Equals(settings.ConfirmPassword, StringComparison.CurrentCulture);
-                                if(!valid && CurrentDataEntryMode == DataEntryMode.UserInterface) {
+                                if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                     throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordsMustMatch);
                                 }
                             } 

@@ -152,7 +152,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                     // In Edit mode the first duplicate found throws. Outside Edit
                                     // mode the loop keeps going and the result is false.
                                     if (campaign.Id != studentImportMap.Id) {
-                                        if (CurrentDataEntryMode == DataEntryMode.UserInterface) {
+                                        if (Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                             throw new ValidationException(DomainStrings.StudentImportMapEntityValidationRuleMappingNameUnique);
                                         } else {
                                             valid = false;

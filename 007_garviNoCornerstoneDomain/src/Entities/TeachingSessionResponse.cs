@@ -290,13 +290,13 @@ namespace garviNo.Cornerstone.Domain.Entities
 										string answer = teachingSessionResponse.Response;
 										if (!string.IsNullOrWhiteSpace(answer))
 										{
-											retVal = !Validator.ValidateNumericAnswer(answer, gradeFormat).Contains(Validator.NumericAnswerValidationResult.InvalidCharacter);
+											retVal = !Validator.ValidateNumericAnswer(answer, gradeFormat).Contains(Validator.NumericAnswerValidationResult.Invalid);
 										}
 									}
 
 									// During import an invalid numeric answer aborts with an
 									// exception instead of returning a failed rule.
-									if (!retVal && CurrentDataEntryMode == DataEntryMode.Headless)
+									if (!retVal && Entity.CurrentDataEntryMode == DataEntryMode.Headless)
 									{
 										throw new ValidationException("Invalid answer for numeric question");
 									}
