@@ -4,7 +4,6 @@ using NHibernate.Criterion;
 using NHibernate.Transform;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Service;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Hibernate;
 using System;

@@ -9,6 +9,7 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone;
 using garviNo.Cornerstone.InfrastructureUtility;
 using garviNo.Cornerstone.Utility;
+using garviNo.Cornerstone.DomainLibrary;
 
 namespace garviNo.Cornerstone.Hibernate
 {
@@ -98,6 +99,11 @@ namespace garviNo.Cornerstone.Hibernate
         }
 
         /// <summary>
+        /// The NHibernate configuration the session factory was built from.
+        /// </summary>
+        public NHibernate.Cfg.Configuration Configuration { get; private set; }
+
+        /// <summary>
         /// Permits runtime configuration changes to be made to Hibernate.
         /// Pass in a lambda expression to invoke special Hibernate configuration
         /// </summary>
@@ -143,7 +149,8 @@ namespace garviNo.Cornerstone.Hibernate
                 config.Configuration = fluentConfiguration;
                 config.MapEntities();
                 // Building must come last: mappings added after this are not in the factory.
-                sessionFactory = fluentConfiguration.BuildSessionFactory();
+                Configuration = fluentConfiguration.BuildConfiguration();
+                sessionFactory = Configuration.BuildSessionFactory();
             }
         }
         #endregion
