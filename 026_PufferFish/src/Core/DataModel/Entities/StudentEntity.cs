@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using garviNo.Cornerstone.Utility;
 using PufferFish.Domain;
-using PufferFish.DomainDTO;
-using PufferFish.Shared;
 
 namespace PufferFish.Core.DataModel.Entities
 {

@@ -1,7 +1,5 @@
 using System;
 using PufferFish.Domain;
-using PufferFish.DomainDTO;
-using PufferFish.Shared;
 
 namespace PufferFish.Core.DataModel.Entities
 {
