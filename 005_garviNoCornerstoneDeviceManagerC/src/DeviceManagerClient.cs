@@ -406,7 +406,7 @@ namespace garviNo.Cornerstone.DeviceManagerClient
                 {
                     int choices = tsq.Question.ResponseChoices.Count;
                     string fmt;
-                    if (tsq.Question.AnswerFormat == Cornerstone.Domain.Entities.AnswerFormat.Numeric)
+                    if (tsq.Question.AnswerFormat == Cornerstone.Domain.Entities.AnswerFormat.NUMERIC)
                     {
                         fmt = "NUMERIC";
                     }

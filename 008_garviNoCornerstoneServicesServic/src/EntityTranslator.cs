@@ -1,9 +1,8 @@
 using System;
-using Iesi.Collections.Generic;
+using System.Collections.Generic;
 using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Cryptography;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.DomainLibrary;
 

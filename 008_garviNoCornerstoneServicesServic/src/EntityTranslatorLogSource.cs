@@ -1,4 +1,4 @@
-using Iesi.Collections.Generic;
+using System.Collections.Generic;
 using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.Domain.Entities;

@@ -1,5 +1,5 @@
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Cryptography;
+using Cryptography;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain.Repositories;
 namespace garviNo.Cornerstone.Services.ServiceModel

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
-using Iesi.Collections.Generic;
 
 namespace garviNo.Cornerstone.Domain.Entities
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using garviNo.Cornerstone.DomainLibrary;
-using Iesi.Collections;
-using Iesi.Collections.Generic;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Repositories;
@@ -34,7 +32,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
 		public AnswerKey()
 		{
-			Questions = new HashedSet<IQuestion>();
+			Questions = new HashSet<IQuestion>();
 		}
 
 		#endregion
@@ -100,7 +98,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 			}
 		}
 
-		public virtual Iesi.Collections.Generic.ISet<IQuestion> Questions { get; set; }
+		public virtual ISet<IQuestion> Questions { get; set; }
 
 		/// <summary>
 		/// Outside the client the getter always re-queries the repository in its own transaction,

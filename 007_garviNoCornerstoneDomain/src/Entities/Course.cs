@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using Iesi.Collections.Generic;
 
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.DomainLibrary;
@@ -44,8 +43,8 @@ namespace garviNo.Cornerstone.Domain.Entities
         {
             // Both collections start empty and non-null, so the membership and schedule members
             // can iterate them without null checks.
-            this.Students = new HashedSet<ICourseStudent>();
-            this.Recurrences = new HashedSet<ICourseRecurrence>();
+            this.Students = new HashSet<ICourseStudent>();
+            this.Recurrences = new HashSet<ICourseRecurrence>();
 
             this.isActive = false;
             // A freshly built course counts its Students as loaded, since the set is complete

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Iesi.Collections.Generic;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
@@ -23,7 +22,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         {
             // Starts with an empty set, so Count and the slot methods work before anything is
             // loaded.
-            Favorites = new HashedSet<IFavorite>();
+            Favorites = new HashSet<IFavorite>();
         }
 
         #endregion

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Iesi.Collections.Generic;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.DomainLibrary;
 

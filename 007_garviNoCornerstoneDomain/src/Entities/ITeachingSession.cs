@@ -1,5 +1,5 @@
 using garviNo.Cornerstone.DomainLibrary;
-using Iesi.Collections.Generic;
+using System.Collections.Generic;
 using System;
 using System.ComponentModel;
 

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using garviNo.Cornerstone.DomainLibrary;
-using Iesi.Collections.Generic;
+using System.Collections.Generic;
 
 namespace garviNo.Cornerstone.Domain.Entities
 {

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
-using garviNo.Cornerstone.Resources.Domain;
+using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Utility;
 
 namespace garviNo.Cornerstone.Domain.Entities {

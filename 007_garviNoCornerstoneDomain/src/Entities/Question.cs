@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Iesi.Collections.Generic;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain.Repositories;
@@ -25,7 +24,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
 		private int questionValue;
 
 		public Question() {
-			this.ResponseChoices = new HashedSet<IResponseChoice>();
+			this.ResponseChoices = new HashSet<IResponseChoice>();
 		}
 
 		/// <summary>

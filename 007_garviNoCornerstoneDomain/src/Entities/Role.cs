@@ -6,8 +6,6 @@ using System.Linq;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Configuration;
-using Iesi.Collections.Generic;
-using Iesi.Collections;
 using garviNo.Cornerstone.Domain.Repositories;
 
 namespace garviNo.Cornerstone.Domain.Entities
@@ -28,7 +26,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         {
             // Privileges starts out as an empty set, so grant and revoke calls never meet a null
             // collection.
-            this.Privileges = new HashedSet<IPrivilege>();
+            this.Privileges = new HashSet<IPrivilege>();
         }
 
         #region IRole Members
@@ -269,7 +267,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
         #region IRole Members
 
-        public virtual Iesi.Collections.Generic.ISet<IPrivilege> Privileges { get; set; }
+        public virtual ISet<IPrivilege> Privileges { get; set; }
 
         #endregion
 

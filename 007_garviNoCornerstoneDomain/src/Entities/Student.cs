@@ -113,6 +113,12 @@ namespace garviNo.Cornerstone.Domain.Entities
             get { return studentIconUri; }
             set { this.SetProperty("StudentIconUri", ref studentIconUri, value); }
         }
+        virtual public ICollection<Demographic> Demographics { get; set; }
+        virtual public ICollection<CustomDemographic> CustomDemographics { get; set; }
+        /// <summary>
+        /// Set on students handed out by a bulk load, which are not meant to be edited.
+        /// </summary>
+        virtual public bool IsReadOnly { get; set; }
         virtual public string StudentId
         {
             get { return studentId; }

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
-using garviNo.Cornerstone.Resources.Domain;
+using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Utility;
 
 namespace garviNo.Cornerstone.Domain.Entities {

@@ -4,7 +4,6 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Domain.Repositories;
 
-using Iesi.Collections.Generic;
 
 namespace garviNo.Cornerstone.Domain.Entities
 {
@@ -34,8 +33,8 @@ namespace garviNo.Cornerstone.Domain.Entities
 
         public TeachingSession()
         {
-            Students = new HashedSet<ITeachingSessionStudent>();
-            Questions = new HashedSet<ITeachingSessionQuestion>();
+            Students = new HashSet<ITeachingSessionStudent>();
+            Questions = new HashSet<ITeachingSessionQuestion>();
         }
 
         #endregion // constructors
@@ -88,7 +87,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         /// <summary>
         /// Students who participated during the teaching session.
         /// </summary>
-        public virtual Iesi.Collections.Generic.ISet<ITeachingSessionStudent> Students { get; set; }
+        public virtual ISet<ITeachingSessionStudent> Students { get; set; }
 
         /// <summary>
         /// Convenience method for adding a TeachingSessionStudent to the Students collection which also makes it so the TeachingSessionStudent knows about its parent ITeachingSession.
@@ -334,7 +333,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         /// <summary>
         /// Questions which were teacherd during this teaching session. Is empty when the teaching session has just been started.
         /// </summary>
-        public virtual Iesi.Collections.Generic.ISet<ITeachingSessionQuestion> Questions { get; set; }
+        public virtual ISet<ITeachingSessionQuestion> Questions { get; set; }
 
         /// <summary>
         /// Add a question to this teaching session.

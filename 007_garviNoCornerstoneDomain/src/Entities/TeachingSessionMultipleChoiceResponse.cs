@@ -75,41 +75,41 @@ namespace garviNo.Cornerstone.Domain.Entities
                 case ResponseFixedChoice.MultipleChoiceA:
                     // Numeric-format questions store choices as digits, so choice A is "1" rather
                     // than "a".
-                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                         isIncluded = (Response.Contains("1"));
                     else
                         isIncluded = (Response.ToLower().Contains("a"));
                     break;
                 case ResponseFixedChoice.MultipleChoiceB:
-                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                         isIncluded = (Response.Contains("2"));
                     else
                         isIncluded = (Response.ToLower().Contains("b"));
                     break;
 
                 case ResponseFixedChoice.MultipleChoiceC:
-                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                         isIncluded = (Response.Contains("3"));
                     else
                         isIncluded = (Response.ToLower().Contains("c"));
                     break;
 
                 case ResponseFixedChoice.MultipleChoiceD:
-                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                         isIncluded = (Response.Contains("4"));
                     else
                         isIncluded = (Response.ToLower().Contains("d"));
                     break;
 
                 case ResponseFixedChoice.MultipleChoiceE:
-                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                         isIncluded = (Response.Contains("5"));
                     else
                         isIncluded = (Response.ToLower().Contains("e"));
                     break;
 
                 case ResponseFixedChoice.MultipleChoiceF:
-                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                    if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                         isIncluded = (Response.Contains("6"));
                     else
                         isIncluded = (Response.ToLower().Contains("f"));
@@ -125,7 +125,7 @@ namespace garviNo.Cornerstone.Domain.Entities
             // requested one, so the result stays ordered and free of duplicates.
             if (fixedChoice == ResponseFixedChoice.MultipleChoiceA || IncludedInResponse(ResponseFixedChoice.MultipleChoiceA))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "1";
                 else
                     newResponse += "a";
@@ -133,7 +133,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice == ResponseFixedChoice.MultipleChoiceB || IncludedInResponse(ResponseFixedChoice.MultipleChoiceB))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "2";
                 else
                     newResponse += "b";
@@ -142,7 +142,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice == ResponseFixedChoice.MultipleChoiceC || IncludedInResponse(ResponseFixedChoice.MultipleChoiceC))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "3";
                 else
                     newResponse += "c";
@@ -151,7 +151,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice == ResponseFixedChoice.MultipleChoiceD || IncludedInResponse(ResponseFixedChoice.MultipleChoiceD))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "4";
                 else
                     newResponse += "d";
@@ -160,7 +160,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice == ResponseFixedChoice.MultipleChoiceE || IncludedInResponse(ResponseFixedChoice.MultipleChoiceE))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "5";
                 else
                     newResponse += "e";
@@ -169,7 +169,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice == ResponseFixedChoice.MultipleChoiceF || IncludedInResponse(ResponseFixedChoice.MultipleChoiceF))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "6";
                 else
                     newResponse += "f";
@@ -186,7 +186,7 @@ namespace garviNo.Cornerstone.Domain.Entities
             // Keeps every present choice except the excluded one, rebuilding in A-F order.
             if (fixedChoice != ResponseFixedChoice.MultipleChoiceA && IncludedInResponse(ResponseFixedChoice.MultipleChoiceA))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "1";
                 else
                     newResponse += "a";
@@ -194,7 +194,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice != ResponseFixedChoice.MultipleChoiceB && IncludedInResponse(ResponseFixedChoice.MultipleChoiceB))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "2";
                 else
                     newResponse += "b";
@@ -203,7 +203,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice != ResponseFixedChoice.MultipleChoiceC && IncludedInResponse(ResponseFixedChoice.MultipleChoiceC))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "3";
                 else
                     newResponse += "c";
@@ -212,7 +212,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice != ResponseFixedChoice.MultipleChoiceD && IncludedInResponse(ResponseFixedChoice.MultipleChoiceD))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "4";
                 else
                     newResponse += "d";
@@ -221,7 +221,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice != ResponseFixedChoice.MultipleChoiceE && IncludedInResponse(ResponseFixedChoice.MultipleChoiceE))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "5";
                 else
                     newResponse += "e";
@@ -230,7 +230,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             if (fixedChoice != ResponseFixedChoice.MultipleChoiceF && IncludedInResponse(ResponseFixedChoice.MultipleChoiceF))
             {
-                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.Numeric)
+                if (TeachingSessionQuestion.Question.AnswerFormat == AnswerFormat.NUMERIC)
                     newResponse += "6";
                 else
                     newResponse += "f";

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Iesi.Collections;
-using Iesi.Collections.Generic;
 using garviNo.Cornerstone.DomainLibrary;
 
 namespace garviNo.Cornerstone.Domain.Entities
@@ -13,8 +11,8 @@ namespace garviNo.Cornerstone.Domain.Entities
     {
         public TeachingSessionQuestion()
         {
-            StudentResponses = new HashedSet<ITeachingSessionResponse>();
-            Answers = new HashedSet<ITeachingSessionQuestionAnswer>();
+            StudentResponses = new HashSet<ITeachingSessionResponse>();
+            Answers = new HashSet<ITeachingSessionQuestionAnswer>();
         }
 
         #region Implementation of IUpdateQuestionId
@@ -106,7 +104,7 @@ namespace garviNo.Cornerstone.Domain.Entities
             }
         }
 
-        public virtual Iesi.Collections.Generic.ISet<ITeachingSessionQuestionAnswer> Answers { get; set; }
+        public virtual ISet<ITeachingSessionQuestionAnswer> Answers { get; set; }
 
         /// <summary>
         /// Regrades and refreshes the stored answers only after the session has ended; during a
@@ -184,7 +182,7 @@ namespace garviNo.Cornerstone.Domain.Entities
             set { SetProperty("TeachingSession", ref teachingSession, value); }
         }
 
-        public virtual Iesi.Collections.Generic.ISet<ITeachingSessionResponse> StudentResponses { get; set; }
+        public virtual ISet<ITeachingSessionResponse> StudentResponses { get; set; }
 
         public virtual bool IsPercentageCurrent
         {

@@ -448,7 +448,7 @@ namespace garviNo.Desktop
             }
             else if (qType == QuestionTypes.Numeric)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.AnswerFormat = garviNo.Cornerstone.Domain.Entities.AnswerFormat.Numeric;
+                sessionController.CurrentTeachingSessionQuestion.Question.AnswerFormat = garviNo.Cornerstone.Domain.Entities.AnswerFormat.NUMERIC;
                 sessionController.CurrentTeachingSessionQuestion.Question.CreateNumericResponseChoice(correctAnswerString, moe, gradeFormat, false);
             }
             else if (qType == QuestionTypes.ShortAnswer)
@@ -469,7 +469,7 @@ namespace garviNo.Desktop
             //  When this happens, the session question should be correct.
             if (qType >= QuestionTypes.MC2 && qType <= QuestionTypes.MC6 && !letterEnabled)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.AnswerFormat = garviNo.Cornerstone.Domain.Entities.AnswerFormat.Numeric;
+                sessionController.CurrentTeachingSessionQuestion.Question.AnswerFormat = garviNo.Cornerstone.Domain.Entities.AnswerFormat.NUMERIC;
             }
             sessionController.CurrentTeachingSessionQuestion.Question.Description = title;
             sessionController.CurrentTeachingSessionQuestion.Question.QuestionKind = qKind;

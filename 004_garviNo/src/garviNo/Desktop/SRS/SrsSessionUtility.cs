@@ -468,7 +468,7 @@ namespace garviNo.Desktop.SRS
                         strLog = "";
                         // Bits map in order to 1 through 6 or A through F. Key "11" (1+2+8) gives
                         // "1,2,4" in numeric format or "A,B,D" otherwise.
-                        if (format == AnswerFormat.Numeric)
+                        if (format == AnswerFormat.NUMERIC)
                         {
                             if ((intVal & 1) > 0)
                                 strLog += '1';
