@@ -1,6 +1,6 @@
 using System;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Entities.Privilege;
+using static garviNo.Cornerstone.Domain.Entities.Privilege;
 
 namespace garviNo.Cornerstone.Domain
 {

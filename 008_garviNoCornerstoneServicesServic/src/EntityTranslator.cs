@@ -200,14 +200,14 @@ namespace garviNo.Cornerstone.Services.ServiceModel
         {
             get
             {
-                return ContextDataManager.Get(ContextDataManager.ContextDataName.PreserveTranslatorIds) != null;
+                return ContextDataManager.Get(ContextDataManager.ContextDataName.IsPreservingIds) != null;
             }
             set
             {
                 if (value)
-                    ContextDataManager.Put(ContextDataManager.ContextDataName.PreserveTranslatorIds, new Object());
+                    ContextDataManager.Put(ContextDataManager.ContextDataName.IsPreservingIds, new Object());
                 else
-                    ContextDataManager.Put(ContextDataManager.ContextDataName.PreserveTranslatorIds, null);
+                    ContextDataManager.Put(ContextDataManager.ContextDataName.IsPreservingIds, null);
             }
         }
 
@@ -219,14 +219,14 @@ namespace garviNo.Cornerstone.Services.ServiceModel
         {
             get
             {
-                return ContextDataManager.Get(ContextDataManager.ContextDataName.IsUpdatingFromExternalSystem) != null;
+                return ContextDataManager.Get(ContextDataManager.ContextDataName.IsUpdatingFromExternalSource) != null;
             }
             set
             {
                 if (value)
-                    ContextDataManager.Put(ContextDataManager.ContextDataName.IsUpdatingFromExternalSystem, new Object());
+                    ContextDataManager.Put(ContextDataManager.ContextDataName.IsUpdatingFromExternalSource, new Object());
                 else
-                    ContextDataManager.Put(ContextDataManager.ContextDataName.IsUpdatingFromExternalSystem, null);
+                    ContextDataManager.Put(ContextDataManager.ContextDataName.IsUpdatingFromExternalSource, null);
             }
         }
         #endregion

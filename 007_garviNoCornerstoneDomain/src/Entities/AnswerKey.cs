@@ -110,7 +110,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 			{
 				if (!ApplicationContainer.Instance.IsClient)
 				{
-					ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.DaoSession, session =>
+					ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, session =>
 					{
 						this.questionCount = ApplicationContainer.Instance.ResolveConcrete<IAnswerKeyRepository>().GetQuestionCount(this);
 					});					
@@ -296,9 +296,9 @@ namespace garviNo.Cornerstone.Domain.Entities
 									{
 										if (ak.Id != answerKey.Id)
 										{
-											// Import aborts with an exception rather than
+											// Headless mode aborts with an exception rather than
 											// reporting a failed rule.
-											if (CurrentDataEntryMode == DataEntryMode.Import)
+											if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
 											{
 												throw new ValidationException(DomainStrings.AnswerKeyEntityValidationRuleNameUnique);
 											}

@@ -581,9 +581,9 @@ namespace garviNo.Cornerstone.Domain.Entities
                                                         // re-saving an existing course does not fail.
                                                         if (existingCourse.Id != course.Id)
                                                         {
-                                                            // In batch mode a duplicate throws immediately
+                                                            // In Headless mode a duplicate throws immediately
                                                             // instead of returning false as a rule failure.
-                                                            if (CurrentDataEntryMode == DataEntryMode.Batch)
+                                                            if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                                             {
                                                                 throw new ValidationException(DomainStrings.CourseEntityValidationRuleCourseIdUnique);
                                                             }
@@ -627,7 +627,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                                         course.AddError("StartDate", DomainStrings.CourseEntityValidationRuleEndDateCannotBeBeforeStartDate);
                                                         course.AddError("EndDate", DomainStrings.CourseEntityValidationRuleEndDateCannotBeBeforeStartDate);
 
-                                                        if (CurrentDataEntryMode == DataEntryMode.Batch)
+                                                        if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                                         {
                                                             // Batch mode throws ArgumentException here, unlike
                                                             // the ValidationException thrown by the CourseId

@@ -188,9 +188,9 @@ namespace garviNo.Cornerstone.Domain.Entities {
 						  else {
 							  courseRecurrence.AddError( "StartTime", "End time cannot be before start time" );
 							  courseRecurrence.AddError( "EndTime", string.Empty );
-							  // Under Strong entry mode a bad pair throws at once. In other modes
+							  // Under Headless entry mode a bad pair throws at once. In other modes
 							  // it is only recorded as an error.
-							  if ( Entity.CurrentDataEntryMode == DataEntryMode.Strong ) {
+							  if ( Entity.CurrentDataEntryMode == DataEntryMode.Headless ) {
 								  throw new ValidationException( "End time cannot come before start time." );
 							  }
 						  }

@@ -84,9 +84,9 @@ namespace garviNo.Cornerstone.Domain.Entities {
 						  if((courseStudent.StickerId < 1) || (courseStudent.StickerId > MAX_STICKER_ID)) {
 							  returnValue = false;
 						  }
-						  // In Strong entry mode an out-of-range sticker throws. In other modes
+						  // In Headless entry mode an out-of-range sticker throws. In other modes
 						  // the rule just returns false.
-						  if ( !returnValue && Entity.CurrentDataEntryMode == DataEntryMode.Strong ) {
+						  if ( !returnValue && Entity.CurrentDataEntryMode == DataEntryMode.Headless ) {
 							  throw new ValidationException( DomainStrings.CourseStudentEntityValidationRuleStickerIdRange );
 						  }
 						  return returnValue;

@@ -275,7 +275,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                         {
                             valid = false;
 
-                            if (CurrentDataEntryMode == DataEntryMode.UI_DATA_ENTRY)
+                            if (Entity.CurrentDataEntryMode == DataEntryMode.UserInterface)
                             {
                                 throw new ArgumentException("Favorite must have a favorite page id that matches an existing favorite page.");
                             }
@@ -318,7 +318,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                                                                                                     {
                                                                                                                         valid = false;
 
-                                                                                                                        if (CurrentDataEntryMode == DataEntryMode.UI_DATA_ENTRY)
+                                                                                                                        if (Entity.CurrentDataEntryMode == DataEntryMode.UserInterface)
                                                                                                                         {
                                                                                                                             throw new ArgumentException(DomainStrings.FavoriteEntityValidationRuleFilePathRequired);
                                                                                                                         }

@@ -172,11 +172,11 @@ namespace garviNo.Cornerstone.Domain.Entities {
         /// Runs after an upgrade, only for databases whose major version is below 2. It creates the
         /// settings row if it is missing and turns on constructed response.
         /// </summary>
-        [SchemaGenerationMethod(Order = 27, IsUpgrade = true, SchemaGenerationEvent = SchemaGenerationEventType.PostUpgrade)]
+        [SchemaGenerationMethod(Order = 27, IsUpgrade = true, SchemaGenerationEvent = SchemaGenerationEventType.PostSchemaGeneration)]
         public static void UpgradeMobileSettings() {            
             Version version = new Version(ApplicationContainer.Instance.ResolveConcrete<IApplicationProperties>().DatabaseVersion);
             if(version.Major < 2) {
-                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.Nested, delegate(IPersistenceSession session) {                    
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate(IPersistenceSession session) {                    
                     IMobileSettings mobileSettings = ApplicationContainer.Instance.ResolveConcrete<IMobileSettingsRepository>().GetMobileSettings();
                     if(mobileSettings == null) {
                         CreateMobileSettings(session);
@@ -219,7 +219,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
             #region Property Validation Rules
 
             /// <summary>
-            /// In Edit mode every rule throws on failure instead of returning false. Outside Edit
+            /// In Headless mode every rule throws on failure instead of returning false. Outside Headless
             /// mode it returns false. A rule that is disabled always passes.
             /// </summary>
             public static IValidationRule<IMobileSettings> ValidComputerNameLengthRule {
@@ -233,7 +233,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                 // minimum of 5.
                                 valid = (settings.ComputerName != null && settings.ComputerName.Trim().Length >= 5);
                             }
-                            if(!valid && CurrentDataEntryMode == DataEntryMode.Edit) {
+                            if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.Headless) {
                                 throw new ValidationException(DomainStrings.MobileSettingsEntityValidationComputerNameLength);
                             }
                             return valid;
@@ -252,7 +252,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                 // minimum of 6.
                                 valid = (settings.Password != null && settings.Password.Trim().Length >= 6);
                             }
-                            if(!valid && CurrentDataEntryMode == DataEntryMode.Edit) {
+                            if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.Headless) {
                                 throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordLength);
                             }
                             return valid;
@@ -272,7 +272,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                 // password is left to the length rule.
                                 valid = Regex.IsMatch(settings.Password, @"^.*(?=.*\d)(?=.*[a-zA-Z]).*$", RegexOptions.IgnorePatternWhitespace);
                             }
-                            if(!valid && CurrentDataEntryMode == DataEntryMode.Edit) {
+                            if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.Headless) {
                                 throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordCharacterAndNumberRule);
                             }
                             return valid;
@@ -290,7 +290,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                                 // no space chars
                                 valid = !Regex.IsMatch(settings.Password, @"^.*(?=.*\s).*$", RegexOptions.IgnorePatternWhitespace);                                
                             }
-                            if(!valid && CurrentDataEntryMode == DataEntryMode.Edit) {
+                            if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.Headless) {
                                 throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordCannotContainSpaces);
                             }
                             return valid;
@@ -309,7 +309,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                             if(settings.Enabled && settings.Password != null && settings.ConfirmPassword != null) {
                                 // The comparison is culture-sensitive, not ordinal.
                                 valid = settings.Password.Equals(settings.ConfirmPassword, StringComparison.CurrentCulture);
-                                if(!valid && CurrentDataEntryMode == DataEntryMode.Edit) {
+                                if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.Headless) {
                                     throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordsMustMatch);
                                 }
                             }
@@ -326,7 +326,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
                             bool valid = true;
                             if(settings.Enabled && settings.Password != null && settings.ConfirmPassword != null) {
                                 valid = settings.Password.Equals(settings.ConfirmPassword, StringComparison.CurrentCulture);
-                                if(!valid && CurrentDataEntryMode == DataEntryMode.Edit) {
+                                if(!valid && Entity.CurrentDataEntryMode == DataEntryMode.Headless) {
                                     throw new ValidationException(DomainStrings.MobileSettingsEntityValidationPasswordsMustMatch);
                                 }
                             } 

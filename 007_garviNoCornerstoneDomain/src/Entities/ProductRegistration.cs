@@ -361,7 +361,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 {
                                     // In ModelMode a bad email rethrows; in other modes the rule
                                     // just returns false.
-                                    if (CurrentDataEntryMode == DataEntryMode.ModelMode)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                         throw;
                                     result = false;
                                 }

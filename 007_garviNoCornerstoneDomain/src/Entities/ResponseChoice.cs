@@ -276,7 +276,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                 get
                 {
                     // Numeric stems must contain no character that the validator flags as Invalid,
-                    // and GradeFormat changes which inputs are accepted. In Fast entry mode a
+                    // and GradeFormat changes which inputs are accepted. In Headless entry mode a
                     // failure throws right away instead of returning false.
                     return new ValidationRule<IResponseChoice>("NumericAnswerIsValid",
                         DomainStrings.ErrorNumericInvalidCharacter,
@@ -291,7 +291,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                     Validator.NumericAnswerValidationResult.Invalid);
                             }
                             if (!result &&
-                                Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                                Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                             {
                                 throw new ValidationException(DomainStrings.ErrorNumericInvalidCharacter);
                             }

@@ -98,7 +98,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                 get
                 {
                     // Name must be 1 to 30 characters. CheckString signals a failure by throwing.
-                    // Fast entry mode passes that exception on, and other modes turn it into a
+                    // Headless entry mode passes that exception on, and other modes turn it into a
                     // false result.
                     return new ValidationRule<IRole>("Name",
                         "Name must be between 1 and 30 characters",
@@ -111,7 +111,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                             }
                             catch (Exception)
                             {
-                                if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                                if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                 {
                                     throw;
                                 }
@@ -129,12 +129,12 @@ namespace garviNo.Cornerstone.Domain.Entities
                         delegate (IRole role)
                         {
                             bool result = true;
-                            // Uniqueness is checked only in Fast entry mode, and a clash throws
+                            // Uniqueness is checked only in Headless entry mode, and a clash throws
                             // instead of returning false. In other modes this rule always passes.
-                            if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                            if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                             {
                                 IRoleRepository roleRepository = ApplicationContainer.Instance.ResolveConcrete<IRoleRepository>();
-                                IList<IRole> roles= roleRepository.GetByProperty("Name", role.Name);
+                                IList<IRole> roles= roleRepository.GetByProperty("Name", role.Name).ToList();
                                 foreach (IRole si in roles)
                                 {
                                     // Any stored role with the same name and a different Id is a
@@ -172,7 +172,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 if (roleRepository.IsFixedRole(role) && !roleRepository.IsFixedRoleName(role.Name))
                                 {
                                     result = false;
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                     {
                                         throw new ArgumentException("It is not possible to change any of the system defined roles");
                                     }
@@ -204,7 +204,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 if (roleRepository.IsFixedRole(role))
                                 {
                                     result = false;
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                     {
                                         throw new ArgumentException("It is not possible to use any of the system defined role names");
                                     }

@@ -283,11 +283,11 @@ namespace garviNo.Cornerstone.Domain.Entities
 								foreach (IStudent si in ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().GetByProperty("StudentId", student.StudentId))
 								{
 									// A matching StudentId on the same record is ignored. Any
-									// other record with that StudentId fails the check, and Fast
+									// other record with that StudentId fails the check, and Headless
 									// entry mode throws instead.
 									if (si.Id != student.Id)
 									{
-										if (Entity.CurrentDataEntryMode == DataEntryMode.Fast)
+										if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
 										{
 											throw new ValidationException(DomainStrings.StudentEntityValidationRuleStudentIdUnique);
 										}

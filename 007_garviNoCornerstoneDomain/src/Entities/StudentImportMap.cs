@@ -149,10 +149,10 @@ namespace garviNo.Cornerstone.Domain.Entities {
                             bool valid = true;
                             if (!ApplicationContainer.Instance.IsClient) {
                                 foreach (IStudentImportMap campaign in ApplicationContainer.Instance.ResolveConcrete<IStudentImportMapRepository>().GetByProperty("MappingName", (object)studentImportMap.MappingName)) {
-                                    // In Edit mode the first duplicate found throws. Outside Edit
+                                    // In Headless mode the first duplicate found throws. Outside Headless
                                     // mode the loop keeps going and the result is false.
                                     if (campaign.Id != studentImportMap.Id) {
-                                        if (CurrentDataEntryMode == DataEntryMode.Edit) {
+                                        if (Entity.CurrentDataEntryMode == DataEntryMode.Headless) {
                                             throw new ValidationException(DomainStrings.StudentImportMapEntityValidationRuleMappingNameUnique);
                                         } else {
                                             valid = false;

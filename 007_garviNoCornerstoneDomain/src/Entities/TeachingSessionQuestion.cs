@@ -295,8 +295,8 @@ namespace garviNo.Cornerstone.Domain.Entities
 
         public virtual void UpdateAnswers(string oldAnswer, ITeachingSessionResponse newAnswer)
         {
-            // In Record mode the answer list is left unchanged.
-            if (CurrentDataEntryMode != DataEntryMode.Record)
+            // With data entry Off the answer list is left unchanged.
+            if (CurrentDataEntryMode != DataEntryMode.Off)
             {
                 List<ITeachingSessionQuestionAnswer> answersToRemove = new List<ITeachingSessionQuestionAnswer>();
                 bool newAnswerFound = false;
@@ -338,7 +338,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
         public virtual void UpdateAnswers(string currentAnswer, bool newIsCorrect)
         {
-            if (CurrentDataEntryMode != DataEntryMode.Record && Answers != null)
+            if (CurrentDataEntryMode != DataEntryMode.Off && Answers != null)
             {
                 foreach (TeachingSessionQuestionAnswer answer in Answers)
                 {

@@ -71,9 +71,9 @@ namespace garviNo.Cornerstone.Domain.Entities
 				// Assigning the same value does nothing, so no change events or recounts fire.
 				if (response != value)
 				{
-					// During restore the value is only stored; no grading events, aggregate
+					// With data entry Off the value is only stored; no grading events, aggregate
 					// invalidation or answer-list update happen.
-					if (CurrentDataEntryMode == DataEntryMode.Restore)
+					if (CurrentDataEntryMode == DataEntryMode.Off)
 					{
 						SetProperty("Response", ref this.response, value);
 					}
@@ -290,13 +290,13 @@ namespace garviNo.Cornerstone.Domain.Entities
 										string answer = teachingSessionResponse.Response;
 										if (!string.IsNullOrWhiteSpace(answer))
 										{
-											retVal = !Validator.ValidateNumericAnswer(answer, gradeFormat).Contains(Validator.NumericAnswerValidationResult.InvalidCharacter);
+											retVal = !Validator.ValidateNumericAnswer(answer, gradeFormat).Contains(Validator.NumericAnswerValidationResult.Invalid);
 										}
 									}
 
-									// During import an invalid numeric answer aborts with an
+									// In Headless mode an invalid numeric answer aborts with an
 									// exception instead of returning a failed rule.
-									if (!retVal && CurrentDataEntryMode == DataEntryMode.Import)
+									if (!retVal && Entity.CurrentDataEntryMode == DataEntryMode.Headless)
 									{
 										throw new ValidationException("Invalid answer for numeric question");
 									}

@@ -201,7 +201,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 {
                                     // In ModelMode a failed rule rethrows so the caller sees the
                                     // exception; in any other mode it just reports false.
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.ModelMode)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                         throw;
                                     return false;
                                 }
@@ -230,7 +230,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 }
                                 catch
                                 {
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.ModelMode)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                         throw;
                                     return false;
                                 }
@@ -257,7 +257,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 if (user.Username == null || user.Username.Trim().Contains(" "))
                                 {
                                     result = false;
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.ModelMode)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                         throw new System.ArgumentException("Username cannot contain spaces.");
                                 }
                                 return result;
@@ -282,7 +282,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 if (user.PasswordHash == null || user.PasswordHash.Trim().Length == 0)
                                 {
                                     result = false;
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.ModelMode)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                         throw new System.ArgumentException("PasswordHash cannot be empty.");
                                 }
                                 return result;
@@ -313,7 +313,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                     if (!user.PasswordHash.StartsWith("$2a$") || user.PasswordHash.Length < 5)
                                     {
                                         result = false;
-                                        if (Entity.CurrentDataEntryMode == DataEntryMode.ModelMode)
+                                        if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                             throw new System.ArgumentException("PasswordHash must be the hashed value, not the plaintext. Use IHasher to hash the value before assigning it.");
                                     }
                                 }
@@ -340,7 +340,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 }
                                 else
                                 {
-                                    if (Entity.CurrentDataEntryMode == DataEntryMode.ModelMode)
+                                    if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                         throw new System.ArgumentException("Role must be specified");
                                 }
 
@@ -361,7 +361,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                 bool result = true;
                                 // The repository lookup only runs in ModelMode; in any other mode
                                 // this rule always passes.
-                                if (Entity.CurrentDataEntryMode == DataEntryMode.ModelMode)
+                                if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                 {
                                     IUserRepository repository = ApplicationContainer.Instance.ResolveConcrete<IUserRepository>();
 

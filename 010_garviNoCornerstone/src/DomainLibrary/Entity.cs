@@ -864,7 +864,7 @@ namespace garviNo.Cornerstone.DomainLibrary
 		/// Validates a property
 		/// </summary>
 		/// <param name="propertyName">Name of the property to validate</param>
-		private void ValidateProperty( string propertyName )
+		protected void ValidateProperty( string propertyName )
 		{
 			NeedToAddRules();
 			string errorMessages = String.Empty;
