@@ -110,7 +110,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 			{
 				if (!ApplicationContainer.Instance.IsClient)
 				{
-					ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, session =>
+					ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
 					{
 						this.questionCount = ApplicationContainer.Instance.ResolveConcrete<IAnswerKeyRepository>().GetQuestionCount(this);
 					});					
