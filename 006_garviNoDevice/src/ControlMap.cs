@@ -107,7 +107,15 @@ namespace garviNo.Device
             Favorite13 = 213,
             Favorite14 = 214,
             Favorite15 = 215,
-            Favorite16 = 216
+            Favorite16 = 216,
+            Favorites1 = Favorite1,
+            Favorites2 = Favorite2,
+            Favorites3 = Favorite3,
+            Favorites4 = Favorite4,
+            Favorites5 = Favorite5,
+            Favorites6 = Favorite6,
+            Favorites7 = Favorite7,
+            Favorites8 = Favorite8
         }
 
         /// <summary>
@@ -185,7 +193,13 @@ namespace garviNo.Device
             HighlighterLavender = 11,
             HighlighterSkyBlue = 12,
             HighlighterGreen = 13,
-            HighlighterOrange = 14
+            HighlighterOrange = 14,
+            // Short names used by the annotation tool mapping.
+            Yellow = HighlighterYellow,
+            Lavender = HighlighterLavender,
+            SkyBlue = HighlighterSkyBlue,
+            Green = HighlighterGreen,
+            Orange = HighlighterOrange
         }
 
         /// <summary>
@@ -420,7 +434,27 @@ namespace garviNo.Device
             NextScreenshot = 16,
             ToggleScreenSorter = 18,
             CaptureScreenshot = 13,
-            MultiUser = 19
+            MultiUser = 19,
+            // Names used by the lesson zone presenters and the annotation manager.
+            AnnotationPointerOn = PointerTool,
+            FreehandPenOn = PenTool,
+            HighlighterOn = HighlighterTool,
+            LineDrawingOn = LineTool,
+            ShapesOn = ShapeTool,
+            EraserModeOn = EraserTool,
+            Clear = ClearAll,
+            Annotate = ToggleHide,
+            LessonCurtain = ToggleCurtain,
+            LessonDesktop = DesktopView,
+            LessonWhiteboard = WhiteboardView,
+            LessonScreenshot = ScreenshotView,
+            LessonSorter = ToggleScreenSorter,
+            LessonNextScreenshot = NextScreenshot,
+            LessonPreviousScreenshot = PreviousScreenshot,
+            /// <summary>
+            /// End class sits on the lesson manage view page; no id above stands for it.
+            /// </summary>
+            LessonEndClass = 44
         }
 
         /// <summary>
@@ -589,6 +623,23 @@ namespace garviNo.Device
 			YellowNoteStyle = 34,
 			PinkNoteStyle = 35,
 			TransparentNoteStyle = 36,
+			// Names used by the notes presenters.
+			FreehandPen = PenTool,
+			Highlighter = HighlighterTool,
+			Line = LineTool,
+			Shape = ShapeTool,
+			Eraser = EraserTool,
+			PreviousNote = Previous,
+			PostNoteForViewing = Post,
+			DeleteNote = Delete,
+			NextNote = Next,
+			NewNote = New,
+			Style1Select = WhiteNoteStyle,
+			Style2Select = BlueNoteStyle,
+			Style3Select = GreenNoteStyle,
+			Style4Select = YellowNoteStyle,
+			Style5Select = PinkNoteStyle,
+			Style6Select = TransparentNoteStyle
 		}
 
 		/// <summary>
@@ -665,7 +716,27 @@ namespace garviNo.Device
 			Help = 36,
 			ShortAnswerKeyboardUSEnglish = 71,
 			ShortAnswerInternationalCharacters = 72,
-			ShortAnswerKeyboardNumeric = 73
+			ShortAnswerKeyboardNumeric = 73,
+			// Names used by the annotation tools and presenters.
+			Unmapped = None,
+			PenColorProperty = PenColor,
+			PenWidthProperty = PenWidth,
+			ShapeProperty = Shape,
+			ShapeColorProperty = ShapeColor,
+			LineColors = LineColor,
+			Line_Widths = LineWidth,
+			Highlighter = HighlighterColor,
+			Highlighter_Widths = HighlighterWidth,
+			Eraser_Widths = EraserWidth,
+			SendingAnnotationLessonZone = Lesson,
+			SendingAnnotationNotes = Notes,
+			/// <summary>
+			/// The lightwave keyboard pages read by KeyboardLayout; they have no id above.
+			/// </summary>
+			EnglishLowerLayout = 74,
+			EnglishUpperLayout = 75,
+			EnglishLowerNumbersLayout = 76,
+			EnglishLowerSymbolsLayout = 77
 		}
 
 		/// <summary>
@@ -696,7 +767,11 @@ namespace garviNo.Device
 			BlueGray = 26,
 			Lavender = 27,
 			Black = 28,
-			White = 29
+			White = 29,
+			/// <summary>
+			/// No color button.
+			/// </summary>
+			Unmapped = 0
 		}
 
         /// <summary>
@@ -706,7 +781,11 @@ namespace garviNo.Device
         {
             Small = 10,
             Medium = 11,
-            Large = 12
+            Large = 12,
+            /// <summary>
+            /// No width button.
+            /// </summary>
+            Unmapped = 0
 		}
 
 		/// <summary>
@@ -740,7 +819,28 @@ namespace garviNo.Device
 			ShowCorrectAnswer = 43,
 			ExamViewPreviousQuestion = 25,
 			ExamViewNextQuestion = 26,
-			ExamViewRecalc = 27
+			ExamViewRecalc = 27,
+			// Names used by the question zone presenter.
+			VerbalTab = VerbalQuestionTab,
+			TaggedTab = TaggedQuestionTab,
+			ExamViewTab = ExamViewQuestionTab,
+			ChartDisplayOnOff = ShowChart,
+			TimerDisplayOnOff = OnScreenTimer,
+			ResponseGridDisplayOnOff = OnScreenResponseGrid,
+			TimerStartStop = Timer,
+			StartStop = StartStopQuestion,
+			Next = NewRedo,
+			ExamViewBrowse = BrowseForExamViewFile,
+			TimerSub = TimerMinus,
+			TimerAdd = TimerPlus,
+			CorrectAnswerDisplayOnOff = ShowCorrectAnswer,
+			ExamViewPrevious = ExamViewPreviousQuestion,
+			ExamViewNext = ExamViewNextQuestion,
+			ExamViewRecalculate = ExamViewRecalc,
+			/// <summary>
+			/// Recalculate outside ExamView mode; no id above stands for it.
+			/// </summary>
+			Recalculate = 44
 		}
 
 		/// <summary>
@@ -758,7 +858,11 @@ namespace garviNo.Device
 			MC6 = 17,
 			ShortAnswer = 18,
 			Letter = 30,
-			Number = 31
+			Number = 31,
+			TrueFalse = TF,
+			YesNo = YN,
+			LetterOptionSelected = Letter,
+			LetterOptionDeselected = Number
 		}
 
 		/// <summary>
@@ -824,7 +928,13 @@ namespace garviNo.Device
             Rectangle = 10,
             Oval = 11,
             Triangle = 12,
-            RightTriangle = 13
+            RightTriangle = 13,
+            Circle = Oval,
+            Square = Rectangle,
+            /// <summary>
+            /// No shape button.
+            /// </summary>
+            Unmapped = 0
         }
 
         /// <summary>
@@ -855,7 +965,11 @@ namespace garviNo.Device
             Black = 28,
             BlackOutline = 29,
             WhiteOutline = 27,
-            White = 18
+            White = 18,
+            /// <summary>
+            /// No color button.
+            /// </summary>
+            Unmapped = 0
         }
 
         /// <summary>
@@ -939,7 +1053,9 @@ namespace garviNo.Device
         {
             TrueYes = 10,
             FalseNo = 11,
-            Clear = 5
+            Clear = 5,
+            Choice1 = TrueYes,
+            Choice2 = FalseNo
         }
 	}
 }

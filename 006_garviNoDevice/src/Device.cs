@@ -1,4 +1,3 @@
-using DomainDTO;
 using garviNo.Device.DeviceMessages;
 
 namespace garviNo.Device

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using garviNo.Device.DeviceMessages;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using Srs.Core;
 
 namespace Lightwave.Core

@@ -36,7 +36,17 @@ namespace Lightwave.Core
         /// <summary>
         /// An inactive, dummy region, where no students should be assigned
         /// </summary>
-        Inactive
+        Inactive,
+        // Names used by the pointer messages and the annotation manager.
+        AllUsersCanWrite = Sandbox,
+        FullScreen = Sandbox,
+        MiddleLeft = DualSplitLeft,
+        MiddleRight = DualSplitRight,
+        TopLeft = QuadSplitUpperLeft,
+        TopRight = QuadSplitUpperRight,
+        BottomLeft = QuadSplitLowerLeft,
+        BottomRight = QuadSplitLowerRight,
+        Unassigned = Inactive
     }
 
     /// <summary>

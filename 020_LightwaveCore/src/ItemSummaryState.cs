@@ -1,6 +1,6 @@
 using Lightwave.Core;
 using garviNo.Device.DeviceMessages;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using System.Collections.Generic;
 
 namespace Lightwave.Core

@@ -1,6 +1,6 @@
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 
 namespace Lightwave.Core
 {

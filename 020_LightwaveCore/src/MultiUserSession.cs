@@ -7,7 +7,6 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Utility;
 using garviNo.Device.DeviceMessages;
 using System.Threading;
-using garviNo.Device.DeviceMessages.Transients;
 
 namespace Lightwave.Core
 {

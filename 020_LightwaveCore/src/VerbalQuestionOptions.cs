@@ -1,6 +1,7 @@
 namespace Lightwave.Core
 {
     using System.Collections.Generic;
+    using static garviNo.Device.ControlMap;
 
     /// <summary>
     /// represents the state of question options pertaining to verbal question types.
@@ -358,44 +359,44 @@ namespace Lightwave.Core
             this.fixedChoices.Add(QuestionTypes.ShortAnswer, new List<FixedAnswerChoice>());
 
             this.fixedChoices.Add(QuestionTypes.MultipleChoice2, new List<FixedAnswerChoice>());
-            // Every type reuses button ids from A__ONE upward, so the id depends only on position,
-            // e.g. True and Yes both send A__ONE.
-            this.fixedChoices[QuestionTypes.MultipleChoice2].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)ButtonIDs.A__ONE));
-            this.fixedChoices[QuestionTypes.MultipleChoice2].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)ButtonIDs.B__TWO));
+            // Every type reuses button ids from A upward, so the id depends only on position,
+            // e.g. True and Yes both send A.
+            this.fixedChoices[QuestionTypes.MultipleChoice2].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.A));
+            this.fixedChoices[QuestionTypes.MultipleChoice2].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.B));
 
             this.fixedChoices.Add(QuestionTypes.MultipleChoice3, new List<FixedAnswerChoice>());
-            this.fixedChoices[QuestionTypes.MultipleChoice3].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)ButtonIDs.A__ONE));
-            this.fixedChoices[QuestionTypes.MultipleChoice3].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)ButtonIDs.B__TWO));
-            this.fixedChoices[QuestionTypes.MultipleChoice3].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice3ShortDisplayString, (ushort)ButtonIDs.C__THREE));
+            this.fixedChoices[QuestionTypes.MultipleChoice3].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.A));
+            this.fixedChoices[QuestionTypes.MultipleChoice3].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.B));
+            this.fixedChoices[QuestionTypes.MultipleChoice3].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice3ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.C));
 
             this.fixedChoices.Add(QuestionTypes.MultipleChoice4, new List<FixedAnswerChoice>());
-            this.fixedChoices[QuestionTypes.MultipleChoice4].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)ButtonIDs.A__ONE));
-            this.fixedChoices[QuestionTypes.MultipleChoice4].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)ButtonIDs.B__TWO));
-            this.fixedChoices[QuestionTypes.MultipleChoice4].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice3ShortDisplayString, (ushort)ButtonIDs.C__THREE));
-            this.fixedChoices[QuestionTypes.MultipleChoice4].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice4ShortDisplayString, (ushort)ButtonIDs.D__FOUR));
+            this.fixedChoices[QuestionTypes.MultipleChoice4].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.A));
+            this.fixedChoices[QuestionTypes.MultipleChoice4].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.B));
+            this.fixedChoices[QuestionTypes.MultipleChoice4].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice3ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.C));
+            this.fixedChoices[QuestionTypes.MultipleChoice4].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice4ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.D));
 
             this.fixedChoices.Add(QuestionTypes.MultipleChoice5, new List<FixedAnswerChoice>());
-            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)ButtonIDs.A__ONE));
-            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)ButtonIDs.B__TWO));
-            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice3ShortDisplayString, (ushort)ButtonIDs.C__THREE));
-            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice4ShortDisplayString, (ushort)ButtonIDs.D__FOUR));
-            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice5ShortDisplayString, (ushort)ButtonIDs.E__FIVE));
+            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.A));
+            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.B));
+            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice3ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.C));
+            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice4ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.D));
+            this.fixedChoices[QuestionTypes.MultipleChoice5].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice5ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.E));
 
             this.fixedChoices.Add(QuestionTypes.MultipleChoice6, new List<FixedAnswerChoice>());
-            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)ButtonIDs.A__ONE));
-            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)ButtonIDs.B__TWO));
-            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice3ShortDisplayString, (ushort)ButtonIDs.C__THREE));
-            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice4ShortDisplayString, (ushort)ButtonIDs.D__FOUR));
-            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice5ShortDisplayString, (ushort)ButtonIDs.E__FIVE));
-            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice6ShortDisplayString, (ushort)ButtonIDs.F__SIX));
+            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice1ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.A));
+            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice2ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.B));
+            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice3ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.C));
+            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice4ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.D));
+            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice5ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.E));
+            this.fixedChoices[QuestionTypes.MultipleChoice6].Add(new FixedAnswerChoice(this.Strings.MCLetterChoice6ShortDisplayString, (ushort)MultipleChoiceAnswerButtonId.F));
 
             this.fixedChoices.Add(QuestionTypes.TrueFalse, new List<FixedAnswerChoice>());
-            this.fixedChoices[QuestionTypes.TrueFalse].Add(new FixedAnswerChoice(this.Strings.TrueShortDisplayString, this.Strings.TrueLongDisplayString, (ushort)ButtonIDs.A__ONE));
-            this.fixedChoices[QuestionTypes.TrueFalse].Add(new FixedAnswerChoice(this.Strings.FalseShortDisplayString, this.Strings.FalseLongDisplayString, (ushort)ButtonIDs.B__TWO));
+            this.fixedChoices[QuestionTypes.TrueFalse].Add(new FixedAnswerChoice(this.Strings.TrueShortDisplayString, this.Strings.TrueLongDisplayString, (ushort)MultipleChoiceAnswerButtonId.A));
+            this.fixedChoices[QuestionTypes.TrueFalse].Add(new FixedAnswerChoice(this.Strings.FalseShortDisplayString, this.Strings.FalseLongDisplayString, (ushort)MultipleChoiceAnswerButtonId.B));
 
             this.fixedChoices.Add(QuestionTypes.YesNo, new List<FixedAnswerChoice>());
-            this.fixedChoices[QuestionTypes.YesNo].Add(new FixedAnswerChoice(this.Strings.YesShortDisplayString, this.Strings.YesLongDisplayString, (ushort)ButtonIDs.A__ONE));
-            this.fixedChoices[QuestionTypes.YesNo].Add(new FixedAnswerChoice(this.Strings.NoShortDisplayString, this.Strings.NoLongDisplayString, (ushort)ButtonIDs.B__TWO));
+            this.fixedChoices[QuestionTypes.YesNo].Add(new FixedAnswerChoice(this.Strings.YesShortDisplayString, this.Strings.YesLongDisplayString, (ushort)MultipleChoiceAnswerButtonId.A));
+            this.fixedChoices[QuestionTypes.YesNo].Add(new FixedAnswerChoice(this.Strings.NoShortDisplayString, this.Strings.NoLongDisplayString, (ushort)MultipleChoiceAnswerButtonId.B));
         }
 
         #endregion

@@ -1,4 +1,4 @@
-using ControlMap;
+using static garviNo.Device.ControlMap;
 using System;
 using System.IO;
 

@@ -7,7 +7,14 @@ namespace garviNo.Device.DeviceMessages
     {
         Connected = 1,
         Disconnected = 2,
-        PresenterChange = 4
+        PresenterChange = 4,
+        // Names used by the multi-user session, presenters and annotation manager.
+        DeviceConnected = Connected,
+        DeviceDisconnected = Disconnected,
+        Disconnecting = Disconnected,
+        PresenterChanged = PresenterChange,
+        PresenterNameUpdate = PresenterChange,
+        StudentBecomesPresenter = PresenterChange
     }
 
     /// <summary>
@@ -17,6 +24,11 @@ namespace garviNo.Device.DeviceMessages
     {
         TeacherInitiated = 0,
         StudentInitiated,
-        StudentConfirmationFailed
+        StudentConfirmationFailed,
+        StudentDeclinedToConfirmIdentity = StudentConfirmationFailed,
+        /// <summary>
+        /// Disconnects the desktop makes for other reasons (device cap, session end).
+        /// </summary>
+        Unspecified
     }
 }

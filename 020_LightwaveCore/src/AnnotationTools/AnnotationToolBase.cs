@@ -1,5 +1,5 @@
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using Lightwave.Core.AnnotationTools.Properties;
 

@@ -1,5 +1,4 @@
-using garviNo.Device.Config;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 
 namespace Lightwave.Core.AnnotationTools

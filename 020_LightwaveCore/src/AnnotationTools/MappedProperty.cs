@@ -1,4 +1,4 @@
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 
 namespace Lightwave.Core.AnnotationTools

@@ -1,4 +1,4 @@
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device;
 using Lightwave.Core.AnnotationTools.Properties;
 using garviNo.Device.DeviceMessages;

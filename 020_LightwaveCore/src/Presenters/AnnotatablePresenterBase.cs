@@ -1,7 +1,7 @@
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using Lightwave.Core.AnnotationTools;
 using Lightwave.Core.Views;
 

@@ -1,6 +1,6 @@
 using System;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using Lightwave.Core.Views;
 
 namespace Lightwave.Core.Presenters

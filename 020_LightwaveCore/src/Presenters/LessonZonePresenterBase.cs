@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using Lightwave.Core.Views;
 
 namespace Lightwave.Core.Presenters
@@ -38,12 +38,12 @@ namespace Lightwave.Core.Presenters
         /// </summary>
         private static readonly Dictionary<AnnotationTool, ushort> _kToolButtonIdMap = new Dictionary<AnnotationTool, ushort>
 											{
-												{AnnotationTool.Pointer, (ushort)LessonZoneButtonId.AnnotationPointerOn},
-												{AnnotationTool.Pen, (ushort)LessonZoneButtonId.FreehandPenOn},
-												{AnnotationTool.Highlighter, (ushort)LessonZoneButtonId.HighlighterOn},
-												{AnnotationTool.Line, (ushort)LessonZoneButtonId.LineDrawingOn},
-												{AnnotationTool.Shape, (ushort)LessonZoneButtonId.ShapesOn},
-												{AnnotationTool.Eraser, (ushort)LessonZoneButtonId.EraserModeOn}
+												{AnnotationTool.Pointer, (ushort)LessonButtonId.AnnotationPointerOn},
+												{AnnotationTool.Pen, (ushort)LessonButtonId.FreehandPenOn},
+												{AnnotationTool.Highlighter, (ushort)LessonButtonId.HighlighterOn},
+												{AnnotationTool.Line, (ushort)LessonButtonId.LineDrawingOn},
+												{AnnotationTool.Shape, (ushort)LessonButtonId.ShapesOn},
+												{AnnotationTool.Eraser, (ushort)LessonButtonId.EraserModeOn}
 											};
 
         /// <summary>

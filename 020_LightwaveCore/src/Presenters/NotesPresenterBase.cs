@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using Lightwave.Core.Views;
 
@@ -38,7 +38,7 @@ namespace Lightwave.Core.Presenters
         /// </summary>
         private static readonly Dictionary<AnnotationTool, ushort> _kToolButtonIdMap = new Dictionary<AnnotationTool, ushort>
 											{
-												{AnnotationTool.Pointer, (ushort)LessonZoneButtonId.AnnotationPointerOn},
+												{AnnotationTool.Pointer, (ushort)LessonButtonId.AnnotationPointerOn},
 												{AnnotationTool.Pen, (ushort)NotesButtonId.FreehandPen},
 												{AnnotationTool.Highlighter, (ushort)NotesButtonId.Highlighter},
 												{AnnotationTool.Line, (ushort)NotesButtonId.Line},

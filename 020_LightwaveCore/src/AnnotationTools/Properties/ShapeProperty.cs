@@ -1,4 +1,4 @@
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 
 namespace Lightwave.Core.AnnotationTools.Properties
 {
