@@ -18,7 +18,22 @@ namespace SteamPunkMessaging
             Started,
             Paused,
             Resumed,
-            Ended
+            Ended,
+            /// <summary>
+            /// The test is set up and waits to be configured before it starts.
+            /// </summary>
+            ReadyToConfigure,
+            // Names used by the device manager client and the desktop.
+            Start = Started,
+            TestStarted = Started,
+            Pause = Paused,
+            Resume = Resumed,
+            ResumedAutonomous = Resumed,
+            ResumedAttended = Resumed,
+            End = Ended,
+            TestEnded = Ended,
+            Completed = Ended,
+            Ready = ReadyToConfigure
         }
 
         #endregion

@@ -17,7 +17,12 @@ namespace SteamPunkMessaging
         public enum SessionState
         {
             Started,
-            Ended
+            Ended,
+            /// <summary>
+            /// A teacher-paced session on hold.
+            /// </summary>
+            Pause,
+            Stopped = Ended
         }
 
         #endregion

@@ -349,7 +349,7 @@ namespace garviNo.Cornerstone.DeviceManagerClient
 
             // Only multiple-choice and yes/no are sent; other types throw before anything reaches
             // the service.
-            if (question.Question.QuestionType == QuestionType.MultipleChoice || question.Question.QuestionType == QuestionType.Yesno)
+            if (question.Question.QuestionType == QuestionType.MultipleChoice || question.Question.QuestionType == QuestionType.YesNo)
             {
                 // Choices are sent as alpha format regardless of the question's answer format,
                 // unlike the self-paced test build below.
@@ -402,7 +402,7 @@ namespace garviNo.Cornerstone.DeviceManagerClient
             {
                 // Other question types are silently left out of the test, so the question ids sent
                 // may have gaps.
-                if (tsq.Question.QuestionType == QuestionType.MultipleChoice || tsq.Question.QuestionType == QuestionType.Yesno)
+                if (tsq.Question.QuestionType == QuestionType.MultipleChoice || tsq.Question.QuestionType == QuestionType.YesNo)
                 {
                     int choices = tsq.Question.ResponseChoices.Count;
                     string fmt;

@@ -12,7 +12,8 @@ namespace garviNo.Cornerstone.Services.ServiceModel {
         VennDiagram = 5,
         Lined = 6,
         Handwriting = 7,
-        CameraCapture = 8
+        CameraCapture = 8,
+        None = BlankScreen
     }
 
 }
