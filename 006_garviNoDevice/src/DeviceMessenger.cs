@@ -61,6 +61,46 @@ namespace garviNo.Device {
 
         static DeviceMessenger() {
             ShouldHandleAdvertisements = true;
+
+            // The catalogue of messages a peer may send, by message id.
+            Type[] types;
+            try {
+                types = typeof(DeviceMessenger).Assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException ex) {
+                types = ex.Types.Where(t => t != null).ToArray();
+            }
+            foreach (var type in types.Where(t => typeof(IDeviceMessage).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)) {
+                var message = (IDeviceMessage)Activator.CreateInstance(type);
+                messages[(byte)message.MessageId] = message;
+            }
+
+            SerializeMessage = WriteMessage;
+            DeserializeMessage = ReadMessage;
+        }
+
+        /// <summary>
+        /// Default serialization: protobuf for messages marked IProtoBufSerialization, the message's
+        /// own WritePacket for the others.
+        /// </summary>
+        private static byte[] WriteMessage(IDeviceMessage message) {
+            using (var ms = new MemoryStream()) {
+                if (message is IProtoBufSerialization) {
+                    ProtoBuf.Serializer.NonGeneric.Serialize(ms, message);
+                }
+                else {
+                    using (var writer = new BinaryWriter(ms)) {
+                        message.WritePacket(writer);
+                        writer.Flush();
+                        return ms.ToArray();
+                    }
+                }
+                return ms.ToArray();
+            }
+        }
+
+        private static IDeviceMessage ReadMessage(MemoryStream ms, Type type, int length) {
+            return (IDeviceMessage)ProtoBuf.Meta.RuntimeTypeModel.Default.Deserialize(ms, null, type, length);
         }
 
         public int AllowedMissedHeartbeats {
