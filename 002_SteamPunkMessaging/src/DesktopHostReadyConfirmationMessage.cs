@@ -1,6 +1,7 @@
 #region Using Directives
 
 using garviNo.Cornerstone.Messaging;
+using ProtoBuf;
 
 #endregion
 
@@ -9,6 +10,7 @@ namespace SteamPunkMessaging
     /// <summary>
     /// Reply to a ready message, sent through protobuf serialization like its peers.
     /// </summary>
+    [ProtoContract]
     public class DesktopHostReadyConfirmationMessage : Message, IProtoBufSerialization
     {
         #region Accessors
@@ -16,6 +18,7 @@ namespace SteamPunkMessaging
         /// <summary>
         /// False leaves the host unconfirmed; the sender decides what follows.
         /// </summary>
+        [ProtoMember(1)]
         public bool IsConfirmed { get; set; }
 
         #endregion

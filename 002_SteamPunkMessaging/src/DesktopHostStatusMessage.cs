@@ -10,6 +10,7 @@ namespace SteamPunkMessaging
     /// <summary>
     /// Passes a status line from the desktop host, sent through protobuf serialization.
     /// </summary>
+    [ProtoContract]
     public class DesktopHostStatusMessage : Message, IProtoBufSerialization
     {
         #region Accessors
@@ -17,6 +18,7 @@ namespace SteamPunkMessaging
         /// <summary>
         /// This property hides nothing from the base type; it is plain status text.
         /// </summary>
+        [ProtoMember(1)]
         public string Message { get; set; }
 
         #endregion

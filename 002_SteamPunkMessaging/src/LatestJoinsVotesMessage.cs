@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using garviNo.Cornerstone.Messaging;
 using Srs.Core;
+using ProtoBuf;
 
 #endregion
 
@@ -11,6 +12,7 @@ namespace SteamPunkMessaging
     /// <summary>
     /// Latest joins, votes and running totals, sent through protobuf serialization.
     /// </summary>
+    [ProtoContract]
     public class LatestJoinsVotesMessage : Message, IProtoBufSerialization
     {
         #region Constructors
@@ -19,15 +21,19 @@ namespace SteamPunkMessaging
 
         #region Accessors
 
+        [ProtoMember(1)]
         public bool IsSelfPaced { get; set; }
 
+        [ProtoMember(2)]
         public List<SessionStudent> SessionStudents { get; set; }
 
+        [ProtoMember(3)]
         public List<Vote> Votes { get; set; }
 
         /// <summary>
         /// One entry per handset.
         /// </summary>
+        [ProtoMember(4)]
         public List<StudentAggregate> StudentAggregates { get; set; }
 
         #endregion
@@ -36,6 +42,7 @@ namespace SteamPunkMessaging
     /// <summary>
     /// Running count of correct answers for each handset.
     /// </summary>
+    [ProtoContract]
     public class StudentAggregate
     {
         #region Constructors
@@ -50,13 +57,16 @@ namespace SteamPunkMessaging
 
         #region Accessors
         
+        [ProtoMember(1)]
         public string DeviceId { get; set; }
 
         /// <summary>
         /// Pad id is an int here but a string in VoteMessage.
         /// </summary>
+        [ProtoMember(2)]
         public int PadId { get; set; }
 
+        [ProtoMember(3)]
         public int TotalCorrect { get; set; }
 
         #endregion

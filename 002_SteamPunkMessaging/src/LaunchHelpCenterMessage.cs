@@ -10,6 +10,7 @@ namespace SteamPunkMessaging
     /// <summary>
     /// Carries no data; it opens the help centre.
     /// </summary>
+    [ProtoContract]
     public class LaunchHelpCenterMessage : Message, IProtoBufSerialization
     {
         #region Constructors

@@ -21,6 +21,7 @@ namespace SteamPunkMessaging
     /// <summary>
     /// Asks for the chosen tutorial video to play.
     /// </summary>
+    [ProtoContract]
     public class LaunchTutorialVideoMessage : Message, IProtoBufSerialization
     {
         #region Constructors
@@ -29,6 +30,7 @@ namespace SteamPunkMessaging
 
         #region Accessors
 
+        [ProtoMember(1)]
         public TutorialVideo VideoToLaunch { get; set; }
 
         #endregion

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using garviNo.Cornerstone.Messaging;
 using Srs.Core;
+using ProtoBuf;
 
 #endregion
 
@@ -11,6 +12,7 @@ namespace SteamPunkMessaging
     /// <summary>
     /// Session roster, sent through protobuf serialization.
     /// </summary>
+    [ProtoContract]
     public class SrsRosterMessage : Message, IProtoBufSerialization
     {
         #region Constructors
@@ -19,8 +21,10 @@ namespace SteamPunkMessaging
 
         #region Accessors
 
+        [ProtoMember(1)]
         public bool IsSelfPaced { get; set; }
 
+        [ProtoMember(2)]
         public List<SessionStudent> SessionStudents { get; set; }
 
         #endregion

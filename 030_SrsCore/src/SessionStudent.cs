@@ -1,10 +1,12 @@
 #region Using directives
 
 using garviNo.Cornerstone.DomainLibrary;
+using ProtoBuf;
 #endregion
 
 namespace Srs.Core
 {
+    [ProtoContract]
     public class SessionStudent : Observable, ISessionStudent
     {
         #region ISessionStudent Members
@@ -27,6 +29,7 @@ namespace Srs.Core
             LastName = lastName;
         }
 
+        [ProtoMember(1)]
         public int PadId
         {
             get
@@ -40,6 +43,7 @@ namespace Srs.Core
         }
 
         private string firstName;
+        [ProtoMember(2)]
         public string FirstName
         {
             get
@@ -63,6 +67,7 @@ namespace Srs.Core
         /// </summary>
         private string lastName = string.Empty;
 
+        [ProtoMember(3)]
         public string LastName
         {
             get
@@ -102,6 +107,7 @@ namespace Srs.Core
 
         private string studentId;
 
+        [ProtoMember(4)]
         public string StudentId
         {
             get
@@ -115,6 +121,7 @@ namespace Srs.Core
         }
 
         private string deviceId;
+        [ProtoMember(5)]
         public string DeviceId
         {
             get

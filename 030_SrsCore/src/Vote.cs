@@ -1,6 +1,7 @@
 #region Using directives
 
 using System;
+using ProtoBuf;
 
 
 #endregion
@@ -10,6 +11,7 @@ namespace Srs.Core
     /// <summary>
     /// Represents a single vote for a single student
     /// </summary>
+    [ProtoContract]
     public class Vote : IVote
     {
         #region IVote Members
@@ -18,10 +20,15 @@ namespace Srs.Core
         {
         }
 
+        [ProtoMember(1)]
         public string DeviceId { get; set; }
+        [ProtoMember(2)]
         public int PadId { get; set; }
+        [ProtoMember(3)]
         public int QuestionNumber { get; set; }
+        [ProtoMember(4)]
         public string Answer { get; set; }
+        [ProtoMember(5)]
         public bool IsCorrect { get; set; }
 
         #endregion

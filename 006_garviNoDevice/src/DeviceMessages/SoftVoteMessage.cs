@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using garviNo.Cornerstone.Messaging;
+using ProtoBuf;
 
 namespace garviNo.Device.DeviceMessages
 {
+    [ProtoContract]
     public class SoftVoteMessage : DeviceMessageBase, IProtoBufSerialization
     {
         /// <summary>
@@ -14,20 +16,26 @@ namespace garviNo.Device.DeviceMessages
             Answer = string.Empty;
         }
 
+        [ProtoMember(1)]
         public bool IsTest { get; set; }
 
+        [ProtoMember(2)]
         public int TestNumber { get; set; }
 
+        [ProtoMember(3)]
         public int QuestionNumber { get; set; }
 
+        [ProtoMember(4)]
         public int VoteNumber { get; set; }
 
+        [ProtoMember(5)]
         public string Answer { get; set; }
 
         /// <summary>
         /// Gets or sets the ID of the student to vote as (not the ID of the student voting).
         /// Only the teachers device should ever set this property.
         /// </summary>
+        [ProtoMember(6)]
         public Guid StudentDatabaseID { get; set; }
 
         public override DeviceMessageId MessageId
