@@ -8,8 +8,8 @@ using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.DomainLibrary.NativeDatabaseSupport;
 using garviNo.Cornerstone.InfrastructureUtility;
-using MonoData = Mono.Data.Sqlite.Cornerstone;
-using Mono.Data.Sqlite.Cornerstone;
+using MonoData = Mono.Data.Sqlite;
+using Mono.Data.Sqlite;
 
 namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 {
@@ -77,6 +77,35 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 					connections.Remove(Thread.CurrentThread);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The folder of the database file; the scripts are read relative to the working directory.
+		/// </summary>
+		public string DataFilePath { get; set; }
+
+		/// <summary>
+		/// Rewrites one Guid with another in a column; the Guids travel as parameters.
+		/// </summary>
+		public void ReplaceColumnIdValue(string tableName, string columnName, Guid origValue, Guid newValue)
+		{
+			string commandText = "UPDATE " + tableName + " SET " + columnName + " = @newValue WHERE " + columnName + " = @origValue";
+			ExecuteSQLCommand(commandText, "Failed to replace " + columnName + " in " + tableName,
+				new SqliteParameter("@newValue", (object)newValue), new SqliteParameter("@origValue", (object)origValue));
+		}
+
+		/// <summary>
+		/// SQLite checks foreign keys only on a connection that turns them on, and the connections
+		/// opened here never do, so there is nothing to switch off.
+		/// </summary>
+		public void DisableConstraints(params string[] tableNames)
+		{
+			log.Debug("Foreign keys are not enforced on SQLite connections; nothing to disable");
+		}
+
+		public void EnableConstraints(params string[] tableNames)
+		{
+			log.Debug("Foreign keys are not enforced on SQLite connections; nothing to enable");
 		}
 
 		#region Schema Upgrade
@@ -263,7 +292,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 
 			ISchemaGenerationAttributes schemaGenerationAttributes = ApplicationContainer.Instance.ResolveConcrete<ISchemaGenerationAttributes>();
 			schemaGenerationAttributes.IsUpgrade = true;
-			schemaGenerationAttributes.SchemaGenerationEvent = SchemaGenerationEventType.BeforeSchemaGeneration;
+			schemaGenerationAttributes.SchemaGenerationEvent = SchemaGenerationEventType.PreSchemaGeneration;
 
 			ApplicationContainer.Instance.ResolveConcrete<IDatabaseManager>().LoadDatabaseWithData(false, schemaGenerationAttributes);
 		}
@@ -277,7 +306,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 
 			ISchemaGenerationAttributes schemaGenerationAttributes = ApplicationContainer.Instance.ResolveConcrete<ISchemaGenerationAttributes>();
 			schemaGenerationAttributes.IsUpgrade = true;
-			schemaGenerationAttributes.SchemaGenerationEvent = SchemaGenerationEventType.AfterSchemaGeneration;
+			schemaGenerationAttributes.SchemaGenerationEvent = SchemaGenerationEventType.PostSchemaGeneration;
 
 			ApplicationContainer.Instance.ResolveConcrete<IDatabaseManager>().LoadDatabaseWithData(false, schemaGenerationAttributes);
 		}
