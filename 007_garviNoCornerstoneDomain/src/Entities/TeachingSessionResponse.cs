@@ -71,7 +71,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 				// Assigning the same value does nothing, so no change events or recounts fire.
 				if (response != value)
 				{
-					// During restore the value is only stored; no grading events, aggregate
+					// With data entry Off the value is only stored; no grading events, aggregate
 					// invalidation or answer-list update happen.
 					if (CurrentDataEntryMode == DataEntryMode.Off)
 					{
@@ -294,7 +294,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 										}
 									}
 
-									// During import an invalid numeric answer aborts with an
+									// In Headless mode an invalid numeric answer aborts with an
 									// exception instead of returning a failed rule.
 									if (!retVal && Entity.CurrentDataEntryMode == DataEntryMode.Headless)
 									{
