@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using Cryptography;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Domain;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.DomainLibrary;
+using garviNo.Cornerstone.Log4NetWrapper;
+using garviNo.Cornerstone.Utility;
+using Xunit;
+
+namespace Tests.Domain
+{
+    public class DomainTests
+    {
+        public DomainTests()
+        {
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ILogManager), typeof(LogManagerWrapper));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHasher), typeof(Hasher));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IPersistenceSessionManager), typeof(MemorySessionManager));
+        }
+
+        [Fact]
+        public void CourseWithoutNameIsRejectedWithTheRuleMessageFromDomainStrings()
+        {
+            var course = new Course { Name = "" };
+
+            List<string> errors;
+            Assert.False(course.CanSave(out errors));
+            Assert.Contains("Please enter a Course Name", errors);
+            Assert.Equal(DomainStrings.CourseEntityValidationRuleNameRequired, errors[0]);
+        }
+
+        [Fact]
+        public void UserTakesOnlyHashedPasswordsAndTheHashChecksOut()
+        {
+            var hasher = ApplicationContainer.Instance.ResolveConcrete<IHasher>();
+            var user = new User { Username = "teacher1", Role = new Role() };
+
+            user.PasswordHash = "secret1";
+            Assert.False(user.Validate());
+            Assert.StartsWith("PasswordHash must be the hashed value", user["PasswordHash"]);
+
+            user.PasswordHash = hasher.HashPassword("secret1");
+            Assert.True(user.Validate());
+            Assert.True(hasher.CheckPassword("secret1", user.PasswordHash));
+            Assert.False(hasher.CheckPassword("secret2", user.PasswordHash));
+        }
+    }
+}
