@@ -15,7 +15,6 @@ using SteamPunkMessaging;
 using Spinnaker.Bridge.Linux;
 
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Configuration.Diagnostics;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Utility;
@@ -115,7 +114,7 @@ namespace garviNo.LinuxSupport
 
         public void HandleInitializationStepComplete(InitializationStep step)
         {
-            if (step == InitializationStep.ServiceProxySetupComplete)
+            if (step == InitializationStep.AllComplete)
             {
                 LinuxInputAutomationManager.Init();
                 log.Debug("Registering tag handler");
@@ -128,6 +127,26 @@ namespace garviNo.LinuxSupport
         
         public void SetSystemCursor(SystemCursor cursor)
         { }
+
+        public void ShowDraggableImage(int x, int y, int width, int height, string imagePath)
+        {
+            ShowNativeDraggableView(imagePath, x, y, width, height);
+        }
+
+        public void HideDraggableImage()
+        {
+            HideNativeDraggableView();
+        }
+
+        public int ScreenWidth
+        {
+            get { return Gdk.Screen.Default.Width; }
+        }
+
+        public int ScreenHeight
+        {
+            get { return Gdk.Screen.Default.Height; }
+        }
 
         public void ExitApplication()
         {
@@ -298,7 +317,7 @@ namespace garviNo.LinuxSupport
             {
                 // Work is queued, not run, so exceptions thrown inside work are not caught by this
                 // try block.
-                Application.Invoke ((o, r) => { work (); });
+                Gtk.Application.Invoke ((o, r) => { work (); });
             }
             catch (Exception e)
             {
@@ -318,7 +337,7 @@ namespace garviNo.LinuxSupport
         public void BeginDrag(string data)
         {
             ClipboardDataObject cdo = new ClipboardDataObject();
-            cdo.addData(ClipboardDataObject.Formats.TEXT, data);
+            cdo.addData(ClipboardDataObject.Formats.STRING, data);
             InvokeOnMainThread(() => BeginDrag(cdo));
         }
 
@@ -332,7 +351,7 @@ namespace garviNo.LinuxSupport
             // image is replaced.
             bmp.Save(filename);
             ClipboardDataObject cdo = new ClipboardDataObject();
-            cdo.addData(ClipboardDataObject.Formats.IMAGE, filename);
+            cdo.addData(ClipboardDataObject.Formats.FILE, filename);
             InvokeOnMainThread(() => BeginDrag(cdo));
         }
 
@@ -388,7 +407,7 @@ namespace garviNo.LinuxSupport
             {
                 return;
             }
-            if (format == ClipboardDataObject.Formats.TEXT)
+            if (format == ClipboardDataObject.Formats.STRING)
             {
                 data.Text = (string)val;
             }
@@ -398,7 +417,7 @@ namespace garviNo.LinuxSupport
                 MemoryStream stream = (MemoryStream)val;
                 data.Set(Gdk.Atom.Intern("text/html", false), 8, stream.ToArray());
             }
-            else if (format == ClipboardDataObject.Formats.IMAGE)
+            else if (format == ClipboardDataObject.Formats.FILE)
             {
                 //image file paths are passed as a relative URL in a text/uri-list - let's pretend this is actually
                 //a real path so that we can drop the image onto a browser window!
@@ -406,7 +425,7 @@ namespace garviNo.LinuxSupport
                 string url = System.Web.HttpUtility.UrlDecode("file://" + (string)val);
                 data.Set(Gdk.Atom.Intern("text/uri-list", false), 8, Encoding.UTF8.GetBytes(url));
             }
-            else if (format == ClipboardDataObject.Formats.FILES)
+            else if (format == ClipboardDataObject.Formats.FILE_ARRAY)
             { //See http://www.iana.org/assignments/media-types/text/uri-list
                 string text = string.Empty;
 
@@ -476,7 +495,7 @@ namespace garviNo.LinuxSupport
             // this process.
             uint index = targetIdCounter++;
 
-            if (format == ClipboardDataObject.Formats.TEXT)
+            if (format == ClipboardDataObject.Formats.STRING)
             {
                 Gtk.TargetList list = new TargetList();
                 list.AddTextTargets(index);
@@ -485,7 +504,7 @@ namespace garviNo.LinuxSupport
                 {
                     // Every text target returned by GTK maps to the same ASCII bytes; non-ASCII
                     // characters become '?'.
-                    clipboardContents[entry.Target] = _encoding.GetBytes((string)cdo.getData()[ClipboardDataObject.Formats.TEXT]);
+                    clipboardContents[entry.Target] = _encoding.GetBytes((string)cdo.getData()[ClipboardDataObject.Formats.STRING]);
                 }
             }
             else if (format == ClipboardDataObject.Formats.HTML)
@@ -496,7 +515,7 @@ namespace garviNo.LinuxSupport
                 clipboardContents[targetStr.Name] = stream.ToArray();   
                 
             }
-            else if (format == ClipboardDataObject.Formats.IMAGE)
+            else if (format == ClipboardDataObject.Formats.FILE)
             {
                              
                 string filepath = (string)cdo.getData()[format]; //Nautilus/Gnome (supported by Linux) uses a path to a file rather than a binary (like OS X) - so let's just push out that filename (for now)
@@ -515,7 +534,7 @@ namespace garviNo.LinuxSupport
                 targets = new TargetEntry [] { gnomeList, uriList };
                 
             }
-            else if (format == ClipboardDataObject.Formats.FILES)
+            else if (format == ClipboardDataObject.Formats.FILE_ARRAY)
             {
 
                 string[] filepaths = (string[])cdo.getData()[format]; //Nautilus/Gnome (supported by Linux) uses a path to a file rather than a binary (like OS X) - so let's just push out that filename (for now)
