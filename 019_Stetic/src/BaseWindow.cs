@@ -108,7 +108,7 @@ public abstract class BaseWindow : Window
     /// A background thread is sent to the GTK main loop; any other thread, including a non-GTK
     /// foreground thread, runs the action inline.
     /// </summary>
-    protected void InvokeOnUISafeThread(Action a)
+    protected void InvokeOnUISafeThread(System.Action a)
     {
         if (Thread.CurrentThread.IsBackground)
         {

@@ -37,6 +37,8 @@ public class MainWindow : BaseWindow, IPrintUtils
         ApplicationContainer.Instance.ResolveConcrete<IApplication>().PlatformSupportAssembly = typeof(LinuxFingerprint).Assembly;
 
         ApplicationContainer.Instance.ResolveConcrete<IApplication>().Start();
+        // File dialogs take their parent window from the platform host.
+        ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().PlatformGUIAnchor = this;
 
         // The window-event handlers are registered before the OS utilities are configured, so
         // messages sent during configuration are not lost.
