@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using Iesi.Collections.Generic;
 
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.DomainLibrary;
@@ -44,8 +43,8 @@ namespace garviNo.Cornerstone.Domain.Entities
         {
             // Both collections start empty and non-null, so the membership and schedule members
             // can iterate them without null checks.
-            this.Students = new HashedSet<ICourseStudent>();
-            this.Recurrences = new HashedSet<ICourseRecurrence>();
+            this.Students = new HashSet<ICourseStudent>();
+            this.Recurrences = new HashSet<ICourseRecurrence>();
 
             this.isActive = false;
             // A freshly built course counts its Students as loaded, since the set is complete
@@ -582,9 +581,9 @@ namespace garviNo.Cornerstone.Domain.Entities
                                                         // re-saving an existing course does not fail.
                                                         if (existingCourse.Id != course.Id)
                                                         {
-                                                            // In batch mode a duplicate throws immediately
+                                                            // In Headless mode a duplicate throws immediately
                                                             // instead of returning false as a rule failure.
-                                                            if (CurrentDataEntryMode == DataEntryMode.Batch)
+                                                            if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                                             {
                                                                 throw new ValidationException(DomainStrings.CourseEntityValidationRuleCourseIdUnique);
                                                             }
@@ -628,7 +627,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                                                         course.AddError("StartDate", DomainStrings.CourseEntityValidationRuleEndDateCannotBeBeforeStartDate);
                                                         course.AddError("EndDate", DomainStrings.CourseEntityValidationRuleEndDateCannotBeBeforeStartDate);
 
-                                                        if (CurrentDataEntryMode == DataEntryMode.Batch)
+                                                        if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                                                         {
                                                             // Batch mode throws ArgumentException here, unlike
                                                             // the ValidationException thrown by the CourseId

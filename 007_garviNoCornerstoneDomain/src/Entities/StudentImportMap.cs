@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
-using garviNo.Cornerstone.Resources.Domain;
+using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Utility;
 
 namespace garviNo.Cornerstone.Domain.Entities {
@@ -149,10 +149,10 @@ namespace garviNo.Cornerstone.Domain.Entities {
                             bool valid = true;
                             if (!ApplicationContainer.Instance.IsClient) {
                                 foreach (IStudentImportMap campaign in ApplicationContainer.Instance.ResolveConcrete<IStudentImportMapRepository>().GetByProperty("MappingName", (object)studentImportMap.MappingName)) {
-                                    // In Edit mode the first duplicate found throws. Outside Edit
+                                    // In UserInterface mode the first duplicate found throws. Outside UserInterface
                                     // mode the loop keeps going and the result is false.
                                     if (campaign.Id != studentImportMap.Id) {
-                                        if (CurrentDataEntryMode == DataEntryMode.Edit) {
+                                        if (Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                             throw new ValidationException(DomainStrings.StudentImportMapEntityValidationRuleMappingNameUnique);
                                         } else {
                                             valid = false;
