@@ -394,7 +394,7 @@ namespace AlraNia
 
                 qm.lastTry = DateTime.Now;
                 qm.tryCount++;
-                queuedMessages.Add(qm.message);
+                queuedMessages.Add((A2APostMessage)qm.message);
 
                 // The check runs after adding, so one batch holds up to 51 messages.
                 if (queuedMessages.Count > 50) break;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Iesi.Collections.Generic;
 using garviNo.Cornerstone.Domain.Entities;
 using System.Xml.Serialization;
 using garviNo.Cornerstone.Utility;
@@ -31,8 +30,8 @@ namespace FlowDomain
             SessionName = name;
             SessionDescription = description;
             this.CreatedTime = DateTime.Now;
-            Students = new HashedSet<ITeachingSessionStudent>();
-            Questions = new HashedSet<ITeachingSessionQuestion>();
+            Students = new HashSet<ITeachingSessionStudent>();
+            Questions = new HashSet<ITeachingSessionQuestion>();
             RosterStudents = new List<IStudent>();
             Participants = new List<ITeachingSessionStudent>();
             Status = FlowSessionStatus.Ready;
@@ -639,7 +638,7 @@ namespace FlowDomain
         /// </summary>
         public void RemoveAllQuestions()
         {
-            this.Questions = new HashedSet<ITeachingSessionQuestion>();
+            this.Questions = new HashSet<ITeachingSessionQuestion>();
         }
 
         public void RemoveLastQuestion()
@@ -710,7 +709,7 @@ namespace FlowDomain
             bool isResponseRemoved = false;
             foreach (FlowQuestion question in Questions)
             {
-                if (question.StudentResponses.IsEmpty == false)
+                if (question.StudentResponses.Count != 0)
                 {
                     foreach (FlowResponse resp in question.StudentResponses)
                     {

@@ -99,6 +99,14 @@ namespace FlowDomain
             }
         }
 
+        /// <summary>
+        /// Appends the question at the end of the test.
+        /// </summary>
+        public void addQuestion(FlowQuestionDefinition questionDefinition)
+        {
+            QuestionDefinitions.Add(questionDefinition);
+        }
+
         public bool HasAnyConstructed()
         {
             return this.QuestionDefinitions.Any(qdef => qdef.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.ConstructedResponse);
