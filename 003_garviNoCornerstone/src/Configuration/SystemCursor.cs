@@ -11,6 +11,7 @@ namespace garviNo.Cornerstone.Configuration
 		/// <summary> move </summary>
 		Move,
 		ScaleNw,
-		HotZone
+		HotZone,
+		Wait
 	}
 }

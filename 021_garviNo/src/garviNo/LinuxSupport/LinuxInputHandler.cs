@@ -267,7 +267,7 @@ namespace garviNo.LinuxSupport
                         return -1;
                 }
                 else
-                    retVal = SystemCursor.AnnotationHotZone;
+                    retVal = SystemCursor.HotZone;
             }
             catch (Exception ex)
             {

@@ -1884,7 +1884,7 @@ namespace garviNo.Desktop.Annotation
 				deviceId = GetPresenterDeviceId();
 			// Defaults to the arrow. An entity's system cursor is used only when no entity
 			// supplies a custom cursor at that point.
-			SystemCursor systemCursor = SystemCursor.ARROW;
+			SystemCursor systemCursor = SystemCursor.Normal;
 			if (GetEntityCursor(deviceId, x, y) == null)
 			{
 				GraphicalEntity entity = GetEntity(deviceId, x, y);

@@ -77,7 +77,7 @@ namespace garviNo.Desktop.Annotation
             resizeGripImage = ApplicationContainer.Instance.ResolveConcrete<IBitmapManager>().GetSharedBitmapResource("ResizeGripIcon.png");
             closeButtonImageRect = new Rectangle(0, 0, closeButtonImage.Width, closeButtonImage.Height);
             resizeGripImageRect = new Rectangle(0, 0, resizeGripImage.Width, resizeGripImage.Height);
-            NativeCursor = SystemCursor.Arrow;
+            NativeCursor = SystemCursor.Normal;
             if (multiUserSession == null)
             {
                 multiUserSession = ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>();
@@ -91,7 +91,7 @@ namespace garviNo.Desktop.Annotation
         public GraphicalEntity(GraphicalEntity parent)
         {
             Parent = parent;
-            NativeCursor = SystemCursor.Arrow;
+            NativeCursor = SystemCursor.Normal;
             if (multiUserSession == null)
             {
                 multiUserSession = ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>();
@@ -407,20 +407,20 @@ namespace garviNo.Desktop.Annotation
         /// </summary>
         public virtual SystemCursor GetSystemCursor(int x, int y)
         {
-            SystemCursor cursor = SystemCursor.Default;
+            SystemCursor cursor = SystemCursor.Normal;
             if (globalBounds.Contains(x, y) && GetCursor(x, y) == null)
             {
                 cursor = NativeCursor;
                 if (CanMove)
                 {
-                    cursor = SystemCursor.Arrow;
+                    cursor = SystemCursor.Normal;
                 }
 
                 if (!isMoving)
                 {
                     if (isResizing)
                     {
-                        cursor = SystemCursor.SizeNWSE;
+                        cursor = SystemCursor.ScaleNw;
                     }
                     else if (CanClose && !closeButtonBounds.IsEmpty && closeButtonBounds.Contains(x, y))
                     {
@@ -428,7 +428,7 @@ namespace garviNo.Desktop.Annotation
                     }
                     else if (CanResize && !resizeGripBounds.IsEmpty && x >= resizeGripBounds.Left && y >= resizeGripBounds.Top)
                     {
-                        cursor = SystemCursor.SizeNWSE;
+                        cursor = SystemCursor.ScaleNw;
                     }
                 }
             }
