@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
-using garviNo.Cornerstone.Resources.Domain;
+using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Utility;
 
 namespace garviNo.Cornerstone.Domain.Entities {
@@ -219,7 +219,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
             #region Property Validation Rules
 
             /// <summary>
-            /// In Edit mode every rule throws on failure instead of returning false. Outside Edit
+            /// In UserInterface mode every rule throws on failure instead of returning false. Outside UserInterface
             /// mode it returns false. A rule that is disabled always passes.
             /// </summary>
             public static IValidationRule<IMobileSettings> ValidComputerNameLengthRule {

@@ -6,8 +6,6 @@ using System.Linq;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Configuration;
-using Iesi.Collections.Generic;
-using Iesi.Collections;
 using garviNo.Cornerstone.Domain.Repositories;
 
 namespace garviNo.Cornerstone.Domain.Entities
@@ -28,7 +26,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         {
             // Privileges starts out as an empty set, so grant and revoke calls never meet a null
             // collection.
-            this.Privileges = new HashedSet<IPrivilege>();
+            this.Privileges = new HashSet<IPrivilege>();
         }
 
         #region IRole Members
@@ -100,7 +98,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                 get
                 {
                     // Name must be 1 to 30 characters. CheckString signals a failure by throwing.
-                    // Fast entry mode passes that exception on, and other modes turn it into a
+                    // Headless entry mode passes that exception on, and other modes turn it into a
                     // false result.
                     return new ValidationRule<IRole>("Name",
                         "Name must be between 1 and 30 characters",
@@ -131,12 +129,12 @@ namespace garviNo.Cornerstone.Domain.Entities
                         delegate (IRole role)
                         {
                             bool result = true;
-                            // Uniqueness is checked only in Fast entry mode, and a clash throws
+                            // Uniqueness is checked only in Headless entry mode, and a clash throws
                             // instead of returning false. In other modes this rule always passes.
                             if (Entity.CurrentDataEntryMode == DataEntryMode.Headless)
                             {
                                 IRoleRepository roleRepository = ApplicationContainer.Instance.ResolveConcrete<IRoleRepository>();
-                                IList<IRole> roles= roleRepository.GetByProperty("Name", role.Name);
+                                IList<IRole> roles= roleRepository.GetByProperty("Name", role.Name).ToList();
                                 foreach (IRole si in roles)
                                 {
                                     // Any stored role with the same name and a different Id is a
@@ -269,7 +267,7 @@ namespace garviNo.Cornerstone.Domain.Entities
 
         #region IRole Members
 
-        public virtual Iesi.Collections.Generic.ISet<IPrivilege> Privileges { get; set; }
+        public virtual ISet<IPrivilege> Privileges { get; set; }
 
         #endregion
 
