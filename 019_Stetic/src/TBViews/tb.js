@@ -17,8 +17,12 @@ function checkField(label, path, after) {
     return '<div class="row"><label>' + esc(label) + '</label><input type="checkbox"' + (spinnaker.get(path) ? ' checked' : '') + ' onchange="' + onchange + '"></div>';
 }
 
-// A list of {Key, Value} pairs; the chosen Key (or Value, with byValue) goes to method.
+// A list of {Key, Value} pairs (or a dictionary, which arrives as an object); the chosen Key (or
+// Value, with byValue) goes to method.
 function choiceField(label, list, selected, method, byValue) {
+    if (list && !Array.isArray(list)) {
+        list = Object.keys(list).map(function (key) { return { Key: key, Value: list[key] }; });
+    }
     var html = '<div class="row"><label>' + esc(label) + '</label><select onchange="spinnaker.call(' + q(method) + ', this.value)">';
     (list || []).forEach(function (pair) {
         var sent = byValue ? pair.Value : pair.Key;
