@@ -3,7 +3,7 @@ using Lightwave.Core.Views;
 using garviNo.Device;
 using Lightwave.Core;
 using garviNo.Device.DeviceMessages;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Desktop.SRS;

@@ -8,7 +8,7 @@ using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Cornerstone.Utility;
 using garviNo.Desktop.SRS;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using garviNo.Starfish.Services.ServiceModel;
 using garviNo.Starfish.UsageReporting;

@@ -8,7 +8,7 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Utility;
 using garviNo.Device;
 using garviNo.Desktop.Annotation;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using garviNo.Desktop.Messages;
 using garviNo.Desktop.SRS;

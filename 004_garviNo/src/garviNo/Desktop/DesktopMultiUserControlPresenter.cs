@@ -7,7 +7,7 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Device;
 using garviNo.Device.DeviceMessages;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 
 namespace garviNo.Desktop
 {

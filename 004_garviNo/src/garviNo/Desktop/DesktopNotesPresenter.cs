@@ -11,7 +11,7 @@ using garviNo.Cornerstone.Utility;
 using garviNo.Desktop.Annotation;
 using garviNo.Desktop.SRS;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using garviNo.Starfish.UsageReporting;
 using garviNo.Cornerstone.Domain.Repositories;

@@ -6,7 +6,7 @@ using Lightwave.Core.Views;
 using Lightwave.Core;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Device.DeviceMessages;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device;
 using garviNo.Desktop.SRS;
 using garviNo.Cornerstone.Domain.Repositories;

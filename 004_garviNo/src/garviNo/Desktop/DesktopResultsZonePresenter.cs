@@ -6,7 +6,7 @@ using garviNo.Cornerstone.Utility;
 using garviNo.Desktop.Messages;
 using garviNo.Desktop.SRS;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using garviNo.Messaging;
 using garviNo.Starfish.UsageReporting;

@@ -5,7 +5,7 @@ using Lightwave.Core.Views;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Services.ServiceModel;

@@ -3,7 +3,7 @@ using Lightwave.Core.Presenters;
 using Lightwave.Core.Strings;
 using Lightwave.Core.Views;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using garviNo.Desktop.Messages;
 using garviNo.Desktop.SRS;

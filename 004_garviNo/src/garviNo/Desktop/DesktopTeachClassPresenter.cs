@@ -7,7 +7,7 @@ using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Cornerstone.Utility;
 using garviNo.Desktop.SRS;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using Lightwave.Core;
 using Lightwave.Core.Presenters;

@@ -11,7 +11,7 @@ namespace garviNo.Desktop
     using garviNo.Cornerstone.Domain.Entities;
     using garviNo.Cornerstone.Domain.Repositories;
     using garviNo.Cornerstone.DomainLibrary;
-    using garviNo.Cornerstone.DomainLibrary.SessionWork;
+    using static garviNo.Cornerstone.DomainLibrary.SessionWork;
     using garviNo.Cornerstone.Messaging;
     using garviNo.Cornerstone.Utility;
     using garviNo.Starfish.UsageReporting;

@@ -6,7 +6,7 @@ using System.Drawing.Imaging;
 using System.Runtime.Serialization.Formatters.Binary;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.DomainLibrary;
-using garviNo.Cornerstone.DomainLibrary.SessionWork;
+using static garviNo.Cornerstone.DomainLibrary.SessionWork;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.Messaging;

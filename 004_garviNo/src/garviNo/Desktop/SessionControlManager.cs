@@ -6,7 +6,7 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Services.ServiceModel;
-using garviNo.Cornerstone.DomainLibrary.SessionWork;
+using static garviNo.Cornerstone.DomainLibrary.SessionWork;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.Services;
 using garviNo.Cornerstone.DomainLibrary;

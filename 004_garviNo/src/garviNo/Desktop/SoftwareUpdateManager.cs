@@ -10,7 +10,7 @@ using garviNo.Desktop.Support;
 
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.DomainLibrary;
-using garviNo.Cornerstone.DomainLibrary.SessionWork;
+using static garviNo.Cornerstone.DomainLibrary.SessionWork;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Domain.Entities;

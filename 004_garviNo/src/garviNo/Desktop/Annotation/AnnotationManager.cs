@@ -8,7 +8,7 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Desktop;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Device.DeviceMessages;
 using garviNo.Video;
 using Lightwave.Core;

@@ -4,7 +4,7 @@ using Lightwave.Core.Views;
 using garviNo.Device;
 using Lightwave.Core;
 using garviNo.Device.DeviceMessages;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using garviNo.Desktop.Views;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;

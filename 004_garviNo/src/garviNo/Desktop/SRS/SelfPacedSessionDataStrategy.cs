@@ -3,7 +3,7 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Utility;
-using garviNo.Cornerstone.DomainLibrary.SessionWork;
+using static garviNo.Cornerstone.DomainLibrary.SessionWork;
 
 namespace garviNo.Desktop.SRS
 {

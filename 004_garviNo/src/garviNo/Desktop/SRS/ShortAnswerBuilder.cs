@@ -1,5 +1,5 @@
 using garviNo.Device.DeviceMessages;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using System;
 using System.Collections.Generic;
 using System.Linq;

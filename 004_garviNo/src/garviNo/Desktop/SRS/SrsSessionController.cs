@@ -9,7 +9,7 @@ using System.Threading;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain;
 using garviNo.Device;
-using garviNo.Device.ControlMap;
+using static garviNo.Device.ControlMap;
 using DeviceMessages = garviNo.Device.DeviceMessages;
 using garviNo.Cornerstone.Services.ServiceModel;
 using Lightwave.Core;

@@ -6,7 +6,7 @@ using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
-using garviNo.Cornerstone.DomainLibrary.SessionWork;
+using static garviNo.Cornerstone.DomainLibrary.SessionWork;
 using garviNo.Cornerstone.Utility;
 using garviNo.Device.DeviceMessages;
 using garviNo.DeviceMessenger;

@@ -5,7 +5,7 @@ namespace garviNo.Desktop.SRS
     using garviNo.Cornerstone.Domain.Entities;
     using garviNo.Cornerstone.Domain.Repositories;
     using garviNo.Cornerstone.DomainLibrary;
-    using garviNo.Cornerstone.DomainLibrary.SessionWork;
+    using static garviNo.Cornerstone.DomainLibrary.SessionWork;
     using garviNo.Cornerstone.Utility;
     using SteamPunkMessaging;
 
