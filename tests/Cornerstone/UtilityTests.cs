@@ -1,4 +1,9 @@
+using System.Data;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using garviNo.Cornerstone.Utility;
 using Xunit;
 
@@ -30,6 +35,46 @@ namespace Tests.Cornerstone
 
             Assert.Equal(new[] { 1, 5 }, set);
             Assert.True(set.IsSubsetOf(new[] { 1, 5, 7 }));
+        }
+
+        [Fact]
+        public void TcpWebClientPostsThePayloadAndReturnsTheResponseBody()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            Task<string> server = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (NetworkStream stream = client.GetStream())
+                {
+                    byte[] buffer = new byte[4096];
+                    string request = Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+                    byte[] response = Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 11\r\n\r\n<srs>ok</srs>");
+                    stream.Write(response, 0, response.Length);
+                    return request;
+                }
+            });
+
+            string body = new TcpWebClient("127.0.0.1", port).UploadString("<ask/>");
+            listener.Stop();
+
+            Assert.Equal("<srs>ok</srs>", body);
+            Assert.StartsWith("POST http://localhost:" + port + "/ HTTP/1.1", server.Result);
+            Assert.Contains("Content-Length:8\r\n", server.Result);
+            Assert.EndsWith("\r\n\r\n<ask/>\r\n", server.Result);
+        }
+
+        [Fact]
+        public void CsvWriterQuotesOnlyFieldsThatNeedIt()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Name");
+            table.Columns.Add("Score");
+            table.Rows.Add("Lee, Ada", "9");
+            table.Rows.Add("Say \"hi\"", "7");
+
+            Assert.Equal("Name,Score\n\"Lee, Ada\",9\n\"Say \"\"hi\"\"\",7\n", new CsvWriter().WriteToString(table, true, false));
         }
     }
 }
