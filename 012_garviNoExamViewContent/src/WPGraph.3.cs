@@ -47,9 +47,9 @@ namespace garviNo.ExamViewContent
 				pattern = objGraphEq.pattern;
 				// && binds tighter than ||. So any LT relation switches to a solid line, and GT
 				// does so only when unshaded.
-				if (objGraphEq.pattern == WPType.UNSHADED && objGraphEq.relation == WPType.GT || objGraphEq.relation == WPType.LT)
+				if (objGraphEq.pattern == GRAPH_SHADE_NONE && objGraphEq.relation == GRAPH_EQ_RELATION_GREATER || objGraphEq.relation == GRAPH_EQ_RELATION_LESS)
 				{
-					pattern = WPType.SOLID_LINE;
+					pattern = GRAPH_PATTERN_SOLID;
 				}
 				
 				objEllipseRect.X = hHorzCenter - hRadius;
@@ -72,7 +72,7 @@ namespace garviNo.ExamViewContent
 					//create clipping region
                     System.Drawing.Region objClipRgn = new System.Drawing.Region(new System.Drawing.Rectangle() { X = (int)(objGraphRect.left), Y = (int)(objGraphRect.top), Width = (int)(objGraphRect.right), Height = (int)(objGraphRect.bottom) });
 					
-					if (objGraphEq.relation == WPType.LT || objGraphEq.relation ==	WPType.LE)
+					if (objGraphEq.relation == GRAPH_EQ_RELATION_LESS || objGraphEq.relation ==	GRAPH_EQ_RELATION_LESSEQUALS)
 					{
 						// For less-than, the fill area is the clip rectangle minus the ellipse.
 						// Clip is then reset so the ellipse edge drawn afterwards is not excluded.
@@ -145,17 +145,17 @@ namespace garviNo.ExamViewContent
 				switch (objGraphEq.relation)
 				{
 					//flip condition
-					case WPType.LT:
-						nFunctionRelation = WPType.GT;
+					case GRAPH_EQ_RELATION_LESS:
+						nFunctionRelation = GRAPH_EQ_RELATION_GREATER;
 						break;
-					case WPType.LE:
-						nFunctionRelation = WPType.GE;
+					case GRAPH_EQ_RELATION_LESSEQUALS:
+						nFunctionRelation = GRAPH_EQ_RELATION_GREATEREQUALS;
 						break;
-					case WPType.GT:
-						nFunctionRelation = WPType.LT;
+					case GRAPH_EQ_RELATION_GREATER:
+						nFunctionRelation = GRAPH_EQ_RELATION_LESS;
 						break;
-					case WPType.GE:
-						nFunctionRelation = WPType.LE;
+					case GRAPH_EQ_RELATION_GREATEREQUALS:
+						nFunctionRelation = GRAPH_EQ_RELATION_LESSEQUALS;
 						break;
 					default:
 						nFunctionRelation = nGraphRelation;
@@ -167,22 +167,22 @@ namespace garviNo.ExamViewContent
 				//vertical parabolas
 				switch (objGraphEq.info.parabola.type)
 				{
-					case Steampunk.ExamViewUtility.ParabolaType.X_F_Y:  //y^2=x
+					case GRAPH_EQ_PARABOLA_CENTEREDX:  //y^2=x
 						// The parabola data is inserted as text, so h, k and a must be strings the
 						// expression parser accepts. Each is wrapped in parentheses so that
 						// negative values keep the right sign.
 						strFunction = string.Format("y^2/(4*({0}))", objGraphEq.info.parabola.a);
 						DrawGraphFuncY(objGraphEq, strFunction, true);
 						break;
-					case Steampunk.ExamViewUtility.ParabolaType.Y_F_X:  //x^2=y
+					case GRAPH_EQ_PARABOLA_CENTEREDY:  //x^2=y
 						strFunction = string.Format("x^2/(4*({0}))", objGraphEq.info.parabola.a);
 						DrawGraphFuncX(objGraphEq, strFunction, true);
 						break;
-					case Steampunk.ExamViewUtility.ParabolaType.X_F_Y_H_K:  //(y-k)^2=x-h
+					case GRAPH_EQ_PARABOLA_OFFSETX:  //(y-k)^2=x-h
 						strFunction = string.Format("((y-({0}))^2)/(4*({1}))+({2})", objGraphEq.info.parabola.k, objGraphEq.info.parabola.a, objGraphEq.info.parabola.h);
 						DrawGraphFuncY(objGraphEq, strFunction, true);
 						break;
-					case Steampunk.ExamViewUtility.ParabolaType.Y_F_X_H_K:  //(x-h)^2=y-k
+					case GRAPH_EQ_PARABOLA_OFFSETY:  //(x-h)^2=y-k
 						strFunction = string.Format("((x-({0}))^2)/(4*({1}))+({2})", objGraphEq.info.parabola.h, objGraphEq.info.parabola.a, objGraphEq.info.parabola.k);
 						DrawGraphFuncX(objGraphEq, strFunction, true);
 						break;
@@ -220,7 +220,7 @@ namespace garviNo.ExamViewContent
 				//Hyperbolas
 				switch (objGraphEq.info.hyperbola.type)
 				{
-					case Steampunk.ExamViewUtility.HyperbolaType.XY:
+					case GRAPH_EQ_HYPERBOLA_CENTEREDX:
 						//(x^2/a^2)-(y^2/b^2)=1
 						strTopFunction = string.Format("sqr(({0})^2*(1+(y^2/(({1})^2))))", objGraphEq.info.hyperbola.a, objGraphEq.info.hyperbola.b);
 						// The lower branch is the same expression negated. For the h/k forms the
@@ -229,21 +229,21 @@ namespace garviNo.ExamViewContent
 						DrawGraphFuncY(objGraphEq, strTopFunction, false);
 						DrawGraphFuncY(objGraphEq, strBottomFunction, false);
 						break;
-					case Steampunk.ExamViewUtility.HyperbolaType.YX:
+					case GRAPH_EQ_HYPERBOLA_CENTEREDY:
 						//(y^2/a^2)-(x^2/b^2)=1
 						strTopFunction = string.Format("sqr(({0})^2*(1+(x^2/(({1})^2))))", objGraphEq.info.hyperbola.a, objGraphEq.info.hyperbola.b);
 						strBottomFunction = "-" + strTopFunction;
 						DrawGraphFuncX(objGraphEq, strTopFunction, false);
 						DrawGraphFuncX(objGraphEq, strBottomFunction, false);
 						break;
-					case Steampunk.ExamViewUtility.HyperbolaType.XY_H_K:
+					case GRAPH_EQ_HYPERBOLA_OFFSETX:
 						//((y-k)^2/a^2)-((x-h)^2/b^2)=1
 						strTopFunction = string.Format("sqr(({0})^2*(1+((y-({1}))^2/(({2})^2))))+{3}", objGraphEq.info.hyperbola.a, objGraphEq.info.hyperbola.k, objGraphEq.info.hyperbola.b, objGraphEq.info.hyperbola.h);
 						strBottomFunction = "-" + strTopFunction;
 						DrawGraphFuncY(objGraphEq, strTopFunction, false);
 						DrawGraphFuncY(objGraphEq, strBottomFunction, false);
 						break;
-					case Steampunk.ExamViewUtility.HyperbolaType.YX_H_K:
+					case GRAPH_EQ_HYPERBOLA_OFFSETY:
 						//((x-h)^2/a^2)-((y-k)^2/b^2)=1
 						strTopFunction = string.Format("sqr(({0})^2*(1+((x-({1}))^2/(({2})^2))))+{3}", objGraphEq.info.hyperbola.a, objGraphEq.info.hyperbola.h, objGraphEq.info.hyperbola.b, objGraphEq.info.hyperbola.k);
 						strBottomFunction = "-" + strTopFunction;
@@ -291,22 +291,22 @@ namespace garviNo.ExamViewContent
 							{
 								switch (objSingleGraphEq.equationType)
 								{
-									case WPType.EQ_FUNC:  //function X
+									case GRAPH_EQ_FUNCX:  //function X
 										objMultRgn = GetGraphRegionFuncX(objSingleGraphEq, objSingleGraphEq.info.function.f);
 										break;
-									case WPType.EQ_FUNC_Y:  //function Y
+									case GRAPH_EQ_FUNCY:  //function Y
 										objMultRgn = GetGraphRegionFuncY(objSingleGraphEq, objSingleGraphEq.info.function.f);
 										break;
-									case WPType.EQ_PARABOLA:  //PARABOLA
+									case GRAPH_EQ_PARABOLA:  //PARABOLA
 										objMultRgn = GetGraphRegionParabola(objSingleGraphEq);
 										break;
-									case WPType.EQ_CIRCLE:  //CIRCLE
+									case GRAPH_EQ_CIRCLE:  //CIRCLE
 										objMultRgn = GetGraphRegionCircle(objSingleGraphEq);
 										break;
-									case WPType.EQ_ELLIPSE:  //ELLIPSE
+									case GRAPH_EQ_ELLIPSE:  //ELLIPSE
 										objMultRgn = GetGraphRegionEllipse(objSingleGraphEq);
 										break;
-									case WPType.EQ_HYPERBOLA:  //HYPERBOLA
+									case GRAPH_EQ_HYPERBOLA:  //HYPERBOLA
 										objMultRgn = GetGraphRegionHyperbola(objSingleGraphEq);
 										break;
 								}
@@ -452,7 +452,7 @@ namespace garviNo.ExamViewContent
 				// Less-than shades above the curve in screen terms, because screen Y grows
 				// downward. So the polygon closes at the clip rectangle's top. Greater-than closes
 				// at its bottom.
-				if (objGraphEq.relation == WPType.LT || objGraphEq.relation ==	WPType.LE)
+				if (objGraphEq.relation == GRAPH_EQ_RELATION_LESS || objGraphEq.relation ==	GRAPH_EQ_RELATION_LESSEQUALS)
 				{
 					nLimitY = (int) (objclipRect.top);
 				}
@@ -568,7 +568,7 @@ namespace garviNo.ExamViewContent
 				}
 				// Less-than closes at the right edge and greater-than at the left, so the region
 				// lies on the side of x = f(y) that the relation selects.
-				if (objGraphEq.relation == WPType.LT || objGraphEq.relation ==	WPType.LE)
+				if (objGraphEq.relation == GRAPH_EQ_RELATION_LESS || objGraphEq.relation ==	GRAPH_EQ_RELATION_LESSEQUALS)
 				{
 					nLimitX = (int) (objclipRect.right);
 				}
@@ -618,17 +618,17 @@ namespace garviNo.ExamViewContent
 				switch (objGraphEq.relation)
 				{
 					//flip condition
-					case WPType.LT:
-						nFunctionRelation = WPType.GT;
+					case GRAPH_EQ_RELATION_LESS:
+						nFunctionRelation = GRAPH_EQ_RELATION_GREATER;
 						break;
-					case WPType.LE:
-						nFunctionRelation = WPType.GE;
+					case GRAPH_EQ_RELATION_LESSEQUALS:
+						nFunctionRelation = GRAPH_EQ_RELATION_GREATEREQUALS;
 						break;
-					case WPType.GT:
-						nFunctionRelation = WPType.LT;
+					case GRAPH_EQ_RELATION_GREATER:
+						nFunctionRelation = GRAPH_EQ_RELATION_LESS;
 						break;
-					case WPType.GE:
-						nFunctionRelation = WPType.LE;
+					case GRAPH_EQ_RELATION_GREATEREQUALS:
+						nFunctionRelation = GRAPH_EQ_RELATION_LESSEQUALS;
 						break;
 					default:
 						nFunctionRelation = nGraphRelation;
@@ -640,19 +640,19 @@ namespace garviNo.ExamViewContent
 				//vertical parabolas
 				switch (objGraphEq.info.parabola.type)
 				{
-					case Steampunk.ExamViewUtility.ParabolaType.X_F_Y:  //y^2=x
+					case GRAPH_EQ_PARABOLA_CENTEREDX:  //y^2=x
 						strFunction = string.Format("y^2/(4*({0}))", objGraphEq.info.parabola.a);
 						rgnGraph = GetGraphRegionFuncY(objGraphEq, strFunction);
 						break;
-					case Steampunk.ExamViewUtility.ParabolaType.Y_F_X:  //x^2=y
+					case GRAPH_EQ_PARABOLA_CENTEREDY:  //x^2=y
 						strFunction = string.Format("x^2/(4*({0}))", objGraphEq.info.parabola.a);
 						rgnGraph = GetGraphRegionFuncX(objGraphEq, strFunction);
 						break;
-					case Steampunk.ExamViewUtility.ParabolaType.X_F_Y_H_K:  //(y-k)^2=x-h
+					case GRAPH_EQ_PARABOLA_OFFSETX:  //(y-k)^2=x-h
 						strFunction = string.Format("((y-({0}))^2)/(4*({1}))+({2})", objGraphEq.info.parabola.k, objGraphEq.info.parabola.a, objGraphEq.info.parabola.h);
 						rgnGraph = GetGraphRegionFuncY(objGraphEq, strFunction);
 						break;
-					case Steampunk.ExamViewUtility.ParabolaType.Y_F_X_H_K:  //(x-h)^2=y-k
+					case GRAPH_EQ_PARABOLA_OFFSETY:  //(x-h)^2=y-k
 						strFunction = string.Format("((x-({0}))^2)/(4*({1}))+({2})", objGraphEq.info.parabola.h, objGraphEq.info.parabola.a, objGraphEq.info.parabola.k);
 						rgnGraph = GetGraphRegionFuncX(objGraphEq, strFunction);
 						break;
@@ -729,7 +729,7 @@ namespace garviNo.ExamViewContent
                     rgnClip = new System.Drawing.Region(new System.Drawing.Rectangle() { X = (int)(objGraphRect.left), Y = (int)(objGraphRect.top), Width = (int)(objGraphRect.right), Height = (int)(objGraphRect.bottom) });
 					if (null != rgnClip)
 					{
-						if (objGraphEq.relation == WPType.LT || objGraphEq.relation ==	WPType.LE)
+						if (objGraphEq.relation == GRAPH_EQ_RELATION_LESS || objGraphEq.relation ==	GRAPH_EQ_RELATION_LESSEQUALS)
 						{
 							// Xor with a region that lies inside the rectangle leaves the
 							// rectangle minus the ellipse. Any part of the ellipse outside the
@@ -810,7 +810,7 @@ namespace garviNo.ExamViewContent
 				if (rgnEllipse != null)
 				{
 	                rgnClip = new System.Drawing.Region(new System.Drawing.Rectangle() { X = (int)(objGraphRect.left), Y = (int)(objGraphRect.top), Width = (int)(objGraphRect.right), Height = (int)(objGraphRect.bottom) });
-					if (objGraphEq.relation == WPType.LT || objGraphEq.relation ==	WPType.LE)
+					if (objGraphEq.relation == GRAPH_EQ_RELATION_LESS || objGraphEq.relation ==	GRAPH_EQ_RELATION_LESSEQUALS)
 					{
 						rgnClip.Xor(rgnEllipse);
 					}
@@ -855,18 +855,18 @@ namespace garviNo.ExamViewContent
 				switch (objGraphEq.relation)
 				{
 					//flip condition
-					case WPType.GT:
-					case WPType.GE:
-						nFunctionRelation = WPType.LT;
+					case GRAPH_EQ_RELATION_GREATER:
+					case GRAPH_EQ_RELATION_GREATEREQUALS:
+						nFunctionRelation = GRAPH_EQ_RELATION_LESS;
 						break;
 					default:
-						nFunctionRelation = WPType.GT;
+						nFunctionRelation = GRAPH_EQ_RELATION_GREATER;
 						break;
 				}
 				//Hyperbolas
 				switch (objGraphEq.info.hyperbola.type)
 				{
-					case Steampunk.ExamViewUtility.HyperbolaType.XY:
+					case GRAPH_EQ_HYPERBOLA_CENTEREDX:
 						//(x^2/a^2)-(y^2/b^2)=1
 						strTopFunction = string.Format("sqr(({0})^2*(1+(y^2/(({1})^2))))", objGraphEq.info.hyperbola.a, objGraphEq.info.hyperbola.b);
 						strBottomFunction = "-" + strTopFunction;
@@ -880,7 +880,7 @@ namespace garviNo.ExamViewContent
 							objGraphEq.relation = nGraphRelation;
 						}
 						break;
-					case Steampunk.ExamViewUtility.HyperbolaType.YX:
+					case GRAPH_EQ_HYPERBOLA_CENTEREDY:
 						//(y^2/a^2)-(x^2/b^2)=1
 						strTopFunction = string.Format("sqr(({0})^2*(1+(x^2/(({1})^2))))", objGraphEq.info.hyperbola.a, objGraphEq.info.hyperbola.b);
 						strBottomFunction = "-" + strTopFunction;
@@ -893,7 +893,7 @@ namespace garviNo.ExamViewContent
 							objGraphEq.relation = nGraphRelation;
 						}
 						break;
-					case Steampunk.ExamViewUtility.HyperbolaType.XY_H_K:
+					case GRAPH_EQ_HYPERBOLA_OFFSETX:
 						//((y-k)^2/a^2)-((x-h)^2/b^2)=1
 						strTopFunction = string.Format("sqr(({0})^2*(1+((y-({1}))^2/(({2})^2))))+{3}", objGraphEq.info.hyperbola.a, objGraphEq.info.hyperbola.k, objGraphEq.info.hyperbola.b, objGraphEq.info.hyperbola.h);
 						strBottomFunction = "-" + strTopFunction;
@@ -906,7 +906,7 @@ namespace garviNo.ExamViewContent
 							objGraphEq.relation = nGraphRelation;
 						}
 						break;
-					case Steampunk.ExamViewUtility.HyperbolaType.YX_H_K:
+					case GRAPH_EQ_HYPERBOLA_OFFSETY:
 						//((x-h)^2/a^2)-((y-k)^2/b^2)=1
 						strTopFunction = string.Format("sqr(({0})^2*(1+((x-({1}))^2/(({2})^2))))+{3}", objGraphEq.info.hyperbola.a, objGraphEq.info.hyperbola.h, objGraphEq.info.hyperbola.b, objGraphEq.info.hyperbola.k);
 						strBottomFunction = "-" + strTopFunction;
@@ -924,7 +924,7 @@ namespace garviNo.ExamViewContent
 				// exists, it is returned alone.
 				if (null != objTopRgn && null != objBottomRgn)
 				{
-					if (objGraphEq.relation == WPType.LT || objGraphEq.relation ==	WPType.LE)
+					if (objGraphEq.relation == GRAPH_EQ_RELATION_LESS || objGraphEq.relation ==	GRAPH_EQ_RELATION_LESSEQUALS)
 					{
 						objTopRgn.Union(objBottomRgn); //to allow separate shaded regions of the hyperbolas
 					}
@@ -1144,7 +1144,7 @@ namespace garviNo.ExamViewContent
 				if (xPtVals[0] < xPtVals[1])
 				{
 					objGraphics.DrawLine(objPen, new System.Drawing.Point(xPtVals[0], yPtVals[0]), new System.Drawing.Point(xPtVals[1], yPtVals[1]));
-					if (objSingleGraphEq.info.boxWhisker.pointStyle == WPType.TICK_POINT_STYLE)
+					if (objSingleGraphEq.info.boxWhisker.pointStyle == GRAPH_EQ_POINTSTYLE_NONE)
 					{
 						objGraphics.DrawLine(objPen, new System.Drawing.Point(xPtVals[0], yPtVals[0]), new System.Drawing.Point(xPtVals[0], yPtVals[0] - tickHeight - 1));
 						objGraphics.DrawLine(objPen, new System.Drawing.Point(xPtVals[0], yPtVals[0]), new System.Drawing.Point(xPtVals[0], yPtVals[0] + tickHeight + 1));
@@ -1153,7 +1153,7 @@ namespace garviNo.ExamViewContent
 				if (xPtVals[3] < xPtVals[4])
 				{
 					objGraphics.DrawLine(objPen, new System.Drawing.Point(xPtVals[3] + 1, yPtVals[3]), new System.Drawing.Point(xPtVals[4], yPtVals[4]));
-					if (objSingleGraphEq.info.boxWhisker.pointStyle == WPType.TICK_POINT_STYLE)
+					if (objSingleGraphEq.info.boxWhisker.pointStyle == GRAPH_EQ_POINTSTYLE_NONE)
 					{
 						objGraphics.DrawLine(objPen, new System.Drawing.Point(xPtVals[4], yPtVals[4]), new System.Drawing.Point(xPtVals[4], yPtVals[4] - tickHeight - 1));
 						objGraphics.DrawLine(objPen, new System.Drawing.Point(xPtVals[4], yPtVals[4]), new System.Drawing.Point(xPtVals[4], yPtVals[4] + tickHeight + 1));

@@ -1032,11 +1032,11 @@ namespace garviNo.ExamViewContent
 			functionOutOfRange = false;
 			graphValue = 0;
 			int nResult = objWPEQParse.EvaluateVariable(sData, ref resultType , true);
-            if (nResult == GRAPH_SHAPE_UNITBLOCKS)
+            if (nResult == (int)EquationErrors.EQUATION_SUCCESS)
             {
                 functionEvaluatedOK = true;
                 nResult = objWPEQParse.RunVariable();
-                if (nResult == GRAPH_SHAPE_UNITBLOCKS)
+                if (nResult == (int)EquationErrors.EQUATION_SUCCESS)
                 {
                     resultType = objWPEQParse.GetVariableResultType();
                     graphValue = objWPEQParse.GetVariableResult();
@@ -1058,7 +1058,7 @@ namespace garviNo.ExamViewContent
 			if(functionEvaluatedOK)
 			{
 				int nResult = objWPEQParse.RunVariable();
-				if (nResult == GRAPH_SHAPE_UNITBLOCKS)
+				if (nResult == (int)EquationErrors.EQUATION_SUCCESS)
 				{
 					graphValue = objWPEQParse.GetVariableResult();
 				}
@@ -1075,10 +1075,10 @@ namespace garviNo.ExamViewContent
 			int xAxis = 0;
 			theString = sString;
 			int nResult = objWPEQParse.EvaluateVariable(sString, ref xAxis , true);
-			if (nResult == GRAPH_SHAPE_UNITBLOCKS)
+			if (nResult == (int)EquationErrors.EQUATION_SUCCESS)
 			{
 				nResult = objWPEQParse.RunVariable();
-				if (nResult == GRAPH_SHAPE_UNITBLOCKS)
+				if (nResult == (int)EquationErrors.EQUATION_SUCCESS)
 				{
 					theString = objWPEQParse.GetVariableStringResult();
 					String tempStr;

@@ -57,9 +57,9 @@ namespace garviNo.ExamViewContent
 
                 // Halftone is drawn as a solid pen at twice the width. This is the only place the
                 // pen width changes.
-                if (pattern == (int)GraphConstants.KSPGRAPH_PATTERN.KSPGRAPH_PATTERN_HALFTONE)
+                if (pattern == GRAPH_PATTERN_THICK)
                 {
-                    pattern = (int)GraphConstants.KSPGRAPH_PATTERN.KSPGRAPH_PATTERN_SOLID;
+                    pattern = GRAPH_PATTERN_SOLID;
                     pen_width *= 2;
                 }
                 shapeName = GetGraphString(theEquation.info.shape.shapeName);
@@ -73,9 +73,9 @@ namespace garviNo.ExamViewContent
                 color = theEquation.color;
                 // A white outline would not show on the page, so white is drawn as black. The fill
                 // shade still comes from the equation itself.
-                if (color == (int)GraphConstants.KSPGRAPH_COLOR.KSPGRAPH_COLOR_WHITE)
+                if (color == WP_COLOR_WHITE)
                 {
-                    color = (int)GraphConstants.KSPGRAPH_COLOR.KSPGRAPH_COLOR_BLACK;
+                    color = WP_COLOR_BLACK;
                 }
                 // thePen2 uses the hidden-edge pattern and thePen1 uses the figure's own pattern.
                 // Hidden edges are drawn first so that visible edges are drawn over them where
@@ -89,8 +89,8 @@ namespace garviNo.ExamViewContent
                 switch (shapeIndex)
                 {
 
-                    case GraphConstants.KSPGRAPH_SHAPE_LINE:
-                    case GraphConstants.KSPGRAPH_SHAPE_ARROW:
+                    case GRAPH_SHAPE_TRIANGLE:
+                    case GRAPH_SHAPE_TRIGON:
                         // The apex sits halfway across the top. The base runs along the bottom
                         // edge.
                         dx = (dx / 2);
@@ -124,7 +124,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawPolygon(new Pen(exv.ColorIndexToRGB(theEquation.color)), theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_LARROW:
+                    case GRAPH_SHAPE_RIGHTTRIANGLE:
                         numPoints = 4;
                         thePoints[0].X = (int)theRect.left;
                         thePoints[0].Y = (int)theRect.bottom;
@@ -191,7 +191,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_RARROW:
+                    case GRAPH_SHAPE_RIGHTTRIANGLE2:
                         numPoints = 4;
                         thePoints[0].X = (int)theRect.right;
                         thePoints[0].Y = (int)theRect.bottom;
@@ -254,7 +254,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_UARROW:
+                    case GRAPH_SHAPE_RIGHTTRIANGLE3:
                         numPoints = 4;
                         thePoints[0].X = (int)theRect.right;
                         thePoints[0].Y = (int)theRect.top;
@@ -317,7 +317,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_DARROW:
+                    case GRAPH_SHAPE_RIGHTTRIANGLE4:
                         numPoints = 4;
                         thePoints[0].X = (int)theRect.left;
                         thePoints[0].Y = (int)theRect.top;
@@ -380,15 +380,15 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_TEXT:
-                    case GraphConstants.KSPGRAPH_SHAPE_RHOMBUS:
-                    case GraphConstants.KSPGRAPH_SHAPE_HEXAGON:
+                    case GRAPH_SHAPE_SQUARE:
+                    case GRAPH_SHAPE_RECTANGLE:
+                    case GRAPH_SHAPE_QUADRILATERAL:
                         {
                             GraphicsPath path = new GraphicsPath();
                             // Text figures are forced to a square of the shorter side, centred on
                             // the original box. For example, a 100 x 60 box becomes 60 x 60,
                             // shifted 20 px in from each side.
-                            if (shapeIndex == GraphConstants.KSPGRAPH_SHAPE_TEXT && dx != dy)
+                            if (shapeIndex == GRAPH_SHAPE_SQUARE && dx != dy)
                             {
                                 tick = Math.Min(dx, dy) / 2;
                                 centerX = Convert.ToInt32(theRect.right + theRect.left) / 2;
@@ -433,7 +433,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_PARALLELOGRAM:
+                    case GRAPH_SHAPE_PARALLELOGRAM:
                         // The slant offset is half of dy / 0.866, capped so that it never takes
                         // more than half the width. For example, dy = 52 gives tick = 60; with dx
                         // = 100 the cap makes it 50, so each slanted side moves 25 px across.
@@ -471,7 +471,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_TRAPEZOID_UP:
+                    case GRAPH_SHAPE_PARALLELOGRAM2:
                         // This uses the same slant rule as the trapezoid, with the points listed
                         // from the right so the figure is mirrored.
                         tick = (int)(dy / 0.866);
@@ -508,7 +508,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_DOVETAIL:
+                    case GRAPH_SHAPE_RHOMBUS:
                         // The figure is sized so that 1.5 * tick fits the width and tick * 0.866
                         // fits the height. It is then centred in the box.
                         tick = (int)(dx / 1.5);
@@ -551,7 +551,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_TRAPEZOID:
+                    case GRAPH_SHAPE_TRAPEZOID:
                         tick = (int)(dy / 0.866);
                         if (tick > (dx / 2))
                         {
@@ -586,7 +586,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLines(thePen, theShape);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_WEDGE:
+                    case GRAPH_SHAPE_PRISM:
                         // The cut depth dy is 0.707 of a third of the width. If that does not fit
                         // the height, dy becomes two thirds of the height and dx is set again from
                         // the full width.
@@ -662,7 +662,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawLine(thePen1, new Point((int)theRect.left, (int)theRect.bottom), new Point((int)theRect.right - (int)dy, (int)theRect.bottom));
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_SQUARE_CIRCLE:
+                    case GRAPH_SHAPE_PENTAGON:
                         // The pentagon radius is limited by half the height and by width / 1.902.
                         // 1.902 is twice 0.951, the half-width of a unit pentagon. The constants
                         // 0.951, 0.309, 0.588 and 0.809 are sin and cos of 72 and 36 degrees.
@@ -703,7 +703,7 @@ namespace garviNo.ExamViewContent
                         objGraphics.DrawLines(thePen, pentaShape);
 
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_HEXAGON_CIRCLE:
+                    case GRAPH_SHAPE_HEXAGON:
                         // A hexagon with a flat top of radius r is 2r wide and about 1.732r tall,
                         // so the radius is limited by dx / 2 and by dy / 1.732. For example, dx =
                         // 100 and dy = 60 give r = 34.
@@ -743,7 +743,7 @@ namespace garviNo.ExamViewContent
                         }
                         objGraphics.DrawLines(thePen, hexaShape);
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_HEPTAGON_CIRCLE:
+                    case GRAPH_SHAPE_HEPTAGON:
                         // inAngle is 2π/7, the exterior angle of a heptagon.
                         inAngle = 0.8975979010256552;
                         // The circumradius is chosen so that the figure fits in the box in both
@@ -787,7 +787,7 @@ namespace garviNo.ExamViewContent
                         }
                         objGraphics.DrawLines(thePen, heptaShape);
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_OCTAGON_CIRCLE:
+                    case GRAPH_SHAPE_OCTAGON:
                         // The octagon radius is the shorter side divided by 2.414 (1 + √2). The
                         // constants 0.924 and 0.383 are cos and sin of 22.5 degrees.
                         tick = Math.Min(dy, dx);
@@ -831,7 +831,7 @@ namespace garviNo.ExamViewContent
                         }
                         objGraphics.DrawLines(thePen, octaShape);
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_OPEN_CYLINDER:
+                    case GRAPH_SHAPE_CYLINDER:
                         {
                             // The end ellipses are 2 * tick tall. tick is the smaller of a quarter
                             // of the width and a sixth of the height. For example, dx = 80 and dy
@@ -886,7 +886,7 @@ namespace garviNo.ExamViewContent
 
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_CYL_V_CRV_BOT:
+                    case GRAPH_SHAPE_PYRAMID:
                         {
 
                             // The apex is at the top, halfway across. The base is a parallelogram
@@ -936,7 +936,7 @@ namespace garviNo.ExamViewContent
 
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_OVAL:
+                    case GRAPH_SHAPE_SPHERE:
                         {
                             // The inner ellipse is 2 * tick tall across the middle. Its back half
                             // is drawn hidden and its front half visible, so the figure reads as a
@@ -958,7 +958,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawArc(thePen1, sideCircle, (float)inAngle, (float)(-inAngle));
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_CLOSED_CYLINDER:
+                    case GRAPH_SHAPE_CONE:
                         {
                             // The cone's base ellipse is 2 * tick tall, using the same sizing as
                             // the open cylinder. The apex is at the top centre.
@@ -1015,7 +1015,7 @@ namespace garviNo.ExamViewContent
                             objGraphics.DrawArc(thePen1, bottomCircle, (float)(inAngle), (float)(-inAngle));
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_CHART:
+                    case GRAPH_SHAPE_BAR:
                         {
                             // The bottom is extended by one pixel so that the filled rectangle
                             // reaches the outline's bottom edge.
@@ -1029,18 +1029,18 @@ namespace garviNo.ExamViewContent
                             // shadow along the right side.
                             if (dx > 2 * tickHeight && dy > tickHeight)
                             {
-                                objGraphics.FillRectangle(new SolidBrush(exv.ColorIndexToRGB((int)GraphConstants.KSPGRAPH_COLOR.KSPGRAPH_COLOR_BLACK)), DrawModRectangle((int)theRect.right, (int)theRect.top + tickHeight, (int)theRect.right + tickHeight, (int)theRect.bottom));
+                                objGraphics.FillRectangle(new SolidBrush(exv.ColorIndexToRGB(WP_COLOR_BLACK)), DrawModRectangle((int)theRect.right, (int)theRect.top + tickHeight, (int)theRect.right + tickHeight, (int)theRect.bottom));
                             }
                             // A white border would not show, so white is swapped for a plain black
                             // pen.
-                            if (theEquation.color == (int)GraphConstants.KSPGRAPH_COLOR.KSPGRAPH_COLOR_WHITE)
+                            if (theEquation.color == WP_COLOR_WHITE)
                             {
-                                thePen1 = new Pen(new SolidBrush(exv.ColorIndexToRGB((int)GraphConstants.KSPGRAPH_COLOR.KSPGRAPH_COLOR_BLACK)));
+                                thePen1 = new Pen(new SolidBrush(exv.ColorIndexToRGB(WP_COLOR_BLACK)));
                             }
                             objGraphics.DrawRectangle(thePen1, ChartRect);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_ELIPSE:
+                    case GRAPH_SHAPE_BAR2:
                         {
                             // The bottom is extended by one pixel so that the fill reaches the
                             // outline's bottom edge.
@@ -1050,14 +1050,14 @@ namespace garviNo.ExamViewContent
                             System.Drawing.Rectangle ClipRect = DrawModRectangle((int)theRect.left, (int)theRect.top, (int)theRect.right, (int)theRect.bottom);
 
                             objGraphics.FillRectangle(theBrush, ClipRect);
-                            if (theEquation.color == (int)GraphConstants.KSPGRAPH_COLOR.KSPGRAPH_COLOR_WHITE)
+                            if (theEquation.color == WP_COLOR_WHITE)
                             {
-                                thePen1 = new Pen(new SolidBrush(exv.ColorIndexToRGB((int)GraphConstants.KSPGRAPH_COLOR.KSPGRAPH_COLOR_BLACK)));
+                                thePen1 = new Pen(new SolidBrush(exv.ColorIndexToRGB(WP_COLOR_BLACK)));
                             }
                             objGraphics.DrawRectangle(thePen1, ClipRect);
                         }
                         break;
-                    case GraphConstants.KSPGRAPH_SHAPE_BOUNDINGBOX:
+                    case GRAPH_SHAPE_GRID:
                         {
                             Point[] boxShape = new Point[5];
                             boxShape[0] = new Point((int)theRect.left, (int)theRect.bottom);

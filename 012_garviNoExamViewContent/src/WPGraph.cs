@@ -353,15 +353,15 @@ namespace garviNo.ExamViewContent
 					case GRAPH_CARTESIAN:
 					case GRAPH_NUMBERLINE:
 					{
-						objWPEQParse.AddVariableToTable("x", (int)WPEQtypes.WPEQ_VARIABLE);
-						objWPEQParse.AddVariableToTable("y", (int)WPEQtypes.WPEQ_VARIABLE);
-						objWPEQParse.AddVariableToTable("t", (int)WPEQtypes.WPEQ_VARIABLE);
+						objWPEQParse.AddVariableToTable("x", (int)VariableAlgType.TYPE_NUMBER);
+						objWPEQParse.AddVariableToTable("y", (int)VariableAlgType.TYPE_NUMBER);
+						objWPEQParse.AddVariableToTable("t", (int)VariableAlgType.TYPE_NUMBER);
 						break;
 					}
 					case GRAPH_POLAR:
 					{
-						objWPEQParse.AddVariableToTable("r", (int)WPEQtypes.WPEQ_VARIABLE);
-						objWPEQParse.AddVariableToTable("theta", (int)WPEQtypes.WPEQ_VARIABLE);
+						objWPEQParse.AddVariableToTable("r", (int)VariableAlgType.TYPE_NUMBER);
+						objWPEQParse.AddVariableToTable("theta", (int)VariableAlgType.TYPE_NUMBER);
 						break;
 					}
 				}
