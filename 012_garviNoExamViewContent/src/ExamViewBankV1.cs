@@ -3,7 +3,6 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
-using garviNo.Domain;
 
 namespace garviNo.ExamViewContent
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using garviNo;
-using garviNo.FullDataModel;
 using SteamPunk.HostSystemUtility;
 
 namespace garviNo.ExamViewContent

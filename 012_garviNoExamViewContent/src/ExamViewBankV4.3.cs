@@ -128,7 +128,7 @@ namespace garviNo.ExamViewContent
                     ShortAnswerTag shortT;
                     switch (type)
                     {
-                        case (int)aQuestionTypes.atfTrueFalse:
+                        case TF_TYPE:
                             tfT.answer = reader.ReadInt32();
 
                             filePos += 4;
@@ -138,7 +138,7 @@ namespace garviNo.ExamViewContent
                             reader.ReadBytes(20);
                             break;
 
-                        case (int)aQuestionTypes.atfModifiedTrueFalse:
+                        case MTF_TYPE:
                             mtfT.answerHeight = reader.ReadInt32();
                             mtfT.answer = reader.ReadInt32();
 
@@ -150,7 +150,7 @@ namespace garviNo.ExamViewContent
 
                             break;
 
-                        case (int)aQuestionTypes.atfMultipleChoice:
+                        case MC_TYPE:
                             mcT.answer = reader.ReadInt32();
                             mcT.scramble = reader.ReadInt32();
                             mcT.choices = reader.ReadInt32();
@@ -162,7 +162,7 @@ namespace garviNo.ExamViewContent
                             filePos += 8;
                             break;
 
-                        case (int)aQuestionTypes.atfBimodal:
+                        case BI_TYPE:
                             biT.answer = reader.ReadInt32();
                             biT.scramble = reader.ReadInt32();
                             biT.choices = reader.ReadInt32();
@@ -172,7 +172,7 @@ namespace garviNo.ExamViewContent
                             filePos += 24;
                             break;
 
-                        case (int)aQuestionTypes.atfYesNo:
+                        case YN_TYPE:
                             ynT.answer = reader.ReadInt32();
 
                             filePos += 4;
@@ -183,7 +183,7 @@ namespace garviNo.ExamViewContent
                             filePos += 20;
                             break;
 
-                        case (int)aQuestionTypes.atfNumericResponse:
+                        case NR_TYPE:
                             mrT.answerHeight = reader.ReadInt32();
 
                             filePos += 4;
@@ -194,7 +194,7 @@ namespace garviNo.ExamViewContent
                             filePos += 20;
                             break;
 
-                        case (int)aQuestionTypes.atfCompletion:
+                        case CO_TYPE:
                             cT.answerHeight = reader.ReadInt32();
 
                             filePos += 4;
@@ -205,7 +205,7 @@ namespace garviNo.ExamViewContent
                             filePos += 20;
                             break;
 
-                        case (int)aQuestionTypes.atfMatching:
+                        case MA_TYPE:
                             matchingT.groupID = reader.ReadInt32();
                             matchingT.groupBankID = reader.ReadInt32();
                             matchingT.answer = reader.ReadInt32();

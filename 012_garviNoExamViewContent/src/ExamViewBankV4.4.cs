@@ -1,4 +1,3 @@
-using Utility;
 
 namespace garviNo.ExamViewContent
 {

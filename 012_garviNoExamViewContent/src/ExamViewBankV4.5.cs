@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.IO;
-using Domain;
 namespace garviNo.ExamViewContent
 {
     public partial class ExamViewBankV4 : ExamViewContentContainer
@@ -324,7 +323,7 @@ namespace garviNo.ExamViewContent
 
             msCGM.Read(intBytes, 0, 3);
 
-            if (WPPictureRecord.pDIB.biSizeImage > msCGM.Length)
+            if ((long)WPPictureRecord.pDIB.biSizeImage > msCGM.Length)
             {
                 throw new InvalidDataException("Image size exceeds the picture block.");
             }

@@ -1,7 +1,5 @@
 using System;
-using DomainLibrary.Exams;
 using System.IO;
-using Utility;
 
 namespace garviNo.ExamViewContent {
     public partial class ExamViewBankV4 : ExamViewContentContainer {
@@ -185,7 +183,7 @@ namespace garviNo.ExamViewContent {
 				{
 					// Types not listed here keep only the common fields read above, with default
 					// per-type info. The next record is still taken 1060 bytes on.
-					case DomainLibrary.Graphs.Equation.TYPE_PICTURE:
+					case GRAPH_EQ_PICTURE:
 						byteStore = new byte[4];
 						// The first four bytes of the picture info are skipped. Only the second
 						// four are kept as the size.
@@ -250,9 +248,9 @@ namespace garviNo.ExamViewContent {
 						// is only an upper bound when pictures are present.
 						byteOffset = myByteStore.Position;   //update the for loop counter
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_COMPLEX_FUNCTION:
-					case DomainLibrary.Graphs.Equation.TYPE_REGULAR_FUNCTION:
-					case DomainLibrary.Graphs.Equation.TYPE_RECURRENCE_FUNCTION:
+					case GRAPH_EQ_FUNCX:
+					case GRAPH_EQ_FUNCY:
+					case GRAPH_EQ_FUNCR:
 						// A function is a single text field whose length is given by the
 						// EQ_CODE_MIDDLEUPPERHORZBRACE constant. The three function types share
 						// this layout.
@@ -260,7 +258,7 @@ namespace garviNo.ExamViewContent {
 						myByteStore.Read(byteStore, 0, EQ_CODE_MIDDLEUPPERHORZBRACE);
 						wpGraphRecEquations[nthEquation].info.function.f = ConvertByteArrayToString(byteStore);
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_PARABOLA:
+					case GRAPH_EQ_PARABOLA:
 						byteStore = new byte[4];
 						myByteStore.Read(byteStore, 0, 4);
 						wpGraphRecEquations[nthEquation].info.parabola.type = BitConverter.ToInt32(byteStore, 0);
@@ -275,7 +273,7 @@ namespace garviNo.ExamViewContent {
 						break;
 					// The circle, ellipse and hyperbola cases start with a 4-byte type, then read
 					// 16-byte text parameters in the order shown.
-					case DomainLibrary.Graphs.Equation.TYPE_CIRCLE:
+					case GRAPH_EQ_CIRCLE:
 						byteStore = new byte[4];
 						myByteStore.Read(byteStore, 0, 4);
 						wpGraphRecEquations[nthEquation].info.circle.type = BitConverter.ToInt32(byteStore, 0);
@@ -287,7 +285,7 @@ namespace garviNo.ExamViewContent {
 						myByteStore.Read(byteStore, 0, 16);
 						wpGraphRecEquations[nthEquation].info.circle.k = ConvertByteArrayToString(byteStore);
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_ELLIPSE:
+					case GRAPH_EQ_ELLIPSE:
 						byteStore = new byte[4];
 						myByteStore.Read(byteStore, 0, 4);
 						wpGraphRecEquations[nthEquation].info.ellipse.type = BitConverter.ToInt32(byteStore, 0);
@@ -301,7 +299,7 @@ namespace garviNo.ExamViewContent {
 						myByteStore.Read(byteStore, 0, 16);
 						wpGraphRecEquations[nthEquation].info.ellipse.k = ConvertByteArrayToString(byteStore);
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_HYPERBOLA:
+					case GRAPH_EQ_HYPERBOLA:
 						byteStore = new byte[4];
 						myByteStore.Read(byteStore, 0, 4);
 						wpGraphRecEquations[nthEquation].info.hyperbola.type = BitConverter.ToInt32(byteStore, 0);
@@ -317,8 +315,8 @@ namespace garviNo.ExamViewContent {
 						break;
 					// Plain points and data points share one layout: x, y and label text, three
 					// style integers, and a font block.
-					case DomainLibrary.Graphs.Equation.TYPE_POINT://fall thru
-					case DomainLibrary.Graphs.Equation.TYPE_DATAPOINT://fall thru
+					case GRAPH_EQ_POINT://fall thru
+					case GRAPH_EQ_LINEPOINT://fall thru
 						byteStore = new byte[16];
 						myByteStore.Read(byteStore, 0, 16);
 						wpGraphRecEquations[nthEquation].info.point.x = ConvertByteArrayToString(byteStore);
@@ -363,8 +361,8 @@ namespace garviNo.ExamViewContent {
 						myByteStore.Read(byteStore, 0, 2);
 						//Unknown (17)
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_SEGMENT://fall thru
-					case DomainLibrary.Graphs.Equation.TYPE_LINE:
+					case GRAPH_EQ_SEGMENT://fall thru
+					case GRAPH_EQ_LINESEGMENT:
 						// A segment or line is stored as two full point records, each with its own
 						// font block, read back to back.
 						wpGraphRecEquations[nthEquation].info.segment.point = new WPGraphEqPointRecordW[2];
@@ -415,7 +413,7 @@ namespace garviNo.ExamViewContent {
 						break;
 					// A polynomial has a type, three 16-byte parameters, and then two point
 					// records in the same layout as segment points.
-					case DomainLibrary.Graphs.Equation.TYPE_POLYNOMIAL:
+					case GRAPH_EQ_POLYNOMIAL:
 						byteStore = new byte[4];
 						myByteStore.Read(byteStore, 0, 4);
 						wpGraphRecEquations[nthEquation].info.polynomial.type = BitConverter.ToInt32(byteStore, 0);
@@ -471,7 +469,7 @@ namespace garviNo.ExamViewContent {
 							//Unknown (17)
 						}
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_PARAMETRIC:
+					case GRAPH_EQ_PARAMETRIC:
 						// A parametric record holds two text fields, f then g, each of the
 						// EQ_CODE_MIDDLEUPPERHORZBRACE length.
 						byteStore = new byte[EQ_CODE_MIDDLEUPPERHORZBRACE];
@@ -481,7 +479,7 @@ namespace garviNo.ExamViewContent {
 						myByteStore.Read(byteStore, 0, EQ_CODE_MIDDLEUPPERHORZBRACE);
 						wpGraphRecEquations[nthEquation].info.parametric.g = ConvertByteArrayToString(byteStore);
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_NORMAL:
+					case GRAPH_EQ_NORMALCURVE:
 						byteStore = new byte[16];
 						myByteStore.Read(byteStore, 0, 16);
 						wpGraphRecEquations[nthEquation].info.normal.mean= ConvertByteArrayToString(byteStore);
@@ -498,7 +496,7 @@ namespace garviNo.ExamViewContent {
 						// Only positive values give true. Zero and negative values give false.
 						wpGraphRecEquations[nthEquation].info.normal.shade = (BitConverter.ToInt32(byteStore, 0) > 0);
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_SHAPE:
+					case GRAPH_EQ_SHAPE:
 						// The shape name uses the same fixed length as a picture name,
 						// EQ_EMBELL_FROWN.
 						byteStore = new byte[EQ_EMBELL_FROWN];
@@ -514,7 +512,7 @@ namespace garviNo.ExamViewContent {
 						myByteStore.Read(byteStore, 0, 16);
 						wpGraphRecEquations[nthEquation].info.shape.height= ConvertByteArrayToString(byteStore);
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_TEXT:
+					case GRAPH_EQ_TEXT:
 						// Two bytes before the text string are skipped.
 						byteStore = new byte[2];
 						myByteStore.Read(byteStore, 0, 2);
@@ -554,7 +552,7 @@ namespace garviNo.ExamViewContent {
 						myByteStore.Read(byteStore, 0, 16);
 						wpGraphRecEquations[nthEquation].info.text.rotation= ConvertByteArrayToString(byteStore);
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_PIE_CHART:
+					case GRAPH_EQ_PIECHART:
 						// The pie geometry is seven 16-byte text fields, followed by a 4-byte
 						// direction and a font block.
 						byteStore = new byte[16];
@@ -622,7 +620,7 @@ namespace garviNo.ExamViewContent {
 							wpGraphRecEquations[nthEquation].info.piechart.slice[pieslice].faceColor = BitConverter.ToUInt32(byteStore, 0);
 						}
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_COMPOUND:
+					case GRAPH_EQ_COMPOUND:
 						// One flag per possible equation slot, with the count given by the
 						// EQ_CODE_LEFTUPPERHORZBRACE constant. Each flag is stored as 4 bytes, and
 						// any positive value means the slot is included.
@@ -636,7 +634,7 @@ namespace garviNo.ExamViewContent {
 						break;
 					// A polar point has the same layout as a plain point, with r and theta in
 					// place of x and y.
-					case DomainLibrary.Graphs.Equation.TYPE_POINT_THETA:
+					case GRAPH_EQ_POINTTHETA:
 						byteStore = new byte[16];
 						myByteStore.Read(byteStore, 0, 16);
 						wpGraphRecEquations[nthEquation].info.pointTheta.r= ConvertByteArrayToString(byteStore);
@@ -678,7 +676,7 @@ namespace garviNo.ExamViewContent {
 						myByteStore.Read(byteStore, 0, 2);
 						//Unknown (17)
 						break;
-					case DomainLibrary.Graphs.Equation.TYPE_RAY:
+					case GRAPH_EQ_RAY:
 						// A ray starts with a 4-byte type, then one full point record for its end
 						// point.
 						byteStore = new byte[4];
@@ -726,7 +724,7 @@ namespace garviNo.ExamViewContent {
 						//Unknown (17)
 						break;
 
-					case DomainLibrary.Graphs.Equation.TYPE_BOX_WHISKER:
+					case GRAPH_EQ_BOXWHISKER:
 						// Five 16-byte summary values, in ascending order of position in the plot.
 						byteStore = new byte[16];
 						myByteStore.Read(byteStore, 0, 16);
@@ -745,7 +743,7 @@ namespace garviNo.ExamViewContent {
 						wpGraphRecEquations[nthEquation].info.boxWhisker.pointStyle = BitConverter.ToInt32(byteStore, 0);
 						break;
 					
-					case DomainLibrary.Graphs.Equation.TYPE_VECTOR:
+					case GRAPH_EQ_VECTOR:
 						// A vector has start, end and label text, followed directly by a font
 						// block with no style integers in between.
 						byteStore = new byte[16];

@@ -1,21 +1,6 @@
 using System;
-using Utility;
-using EvObject;
-using ExportFormat.ExamViewBank;
-using ExportFormat;
-using Domain;
-using DomainLibrary;
-using DomainLibrary.Area;
-using DomainLibrary.CurrentExam;
-using DomainLibrary.DataObject.Point;
-using DomainLibrary.SkillSheet.SkillSheets;
-using DomainLibrary.DataObject.Query.ReferencedQueries.Reference_Features;
-using DomainLibrary.DataObject.Query.ReferencedQueries.ReferenceExtensions;
-using DomainLibrary.DataObject.Query.ReferencedQueries.ReferenceExtensions.References_Extensions_Equations;
-using DomainLibrary.DataObject.Query.TestItemQuery;
 using System.IO;
 using System.Web;
-using ProfessionalEdition.Query;
 
 namespace garviNo.ExamViewContent
 {
@@ -30,6 +15,11 @@ namespace garviNo.ExamViewContent
             public int id;
             public string name;
             public EqMapRecord(int id, string name)
+            {
+                this.name = name;
+                this.id = id;
+            }
+            public EqMapRecord(string name, int id)
             {
                 this.name = name;
                 this.id = id;

@@ -9,7 +9,6 @@ using garviNo;
 using garviNo.ExamViewContent;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using SteamPunk.HostSystemUtility.Utility;
 
 namespace garviNo.ExamViewContent
 {
@@ -1210,8 +1209,8 @@ namespace garviNo.ExamViewContent
                 stream.Read(rawImage, 0, (int)evPict.dataSize);
                
                 ExamViewUtilities _utilities = new ExamViewUtilities();
-                evPict.pDIB.ImageBitmap = _utilities.ConvertRawDataToBitMap(rawImage, evPict.pDIB.biWidth,
-                                                                                        evPict.pDIB.biHeight,
+                evPict.pDIB.ImageBitmap = _utilities.ConvertRawDataToBitMap(rawImage, (int)evPict.pDIB.biWidth,
+                                                                                        (int)evPict.pDIB.biHeight,
                                                                                         evPict.pDIB.biBitCount,
                                                                                         (int)evPict.pDIB.biClrUsed);
             }
@@ -1534,8 +1533,8 @@ namespace garviNo.ExamViewContent
                         stream.Read(rawImage, 0, (int)oGraph.wpEq[j].info.picture.pictureSize);
                         //Converting raw bitmap data to Bitmap Image
                         ExamViewUtilities _utilities = new ExamViewUtilities();
-                        oGraph.wpEq[j].info.picture.pDIB.ImageBitmap = _utilities.ConvertRawDataToBitMap(rawImage, oGraph.wpEq[j].info.picture.pDIB.biWidth,
-                                                                                                            oGraph.wpEq[j].info.picture.pDIB.biHeight,
+                        oGraph.wpEq[j].info.picture.pDIB.ImageBitmap = _utilities.ConvertRawDataToBitMap(rawImage, (int)oGraph.wpEq[j].info.picture.pDIB.biWidth,
+                                                                                                            (int)oGraph.wpEq[j].info.picture.pDIB.biHeight,
                                                                                                             oGraph.wpEq[j].info.picture.pDIB.biBitCount,
                                                                                                             (int)oGraph.wpEq[j].info.picture.pDIB.biClrUsed);
                         Ipos = Ipos + oGraph.wpEq[j].info.picture.pictureSize;

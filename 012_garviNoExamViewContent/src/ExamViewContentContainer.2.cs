@@ -9,9 +9,7 @@ namespace garviNo.ExamViewContent
         /// </summary>
         protected string ReadWCharString(byte[] unicodeBytes)
         {
-            string str = Encoding.Unicode.GetString(unicodeBytes, 0, unicodeBytes.Length & ~1);
-            int nul = str.IndexOf('\0');
-            return nul >= 0 ? str.Substring(0, nul) : str;
+            return WCharString(unicodeBytes);
         }
 
         /// <summary>
@@ -21,6 +19,13 @@ namespace garviNo.ExamViewContent
         {
             int byteCount = System.Math.Min(length * 2, unicodeBytes.Length & ~1);
             return Encoding.Unicode.GetString(unicodeBytes, 0, byteCount);
+        }
+
+        internal static string WCharString(byte[] unicodeBytes)
+        {
+            string str = Encoding.Unicode.GetString(unicodeBytes, 0, unicodeBytes.Length & ~1);
+            int nul = str.IndexOf('\0');
+            return nul >= 0 ? str.Substring(0, nul) : str;
         }
     }
 }

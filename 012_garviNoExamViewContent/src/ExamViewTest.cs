@@ -728,7 +728,7 @@ namespace garviNo.ExamViewContent
                         string wpString = string.Empty;
                         if (MatchingGroup.MatchingWPData != null)
                             wpString = MatchingGroup.MatchingWPData.WPTextString;
-                        var extractedDetails = objUtility.ExtractQuestionTextandAnswers(wpString, MatchingGroup.GroupID, this.Questions, MatchingGroup.NumChoices);
+                        var extractedDetails = objUtility.ExtractQuestionTextandAnswers(wpString, (long)MatchingGroup.GroupID, this.Questions, MatchingGroup.NumChoices);
                         objUtility.AddingExtractedValuesToMatchingGroup(MatchingGroup, extractedDetails);
                     }
 
@@ -1302,7 +1302,7 @@ namespace garviNo.ExamViewContent
                 if (wppack.objectList[i].objectData > 4)
                 {
                     // READ THE PICTURE/BITMAP OBJECT
-                    WPStream.Seek(wppack.objectList[i].objectData - 4, SeekOrigin.Begin);
+                    WPStream.Seek((long)wppack.objectList[i].objectData - 4, SeekOrigin.Begin);
                     WPStream.Read(Block, 0, 4);
                     long oldSize = (Int32)BitConverter.ToInt32(Block, 0);
                     // The object block's own size prefix must fit in what is left of the word

@@ -401,7 +401,7 @@ namespace garviNo.ExamViewContent
 
                         if (varLength > 0)
                         {
-                            string varXml = ExamViewTestV4.ConvertByteArrayToString(varValues);
+                            string varXml = this.ConvertByteArrayToString(varValues);
                         }
                     }
 
@@ -454,7 +454,7 @@ namespace garviNo.ExamViewContent
 
                         if (varLength > 0)
                         {
-                            string varXml = ExamViewTestV4.ConvertByteArrayToString(varValues);
+                            string varXml = this.ConvertByteArrayToString(varValues);
                         }
                     }
 
@@ -496,7 +496,7 @@ namespace garviNo.ExamViewContent
 
                         if (varLength > 0)
                         {
-                            string varXml = ExamViewTestV4.ConvertByteArrayToString(varValues);
+                            string varXml = this.ConvertByteArrayToString(varValues);
                         }
                     }
 
@@ -528,7 +528,7 @@ namespace garviNo.ExamViewContent
                         // Blocks shorter than 60 bytes are read past but not converted.
                         if (blockLength >= 60)
                         {
-                            string instructions = ExamViewTestV4.ConvertByteArrayToString(buffer);
+                            string instructions = this.ConvertByteArrayToString(buffer);
                         }
                     }
                 }
@@ -548,7 +548,7 @@ namespace garviNo.ExamViewContent
 
                         if (blockLength >= 60)
                         {
-                            string instructions = ExamViewTestV4.ConvertByteArrayToString(buffer);
+                            string instructions = this.ConvertByteArrayToString(buffer);
                         }
                     }
                 }
@@ -568,7 +568,7 @@ namespace garviNo.ExamViewContent
 
                         if (blockLength >= 60)
                         {
-                            string instructions = ExamViewTestV4.ConvertByteArrayToString(buffer);
+                            string instructions = this.ConvertByteArrayToString(buffer);
                         }
                     }
                 }

@@ -372,7 +372,7 @@ namespace garviNo.ExamViewContent
 
             msPicture.Read(value, 0, 3);
             // read picture data
-            value = new byte[CheckedLength(picto.pDIB.biSizeImage, msPicture)];
+            value = new byte[CheckedLength((long)picto.pDIB.biSizeImage, msPicture)];
             msPicture.Read(value, 0, (int)picto.pDIB.biSizeImage);
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Dynamic;
 using System.IO;
-using Utility;
 using SteamPunk.HostSystemUtility;
 
 

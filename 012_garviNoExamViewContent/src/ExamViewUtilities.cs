@@ -684,7 +684,7 @@ namespace garviNo.ExamViewContent
                 bool starttable = false;
                 if (numTables > 0)
                 {
-                    starttable = (tblRecords[numTables - 1].flags & 1) > 0;
+                    starttable = ((int)tblRecords[numTables - 1].flags & 1) > 0;
                 }
                 if (starttable)
                 {
@@ -1525,6 +1525,54 @@ namespace garviNo.ExamViewContent
                 throw ex;
             }
         }
+
+		/// <summary>
+		/// The brush for a paragraph or cell shading: none for NONE, 0 and INDETERMINATE, the
+		/// fore colour for 100, otherwise the 8x8 pattern of that percentage in the fore colour on
+		/// the back colour.
+		/// </summary>
+		public Brush MakeShadingBrush(ShadingRecord shading)
+		{
+			if (shading == null || shading.patternType <= WP_SHADING_0 || shading.patternType > WP_SHADING_100)
+			{
+				return null;
+			}
+
+			Color foreColor = ColorIndexToRGB(shading.foreColor);
+			Color backColor = ColorIndexToRGB(shading.backColor);
+			if (shading.patternType == WP_SHADING_100)
+			{
+				return new SolidBrush(foreColor);
+			}
+
+			int[] pattern;
+			switch (shading.patternType)
+			{
+				case WP_SHADING_5: pattern = color5; break;
+				case WP_SHADING_10: pattern = color10; break;
+				case WP_SHADING_20: pattern = color20; break;
+				case WP_SHADING_25: pattern = color25; break;
+				case WP_SHADING_30: pattern = color30; break;
+				case WP_SHADING_40: pattern = color40; break;
+				case WP_SHADING_50: pattern = color50; break;
+				case WP_SHADING_60: pattern = color60; break;
+				case WP_SHADING_70: pattern = color70; break;
+				case WP_SHADING_75: pattern = color75; break;
+				case WP_SHADING_80: pattern = color80; break;
+				default: pattern = color90; break;
+			}
+
+			Bitmap tile = new Bitmap(8, 8);
+			for (int y = 0; y < 8; y++)
+			{
+				for (int x = 0; x < 8; x++)
+				{
+					tile.SetPixel(x, y, (pattern[y] & (0x80 >> x)) != 0 ? foreColor : backColor);
+				}
+			}
+
+			return new TextureBrush(tile);
+		}
 
         #endregion Others
         #region IDisposable Members

@@ -199,7 +199,7 @@ namespace garviNo.ExamViewContent
                 for (int nCount = 0; nCount < container.MatchingGroups.Count; nCount++)
                 {
                     objEVMatchingGroup = container.MatchingGroups[nCount];
-                    if (nMatchingGroupID == objEVMatchingGroup.GroupID)
+                    if ((ulong)nMatchingGroupID == objEVMatchingGroup.GroupID)
                         if (objEVMatchingGroup.AllVariables != null)
                         {
                             //if get that matching group then do variable recalculation for all the varibale of that matchng group
@@ -804,7 +804,7 @@ namespace garviNo.ExamViewContent
                             }
                         }
                         break;
-                    case EVQuestionType.QTYPE_MULRESPONSE:
+                    case (int)QuestionType.MultipleResponse:
                         correctAnswerPosition = 0;
                         for (nCount = 0; nCount < newNumChoices; nCount++)
                         {
@@ -1653,7 +1653,7 @@ namespace garviNo.ExamViewContent
     /// The full equation state. variable lists the variables shown in the equation, and condition
     /// decides whether the equation is displayed.
     /// </summary>
-    public class EquationRecord
+    public partial class EquationRecord
     {
         public EquationPrefRecord equationPrefs = new EquationPrefRecord();
 

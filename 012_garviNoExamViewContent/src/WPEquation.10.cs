@@ -1,8 +1,6 @@
 using System;
-using garviNo.Domain;
 using System.Drawing;
 using System.Xml.Linq;
-using garviNo.DomainLibrary;
 using System.Collections.Generic;
 using System.Resources;
 using System.Drawing.Drawing2D;
@@ -490,7 +488,6 @@ namespace garviNo.ExamViewContent
                     //Adjust X and Y for characters inside template
                     if (_templateType == TemplateType.SubscriptTemplate ||
                         _templateType == TemplateType.FractionTemplate ||
-                        _templateType == TemplateType.AllTemplate ||
                         _templateType == TemplateType.UnderbarTemplate ||
                         _templateType == TemplateType.ArrowsTemplate)
                         AdjustXNYCoOrdinatesForScbScriptType(ref x, ref y);
@@ -565,7 +562,7 @@ namespace garviNo.ExamViewContent
 
 
                     #region  'EQ_SUPER_RIGHT
-                    case WPEquation.SubscriptType.EQ_SUPER_RIGHT:
+                    case SubscriptType.EQ_SUPER_RIGHT:
 
                         // Superscripts move up by a quarter of the size, so size 12 moves up 3.
                         yCoOrdinate = yCoOrdinate - (int)(gfont.Size / 4);
@@ -575,14 +572,14 @@ namespace garviNo.ExamViewContent
 
 
                     #region 'EQ_LARGE_SUPER
-                    case WPEquation.SubscriptType.EQ_LARGE_SUPER:
+                    case SubscriptType.EQ_LARGE_SUPER:
                         yCoOrdinate = yCoOrdinate + (int)(gfont.Size / 3);
                         break;
                     #endregion
 
 
                     #region 'EQ_LARGE_SUPER_SUB
-                    case WPEquation.SubscriptType.EQ_LARGE_SUPER_SUB:
+                    case SubscriptType.EQ_LARGE_SUPER_SUB:
                         // This case moves down by half the size, so size 12 moves down 6.
                         yCoOrdinate = yCoOrdinate + (int)(gfont.Size / 2);
                         break;

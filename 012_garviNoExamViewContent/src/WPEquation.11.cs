@@ -61,7 +61,7 @@ namespace garviNo.ExamViewContent
             // A composite stands for a run of variable text, so it is classified by the character
             // that touches the gap: the last one when it is the left neighbour, the first one
             // otherwise.
-            if ((theChar == (byte)EQTEMPLATE.COMPOSITE))
+            if ((theChar == (byte)EQ_CODE_VARIABLE))
             {
                 fromVariable = IEQGetVariableText(objEquation, position, ref variableText);
                 int nCharCount = variableText.Length;
@@ -80,7 +80,7 @@ namespace garviNo.ExamViewContent
 
             switch (theChar)
             {
-                case (byte)EQTEMPLATE.EQ_TEMPLATE:
+                case (byte)EQ_CODE_TEMPLATE:
                     // A negative index means no template was found at this position, and the
                     // result stays ORDINARY.
                     int nTemplateIndex = IEQFindTemplate(objEquation, position);
@@ -94,7 +94,7 @@ namespace garviNo.ExamViewContent
                         retVal = (int)TemplateProc(objEquation, nTemplateIndex, (int)EQTEMPLATEPROCCODE.EQREQUEST_FIRST_POSITION_FOR_FIRST_SLOT, byThisEOI, 0, _templateType);
                     }
                     break;
-                case (byte)EQTEMPLATE.COMPOSITE:
+                case (byte)EQ_CODE_VARIABLE:
                     // Do nothing
                     break;
                 // Punctuation of this kind spaces like a function when seen as the left neighbour
@@ -334,7 +334,7 @@ namespace garviNo.ExamViewContent
                 // A template that comes right after a fraction code, with the fraction's
                 // embellishment reporting dimensions, is pulled left by the embellishment
                 // rectangle's right edge. The usual spacing table is skipped in that case.
-                if ((objEquation.equationText[position] == (byte)EQTEMPLATE.EQ_TEMPLATE) && (idxLeft < position - 1) && (objEquation.equationText[idxLeft + 1] == (byte)EQ_TEMPLATE_CODE.EQ_FRACTION_CODE))
+                if ((objEquation.equationText[position] == (byte)EQ_CODE_TEMPLATE) && (idxLeft < position - 1) && (objEquation.equationText[idxLeft + 1] == (byte)TemplateType.FractionTemplate))
                 {
                     nTemplateIndex = IEQFindTemplate(objEquation, position);
                     if (nTemplateIndex >= 0)
@@ -347,7 +347,7 @@ namespace garviNo.ExamViewContent
                         {
                             styleIndex = IEQGetStyleIndex(objEquation, idxLeft, ref offset, false);
                             IEQGetEmbellishmentDimensions(objEquation, slotIndex, idxLeft, styleIndex, ref theRect1, ref theRect2, ref hOffset);
-                            rightAdj = -theRect2.right;
+                            rightAdj = (int)-theRect2.right;
                             return rightAdj;
                         }
                     }
@@ -439,7 +439,7 @@ namespace garviNo.ExamViewContent
                 right = (sbyte)theEquation.equationText[position];
                 // An embellishment marker on either side of the position means the position sits
                 // inside an embellishment pair, so it jumps two bytes.
-                if ((left == (int)EQ_PSZ.EQ_EMBELLISHMENTBEGINS) || (right == (int)EQ_PSZ.EQ_EMBELLISHMENTBEGINS))
+                if ((left == EQ_CODE_EMBELLISHMENT) || (right == EQ_CODE_EMBELLISHMENT))
                     position += 2 * direction;
                 else
                     break;
@@ -449,7 +449,7 @@ namespace garviNo.ExamViewContent
                 while ((position + direction >= beginningOfSlot) && (position + direction < endOfSlot))
                 {
                     right = (sbyte)theEquation.equationText[position];
-                    if (right == (int)EQ_PSZ.EQ_MARK_FOR_ATTACHMENT)
+                    if (right == EQ_CODE_ALIGNMENT)
                         position += direction;
                     else
                         break;

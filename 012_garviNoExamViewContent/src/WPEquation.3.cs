@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.Drawing.Text;
 using System.Drawing.Drawing2D;
-using Domain.Helper;
-using Utility.ExceptionHandling;
 
 namespace garviNo.ExamViewContent
 {
@@ -735,7 +733,7 @@ namespace garviNo.ExamViewContent
                 
                 byte ch = objEquation.equationText[cnt];
 
-                if (ch == (byte)eqECmdCodes.CC_TEMPLATE)
+                if (ch == (byte)EQ_CODE_TEMPLATE)
                 {
                     templateIndex = IEQFindTemplate(objEquation, cnt);
                     if (templateIndex >= 0)
@@ -943,7 +941,7 @@ namespace garviNo.ExamViewContent
                 if (objStyle.beginPosition == position)
                 {
                     byte ch = objEquation.equationText[position - 1];
-                    if (ch != (byte)eqECmdCodes.CC_EQTERM && ch != (byte)eqECmdCodes.CC_TEMPLATE)
+                    if (ch != (byte)EQ_CODE_END_OF_SLOT && ch != (byte)EQ_CODE_TEMPLATE)
                     {
                         styleIndex--;
                     }
@@ -1190,7 +1188,7 @@ namespace garviNo.ExamViewContent
             for (int i = begin; i < end; i++)
             {
                 ch = objEquation.equationText[i];
-                if (ch == (byte)eqECmdCodes.CC_EQTERM)
+                if (ch == (byte)EQ_CODE_END_OF_SLOT)
                 {
                     if (markEnd)
                     {
@@ -1198,7 +1196,7 @@ namespace garviNo.ExamViewContent
                     }
                     break;
                 }
-                else if (ch == (byte)eqECmdCodes.CC_EQSLOT)
+                else if (ch == (byte)EQ_CODE_END_OF_SLOT)
                 {
                     // We're removing an equation terminator
                     // so we need to remove a slot record.
@@ -1210,7 +1208,7 @@ namespace garviNo.ExamViewContent
             // Wind out some template records that may have gotten removed.
             for (int i = begin; i < end; i++)
             {
-                if (objEquation.equationText[i] == (byte)eqECmdCodes.CC_TEMPLATE)
+                if (objEquation.equationText[i] == (byte)EQ_CODE_TEMPLATE)
                 {
                     IEQRemoveTemplate(objEquation, i);
                 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using garviNo;
 using System.Drawing;
-using garviNo.WinFormUtility;
 
 namespace garviNo.ExamViewContent
 {

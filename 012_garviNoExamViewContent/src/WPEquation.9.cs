@@ -2,8 +2,6 @@ using System;
 using garviNo;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using garviNo.HostSystem;
-using garviNo.AccessibleAppCode.AccessibleQuestionTypeHandlers.EquationClasses.WPEquationClasses;
 
 namespace garviNo.ExamViewContent
 {

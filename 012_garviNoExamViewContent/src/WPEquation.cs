@@ -49,6 +49,12 @@ namespace garviNo.ExamViewContent
         private const int EQ_ALIGN_EQUALS = 3;
         private const int EQ_ALIGN_DECIMAL = 4;
         /// <summary>
+        /// Pile alignments: none (slots flush left), centred, and following the decimal point.
+        /// </summary>
+        private const int EQ_ALIGN_NONE = -1;
+        private const int EQ_ALIGN_CENTERED = EQ_ALIGN_CENTER;
+        private const int EQ_ALIGN_FOLLOWING = EQ_ALIGN_DECIMAL;
+        /// <summary>
         /// The twip unit is 1/20 point, so 1440 per inch. Measurements converted with DevConvert
         /// must use these same two values, or sizes drift between layout and drawing.
         /// </summary>

@@ -2,9 +2,6 @@ namespace garviNo.ExamViewContent
 {
 	public partial class WPGraph
 	{
-		//shade values used when filling graph regions
-		private const int GRAPH_SHADE_NONE = -1;
-		private const int GRAPH_SHADE_SOLID = 6;
 
         /// <summary>
         /// Draws a circle outline and, when asked, shades inside it for greater-than or outside it

@@ -930,7 +930,7 @@ namespace garviNo.ExamViewContent
 			return( pixelsInt );
 		}
 
-		private Pen CreateGraphPen(int graphPattern, int lineThickness, int graphColor, int devConvert, bool bIsTargetDev)
+		private Pen CreateGraphPen(int graphPattern, int lineThickness, int graphColor, int devConvert, bool bIsTargetDev = false)
 		{
 			float oneDot;
 			float oneDash;

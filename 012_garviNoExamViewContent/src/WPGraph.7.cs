@@ -1,9 +1,6 @@
 using System;
 using System.Drawing;
-using Domain;
-using SteamPunk.HostSystemUtilties;
 using System.Drawing.Drawing2D;
-using Utility;
 using System.Globalization;
 #pragma warning disable CS0168 // Variable is declared but never used
 #pragma warning disable CS0162 // Unreachable code detected
