@@ -23,11 +23,14 @@ namespace Tests.Cornerstone
             router.AddHandler<NoteMessage>(m => calls.Add("a:" + m.Text));
             Recorder excluded = new Recorder(calls);
             router.AddHandler<NoteMessage>(excluded.Handle);
+            int dispatched = 0;
+            router.MessageHandler = call => { dispatched++; call(); };
 
             router.HandleMessage(new NoteMessage { Text = "hi" }, excluded);
             router.HandleMessage(new NoteMessage { Text = "all" });
 
             Assert.Equal(new[] { "a:hi", "a:all", "r:all" }, calls);
+            Assert.Equal(5, dispatched);
         }
 
         [Fact]
