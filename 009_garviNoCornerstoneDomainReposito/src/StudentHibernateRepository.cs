@@ -6,7 +6,6 @@ using NHibernate.Criterion;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Utility;
-using garviNo.Cornerstone.Domain.Query;
 using garviNo.Cornerstone.Hibernate;
 using garviNo.Cornerstone.DomainLibrary;
 

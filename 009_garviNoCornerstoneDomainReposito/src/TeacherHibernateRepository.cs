@@ -3,7 +3,6 @@ using NHibernate;
 using NHibernate.Transform;
 using NHibernate.Criterion;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Domain.Query;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.DomainLibrary.Query;
