@@ -15,7 +15,7 @@ namespace garviNo.Cornerstone.Domain.Repositories.Mappings
             Version(x => x.Version);
             Map(x => x.CreatedTime);
             Map(x => x.Name);
-            HasManyToMany(x => x.Privileges)
+            HasManyToMany<Privilege>(x => x.Privileges)
                 .Cascade.All()
                 .Table("RolePrivileges")
                 .ParentKeyColumn("RoleId")

@@ -119,13 +119,14 @@ namespace garviNo.Cornerstone.DomainLibrary
                 {
                     log.Debug("Invoking SchemaGenerationMethod: " + method.Name);
                     
-                    if (schemaAttributes.SchemaGenerationEvent == SchemaGenerationEventType.PostSchemaGeneration)
+                    if (schemaAttributes.SchemaGenerationEvent != SchemaGenerationEventType.PreSchemaGeneration)
                     {
-                        method.Invoke(null, new object[] { session });
+                        method.Invoke(null, method.GetParameters().Length == 0 ? new object[] { } : new object[] { session });
                     }
                     else
                     {
-                        method.Invoke(null, new object[] { });
+                        // Methods that take the session get null, since no session is open yet.
+                        method.Invoke(null, method.GetParameters().Length == 0 ? new object[] { } : new object[] { session });
                     }
                 }
             }
@@ -148,9 +149,9 @@ namespace garviNo.Cornerstone.DomainLibrary
             {
                 log.Debug("Loading Database with data...");
 
-                // Only post-generation work runs inside a read/write transaction. Earlier events
-                // run with a null session, on the assumption that the schema may not exist yet.
-                if (schemaAttributes.SchemaGenerationEvent == SchemaGenerationEventType.PostSchemaGeneration)
+                // Work during and after generation runs inside a read/write transaction. Pre-
+                // generation work runs with a null session, since the schema may not exist yet.
+                if (schemaAttributes.SchemaGenerationEvent != SchemaGenerationEventType.PreSchemaGeneration)
                 {
                     ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, (session) =>
                     {

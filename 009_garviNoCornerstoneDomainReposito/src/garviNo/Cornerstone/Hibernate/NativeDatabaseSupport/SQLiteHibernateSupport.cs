@@ -254,9 +254,9 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 				Connect();
 				using (SqliteCommand command = new SqliteCommand("Select ID from CornerstoneRole where Name='Administrator'", connections[Thread.CurrentThread]))
 				{
-					// A missing Administrator row yields null, and the cast throws; that
-					// exception, like a missing table, means "not created".
-					Guid id = (Guid)command.ExecuteScalar();
+					// Guids are stored as text. A missing Administrator row yields null, and reading
+					// it throws; that exception, like a missing table, means "not created".
+					Guid id = new Guid(command.ExecuteScalar().ToString());
 
 					if (id != Guid.Empty)
 						databaseCreated = true;
