@@ -406,6 +406,8 @@ namespace garviNo.Cornerstone.Repositories
                     object xval = GetPropertyValue(x, sortOrder.SortPropertyName);
                     object yval = GetPropertyValue(y, sortOrder.SortPropertyName);
                     comp = ((IComparable)xval).CompareTo(yval);
+                    if (!sortOrder.IsAscending)
+                        comp = -comp;
                     if (comp != 0)
                         break;
                 }
