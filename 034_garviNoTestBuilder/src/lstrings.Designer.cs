@@ -26,7 +26,7 @@ namespace garviNo.TestBuilder {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("garviNo.TestBuilder.lstrings", typeof(lstrings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("garviNo.TestBuilder.Locale.lstrings", typeof(lstrings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -37,7 +37,7 @@ namespace garviNo.TestBuilder.ViewModels
             _questionDefinition.Answers = new System.Collections.Generic.List<FlowAnswer>();
             // Resetting also forces the type to INFORMATIVE and the value to 0, so the question
             // adds no points.
-            _questionDefinition.QuestionType = QuestionType.Informative;
+            _questionDefinition.QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.Informative;
             _questionDefinition.Value = 0;
 
             FlowAnswer defAnswer = new FlowAnswer();

@@ -363,7 +363,7 @@ namespace garviNo.TestBuilder.ViewModels
                 updateAnswerListVM(true); // PartialCredit and AdvancedMode cannot be set both at the same time;
                 _updateQdefAdvancedMode();
 
-                RaisePropertyChanged(() => RenderPenalties);
+                RaisePropertyChanged(() => QuestionPenalties);
                 RaisePropertyChanged(() => AdvancedMode);
             }
         }
