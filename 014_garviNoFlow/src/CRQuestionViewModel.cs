@@ -242,7 +242,7 @@ namespace garviNo.Flow
             maxtimeTS = new TimeSpan(0, 0, 90);
             MaxTimeSelectedSpinnerCo = maxtimeTS.ToString();
 
-            SetOldInfoQuestionMessage(QuestionType.CONSTRUCTED_RESPONSE);
+            SetOldInfoQuestionMessage(QuestionType.ConstructedResponse);
             if (fq == null)
             {
                 return;
@@ -268,7 +268,7 @@ namespace garviNo.Flow
         }
         protected override QuestionType PrepQuestionForStart()
         {
-            return QuestionType.CONSTRUCTED_RESPONSE;
+            return QuestionType.ConstructedResponse;
         }
         protected override void SetCorrectInfoDropDownMC(String val)
         {
@@ -310,25 +310,25 @@ namespace garviNo.Flow
             //Gallery
             if (!UsePictureGalery || _externalResource == null)
             {
-                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.SCREEN;
+                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             }
             else
             {
-                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.IMAGE;
-                tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.STATIC_FILE;
+                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.Unknown;
+                tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.File;
                 tempQuestion.getQuestionDefinition().QuestionExtContent = _externalResource;
-                tempQuestion.getQuestionDefinition().QuestionContentType = FlowContentType.IMAGE;
+                tempQuestion.getQuestionDefinition().QuestionContentType = FlowContentType.Image;
                 tempQuestion.getQuestionDefinition().questionEmbedded = BaseImageUtils.FilenameToBase64(_externalResource, false);
             }
             // This is set whatever the branch above chose.
-            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.STATIC_FILE;
+            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.File;
             tempQuestion.getQuestionDefinition().Stem = Title;
-            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.CONSTRUCTED_RESPONSE;
+            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.ConstructedResponse;
             tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
             tempQuestion.getQuestionDefinition().Penalty = 0;
             tempQuestion.getQuestionDefinition().UseLetters = false;
             tempQuestion.getQuestionDefinition().Value = qvalue;
-            tempQuestion.QuestionSource = FlowQuestionSource.SIMPLE_POLL;
+            tempQuestion.QuestionSource = FlowQuestionSource.impromptu;
             tempQuestion.getQuestionDefinition().Answers.Add(correctAnswerFlowObject);
 
             base.StartQuestion(usePartialScreenshot);
@@ -410,24 +410,24 @@ namespace garviNo.Flow
             //Gallery
             if (!UsePictureGalery || _externalResource == null)
             {
-                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.SCREEN;
+                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             }
             else
             {
-                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.IMAGE;
-                tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.STATIC_FILE;
+                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.Unknown;
+                tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.File;
                 tempQuestion.getQuestionDefinition().QuestionExtContent = _externalResource;
-                tempQuestion.getQuestionDefinition().QuestionContentType = FlowContentType.IMAGE;
+                tempQuestion.getQuestionDefinition().QuestionContentType = FlowContentType.Image;
                 tempQuestion.getQuestionDefinition().questionEmbedded = BaseImageUtils.FilenameToBase64(_externalResource, false);
             }
-            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.STATIC_FILE;
+            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.File;
             tempQuestion.getQuestionDefinition().Stem = Title;
-            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.CONSTRUCTED_RESPONSE;
+            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.ConstructedResponse;
             tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
             tempQuestion.getQuestionDefinition().Penalty = 0;
             tempQuestion.getQuestionDefinition().UseLetters = false;
             tempQuestion.getQuestionDefinition().Value = qvalue;
-            tempQuestion.QuestionSource = FlowQuestionSource.SIMPLE_POLL;
+            tempQuestion.QuestionSource = FlowQuestionSource.impromptu;
             tempQuestion.getQuestionDefinition().Answers.Add(correctAnswerFlowObject);
         }
 

@@ -92,8 +92,8 @@ namespace garviNo.Flow
         public static bool ImportFromPPTAvailable = false;
         #endregion
 
-        public static FlowReportType SelectedReport = FlowReportType.REGULAR;
-        public static FlowDevicesCapabilities DevicesCapabilities = FlowDevicesCapabilities.DEFAULT;
+        public static FlowReportType SelectedReport = FlowReportType.Bars;
+        public static FlowDevicesCapabilities DevicesCapabilities = FlowDevicesCapabilities.Unknown;
         public static string SelectedHomeWorkServerUrl = String.Empty;
         public static bool TouchMode = false;
         public static bool TeacherAtention = false;

@@ -15,6 +15,10 @@ namespace FlowDomain
         /// <summary>
         /// Holds the image data inline instead of pointing to it.
         /// </summary>
-        Image                   //!< Embedded image; Base64 string.
+        Image, //!< Embedded image; Base64 string.
+        File,
+        Applet,
+        Question,
+        ResourceSurvey
     }
 }

@@ -11,6 +11,9 @@ namespace FlowDomain
         Tag,
         impromptu,
         POWERPNT,
-        WORKSPACE
+        WORKSPACE,
+        QuestionBank,
+        Session,
+        Survey
     }
 }

@@ -17,6 +17,14 @@ namespace FlowDomain
         TestVoting,             //!< Student is about to answer a question.
         TestQuestionVoting,     //!< Student is finalizing a question (time-ssup) but there are responses from other students still in the air.
         End,                    //!< End
-        EditingTag              //!< When editing a change in a "tagging slide" that allows students to move or delete a TAG.
+        EditingTag, //!< When editing a change in a "tagging slide" that allows students to move or delete a TAG.
+        Results,
+        TestReview,
+        NoLicense,
+        InLmsInProgress,
+        StoppingForClass,
+        Break,
+        Locked,
+        PartialSession
     }
 }

@@ -8,6 +8,7 @@ namespace FlowDomain
         Unknown,                //!< Unknown
         FlowTestFile,           //!< TstX file from Flow 2012.
         TestBuilderTestFile,    //!< T File from TestBuilder.
-        PPT                     //!< Questions from PowerPoint Presentation.
+        PPT, //!< Questions from PowerPoint Presentation.
+        Session
     }
 }

@@ -135,9 +135,9 @@ namespace garviNo.Flow.Data
         {
             switch (type)
             {
-                case FlowDeviceType.FULLVPAD:
-                case FlowDeviceType.WEBVPAD:
-                    if (Status == FlowParticipantStatus.GOOD.ToString() || Status == FlowParticipantStatus.LOW.ToString())
+                case FlowDeviceType.vPad:
+                case FlowDeviceType.vPad:
+                    if (Status == FlowParticipantStatus.Connected.ToString() || Status == FlowParticipantStatus.Connected.ToString())
                     {
                         DeviceIcon = VPAD_CONNECTED_ICON;
                     }

@@ -84,7 +84,7 @@ namespace garviNo.Flow.Services
             {
                 HWDeviceEventMessage m = new HWDeviceEventMessage();
                 FlowDevice device = new FlowDevice();
-                device.DeviceType = FlowDeviceType.MOBILE.ToString();
+                device.DeviceType = FlowDeviceType.Other.ToString();
 
                 // Handlers are added or removed only when the value changes. Setting the same
                 // value again does nothing, so handlers are never registered twice.
@@ -95,7 +95,7 @@ namespace garviNo.Flow.Services
                     messageRouter.AddHandler<DeleteResultsMessage>(this.HandleDeleteResultsMessage);
                     messageRouter.AddHandler<DeletedQuestionMessage>(this.HandleDeletedQuestionMessage);
 
-                    device.ConnectionStatus = garviNo.Cornerstone.Domain.Entities.ConnectionStatus.CONNECTED;
+                    device.ConnectionStatus = garviNo.Cornerstone.Domain.Entities.ConnectionStatus.Connected;
                     m.updatedDevice = device;
                     messageRouter.HandleAsyncMessage(m);
                 }
@@ -106,7 +106,7 @@ namespace garviNo.Flow.Services
                     messageRouter.RemoveHandler<DeleteResultsMessage>(this.HandleDeleteResultsMessage);
                     messageRouter.RemoveHandler<DeletedQuestionMessage>(this.HandleDeletedQuestionMessage);
 
-                    device.ConnectionStatus = garviNo.Cornerstone.Domain.Entities.ConnectionStatus.NOT_CONNECTED;
+                    device.ConnectionStatus = garviNo.Cornerstone.Domain.Entities.ConnectionStatus.NotConnected;
                     m.updatedDevice = device;
                     messageRouter.HandleAsyncMessage(m);
                 }
@@ -709,7 +709,7 @@ namespace garviNo.Flow.Services
             {
                 // For select-all-that-apply every answer is listed, correct or not. Answers are
                 // joined with ":;", for example "A:;C".
-                if (a.IsCorrect || question.QuestionType == QuestionType.SELECT_ALL_THAT_APPLY)
+                if (a.IsCorrect || question.QuestionType == QuestionType.MultipleSelect)
                 {
                     if (ans.Length > 0) ans += ":;";
                     ans += a.Answer;
@@ -723,39 +723,39 @@ namespace garviNo.Flow.Services
             var qType = question.QuestionType;
             // Without text support, every type except true/false and multiple choice is sent as
             // multiple choice.
-            if (!this.isTextSupported && qType != QuestionType.TRUE_FALSE && qType != QuestionType.MULTIPLE_CHOICE)
+            if (!this.isTextSupported && qType != QuestionType.TrueFalse && qType != QuestionType.MultipleChoice)
             {
-                qType = QuestionType.MULTIPLE_CHOICE;
+                qType = QuestionType.MultipleChoice;
             }
 
             var result = string.Empty;
 
             switch (qType)
             {
-                case QuestionType.TRUE_FALSE:
+                case QuestionType.TrueFalse:
                     result = "TRUE_FALSE";
                     break;
-                case QuestionType.MULTIPLE_CHOICE:
+                case QuestionType.MultipleChoice:
                     result = "MULTIPLE_CHOICE";
                     break;
-                case QuestionType.SELECT_ALL_THAT_APPLY:
+                case QuestionType.MultipleSelect:
                     result = "MULTIPLE_CHOICE";
                     break;
-                case QuestionType.SHORT_ANSWER:
+                case QuestionType.ShortAnswer:
                     // Text-like types are sent as SHORT_ANSWER inside tests and as ESSAY for
                     // single questions.
                     result = test ? "SHORT_ANSWER" : "ESSAY";
                     break;
-                case QuestionType.NUMERIC:
+                case QuestionType.Numeric:
                     result = "NUMERIC";
                     break;
-                case QuestionType.FIB:
+                case QuestionType.ShortAnswer:
                     result = test ? "SHORT_ANSWER" : "ESSAY";
                     break;
-                case QuestionType.SPREADSHEET:
+                case QuestionType.Unsupported:
                     result = test ? "SHORT_ANSWER" : "ESSAY";
                     break;
-                case QuestionType.SUBJECTIVE:
+                case QuestionType.ConstructedResponse:
                     result = test ? "SHORT_ANSWER" : "ESSAY";
                     break;
             }
@@ -969,9 +969,9 @@ namespace garviNo.Flow.Services
             questionDefinition.SetAttribute("isTemporary", "true");
             var qChoices = doc.CreateElement("qchoices");
             qChoices.SetAttribute("class", "java.util.ArrayList");
-            if (q.QuestionType == QuestionType.TRUE_FALSE || q.QuestionType == QuestionType.MULTIPLE_CHOICE
-                || q.QuestionType == QuestionType.SELECT_ALL_THAT_APPLY || q.QuestionType == QuestionType.SHORT_ANSWER
-                || q.QuestionType == QuestionType.NUMERIC)
+            if (q.QuestionType == QuestionType.TrueFalse || q.QuestionType == QuestionType.MultipleChoice
+                || q.QuestionType == QuestionType.MultipleSelect || q.QuestionType == QuestionType.ShortAnswer
+                || q.QuestionType == QuestionType.Numeric)
             {
                 var j = 0;
                 foreach (FlowAnswer answer in q.Answers)
@@ -1205,15 +1205,15 @@ namespace garviNo.Flow.Services
             switch (dmDeviceType.ToLower())
             {
                 case "prs":
-                    return FlowDeviceType.PRS;
+                    return FlowDeviceType.Prs;
                 case "cps":
-                    return FlowDeviceType.PS;
+                    return FlowDeviceType.Cpsir;
                 case "cps ir":
-                    return FlowDeviceType.PSIR;
+                    return FlowDeviceType.Cpsir;
                 case "response_card":
-                    return FlowDeviceType.PS_CARD;
+                    return FlowDeviceType.CPS;
                 case "cpsrf":
-                    return FlowDeviceType.PSRF;
+                    return FlowDeviceType.Cpsrf;
                 default:
                     // An unknown type becomes an out-of-range enum value rather than an error.
                     return (FlowDeviceType)(-1);
@@ -1499,7 +1499,7 @@ namespace garviNo.Flow.Services
 
                     // While registering, votes only trigger registration for participants who are
                     // not yet matched. They are not forwarded as responses.
-                    if (sessionStatus == FlowSessionStatus.REGISTERING)
+                    if (sessionStatus == FlowSessionStatus.AssistedRegistration)
                     {
                         if (participant.IsMatched == null)
                         {
@@ -1515,14 +1515,14 @@ namespace garviNo.Flow.Services
 
                         // "0" is sent when the status is neither finished nor voting.
                         var internalId = "0";
-                        if (sessionStatus == FlowSessionStatus.FINISHED || sessionStatus == FlowSessionStatus.CUSTOM_TEST_FINISHED)
+                        if (sessionStatus == FlowSessionStatus.End || sessionStatus == FlowSessionStatus.End)
                         {
                             // After a finished session or test, qNum is 1-based into _internalIDs,
                             // but a qNum of 0 is read as index 0 so it does not go to -1.
                             var qNumber = int.Parse(currentNode.Attributes["qNum"].Value);
                             // Indexes in internalIDs list start at 0, so reduce 1 when calculating index
                             internalId =  this._internalIDs[qNumber == 0 ? qNumber : qNumber - 1];
-                        }else if(sessionStatus == FlowSessionStatus.VOTING){
+                        }else if(sessionStatus == FlowSessionStatus.Voting){
 			                // With more than one test model, each student may have received a
 			                // shuffled version. The version attribute (1-based) picks the model,
 			                // and that model's QuestionOrder maps the 1-based qNum back to the
@@ -1687,7 +1687,7 @@ namespace garviNo.Flow.Services
                         "sc_notification_no_dm",
                         10,
                         nc.HARDWARE_ICON,
-                        NotificationType.ERROR,
+                        NotificationType.System,
                         (int) DateTime.Now.TimeOfDay.TotalSeconds);
                     
 				    log.Debug("Device manager software not found!");

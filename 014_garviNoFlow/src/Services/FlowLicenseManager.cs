@@ -103,7 +103,7 @@ namespace garviNo.Flow.Services
             {
                 license.IsValid = (license.ExpirationDate.CompareTo(DateTime.Now) > 0);
                 license.LicenseHardwareId = serverHostId;
-                license.LicenseSource = LicenseSource.Network;
+                license.LicenseSource = LicenseSource.Server;
 
                 return license;
             }
@@ -144,7 +144,7 @@ namespace garviNo.Flow.Services
                         if (license != null && license.IsValid &&
                             !string.IsNullOrWhiteSpace(license.LicensedTo) && license.MaxParticipants > 0)
                         {
-                            license.LicenseSource = LicenseSource.Key_2_6;
+                            license.LicenseSource = LicenseSource.Usb;
                             license.LicenseHardwareId = dongleId;
                             return license;
                         }
@@ -236,7 +236,7 @@ namespace garviNo.Flow.Services
             string iconPath = notifyCenter.INFO_ICON;
             // The seconds since midnight are passed as an extra value, so two calls made at nearly
             // the same moment can carry the same number.
-            notifyCenter.ShowMessage(messageKey, 5, iconPath, NotificationType.Message,
+            notifyCenter.ShowMessage(messageKey, 5, iconPath, NotificationType.Others,
                 (int)DateTime.Now.TimeOfDay.TotalSeconds, messageArgs, String.Empty);
         }
 
@@ -255,7 +255,7 @@ namespace garviNo.Flow.Services
             {
                 // Marked as a key license even if it came back from the scan unaccepted; the
                 // expiry check below then downgrades it.
-                license.LicenseSource = LicenseSource.Key_2_6;
+                license.LicenseSource = LicenseSource.Usb;
                 _currentLicense = license;
                 if (_currentLicense.ExpirationDate < DateTime.Now)
                 {
@@ -279,7 +279,7 @@ namespace garviNo.Flow.Services
             // Valido el server hard key
             if (license != null && license.IsValid)
             {
-                license.LicenseSource = LicenseSource.Network;
+                license.LicenseSource = LicenseSource.Server;
                 _currentLicense = license;
                 if (_currentLicense.ExpirationDate < DateTime.Now)
                 {
@@ -328,7 +328,7 @@ namespace garviNo.Flow.Services
                 _currentLicense.ExpirationDate = DateTime.Now.AddDays(days);
                 _currentLicense.SetExpiredQuotes();
                 _currentLicense.IsValid = false;
-                _currentLicense.Status = LicenseStatus.ERR_Expired;
+                _currentLicense.Status = LicenseStatus.Expired;
             }
 
             _raiseLicenseChange();

@@ -7,9 +7,7 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Flow.Messages;
-using FlowDomain = garviNo.FlowDomain.DomainModel;
 using System.Resources;
-using Spinnaker.MainGUI;
 using garviNo.Cornerstone.Utility.Dependency;
 
 
@@ -70,11 +68,11 @@ namespace garviNo.Flow.Services
 
         public void ShowMessage(string message, int duration) {
             // The time stamp is seconds since midnight, so it restarts at zero after midnight.
-            ShowMessage(message, duration, INFO_ICON, FlowDomain.NotificationType.TUTORIAL_INFO, (int)DateTime.Now.TimeOfDay.TotalSeconds);
+            ShowMessage(message, duration, INFO_ICON, FlowDomain.NotificationType.Others, (int)DateTime.Now.TimeOfDay.TotalSeconds);
         }
 
         public void ShowMessage(string message, int duration, string iconURL) {
-            ShowMessage(message, duration, iconURL, FlowDomain.NotificationType.TUTORIAL_INFO, (int)DateTime.Now.TimeOfDay.TotalSeconds);
+            ShowMessage(message, duration, iconURL, FlowDomain.NotificationType.Others, (int)DateTime.Now.TimeOfDay.TotalSeconds);
         }
 
         public void ShowMessage(string message, int duration, string iconURL, FlowDomain.NotificationType type) {

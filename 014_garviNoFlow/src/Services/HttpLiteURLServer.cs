@@ -1,12 +1,12 @@
 using System;
 using System.Threading;
-using garviNo.FlowDomain;
+using FlowDomain;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Net.Sockets;
 using System.Globalization;
 using garviNo.FlowUtils.Services;
-using garviNo.FlowDomainDTO;
+using FlowDomainDTO;
 
 namespace garviNo.Flow.Services
 {
@@ -335,7 +335,7 @@ namespace garviNo.Flow.Services
 
                     q.parseHTTPRequest(sStripped);
 
-                    if (q.getQuestionDefinition().QuestionExtContentType == FlowContentType.TYPE_IMAGE_LINK
+                    if (q.getQuestionDefinition().QuestionExtContentType == FlowContentType.ImageURL
                         && (!String.IsNullOrEmpty(q.getQuestionDefinition().QuestionExtContent)
                             && URLUtils.IsValidURLUsingRegEx(q.getQuestionDefinition().QuestionExtContent)))
                     	q.getQuestionDefinition().tempImageFile = BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent, null);

@@ -290,7 +290,7 @@ namespace garviNo.Flow.Services
 
         public override LMSClientType getServerType()
         {
-            return LMSClientType.garviNoWS;
+            return LMSClientType.BlackBoard;
         }
 
         public override object getLMSUser(string studentId)
@@ -748,7 +748,7 @@ namespace garviNo.Flow.Services
                 sb.AppendLine("<tr style=\"font-family:Calibri, Verdana, sans-serif;\">");
                 sb.AppendLine("<td>" + rm.GetString("lms_question_title") + ":</td><td>" + fq.getQuestionDefinition().Stem + "</td><td>" + rm.GetString("lms_question_grade") + ":</td><td>" + fq.getQuestionDefinition().Value.ToString("0.0") + "</td></tr>");
                 sb.AppendLine("<tr style=\"font-family:Calibri, Verdana, sans-serif;\">");
-                if (fq.getQuestionDefinition().QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Boolean)
+                if (fq.getQuestionDefinition().QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.TrueFalse)
                 {
                     sb.AppendLine("<td>" + rm.GetString("lms_right_answer") + ":</td><td>" + fq.getQuestionDefinition().GetCorrectAnserwsLabel() + "</td><td>" + rm.GetString("lms_question_penalty") + ":</td><td>" + fq.getQuestionDefinition().Penalty.ToString("#0.# %") + "</td></tr>");
                 }
@@ -961,34 +961,34 @@ namespace garviNo.Flow.Services
                 xmlHeader = xmlHeader + "\t<name><![CDATA[" + VPadManager.EncodeForVpad(question.getQuestionDefinition().ExternalId + " - " + question.getQuestionDefinition().Stem) + "]]></name>";
                 var qWidth = 400;
                 var qHeight = 300;
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.FlowContentTypeInline)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.HTMLContent)
                 {
                     xmlHeader = xmlHeader + "<body><![CDATA[" + VPadManager.EncodeForVpad(question.getQuestionDefinition().QuestionExtContent) + "]]></body>";
                 }
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.FlowContentTypeYouTube)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.YOUTUBEURL)
                 {
                     var tmpurl = URLUtils.GetYoutubeUrl(question.getQuestionDefinition().QuestionExtContent);
                     xmlHeader = xmlHeader + "<body><![CDATA[" + VPadManager.EncodeForVpad("<A href='" + tmpurl + "' target='_newWndLink'>" + tmpurl + "</A>") + "]]></body>";
                 }
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.FlowContentTypeImageRemote | question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.FlowContentTypeTextRemote)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.ImageURL | question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.HTMLURL)
                 {
                     xmlHeader = xmlHeader + "<body><![CDATA[" + VPadManager.EncodeForVpad("<A href='" + question.getQuestionDefinition().QuestionExtContent + "' target='_newWndLink'>" + question.getQuestionDefinition().QuestionExtContent + "</A>") + "]]></body>";
                 }
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.FlowContentTypeVideoRemote)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.VideoURL)
                 {
                     var vurl = "http://media.example/flow/vs/player.jsp?w=" + qWidth + "&h=" + qHeight + "&sr=" + question.getQuestionDefinition().QuestionExtContent;
                     xmlHeader = xmlHeader + "<body><![CDATA[" + VPadManager.EncodeForVpad("<A href='" + vurl + "' target='_newWndLink'>" + vurl + "</A>") + "]]></body>";
                 }
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.FlowContentTypeApplets)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.Applet)
                 {
                     xmlHeader = xmlHeader + "<body><![CDATA[" + VPadManager.EncodeForVpad(question.getQuestionDefinition().questionEmbedded) + "]]></body>";
                 }
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.FlowContentTypeTextBox)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowDomain.FlowContentType.Text)
                 {
                     var tmpbody = question.getQuestionDefinition().QuestionExtContent;
                     tmpbody = tmpbody.Replace(vbLf, "<br>");
@@ -997,7 +997,7 @@ namespace garviNo.Flow.Services
 
                 xmlHeader = xmlHeader + "\t<bodytype>" + question.getQuestionDefinition().QuestionExtContentType + "</bodytype>";
                 xmlHeader = xmlHeader + "\t<type><![CDATA[" + VPadManager.EncodeForVpad(question.getQuestionDefinition().QuestionType.ToString()) + "]]></type>";
-                if (question.getQuestionDefinition().QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Boolean)
+                if (question.getQuestionDefinition().QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.TrueFalse)
                 {
                     xmlHeader = xmlHeader + "\t<answer><![CDATA[" + question.getQuestionDefinition().GetCorrectAnserwsLabel() + "]]></answer>";
                 }

@@ -327,7 +327,7 @@ namespace garviNo.Flow.Services
 
         public override LMSClientType getServerType()
         {
-            return LMSClientType.MOODLE;
+            return LMSClientType.Moodle;
         }
 
         public override object getLMSUser(string studentId)
@@ -1062,7 +1062,7 @@ namespace garviNo.Flow.Services
                         + "<td>" + rm.GetString("lms_question_grade") + ":</td><td>" + question.getQuestionDefinition().Value.ToString("0.0") + "</td></tr>");
                 sb.AppendLine("<tr style=\"font-family:Calibri, Verdana, sans-serif;\">");
 
-                if (question.getQuestionDefinition().QuestionType == QuestionType.OPEN)
+                if (question.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
                 {
                     sb.AppendLine("<td>" + rm.GetString("lms_right_answer") + ":</td><td>" + question.getQuestionDefinition().GetCorrectAnserwsLabel() + "</td>"
                             + "<td>" + rm.GetString("lms_question_penalty") + ":</td><td>" + question.getQuestionDefinition().Penalty.ToString("#0.# %") + "</td></tr>");
@@ -1331,34 +1331,34 @@ namespace garviNo.Flow.Services
                 int imgWidth = 400;
                 int imgHeight = 300;
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.IMAGE)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.Image)
                 {
                     xml += "<body><![CDATA[" + VPadManager.EncodeForVpad(question.getQuestionDefinition().QuestionExtContent) + "]]></body>";
                 }
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.YOUTUBE)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.YOUTUBEURL)
                 {
                     dynamic txturl = URLUtils.GetYoutubeUrl(question.getQuestionDefinition().QuestionExtContent);
                     xml += "<body><![CDATA[" + VPadManager.EncodeForVpad("<A href='" + txturl + "' target='_newWndLink'>" + txturl + "</A>") + "]]></body>";
                 }
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.TEXT | question.getQuestionDefinition().QuestionExtContentType == FlowContentType.COMPRESSEDIMAGE)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.Text | question.getQuestionDefinition().QuestionExtContentType == FlowContentType.Image)
                 {
                     xml += "<body><![CDATA[" + VPadManager.EncodeForVpad("<A href='" + question.getQuestionDefinition().QuestionExtContent + "' target='_newWndLink'>"
                         + question.getQuestionDefinition().QuestionExtContent + "</A>") + "]]></body>";
                 }
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.FRPFILE)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.File)
                 {
                     string playerurl = "http://media.example/flow/vs/player.jsp?w=" + imgWidth + "&h=" + imgHeight + "&sr=" + question.getQuestionDefinition().QuestionExtContent;
                     xml += "<body><![CDATA[" + VPadManager.EncodeForVpad("<A href='" + playerurl + "' target='_newWndLink'>"
                         + playerurl + "</A>") + "]]></body>";
                 }
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.EMBEDDED)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.HTMLContent)
                 {
                     xml += "<body><![CDATA[" + VPadManager.EncodeForVpad(question.getQuestionDefinition().questionEmbedded) + "]]></body>";
                 }
 
-                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.TEXT_ONLY)
+                if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.Text)
                 {
                     string textBody = question.getQuestionDefinition().QuestionExtContent;
                     textBody = textBody.Replace(lf, "<br>");
@@ -1368,7 +1368,7 @@ namespace garviNo.Flow.Services
                 xml += "\t<bodytype>" + question.getQuestionDefinition().QuestionExtContentType + "</bodytype>";
                 xml += "\t<type><![CDATA[" + VPadManager.EncodeForVpad((question.getQuestionDefinition().QuestionType).ToString()) + "]]></type>";
 
-                if (question.getQuestionDefinition().QuestionType == QuestionType.OPEN)
+                if (question.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
                 {
                     xml += "\t<answer><![CDATA[" + question.getQuestionDefinition().GetCorrectAnserwsLabel() + "]]></answer>";
                 }

@@ -116,7 +116,7 @@ namespace garviNo.Flow.Services
                 // True/false answers get internal id "0"; all other types get "1". Every answer of
                 // a question gets the same id, and the counter is reset to 1 before the next
                 // question.
-                if (q.getQuestionDefinition().QuestionType == QuestionType.QuestionTypeTrueFalse)
+                if (q.getQuestionDefinition().QuestionType == QuestionType.TrueFalse)
                 {
                     internalId = 0;
                 }
@@ -140,7 +140,7 @@ namespace garviNo.Flow.Services
             ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession = session;
             currentSession = session;
             isloadSession = true;
-            currentSession.Status = FlowSessionStatus.Created;
+            currentSession.Status = FlowSessionStatus.Ready;
             FlowBaseConfig.SessionSaved = false;
             _messageRouter.HandleMessage(new LoadsessionAndRefreshParticipantsListMessage());
 
@@ -185,7 +185,7 @@ namespace garviNo.Flow.Services
             {
                 _messageRouter.HandleMessage(new LoadsessionAndRefreshParticipantsListMessage());
                 _messageRouter.HandleMessage(new BacktoQuestionLaunchPage());
-                _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.FileLoadingErrors));
+                _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.FileError));
             }
             if (session == null)
             {
@@ -237,19 +237,19 @@ namespace garviNo.Flow.Services
                 if (qq.QuestionExtContent.StartsWith(FlowBaseConfig.SelectedHomeWorkServerUrl))
                 {
                     qq.QuestionExtContent = BaseImageUtils.UrlRemoteImageToTempImageFile(qq.QuestionExtContent);
-                    qq.QuestionExtContentType = FlowContentType.QuestionExtContentImage;
+                    qq.QuestionExtContentType = FlowContentType.Image;
                 }
 
                 /// If is a constructed question and no image, we set a blank one for the window
-                if (qq.QuestionType == QuestionType.QuestionTypeConstructedAnswer && String.IsNullOrEmpty(qq.QuestionExtContent))
+                if (qq.QuestionType == QuestionType.ConstructedResponse && String.IsNullOrEmpty(qq.QuestionExtContent))
                 {
                     qq.QuestionExtContent = FlowBaseConfig.DefaultConstructedImage;
-                    qq.QuestionExtContentType = FlowContentType.QuestionExtContentImage;
+                    qq.QuestionExtContentType = FlowContentType.Image;
                 }
                 // Answer internal ids start at 0 here, and at 1 only for numeric questions; each
                 // answer then gets the next number, so three answers become "0", "1", "2".
                 internalId = 0;
-                if (qq.QuestionType == QuestionType.QuestionTypeNumeric)
+                if (qq.QuestionType == QuestionType.Numeric)
                 {
                     internalId = 1;
                 }
@@ -304,7 +304,7 @@ namespace garviNo.Flow.Services
                         removeResponses.Add(resp);
                         continue;
                     }
-                    if (q.getQuestionDefinition().QuestionType == QuestionType.QuestionTypeMultipleTrueFalse)
+                    if (q.getQuestionDefinition().QuestionType == QuestionType.TrueFalse)
                     {
                         // Multiple true/false answers are upper-cased before they are recorded, so
                         // "tf" and "TF" are stored the same way.
@@ -336,7 +336,7 @@ namespace garviNo.Flow.Services
             currentSession = session;
             _messageRouter.HandleMessage(new LoadsessionAndRefreshParticipantsListMessage());
 
-            currentSession.Status = FlowSessionStatus.Created;
+            currentSession.Status = FlowSessionStatus.Ready;
             FlowBaseConfig.SessionSaved = false;
 
             if (numberOfParticipantsWithVpad > 0)
@@ -403,7 +403,7 @@ namespace garviNo.Flow.Services
         {
             FlowFileFilterType filterExt = new FlowFileFilterType();
             filterExt.filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>();
-            filterExt.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.AutoSaveSessionData);
+            filterExt.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.fls);
             var translator = new FlowSessionTranslator();
             FlowSessionDTO dto = translator.StoreEntity(currentSession);
             _tmpString = dto.ToXMLMemoryStream(dto);
@@ -501,7 +501,7 @@ namespace garviNo.Flow.Services
             _aceptExportCallback = aceptcallback;
             _endHTMLExportCallback = callback;
 
-            FlowFileFilterType filterExt = new FlowFileFilterType { filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes> { FlowFileFilterType.FlowFileFilterTypes.HTML } };
+            FlowFileFilterType filterExt = new FlowFileFilterType { filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes> { FlowFileFilterType.FlowFileFilterTypes.html } };
 
             string bHtml_window_title = _rm.GetString("main_exportfile_bHtml_window_title");
             BrowseForFileConfig fileConfig = new BrowseForFileConfig(bHtml_window_title, string.Empty, filterExt, true, string.Empty);
@@ -559,7 +559,7 @@ namespace garviNo.Flow.Services
             _endExcelExportCallback = callback;
             _aceptExportCallback = aceptExportCallback;
 
-            FlowFileFilterType filterExt = new FlowFileFilterType { filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes> { FlowFileFilterType.FlowFileFilterTypes.XSLX } };
+            FlowFileFilterType filterExt = new FlowFileFilterType { filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes> { FlowFileFilterType.FlowFileFilterTypes.xlsx } };
 
             string window_title = _rm.GetString("main_exportfile_bExcel_window_title");
             BrowseForFileConfig fileConfig = new BrowseForFileConfig(window_title, string.Empty, filterExt, true, string.Empty);
@@ -613,7 +613,7 @@ namespace garviNo.Flow.Services
             _testDefinition = currentSession.GetTestDefinitionFromQuestionsInSession();
 
             FlowFileFilterType responseFilterExt = new FlowFileFilterType();
-            responseFilterExt.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.Test);
+            responseFilterExt.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.fll);
             string bff_title = _rm.GetString("main_save_test_bff_window_title");
             string suggestedName = GetSuggestedFileName();
             BrowseForFileConfig responseBrowseConfig = new BrowseForFileConfig(bff_title, suggestedName, responseFilterExt, true, string.Empty);

@@ -50,7 +50,7 @@ namespace garviNo.Flow.Services
             // The source is marked SESSION on the shared definition before translating, so the
             // exported DTO records that the test came from a session and not from a file or slide
             // deck.
-            this._testDefinition.Source = FlowTestSource.SESSION;
+            this._testDefinition.Source = FlowTestSource.Session;
             FlowTestDefinitionDTO testDef = ft.StoreEntity(this._testDefinition);
             // Metadata typed for the export is copied onto the DTO here; the fields are then reset
             // so the next export starts empty.
@@ -92,7 +92,7 @@ namespace garviNo.Flow.Services
                     this._endTestExportCallback != null)
                 {
                     // false means no error.
-                    this._endTestExportCallback(false, FlowErrorCodes.NO_ERROR);
+                    this._endTestExportCallback(false, FlowErrorCodes.None);
                 }
 
             }
@@ -102,7 +102,7 @@ namespace garviNo.Flow.Services
                 if (this.lastOperationThreadIdTest == Thread.CurrentThread.ManagedThreadId &&
                     this._endTestExportCallback != null)
                 {
-                    this._endTestExportCallback(true, FlowErrorCodes.ACCESS_DENIED);
+                    this._endTestExportCallback(true, FlowErrorCodes.UnauthorizedAccessException);
                 }
             }
             catch (IOException)
@@ -110,7 +110,7 @@ namespace garviNo.Flow.Services
                 if (this.lastOperationThreadIdTest == Thread.CurrentThread.ManagedThreadId &&
                     this._endTestExportCallback != null)
                 {
-                    this._endTestExportCallback(true, FlowErrorCodes.PATH_NOT_FOUND);
+                    this._endTestExportCallback(true, FlowErrorCodes.FILE_NOT_FOUND);
                 }
             }
             catch (Exception)
@@ -118,7 +118,7 @@ namespace garviNo.Flow.Services
                 if (this.lastOperationThreadIdTest == Thread.CurrentThread.ManagedThreadId &&
                     this._endTestExportCallback != null)
                 {
-                    this._endTestExportCallback(true, FlowErrorCodes.NOT_CONTROLLED);
+                    this._endTestExportCallback(true, FlowErrorCodes.Exception);
                 }
             }
 
@@ -140,30 +140,30 @@ namespace garviNo.Flow.Services
             {
                 // Desktop and web clients are treated as capable, so they never trigger the
                 // warning.
-                if (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.DESKTOP || participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.WEB)
+                if (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.Other || participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.Other)
                     continue;
 
                 string WARN_ICON = notificationCenter.WARN_ICON;
 
                 // During a test the warning is only relevant if the loaded test has a constructed
                 // question.
-                if (currentSession.Status == FlowSessionStatus.STOPPED_TEST || currentSession.Status == FlowSessionStatus.IN_PROGRESS_TEST || currentSession.Status == FlowSessionStatus.PAUSED_TEST)
+                if (currentSession.Status == FlowSessionStatus.TestLoaded || currentSession.Status == FlowSessionStatus.TestVoting || currentSession.Status == FlowSessionStatus.TestQuestionVoting)
                 {
                     //If a test is stopped, in progress or paused
                     if (currentTest.HasAnyConstructed())
                     {
                         // The last argument is the seconds since midnight, used as a time stamp
                         // for the notification.
-                        notificationCenter.ShowMessage("notify_non_capable_devices_connected_for_constructed", 3, WARN_ICON, NotificationType.REQUIRED_OP_ALERT, (int)DateTime.Now.TimeOfDay.TotalSeconds);
+                        notificationCenter.ShowMessage("notify_non_capable_devices_connected_for_constructed", 3, WARN_ICON, NotificationType.System, (int)DateTime.Now.TimeOfDay.TotalSeconds);
                         break;
                     }
                 }
 
                 // Outside a test, the caller is starting a constructed question, so the warning is
                 // shown whenever a non-capable device is present.
-                if (currentSession.Status == FlowSessionStatus.IN_PROGRESS || currentSession.Status == FlowSessionStatus.ACTIVE)
+                if (currentSession.Status == FlowSessionStatus.Voting || currentSession.Status == FlowSessionStatus.Ready)
                 {
-                    notificationCenter.ShowMessage("notify_non_capable_devices_connected_for_constructed_Question", 3, WARN_ICON, NotificationType.REQUIRED_OP_ALERT, (int)DateTime.Now.TimeOfDay.TotalSeconds);
+                    notificationCenter.ShowMessage("notify_non_capable_devices_connected_for_constructed_Question", 3, WARN_ICON, NotificationType.System, (int)DateTime.Now.TimeOfDay.TotalSeconds);
                     break;
                 }
 
@@ -194,8 +194,8 @@ namespace garviNo.Flow.Services
 
             //Only while the session is active or a test is stopped you
             //should be able to start a question.
-            if (currentSession.Status == FlowSessionStatus.ACTIVE ||
-                currentSession.Status == FlowSessionStatus.STOPPED_TEST)
+            if (currentSession.Status == FlowSessionStatus.Ready ||
+                currentSession.Status == FlowSessionStatus.TestLoaded)
             {
                 // Sent before the state is touched, so the page or window for the question source
                 // is selected first.
@@ -210,7 +210,7 @@ namespace garviNo.Flow.Services
                 //and the other sources are completed as tag questions before being attached to the session.
                 switch (question.QuestionSource)
                 {
-                    case FlowQuestionSource.IMPROMPTU:
+                    case FlowQuestionSource.impromptu:
                         {
                             // Returns early because the impromptu path adds the question to the
                             // session itself, possibly only after the user finishes a partial
@@ -218,9 +218,9 @@ namespace garviNo.Flow.Services
                             ContinueStartImpromptuQuestion(question, usePartialScreenshot);
                             return;
                         }
-                    case FlowQuestionSource.REGULAR:
-                    case FlowQuestionSource.TAG_QUESTION:
-                    case FlowQuestionSource.QUESTION_BANK:
+                    case FlowQuestionSource.PPT:
+                    case FlowQuestionSource.Tag:
+                    case FlowQuestionSource.QuestionBank:
                     case FlowQuestionSource.WORKSPACE:
                         {
                             // CompleteTagQuestion may capture a screen image, so the main window
@@ -228,15 +228,15 @@ namespace garviNo.Flow.Services
                             question = CompleteTagQuestion(question);
                             break;
                         }
-                    case FlowQuestionSource.TEST_BANK:
+                    case FlowQuestionSource.Test:
                         {
                             // A five-choice bank question with no content is given the default
                             // constructed image, so devices always have an image to show.
-                            if (((Question)question.getQuestionDefinition()).QuestionType == QuestionType.FIVE_CHOICE &&
+                            if (((Question)question.getQuestionDefinition()).QuestionType == QuestionType.MultipleChoice &&
                                string.IsNullOrEmpty(question.getQuestionDefinition().QuestionExtContent))
                             {
                                 question.getQuestionDefinition().QuestionExtContent = FlowBaseConfig.DefaultConstructedImage;
-                                question.getQuestionDefinition().QuestionExtContentType = FlowContentType.IMAGE;
+                                question.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
                             }
                             break;
                         }
@@ -299,16 +299,16 @@ namespace garviNo.Flow.Services
             //test bank questions change the session status to test question voting, the rest to voting.
             switch (_questionToStart.QuestionSource)
             {
-                case FlowQuestionSource.REGULAR:
-                case FlowQuestionSource.TAG_QUESTION:
-                case FlowQuestionSource.QUESTION_BANK:
+                case FlowQuestionSource.PPT:
+                case FlowQuestionSource.Tag:
+                case FlowQuestionSource.QuestionBank:
                 case FlowQuestionSource.WORKSPACE:
-                case FlowQuestionSource.IMPROMPTU:
+                case FlowQuestionSource.impromptu:
                     {
                         currentSession.ChangeStatusToVoting();
                         break;
                     }
-                case FlowQuestionSource.TEST_BANK:
+                case FlowQuestionSource.Test:
                     {
                         currentSession.ChangeStatusToTestQuestionVoting();
                         break;
@@ -325,9 +325,9 @@ namespace garviNo.Flow.Services
             _messageRouter.HandleMessage(new QuestionSendAllDevicesMessage { source = _questionToStart.QuestionSource });
 
             //Auto-Minimize Window (Android talk)
-            if (FlowBaseConfig.Auto_Minimize_Ui == true && FlowBaseConfig.TouchMode == false && currentSession.Status != FlowSessionStatus.PAUSED_TEST)
+            if (FlowBaseConfig.Auto_Minimize_Ui == true && FlowBaseConfig.TouchMode == false && currentSession.Status != FlowSessionStatus.TestQuestionVoting)
             {
-                _messageRouter.HandleMessage(new MinimiceMainMessage { aplicationStatus = FlowSessionStatus.IN_PROGRESS.ToString() });
+                _messageRouter.HandleMessage(new MinimiceMainMessage { aplicationStatus = FlowSessionStatus.Voting.ToString() });
             }
 
             //question's ready
@@ -362,7 +362,7 @@ namespace garviNo.Flow.Services
         /// </summary>
         private void ContinueStartImpromptuQuestion(FlowQuestion question, bool usePartialScreenshot)
         {
-            if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.IMAGE &&
+            if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.Image &&
                     question.getQuestionDefinition().QuestionExtContent == null)
             {
                 // we don't have the content yet, so we take a screenshot
@@ -434,7 +434,7 @@ namespace garviNo.Flow.Services
         {
             FlowQuestionDefinition qd = question.getQuestionDefinition();
 
-            if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.IMAGE)
+            if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.Image)
             {
                 _messageRouter.HandleMessage(new HideAndShowMainFormMessage { show = false });
                 Bitmap capture = null;
@@ -461,7 +461,7 @@ namespace garviNo.Flow.Services
                 _messageRouter.HandleMessage(new EventWindowsContentViewerMessage
                 {
                     quest = question.getQuestionDefinition(),
-                    Event = EventWindows.START
+                    Event = EventWindows.Open
 
                 });
             }
@@ -491,11 +491,11 @@ namespace garviNo.Flow.Services
 
             // Moves the status out of the in-progress states: a single question returns to ACTIVE,
             // a test question goes to STOPPED_TEST.
-            if (currentSession.Status == FlowSessionStatus.IN_PROGRESS)
-                currentSession.Status = FlowSessionStatus.ACTIVE;
+            if (currentSession.Status == FlowSessionStatus.Voting)
+                currentSession.Status = FlowSessionStatus.Ready;
 
-            if (currentSession.Status == FlowSessionStatus.PAUSED_TEST || currentSession.Status == FlowSessionStatus.IN_PROGRESS_TEST)
-                currentSession.Status = FlowSessionStatus.STOPPED_TEST;
+            if (currentSession.Status == FlowSessionStatus.TestQuestionVoting || currentSession.Status == FlowSessionStatus.TestVoting)
+                currentSession.Status = FlowSessionStatus.TestLoaded;
 
             Log.Debug("Ending question..");
 
@@ -506,7 +506,7 @@ namespace garviNo.Flow.Services
 
             // Auto-save is skipped inside a test; the lock stops the question list from changing
             // while it is saved.
-            if (FlowBaseConfig.Auto_Save_Enabled && currentSession.Status != FlowSessionStatus.STOPPED_TEST)
+            if (FlowBaseConfig.Auto_Save_Enabled && currentSession.Status != FlowSessionStatus.TestLoaded)
             {
                 lock (currentSession.Questions)
                     AutoSaveSession();
@@ -529,7 +529,7 @@ namespace garviNo.Flow.Services
             {
                 //When a question is prepared it has the status READY, but 
                 //the question ends and it should't be READY anymore
-                this.currentSession.Status = FlowSessionStatus.ACTIVE;
+                this.currentSession.Status = FlowSessionStatus.Ready;
                 //When a question is prepared it could have auto-start or not
                 if (prepareCurrentQuestion.getQuestionDefinition().AutoStart)
                 {
@@ -558,11 +558,11 @@ namespace garviNo.Flow.Services
                 
                 switch (question.QuestionSource)
                 {
-                    case FlowQuestionSource.REGULAR:
+                    case FlowQuestionSource.PPT:
                     // default(FlowQuestionSource) is the enum's zero value, so questions with an
                     // unset source are treated like REGULAR here.
                     case default(FlowQuestionSource):
-                        if (ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().GetOfficeCapabilities().Contains(FlowCapabilities.POWERPOINT_READER))
+                        if (ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().GetOfficeCapabilities().Contains(FlowCapabilities.ImportFromPPT))
                         {
                             ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>()
                                 .SetForegroudWidowActiveAplication("POWERPNT");
@@ -601,7 +601,7 @@ namespace garviNo.Flow.Services
 
             // During a test the whole test time counts down, and the question clock shows it; for
             // example 600 s becomes 599 s after one tick.
-            if (currentSession.Status == FlowSessionStatus.IN_PROGRESS_TEST)
+            if (currentSession.Status == FlowSessionStatus.TestVoting)
             {
                 testTime = testTime - segundo;
                 elapsedTime = elapsedTime + segundo;
@@ -641,7 +641,7 @@ namespace garviNo.Flow.Services
         {
             switch (question.getQuestionDefinition().QuestionType)
             {
-                case QuestionType.FIVE_CHOICE:
+                case QuestionType.MultipleChoice:
                     if (!Capability.CoQuestions)
                     {
                         return true;
@@ -651,19 +651,19 @@ namespace garviNo.Flow.Services
                         CheckConstructedCapableDevices();
                     }
                     break;
-                case QuestionType.MULTIPLE_CHOICE:
+                case QuestionType.MultipleChoice:
                     if (!Capability.MaQuestions)
                     {
                         return true;
                     }
                     break;
-                case QuestionType.NUMERIC:
+                case QuestionType.Numeric:
                     if (!Capability.NuQuestions)
                     {
                         return true;
                     }
                     break;
-                case QuestionType.TRUE_FALSE:
+                case QuestionType.TrueFalse:
                     if (!Capability.StQuestions)
                     {
                         return true;
@@ -692,7 +692,7 @@ namespace garviNo.Flow.Services
         public void HandleQuestionStatisticsUpdateEditQuestionMessage(QuestionStatisticsUpdateEditQuestionMessage msg)
         {
             // An edited question only replaces the current one while a single question is running.
-            if (currentSession.Status == FlowSessionStatus.IN_PROGRESS)
+            if (currentSession.Status == FlowSessionStatus.Voting)
                 this.currentQuestion = msg.updatedQuestion;
         }
 
@@ -705,11 +705,11 @@ namespace garviNo.Flow.Services
 
             if (FlowBaseConfig.ImportFromPPTAvailable)
             {
-                fft.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.POWERPOINT);
-                fft.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.POWERPOINT_OPEN);
+                fft.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.ppt);
+                fft.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.pptFull);
             }
             
-            fft.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.FLOWLL);
+            fft.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.fll);
 
             BrowseForFileConfig bffc = new BrowseForFileConfig(windowTitle, String.Empty, fft, false, String.Empty);
 
@@ -752,7 +752,7 @@ namespace garviNo.Flow.Services
             prepareEmbeddedResources(testDefinition);
             currentSession.ChangeStatusToTestLoaded();
             _messageRouter.HandleMessage(new TestReadyMessage { test = testDefinition });
-            _messageRouter.HandleMessage(new EventWindowsTestMessage { Event = EventWindows.START });
+            _messageRouter.HandleMessage(new EventWindowsTestMessage { Event = EventWindows.Open });
             _messageRouter.HandleMessage(new OpenClosePopPupSpinnerLoadingTestMessage { Open = false });   
         }
 
@@ -781,7 +781,7 @@ namespace garviNo.Flow.Services
             this.loadedTest = newLoadedTest;
             this.currentSession.ChangeStatusToTestLoaded();
             _messageRouter.HandleMessage(new TestReadyMessage { test = newLoadedTest }); 
-            _messageRouter.HandleMessage(new EventWindowsTestMessage { Event = EventWindows.START });
+            _messageRouter.HandleMessage(new EventWindowsTestMessage { Event = EventWindows.Open });
             _messageRouter.HandleMessage(new OpenClosePopPupSpinnerLoadingTestMessage { Open = false });
         }
 
@@ -803,7 +803,7 @@ namespace garviNo.Flow.Services
 
             foreach (FlowQuestionDefinition qd in td.QuestionDefinitions)
             {
-                if (qd.QuestionExtContentType == FlowContentType.IMAGE && qd.questionEmbedded != null)
+                if (qd.QuestionExtContentType == FlowContentType.Image && qd.questionEmbedded != null)
                 {
                     qd.QuestionExtContent = BaseImageUtils.Base64ToTempImageFile(qd.questionEmbedded, FlowBaseConfig.temp_folder);
                 }
@@ -818,9 +818,9 @@ namespace garviNo.Flow.Services
         {
             // A test can only start from STOPPED_TEST; otherwise a warning is shown and nothing
             // changes.
-            if (currentSession.Status != FlowSessionStatus.STOPPED_TEST)
+            if (currentSession.Status != FlowSessionStatus.TestLoaded)
             {
-                notificationCenter.ShowMessage("sc_notification_can_start_test", 3, notificationCenter.WARN_ICON, NotificationType.REQUIRED_OP_ALERT, (int)DateTime.Now.TimeOfDay.TotalSeconds);
+                notificationCenter.ShowMessage("sc_notification_can_start_test", 3, notificationCenter.WARN_ICON, NotificationType.System, (int)DateTime.Now.TimeOfDay.TotalSeconds);
                 return;
             }
 
@@ -841,19 +841,19 @@ namespace garviNo.Flow.Services
             {
                 FlowQuestion q = new FlowQuestion();
                 q.TestId = test.TestId;
-                q.QuestionSource = FlowQuestionSource.TEST_BANK;
+                q.QuestionSource = FlowQuestionSource.Test;
                 FlowQuestionDefinition qdAux = new FlowQuestionDefinition();
                 // The new FlowQuestionDefinition created above is replaced at once by the clone.
                 qdAux = qd.Clone();
                 // prepare only one image for several questions
-                if (((Question)qd).QuestionType == QuestionType.FIVE_CHOICE &&
+                if (((Question)qd).QuestionType == QuestionType.MultipleChoice &&
                     string.IsNullOrEmpty(qd.QuestionExtContent))
                 {
                     qdAux.QuestionExtContent = FlowBaseConfig.DefaultConstructedImage;
-                    qdAux.QuestionExtContentType = FlowContentType.IMAGE;
+                    qdAux.QuestionExtContentType = FlowContentType.Image;
                 }
 
-                if (qd.QuestionExtContentType == FlowContentType.DYNAMIC_IMAGE_URL && //if has url image
+                if (qd.QuestionExtContentType == FlowContentType.ImageURL && //if has url image
                     !string.IsNullOrWhiteSpace(qd.QuestionExtContent) && URLUtils.IsValidURLUsingRegEx(qd.QuestionExtContent) //if the url is a valid remote direction
                )
                 {
@@ -861,7 +861,7 @@ namespace garviNo.Flow.Services
                 }
                 // The condition tests the original qd, so the URL download above does not affect
                 // this check.
-                if (qd.QuestionExtContentType == FlowContentType.IMAGE && //if has image
+                if (qd.QuestionExtContentType == FlowContentType.Image && //if has image
                    !string.IsNullOrEmpty(qd.questionEmbedded) && //with embedded image
                    string.IsNullOrEmpty(qd.tempImageFile) //and also without the url vesion, we still need the url the most, so we will override it
                    )
@@ -872,7 +872,7 @@ namespace garviNo.Flow.Services
                 }
 
 
-                if (qd.QuestionExtContentType == FlowContentType.VIDEO_URL)
+                if (qd.QuestionExtContentType == FlowContentType.VideoURL)
                 {
                     if (qd.QuestionExtContent != null && qd.QuestionExtContent.Contains("http"))
                     {

@@ -40,7 +40,7 @@ namespace garviNo.Flow.Services
         {
             if (TurningDevicesConnected)
             {
-                notificationCenter.ShowMessage("sc_notify_start_test_turning", 10, notificationCenter.WARN_ICON, NotificationType.Normal, (int)DateTime.Now.TimeOfDay.TotalSeconds, null, string.Empty);
+                notificationCenter.ShowMessage("sc_notify_start_test_turning", 10, notificationCenter.WARN_ICON, NotificationType.Others, (int)DateTime.Now.TimeOfDay.TotalSeconds, null, string.Empty);
             }
             CheckConstructedCapableDevices();
 
@@ -59,11 +59,11 @@ namespace garviNo.Flow.Services
         /// </summary>
         private void EndTest(bool participativeMode = false)
         {
-            if (currentSession.Status == FlowSessionStatus.CURRENT_TEST_IN_PROGRESS)
+            if (currentSession.Status == FlowSessionStatus.TestVoting)
             {
                 if (TurningDevicesConnected && !participativeMode)
                 {
-                    notificationCenter.ShowMessage("sc_notify_end_test_turning", 10, notificationCenter.WARN_ICON, NotificationType.Normal, (int)DateTime.Now.TimeOfDay.TotalSeconds, null, string.Empty);
+                    notificationCenter.ShowMessage("sc_notify_end_test_turning", 10, notificationCenter.WARN_ICON, NotificationType.Others, (int)DateTime.Now.TimeOfDay.TotalSeconds, null, string.Empty);
                 }
                 currentSession.ChangeStatusToTestLoaded();
 
@@ -80,7 +80,7 @@ namespace garviNo.Flow.Services
                 currentSession.ChangeStatusToTestLoaded();
 
                 var iconPath = notificationCenter.INFO_ICON;
-                notificationCenter.ShowMessage("sc_notification_end_test", 3, iconPath, NotificationType.Normal, (int)DateTime.Now.TimeOfDay.TotalSeconds, null, string.Empty);
+                notificationCenter.ShowMessage("sc_notification_end_test", 3, iconPath, NotificationType.Others, (int)DateTime.Now.TimeOfDay.TotalSeconds, null, string.Empty);
             }
             if (FlowBaseConfig.Auto_Save_Enabled)
                 AutoSaveSession();
@@ -169,9 +169,9 @@ namespace garviNo.Flow.Services
             {
                 filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>
                                                  {
-                                                     FlowFileFilterType.FlowFileFilterTypes.CMP,
-                                                     FlowFileFilterType.FlowFileFilterTypes.CSV,
-                                                     FlowFileFilterType.FlowFileFilterTypes.XLSX
+                                                     FlowFileFilterType.FlowFileFilterTypes.allRoster,
+                                                     FlowFileFilterType.FlowFileFilterTypes.csv,
+                                                     FlowFileFilterType.FlowFileFilterTypes.xlsx
                                                  }
             };
 
@@ -190,7 +190,7 @@ namespace garviNo.Flow.Services
             // successful.
             if (string.IsNullOrEmpty(responseFile))
             {
-                _fileExporterExporter.EndProgress(false, FlowErrorCodes.UNSET);
+                _fileExporterExporter.EndProgress(false, FlowErrorCodes.None);
                 return;
             }
             
@@ -250,7 +250,7 @@ namespace garviNo.Flow.Services
                 _messageRouter.HandleMessage(new ShowInstructionsPopupToImportRosterMessage()
                                                  {
                                                      LineFail = ex.Message,
-                                                     ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.SRU
+                                                     ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.allRoster
                                                  });
             }
         }
@@ -272,7 +272,7 @@ namespace garviNo.Flow.Services
 
             CheckMatchingByStudentId();
 
-            _fileExporterExporter.EndProgress(false, FlowErrorCodes.UNSET);
+            _fileExporterExporter.EndProgress(false, FlowErrorCodes.None);
 
             _messageRouter.HandleMessage(new ParticipantsUpdatedMessage { NumberOfParticipants = currentSession.Participants.Count() });
         }
@@ -322,7 +322,7 @@ namespace garviNo.Flow.Services
                             _messageRouter.HandleMessage(new ShowInstructionsPopupToImportRosterMessage()
                             {
                                 LineFail = string.Empty,
-                                ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.XLSX
+                                ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.xlsx
                             });
                             // Restores the previous roster before stopping at the first failing
                             // row.
@@ -340,7 +340,7 @@ namespace garviNo.Flow.Services
                 _messageRouter.HandleMessage(new ShowInstructionsPopupToImportRosterMessage()
                 {
                     LineFail = string.Empty,
-                    ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.XLSX
+                    ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.xlsx
                 });
                 currentSession.RosterStudents = OldRoster;
             }
@@ -361,7 +361,7 @@ namespace garviNo.Flow.Services
                     _messageRouter.HandleMessage(new ShowInstructionsPopupToImportRosterMessage()
                     {
                         LineFail = string.Empty,
-                        ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.CSV
+                        ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.csv
                     });
                     currentSession.RosterStudents = OldRoster;
                     return;
@@ -400,7 +400,7 @@ namespace garviNo.Flow.Services
                         _messageRouter.HandleMessage(new ShowInstructionsPopupToImportRosterMessage()
                         {
                             LineFail = string.Join(" ", words),
-                            ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.CSV
+                            ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.csv
                         });
                         currentSession.RosterStudents = OldRoster;
                         return;
@@ -413,7 +413,7 @@ namespace garviNo.Flow.Services
                 _messageRouter.HandleMessage(new ShowInstructionsPopupToImportRosterMessage()
                 {
                     LineFail = string.Empty,
-                    ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.CSV
+                    ErrorFileType = FlowFileFilterType.FlowFileFilterTypes.csv
                 });
                 currentSession.RosterStudents = OldRoster;
             }
@@ -496,7 +496,7 @@ namespace garviNo.Flow.Services
 
             var typeIn = new FlowFileFilterType() { filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>() };
     
-            typeIn.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.XLSX);
+            typeIn.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.xlsx);
 
             var title = _rm.GetString("main_exportfile_bcsv_Stu_window_title");
             var myConfigObj = new BrowseForFileConfig(title, string.Empty, typeIn , true, string.Empty);
@@ -516,7 +516,7 @@ namespace garviNo.Flow.Services
         {
             if (response.ClosedOrCancelled)
             {
-                _fileExporterExporter.EndProgress(false, FlowErrorCodes.UNSET);
+                _fileExporterExporter.EndProgress(false, FlowErrorCodes.None);
                 return;
             }
 
@@ -549,14 +549,14 @@ namespace garviNo.Flow.Services
             {
                 writer.Write(stringBuilder.ToString());
             }
-            _fileExporterExporter.EndProgress(true, FlowErrorCodes.UNSET);
+            _fileExporterExporter.EndProgress(true, FlowErrorCodes.None);
         }
 
         private void ExportStudentsToExcel(string responseFile)
         {
             if (string.IsNullOrEmpty(responseFile))
             {
-                _fileExporterExporter.EndProgress(false, FlowErrorCodes.UNSET);
+                _fileExporterExporter.EndProgress(false, FlowErrorCodes.None);
                 return;
             }
 
@@ -573,7 +573,7 @@ namespace garviNo.Flow.Services
                 catch (IOException ioExp)
                 {
                     Console.WriteLine(ioExp.Message);
-                    _fileExporterExporter.EndProgress(false, FlowErrorCodes.UNSET);
+                    _fileExporterExporter.EndProgress(false, FlowErrorCodes.None);
                     return;
                 }
             }
@@ -602,7 +602,7 @@ namespace garviNo.Flow.Services
 
                 package.Save();
             }
-            _fileExporterExporter.EndProgress(true, FlowErrorCodes.UNSET);
+            _fileExporterExporter.EndProgress(true, FlowErrorCodes.None);
 
         }
 
@@ -613,7 +613,7 @@ namespace garviNo.Flow.Services
             _fileExporterExporter = exporter;
 
             var typeIn = new FlowFileFilterType() { filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>() };
-            typeIn.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.XLSX);
+            typeIn.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.xlsx);
 
             var title = _rm.GetString("main_exportfile_bcsv_Part_window_title");
             var myConfigObj = new BrowseForFileConfig(title, string.Empty, typeIn, true, string.Empty);
@@ -633,7 +633,7 @@ namespace garviNo.Flow.Services
         {
             if (response.ClosedOrCancelled)
             {
-                _fileExporterExporter.EndProgress(false, FlowErrorCodes.UNSET);
+                _fileExporterExporter.EndProgress(false, FlowErrorCodes.None);
                 return;
             }
             _fileExporterExporter.ShowProgress(_rm.GetString("exporting_to_file"));
@@ -663,14 +663,14 @@ namespace garviNo.Flow.Services
             {
                 writer.Write(stringBuilder.ToString());
             }
-            _fileExporterExporter.EndProgress(true, FlowErrorCodes.UNSET);
+            _fileExporterExporter.EndProgress(true, FlowErrorCodes.None);
         }
 
         private void ExportParticipantsToExcel(string responseFile)
         {
             if (string.IsNullOrEmpty(responseFile))
             {
-                _fileExporterExporter.EndProgress(false, FlowErrorCodes.UNSET);
+                _fileExporterExporter.EndProgress(false, FlowErrorCodes.None);
                 return;
             }
 
@@ -688,7 +688,7 @@ namespace garviNo.Flow.Services
                 catch (IOException ioExp)
                 {
                     Console.WriteLine(ioExp.Message);
-                    _fileExporterExporter.EndProgress(false, FlowErrorCodes.UNSET);
+                    _fileExporterExporter.EndProgress(false, FlowErrorCodes.None);
                     return;
                 }
                 
@@ -714,7 +714,7 @@ namespace garviNo.Flow.Services
 
                 package.Save();
             }
-            _fileExporterExporter.EndProgress(true, FlowErrorCodes.UNSET);
+            _fileExporterExporter.EndProgress(true, FlowErrorCodes.None);
         }
 
         #endregion
@@ -754,7 +754,7 @@ namespace garviNo.Flow.Services
         /// </summary>
         public void HandleLoadandShowUsersFromLmsMessage(LoadandShowUsersFromLmsMessage msg)
         {
-            _messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage { Event = EventWindows.ROSTER_LOADING });
+            _messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage { Event = EventWindows.RosterLoading });
             currentSession.MergeLMSUsers(LmsClient.Users);
 
             if (LmsClient.Users.Any(user => !string.IsNullOrEmpty(user.RemoteId)))

@@ -60,10 +60,10 @@ namespace garviNo.Flow.Services
                 var type = participant.FlowDevice.DeviceInfo.Type;
                 // The line above already reads DeviceInfo.Type, so this null check only takes
                 // effect once that read succeeds.
-                type = participant.FlowDevice.DeviceInfo == null ? FlowDeviceType.Default : participant.FlowDevice.DeviceInfo.Type;
+                type = participant.FlowDevice.DeviceInfo == null ? FlowDeviceType.Unknown : participant.FlowDevice.DeviceInfo.Type;
                 // Only Vpad2 and FlowApp devices have a live connection through vPadManager; other
                 // device types are just dropped from the session list.
-                if (type == FlowDeviceType.Vpad2 || type ==  FlowDeviceType.FlowApp)
+                if (type == FlowDeviceType.vPad2 || type ==  FlowDeviceType.vPad)
                     vPadManager.DisconnectUser(participant.FlowDevice.DeviceId);
 
                 // The counters are decremented only when the session actually removed the entry,
@@ -72,8 +72,8 @@ namespace garviNo.Flow.Services
                 {
                     NumberOfParticipants--;
 
-                    if (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.FlowApp ||
-                        participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.Vpad2)
+                    if (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad ||
+                        participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad2)
                     {
                         NumberOfVpads--;
                     }
@@ -150,7 +150,7 @@ namespace garviNo.Flow.Services
                 // Vpad2 and FlowApp participants are removed from the session outright; every
                 // other anonymous participant stays in the list but is marked disconnected and
                 // hidden.
-                if (deviceType == FlowDeviceType.Vpad2 || deviceType == FlowDeviceType.FlowApp)
+                if (deviceType == FlowDeviceType.vPad2 || deviceType == FlowDeviceType.vPad)
                 {
                     participantsToRemove.Add(participant.InternalId);
                     participant.IsVisible = false;
@@ -197,11 +197,11 @@ namespace garviNo.Flow.Services
                 // FlowApp were removed when hidden, so they are not listed here. Device types are
                 // compared by their enum names.
                 var participantsToShow = currSessionParticipants.Where(a => (a.p.IsAnonymous &&
-                    (a.deviceType.CompareTo(FlowDeviceType.Connected.ToString()) == 0 ||
-                    a.deviceType.CompareTo(FlowDeviceType.FlowClient.ToString()) == 0 ||
-                     a.deviceType.CompareTo(FlowDeviceType.Vpad.ToString()) == 0 ||
-                    a.deviceType.CompareTo((FlowDeviceType.Default).ToString()) == 0 ||
-                    a.deviceType.CompareTo(FlowDeviceType.FlowUE.ToString()) == 0))).Select(a => a.p);
+                    (a.deviceType.CompareTo(FlowDeviceType.Other.ToString()) == 0 ||
+                    a.deviceType.CompareTo(FlowDeviceType.vPad.ToString()) == 0 ||
+                     a.deviceType.CompareTo(FlowDeviceType.vPad.ToString()) == 0 ||
+                    a.deviceType.CompareTo((FlowDeviceType.Unknown).ToString()) == 0 ||
+                    a.deviceType.CompareTo(FlowDeviceType.vPad.ToString()) == 0))).Select(a => a.p);
 
                 // The query is lazy and runs here, inside the lock.
                 foreach (FlowParticipant p in participantsToShow)
@@ -227,8 +227,8 @@ namespace garviNo.Flow.Services
             if (result)
             {
                 var deviceType = participant.FlowDevice.DeviceInfo.Type;
-                if (deviceType == FlowDeviceType.FlowApp ||
-                    deviceType == FlowDeviceType.Vpad2)
+                if (deviceType == FlowDeviceType.vPad ||
+                    deviceType == FlowDeviceType.vPad2)
                 {
                     // App-based devices get a fresh welcome message so the device shows the edited
                     // details; it is skipped when vPadManager is not connected.
@@ -549,7 +549,7 @@ namespace garviNo.Flow.Services
         private void RemoveParticipantFromCurrentSession(FlowParticipant p)
         {
             var type = p.FlowDevice.DeviceInfo.Type;
-            if (type == FlowDeviceType.Vpad2 || type == FlowDeviceType.FlowApp)
+            if (type == FlowDeviceType.vPad2 || type == FlowDeviceType.vPad)
             {
                 vPadManager.DisconnectUser(p.FlowDevice.DeviceId);
             }
@@ -559,8 +559,8 @@ namespace garviNo.Flow.Services
                 // Mirrors the bookkeeping in RemoveParticipants but makes no announcement; callers
                 // must announce the new count.
                 NumberOfParticipants--;
-                if (p.FlowDevice.DeviceInfo.Type == FlowDeviceType.FlowApp ||
-                    p.FlowDevice.DeviceInfo.Type == FlowDeviceType.Vpad2)
+                if (p.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad ||
+                    p.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad2)
                 {
                     NumberOfVpads--;
                 }

@@ -60,7 +60,7 @@ namespace garviNo.Flow.Services
                 FlowQuestion question = (msg.question == null && prepareCurrentQuestion != null) ? prepareCurrentQuestion : msg.question;
                 if (question.getQuestionDefinition().QuestionExtContentType == FlowContentType.File)
                 {
-                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.NoFileContent));
+                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.FileError));
                     QuestionEndMessage();
                 }
                 else
@@ -84,7 +84,7 @@ namespace garviNo.Flow.Services
                 }
                 else
                 {
-                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.NoFileContent));
+                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.FileError));
                     QuestionEndMessage();
                 }
             }
@@ -98,10 +98,10 @@ namespace garviNo.Flow.Services
         {
             switch (currentSession.Status)
             {
-                case FlowSessionStatus.QuestionPrepareOk:
+                case FlowSessionStatus.Ready:
                     currentSession.ChangeStatusToReady();
                     break;
-                case FlowSessionStatus.QuestionLaunchOk:
+                case FlowSessionStatus.Voting:
                     currentSession.ChangeStatusToTestLoaded();
                     break;
             }
@@ -111,7 +111,7 @@ namespace garviNo.Flow.Services
             // currentQuestion is read here, so it must be set whenever results are shown on
             // finish.
             if (FlowBaseConfig.ShowResultsOnFinish && !IsTestAndParticipativemode && !currentQuestion.getQuestionDefinition().AutoAdvance)
-                _messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage { Event = EventWindows.Show });
+                _messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage { Event = EventWindows.Open });
 
             // EndQuestion runs on its own thread, after the end message is sent and the countdown
             // has stopped.
@@ -130,7 +130,7 @@ namespace garviNo.Flow.Services
             if (prepareCurrentQuestion == null)
                 return;
 
-            if (currentSession.Status == FlowSessionStatus.QuestionPrepareOk)
+            if (currentSession.Status == FlowSessionStatus.Ready)
             {
                 prepareCurrentQuestion = null;
             }
@@ -185,30 +185,30 @@ namespace garviNo.Flow.Services
         {
             string HWIcon = notificationCenter.HARDWARE_ICON;
             string notificationString = string.Empty;
-            if (msg.updatedDevice.DeviceType == FlowDeviceType.HardwareBaseStation.ToString())
+            if (msg.updatedDevice.DeviceType == FlowDeviceType.Other.ToString())
             {
                 switch (msg.updatedDevice.ConnectionStatus)
                 {
-                    case ConnectionStatus.Usb:
+                    case ConnectionStatus.ConnectedUSB:
                         notificationString = "noti_connected";
-                        StatsManager.trackEvent("SRS", FlowDeviceType.HardwareBaseStation.ToString(), "Connected");
+                        StatsManager.trackEvent("SRS", FlowDeviceType.Other.ToString(), "Connected");
                         break;
-                    case ConnectionStatus.Rf:
+                    case ConnectionStatus.ConnectedRF:
                         notificationString = "noti_connected_rf";
                         break;
-                    case ConnectionStatus.Wifi:
+                    case ConnectionStatus.Connected:
                         notificationString = "noti_connected_usb";
                         break;
-                    case ConnectionStatus.Disconnected:
+                    case ConnectionStatus.NotConnected:
                         notificationString = "noti_not_connected";
-                        StatsManager.trackEvent("SRS", FlowDeviceType.HardwareBaseStation.ToString(), "Disconnected");
+                        StatsManager.trackEvent("SRS", FlowDeviceType.Other.ToString(), "Disconnected");
                         break;
-                    case ConnectionStatus.Unknown:
+                    case ConnectionStatus.NA:
                         notificationString = "noti_na";
                         break;
                 }
                 // Hardware base station changes only; other device types give no notification.
-                notificationCenter.ShowMessage(notificationString, 3, HWIcon, NotificationType.Hardware, (int)DateTime.Now.TimeOfDay.TotalSeconds, null, msg.updatedDevice.DeviceType);
+                notificationCenter.ShowMessage(notificationString, 3, HWIcon, NotificationType.System, (int)DateTime.Now.TimeOfDay.TotalSeconds, null, msg.updatedDevice.DeviceType);
             }
         }
 
@@ -233,7 +233,7 @@ namespace garviNo.Flow.Services
             if (IsFirstAdviseOfUsers)
             {
                 string VPADIcon = notificationCenter.VPAD_ON_ICON;
-                notificationCenter.ShowMessage("noti_lim_users_licence", 5, VPADIcon, NotificationType.Notice, (int)DateTime.Now.TimeOfDay.TotalSeconds);
+                notificationCenter.ShowMessage("noti_lim_users_licence", 5, VPADIcon, NotificationType.System, (int)DateTime.Now.TimeOfDay.TotalSeconds);
                 IsFirstAdviseOfUsers = false;
             }
         }
@@ -244,7 +244,7 @@ namespace garviNo.Flow.Services
             if (IsFirstAdviseOfvPads)
             {
                 string VPADIcon = notificationCenter.VPAD_ON_ICON;
-                notificationCenter.ShowMessage("noti_lim_users_vpad_licence", 5, VPADIcon, NotificationType.Notice, (int)DateTime.Now.TimeOfDay.TotalSeconds);
+                notificationCenter.ShowMessage("noti_lim_users_vpad_licence", 5, VPADIcon, NotificationType.System, (int)DateTime.Now.TimeOfDay.TotalSeconds);
                 IsFirstAdviseOfvPads = false;
             }
         }
@@ -322,7 +322,7 @@ namespace garviNo.Flow.Services
         {
             // A Turning clicker whose StudentId equals its DeviceId carries no real student id, so
             // it is cleared before the session lookups and matching below use it.
-            if (p.FlowDevice.DeviceInfo.Type == FlowDeviceType.Turning && p.Student.StudentId == p.FlowDevice.DeviceId)
+            if (p.FlowDevice.DeviceInfo.Type == FlowDeviceType.TurningTech && p.Student.StudentId == p.FlowDevice.DeviceId)
             {
                 p.Student.StudentId = string.Empty;
             }
@@ -363,7 +363,7 @@ namespace garviNo.Flow.Services
 
                 FlowDeviceType fType = p.FlowDevice.DeviceInfo.Type;
                 //if the device is already in session and the device type is not vpads it will not join the session
-                if (deviceNotFound != 0 && fType != FlowDeviceType.VPad && fType != FlowDeviceType.TabletVpad)
+                if (deviceNotFound != 0 && fType != FlowDeviceType.vPad && fType != FlowDeviceType.vPad)
                 {
                     return;
                 }
@@ -384,20 +384,20 @@ namespace garviNo.Flow.Services
                     return;
                 }
 
-                if ((fType == FlowDeviceType.VPad || fType == FlowDeviceType.TabletVpad) && !CheckNumberOfVpadUsers(p))
+                if ((fType == FlowDeviceType.vPad || fType == FlowDeviceType.vPad) && !CheckNumberOfVpadUsers(p))
                 {
                     NumberOfVpadUsersExceded(p);
                     return;
                 }
                 #endregion
 
-                if (fType == FlowDeviceType.Turning)
+                if (fType == FlowDeviceType.TurningTech)
                     TurningDevicesConnected = true;
 
                 if (deviceNotFound != 0)
                 {
                     // Same VPad or TabletVpad test as above, done by comparing enum names.
-                    if (fType.ToString().CompareTo(FlowDeviceType.VPad.ToString()) == 0 || fType.ToString().CompareTo(FlowDeviceType.TabletVpad.ToString())==0)
+                    if (fType.ToString().CompareTo(FlowDeviceType.vPad.ToString()) == 0 || fType.ToString().CompareTo(FlowDeviceType.vPad.ToString())==0)
                     {
                         //The Student joins again on the same Session, and reconnect
                         if (studentIsInSession != 0 && studentIsInSession == deviceNotFound)
@@ -408,7 +408,7 @@ namespace garviNo.Flow.Services
                             // The status is changed to connected only when the stored participant
                             // is not marked Disconnected, and only then is _connectionSuccesfull
                             // set; otherwise it keeps whatever value the last join left.
-                            if (pc.FlowParticipantStatus != FlowParticipantStatus.Disconnected)
+                            if (pc.FlowParticipantStatus != FlowParticipantStatus.Disconected)
                             {
                                 pc.ChangeParticipantStatusToConnected();
                                 ShowUserReconnectedNotification(p);
@@ -437,7 +437,7 @@ namespace garviNo.Flow.Services
                 // under a generated anonymous id "P" + InternalId, for example "P7".
                 if (deviceNotFound == 0 && studentIsInSession != 0) //Student exists in different device
                 {
-                    if (fType==FlowDeviceType.VPad || fType== FlowDeviceType.TabletVpad)
+                    if (fType==FlowDeviceType.vPad || fType== FlowDeviceType.vPad)
                     {
                         log = _rm.GetString("sc_duplicated_student_id") + p.FlowDevice.DeviceId;
 
@@ -457,7 +457,7 @@ namespace garviNo.Flow.Services
 
                     // Clickers always reach matching here even when the student is in session,
                     // because the branch above already gave them a fresh anonymous id.
-                    if (studentIsInSession == 0 || (fType != FlowDeviceType.VPad && fType != FlowDeviceType.TabletVpad))
+                    if (studentIsInSession == 0 || (fType != FlowDeviceType.vPad && fType != FlowDeviceType.vPad))
                     {
                         autoAssignation = true;
                         int id = 0;
@@ -514,7 +514,7 @@ namespace garviNo.Flow.Services
                         #region not is participant and not is auto-assigment require
                         else if (!foundDevice)
                         {
-                            if (fType == FlowDeviceType.VPad || fType == FlowDeviceType.TabletVpad)
+                            if (fType == FlowDeviceType.vPad || fType == FlowDeviceType.vPad)
                             {
                                 log = _rm.GetString("sc_anonymous_sutdent_tired_join") + p.Student.StudentId + ")";
 
@@ -568,7 +568,7 @@ namespace garviNo.Flow.Services
 
                 #region vPad welcome message
                 //Send the Welcome message to the vpads.
-                if (fType == FlowDeviceType.VPad || fType == FlowDeviceType.TabletVpad)
+                if (fType == FlowDeviceType.vPad || fType == FlowDeviceType.vPad)
                 {
                     if (_connectionSuccesfull)
                     {
@@ -582,11 +582,11 @@ namespace garviNo.Flow.Services
                         // so it can answer without waiting for the next one.
                         switch (currentSession.Status)
                         {
-                            case FlowSessionStatus.QuestionLaunchOk:
-                            case FlowSessionStatus.QuestionPrepareOk:
+                            case FlowSessionStatus.Voting:
+                            case FlowSessionStatus.Ready:
                                 vPadManager.StartQuestion(currentQuestion, p);
                                 break;
-                            case FlowSessionStatus.TestRunning:
+                            case FlowSessionStatus.TestVoting:
                                 vPadManager.SendTestData(currentTest, p);
                                 break;
                             default:
@@ -638,7 +638,7 @@ namespace garviNo.Flow.Services
 
             List<string> pars = new List<string>();
             pars.Add(pf.Student.StudentId + "-" + pf.Student.FirstName + " " + pf.Student.LastName);
-            notificationCenter.ShowMessage("sc_notification_participant_join", 3, VPADIcon, NotificationType.Notice, (int)DateTime.Now.TimeOfDay.TotalSeconds, pars);
+            notificationCenter.ShowMessage("sc_notification_participant_join", 3, VPADIcon, NotificationType.System, (int)DateTime.Now.TimeOfDay.TotalSeconds, pars);
         }
 
         #region Internal methods
@@ -729,7 +729,7 @@ namespace garviNo.Flow.Services
             if (currentSession.AddParticipant(participant))
             {
                 NumberOfParticipants++;
-                if (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.TabletVpad || participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.VPad)
+                if (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad || participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad)
                     NumberOfVpads++;
                 _connectionSuccesfull = true;
             }

@@ -90,7 +90,7 @@ namespace garviNo.Flow.Services
 
             // Only a connected participant can leave. Repeated leave messages for the same device
             // are ignored after the first.
-            if (p1.FlowParticipantStatus != FlowParticipantStatus.CONNECTED)
+            if (p1.FlowParticipantStatus != FlowParticipantStatus.Connected)
                 return;
 
             //Si existe el correo correspondiente y existe la levantada de mano, la removemos
@@ -105,12 +105,12 @@ namespace garviNo.Flow.Services
             p1.ChangeParticipantStatusToDisConnected();//Se cambia el estado a desconectado
             List<string> paramList = new List<string>();
             paramList.Add("" + p1.Student.StudentId + "-" + p1.Student.FirstName + " " + p1.Student.LastName + "");
-            notificationCenter.ShowMessage("sc_notification_participant_leave", 3, notificationCenter.VPAD_OFF_ICON, NotificationType.CONNECT_DISCONNECT, (int)DateTime.Now.TimeOfDay.TotalSeconds, paramList, string.Empty);
+            notificationCenter.ShowMessage("sc_notification_participant_leave", 3, notificationCenter.VPAD_OFF_ICON, NotificationType.vPad, (int)DateTime.Now.TimeOfDay.TotalSeconds, paramList, string.Empty);
 
 
             currentSession.RemoveParticipant(p);
             // NumParticipants counts only connected participants and feeds the statistics delay.
-            this.NumParticipants = currentSession.Participants.Cast<FlowParticipant>().Count(participant => participant.FlowParticipantStatus == FlowParticipantStatus.CONNECTED);
+            this.NumParticipants = currentSession.Participants.Cast<FlowParticipant>().Count(participant => participant.FlowParticipantStatus == FlowParticipantStatus.Connected);
 
             _messageRouter.HandleMessage(new ParticipantLeavesThreadMessage()
             {
@@ -141,8 +141,8 @@ namespace garviNo.Flow.Services
                 FlowDeviceType deviceType = flowParticipant.FlowDevice.DeviceInfo.Type;
                 // Only BrainVote and iPad devices receive responses; all other device types are
                 // skipped.
-                if (!deviceType.ToString().CompareTo(FlowDeviceType.BrainVote.ToString()).Equals(0) &&
-                  !deviceType.ToString().CompareTo(FlowDeviceType.iPad.ToString()).Equals(0))
+                if (!deviceType.ToString().CompareTo(FlowDeviceType.Other.ToString()).Equals(0) &&
+                  !deviceType.ToString().CompareTo(FlowDeviceType.vPad.ToString()).Equals(0))
                     continue;
                 vPadManager.SendResponsesToVpadMessage(flowParticipant, cSendAverage, currentQuestion.Question.QuestionType);
                 num++;
@@ -175,8 +175,8 @@ namespace garviNo.Flow.Services
             foreach (FlowParticipant flowParticipant in currentSession.Participants)
             {
                 FlowDeviceType deviceType = flowParticipant.FlowDevice.DeviceInfo.Type;
-                if (deviceType.ToString().CompareTo(FlowDeviceType.BrainVote.ToString()).Equals(0) ||
-                  deviceType.ToString().CompareTo(FlowDeviceType.iPad.ToString()).Equals(0))
+                if (deviceType.ToString().CompareTo(FlowDeviceType.Other.ToString()).Equals(0) ||
+                  deviceType.ToString().CompareTo(FlowDeviceType.vPad.ToString()).Equals(0))
                 {
                     this.vPadManager.SendSessionResultsToVpadMessage(flowParticipant, msg.cSendAverage, msg.cDetailedQuestions);
                     num++;
@@ -226,9 +226,9 @@ namespace garviNo.Flow.Services
             if (!workParticipant.IsVisible)
                 return;
             FlowResponse response = getUserResponse(workQuestion, workParticipant);
-            if (workQuestion.getQuestionDefinition().QuestionType == QuestionType.OpenTech)
+            if (workQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
             {
-                if (workParticipant.FlowDevice.DeviceInfo.Type != FlowDeviceType.iPad)
+                if (workParticipant.FlowDevice.DeviceInfo.Type != FlowDeviceType.vPad)
                 {
                     if (CheckLicenseResponseLimitations(workParticipant, workQuestion, msg.DeviceId))
                         return;
@@ -253,7 +253,7 @@ namespace garviNo.Flow.Services
                     {
                         // With changes disabled, an existing comment can still be replaced while a
                         // test is running.
-                        if (DomainConfig.AllowChangeAnswer || currentSession.Status == FlowSessionStatus.RUNNING_TEST)
+                        if (DomainConfig.AllowChangeAnswer || currentSession.Status == FlowSessionStatus.TestVoting)
                         {
                             response.isChanged = true;
                             response.Comment = msg.Comment;
@@ -305,13 +305,13 @@ namespace garviNo.Flow.Services
                 // A device that refreshes while a question is sent or running gets the question
                 // again; during a test it gets the test; in any other state it gets the welcome
                 // message.
-                case FlowSessionStatus.RUNNING_QUESTION:
+                case FlowSessionStatus.Voting:
                     ReSendQuestion(msg.DeviceId, msg.Content);
                     break;
-                case FlowSessionStatus.QUESTION_SENDED:
+                case FlowSessionStatus.Voting:
                     ReSendQuestion(msg.DeviceId, msg.Content);
                     break;
-                case FlowSessionStatus.RUNNING_TEST:
+                case FlowSessionStatus.TestVoting:
                     ReSendTest(msg.DeviceId, msg.Content);
                     break;
                 default:
@@ -359,7 +359,7 @@ namespace garviNo.Flow.Services
         public void HandleResponseReceivedMessage(ResponseReceivedMessage msg)
         {
             // No responses are taken before the session starts or during a break.
-            if (this.currentSession.Status == FlowSessionStatus.NOT_STARTED || this.currentSession.Status == FlowSessionStatus.BREAK)
+            if (this.currentSession.Status == FlowSessionStatus.Ready || this.currentSession.Status == FlowSessionStatus.Break)
                 return;
 
             FlowQuestion flowQuestion = currentSession.GetQuestionById(msg.InternalId);
@@ -390,9 +390,9 @@ namespace garviNo.Flow.Services
             if (resp.NotAviable)
                 return;
             msg.Response = resp.response;
-            if (q.getQuestionDefinition().QuestionType == QuestionType.OpenTech)
+            if (q.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
             {
-                if (p.FlowDevice.DeviceInfo.Type == FlowDeviceType.iPad)
+                if (p.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad)
                 {
                     addResponseToQuestion(msg.DeviceId, msg.Response, q, p);
                 }
@@ -463,7 +463,7 @@ namespace garviNo.Flow.Services
 
             if (quest != null)
             {
-                if (quest.getQuestionDefinition().QuestionType != QuestionType.OpenTech)
+                if (quest.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse)
                 {
                     // Labels are trimmed and upper-cased so that lower-case letters from devices
                     // match the 'A'..'J' cases and the stored answer text; free-text OpenTech
@@ -474,11 +474,11 @@ namespace garviNo.Flow.Services
 
             // Free-text question types return here, before any label mapping, so their text is
             // never changed into digits or letters.
-            if (quest.getQuestionDefinition().QuestionType == QuestionType.OpenTech || quest.getQuestionDefinition().QuestionType == QuestionType.ShortAnswer ||
-                quest.getQuestionDefinition().QuestionType == QuestionType.OpenEnded || quest.getQuestionDefinition().QuestionType == QuestionType.Essay)
+            if (quest.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse || quest.getQuestionDefinition().QuestionType == QuestionType.ShortAnswer ||
+                quest.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse || quest.getQuestionDefinition().QuestionType == QuestionType.Essay)
                 return Response;
 
-            if (devicetype.Equals(FlowDeviceType.BrainVote) || devicetype.Equals(FlowDeviceType.iPad))
+            if (devicetype.Equals(FlowDeviceType.Other) || devicetype.Equals(FlowDeviceType.vPad))
             {
                 // Handheld and tablet devices send the tenth choice as "10"; it is folded to the
                 // single character '0' so the per-character mapping below treats it as one key.
@@ -645,7 +645,7 @@ namespace garviNo.Flow.Services
         {
             if (DomainConfig.AllowChangeAnswer)
                 return false;
-            if (currentSession.Status != FlowSessionStatus.RUNNING_TEST)//nunca se debe re-enviar respuesta
+            if (currentSession.Status != FlowSessionStatus.TestVoting)//nunca se debe re-enviar respuesta
             {
                 FlowResponse response = q.GetResponseByDeviceId(DeviceId);
                 if (response != null && !DomainConfig.AllowChangeAnswer)
@@ -654,8 +654,8 @@ namespace garviNo.Flow.Services
                         return true;
                     // For non-iPad OpenTech answers the text is stored in Comment rather than
                     // Response, so an existing comment also counts as already answered.
-                    if (q.getQuestionDefinition().QuestionType == QuestionType.OpenTech
-                        && p.FlowDevice.DeviceInfo.Type.ToString().CompareTo(FlowDeviceType.iPad.ToString()) != 0
+                    if (q.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse
+                        && p.FlowDevice.DeviceInfo.Type.ToString().CompareTo(FlowDeviceType.vPad.ToString()) != 0
                         && !string.IsNullOrEmpty(response.Comment))
                         return true;
                 }
@@ -678,7 +678,7 @@ namespace garviNo.Flow.Services
                 return true;
             }
 
-            if (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.BrainVote || participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.iPad)
+            if (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.Other || participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad)
             {
                 if (!CheckNumberOfVpadResponses(q, deviceId))
                 {
@@ -731,7 +731,7 @@ namespace garviNo.Flow.Services
                 _aviableResponse.response = Response;
                 return _aviableResponse;
             }
-            else if (Question.getQuestionDefinition().QuestionType == QuestionType.MultipleResponse)
+            else if (Question.getQuestionDefinition().QuestionType == QuestionType.MultipleSelect)
             {
                 int maxAnswers = Question.getQuestionDefinition().Answers.Count;
                 // The "10" for the tenth choice is folded to '0' again so that one IndexOf check

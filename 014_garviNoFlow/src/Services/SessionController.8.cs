@@ -45,7 +45,7 @@ namespace garviNo.Flow.Services
                 // Counts only responses whose participant's device is a VPAD or VPAD_ANALOG type;
                 // responses from other device types never use up the licence limit.
                 totalResponses = q.StudentResponses.Cast<FlowResponse>().Select(r => new { r, p = new FlowParticipant() })
-                    .Select(a => (FlowParticipant)a.r.TeachingSessionStudent).Count(p => p.FlowDevice.DeviceInfo.Type == FlowDeviceType.VPAD || p.FlowDevice.DeviceInfo.Type == FlowDeviceType.VPAD_ANALOG);
+                    .Select(a => (FlowParticipant)a.r.TeachingSessionStudent).Count(p => p.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad || p.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad);
             }
             
             // While the count is below the licence's MaxVpads the new answer is accepted. Example:
@@ -229,7 +229,7 @@ namespace garviNo.Flow.Services
         {
             // While a test is running, added seconds go to the test timer; in every other state
             // they go to the question timer.
-            if (currentSession.Status == FlowSessionStatus.Testing)
+            if (currentSession.Status == FlowSessionStatus.TestVoting)
             {
                 testTime += add;
             }
@@ -329,21 +329,21 @@ namespace garviNo.Flow.Services
             // editor while a question is being asked.
             if (currentSession.Participants.Count > 0)
             {
-                if (msg.question.getQuestionDefinition().QuestionType == QuestionType.Testing)
+                if (msg.question.getQuestionDefinition().QuestionType == QuestionType.Unsupported)
                 {
                     return;
                 }
 
-                if (currentSession.Status == FlowSessionStatus.Asking && msg.question.QuestionSource != FlowQuestionSource.BrowserTab)
+                if (currentSession.Status == FlowSessionStatus.Voting && msg.question.QuestionSource != FlowQuestionSource.Tag)
                 {
                     return;
                 }
 
                 // In Waiting, Closed or Testing status only desktop questions get past this check;
                 // every other source returns here.
-                if (currentSession.Status == FlowSessionStatus.Waiting || currentSession.Status == FlowSessionStatus.Closed || currentSession.Status == FlowSessionStatus.Testing)
+                if (currentSession.Status == FlowSessionStatus.Ready || currentSession.Status == FlowSessionStatus.End || currentSession.Status == FlowSessionStatus.TestVoting)
                 {
-                    if (msg.question.QuestionSource == FlowQuestionSource.BrowserTab || (msg.question.QuestionSource != FlowQuestionSource.BrowserTab && msg.question.QuestionSource != FlowQuestionSource.FromFlowDesktop))
+                    if (msg.question.QuestionSource == FlowQuestionSource.Tag || (msg.question.QuestionSource != FlowQuestionSource.Tag && msg.question.QuestionSource != FlowQuestionSource.Session))
                     {
                         return;
                     }
@@ -362,7 +362,7 @@ namespace garviNo.Flow.Services
                 }
 
                 //Si se esta pregunto activamente, cargamos la pregunta en el PPT
-                if (currentSession.Status == FlowSessionStatus.Asking && msg.question.QuestionSource == FlowQuestionSource.BrowserTab)
+                if (currentSession.Status == FlowSessionStatus.Voting && msg.question.QuestionSource == FlowQuestionSource.Tag)
                 {
                     // While a question is being asked, a browser-tab question is staged in the tag
                     // editor and not launched.
@@ -383,7 +383,7 @@ namespace garviNo.Flow.Services
                             }
                             else
                             {
-                                if (msg.question.QuestionSource == FlowQuestionSource.FromFlowDesktop)
+                                if (msg.question.QuestionSource == FlowQuestionSource.Session)
                                 {
                                     // A desktop question whose stem matches a question already in
                                     // the session is staged for preparation and not relaunched.
@@ -411,7 +411,7 @@ namespace garviNo.Flow.Services
                     }
                     else if (currentSession.Status == FlowSessionStatus.StoppingForClass)
                     {
-                        if (msg.question.QuestionSource == FlowQuestionSource.FromFlowDesktop)
+                        if (msg.question.QuestionSource == FlowQuestionSource.Session)
                         {
                             preparedQuestion = msg.question;
                             event_urlQuestionPrepareRequest(msg.question.QuestionSource.ToString(), msg.question);
@@ -425,7 +425,7 @@ namespace garviNo.Flow.Services
             {
 
                 //Si se esta pregunto activamente, cargamos la pregunta en el PPT
-                if (currentSession.Status == FlowSessionStatus.Asking && msg.question.QuestionSource == FlowQuestionSource.BrowserTab)
+                if (currentSession.Status == FlowSessionStatus.Voting && msg.question.QuestionSource == FlowQuestionSource.Tag)
                 {
                     _messageRouter.HandleMessage(new SetInfoInQuestionTagEditor() { question = msg.question });
                 }
@@ -436,9 +436,9 @@ namespace garviNo.Flow.Services
         //mensaje que se maneja cuando se prepara la pregunta del lado del PPT
         public void event_urlQuestionPrepareRequest(UrlQuestionPrepareRequestMessage msg)
         {
-            if (currentSession.Participants.Count > 0 && currentSession.Status != FlowSessionStatus.Asking &&
-                currentSession.Status != FlowSessionStatus.Waiting && currentSession.Status != FlowSessionStatus.Closed &&
-                currentSession.Status != FlowSessionStatus.Testing)
+            if (currentSession.Participants.Count > 0 && currentSession.Status != FlowSessionStatus.Voting &&
+                currentSession.Status != FlowSessionStatus.Ready && currentSession.Status != FlowSessionStatus.End &&
+                currentSession.Status != FlowSessionStatus.TestVoting)
             {
                 // The new FlowQuestion is replaced at once by the incoming question, so it is
                 // never used.
@@ -450,7 +450,7 @@ namespace garviNo.Flow.Services
                 // are still held as the prepared question.
                 if (msg.question != null && msg.question.getQuestionDefinition().Answers.Count > 10)
                 {
-                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.TOO_MANY_ANSWER_OPTIONS));
+                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.TooMuchOptions));
                     return;
                 }
                 
@@ -492,7 +492,7 @@ namespace garviNo.Flow.Services
 
                 if (question != null && question.getQuestionDefinition().Answers.Count > 10)
                 {
-                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.TOO_MANY_ANSWER_OPTIONS));
+                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.TooMuchOptions));
                     return;
                 }
 
@@ -569,11 +569,11 @@ namespace garviNo.Flow.Services
                 // The notification's id is its position in the history, counting from 1.
                 // RemoveNotificationHistory renumbers the list so ids stay consecutive.
                 notifyModel.SetValues((HistoryNotificationsOfSession.Count + 1).ToString(), msg.notification, msg.notification.NotifyType.ToString(), msg.notification.Arguments);
-                if (msg.notification.NotifyType.ToString() == NotificationType.Help.ToString())
+                if (msg.notification.NotifyType.ToString() == NotificationType.Others.ToString())
                     notifyModel.DeviceId = msg.notification.info;
                 HistoryNotificationsOfSession.Add(notifyModel);
 
-                if (msg.notification.NotifyType.ToString() == NotificationType.Help.ToString())
+                if (msg.notification.NotifyType.ToString() == NotificationType.Others.ToString())
                     this._messageRouter.HandleMessage(new RiseHandMessage() {riseHandMessage = true});
             }
         }
@@ -597,7 +597,7 @@ namespace garviNo.Flow.Services
 
             // The device id is passed as the notification's info, and
             // HandleShowNotificationMessage stores it as the DeviceId of Help notifications.
-            messageRouter.ShowMessage("vpm_notification_participant_raise_hand", 3, icon, NotificationType.Help,
+            messageRouter.ShowMessage("vpm_notification_participant_raise_hand", 3, icon, NotificationType.Others,
                 (int) DateTime.Now.TimeOfDay.TotalSeconds, values, deviveId);
         }
 
@@ -612,7 +612,7 @@ namespace garviNo.Flow.Services
                     HistoryNotificationsOfSession.Where(
                         notification =>
                             notification.DeviceId == deviceId &&
-                            notification.notification.NotifyType == NotificationType.Help))
+                            notification.notification.NotifyType == NotificationType.Others))
                 {
                     this.HistoryNotificationsOfSession.Remove(notification);
                     this._messageRouter.HandleMessage(new RiseHandMessage()
@@ -636,7 +636,7 @@ namespace garviNo.Flow.Services
             var aux = this.HistoryNotificationsOfSession.ToList();
             int notifiations = 0;
             foreach (NotificationViewModel notification in
-                    participantsToRemove.Select(internalId => this.currentSession.GetParticipantByInternalId(internalId)).SelectMany(p => aux.Where(noti => noti.Type == NotificationType.Help.ToString() && noti.DeviceId == p.FlowDevice.DeviceId)))
+                    participantsToRemove.Select(internalId => this.currentSession.GetParticipantByInternalId(internalId)).SelectMany(p => aux.Where(noti => noti.Type == NotificationType.Others.ToString() && noti.DeviceId == p.FlowDevice.DeviceId)))
             {
                 this.HistoryNotificationsOfSession.Remove(notification);
                 notifiations++;
@@ -660,7 +660,7 @@ namespace garviNo.Flow.Services
                 foreach (NotificationViewModel notification in
                     HistoryNotificationsOfSession.Where(
                         noti =>
-                            noti.Type == NotificationType.Help.ToString() &&
+                            noti.Type == NotificationType.Others.ToString() &&
                             noti.DeviceId == DeviceId))
                 {
                     this.HistoryNotificationsOfSession.Remove(notification);
@@ -688,7 +688,7 @@ namespace garviNo.Flow.Services
                     HistoryNotificationsOfSession.Where(noti => noti.NotifyId == id))
                 {
                     this.HistoryNotificationsOfSession.Remove(notification);
-                    if (notification.Type == NotificationType.Help.ToString())
+                    if (notification.Type == NotificationType.Others.ToString())
                     {
                         this._messageRouter.HandleMessage(new RiseHandMessage()
                         {
@@ -720,7 +720,7 @@ namespace garviNo.Flow.Services
             // the pads, unlike a single removal.
             var aux = this.HistoryNotificationsOfSession.ToList();
 
-            foreach (NotificationViewModel notification in aux.Where(noti => noti.Type == NotificationType.Help.ToString()))
+            foreach (NotificationViewModel notification in aux.Where(noti => noti.Type == NotificationType.Others.ToString()))
             {
                 this.HistoryNotificationsOfSession.Remove(notification);
             }

@@ -411,7 +411,7 @@ namespace garviNo.Flow.Services {
                 "main_notif_download_update",
                 15,
                 icon,
-                NotificationType.ACTION,
+                NotificationType.Others,
                 (int)DateTime.Now.TimeOfDay.TotalSeconds,
                 arguments, String.Empty);
         }
@@ -423,7 +423,7 @@ namespace garviNo.Flow.Services {
                 "vpad_manager_vpad_service_is_not_working",
                 15,
                 icon,
-                NotificationType.WARNING,
+                NotificationType.System,
                 (int)DateTime.Now.TimeOfDay.TotalSeconds,
                 null, String.Empty);
         }
@@ -438,7 +438,7 @@ namespace garviNo.Flow.Services {
             _endSaveSession = callback;
 
             FlowFileFilterType fileFilterType = new FlowFileFilterType();
-            fileFilterType.filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>() { FlowFileFilterType.FlowFileFilterTypes.FlowSession };
+            fileFilterType.filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>() { FlowFileFilterType.FlowFileFilterTypes.fls };
             string filetitle = _rm.GetString("sc_loadfile_bff_window_title");
             // The flag passed as true here is passed as false in HandleSessionLoadMessage; that
             // flag is the only difference between the save dialog and the load dialog.
@@ -499,19 +499,19 @@ namespace garviNo.Flow.Services {
                 // still running when a new one starts finishes quietly, so the callback fires
                 // once, for the latest file. The same check guards the error path below.
                 if (((this.lastOperationThreadSaveSession != System.Threading.Thread.CurrentThread.ManagedThreadId) || (_endSaveSession == null)) == false) {
-                    _endSaveSession(false, FlowErrorCodes.NoError);
+                    _endSaveSession(false, FlowErrorCodes.None);
                 }
             } catch (Exception) //problems saving file
             {
                 if (((this.lastOperationThreadSaveSession != System.Threading.Thread.CurrentThread.ManagedThreadId) || (_endSaveSession == null)) == false) {
-                    _endSaveSession(true, FlowErrorCodes.SaveFileError);
+                    _endSaveSession(true, FlowErrorCodes.FileError);
                 }
             }
         }
 
         private void HandleSessionLoadMessage(SessionLoadMessage msg) {
             FlowFileFilterType fileFilterType = new FlowFileFilterType();
-            fileFilterType.filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>() { FlowFileFilterType.FlowFileFilterTypes.FlowSession };
+            fileFilterType.filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>() { FlowFileFilterType.FlowFileFilterTypes.fls };
             string filetitle = _rm.GetString("main_load_session_bff_window_title");
             BrowseForFileConfig config = new BrowseForFileConfig(filetitle, String.Empty, fileFilterType, false, String.Empty);
             BlockWindows();

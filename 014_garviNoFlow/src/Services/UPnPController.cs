@@ -6,7 +6,7 @@ using Mono.Upnp;
 using Microsoft.Win32;
 using garviNo.Flow.Messages;
 using garviNo.Cornerstone.Messaging;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils;
 using Microsoft.CSharp;
 using System.Management;

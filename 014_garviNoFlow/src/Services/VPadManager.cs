@@ -287,7 +287,7 @@ namespace garviNo.Flow.Services
             FlowParticipant p = new FlowParticipant();
             p.FlowDevice.DeviceId = message.sourceUserId;
 
-            p.FlowDevice.DeviceInfo.Type = FlowDeviceType.VPAD;
+            p.FlowDevice.DeviceInfo.Type = FlowDeviceType.vPad;
             p.Student.StudentId = message.messageContent;
             p.ChangeParticipantStatusToConnected();
 
@@ -299,7 +299,7 @@ namespace garviNo.Flow.Services
             FlowParticipant p = new FlowParticipant();
             p.FlowDevice.DeviceId = message.sourceUserId;
 
-            p.FlowDevice.DeviceInfo.Type = FlowDeviceType.TABLET;
+            p.FlowDevice.DeviceInfo.Type = FlowDeviceType.vPad;
             p.Student.StudentId = message.messageContent;
             p.ChangeParticipantStatusToConnected();
 
@@ -313,7 +313,7 @@ namespace garviNo.Flow.Services
         }
         private void processDisconnectMessage(AlraNia.A2AMessageInfo message)
         {
-            var dType = FlowDeviceType.NONE;
+            var dType = FlowDeviceType.Unknown;
             var deviceId = message.sourceUserId;
             var part = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetParticipantByDeviceId(deviceId);
             if (part == null)
@@ -321,7 +321,7 @@ namespace garviNo.Flow.Services
 
             dType = part.FlowDevice.DeviceInfo.Type;            
 
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.Ended)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.End)
             {
                 messageRouter.HandleMessage(new ParticipantLeavesMessage { DeviceId = deviceId, DeviceType = dType });
             }
@@ -521,19 +521,19 @@ namespace garviNo.Flow.Services
 
             if (response != null)
             {
-                if (q.getQuestionDefinition().QuestionType != QuestionType.Open)
+                if (q.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse)
                 {// no es abierta
 
                     if (response.Value > 0)
                     {
-                        if (q.getQuestionDefinition().QuestionType == QuestionType.TrueOrFalse)
+                        if (q.getQuestionDefinition().QuestionType == QuestionType.TrueFalse)
                             resp += "<div style='float: left ; text-indent:10px ; overflow-x:hidden; width:80% '><b><p style= color:#32CD32; font-weight:bold;>" + response.FriendlyResponseInTrueFalseResponse() + "</p></b></div>";
                         else
                             resp += "<div style='float: left ; text-indent:10px ; overflow-x:hidden; width:80% '><b><p style= color:#32CD32; font-weight:bold;>" + response.Response + "</p></b></div>";
                     }
                     else
                     {
-                        if (q.getQuestionDefinition().QuestionType == QuestionType.TrueOrFalse)
+                        if (q.getQuestionDefinition().QuestionType == QuestionType.TrueFalse)
                             resp += "<div style='float: left ; text-indent:10px ; overflow-x:hidden; width:80% '><b><p style= color:#FF0000; font-weight:bold;>" + response.FriendlyResponseInTrueFalseResponse() + "</p></b></div>";
                         else
                             resp += "<div style='float: left ; text-indent:10px ; overflow-x:hidden; width:80% '><b><p style= color:#FF0000; font-weight:bold;>" + response.Response + "</p></b></div>";
@@ -1030,7 +1030,7 @@ namespace garviNo.Flow.Services
             log.Debug("CheckQuestionRemoteImage");
             FlowQuestionDefinition def = q;
 
-            if (def.QuestionExtContentType != FlowContentType.IMAGE) return;
+            if (def.QuestionExtContentType != FlowContentType.Image) return;
             Object testobj = def.QuestionExtContent;
             bool lockTaken = false;
             try
@@ -1053,7 +1053,7 @@ namespace garviNo.Flow.Services
                 catch (Exception)
                 {
                     INotificationCenter ncenter = ApplicationContainer.Instance.ResolveConcrete<INotificationCenter>();
-                    ncenter.ShowMessage("vpad_manager_vpad_service_is_not_working", 8, ncenter.WARN_ICON, NotificationType.WARNING);
+                    ncenter.ShowMessage("vpad_manager_vpad_service_is_not_working", 8, ncenter.WARN_ICON, NotificationType.System);
                     log.Debug("CheckQuestionRemoteImage fail");
                 }
              
@@ -1220,7 +1220,7 @@ namespace garviNo.Flow.Services
             FlowDomainDTO.vPadQuestionDefinitionDTO dto = xlator.StoreEntity(_currentQdef);
             
 
-            if (question.QuestionExtContentType == FlowDomain.FlowContentType.IMAGE)
+            if (question.QuestionExtContentType == FlowDomain.FlowContentType.Image)
             {
                 if (string.IsNullOrEmpty(question.QuestionExternalContentLocalUrl))
                 {
@@ -1265,7 +1265,7 @@ namespace garviNo.Flow.Services
             FlowDomainDTO.vPadQuestionDefinitionDTO dto = xlator.StoreEntity(_currentQdef);
             
 
-            if (question.QuestionExtContentType == FlowDomain.FlowContentType.IMAGE && _remoteSession)
+            if (question.QuestionExtContentType == FlowDomain.FlowContentType.Image && _remoteSession)
             {
                 if (string.IsNullOrEmpty(question.QuestionExternalContentRemotelUrl))
                 {
@@ -1309,11 +1309,11 @@ namespace garviNo.Flow.Services
             FlowResponse fr = new FlowResponse();
             FlowSessionStatus status = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status;
             
-            if (status == FlowSessionStatus.ACTIVE || status == FlowSessionStatus.FINISHED_GIVE_RESULTS)
+            if (status == FlowSessionStatus.Ready || status == FlowSessionStatus.Results)
             {
                 fr = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentQuestion.GetResponseByStudent(user);
             }
-            else if (status == FlowSessionStatus.TEST_RUNNING)
+            else if (status == FlowSessionStatus.TestVoting)
             {
                 string testId = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentTest.TestId;
                 FlowQuestion question = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetQuestionByIdTestAndIdQuestion(testId, dto.InternalId);
@@ -1360,22 +1360,22 @@ namespace garviNo.Flow.Services
             switch (messagelevel)
             {
                 case AlraNia.A2ANetworkStats.level.CRITICAL:
-                    nCenter.ShowMessage("vpad_manager_network_quality_critical", 8, nCenter.WARN_ICON, NotificationType.WARNING);
+                    nCenter.ShowMessage("vpad_manager_network_quality_critical", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
                 case AlraNia.A2ANetworkStats.level.BAD:
-                     nCenter.ShowMessage("vpad_manager_network_quality_bad", 8, nCenter.WARN_ICON, NotificationType.WARNING);
+                     nCenter.ShowMessage("vpad_manager_network_quality_bad", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
 
                 case AlraNia.A2ANetworkStats.level.MEDIUM:
-                    nCenter.ShowMessage("vpad_manager_network_quality_medium", 8, nCenter.WARN_ICON, NotificationType.WARNING);
+                    nCenter.ShowMessage("vpad_manager_network_quality_medium", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
 
                 case AlraNia.A2ANetworkStats.level.GOOD:
-                    nCenter.ShowMessage("vpad_manager_network_quality_good", 8, nCenter.WARN_ICON, NotificationType.WARNING);
+                    nCenter.ShowMessage("vpad_manager_network_quality_good", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
 
                 default:
-                    nCenter.ShowMessage("vpad_manager_vpad_service_is_not_working", 8, nCenter.WARN_ICON, NotificationType.WARNING);
+                    nCenter.ShowMessage("vpad_manager_vpad_service_is_not_working", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
                
             }

@@ -77,7 +77,7 @@ namespace garviNo.Flow.Services
                                 FlowDevice device = new FlowDevice();
                                 device.address = address;
                                 device.name = "CPS RF";
-                                device.DeviceInfo.Type = FlowDeviceType.RF;
+                                device.DeviceInfo.Type = FlowDeviceType.Cpsrf;
                                 device.serialNumber = lastEIReceiverId;
 
                                 connectedDevices.Add(device);
@@ -124,7 +124,7 @@ namespace garviNo.Flow.Services
                                 device.address = address;
 
                                 device.name = "PRS";
-                                device.DeviceInfo.Type = FlowDeviceType.XCPS;
+                                device.DeviceInfo.Type = FlowDeviceType.CPS;
                                 device.serialNumber = lastEIReceiverId;
 
                                 connectedDevices.Add(device);

@@ -5,7 +5,7 @@ using garviNo.Flow.Messages;
 using garviNo.Cornerstone.Messaging;
 using System.Reflection;
 using System.Resources;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.Services;
 using System.Threading;
@@ -264,7 +264,7 @@ namespace garviNo.Flow.Services
 
             // With no participants, or while the session is in one of these states, the close is
             // only acknowledged and nothing is stopped.
-            if (session.Participants.Count <= 0 || session.Status == FlowSessionStatus.SessionQueued || session.Status == FlowSessionStatus.SessionInPresent || session.Status == FlowSessionStatus.SessionInShowResults || session.Status == FlowSessionStatus.SessionInWait || session.Status == FlowSessionStatus.SessionValidated)
+            if (session.Participants.Count <= 0 || session.Status == FlowSessionStatus.Ready || session.Status == FlowSessionStatus.Voting || session.Status == FlowSessionStatus.Results || session.Status == FlowSessionStatus.Ready || session.Status == FlowSessionStatus.Ready)
             {
                 WsitcpServer.BroadcastMessage(CloseSessionToken);
                 return;
@@ -272,7 +272,7 @@ namespace garviNo.Flow.Services
 
             // A question being launched is stopped and any prepared question dropped; in other
             // states the requested URL question is cleared instead.
-            if (session.Status == FlowSessionStatus.SessionLaunchingQuestion)
+            if (session.Status == FlowSessionStatus.Voting)
             {
                 _messageRouter.HandleMessage(new ExternalStopQuestionRequestMessage());
 
@@ -295,7 +295,7 @@ namespace garviNo.Flow.Services
         {
             SessionController sessionController = ApplicationContainer.Instance.ResolveConcrete<SessionController>();
 
-            if (sessionController.currentSession.Status == FlowSessionStatus.SessionReady)
+            if (sessionController.currentSession.Status == FlowSessionStatus.Ready)
             {
                 WsitcpServer.BroadcastMessage(ReadyToken);
                 WsitcpServer.BroadcastMessage(AcceptQuestionRequestToken);
@@ -330,7 +330,7 @@ namespace garviNo.Flow.Services
 
             log.Debug("..procesando prepareQuestion " + quesS);
             _qdef.parseHTTPRequest(quesS);
-            _qdef.QuestionSource = FlowQuestionSource.Workspace;
+            _qdef.QuestionSource = FlowQuestionSource.WORKSPACE;
 
             PrepareQuestion(_qdef);
         }
@@ -345,7 +345,7 @@ namespace garviNo.Flow.Services
             log.Debug("..procesando LaunchQuestion " + quesS);
 
             _qdef.parseHTTPRequest(quesS);
-            _qdef.QuestionSource = FlowQuestionSource.Workspace;
+            _qdef.QuestionSource = FlowQuestionSource.WORKSPACE;
 
             StartQuestion(_qdef);
         }
@@ -360,7 +360,7 @@ namespace garviNo.Flow.Services
 
             // While a question is launching, a launch request is queued as a prepare. With no
             // participants the request gets no reply.
-            if (currentSession.Status == FlowSessionStatus.SessionLaunchingQuestion)
+            if (currentSession.Status == FlowSessionStatus.Voting)
             {
                 PrepareQuestion(question);
             }
@@ -383,7 +383,7 @@ namespace garviNo.Flow.Services
 
             // AutoStart is switched off before the prepare request is routed.
             question.getQuestionDefinition().AutoStart = false;
-            _messageRouter.HandleMessage(new UrlQuestionPrepareRequestMessage() { source = FlowQuestionSource.Workspace.ToString(), question = question });
+            _messageRouter.HandleMessage(new UrlQuestionPrepareRequestMessage() { source = FlowQuestionSource.WORKSPACE.ToString(), question = question });
             WsitcpServer.BroadcastMessage(ReadyToken + vbNullChar);
         }
 

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.Cornerstone.Domain.Entities;
 namespace garviNo.Flow.ViewModels
 {
@@ -367,7 +367,7 @@ namespace garviNo.Flow.ViewModels
         public void HandleParticipantsUpdatedMessage(ParticipantsUpdatedMessage msg)
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if (session.Status == FlowSessionStatus.SessionInRegistry)
+            if (session.Status == FlowSessionStatus.AssistedRegistration)
                 return;
              
             AutoAdvance = false;
@@ -431,7 +431,7 @@ namespace garviNo.Flow.ViewModels
             // message, and puts it at the controller's current index, replacing the old object.
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
             FlowStudent student = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentStudent;
-            if (session.Status != FlowSessionStatus.SessionInRegistry)
+            if (session.Status != FlowSessionStatus.AssistedRegistration)
                 return;
 
             /* find the student and update */
@@ -459,7 +459,7 @@ namespace garviNo.Flow.ViewModels
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
 
-            if (session.Status != FlowSessionStatus.SessionInRegistry)
+            if (session.Status != FlowSessionStatus.AssistedRegistration)
                 return;
 
             // Only the flag is cleared. DeviceId keeps its old value on this object.

@@ -147,9 +147,9 @@ namespace garviNo.Flow.ViewModels
         {
             // Viewers are flagged when the session status is FINISHED, CLOSED or LOCKED; any other
             // status passes false to the script.
-            var isLastQuestion = (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status==FlowDomain.FlowSessionStatus.FINISHED||
-                ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowDomain.FlowSessionStatus.CLOSED ||
-                ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowDomain.FlowSessionStatus.LOCKED) ? true : false;
+            var isLastQuestion = (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status==FlowDomain.FlowSessionStatus.End||
+                ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowDomain.FlowSessionStatus.End ||
+                ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowDomain.FlowSessionStatus.Locked) ? true : false;
 
             this.ExecuteScriptFunction("crvm_addViewer", deviceId, title,
                 isLastQuestion, errorMessage);

@@ -2,7 +2,7 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using System.Web;
@@ -144,7 +144,7 @@ namespace garviNo.Flow.ViewModels
             // The extended content type is saved so that closing the window knows whether the
             // content is video.
             flowContentType = quest.QuestionExtContentType;
-            if (quest.QuestionContentType == FlowContentType.URL)
+            if (quest.QuestionContentType == FlowContentType.HTMLURL)
 
                 quest.QuestionContent = HttpUtility.UrlDecode(quest.QuestionContent);
 
@@ -154,20 +154,20 @@ namespace garviNo.Flow.ViewModels
 
         public void CloseWindow()
         {
-            messageRouter.HandleMessage(new EventWindowsContentViewerMessage { Event = EventWindows.EventClosed });
+            messageRouter.HandleMessage(new EventWindowsContentViewerMessage { Event = EventWindows.Close });
         }
 
         public void Restore()
         {
             // Flips the state, then reports the new value so the window can resize to match.
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsContentViewerMessage { Maximize = Maximize, Event = EventWindows.EventResized });
+            messageRouter.HandleMessage(new EventWindowsContentViewerMessage { Maximize = Maximize, Event = EventWindows.Redimension });
         }
 
         public void SetPin()
         {
             PinEnable = !PinEnable;
-            messageRouter.HandleMessage(new EventWindowsContentViewerMessage { Pin = PinEnable, Event = EventWindows.EventPin });
+            messageRouter.HandleMessage(new EventWindowsContentViewerMessage { Pin = PinEnable, Event = EventWindows.Pin });
         }
 
         public override void HandleChangeLanguageMessage(ChangeLanguageMessage msg)
@@ -192,11 +192,11 @@ namespace garviNo.Flow.ViewModels
 
         public void HandleEventWindowsContentViewerMessage(EventWindowsContentViewerMessage msg)
         {
-            if(msg.Event == EventWindows.EventClosed)
+            if(msg.Event == EventWindows.Close)
             {
                 // Only video content is reset on close. Pointing the content at about:blank
                 // unloads it so playback does not continue after the window is closed.
-                if (flowContentType != FlowContentType.Video)
+                if (flowContentType != FlowContentType.VideoURL)
                     return;
 
                 ContentViewModel.QuestionExtContent =   "about:blank";

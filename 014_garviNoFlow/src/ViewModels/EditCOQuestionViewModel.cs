@@ -5,7 +5,7 @@ using garviNo.Flow.Messages;
 using garviNo.FlowAssembler.Entities;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
-using garviNo.FlowDomain;
+using FlowDomain;
 using System.Collections.Generic;
 
 using System;

@@ -7,7 +7,7 @@ using garviNo.Flow.Services;
 using garviNo.FlowAssembler.Entities;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
-using garviNo.FlowDomain;
+using FlowDomain;
 using System.Collections.Generic;
 
 using System;
@@ -195,49 +195,49 @@ namespace garviNo.Flow.ViewModels
         {
             switch (_flowQuestionDefinition.QuestionType)
             {
-                case QuestionType.TF:
+                case QuestionType.TrueFalse:
                     {
                         QuestionTFVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                         _questionTypeSelected = QuestionTFVM.QuestionTypeValue;
                         RaisePropertyChanged("QuestionTFVM");
                         break;
                     }
-                case QuestionType.MC:
+                case QuestionType.MultipleChoice:
                     {
                         QuestionMCVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                         _questionTypeSelected = QuestionMCVM.QuestionTypeValue;
                         RaisePropertyChanged("QuestionMCVM");
                         break;
                     }
-                case QuestionType.MA:
+                case QuestionType.MultipleSelect:
                     {
                         QuestionMAVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                         _questionTypeSelected = QuestionMAVM.QuestionTypeValue;
                         RaisePropertyChanged("QuestionMAVM");
                         break;
                     }
-                case QuestionType.ST:
+                case QuestionType.ShortAnswer:
                     {
                         QuestionSTVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                         _questionTypeSelected = QuestionSTVM.QuestionTypeValue;
                         RaisePropertyChanged("QuestionSTVM");
                         break;
                     }
-                case QuestionType.NU:
+                case QuestionType.Numeric:
                     {
                         QuestionNUVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                         _questionTypeSelected = QuestionNUVM.QuestionTypeValue;
                         RaisePropertyChanged("QuestionNUVM");
                         break;
                     }
-                case QuestionType.CO:
+                case QuestionType.ConstructedResponse:
                     {
                         QuestionCOVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                         _questionTypeSelected = QuestionCOVM.QuestionTypeValue;
                         RaisePropertyChanged("QuestionCOVM");
                         break;
                     }
-                case QuestionType.IN:
+                case QuestionType.Informative:
                     {
                         QuestionINVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                         _questionTypeSelected = QuestionINVM.QuestionTypeValue;
@@ -292,25 +292,25 @@ namespace garviNo.Flow.ViewModels
             switch (newQtype.Value)
             {
                 case 0:
-                    _flowQuestionDefinition.QuestionType = QuestionType.TF;
+                    _flowQuestionDefinition.QuestionType = QuestionType.TrueFalse;
                     break;
                 case 1:
-                    _flowQuestionDefinition.QuestionType = QuestionType.MC;
+                    _flowQuestionDefinition.QuestionType = QuestionType.MultipleChoice;
                     break;
                 case 2:
-                    _flowQuestionDefinition.QuestionType = QuestionType.MA;
+                    _flowQuestionDefinition.QuestionType = QuestionType.MultipleSelect;
                     break;
                 case 3:
-                    _flowQuestionDefinition.QuestionType = QuestionType.ST;
+                    _flowQuestionDefinition.QuestionType = QuestionType.ShortAnswer;
                     break;
                 case 4:
-                    _flowQuestionDefinition.QuestionType = QuestionType.NU;
+                    _flowQuestionDefinition.QuestionType = QuestionType.Numeric;
                     break;
                 case 5:
-                    _flowQuestionDefinition.QuestionType = QuestionType.CO;
+                    _flowQuestionDefinition.QuestionType = QuestionType.ConstructedResponse;
                     break;
                 case 6:
-                    _flowQuestionDefinition.QuestionType = QuestionType.IN;
+                    _flowQuestionDefinition.QuestionType = QuestionType.Informative;
                     break;
                 default:
                     break;
@@ -469,10 +469,10 @@ namespace garviNo.Flow.ViewModels
         {
             switch (_flowQuestion.getQuestionDefinition().QuestionType)
             {
-                case QuestionType.NU:
+                case QuestionType.Numeric:
                     ResetAnswersStatsNumericQuestions();
                     break;
-                case QuestionType.MA:
+                case QuestionType.MultipleSelect:
                     // With partial credit, a choice is right when the correct-answer label
                     // contains it as a substring. Without it, the whole label must equal the
                     // choice exactly.
@@ -493,7 +493,7 @@ namespace garviNo.Flow.ViewModels
                                 tA.choiceIsRight = false;
                     }
                     break;
-                case QuestionType.ST:
+                case QuestionType.ShortAnswer:
                     // ST matches a choice against the answer texts with an ordinal-free CompareTo.
                     // The first equal answer decides the result, and a choice with no match counts
                     // as wrong.
@@ -604,9 +604,9 @@ namespace garviNo.Flow.ViewModels
         {
             double PercentSum = 0.0;
             
-            if (_flowQuestionDefinition.QuestionType == QuestionType.MC)
+            if (_flowQuestionDefinition.QuestionType == QuestionType.MultipleChoice)
                 return _flowQuestionDefinition.Answers.Count(ans => ans.PercentValue == 100) <= 1;
-            else if (_flowQuestionDefinition.QuestionType == QuestionType.MA)
+            else if (_flowQuestionDefinition.QuestionType == QuestionType.MultipleSelect)
             {
                 PercentSum = _flowQuestionDefinition.Answers.Where(ans => ans.IsCorrect).Aggregate(PercentSum, (current, ans) => current + ans.PercentValue);
 

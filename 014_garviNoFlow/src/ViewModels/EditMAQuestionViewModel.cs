@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils.Services;
 using System.Collections;
 using garviNo.Cornerstone.Domain.Entities;

@@ -1,6 +1,6 @@
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Flow.Messages;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using garviNo.Messaging;

@@ -1,6 +1,6 @@
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Flow.Messages;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using garviNo.Messaging;
@@ -297,7 +297,7 @@ namespace garviNo.Flow.ViewModels
         _contentType = _questionDefinition.QuestionExtContentType;
 
       if (_contentType == FlowContentType.Unknown)
-        _contentType = FlowContentType.Screenshot;
+        _contentType = FlowContentType.Image;
 
       //Update the text being displayed 
       ContentType = _getContentTypeStr(_contentType);
@@ -512,9 +512,9 @@ namespace garviNo.Flow.ViewModels
             string retval = string.Empty;
             switch (_contentType)
             {
-                case FlowContentType.Html: retval = rm.GetString("tag_qcontent_ct_html"); break;
+                case FlowContentType.HTMLContent: retval = rm.GetString("tag_qcontent_ct_html"); break;
                 case FlowContentType.ImageURL: retval = rm.GetString("tag_qcontent_ct_imageurl"); break;
-                case FlowContentType.YouTube: retval = rm.GetString("tag_qcontent_ct_yt"); break;
+                case FlowContentType.YOUTUBEURL: retval = rm.GetString("tag_qcontent_ct_yt"); break;
                 case FlowContentType.Text: retval = rm.GetString("tag_qcontent_ct_text"); break;
                 // Unknown and Screenshot both show the screenshot label.
                 default: retval = rm.GetString("tag_qcontent_ct_screenshot"); break;

@@ -96,7 +96,7 @@ namespace garviNo.Flow.ViewModels
         {
             // Outside the QUESTION status the percentages are left untouched, which also covers
             // construction before any question is running.
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.QUESTION)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.Voting)
             {
                 return;
             }
@@ -188,7 +188,7 @@ namespace garviNo.Flow.ViewModels
 		public void HandleMinimiceMainMessage(MinimiceMainMessage msg)
         {
             EnableHandlers();
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.QUESTION)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.Voting)
             {
                 CalculateStudentProgress();
                 // The elapsed time is taken from the controller at once so the display is correct

@@ -95,7 +95,7 @@ namespace garviNo.Flow.ViewModels
 
         #region Messages Handlers
 
-        public void ShowCorrectHelpInfo( [Optional, DefaultParameterValue(HelpType.FirstHelpStream)] HelpType help)
+        public void ShowCorrectHelpInfo( [Optional, DefaultParameterValue(HelpType.Main)] HelpType help)
         {
             typeHelp = help;
             // The config value overrides the one loaded from Settings in the constructor, so
@@ -105,12 +105,12 @@ namespace garviNo.Flow.ViewModels
             // Any other help type leaves url at its previous value.
             switch (help)
             {
-                case HelpType.FirstHelpStream:
+                case HelpType.Main:
                     // The path is relative and built from the current ISO language, for example
                     // LocaleHelp\en\help1.html when the language is "en".
                     url = "LocaleHelp" + "\\" + FlowBaseConfig.IsoLenguage + "\\" + "help1.html";
                     break;
-                case HelpType.SecondHelpStream:
+                case HelpType.StudentManagement:
                     url = "LocaleHelp" + "\\" + FlowBaseConfig.IsoLenguage + "\\" + "help2.html";
                     break;
             }
@@ -153,7 +153,7 @@ namespace garviNo.Flow.ViewModels
             Settings.Default.Save();
 
             // Notifies the router only after the setting is saved.
-            messageRouter.HandleMessage(new EventWindowsHelpMessage() { Event = EventWindows.close_window_help});
+            messageRouter.HandleMessage(new EventWindowsHelpMessage() { Event = EventWindows.Close});
         }
 
         #endregion

@@ -385,7 +385,7 @@ namespace garviNo.Flow.ViewModels
         {
             messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage()
             {
-                Event = EventWindows.WINDOW_CLOSE
+                Event = EventWindows.Close
             });
         }
 
@@ -583,11 +583,11 @@ namespace garviNo.Flow.ViewModels
 
             messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage()
             {
-                Event = EventWindows.WINDOW_CLOSE
+                Event = EventWindows.Close
             });
             messageRouter.HandleMessage(new EventWindowsLmsConnectMessage()
             {
-                Event = EventWindows.PRELOAD
+                Event = EventWindows.Preload
                 ,OpenGroups=true
             });
 
@@ -622,10 +622,10 @@ namespace garviNo.Flow.ViewModels
             // session's users and course unchanged.
             if (uReutrn == null || uReutrn.Count <= 0)
             {
-                messageRouter.HandleMessage(new ShowUsersManagementPopupMessage(FlowErrorCodes.CONECTION_FAILLED_NO_USERS));
+                messageRouter.HandleMessage(new ShowUsersManagementPopupMessage(FlowErrorCodes.EmptyRoster));
                 messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage()
                 {
-                    Event = EventWindows.WINDOW_CLOSE
+                    Event = EventWindows.Close
                 });
                 return;
             }

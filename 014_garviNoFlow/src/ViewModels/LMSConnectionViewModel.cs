@@ -523,7 +523,7 @@ namespace garviNo.Flow.ViewModels
         public override void Close()
         {
             EventWindowsLmsConnectMessage msg = new EventWindowsLmsConnectMessage();
-            msg.Event = EventWindows.windowLMSConnection;
+            msg.Event = EventWindows.LMSConnection;
             messageRouter.HandleMessage(msg);
         }
         
@@ -533,7 +533,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void HandleOpenLmsConect(EventWindowsLmsConnectMessage msg)
         {
-            if (msg.Event == EventWindows.openWindow)
+            if (msg.Event == EventWindows.Open)
             {
                 OpenStudentGrades = msg.OpenStudentGrades;
                 OpenGroups = msg.OpenGroups;
@@ -579,14 +579,14 @@ namespace garviNo.Flow.ViewModels
                 // If both flags are set, both windows are opened.
                 if(OpenGroups)
                 {
-                    this.messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.windowLMSConnection });
-                    messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage() { Event = EventWindows.openWindow });
+                    this.messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.LMSConnection });
+                    messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage() { Event = EventWindows.Open });
                 }
 
                 if(OpenStudentGrades)
                 {
-                    this.messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.windowLMSConnection });
-                    messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage() { Event = EventWindows.openWindow });
+                    this.messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.LMSConnection });
+                    messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage() { Event = EventWindows.Open });
                 }
                 
             }

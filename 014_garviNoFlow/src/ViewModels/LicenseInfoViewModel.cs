@@ -5,9 +5,9 @@ using System.Text;
 using Cryptography;
 using System.Resources;
 using Spinnaker.Core;
-using garviNo.FlowDomainDTO;
+using FlowDomainDTO;
 using garviNo.Flow.Messages;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.Flow.DataProvider;
 using garviNo.Cornerstone.Globalization;
 using garviNo.Cornerstone.Configuration;
@@ -662,13 +662,13 @@ namespace garviNo.Flow.ViewModels
             // raised.
             switch (_licenseType)
             {
-                case LicenseType.NORMAL:
+                case LicenseType.Normal:
                     LicenseTypeStr = rm.GetString("license_info_license_type_normal");
                     break;
-                case LicenseType.PREMIUM:
+                case LicenseType.Premium:
                     LicenseTypeStr = rm.GetString("license_info_license_type_premium");
                     break;
-                case LicenseType.TRIAL:
+                case LicenseType.Trial:
                     LicenseTypeStr = rm.GetString("license_info_license_type_trial");
                     break;
             }
@@ -682,8 +682,8 @@ namespace garviNo.Flow.ViewModels
             {
                 // A valid trial licence gets its own status text. This depends on _licenseType
                 // already being set, so the type has to be updated before the status.
-                case LicenseStatus.VALID:
-                    if (_licenseType == LicenseType.TRIAL)
+                case LicenseStatus.Valid:
+                    if (_licenseType == LicenseType.Trial)
                     {
                         LicenseStatusStr = rm.GetString("license_info_license_status_trial_valid");
                     }
@@ -693,7 +693,7 @@ namespace garviNo.Flow.ViewModels
                     } 
                     break;
 
-                case LicenseStatus.INVALID:
+                case LicenseStatus.Expired:
                     LicenseStatusStr = rm.GetString("license_info_license_status_invalid");
                     break;
             }
@@ -976,7 +976,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public override void Close()
         {
-            messageRouter.HandleMessage(new EventwindowsLicenseInfoMessage(EventWindows.fowLicenseInfo));
+            messageRouter.HandleMessage(new EventwindowsLicenseInfoMessage(EventWindows.LicenseInfo));
         }
     }
 }

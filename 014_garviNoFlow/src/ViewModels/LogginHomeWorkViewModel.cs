@@ -402,7 +402,7 @@ namespace garviNo.Flow.ViewModels
             {
                 if (stream != null)
                 {
-                    messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.ELECTION_SESSION_INVALID));
+                    messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.Exception));
                 }
                 else
                 {

@@ -466,7 +466,7 @@ namespace garviNo.Flow.ViewModels
         protected override QuestionType PrepQuestionForStart()
         {
             // DM104227 Ensure MC question type set
-            return QuestionType.MC;
+            return QuestionType.MultipleChoice;
         }
 
         /// <summary>
@@ -608,15 +608,15 @@ namespace garviNo.Flow.ViewModels
                 }
             }
             tempQuestion.getQuestionDefinition().AdvancedMode = AdvancedMode;
-            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.none;
-            tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.full;
+            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Unknown;
+            tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             tempQuestion.getQuestionDefinition().Stem = Title; //was blank for export
-            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.MC;
+            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.MultipleChoice;
             tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
             tempQuestion.getQuestionDefinition().Penalty = penalty;
             tempQuestion.getQuestionDefinition().UseLetters = UseLetters;
             tempQuestion.getQuestionDefinition().Value = dValue;
-            tempQuestion.QuestionSource = FlowQuestionSource.standalone;
+            tempQuestion.QuestionSource = FlowQuestionSource.impromptu;
             // The new question is numbered one past the questions already in the session.
             tempQuestion.QuestionNumber = currentSession.Questions.Count + 1;
             
@@ -645,7 +645,7 @@ namespace garviNo.Flow.ViewModels
             MaxTimeSelectedSpinner = maxtimeTS.ToString();
 
             //ensure Q prop display Strings
-            UseLetters = CheckChangeUseLetters(QuestionType.MC);
+            UseLetters = CheckChangeUseLetters(QuestionType.MultipleChoice);
             RaisePropertyChanged("UseLetters");
             ExecuteScriptFunction("RefreshCorrectAnswers", string.Empty);
 
@@ -673,7 +673,7 @@ namespace garviNo.Flow.ViewModels
 
             correctAnswer = rm.GetString("newq_none");
             MCCorrectAnswer = correctAnswer;
-            SetOldInfoQuestionMessage(QuestionType.MC);
+            SetOldInfoQuestionMessage(QuestionType.MultipleChoice);
 
             // With no previous question, the defaults above stay as they are.
             if (question == null)
@@ -694,7 +694,7 @@ namespace garviNo.Flow.ViewModels
             tQuestionValue = question.getQuestionDefinition().Value.ToString();
 
             // The answer count is copied only from a previous multiple-choice question.
-            if (question.getQuestionDefinition().QuestionType != QuestionType.MC) return;
+            if (question.getQuestionDefinition().QuestionType != QuestionType.MultipleChoice) return;
 
             setAnswersNumber(question.getQuestionDefinition().Answers.Count.ToString());
             answerNumberOfChoices = int.Parse(QuestionNumChoicesSelected);
@@ -836,15 +836,15 @@ namespace garviNo.Flow.ViewModels
                 }
             }
             tempQuestion.getQuestionDefinition().AdvancedMode = AdvancedMode;
-            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.none;
-            tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.full;
+            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Unknown;
+            tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             tempQuestion.getQuestionDefinition().Stem = Title; //was blank for export
-            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.MC;
+            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.MultipleChoice;
             tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
             tempQuestion.getQuestionDefinition().Penalty = penalty;
             tempQuestion.getQuestionDefinition().UseLetters = UseLetters;
             tempQuestion.getQuestionDefinition().Value = dValue;
-            tempQuestion.QuestionSource = FlowQuestionSource.standalone;
+            tempQuestion.QuestionSource = FlowQuestionSource.impromptu;
             tempQuestion.QuestionNumber = currentSession.Questions.Count + 1;
         }
 

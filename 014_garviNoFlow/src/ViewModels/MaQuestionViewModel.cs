@@ -203,7 +203,7 @@ namespace garviNo.Flow.ViewModels
 
         protected override QuestionType PrepQuestionForStart()
         {
-            return QuestionType.MULTIPLE_CHOICE;
+            return QuestionType.MultipleChoice;
         }
 
 
@@ -343,16 +343,16 @@ namespace garviNo.Flow.ViewModels
             // These fields are set after the answers, whichever credit mode built them.
             tempQuestion.getQuestionDefinition().Stem = Title;
 
-            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.MULTIPLE_CHOICE;
-            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.IMAGE_PNG;
-            tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.RESOLUTION_1024_768;
+            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.MultipleChoice;
+            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
+            tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
             tempQuestion.getQuestionDefinition().Penalty = (double)penalty;
             tempQuestion.getQuestionDefinition().UseLetters = UseLetters;
             tempQuestion.getQuestionDefinition().AdvancedMode = AdvancedMode;
             tempQuestion.getQuestionDefinition().AllowPartialCredit = AllowPartialCredit;
             tempQuestion.getQuestionDefinition().Value = m_value;
-            tempQuestion.QuestionSource = FlowQuestionSource.QuickQuestions;
+            tempQuestion.QuestionSource = FlowQuestionSource.impromptu;
 
             base.StartQuestion(usePartialScreenshot);
         }
@@ -394,7 +394,7 @@ namespace garviNo.Flow.ViewModels
             this.setAnswersNumber(defaultAnswerNumber.ToString());
             // Repeats what setAnswersNumber just set, without raising a change.
             this.NumberOfChoices = "4";
-            this.UseLetters = CheckChangeUseLetters(QuestionType.MULTIPLE_CHOICE);
+            this.UseLetters = CheckChangeUseLetters(QuestionType.MultipleChoice);
             this.maxtimeTS = new TimeSpan(0, 0, 90);
             this.MaxTimeSelectedSpinner = maxtimeTS.ToString(); //loads the default time
 
@@ -425,7 +425,7 @@ namespace garviNo.Flow.ViewModels
 
             // This runs before the early return, so the base message is sent even when there is no
             // previous question.
-            base.SetOldInfoQuestionMessage(QuestionType.MULTIPLE_CHOICE);
+            base.SetOldInfoQuestionMessage(QuestionType.MultipleChoice);
 
             if (tempQuestion == null)
                 return;
@@ -445,7 +445,7 @@ namespace garviNo.Flow.ViewModels
 
             // The old choice count is only reused when the last question was multiple choice.
             // Otherwise the default of 4 stays.
-            if (tempQuestion.getQuestionDefinition().QuestionType == QuestionType.MULTIPLE_CHOICE)
+            if (tempQuestion.getQuestionDefinition().QuestionType == QuestionType.MultipleChoice)
             {
                 this.setAnswersNumber(tempQuestion.getQuestionDefinition().Answers.Count.ToString());
             }
@@ -583,16 +583,16 @@ namespace garviNo.Flow.ViewModels
 
             tempQuestion.getQuestionDefinition().Stem = Title;
 
-            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.MULTIPLE_CHOICE;
-            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.IMAGE_PNG;
-            tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.RESOLUTION_1024_768;
+            tempQuestion.getQuestionDefinition().QuestionType = QuestionType.MultipleChoice;
+            tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
+            tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
             tempQuestion.getQuestionDefinition().Penalty = (double)penalty;
             tempQuestion.getQuestionDefinition().UseLetters = UseLetters;
             tempQuestion.getQuestionDefinition().AdvancedMode = AdvancedMode;
             tempQuestion.getQuestionDefinition().AllowPartialCredit = AllowPartialCredit;
             tempQuestion.getQuestionDefinition().Value = m_value;
-            tempQuestion.QuestionSource = FlowQuestionSource.QuickQuestions;
+            tempQuestion.QuestionSource = FlowQuestionSource.impromptu;
         }
 
         /// <summary>

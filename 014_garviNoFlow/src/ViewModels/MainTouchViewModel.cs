@@ -779,7 +779,7 @@ namespace garviNo.Flow.ViewModels
             // While an impromptu question is deploying, the participant count and button state are
             // kept frozen. Participant updates that arrive during deployment are ignored until the
             // next refresh.
-            if (sessionInDb.Status == FlowSessionStatus.ImpromptuQuestionDeploying)
+            if (sessionInDb.Status == FlowSessionStatus.Voting)
             {
                 return;
             }
@@ -796,7 +796,7 @@ namespace garviNo.Flow.ViewModels
 
             // An ended session stays ended. Only sessions in other states go back to ready when
             // the main window is restored.
-            if (sessionInDb.Status == FlowSessionStatus.Ended)
+            if (sessionInDb.Status == FlowSessionStatus.End)
             {
                 return;
             }
@@ -820,7 +820,7 @@ namespace garviNo.Flow.ViewModels
 
         public void OpenUsersManagement()
         {
-            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage { Event = EventWindows.FLOW_TOUCH_MAIN });
+            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage { Event = EventWindows.FlowTouchMain });
         }
 
         public void BlockTeacherAttention()
@@ -840,13 +840,13 @@ namespace garviNo.Flow.ViewModels
 
             // Switching screens is refused while a question is deploying, running or showing
             // results, without a license, or after the session has ended.
-            if (FlowSessionStatus.Deploying == sessionStatus ||
-                FlowSessionStatus.ImpromptuQuestionInProgress == sessionStatus ||
+            if (FlowSessionStatus.Voting == sessionStatus ||
+                FlowSessionStatus.Voting == sessionStatus ||
                 FlowSessionStatus.Results == sessionStatus ||
-                FlowSessionStatus.QuestionInProgress == sessionStatus ||
-                FlowSessionStatus.ImpromptuQuestionResults == sessionStatus ||
+                FlowSessionStatus.Voting == sessionStatus ||
+                FlowSessionStatus.Results == sessionStatus ||
                 FlowSessionStatus.NoLicense == sessionStatus ||
-                FlowSessionStatus.Ended == sessionStatus)
+                FlowSessionStatus.End == sessionStatus)
             {
                 return;
             }
@@ -855,7 +855,7 @@ namespace garviNo.Flow.ViewModels
             // this message opens the normal main window, and the other way round.
             messageRouter.HandleMessage(new EventWindowOpenTouchModeMessage
             {
-                Event = FlowBaseConfig.TouchMode ? EventWindows.FLOW_MAIN : EventWindows.FLOW_TOUCH_MAIN
+                Event = FlowBaseConfig.TouchMode ? EventWindows.FlowMain : EventWindows.FlowTouchMain
             });
 
             // The flag flips only after the window message, so TouchModeMessage carries the new
@@ -867,7 +867,7 @@ namespace garviNo.Flow.ViewModels
 
         private void HandleEventWindowOpenTouchModeMessage(EventWindowOpenTouchModeMessage msg)
         {
-            if (msg.Event == EventWindows.FLOW_TOUCH_MAIN)
+            if (msg.Event == EventWindows.FlowTouchMain)
             {
                 // Opening touch mode refreshes the raised-hand count, subscribes the touch
                 // handlers, and then re-evaluates the question button from the participant count.
@@ -876,7 +876,7 @@ namespace garviNo.Flow.ViewModels
                 EnableQuestionButton();
             }
             
-            else if (msg.Event == EventWindows.FLOW_MAIN)
+            else if (msg.Event == EventWindows.FlowMain)
             {
                 // Leaving touch mode resets to the home page so the next entry starts there, and
                 // unsubscribes the touch handlers.
@@ -892,12 +892,12 @@ namespace garviNo.Flow.ViewModels
 
         public void OpenShowNotificationsWindow()
         {
-            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Event = EventWindows.FLOW_TOUCH_MAIN });
+            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Event = EventWindows.FlowTouchMain });
         }
 
         public void OpenSessionManagement()
         {
-            messageRouter.HandleMessage(new EventWindowsSessionManagement { Event = EventWindows.FLOW_TOUCH_MAIN });
+            messageRouter.HandleMessage(new EventWindowsSessionManagement { Event = EventWindows.FlowTouchMain });
         }
 
         public TfQuestionViewModel TfQuestionViewModel
@@ -1007,7 +1007,7 @@ namespace garviNo.Flow.ViewModels
             // In touch mode, minimizing is refused while the session has ended or a question is in
             // progress.
             if (FlowBaseConfig.TouchMode &&
-                (sessionStatus == FlowSessionStatus.Ended || sessionStatus == FlowSessionStatus.QuestionInProgress))
+                (sessionStatus == FlowSessionStatus.End || sessionStatus == FlowSessionStatus.Voting))
             {
                 return;
             }
@@ -1054,7 +1054,7 @@ namespace garviNo.Flow.ViewModels
             else
             {
                 // Questions coming from history do not show the working pop-up in touch mode.
-                if (msg.source != FlowQuestionSource.HISTORY)
+                if (msg.source != FlowQuestionSource.Session)
                 {
                     PopUpViewModel.MessageType = (int)MessageType.WORKING;
                     if (msg.loadSession)
@@ -1159,12 +1159,12 @@ namespace garviNo.Flow.ViewModels
         {
             // Only touch-mode and impromptu touch sources move to the launching page. Every other
             // source just closes the pop-up.
-            if (msg.source != FlowQuestionSource.TF_TOUCH_NORMAL &&
-                msg.source != FlowQuestionSource.MC_TOUCH_NORMAL &&
-                msg.source != FlowQuestionSource.OTHERS_TOUCH_NORMAL &&
-                msg.source != FlowQuestionSource.IMPROMPTU_TOUCH_PARTIAL &&
-                msg.source != FlowQuestionSource.IMPROMPTU_TOUCH_FULL &&
-                msg.source != FlowQuestionSource.IMPROMPTU_TOUCH_NORMAL)
+            if (msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu)
             {
                 PopUpViewModel.Show = false;
                 ShowAlert = false;
@@ -1263,25 +1263,25 @@ namespace garviNo.Flow.ViewModels
 
             switch (message.ErrorCode)
             {
-                case FlowErrorCodes.BLOCKED_PPT_ORIGIN_FILE:
+                case FlowErrorCodes.UnauthorizedAccessException:
                     PopUpViewModel.ContentMessage = rm.GetString("main_loadTest_warn_blockedfile");
                     break;
-                case FlowErrorCodes.ERROR_UNKNOWN:
+                case FlowErrorCodes.Exception:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_unknown");
                     break;
-                case FlowErrorCodes.CORRUPTED_FILE:
+                case FlowErrorCodes.FileError:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_corruptedFile");
                     break;
-                case FlowErrorCodes.PPT_BUSY:
+                case FlowErrorCodes.PowerPointBusy:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_pptbusy");
                     break;
-                case FlowErrorCodes.PPT_EXCEPTION:
+                case FlowErrorCodes.PowerPointException:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_pptexception");
                     break;
-                case FlowErrorCodes.UNSOPORTED_CONTENT_ON_CONSTRUCTED_QUESTION:
+                case FlowErrorCodes.UnsuportedQuestionContent:
                     PopUpViewModel.ContentMessage = rm.GetString("main_unsoported_question_content");
                     break;
-                case FlowErrorCodes.CONSTRUCTED_QUESTION_TOO_MUCH_OPTIONS:
+                case FlowErrorCodes.TooMuchOptions:
                     PopUpViewModel.ContentMessage = rm.GetString("main_warning_too_much_options");
                     break;
                 default:

@@ -692,7 +692,7 @@ namespace garviNo.Flow.ViewModels
         {
             PopUpViewModel.Show = false;
             ShowAlert = false;
-            messageRouter.HandleMessage(new EventWindowsSessionManagement() { Event = FlowUtils.EventWindows.Show });
+            messageRouter.HandleMessage(new EventWindowsSessionManagement() { Event = FlowUtils.EventWindows.Open });
         }
         private void HidePopupAlert()
         {
@@ -877,7 +877,7 @@ namespace garviNo.Flow.ViewModels
 
             // A closed session is left closed. Only other statuses go back to Ready after the main
             // view is restored.
-            if (currentSession.Status == FlowSessionStatus.Closed)
+            if (currentSession.Status == FlowSessionStatus.End)
             {
                 return;
             }
@@ -896,7 +896,7 @@ namespace garviNo.Flow.ViewModels
 
         public void OpenUsersManagement()
         {
-            FlowViewModel.messageRouter.HandleMessage(new EventWindowsUsersManagementMessage() { Event = FlowUtils.EventWindows.Show });
+            FlowViewModel.messageRouter.HandleMessage(new EventWindowsUsersManagementMessage() { Event = FlowUtils.EventWindows.Open });
         }
 
         //this method handle the red belt to move forward all commands to the device
@@ -916,13 +916,13 @@ namespace garviNo.Flow.ViewModels
 
             // Touch mode cannot be switched while a question is running or a session is finishing
             // or closed. Only the remaining statuses reach the toggle.
-            if (status == FlowSessionStatus.Started ||
-                status == FlowSessionStatus.ResultsSent ||
-                status == FlowSessionStatus.Finished ||
-                status == FlowSessionStatus.WaitingForResults ||
+            if (status == FlowSessionStatus.Ready ||
                 status == FlowSessionStatus.Results ||
-                status == FlowSessionStatus.Ended ||
-                status == FlowSessionStatus.Closed)
+                status == FlowSessionStatus.End ||
+                status == FlowSessionStatus.Results ||
+                status == FlowSessionStatus.Results ||
+                status == FlowSessionStatus.End ||
+                status == FlowSessionStatus.End)
             {
                 return;
             }
@@ -937,7 +937,7 @@ namespace garviNo.Flow.ViewModels
             }
             else
             {
-                FlowViewModel.messageRouter.HandleMessage(new EventWindowOpenTouchModeMessage() { Event = FlowUtils.EventWindows.Show });
+                FlowViewModel.messageRouter.HandleMessage(new EventWindowOpenTouchModeMessage() { Event = FlowUtils.EventWindows.Open });
                 FlowBaseConfig.TouchMode = true;
                 FlowViewModel.messageRouter.HandleMessage(new TouchModeMessage() { TouchMode = FlowBaseConfig.TouchMode });
             }
@@ -949,7 +949,7 @@ namespace garviNo.Flow.ViewModels
             // popup and navigation messages, so the two windows do not both respond to them. On
             // close it returns to the home page and subscribes again. Show and Close must come in
             // pairs, or the handlers are added twice or stay removed.
-            if (msg.Event == FlowUtils.EventWindows.Show)
+            if (msg.Event == FlowUtils.EventWindows.Open)
             {
                 DisableHandlers();
             }
@@ -965,7 +965,7 @@ namespace garviNo.Flow.ViewModels
             // While the test window is shown, error, end and countdown messages are left to it.
             // They are subscribed again on Close. MainShowGenericErrorMessage is removed and added
             // twice. Whether the second add registers a duplicate depends on the router.
-            if (msg.Event == FlowUtils.EventWindows.Show)
+            if (msg.Event == FlowUtils.EventWindows.Open)
             {
                 messageRouter.RemoveHandler<MainShowGenericErrorMessage>(ShowGenericErrorMessageHandler);
                 messageRouter.RemoveHandler<QuestionEndMessage>(HandleQuestionEndMessage);
@@ -986,12 +986,12 @@ namespace garviNo.Flow.ViewModels
         }
         public void OpenShowNotificationsWindow()
         {
-            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage() { Event = FlowUtils.EventWindows.Show });
+            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage() { Event = FlowUtils.EventWindows.Open });
         }
 
         public void OpenSessionManagement()
         {
-            messageRouter.HandleMessage(new EventWindowsSessionManagement() { Event = FlowUtils.EventWindows.Show });
+            messageRouter.HandleMessage(new EventWindowsSessionManagement() { Event = FlowUtils.EventWindows.Open });
         }
         #region Setters y Getters
         public TfQuestionViewModel TfQuestionViewModel
@@ -1097,8 +1097,8 @@ namespace garviNo.Flow.ViewModels
             // results. Outside touch mode it is always allowed.
             if (FlowBaseConfig.TouchMode)
             {
-                if (status == FlowSessionStatus.Closed ||
-                    status == FlowSessionStatus.WaitingForResults)
+                if (status == FlowSessionStatus.End ||
+                    status == FlowSessionStatus.Results)
                     return;
             }
 
@@ -1241,7 +1241,7 @@ namespace garviNo.Flow.ViewModels
             // The count is recomputed from the whole notification history each time, not
             // incremented. Repeated or replayed messages therefore give the same number. It is
             // kept in both this view model and FlowBaseConfig.
-            var numOfRiseHands = ApplicationContainer.Instance.ResolveConcrete<SessionController>().HistoryNotificationsOfSession.Count(notification => notification.notification.NotifyType == NotificationType.RiseHand);
+            var numOfRiseHands = ApplicationContainer.Instance.ResolveConcrete<SessionController>().HistoryNotificationsOfSession.Count(notification => notification.notification.NotifyType == NotificationType.RaiseHand);
             numOfRiseHand = numOfRiseHands.ToString();
             FlowBaseConfig.numOfRisHands = numOfRiseHands;
             AreRiseHandNotifications = (FlowBaseConfig.numOfRisHands > 0)? true : false;
@@ -1284,9 +1284,9 @@ namespace garviNo.Flow.ViewModels
         {
             // Only these question sources switch to the launching page and turn on
             // QuestionLaunchViewModel's handlers. Any other source just closes the popup.
-            if (msg.source != FlowQuestionSource.SmartAnalisys && msg.source != FlowQuestionSource.Survey &&
-                msg.source != FlowQuestionSource.Worksheet && msg.source != FlowQuestionSource.Impromptu &&
-                msg.source != FlowQuestionSource.Game && msg.source != FlowQuestionSource.Test)
+            if (msg.source != FlowQuestionSource.Survey && msg.source != FlowQuestionSource.Survey &&
+                msg.source != FlowQuestionSource.Survey && msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.Survey && msg.source != FlowQuestionSource.Test)
             {
                 PopUpViewModel.Show = false;
                 ShowAlert = false;
@@ -1398,28 +1398,28 @@ namespace garviNo.Flow.ViewModels
             PopUpViewModel.ClickAcceptButtonCallback = HidePopupAlert;
             switch (message.ErrorCode)
             {
-                case FlowErrorCodes.ERROR_IMPORT_TEST_BLOCKED_FILE:
+                case FlowErrorCodes.UnauthorizedAccessException:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("main_load_test_warn_blocked_file");
                     break;
-                case FlowErrorCodes.ERROR_CODE_UNKNOWN:
+                case FlowErrorCodes.Exception:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("main_error_unknown");
                     break;
-                case FlowErrorCodes.ERROR_IMPORT_TEST_CORRUPTED:
+                case FlowErrorCodes.FileError:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("main_error_corrupted_file");
                     break;
-                case FlowErrorCodes.ERROR_IMPORT_TEST_PPT_BUSSY:
+                case FlowErrorCodes.PowerPointBusy:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("main_error_ppt_busy");
                     break;
-                case FlowErrorCodes.ERROR_IMPORT_TEST_PPT_EXCEPTION:
+                case FlowErrorCodes.PowerPointException:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("main_error_ppt_exception");
                     break;
-                case FlowErrorCodes.UNSOPORTED_QUESTION_CONTENT:
+                case FlowErrorCodes.UnsuportedQuestionContent:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("main_unsoported_question_content");
                     break;
-                case FlowErrorCodes.ERROR_IMPORT_TEST_PPT_TOO_MUCH_OPTIONS:
+                case FlowErrorCodes.TooMuchOptions:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("main_warning_too_much_options");
                     break;
-                case FlowErrorCodes.ERROR_CODE_SERVER:
+                case FlowErrorCodes.Exception:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("homework_server_error_message");
                     break;
                 default :

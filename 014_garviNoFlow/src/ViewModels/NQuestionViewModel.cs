@@ -205,8 +205,8 @@ namespace garviNo.Flow.ViewModels
 
                 tempQuestion.getQuestionDefinition().Stem = Title;
                 tempQuestion.getQuestionDefinition().QuestionType = QuestionType.Numeric;
-                tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.None;
-                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.None;
+                tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Unknown;
+                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.Unknown;
                 tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
                 tempQuestion.getQuestionDefinition().Penalty = penalty;
                 tempQuestion.getQuestionDefinition().Value = pointsForQuestionDouble;
@@ -215,7 +215,7 @@ namespace garviNo.Flow.ViewModels
                 // The new question is numbered after the ones already in the session; with 4
                 // present it becomes 5.
                 tempQuestion.QuestionNumber = currentSession.Questions.Count + 1;
-                tempQuestion.QuestionSource = FlowQuestionSource.Manual;
+                tempQuestion.QuestionSource = FlowQuestionSource.impromptu;
                 tempQuestion.getQuestionDefinition().Answers.Add(flowAnswer);
                 
                 // Nothing is started while the time text is invalid, since launchQuestion is then
@@ -307,15 +307,15 @@ namespace garviNo.Flow.ViewModels
 
                 tempQuestion.getQuestionDefinition().Stem = Title;
                 tempQuestion.getQuestionDefinition().QuestionType = QuestionType.Numeric;
-                tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.None;
-                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.None;
+                tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Unknown;
+                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.Unknown;
                 tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
                 tempQuestion.getQuestionDefinition().Penalty = penalty;
                 tempQuestion.getQuestionDefinition().Value = pointsForQuestionDouble;
                 tempQuestion.getQuestionDefinition().UseLetters = false;
                 tempQuestion.getQuestionDefinition().ErrorMargin = errorMarginDouble;
                 tempQuestion.QuestionNumber = currentSession.Questions.Count + 1;
-                tempQuestion.QuestionSource = FlowQuestionSource.Manual;
+                tempQuestion.QuestionSource = FlowQuestionSource.impromptu;
                 tempQuestion.getQuestionDefinition().Answers.Add(flowAnswer);
             }
         }

@@ -92,14 +92,14 @@ namespace garviNo.Flow.ViewModels
         {
             // Keys are built as "nhvm_" plus the type name; a key that is missing gives null.
             TypeText = rm.GetString("nhvm_" + tipo);
-			if (tipo == NotificationType.NewVersionUrl.ToString())
+			if (tipo == NotificationType.NewVersionAviable.ToString())
 			{
 				HaveUrl = true;
 				// A NewVersionUrl notification needs at least one argument; its first argument is
 				// the page address, and an empty list throws here.
 				UrlVersion = arguments[0];
 				// Uses the NewVersion title, so both kinds show the same heading.
-				TypeText = rm.GetString("nhvm_" + NotificationType.NewVersion);
+				TypeText = rm.GetString("nhvm_" + NotificationType.NewVersionAviable);
 			}
 			Type = tipo;
 			this.NotifyId = NotifyId;
@@ -158,7 +158,7 @@ namespace garviNo.Flow.ViewModels
         {
             // For NewVersionUrl the arguments hold the address, not format values, so they are
             // kept out of the text.
-            if (Arguments != null && Arguments.Count > 0 && Type != NotificationType.NewVersionUrl.ToString())
+            if (Arguments != null && Arguments.Count > 0 && Type != NotificationType.NewVersionAviable.ToString())
             {
                 var args = Arguments.ToArray();
                 // A resource text with fewer placeholders than arguments ignores the extra ones;

@@ -147,11 +147,11 @@ namespace garviNo.Flow.ViewModels
                     // A notification is kept only if its type matches a filter that is on;
                     // NOTIFICATION and WARNING both follow filterImportant, and any other type is
                     // always dropped.
-                    if ((notif.Type != NotificationType.NOTIFICATION.ToString() || !filterImportant)
-                        && (notif.Type != NotificationType.WARNING.ToString() || !filterImportant)
-                        && (notif.Type != NotificationType.HAND_RISE.ToString() || !filterRiseHand)
-                        && (notif.Type != NotificationType.TEXT_MESSAGE.ToString() || !filterVpad)
-                        && (notif.Type != NotificationType.REMAINING_NOTIFICATION.ToString() || !filterOthers))
+                    if ((notif.Type != NotificationType.System.ToString() || !filterImportant)
+                        && (notif.Type != NotificationType.System.ToString() || !filterImportant)
+                        && (notif.Type != NotificationType.RaiseHand.ToString() || !filterRiseHand)
+                        && (notif.Type != NotificationType.vPad.ToString() || !filterVpad)
+                        && (notif.Type != NotificationType.Others.ToString() || !filterOthers))
                     { }
                     else
                     {
@@ -175,14 +175,14 @@ namespace garviNo.Flow.ViewModels
         {
             switch (msg.Event)
             {
-                case EventWindows.OPEN:
+                case EventWindows.Open:
                     viewModelVisible = true;
                     // The list is rebuilt before the handlers are attached, so the window opens
                     // with the current history.
                     RefresNotificationsHistory();                    
                     AddHandlers();                    
                     break;
-                case EventWindows.CLOSE:
+                case EventWindows.Close:
                     viewModelVisible = false;
                     RemoveHandlers();
                     break;                
@@ -246,7 +246,7 @@ namespace garviNo.Flow.ViewModels
 
         public override void Close()
         {
-            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Event = EventWindows.CLOSE });
+            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Event = EventWindows.Close });
         }
 
         public void Restore()
@@ -254,13 +254,13 @@ namespace garviNo.Flow.ViewModels
             // Toggles the state first and then sends the new value, so the window and the model
             // agree on maximised or restored.
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Maximize = Maximize, Event = EventWindows.RESTORE });
+            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Maximize = Maximize, Event = EventWindows.Restore });
         }
 
         public void SetPin()
         {
             PinEnable = !PinEnable;
-            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Pin = PinEnable, Event = EventWindows.PIN });
+            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Pin = PinEnable, Event = EventWindows.Pin });
         }
 
         public void RemoveNotificationHistory(string id)

@@ -161,7 +161,7 @@ namespace garviNo.Flow.ViewModels
             // does nothing while it is set.
             if (TagEditorDisabled)
                 return;
-            _messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = FlowUtils.EventWindows.Show });
+            _messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = FlowUtils.EventWindows.Open });
             // The session status is changed after the show and minimise messages are posted, so
             // handlers of those messages still see the previous status.
             _messageRouter.HandleMessage(new MinimiceMainMessage { aplicationStatus = FlowSessionStatus.EditingTag.ToString() });
@@ -182,7 +182,7 @@ namespace garviNo.Flow.ViewModels
             {
                 _messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage
                 {
-                    Event = FlowUtils.EventWindows.Show
+                    Event = FlowUtils.EventWindows.Open
                 });
             }
         }
@@ -191,7 +191,7 @@ namespace garviNo.Flow.ViewModels
         {
             _messageRouter.HandleMessage(new EventWindowsSettingsVpadMessage
             {
-                Event = FlowUtils.EventWindows.Show
+                Event = FlowUtils.EventWindows.Open
             });
         }
 
@@ -206,7 +206,7 @@ namespace garviNo.Flow.ViewModels
             // exit from this menu.
             if (LoadHomeworkDisabled)
                 return;
-            _messageRouter.HandleMessage(new EventWindowsHomeworkMessage { Event = FlowUtils.EventWindows.Show });
+            _messageRouter.HandleMessage(new EventWindowsHomeworkMessage { Event = FlowUtils.EventWindows.Open });
         }
 
         public void LoadSession()
@@ -230,7 +230,7 @@ namespace garviNo.Flow.ViewModels
         {
             FlowViewModel.messageRouter.HandleMessage(new EventWindowsAboutUsMessage
             {
-                Event = FlowUtils.EventWindows.Show
+                Event = FlowUtils.EventWindows.Open
             });
         }
 
@@ -438,7 +438,7 @@ namespace garviNo.Flow.ViewModels
 
         public void LoadLicenseInfo()
         {
-            _messageRouter.HandleMessage(new EventwindowsLicenseInfoMessage(FlowUtils.EventWindows.Show));
+            _messageRouter.HandleMessage(new EventwindowsLicenseInfoMessage(FlowUtils.EventWindows.Open));
         }
 #endregion
         #region Message handling

@@ -151,7 +151,7 @@ namespace garviNo.Flow.ViewModels
             {
                 EnableHandlers();
             }
-            if (msg.Event == EventWindows.StartWindow)
+            if (msg.Event == EventWindows.Open)
             {
                 DisableHandlers();
             }
@@ -159,7 +159,7 @@ namespace garviNo.Flow.ViewModels
         public void HandleQuestionStatsUpdateMessage(QuestionStatsUpdateMessage msg)
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if (session.Status == FlowSessionStatus.LAUNCHED)
+            if (session.Status == FlowSessionStatus.Voting)
             {
                 // While paused, updates are ignored so the confirmation dialog is not reopened and
                 // the shown time stays frozen.
@@ -231,7 +231,7 @@ namespace garviNo.Flow.ViewModels
         public void EndQuestionTouch()
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if (session.Status == FlowSessionStatus.LAUNCHED)
+            if (session.Status == FlowSessionStatus.Voting)
             {
                 if (IsPausedTouch)
                 {
@@ -320,7 +320,7 @@ namespace garviNo.Flow.ViewModels
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
 
-            if (msg.aplicationStatus.CompareTo(FlowSessionStatus.LAUNCHED.ToString()) == 0)
+            if (msg.aplicationStatus.CompareTo(FlowSessionStatus.Voting.ToString()) == 0)
             {
                 messageRouter.HandleMessage(new SetTimeExtendMinimiceMessage()
                 {
@@ -332,7 +332,7 @@ namespace garviNo.Flow.ViewModels
 
         public void HandleDesMinimiceMainMessage(DesMinimiceMainMessage msg)
         {
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.LAUNCHED)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.Voting)
             {
                 calculateStudentProgress();
             }
@@ -383,7 +383,7 @@ namespace garviNo.Flow.ViewModels
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
 
-            if (session.Status != FlowSessionStatus.LAUNCHED)
+            if (session.Status != FlowSessionStatus.Voting)
                 return;
             int responsesOfParticipants = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentQuestion.GetResponsesOfParticipants();
             int participants = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetNumberOfParticipants();
@@ -417,7 +417,7 @@ namespace garviNo.Flow.ViewModels
             FlowParticipant p = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetParticipantByDeviceId(msg.DeviceId);
             // Text comments count toward progress only for textbox questions from non-virtual
             // devices. The participant found for the device id must not be null.
-            if (question != null && question.getQuestionDefinition().QuestionType == QuestionType.INTERNAL_TEXTBOX && p.FlowDevice.DeviceInfo.Type != FlowDeviceType.Virtual)
+            if (question != null && question.getQuestionDefinition().QuestionType == QuestionType.ShortAnswer && p.FlowDevice.DeviceInfo.Type != FlowDeviceType.Other)
             {
                 calculateStudentProgress();
             }
@@ -445,7 +445,7 @@ namespace garviNo.Flow.ViewModels
         }
         public void HandleQuestionSendAllDevicesMessage(QuestionSendAllDevicesMessage msg)
         {
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.LAUNCHED)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.Voting)
             {
                 calculateStudentProgress();
             }

@@ -141,7 +141,7 @@ namespace garviNo.Flow.ViewModels
         {
             calculateStudentProgress();
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if(session.Status != FlowDomain.FlowSessionStatus.STARTED)
+            if(session.Status != FlowDomain.FlowSessionStatus.Ready)
             {
                 return;
             }
@@ -211,7 +211,7 @@ namespace garviNo.Flow.ViewModels
         public void EndQuestion()
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if(session.Status != FlowDomain.FlowSessionStatus.STARTED)
+            if(session.Status != FlowDomain.FlowSessionStatus.Ready)
             {
                 return;
             }
@@ -249,12 +249,12 @@ namespace garviNo.Flow.ViewModels
 
         public void ResponseGrid()
         {
-            FlowViewModel.messageRouter.HandleMessage(new EventWindowsResponseGridMessage() { Event = EventWindows.OPEN});
+            FlowViewModel.messageRouter.HandleMessage(new EventWindowsResponseGridMessage() { Event = EventWindows.Open});
         }
 
         public void QuestionStatistics()
         {
-            FlowViewModel.messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage(){ Event = EventWindows.OPEN });
+            FlowViewModel.messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage(){ Event = EventWindows.Open });
         }
 
         public void BacktoQestion()
@@ -313,7 +313,7 @@ namespace garviNo.Flow.ViewModels
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
             // The state is compared as a string against the STARTED status name, so the message
             // must carry exactly that text.
-            if (msg.aplicationStatus.CompareTo(FlowDomain.FlowSessionStatus.STARTED.ToString()) == 0)
+            if (msg.aplicationStatus.CompareTo(FlowDomain.FlowSessionStatus.Ready.ToString()) == 0)
             {
                 messageRouter.HandleMessage(new SetTimeExtendMinimiceMessage() { time = questiontime, question = (FlowQuestion)session.GetLastQuestion() });
             }
@@ -322,7 +322,7 @@ namespace garviNo.Flow.ViewModels
         public void HandleDesMinimiceMainMessage(DesMinimiceMainMessage msg)
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if(session.Status == FlowDomain.FlowSessionStatus.STARTED)
+            if(session.Status == FlowDomain.FlowSessionStatus.Ready)
             {
                 calculateStudentProgress();
             }
@@ -384,7 +384,7 @@ namespace garviNo.Flow.ViewModels
 
         private void calculateStudentProgress()
         {
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowDomain.FlowSessionStatus.STARTED)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowDomain.FlowSessionStatus.Ready)
             {
                 return;
             }
@@ -414,7 +414,7 @@ namespace garviNo.Flow.ViewModels
 
         public void HandleQuestionSendAllDevicesMessage(QuestionSendAllDevicesMessage msg)
         {
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowDomain.FlowSessionStatus.STARTED)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowDomain.FlowSessionStatus.Ready)
             {
                 calculateStudentProgress();
             }

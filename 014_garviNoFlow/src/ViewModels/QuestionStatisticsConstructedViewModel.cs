@@ -256,7 +256,7 @@ namespace garviNo.Flow.ViewModels
                 }
                 part.clearSelection();
                 part.NotIsVpad2 = true;
-                part.Status = FlowParticipantStatus.Refused;
+                part.Status = FlowParticipantStatus.Disconected;
             }
         }
 
@@ -316,10 +316,10 @@ namespace garviNo.Flow.ViewModels
             // Only a participant already marked Refused is brought back; the return skips the full
             // refresh once one is found.
             foreach(var part in Participants.Where(part
-                   => part.DeviceId == msg.participant.FlowDevice.DeviceId && part.Status == FlowParticipantStatus.Refused))
+                   => part.DeviceId == msg.participant.FlowDevice.DeviceId && part.Status == FlowParticipantStatus.Disconected))
             {
-                part.Status = FlowParticipantStatus.Answering;
-                part.NotIsVpad2 = !(msg.participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.Vpad2);
+                part.Status = FlowParticipantStatus.Connected;
+                part.NotIsVpad2 = !(msg.participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad2);
                 return;
             }
 
@@ -393,9 +393,9 @@ namespace garviNo.Flow.ViewModels
                             StudentId = participant.Student.StudentId,
                             ParticipantSelected = false,
                             Status = participant.FlowParticipantStatus,
-                            NotIsVpad2 = (!(participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.Vpad2) || 
-                                            (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.Vpad2 && 
-                                            participant.FlowParticipantStatus == FlowParticipantStatus.Refused))
+                            NotIsVpad2 = (!(participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad2) || 
+                                            (participant.FlowDevice.DeviceInfo.Type == FlowDeviceType.vPad2 && 
+                                            participant.FlowParticipantStatus == FlowParticipantStatus.Disconected))
                         };
                         _participants.Add(qParticipantViewModel);
                     }
@@ -444,7 +444,7 @@ namespace garviNo.Flow.ViewModels
             // Only answering Vpad2 participants can be watched; the same call toggles, so a second
             // call ends the audit.
             foreach(var p in Participants.Where( p => p.DeviceId == deviceId 
-                                                       && p.Status == FlowParticipantStatus.Answering && !p.NotIsVpad2))
+                                                       && p.Status == FlowParticipantStatus.Connected && !p.NotIsVpad2))
             {
                 if (!p.ParticipantSelected)
                 {
@@ -486,9 +486,9 @@ namespace garviNo.Flow.ViewModels
             {
                 // Viewers are closed here only once the session has ended; otherwise only
                 // selection and audit are stopped.
-                if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.PresentationEnded ||
-                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.TestEnded ||
-                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.VotingEnded)
+                if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.End ||
+                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.End ||
+                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.Results)
                     CRViewManagerViewModel.RemoveViewer(pvm.DeviceId);
                 pvm.ParticipantSelected = false;
                 FlowViewModel.messageRouter.HandleMessage(new ParticipantAuditEndMessage { DeviceId = pvm.DeviceId });

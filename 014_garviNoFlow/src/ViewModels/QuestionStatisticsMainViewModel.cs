@@ -293,7 +293,7 @@ namespace garviNo.Flow.ViewModels
             QuestionStatisticsViewModel.SetQuestion(_currentQuestion);
             // Open-response questions stop here. The rest of the set-up runs later through
             // BackgroundImageSelectedQuestionLoaded, once the background image is ready.
-            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Open_response)
+            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
             {
                 return;
             }
@@ -305,12 +305,12 @@ namespace garviNo.Flow.ViewModels
         {
             switch (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status)
             {
-                case FlowSessionStatus.PARTIAL_SESSION:
+                case FlowSessionStatus.PartialSession:
                     // Partial and running sessions both show live voting. Every other status shows
                     // the ended results.
                     QuestionStatisticsViewModel.SetResultsMode(ResultsMode.Voting);
                     break;
-                case FlowSessionStatus.RUNNING:
+                case FlowSessionStatus.Voting:
                     QuestionStatisticsViewModel.SetResultsMode(ResultsMode.Voting);
                     break;
                 default:
@@ -472,7 +472,7 @@ namespace garviNo.Flow.ViewModels
         {
             // While the session is running, the question being asked is edited. Otherwise the last
             // question in the session is edited.
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.RUNNING)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.Voting)
             {
                 _currentQuestion = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentQuestion;
             }
@@ -649,7 +649,7 @@ namespace garviNo.Flow.ViewModels
                 _currentQuestion = (FlowQuestion)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetLastQuestion();
             }
 
-            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Open_response)
+            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
             {
                  TeacherCommentViewModel.Constructed = true;
             }
@@ -723,7 +723,7 @@ namespace garviNo.Flow.ViewModels
 
             // Web content is fetched from its URL into a temp image file. Otherwise the file is
             // read as base64 and written back out as a temp image.
-            string concreteFilename = question.getQuestionDefinition().QuestionExtContentType == FlowContentType.Web ?
+            string concreteFilename = question.getQuestionDefinition().QuestionExtContentType == FlowContentType.HTMLURL ?
                 BaseImageUtils.UrlRemoteImageToTempImageFile(question.getQuestionDefinition().QuestionExtContent, null) :
                 BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(question.getQuestionDefinition().QuestionExtContent, false), null, false);
 
@@ -802,7 +802,7 @@ namespace garviNo.Flow.ViewModels
         {
             // Each step is checked for null, so closing works even when no question was ever
             // loaded.
-            if(_currentQuestion != null && _currentQuestion.getQuestionDefinition() != null && _currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Open_response)
+            if(_currentQuestion != null && _currentQuestion.getQuestionDefinition() != null && _currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
             {
                 // Selections made in the open-response view are cleared before the window ends.
                 QuestionStatisticsViewModel.QuestionStatisticsConstructedViewModel.UnselectAll();

@@ -432,11 +432,11 @@ namespace garviNo.Flow.ViewModels
                 return resp;
             }
 
-            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Voice)
+            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Unsupported)
             {
                 // Voice rows show a play control unless the device is an mPad that sent no
                 // response; the text cell stays empty.
-                newParticipant.ShowPlay = (newParticipant.DeviceType != FlowDeviceType.mPad.ToString()) || !String.IsNullOrEmpty(p.Response);
+                newParticipant.ShowPlay = (newParticipant.DeviceType != FlowDeviceType.vPad.ToString()) || !String.IsNullOrEmpty(p.Response);
                 var resp = string.Empty;
                 newParticipant.Response = resp;
                 return resp;

@@ -162,7 +162,7 @@ namespace garviNo.Flow.ViewModels
                 string _modeText = _currentMode.ToString();
                 // This reads _currentQuestion without a null check, so the setter expects a
                 // question to be set first.
-                if (_currentQuestion.Question.QuestionType == QuestionType.Constructed_Response)
+                if (_currentQuestion.Question.QuestionType == QuestionType.ConstructedResponse)
                 {
                     this.QuestionStatisticsConstructedViewModel.CurrentMode = _modeText;
                 }
@@ -267,7 +267,7 @@ namespace garviNo.Flow.ViewModels
             // The null check runs after ChangeSection, so switching to Participants works even
             // when no question is set; only the drawing selection clearing needs a question.
             if (_currentQuestion != null && _currentQuestion.getQuestionDefinition().QuestionType ==
-                QuestionType.Constructed_Response)
+                QuestionType.ConstructedResponse)
             {
                 this.QuestionStatisticsConstructedViewModel.UnselectAll();
             }
@@ -537,7 +537,7 @@ namespace garviNo.Flow.ViewModels
 
                     // SelectedReport is kept in FlowBaseConfig so that setCorrectViewReport can
                     // reopen the same report for the next question.
-                    FlowBaseConfig.SelectedReport = FlowReportType.BarGraph;
+                    FlowBaseConfig.SelectedReport = FlowReportType.Bars;
 
                     SetLocalizationsInBarsChart();
 
@@ -547,7 +547,7 @@ namespace garviNo.Flow.ViewModels
 
                     #region "FlowBaseConfig Updating"
 
-                    FlowBaseConfig.SelectedReport = FlowReportType.PieGraph;
+                    FlowBaseConfig.SelectedReport = FlowReportType.Pie;
 
                     SetPieLocalizations();
 
@@ -556,7 +556,7 @@ namespace garviNo.Flow.ViewModels
                 case Section.Histogram:
                     #region "FlowBaseConfig Updating"
 
-                    FlowBaseConfig.SelectedReport = FlowReportType.HistogramGraph;
+                    FlowBaseConfig.SelectedReport = FlowReportType.Histogram;
 
                     SetHistogramLocalizations();
 
@@ -566,7 +566,7 @@ namespace garviNo.Flow.ViewModels
                 case Section.ResponseOverTime:
                     #region "FlowBaseConfig Updating"
 
-                    FlowBaseConfig.SelectedReport = FlowReportType.ResoponseOverTimeGraph;
+                    FlowBaseConfig.SelectedReport = FlowReportType.OverTime;
 
                     SetOvertimeLocalizations();
 
@@ -576,7 +576,7 @@ namespace garviNo.Flow.ViewModels
 
                     #region "FlowBaseConfig Updating"
 
-                    FlowBaseConfig.SelectedReport = FlowReportType.WordCloudGraph;
+                    FlowBaseConfig.SelectedReport = FlowReportType.WordCloud;
 
                     #endregion
                     break;
@@ -585,7 +585,7 @@ namespace garviNo.Flow.ViewModels
 
                     #region "FlowBaseConfig Updating"
 
-                    FlowBaseConfig.SelectedReport = FlowReportType.ConstructedGraph;
+                    FlowBaseConfig.SelectedReport = FlowReportType.ConstructedReport;
 
                     #endregion
 
@@ -603,7 +603,7 @@ namespace garviNo.Flow.ViewModels
                     this.QuestionStatisticsParticipantsViewModel.EnableHandlers();
                     this.QuestionStatisticsParticipantsViewModel.UpdateParticipants();
 
-                    FlowBaseConfig.SelectedReport = FlowReportType.StudentReport;
+                    FlowBaseConfig.SelectedReport = FlowReportType.Students;
 
                     #endregion
                     break;
@@ -611,7 +611,7 @@ namespace garviNo.Flow.ViewModels
 
                     #region "FlowBaseConfig Updating"
 
-                    FlowBaseConfig.SelectedReport = FlowReportType.TeacherPreview;
+                    FlowBaseConfig.SelectedReport = FlowReportType.Preview;
 
                     #endregion
                     break;
@@ -794,13 +794,13 @@ namespace garviNo.Flow.ViewModels
             // participants view offers the teacher correction option.
             var currentSessionStatus = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status;
             _currentMode = mode;
-            if (_currentQuestion != null && _currentQuestion.Question.QuestionType == QuestionType.Constructed_Response)
+            if (_currentQuestion != null && _currentQuestion.Question.QuestionType == QuestionType.ConstructedResponse)
             {
                 this.QuestionStatisticsConstructedViewModel.SetResultsMode(_currentMode);
             }
             // The correction option is hidden only once a test has ended or is being reviewed.
-            if (currentSessionStatus != FlowSessionStatus.TestEnded && currentSessionStatus != FlowSessionStatus.TestReview &&
-                currentSessionStatus != FlowSessionStatus.TestReviewClosed)
+            if (currentSessionStatus != FlowSessionStatus.End && currentSessionStatus != FlowSessionStatus.TestReview &&
+                currentSessionStatus != FlowSessionStatus.TestReview)
             {
                 this.QuestionStatisticsParticipantsViewModel.ShowCorrectTeacherOption = true;
             }
@@ -825,13 +825,13 @@ namespace garviNo.Flow.ViewModels
 
             // Image_Hot_Spot questions never get a chart section: they stay on preview if preview
             // was selected and otherwise go to participants.
-            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Image_Hot_Spot &&
-                FlowBaseConfig.SelectedReport == FlowReportType.TeacherPreview)
+            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Visual &&
+                FlowBaseConfig.SelectedReport == FlowReportType.Preview)
             {
                 ClickShowQuesionPreview();
             }
-            else if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Image_Hot_Spot &&
-                     FlowBaseConfig.SelectedReport != FlowReportType.StudentReport)
+            else if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Visual &&
+                     FlowBaseConfig.SelectedReport != FlowReportType.Students)
             {
                 ClickShowParticipantsStatistics();
             }
@@ -842,9 +842,9 @@ namespace garviNo.Flow.ViewModels
                 // StudentReport and TeacherPreview.
                 switch (FlowBaseConfig.SelectedReport)
                 {
-                    case FlowReportType.BarGraph:
+                    case FlowReportType.Bars:
                         if (_currentQuestion != null &&
-                            _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.Constructed_Response)
+                            _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse)
                         {
                             ClickShowBarStatistics();
                         }
@@ -854,9 +854,9 @@ namespace garviNo.Flow.ViewModels
                         }
                         break;
 
-                    case FlowReportType.PieGraph:
+                    case FlowReportType.Pie:
                         if (_currentQuestion != null &&
-                            _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.Constructed_Response)
+                            _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse)
                         {
                             ClickShowPieStatistics();
                         }
@@ -866,18 +866,18 @@ namespace garviNo.Flow.ViewModels
                         }
                         break;
 
-                    case FlowReportType.ResoponseOverTimeGraph:
+                    case FlowReportType.OverTime:
                         // Response over time is offered for every type except Constructed_Response
                         // and Image_Hot_Spot.
                         if (_currentQuestion != null &&
-                            _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.Constructed_Response &&
-                            _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.Image_Hot_Spot)
+                            _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse &&
+                            _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.Visual)
                         {
                             ClickShowResponseOverTimeStatistics();
                         }
                         else if (_currentQuestion != null &&
                                  _currentQuestion.getQuestionDefinition().QuestionType ==
-                                 QuestionType.Constructed_Response)
+                                 QuestionType.ConstructedResponse)
                         {
                             ClickShowConstructedStatistics();
                         }
@@ -887,20 +887,20 @@ namespace garviNo.Flow.ViewModels
                         }
                         break;
 
-                    case FlowReportType.StudentReport:
+                    case FlowReportType.Students:
                         ClickShowParticipantsStatistics();
                         break;
 
-                    case FlowReportType.WordCloudGraph:
+                    case FlowReportType.WordCloud:
                         // The word cloud is used only for HighlightText; other types that are not
                         // Constructed_Response fall back to pie.
                         if (_currentQuestion != null &&
-                            _currentQuestion.getQuestionDefinition().QuestionType == QuestionType.HighlightText)
+                            _currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Visual)
                         {
                             ClickShowWordCloudStatistics();
                         }
                         else if (_currentQuestion != null &&
-                                 _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.Constructed_Response)
+                                 _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse)
                         {
                             ClickShowPieStatistics();
                         }
@@ -910,16 +910,16 @@ namespace garviNo.Flow.ViewModels
                         }
                         break;
 
-                    case FlowReportType.HistogramGraph:
+                    case FlowReportType.Histogram:
                         // The histogram is used only for MultipleResponse; other types that are
                         // not Constructed_Response fall back to pie.
                         if (_currentQuestion != null &&
-                            _currentQuestion.getQuestionDefinition().QuestionType == QuestionType.MultipleResponse)
+                            _currentQuestion.getQuestionDefinition().QuestionType == QuestionType.MultipleSelect)
                         {
                             ClickShowHistogramStatistics();
                         }
                         else if (_currentQuestion != null &&
-                                 _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.Constructed_Response)
+                                 _currentQuestion.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse)
                         {
                             ClickShowPieStatistics();
                         }
@@ -929,9 +929,9 @@ namespace garviNo.Flow.ViewModels
                         }
                         break;
 
-                    case FlowReportType.ConstructedGraph:
+                    case FlowReportType.ConstructedReport:
                         if (_currentQuestion != null &&
-                            _currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Constructed_Response)
+                            _currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
                         {
                             ClickShowConstructedStatistics();
                         }
@@ -940,7 +940,7 @@ namespace garviNo.Flow.ViewModels
                             ClickShowPieStatistics();
                         }
                         break;
-                    case FlowReportType.TeacherPreview:
+                    case FlowReportType.Preview:
                         // Preview is kept only when the screen was opened from session management;
                         // otherwise it falls back to pie.
                         if (this.IfInSessionManagement)
@@ -1013,8 +1013,8 @@ namespace garviNo.Flow.ViewModels
 
                 /**** In case go back this will be true so not viewers will be shown and loaded ***/
                 if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.TestReview &&
-                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.TestReviewClosed &&
-                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.TestEnded)
+                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.TestReview &&
+                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowSessionStatus.End)
                 {
                     /*** Load a new CRViewer Control based only on count ***/
                     this.QuestionStatisticsConstructedViewModel.CRViewManagerViewModel.AddViewer(deviceId, teacherInfo, rm.GetString("crvm_load_error"));
@@ -1065,7 +1065,7 @@ namespace garviNo.Flow.ViewModels
             // Constructed_Response questions always show the right answer in the participants
             // view; the page ranges are built before the viewers, because the viewers use the
             // start index those ranges reset to 0.
-            if (q.Question.QuestionType == QuestionType.Constructed_Response)
+            if (q.Question.QuestionType == QuestionType.ConstructedResponse)
             {
                 updateConstructedViewPageLimits(q.StudentResponses.Count);
                 QuestionStatisticsParticipantsViewModel.SetShowRightAnswer(true);
@@ -1078,11 +1078,11 @@ namespace garviNo.Flow.ViewModels
 
             switch (q.Question.QuestionType)
             {
-                case QuestionType.ShortText:
+                case QuestionType.ShortAnswer:
                     break;
                 case QuestionType.MultipleChoice:
                     break;
-                case QuestionType.MultipleResponse:
+                case QuestionType.MultipleSelect:
                     break;
                 case QuestionType.Numeric:
                     break;
@@ -1090,20 +1090,20 @@ namespace garviNo.Flow.ViewModels
                     break;
                 case QuestionType.YesNo:
                     break;
-                case QuestionType.Opinion:
-                    break;
-                case QuestionType.LongAnswer:
-                    break;
-                case QuestionType.FreeResponse:
+                case QuestionType.Survey:
                     break;
                 case QuestionType.ConstructedResponse:
                     break;
-                case QuestionType.HighlightText:
+                case QuestionType.ConstructedResponse:
                     break;
-                case QuestionType.Constructed_Response:
+                case QuestionType.ConstructedResponse:
+                    break;
+                case QuestionType.Visual:
+                    break;
+                case QuestionType.ConstructedResponse:
                     // Resize and load data.
                     break;
-                case QuestionType.Image_Hot_Spot:
+                case QuestionType.Visual:
                     // Resize and load data.
                     break;
                 default:
@@ -1127,8 +1127,8 @@ namespace garviNo.Flow.ViewModels
 
             // Once a test has ended or is under review the waiting text is shown; otherwise the
             // no-statistics text is shown.
-            if (currentSession == FlowSessionStatus.TestEnded || currentSession == FlowSessionStatus.TestReview ||
-                currentSession == FlowSessionStatus.TestReviewClosed)
+            if (currentSession == FlowSessionStatus.End || currentSession == FlowSessionStatus.TestReview ||
+                currentSession == FlowSessionStatus.TestReview)
             {
                 NoDatosText = rm.GetString("qs_vm_wait_results");
                 NoDatosTextTf = rm.GetString("qs_vm_wait_results");
@@ -1148,13 +1148,13 @@ namespace garviNo.Flow.ViewModels
             #region "Session Management Editable"
             switch (_currentQuestion.getQuestionDefinition().QuestionType)
             {
-                case QuestionType.Constructed_Response:
+                case QuestionType.ConstructedResponse:
                     this.QuestionStatisticsParticipantsViewModel.IsConstructed = true;
                     // Old drawing viewers are removed here; they are rebuilt by
                     // setCRViewersContentForQuestion.
                     this.QuestionStatisticsConstructedViewModel.CRViewManagerViewModel.RemoveAllViewers();
                     break;
-                case QuestionType.Image_Hot_Spot:
+                case QuestionType.Visual:
                     this.QuestionStatisticsParticipantsViewModel.IsConstructed = false;
                     break;
                 default:
@@ -1218,16 +1218,16 @@ namespace garviNo.Flow.ViewModels
             // the new language; other sections keep their texts until they are entered again.
             switch (FlowBaseConfig.SelectedReport)
             {
-                case FlowReportType.HistogramGraph:
+                case FlowReportType.Histogram:
                     ClickShowHistogramStatistics();
                     break;
-                case FlowReportType.ResoponseOverTimeGraph:
+                case FlowReportType.OverTime:
                     ClickShowResponseOverTimeStatistics();
                     break;
-                case FlowReportType.PieGraph:
+                case FlowReportType.Pie:
                     ClickShowPieStatistics();
                     break;
-                case FlowReportType.BarGraph:
+                case FlowReportType.Bars:
                     ClickShowBarStatistics();
                     break;
             }
@@ -1728,7 +1728,7 @@ namespace garviNo.Flow.ViewModels
                 return;
             }
             // The panel is never shown for Constructed_Response questions, whatever the flag says.
-            ShowRightAnswerPanel = _currentQuestion.Question.QuestionType != QuestionType.Constructed_Response && _showRightAnswer ;
+            ShowRightAnswerPanel = _currentQuestion.Question.QuestionType != QuestionType.ConstructedResponse && _showRightAnswer ;
             RaisePropertyChanged("ShowRightAnswerPanel");
             if (ShowRightAnswerPanel)
             {
@@ -1770,7 +1770,7 @@ namespace garviNo.Flow.ViewModels
                             _rightAnswerTextAnswer += Rm.GetString("newq_none");
                         }
                         break;
-                    case QuestionType.MultipleResponse:
+                    case QuestionType.MultipleSelect:
                         // Multiple response lists every answer flagged correct, back to back with
                         // no separator, e.g. "AC".
                         foreach (var a in correctAnswers.Where(a => a.IsCorrect))
@@ -1785,7 +1785,7 @@ namespace garviNo.Flow.ViewModels
                             _rightAnswerTextAnswer += a.Answer;
                         }
                         break;
-                    case QuestionType.HighlightText:
+                    case QuestionType.Visual:
                         // Highlight answers are separated by a comma, with none after the last,
                         // e.g. "red, blue".
                         foreach (var a in correctAnswers)
@@ -2293,7 +2293,7 @@ namespace garviNo.Flow.ViewModels
                     QuestionStatisticsParticipantsViewModel.SetQuestion(_currentQuestion);
                     // Constructed_Response questions always show the right answer in the
                     // participants list.
-                    QuestionStatisticsParticipantsViewModel.SetShowRightAnswer(_currentQuestion.Question.QuestionType == QuestionType.Constructed_Response || _showRightAnswer);
+                    QuestionStatisticsParticipantsViewModel.SetShowRightAnswer(_currentQuestion.Question.QuestionType == QuestionType.ConstructedResponse || _showRightAnswer);
                     QuestionStatisticsParticipantsViewModel.UpdateParticipants();
                     break;
                 case Section.ResponseOverTime:
@@ -2466,7 +2466,7 @@ namespace garviNo.Flow.ViewModels
                         dragText += student.LastName + " ";
                         dragText += student.DeviceId + " ";
                         // Drawn answers are shown as "---" since they have no text form.
-                        if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Constructed_Response)
+                        if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
                         {
                             dragText += "---";
                         }

@@ -18,7 +18,7 @@ using garviNo.Flow.ViewModels.Base;
 
 using System.Threading;
 using garviNo.Flow.ViewModels;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.Flow.ViewModels.Impromptu;
 using garviNo.FlowUtils;
 using garviNo.Cornerstone.Domain;
@@ -1503,7 +1503,7 @@ namespace garviNo.Flow.ViewModels
 
                 switch (this.PrepQuestionForStart())
                 {
-                    case QuestionType.MultipleAnswer:
+                    case QuestionType.MultipleSelect:
 
                         // Each checked option gets an equal share rounded to two places, for
                         // example three checked options give 33.33 each, a total of 99.99, which
@@ -1596,7 +1596,7 @@ namespace garviNo.Flow.ViewModels
 
                 switch (this.PrepQuestionForStart())
                 {
-                    case QuestionType.MultipleAnswer:
+                    case QuestionType.MultipleSelect:
 
                         // Any option with a positive percentage becomes a correct checkbox; zero
                         // or negative percentages leave it unchecked. If NumberOfChoices does not
@@ -1862,9 +1862,9 @@ namespace garviNo.Flow.ViewModels
 
                 if (defOption != null)
                 {
-                    if (type == QuestionType.MultipleChoice || type == QuestionType.MultipleAnswer || type == QuestionType.TrueFalse)
+                    if (type == QuestionType.MultipleChoice || type == QuestionType.MultipleSelect || type == QuestionType.TrueFalse)
                     {
-                        if (defOption.QuestionType == QuestionType.MultipleChoice || defOption.QuestionType == QuestionType.MultipleAnswer || defOption.QuestionType == QuestionType.TrueFalse)
+                        if (defOption.QuestionType == QuestionType.MultipleChoice || defOption.QuestionType == QuestionType.MultipleSelect || defOption.QuestionType == QuestionType.TrueFalse)
                         {
                             this.UseLettersChange((bool)defOption.UseLetters);
 
@@ -1953,7 +1953,7 @@ namespace garviNo.Flow.ViewModels
             imputTextAnswer = string.Empty;
 
 
-            if (type == QuestionType.FillInTheBlank || questiontype == QuestionType.FillInTheBlank)
+            if (type == QuestionType.ShortAnswer || questiontype == QuestionType.ShortAnswer)
             {
                 // The list was just replaced with an empty one, so this loop adds nothing.
                 foreach (FlowAnswer item in this.auxListFlowAnswers)
@@ -2014,7 +2014,7 @@ namespace garviNo.Flow.ViewModels
                                 this.NumberOfChoices = nn.ToString();
                                 break;
 
-                            case QuestionType.MultipleAnswer:
+                            case QuestionType.MultipleSelect:
 
                                 int nc = pqa.getQuestionDefinition().Answers.Count;
                                 this.NumberOfChoices = nc.ToString();
@@ -2430,7 +2430,7 @@ namespace garviNo.Flow.ViewModels
             bool correcta = false;
             if (this.AdvancedMode)
             {
-                if (questiontype == QuestionType.MultipleAnswer)
+                if (questiontype == QuestionType.MultipleSelect)
                 {
                     Double.TryParse(this.AMA, out val);
                     if (val > 0)
@@ -3054,7 +3054,7 @@ namespace garviNo.Flow.ViewModels
 
             this.messageRouter.HandleMessage(new EventWindowsEditQuestionImpromtuMessage()
             {
-                Event = FlowUtils.EventWindows.EventWindowsEditQuestion,
+                Event = FlowUtils.EventWindows.EditQuestion,
                 quest = this.tempQuestion
             });
             // The snapshot is taken after the message is sent, so it must be taken before any
@@ -3073,7 +3073,7 @@ namespace garviNo.Flow.ViewModels
                 this.TipeQuestionText = this.questiontype.ToString();
                 this.ValueText = this.QuestionValue;
                 this.PenaltyText = this.penalty.ToString() + "%";
-                if (this.questiontype == QuestionType.MultipleChoice || this.questiontype == QuestionType.MultipleAnswer)
+                if (this.questiontype == QuestionType.MultipleChoice || this.questiontype == QuestionType.MultipleSelect)
                 {
                     this.IsMCorMaQuestion = true;
                     this.OptionsNumText = this.numChoices;
@@ -3113,7 +3113,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void HandleEventWindowsEditQuestionImpromtuMessage(EventWindowsEditQuestionImpromtuMessage msg)
         {
-            if (msg.Event == FlowUtils.EventWindows.EventWindowsDialogClosed)
+            if (msg.Event == FlowUtils.EventWindows.Close)
             {
                 if (msg.Save)
                 {

@@ -1,4 +1,4 @@
-using garviNo.FlowDomain;
+using FlowDomain;
 using Spinnaker.Core;
 
 namespace garviNo.Flow.ViewModels

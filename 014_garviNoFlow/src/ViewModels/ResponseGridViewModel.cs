@@ -8,7 +8,7 @@ using garviNo.Flow.Services;
 using garviNo.Flow.ViewModels;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using Spinnaker.Core;
@@ -304,7 +304,7 @@ namespace garviNo.Flow.ViewModels
 
             // For open-ended questions on devices other than Mimio the answer is read from
             // Comment; all other cases read Response.
-            if ((QuestionType)currentQuestion.getQuestionDefinition().QuestionType == QuestionType.OpenEnded && p.FlowDevice.DeviceInfo.Type != FlowDeviceType.Mimio)
+            if ((QuestionType)currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse && p.FlowDevice.DeviceInfo.Type != FlowDeviceType.Other)
             {
                 //Open Ended Student Tablet  
                 if (currentResponse != null && !String.IsNullOrEmpty(currentResponse.Comment))
@@ -412,7 +412,7 @@ namespace garviNo.Flow.ViewModels
             Maximize = !Maximize;
             var response = new EventWindowsResponseGridMessage();
             response.Maximize = Maximize;
-            response.Event = EventWindows.Maximize;
+            response.Event = EventWindows.Maximice;
 
             messageRouter.HandleMessage(response as IMessage);
         }

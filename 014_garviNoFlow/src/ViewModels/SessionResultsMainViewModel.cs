@@ -15,7 +15,7 @@ using garviNo.Flow.Messages;
 using garviNo.Flow.Mvvm;
 using garviNo.Flow.Services;
 using garviNo.Flow.ViewModels.PickResults;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
@@ -689,7 +689,7 @@ namespace garviNo.Flow.ViewModels
         {
             switch (msg.Event)
             {
-                case EventWindows.Show:
+                case EventWindows.Open:
                     InitViewModel();
                     break;
                 case EventWindows.Hide:
@@ -698,7 +698,7 @@ namespace garviNo.Flow.ViewModels
                     break;
                 case EventWindows.Pin:
                     break;
-                case EventWindows.Maximize:
+                case EventWindows.Maximice:
                     break;
                 case EventWindows.Close:
                     // On close, the per-question statistics handlers are also removed, because
@@ -839,11 +839,11 @@ namespace garviNo.Flow.ViewModels
             // grades upload can follow the connection.
             if (FlowBaseConfig.Conect)
             {
-                messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage { Event = EventWindows.Show });
+                messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage { Event = EventWindows.Open });
             }
             else
             {
-                messageRouter.HandleMessage(new EventWindowsLmsConnectMessage { Event = EventWindows.Show, OpenStudentGrades = true });
+                messageRouter.HandleMessage(new EventWindowsLmsConnectMessage { Event = EventWindows.Open, OpenStudentGrades = true });
             }
 
         }
@@ -965,7 +965,7 @@ namespace garviNo.Flow.ViewModels
 
             // External URL content is downloaded. Any other content is treated as a file name,
             // read as base64 without a type prefix, and written out again as a temp file.
-            if (q.getQuestionDefinition().QuestionExtContentType == FlowContentType.ExternalUrl)
+            if (q.getQuestionDefinition().QuestionExtContentType == FlowContentType.HTMLURL)
             {
                 tempFilename = BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent);
             }
@@ -1340,7 +1340,7 @@ namespace garviNo.Flow.ViewModels
                     case FlowErrorCodes.FileError:
                         this.PopUpViewModel.ContentMessage = rm.GetString("sr_main_testsaveerror_fileerror");
                         break;
-                    case FlowErrorCodes.InvalidAccess:
+                    case FlowErrorCodes.UnauthorizedAccessException:
                         this.PopUpViewModel.ContentMessage = rm.GetString("sr_main_testsaveerror_fileerror");
                         break;
                 }
@@ -1398,7 +1398,7 @@ namespace garviNo.Flow.ViewModels
                     case FlowErrorCodes.FileError:
                         this.PopUpViewModel.ContentMessage = rm.GetString("sr_main_testsaveerror_fileerror");
                         break;
-                    case FlowErrorCodes.InvalidAccess:
+                    case FlowErrorCodes.UnauthorizedAccessException:
                         this.PopUpViewModel.ContentMessage = rm.GetString("sr_main_testsaveerror_fileerror");
                         break;
                 }
@@ -1440,7 +1440,7 @@ namespace garviNo.Flow.ViewModels
         public void Restore()
         {
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsSessionManagement { Maximize = this.Maximize, Event = EventWindows.Maximize });
+            messageRouter.HandleMessage(new EventWindowsSessionManagement { Maximize = this.Maximize, Event = EventWindows.Maximice });
         }
         //Pin
         public void SetPin()
@@ -1495,7 +1495,7 @@ namespace garviNo.Flow.ViewModels
             _constructedStudentId = studentId;
             _constructedQuestiontId = q.QuestionNumber.ToString();
 
-            var tempFilename = q.getQuestionDefinition().QuestionExtContentType == FlowContentType.ExternalUrl ? BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent) : BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(q.getQuestionDefinition().QuestionExtContent), isbase64WithType: false);
+            var tempFilename = q.getQuestionDefinition().QuestionExtContentType == FlowContentType.HTMLURL ? BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent) : BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(q.getQuestionDefinition().QuestionExtContent), isbase64WithType: false);
             // The page loads the background first and then calls BackgroundImageLoaded, which
             // starts the viewer with the student's data.
             ExecuteScriptFunction("pucv_loadImage",
@@ -1656,7 +1656,7 @@ namespace garviNo.Flow.ViewModels
             }
 
             // Constructed is only ever set to true here and never reset within this method.
-            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Constructed)
+            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
             {
                 TeacherCommentViewModel.Constructed = true;
             }
@@ -1698,7 +1698,7 @@ namespace garviNo.Flow.ViewModels
                     break;
                     case Section.Questions:
                     SessionResultsQuestionsViewModel.QuestionStatisticsViewModel.QuestionStatisticsParticipantsViewModel.UpdateParticipants();
-                    if (_currentQuestion.Question.QuestionType == QuestionType.Constructed)
+                    if (_currentQuestion.Question.QuestionType == QuestionType.ConstructedResponse)
                     {
                         SessionResultsQuestionsViewModel.QuestionStatisticsViewModel.QuestionStatisticsConstructedViewModel.CRViewManagerViewModel.RefreshControlBox(deviceId, studentId);
                     }

@@ -495,14 +495,14 @@ namespace garviNo.Flow.ViewModels
                                 // Constructed-response questions may keep an empty correct answer;
                                 // every other type with no answer label shows the localized "none"
                                 // text.
-                                if ((((Question)tsquestion.getQuestionDefinition()).QuestionType != QuestionType.CONSTRUCTED_RESPONSE) && String.IsNullOrEmpty(newParticipant.QuestionCorrectResponse))
+                                if ((((Question)tsquestion.getQuestionDefinition()).QuestionType != QuestionType.ConstructedResponse) && String.IsNullOrEmpty(newParticipant.QuestionCorrectResponse))
                                     newParticipant.QuestionCorrectResponse = rm.GetString("newq_none");
 
                                 // SetCorrectLabelResponse also sets Response and ShowPlayResponse
                                 // on the row itself; the returned value is the same text.
                                 newParticipant.Response = SetCorrectLabelResponse(tsquestion, teachingSessionQuestionResponse, newParticipant);
-                                newParticipant.IsConstructed = (((Question)tsquestion.getQuestionDefinition()).QuestionType == QuestionType.CONSTRUCTED_RESPONSE);
-                                newParticipant.IsNotConstructed = !(((Question)tsquestion.getQuestionDefinition()).QuestionType == QuestionType.CONSTRUCTED_RESPONSE);
+                                newParticipant.IsConstructed = (((Question)tsquestion.getQuestionDefinition()).QuestionType == QuestionType.ConstructedResponse);
+                                newParticipant.IsNotConstructed = !(((Question)tsquestion.getQuestionDefinition()).QuestionType == QuestionType.ConstructedResponse);
                                
                                
                                 // When the teacher has corrected a response, the grade column
@@ -536,15 +536,15 @@ namespace garviNo.Flow.ViewModels
 
             // A true/false response that is null falls through to the general case and returns
             // null.
-            if (((Question)quest.getQuestionDefinition()).QuestionType == QuestionType.TRUE_FALSE && ((TeachingSessionResponse)p).Response != null)
+            if (((Question)quest.getQuestionDefinition()).QuestionType == QuestionType.TrueFalse && ((TeachingSessionResponse)p).Response != null)
             {
                 return FriendlyResponseInTrueFalseQuestion(((TeachingSessionResponse)p).Response);
             }
-            else if (((Question)quest.getQuestionDefinition()).QuestionType == QuestionType.CONSTRUCTED_RESPONSE)
+            else if (((Question)quest.getQuestionDefinition()).QuestionType == QuestionType.ConstructedResponse)
             {
                 // The play option shows when there is a response text, or for any device type
                 // other than EducreationStudent.
-                newParticipant.ShowPlayResponse = !String.IsNullOrEmpty(((TeachingSessionResponse)p).Response) || newParticipant.DeviceType != FlowDeviceType.EducreationStudent.ToString();
+                newParticipant.ShowPlayResponse = !String.IsNullOrEmpty(((TeachingSessionResponse)p).Response) || newParticipant.DeviceType != FlowDeviceType.vPad.ToString();
                 // Constructed responses always show "-" in the answer column, whatever the student
                 // sent.
                 string res = "-";
@@ -813,7 +813,7 @@ namespace garviNo.Flow.ViewModels
             {
                 // Survey questions are not counted toward the total, so a test made only of
                 // surveys ends up with a count of zero.
-                if (((Question)questionDefinition).QuestionType != QuestionType.SURVEY_QUESTION) numQuestionsCurrentTest++;
+                if (((Question)questionDefinition).QuestionType != QuestionType.Survey) numQuestionsCurrentTest++;
             }
             // The count is worked out once and then reused for each listed participant, whose
             // responses are looked up by device id.

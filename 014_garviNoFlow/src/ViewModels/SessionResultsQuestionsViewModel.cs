@@ -231,7 +231,7 @@ namespace garviNo.Flow.ViewModels
 
             QuestionStatisticsViewModel.SetQuestion(SelectedQuestion);
             //Se ignora si se trata de una pregunta tipo equation
-            if (SelectedQuestion.getQuestionDefinition().QuestionType == QuestionType.Equation)
+            if (SelectedQuestion.getQuestionDefinition().QuestionType == QuestionType.Numeric)
                 return;
 
             ContinueWithSelectedQuestion();
@@ -247,10 +247,10 @@ namespace garviNo.Flow.ViewModels
             var sessionStatus = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status;
             switch (sessionStatus)
             {
-                case FlowSessionStatus.TestRunning:
+                case FlowSessionStatus.TestVoting:
                     QuestionStatisticsViewModel.SetResultsMode(ResultsMode.Test);
                     break;
-                case FlowSessionStatus.TestEnded:
+                case FlowSessionStatus.End:
                     QuestionStatisticsViewModel.SetResultsMode(ResultsMode.TestEnded);
                     break;
                 default:
@@ -550,7 +550,7 @@ namespace garviNo.Flow.ViewModels
             {
                 InternalId = question.getQuestionDefinition().InternalId,
                 QuestionId = question.getQuestionDefinition().InternalId,
-                Event = EventWindows.NEWQUESTION,
+                Event = EventWindows.NewQuestion,
                 IsSessionManagement = true
             });
             MessageRouter.AddHandler<EventWindowsEditQuestionMessage>(HandleEventWindowsEditQuestionMessage);
@@ -564,7 +564,7 @@ namespace garviNo.Flow.ViewModels
         {
             switch (msg.Event)
             {
-                case EventWindows.EDITQUESTION:
+                case EventWindows.EditQuestion:
                     UpdateQuestions(_mode);
                     MessageRouter.RemoveHandler<EventWindowsEditQuestionMessage>(HandleEventWindowsEditQuestionMessage);
                     break;

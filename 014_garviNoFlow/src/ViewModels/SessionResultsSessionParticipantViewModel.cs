@@ -5,7 +5,7 @@ using garviNo.Flow.Reports;
 using garviNo.Flow.Services;
 using garviNo.Flow.ViewModels;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowDomain.Reporting;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;

@@ -83,7 +83,7 @@ namespace garviNo.Flow.ViewModels
 
             // Without the Office capability the warnings option cannot apply, so it is forced off
             // both in configuration and on screen.
-            HaveWindowsCapabilities = ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().GetOfficeCapabilities().Contains(FlowCapabilities.OfficeCapability);
+            HaveWindowsCapabilities = ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().GetOfficeCapabilities().Contains(FlowCapabilities.ImportFromPPT);
             
             if(!HaveWindowsCapabilities) {
                 // This writes to configuration at construction time, even if the user never saves.
@@ -882,7 +882,7 @@ namespace garviNo.Flow.ViewModels
             if (FlowBaseConfig.disableOfficeWarnings != DisableOfficeWarnings)
             {
                 FlowBaseConfig.disableOfficeWarnings = DisableOfficeWarnings;
-                if (ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().GetOfficeCapabilities().Contains(FlowCapabilities.OfficeCapability))
+                if (ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().GetOfficeCapabilities().Contains(FlowCapabilities.ImportFromPPT))
                 {
                     ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().DisableOfficeSecurityAdvise(DisableOfficeWarnings);        
                 }                
@@ -963,7 +963,7 @@ namespace garviNo.Flow.ViewModels
             ApplicationContainer.Instance.ResolveConcrete<SessionController>().UpdateUPnPStatus();
             HideLoading();
             // Closing goes through the message router, the same path Close uses.
-            messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage() { Event = EventWindows.closeWindow });
+            messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage() { Event = EventWindows.Close });
         }
 
         /// <summary>
@@ -988,7 +988,7 @@ namespace garviNo.Flow.ViewModels
          {
             FlowFileFilterType flowFTypes = new FlowFileFilterType();
              flowFTypes.filterTypes = new List<FlowFileFilterType.FlowFileFilterTypes>();
-             flowFTypes.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.FOLDERS_ONLY);
+             flowFTypes.filterTypes.Add(FlowFileFilterType.FlowFileFilterTypes.allFiles);
 
             var config = new FlowUtils.Services.BrowseForFileConfig();
             config.FilterType = flowFTypes;
@@ -1145,18 +1145,18 @@ namespace garviNo.Flow.ViewModels
 
         public override void Close()
         {            
-            messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage() { Event = EventWindows.closeWindow });
+            messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage() { Event = EventWindows.Close });
         }
         public void Restore()
         {
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage() { Maximize = this.Maximize, Event = EventWindows.resizeWindow });
+            messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage() { Maximize = this.Maximize, Event = EventWindows.Redimension });
         }
 
         public void SetPin()
         {
             PinEnable = !PinEnable;
-            messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage() { Pin = this.PinEnable, Event = EventWindows.pinTopWindow });
+            messageRouter.HandleMessage(new EventWindowsSettingsPanelMessage() { Pin = this.PinEnable, Event = EventWindows.Pin });
         }
 
         /// <summary>

@@ -236,7 +236,7 @@ namespace garviNo.Flow.ViewModels
                 tempQuestion.getQuestionDefinition().Stem = this.Title;
                 tempQuestion.getQuestionDefinition().QuestionType = QuestionType.ShortAnswer;
                 tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
-                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullView;
+                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
                 tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
                 tempQuestion.getQuestionDefinition().Penalty = (double)this.penalty;
                 tempQuestion.getQuestionDefinition().UseLetters = true;
@@ -305,7 +305,7 @@ namespace garviNo.Flow.ViewModels
                 tempQuestion.getQuestionDefinition().Stem = this.Title;
                 tempQuestion.getQuestionDefinition().QuestionType = QuestionType.ShortAnswer;
                 tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
-                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullView;
+                tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
                 tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
                 tempQuestion.getQuestionDefinition().Penalty = (double)this.penalty;
                 tempQuestion.getQuestionDefinition().UseLetters = true;

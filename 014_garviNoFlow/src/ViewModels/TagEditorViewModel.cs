@@ -270,7 +270,7 @@ namespace garviNo.Flow.ViewModels
             // LoadQuestionProperties) resets the advanced layout.
             get
             {
-                messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = EventWindows.ADVANCED_MODE_OFF });
+                messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = EventWindows.AdvancedModeOff });
                 return _questionTypeSelected;
             }
         }
@@ -473,7 +473,7 @@ namespace garviNo.Flow.ViewModels
             _flowQuestionDefinition.QuestionExtContent = string.Empty;
             _flowQuestionDefinition.QuestionContent = string.Empty;
             _flowQuestionDefinition.QuestionContentType = FlowContentType.Text;
-            _flowQuestionDefinition.FlowScreenShotType = FlowScreenShotType.DEFAULT;
+            _flowQuestionDefinition.FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             ((Question)_flowQuestionDefinition).Stem = rm.GetString("tag_qprops_defaulttitle");
             _flowQuestionDefinition.Value = 1d;
             _flowQuestionDefinition.MaxTime = new TimeSpan(0, 0, 90);
@@ -502,7 +502,7 @@ namespace garviNo.Flow.ViewModels
         {
             switch (((Question)_flowQuestionDefinition).QuestionType)
             {
-                case QuestionType.TrueFlase:
+                case QuestionType.TrueFalse:
                     QuestionTFVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                     _questionTypeSelected = QuestionTFVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionTFVM");
@@ -513,12 +513,12 @@ namespace garviNo.Flow.ViewModels
                     _questionTypeSelected = QuestionMCVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionMCVM");
                     break;
-                case QuestionType.MultipleAnswer:
+                case QuestionType.MultipleSelect:
                     QuestionMAVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                     _questionTypeSelected = QuestionMAVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionMAVM");
                     break;
-                case QuestionType.ShortText:
+                case QuestionType.ShortAnswer:
                     QuestionSTVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                     _questionTypeSelected = QuestionSTVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionSTVM");
@@ -528,7 +528,7 @@ namespace garviNo.Flow.ViewModels
                     _questionTypeSelected = QuestionNUVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionNUVM");
                     break;
-                case QuestionType.Consensus:
+                case QuestionType.Survey:
                     QuestionCOVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
                     _questionTypeSelected = QuestionCOVM.QuestionTypeValue;
                     RaisePropertyChanged("QuestionCOVM");
@@ -726,16 +726,16 @@ namespace garviNo.Flow.ViewModels
             cbDO.addData(ClipboardDataObject.Formats.HTML, new MemoryStream(enc.GetBytes(bothHtmlFormat)));
             // The same document is also offered without the offset header, for targets that read
             // raw HTML.
-            cbDO.addData(ClipboardDataObject.Formats.HTMLContentOnly, new MemoryStream(enc.GetBytes(html + htmlCode + htmlBlock)));
+            cbDO.addData(ClipboardDataObject.Formats.HTML_EXT, new MemoryStream(enc.GetBytes(html + htmlCode + htmlBlock)));
 
 
             FlowViewModel.log.Debug("_getDataObjectForQuestion" + html + htmlCode + htmlBlock);
 
             // The tag is also offered as a .flow file that holds the encoded URL, so dropping it
             // where HTML is not accepted still carries the launch link.
-            cbDO.addData(ClipboardDataObject.Formats.FileDrop, new string[] { _getTempQuestionFile(name, encURL) });
-            cbDO.addData(ClipboardDataObject.Formats.Text, encURL);
-            cbDO.addData(ClipboardDataObject.Formats.UnicodeText, encURL);
+            cbDO.addData(ClipboardDataObject.Formats.FILE_ARRAY, new string[] { _getTempQuestionFile(name, encURL) });
+            cbDO.addData(ClipboardDataObject.Formats.STRING, encURL);
+            cbDO.addData(ClipboardDataObject.Formats.URL, encURL);
             return cbDO;
         }
 
@@ -753,7 +753,7 @@ namespace garviNo.Flow.ViewModels
             // For example: "Q, Multiple choice, 4 choices, 1 points, 0% penalty, 90 seconds".
             string questionDescriptionStr = _questionTypeDescription();
             string tooltip = ((Question)_flowQuestionDefinition).Stem + ", " + questionDescriptionStr + ", ";
-            if (((Question)_flowQuestionDefinition).QuestionType == QuestionType.MultipleAnswer ||
+            if (((Question)_flowQuestionDefinition).QuestionType == QuestionType.MultipleSelect ||
                 ((Question)_flowQuestionDefinition).QuestionType == QuestionType.MultipleChoice)
             {
 
@@ -764,7 +764,7 @@ namespace garviNo.Flow.ViewModels
             {
                 string label ;
 
-                if (((Question)_flowQuestionDefinition).QuestionType == QuestionType.MultipleAnswer)
+                if (((Question)_flowQuestionDefinition).QuestionType == QuestionType.MultipleSelect)
                 {
                     label = _flowQuestion.getQuestionDefinition().GetCorrectAnserwsLabel();
                 }
@@ -856,7 +856,7 @@ namespace garviNo.Flow.ViewModels
             switch (newQtype.Value)
             {
                 case 0:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.TrueFlase;
+                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.TrueFalse;
                     
                     break;
                 case 1:
@@ -864,11 +864,11 @@ namespace garviNo.Flow.ViewModels
                    
                     break;
                 case 2:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.MultipleAnswer;
+                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.MultipleSelect;
                    
                     break;
                 case 3:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.ShortText;
+                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.ShortAnswer;
                     
                     break;
                 case 4:
@@ -876,10 +876,10 @@ namespace garviNo.Flow.ViewModels
                    
                     break;
                 case 5:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.Consensus;
+                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.Survey;
                     break;
                 case 6:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.Informational;
+                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.Informative;
                     break;
             }
 
@@ -983,22 +983,22 @@ namespace garviNo.Flow.ViewModels
             switch (msg.Event)
             {
 
-                case EventWindows.INIT:
+                case EventWindows.Init:
 
                     _resetVM();
 
                     break;
-                case EventWindows.ADVANCED_MODE_TAG_ON:
+                case EventWindows.AdvancedModeTagOn:
 
                     IsAdvancedModeClass = "advancedLayoutTag";
                     RaisePropertyChanged("IsAdvancedModeClass");
                     break;
-                case EventWindows.ADVANCED_MODE_OFF:
+                case EventWindows.AdvancedModeOff:
 
                     IsAdvancedModeClass = string.Empty;
                     RaisePropertyChanged("IsAdvancedModeClass");
                     break;
-                case EventWindows.CLOSE_TAGEDITOR:
+                case EventWindows.Close:
                     if (PopUpViewModel != null)
                     {
                         PopUpViewModel.Show = false;
@@ -1021,19 +1021,19 @@ namespace garviNo.Flow.ViewModels
 
             switch (((Question)_flowQuestionDefinition).QuestionType)
             {
-                case(QuestionType.MultipleAnswer):
+                case(QuestionType.MultipleSelect):
                     return rm.GetString("qdef_multiple_answer");
                 case (QuestionType.MultipleChoice):
                      return rm.GetString("qdef_multiple_choice");
                 case (QuestionType.Numeric):
                      return rm.GetString("qdef_numeric");
-                case (QuestionType.ShortText):
+                case (QuestionType.ShortAnswer):
                     return rm.GetString("qdef_short_text");
-                case (QuestionType.TrueFlase):
+                case (QuestionType.TrueFalse):
                     return rm.GetString("qdef_true_false");
-                case (QuestionType.Consensus):
+                case (QuestionType.Survey):
                     return rm.GetString("ques_type_Cons");
-                case (QuestionType.Informational):
+                case (QuestionType.Informative):
                     return rm.GetString("newq_qtype_Inf");
                 default:
                      return rm.GetString("qdef_n_a");
@@ -1165,7 +1165,7 @@ namespace garviNo.Flow.ViewModels
 
             // Closing only broadcasts CLOSE_TAGEDITOR. This instance handles that message by
             // hiding its own popup.
-            messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = EventWindows.CLOSE_TAGEDITOR });
+            messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = EventWindows.Close });
         }
 
         public void Restore()
@@ -1173,13 +1173,13 @@ namespace garviNo.Flow.ViewModels
             // The new state is toggled first and then sent, so the message carries the value after
             // the toggle.
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Maximize = Maximize, Event = EventWindows.MAXIMIZED });
+            messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Maximize = Maximize, Event = EventWindows.Maximice });
         }
 
         public void SetPin()
          {
              PinEnable = !PinEnable;
-             messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Pin = PinEnable, Event = EventWindows.PIN });
+             messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Pin = PinEnable, Event = EventWindows.Pin });
          }
 
     }

@@ -191,11 +191,11 @@ namespace garviNo.Flow.ViewModels
 
                 if (AdvancedMode)
                 {
-                    messageRouter.HandleMessage(new EventWindowsTagEditorMessage() { Event = EventWindows.ADVANCED_MODE_ON });
+                    messageRouter.HandleMessage(new EventWindowsTagEditorMessage() { Event = EventWindows.AdvancedModeOn });
                 }
                 else
                 {
-                    messageRouter.HandleMessage(new EventWindowsTagEditorMessage() { Event = EventWindows.ADVANCED_MODE_OFF });
+                    messageRouter.HandleMessage(new EventWindowsTagEditorMessage() { Event = EventWindows.AdvancedModeOff });
                 }
             }
         }

@@ -176,9 +176,9 @@ namespace garviNo.Flow.ViewModels
                 this.SetProperty(ref this._advancedMode, value);
                 setAdvancedMode();
                 if(AdvancedMode)
-                    FlowViewModel.messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = EventWindows.ADVANCEDMODE_ON });                
+                    FlowViewModel.messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = EventWindows.AdvancedModeOn });                
                 else
-                    FlowViewModel.messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = EventWindows.ADVANCEDMODE_OFF });            
+                    FlowViewModel.messageRouter.HandleMessage(new EventWindowsTagEditorMessage { Event = EventWindows.AdvancedModeOff });            
             }
         }
 

@@ -330,20 +330,20 @@ namespace garviNo.Flow.ViewModels
             _contentType = _flowQuestionDefinition.QuestionContentType;
 
             //If the content is 0 looks in the ExternalContent.
-            if (_contentType == FlowContentType.None)
+            if (_contentType == FlowContentType.Unknown)
             {
                 _contentType = _flowQuestionDefinition.QuestionExtContentType;
             }
 
             //If the type is None of the above equals the content is a screenshot type.
-            if (_contentType == FlowContentType.None)
+            if (_contentType == FlowContentType.Unknown)
             {
-                _contentType = FlowContentType.Screenshot;
+                _contentType = FlowContentType.Image;
             }
 
             switch (_contentType)
             {
-                case FlowContentType.Html:
+                case FlowContentType.HTMLContent:
                     SetUrl = "selectBox";
                     // The radio index is set before the URL fields are filled, so the validation
                     // inside that setter sees old values. _validateUrl runs again further down,
@@ -363,7 +363,7 @@ namespace garviNo.Flow.ViewModels
                     _contentSourceInt = CONTENSOURCE_IMAGE;
 
                     break;
-                case FlowContentType.YouTube:
+                case FlowContentType.YOUTUBEURL:
                     SetUrl = "selectBox";
                     ContentTypeRadioSelector = CONTENTYPE_RADIO_URL;
 
@@ -379,7 +379,7 @@ namespace garviNo.Flow.ViewModels
                     ContentTypeRadioSelector = CONTENTYPE_RADIO_TEXT;
                     _customizedText = _flowQuestionDefinition.QuestionContent;
                     break;
-                case FlowContentType.Screenshot:
+                case FlowContentType.Image:
                     SetUrl = "selectBox disabledSelector";
                     ContentTypeRadioSelector = CONTENTYPE_RADIO_SCREENSHOT;
                     break;
@@ -398,7 +398,7 @@ namespace garviNo.Flow.ViewModels
 
             //if it is an image we change the default (URL) to (Image)
             //if the URL is not a valid image this may cause problems
-            if (flowQuestionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.IMG)
+            if (flowQuestionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Visual)
             {
                 _contentSource = rm.GetString("tag_qcontent_url_selector_image");
                 _contentSourceInt = CONTENSOURCE_IMAGE;
@@ -527,10 +527,10 @@ namespace garviNo.Flow.ViewModels
             switch (combovalue)
             {
                 case CONTENSOURCE_YOUTUBE:
-                    _contentType = FlowContentType.YouTube;
+                    _contentType = FlowContentType.YOUTUBEURL;
                     break;
                 case CONTENSOURCE_HTML:
-                    _contentType = FlowContentType.Html;
+                    _contentType = FlowContentType.HTMLContent;
                     break;
                 case CONTENSOURCE_IMAGE:
                     _contentType = FlowContentType.Image;
@@ -560,20 +560,20 @@ namespace garviNo.Flow.ViewModels
                         // UpdateViewModel's fallback from main content to external content to
                         // screenshot reloads the same mode. A screenshot is stored with main
                         // content None and external type Screenshot.
-                        _flowQuestionDefinition.QuestionContentType = FlowContentType.None;
+                        _flowQuestionDefinition.QuestionContentType = FlowContentType.Unknown;
                         _flowQuestionDefinition.QuestionContent = string.Empty;
-                        _flowQuestionDefinition.FlowScreenShotType = FlowScreenShotType.SingleShot;
-                        _flowQuestionDefinition.QuestionExtContentType = FlowContentType.Screenshot;
+                        _flowQuestionDefinition.FlowScreenShotType = FlowScreenShotType.FullScreenShot;
+                        _flowQuestionDefinition.QuestionExtContentType = FlowContentType.Image;
 
                         break;
                     case CONTENTYPE_RADIO_TEXT:
-                        _flowQuestionDefinition.QuestionExtContentType = FlowContentType.None;
+                        _flowQuestionDefinition.QuestionExtContentType = FlowContentType.Unknown;
                         _flowQuestionDefinition.QuestionExtContent = string.Empty;
                         _flowQuestionDefinition.QuestionContentType = FlowContentType.Text;
                         _flowQuestionDefinition.QuestionContent = CustomizedText;
                         break;
                     case CONTENTYPE_RADIO_URL:
-                        _flowQuestionDefinition.QuestionContentType = FlowContentType.None;
+                        _flowQuestionDefinition.QuestionContentType = FlowContentType.Unknown;
                         _flowQuestionDefinition.QuestionContent = string.Empty;
                         // The full address is stored first; only the YouTube case replaces it
                         // below.
@@ -585,10 +585,10 @@ namespace garviNo.Flow.ViewModels
                                 _flowQuestionDefinition.QuestionExtContentType = FlowContentType.Image;
                                 break;
                             case CONTENSOURCE_HTML:
-                                _flowQuestionDefinition.QuestionExtContentType = FlowContentType.Html;
+                                _flowQuestionDefinition.QuestionExtContentType = FlowContentType.HTMLContent;
                                 break;
                             case CONTENSOURCE_YOUTUBE:
-                                _flowQuestionDefinition.QuestionExtContentType = FlowContentType.YouTube;
+                                _flowQuestionDefinition.QuestionExtContentType = FlowContentType.YOUTUBEURL;
                                 //Overwritten to get only the ID.
                                 _flowQuestionDefinition.QuestionExtContent = URLUtils.GetYouTubeID(UrlAddress);
                                 break;
@@ -638,7 +638,7 @@ namespace garviNo.Flow.ViewModels
         {
 
             // Text mode is refused for image questions and when no definition is loaded.
-            if ((_flowQuestionDefinition == null)||(_flowQuestionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.IMG))
+            if ((_flowQuestionDefinition == null)||(_flowQuestionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Visual))
             {
                 return;
             }
@@ -803,7 +803,7 @@ namespace garviNo.Flow.ViewModels
             // each call, so a language change replaces the old names. Image questions keep only
             // the image entry.
             _contentSources = new Dictionary<String, int>();
-            Boolean isImageQuestionType = _questionType == garviNo.Cornerstone.Domain.Entities.QuestionType.IMG;
+            Boolean isImageQuestionType = _questionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Visual;
             foreach (KeyValuePair<String, int> src in EnumerationUtils.ContentSources)
             {
                 if (src.Value == CONTENSOURCE_YOUTUBE && isImageQuestionType)

@@ -212,13 +212,13 @@ namespace garviNo.Flow.ViewModels
             // screenshot.
             FlowContentType fct = _questionDefinition.QuestionContentType;
 
-            if (fct == FlowContentType.None)
+            if (fct == FlowContentType.Unknown)
             {
                 fct = _questionDefinition.QuestionExtContentType;
             }
-            if (fct == FlowContentType.None)
+            if (fct == FlowContentType.Unknown)
             {
-                fct = FlowContentType.ScreenShot;
+                fct = FlowContentType.Image;
             }
 
             ContentType = _getContentTypeStr(fct);
@@ -418,13 +418,13 @@ namespace garviNo.Flow.ViewModels
             string retString = string.Empty;
             switch(contentType)
             {
-                case FlowContentType.Html:
+                case FlowContentType.HTMLContent:
                     retString = rm.GetString("tag_qcontent_ct_html");
                     break;
                 case FlowContentType.ImageURL:
                     retString = rm.GetString("tag_qcontent_ct_imageurl");
                     break;
-                case FlowContentType.YouTube:
+                case FlowContentType.YOUTUBEURL:
                     retString = rm.GetString("tag_qcontent_ct_yt");
                     break;
                 case FlowContentType.Text:

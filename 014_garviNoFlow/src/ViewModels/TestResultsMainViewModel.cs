@@ -223,10 +223,10 @@ namespace garviNo.Flow.ViewModels
                 case EventWindows.Pin:
                     break;
 
-                case EventWindows.SwitchMax:
+                case EventWindows.Maximice:
                     break;
 
-                case EventWindows.ExitFullScreen:
+                case EventWindows.Restore:
                     break;
 
                 case EventWindows.Close:
@@ -337,7 +337,7 @@ namespace garviNo.Flow.ViewModels
             // Launch-control questions are left out of the chart. Each remaining question is keyed
             // by its number, with its response count as the value.
             foreach(var i in from a in (from q in questions
-                            where q.Question.QuestionType != QuestionType.BRLaunchControl 
+                            where q.Question.QuestionType != QuestionType.Unsupported 
                             select new { q, numResponses = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.getNumberOfResponsesByInternalId(q.getQuestionDefinition().InternalId) })
                             select new KeyValuePair<string, double>(a.q.QuestionNumber.ToString(), a.numResponses))
                 _questionStats.Add(i);
@@ -555,7 +555,7 @@ namespace garviNo.Flow.ViewModels
                     // SelectQuestion has not set one.
                     _currentQuestion = SessionResultsQuestionsViewModel.SelectedQuestion;
                 }
-                if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Constructed)
+                if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
                 {
                     TeacherCommentViewModel.Constructed = true;
                 }
@@ -572,7 +572,7 @@ namespace garviNo.Flow.ViewModels
                 TeacherCommentViewModel.Selected = true;
                 // Launch-control questions carry no grade, so they are shown read-only with both
                 // grades forced to "0".
-                if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.BRLaunchControl)
+                if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Unsupported)
                 {
                     TeacherCommentViewModel.ReadOnly = true;
                     TeacherCommentViewModel.GradeTeacher = "0";
@@ -910,7 +910,7 @@ namespace garviNo.Flow.ViewModels
         {
             // The state is toggled first, so the message carries the new value.
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsTestResultsMessage() { Maximize = Maximize, Event = EventWindows.SwitchMax });
+            messageRouter.HandleMessage(new EventWindowsTestResultsMessage() { Maximize = Maximize, Event = EventWindows.Maximice });
         }
 
         public void SetPin()

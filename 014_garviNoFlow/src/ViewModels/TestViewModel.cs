@@ -399,7 +399,7 @@ namespace garviNo.Flow.ViewModels
                 SetProperty(ref _changeAnswer, value);
                 if (!Participative)
                 {
-                    if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status==FlowSessionStatus.QuestionLaunched)
+                    if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status==FlowSessionStatus.Voting)
                     {
                         FlowDomain.DomainConfig.AllowChangeAnswer = ChangeAnswer;
                         ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentQuestion.getQuestionDefinition().AllowChangeAnswer = ChangeAnswer;
@@ -630,11 +630,11 @@ namespace garviNo.Flow.ViewModels
         {
             switch (msg.Event)
             {
-                case EventWindows.open:
+                case EventWindows.Open:
                     EnableHandlers();
                     InitValues();
                     break;
-                case EventWindows.close:
+                case EventWindows.Close:
                     DisableHandlers();
                     break;
             }
@@ -699,7 +699,7 @@ namespace garviNo.Flow.ViewModels
       
         public void HanldleGotoPageWindowsSendingMessage(GotoPageWindowsSendingMessage msg)
         {
-            if (msg.source == FlowQuestionSource.CONTESTON)
+            if (msg.source == FlowQuestionSource.Survey)
                 return;
             PopUpViewModel.MessageType = (int)MessageType.SENDING_DEVICES;
             // When devices are being detected, the channel text is replaced by a searching
@@ -766,7 +766,7 @@ namespace garviNo.Flow.ViewModels
                 // answered" advances to the next question instead of ending.
                 if (_questiontime.TotalSeconds == 0)
                 {
-                    if (session.Status == FlowSessionStatus.TestLaunched)
+                    if (session.Status == FlowSessionStatus.TestVoting)
                     {
                         // For a whole test, "answered" means participants who finished the test
                         // with id _tmpTest.TestId.
@@ -776,7 +776,7 @@ namespace garviNo.Flow.ViewModels
                             EndVoting();
                     }
 
-                    if (session.Status == FlowSessionStatus.QuestionLaunched)
+                    if (session.Status == FlowSessionStatus.Voting)
                     {
                         if (session.Participants.Count != ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentQuestion.GetResponsesOfParticipants())
                         {
@@ -869,7 +869,7 @@ namespace garviNo.Flow.ViewModels
 
         public void OpenShowNotificationsWindow()
         {
-            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage() { Event = EventWindows.open });
+            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage() { Event = EventWindows.Open });
         }
 
         public void ClickEndButton()
@@ -879,7 +879,7 @@ namespace garviNo.Flow.ViewModels
 
         public void ClickQuestionStatisticsButton()
         {
-            messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage() { Event = EventWindows.open });
+            messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage() { Event = EventWindows.Open });
         }
        
         public void ClickEndVotingButton()
@@ -984,25 +984,25 @@ namespace garviNo.Flow.ViewModels
             PopUpViewModel.ClickAcceptButtonCallback = ClosePopup;
             switch (message.ErrorCode)
             {
-                case FlowErrorCodes.BLOCKED_FILE:
+                case FlowErrorCodes.UnauthorizedAccessException:
                     PopUpViewModel.ContentMessage = rm.GetString("main_load_test_warn_blocked_file");
                     break;
-                case FlowErrorCodes.GENERAL_ERROR:
+                case FlowErrorCodes.Exception:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_unknown");
                     break;
-                case FlowErrorCodes.CORRUPTED_FILE:
+                case FlowErrorCodes.FileError:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_corrupted_file");
                     break;
-                case FlowErrorCodes.PPT_BUSY:
+                case FlowErrorCodes.PowerPointBusy:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_ppt_busy");
                     break;
-                case FlowErrorCodes.PPT_EXCEPTION:
+                case FlowErrorCodes.PowerPointException:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_ppt_exception");
                     break;
-                case FlowErrorCodes.UNSOPORTED_QUESTION_CONTENT:
+                case FlowErrorCodes.UnsuportedQuestionContent:
                     PopUpViewModel.ContentMessage = rm.GetString("main_unsoported_question_content");
                     break;
-                case FlowErrorCodes.TOO_MUCH_OPTIONS:
+                case FlowErrorCodes.TooMuchOptions:
                     PopUpViewModel.ContentMessage = rm.GetString("main_warning_too_much_options");
                     break;
                 default:
@@ -1098,7 +1098,7 @@ namespace garviNo.Flow.ViewModels
         public void ClickResponseGridButton()
         {
             if (!_questionLaunched) return;
-            messageRouter.HandleMessage(new EventWindowsResponseGridMessage() { Event = EventWindows.open });
+            messageRouter.HandleMessage(new EventWindowsResponseGridMessage() { Event = EventWindows.Open });
         }
 
         public void ClickNextQuestion()
@@ -1140,13 +1140,13 @@ namespace garviNo.Flow.ViewModels
             ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.ChangeStatusToReady();
             // The previous status is set to TOTAL_SESSION_STATUSES after the status is returned to
             // ready.
-            ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.PreviousStatus = FlowSessionStatus.TOTAL_SESSION_STATUSES;
+            ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.PreviousStatus = FlowSessionStatus.Unknow;
             // After this, GetShuffleQuestionsLabel falls back to the plain label, and
             // HandleSetCapabilitiesRestrictionsByDeviceMessage does nothing until a new test
             // arrives.
             _currentTest = null;
-            messageRouter.HandleMessage(new EventWindowsTestResultsMessage() { Event = EventWindows.close });
-            messageRouter.HandleMessage(new EventWindowsTestMessage() { Event = EventWindows.close });
+            messageRouter.HandleMessage(new EventWindowsTestResultsMessage() { Event = EventWindows.Close });
+            messageRouter.HandleMessage(new EventWindowsTestMessage() { Event = EventWindows.Close });
         }
 
         public void Minimize()
@@ -1168,13 +1168,13 @@ namespace garviNo.Flow.ViewModels
         public void Restore()
         {
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsTestMessage() { Maximize = Maximize, Event = EventWindows.maximize });
+            messageRouter.HandleMessage(new EventWindowsTestMessage() { Maximize = Maximize, Event = EventWindows.Maximice });
         }
 
         public void SetPin()
         {
             PinEnable = !PinEnable;
-            messageRouter.HandleMessage(new EventWindowsTestMessage() { Pin = PinEnable, Event = EventWindows.pin });
+            messageRouter.HandleMessage(new EventWindowsTestMessage() { Pin = PinEnable, Event = EventWindows.Pin });
         }
 
         private void _selectAllQuestions()
@@ -1451,7 +1451,7 @@ namespace garviNo.Flow.ViewModels
         
         public void HandleGotoPageWindowsSendingMessage(GotoPageWindowsSendingMessage msg)
         {
-            if (msg.source != FlowQuestionSource.CONTESTON)
+            if (msg.source != FlowQuestionSource.Survey)
                 return;
             PopUpViewModel.MessageType =(int) MessageType.SENDING_DEVICES;
             PopUpViewModel.ContentMessage = rm.GetString("testvm_sending_to_devices");
@@ -1604,10 +1604,10 @@ namespace garviNo.Flow.ViewModels
         {
             // In participative mode or while a single question runs, per-question statistics are
             // shown. Otherwise the whole-test results are shown.
-            if(Participative || ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.QuestionLaunched)
-                messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage() { Event = EventWindows.open });
+            if(Participative || ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowSessionStatus.Voting)
+                messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage() { Event = EventWindows.Open });
             else
-                messageRouter.HandleMessage(new EventWindowsTestResultsMessage() { Event = EventWindows.open });
+                messageRouter.HandleMessage(new EventWindowsTestResultsMessage() { Event = EventWindows.Open });
         }
 
         public void ClickStartButton()
@@ -1687,12 +1687,12 @@ namespace garviNo.Flow.ViewModels
 
         public void OpenUsersManagement()
         {
-            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage() { Event = EventWindows.open });
+            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage() { Event = EventWindows.Open });
         }
 
         public void OpenSessionManagement()
         {
-            messageRouter.HandleMessage(new EventWindowsSessionManagement() { Event = EventWindows.open });
+            messageRouter.HandleMessage(new EventWindowsSessionManagement() { Event = EventWindows.Open });
         }
 
         private void StartOneQuestion(FlowQuestionDefinition questionDefinition)
@@ -1700,7 +1700,7 @@ namespace garviNo.Flow.ViewModels
             TestLaunched = false;
             QuestionLaunched = true;
             var question = new FlowQuestion();
-            question.QuestionSource = FlowQuestionSource.CONTESTON;
+            question.QuestionSource = FlowQuestionSource.Survey;
             // The launched question works on a copy returned by Clone. Setting AllowChangeAnswer
             // below therefore targets the launched copy.
             var deepCopyQuestionDefinition = questionDefinition.Clone();
@@ -1754,7 +1754,7 @@ namespace garviNo.Flow.ViewModels
             Voting = true;
             var timeQ = _tmpTest.Time;
             TimeQuestion = timeQ.ToString();
-            messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage() { Event = EventWindows.close });
+            messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage() { Event = EventWindows.Close });
             messageRouter.HandleMessage(new TestStartMessage() { test = _tmpTest });
         }
 
@@ -1820,9 +1820,9 @@ namespace garviNo.Flow.ViewModels
             _currentStatus = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status;
             // While a single question runs, only student progress is computed. Question progress
             // applies only to a whole test.
-            if (_currentStatus ==FlowSessionStatus.QuestionLaunched)
+            if (_currentStatus ==FlowSessionStatus.Voting)
                 CalculateStudentProgress();
-            if (_currentStatus != FlowSessionStatus.TestLaunched) return;
+            if (_currentStatus != FlowSessionStatus.TestVoting) return;
             CalculateStudentProgress();
             CalculateQuestionProgress();
         }
@@ -1833,7 +1833,7 @@ namespace garviNo.Flow.ViewModels
             int participants;
             int factor = 1;
             participants = _currentSession.Participants.Count;
-            if (_currentStatus == FlowSessionStatus.QuestionLaunched)
+            if (_currentStatus == FlowSessionStatus.Voting)
             {
                 numOfResponses = _currentSession.getNumberOfResponsesByInternalId(_currentQuestion.getQuestionDefinition().InternalId);
                 // Zero responses or participants give 0% without dividing.

@@ -300,7 +300,7 @@ namespace garviNo.Flow.ViewModels
 
         protected override QuestionType PrepQuestionForStart()
         {
-            return QuestionType.TF;
+            return QuestionType.TrueFalse;
         }
 
         protected override void SetCorrectInfoDropDownMC(String val)
@@ -365,15 +365,15 @@ namespace garviNo.Flow.ViewModels
                 PercentValue = correctAnswer.CompareTo("2") == 0 ? 100 : 0
             };
 
-            tempQuestion.getQuestionDefinition().QuestionExtContentType = (FlowContentType.None);
-            tempQuestion.getQuestionDefinition().FlowScreenShotType = (FlowScreenShotType.Entire);
+            tempQuestion.getQuestionDefinition().QuestionExtContentType = (FlowContentType.Unknown);
+            tempQuestion.getQuestionDefinition().FlowScreenShotType = (FlowScreenShotType.FullScreenShot);
             tempQuestion.getQuestionDefinition().Stem = (Title);
-            tempQuestion.getQuestionDefinition().QuestionType = (QuestionType.TF);
+            tempQuestion.getQuestionDefinition().QuestionType = (QuestionType.TrueFalse);
             tempQuestion.getQuestionDefinition().MaxTime = (this.maxtimeTS);
             tempQuestion.getQuestionDefinition().Penalty = (penalty);
             tempQuestion.getQuestionDefinition().UseLetters = UseLetters;
             tempQuestion.getQuestionDefinition().Value = dVal;
-            tempQuestion.QuestionSource = (FlowQuestionSource.LessonManager);
+            tempQuestion.QuestionSource = (FlowQuestionSource.QuestionBank);
             // The number is one past the questions already in the session, for example 4 when
             // three exist, because this question is not yet added.
             tempQuestion.QuestionNumber = currentSession.Questions.Count + 1;
@@ -433,15 +433,15 @@ namespace garviNo.Flow.ViewModels
                 PercentValue = correctAnswer.CompareTo("2") == 0 ? 100 : 0
             };
 
-            tempQuestion.getQuestionDefinition().QuestionExtContentType = (FlowContentType.None);
-            tempQuestion.getQuestionDefinition().FlowScreenShotType = (FlowScreenShotType.Entire);
+            tempQuestion.getQuestionDefinition().QuestionExtContentType = (FlowContentType.Unknown);
+            tempQuestion.getQuestionDefinition().FlowScreenShotType = (FlowScreenShotType.FullScreenShot);
             tempQuestion.getQuestionDefinition().Stem = (Title);
-            tempQuestion.getQuestionDefinition().QuestionType = (QuestionType.TF);
+            tempQuestion.getQuestionDefinition().QuestionType = (QuestionType.TrueFalse);
             tempQuestion.getQuestionDefinition().MaxTime = (this.maxtimeTS);
             tempQuestion.getQuestionDefinition().Penalty = (penalty);
             tempQuestion.getQuestionDefinition().UseLetters = UseLetters;
             tempQuestion.getQuestionDefinition().Value = dVal;
-            tempQuestion.QuestionSource = (FlowQuestionSource.LessonManager);
+            tempQuestion.QuestionSource = (FlowQuestionSource.QuestionBank);
             tempQuestion.QuestionNumber = currentSession.Questions.Count + 1;
 
             tempQuestion.getQuestionDefinition().Answers.Add(answer_tf_1);
@@ -462,7 +462,7 @@ namespace garviNo.Flow.ViewModels
             this.Penalty = 0 + "%";
             this.penalty = 0;
 
-            this.UseLetters = this.CheckChangeUseLetters(QuestionType.TF);
+            this.UseLetters = this.CheckChangeUseLetters(QuestionType.TrueFalse);
             this.maxtimeTS = new TimeSpan(0, 0, 90);
             this.MaxTimeSelectedSpinner = this.maxtimeTS.ToString();
 
@@ -471,7 +471,7 @@ namespace garviNo.Flow.ViewModels
             // marked correct until one is chosen.
             this.correctAnswer = TFCorrectAnswer;
 
-            this.SetOldInfoQuestionMessage(QuestionType.TF);
+            this.SetOldInfoQuestionMessage(QuestionType.TrueFalse);
 
             if (oldQuestion == null)
             {

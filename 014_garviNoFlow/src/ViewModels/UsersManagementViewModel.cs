@@ -279,7 +279,7 @@ namespace garviNo.Flow.ViewModels
                     RefreshViewModel();
                     EnableHandlers();
                     break;
-                case EventWindows.Minimize:
+                case EventWindows.Minimice:
                     break;
                 case EventWindows.Pin:
                     break;
@@ -385,7 +385,7 @@ namespace garviNo.Flow.ViewModels
 
         public void Minimize()
         {
-            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage() { Event = EventWindows.Minimize });
+            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage() { Event = EventWindows.Minimice });
         }
 
         public void Restore()
@@ -560,13 +560,13 @@ namespace garviNo.Flow.ViewModels
 
             switch (msg.ErrorFileType)
             {
-                case FlowFileFilterType.FlowFileFilterTypes.GENERAL:
+                case FlowFileFilterType.FlowFileFilterTypes.allFiles:
                 ErrorImportGeneral = true;
                     break;
-                case FlowFileFilterType.FlowFileFilterTypes.CSV_Text_Files:
+                case FlowFileFilterType.FlowFileFilterTypes.csv:
                 ErrorImportCSV = true;
                     break;
-                case FlowFileFilterType.FlowFileFilterTypes.Excel:
+                case FlowFileFilterType.FlowFileFilterTypes.xlsx:
                 ErrorImportExcel = true;
                     break;
 
@@ -948,16 +948,16 @@ namespace garviNo.Flow.ViewModels
                 return;
             switch (errorCode)
             {
-                case FlowErrorCodes.NoError:
+                case FlowErrorCodes.None:
                     ShowMessage(rm.GetString("um_exporting_ok"));
                     break;
-                case FlowErrorCodes.GeneralError:
+                case FlowErrorCodes.Exception:
                     ShowMessage(rm.GetString("main_error_unknown"));
                     break;
-                case FlowErrorCodes.BlockedFile:
+                case FlowErrorCodes.UnauthorizedAccessException:
                     ShowMessage(rm.GetString("main_error_blocked_file"));
                     break;
-                case FlowErrorCodes.CorruptedFile:
+                case FlowErrorCodes.FileError:
                     ShowMessage(rm.GetString("main_error_corrupted_file"));
                     break;
                 default:

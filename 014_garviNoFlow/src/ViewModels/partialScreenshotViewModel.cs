@@ -62,7 +62,7 @@ namespace garviNo.Flow.ViewModels
 		*/
 		public void DoCropCancel()
 		{
-            messageRouter.HandleMessage(new EventWindowsPartialScreenshotMessage { Event = EventWindows.CLOSE });
+            messageRouter.HandleMessage(new EventWindowsPartialScreenshotMessage { Event = EventWindows.Close });
             if (cancelCallback != null)
                 cancelCallback();
 		}
@@ -136,7 +136,7 @@ namespace garviNo.Flow.ViewModels
 
                 // The window is closed before the success callback runs, the same order as in a
                 // cancel.
-                messageRouter.HandleMessage(new EventWindowsPartialScreenshotMessage { Event = EventWindows.CLOSE });
+                messageRouter.HandleMessage(new EventWindowsPartialScreenshotMessage { Event = EventWindows.Close });
 			    if (successCallback != null)
                     successCallback(finalPath);
 

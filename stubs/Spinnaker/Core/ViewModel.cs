@@ -35,6 +35,11 @@ namespace Spinnaker.Core
             return SetProperty(propertyName, ref field, value);
         }
 
+        protected bool SetProperty<T>(ref T field, T value, Expression<Func<T>> property)
+        {
+            return SetProperty(PropertyName(property), ref field, value);
+        }
+
         protected void RaisePropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
