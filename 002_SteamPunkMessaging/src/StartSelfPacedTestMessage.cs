@@ -11,7 +11,16 @@ namespace SteamPunkMessaging
     {
         AnswerKey,
         ExamView,
-        Plugin
+        Plugin,
+        /// <summary>
+        /// How students move through the test: the teacher leads, each student goes alone, or scrolls freely.
+        /// </summary>
+        Attended,
+        Autonomous,
+        Scroll,
+        AppPaced = AnswerKey,
+        AppPacedPlugin = Plugin,
+        ExamPlugin = Plugin
     }
 
     /// <summary>

@@ -18,7 +18,15 @@ namespace SteamPunkMessaging
         GeneralFailure,
         CannotOpenAnswerKeyTestFile,
         PluginFailure,
-        TMARunningWithDifferentClass
+        TMARunningWithDifferentClass,
+        /// <summary>
+        /// The ExamView test file could not be read.
+        /// </summary>
+        ExamViewFileIsUnreadable,
+        ExamViewVersionTooOld = UnsupportedExamViewVersion,
+        AnswerKeyTestFileIsUnreadable = CannotOpenAnswerKeyTestFile,
+        PluginTestCannotBeImported = PluginFailure,
+        TMARunningForDifferentClass = TMARunningWithDifferentClass
     }
 
     /// <summary>

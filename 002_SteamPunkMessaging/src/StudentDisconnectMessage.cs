@@ -12,7 +12,15 @@ namespace SteamPunkMessaging
     public enum DisconnectionState
     {
         Disconnecting,
-        Disconnected
+        Disconnected,
+        /// <summary>
+        /// Why a student left: a web student unjoined, was removed by the teacher, or a tablet asked to leave.
+        /// </summary>
+        Unjoined,
+        Kicked,
+        RequestipadDisconnect,
+        Disconnect = Disconnecting,
+        StudentDeviceDisconnected = Disconnected
     }
 
     /// <summary>

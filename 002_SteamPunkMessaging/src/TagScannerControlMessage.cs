@@ -10,7 +10,8 @@ namespace SteamPunkMessaging
     {
         Off,
         All,
-        One
+        One,
+        Single = One
     }
 
     /// <summary>

@@ -32,6 +32,11 @@ namespace garviNo.Device
 
         MobiViewRFHub,
 
-        SoftMobiLearner
+        SoftMobiLearner,
+        // Receivers and handsets the desktop status bar and session controller name.
+        HandsetLink,
+        WarnerXP,
+        Synchronous,
+        Asynchronous
     }
 }

@@ -8,7 +8,8 @@ namespace garviNo.Device
         ConnectedUSB,
         ConnectedRF,
         Connected,
-        NA
+        NA,
+        Disconnected = NotConnected
     }
 
     /// <summary>

@@ -39,5 +39,17 @@ namespace Lightwave.Core
         /// Eraser tool
         /// </summary>
         Eraser = 6,
+        // Names used by the desktop annotation code.
+        SelectTool = Pointer,
+        Marqee = Pointer,
+        Marker = Pen,
+        MarkerTool = Pen,
+        Sketch = Pen,
+        HorizontalPen = Pen,
+        HighlighterTool = Highlighter,
+        LineTool = Line,
+        Shapes = Shape,
+        ShapeTool = Shape,
+        EraserTool = Eraser
     }
 }

@@ -18,6 +18,13 @@ namespace Lightwave.Core
         /// <summary>
         /// Annotate a screenshot
         /// </summary>
-        Screenshot = 3
+        Screenshot = 3,
+        // Names used by the desktop annotation code.
+        DesktopView = Desktop,
+        Main = Desktop,
+        DrawingSurface = Desktop,
+        WhiteboardView = Whiteboard,
+        White = Whiteboard,
+        ScreenCaptureView = Screenshot
     }
 }

@@ -20,6 +20,11 @@ namespace Lightwave.Core
         /// Typically shown when a class has finished running, and the teacher is
         /// ready to view the results
         /// </summary>
-        ReceivedData = 2
+        ReceivedData = 2,
+        // Names used by the desktop reports.
+        None = NoData,
+        Hidden = NoData,
+        Running = WaitingForVotes,
+        Default = ReceivedData
     }
 }

@@ -18,6 +18,7 @@ namespace Lightwave.Core
         /// <summary>
         /// Numbers
         /// </summary>
-        Numbers = 2
+        Numbers = 2,
+        MCAlpha = Letters
     }
 }

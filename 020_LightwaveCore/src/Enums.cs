@@ -105,7 +105,11 @@ namespace Lightwave.Core
         Verbal,
         Tagged,
         ExamView,
-        SelfPacedTest
+        SelfPacedTest,
+        // Names used by the desktop presenters.
+        Voted = Verbal,
+        ExamViewClient = ExamView,
+        SelfPaced = SelfPacedTest
     };
 
     /// <summary>
@@ -121,7 +125,16 @@ namespace Lightwave.Core
         Ready,
         CollectingAnswers,
         Stopped,
-        MultipleTagFound
+        MultipleTagFound,
+        /// <summary>
+        /// A started question on hold.
+        /// </summary>
+        Paused,
+        // Names used by the desktop presenters.
+        NotReady = Ignore,
+        Invalid = FileOrTagNotFoundOrSelfPacedMessage,
+        Started = CollectingAnswers,
+        EndQuestion = Stopped
     }
 
     /// <summary>
@@ -141,7 +154,24 @@ namespace Lightwave.Core
         MultipleChoice4,
         MultipleChoice5,
         MultipleChoice6,
-        ShortAnswer
+        ShortAnswer,
+        /// <summary>
+        /// No question type chosen.
+        /// </summary>
+        None = 0,
+        // Names used by the desktop presenters.
+        TF = TrueFalse,
+        MC2 = MultipleChoice2,
+        MC3 = MultipleChoice3,
+        MC4 = MultipleChoice4,
+        MC5 = MultipleChoice5,
+        MC6 = MultipleChoice6,
+        TwoAnswers = MultipleChoice2,
+        ThreeAnswers = MultipleChoice3,
+        FourAnswers = MultipleChoice4,
+        FiveAnswers = MultipleChoice5,
+        SixAnswers = MultipleChoice6,
+        FreeText = ShortAnswer
     }
 
     /// <summary>
@@ -160,6 +190,18 @@ namespace Lightwave.Core
         Correct = 4,
         Incorrect = 5,
         Disconnect = 6,
+        /// <summary>
+        /// A joined student whose answering is paused.
+        /// </summary>
+        Paused = 7,
+        /// <summary>
+        /// A student who did not answer the question that ended.
+        /// </summary>
+        Missing = 8,
+        // Names used by the response grid report.
+        ResponseGreen = Joined,
+        Voted = Vote,
+        Unknown = Unjoined
     };
 
     /// <summary>
@@ -182,7 +224,11 @@ namespace Lightwave.Core
         Small = 1,
         Medium,
         Large,
-        None = 0xff
+        None = 0xff,
+        // Names used by the desktop notes and web clicker.
+        Thin = Small,
+        N1000_Medium = Medium,
+        Thick = Large
     }
 
     /// <summary>
@@ -198,7 +244,26 @@ namespace Lightwave.Core
         Correct = 1,
         PadId = 2,
         LowestScore = 3,
-        HighestScore = 4
+        HighestScore = 4,
+        /// <summary>
+        /// By name, A to Z.
+        /// </summary>
+        NameUp = 5,
+        /// <summary>
+        /// By name, Z to A.
+        /// </summary>
+        NameDown = 6,
+        // Names used by the desktop reports and the results presenter.
+        ID = PadId,
+        Number = PadId,
+        SerialNumber = PadId,
+        Name = NameUp,
+        LastName = NameUp,
+        CrfLastName = NameUp,
+        AlphabeticallyAscending = NameUp,
+        Status = HighestScore,
+        TotalScore = HighestScore,
+        CrfTotalScore = HighestScore
     };
 
     /// <summary>
@@ -210,7 +275,12 @@ namespace Lightwave.Core
         /// Normal is 0, so a default StatusColor is Normal.
         /// </summary>
         Normal = 0,
-        Orange = 1
+        Orange = 1,
+        /// <summary>
+        /// A question is running.
+        /// </summary>
+        GreenReady = 2,
+        GrayIdle = Normal
     }
 
     /// <summary>
@@ -222,7 +292,11 @@ namespace Lightwave.Core
         /// Outline is 0, so a default TagType is Outline.
         /// </summary>
         Outline = 0,
-        Solid = 1
+        Solid = 1,
+        /// <summary>
+        /// A tag found on screen that waits for the teacher to confirm it.
+        /// </summary>
+        ConfirmPostPotential = 2
     }
 
     /// <summary>
@@ -273,5 +347,6 @@ namespace Lightwave.Core
         /// None sits at 0xFF, apart from the sequential colour ids.
         /// </summary>
         None = 0xFF,
+        Blue
     };
 }

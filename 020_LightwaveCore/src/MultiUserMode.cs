@@ -23,6 +23,16 @@ namespace Lightwave.Core
         /// <summary>
         /// Four users
         /// </summary>
-        FourUsers
+        FourUsers,
+        // Names used by the desktop annotation code.
+        NotConnected = None,
+        SingleUser = None,
+        Presenter = OneUser,
+        DualView = TwoUsers,
+        QuadView = FourUsers,
+        /// <summary>
+        /// Four users, each in a region of its own.
+        /// </summary>
+        FourWayView
     }
 }

@@ -18,6 +18,10 @@ namespace Srs.Core
       /// <summary>
       /// The answer is known to be incorrect
       /// </summary>
-      Incorrect
+      Incorrect,
+      // Marks the student performance report shows.
+      CheckMark = Correct,
+      IncorrectMark = Incorrect,
+      AjarMark = Unknown
    }
 }

@@ -10,7 +10,13 @@ namespace SteamPunkMessaging.ExamViewReaderMessages
     public enum ExamViewState
     {
         ReaderOpen,
-        ReaderClosed
+        ReaderClosed,
+        /// <summary>
+        /// The reader is open with its test on hold.
+        /// </summary>
+        Paused,
+        Ready = ReaderOpen,
+        Stopped = ReaderClosed
     }
 
     /// <summary>

@@ -9,6 +9,10 @@ namespace garviNo.Device.DeviceMessages
         Medium,
         Low,
         High,
-        Unknown
+        Unknown,
+        /// <summary>
+        /// The level follows the measured bandwidth.
+        /// </summary>
+        Automatic
     }
 }
