@@ -1,0 +1,174 @@
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using garviNo.ExamViewContent;
+using Xunit;
+using F = Tests.ExamView.ExamViewFiles;
+
+namespace Tests.ExamView
+{
+    public class ExamViewContentTests
+    {
+        internal static F.Question MultipleChoice()
+        {
+            // TypeArea: answer index, scramble, choices, columns.
+            return new F.Question { Id = 11, Type = (int)QuestionType.MultipleChoice, TypeArea = new[] { 1, 0, 3, 1, 0, 0 }, Points = 2, Text = F.Choices("What is 2 + 3?", "4", "5", "6") };
+        }
+
+        internal static F.Question TrueFalse()
+        {
+            return new F.Question { Id = 12, Type = (int)QuestionType.TrueFalse, Points = 1, Text = "Water boils at 100 degrees Celsius at sea level." };
+        }
+
+        internal static F.Question ShortAnswerWithVariables()
+        {
+            return new F.Question
+            {
+                Id = 13,
+                Type = (int)QuestionType.ShortAnswer,
+                Points = 3,
+                Text = "What is a times 4 plus 1?",
+                Answer = "b",
+                Variables = new[]
+                {
+                    new F.Variable { Name = "c", Definition = "b - a", VarType = (int)VariableType.VARTYPE_NORMAL },
+                    new F.Variable { Name = "a", VarType = (int)VariableType.VARTYPE_CONST, Value = 3 },
+                    new F.Variable { Name = "b", Definition = "a*4 + 1", VarType = (int)VariableType.VARTYPE_NORMAL },
+                    new F.Variable { Name = "", Definition = "b > a", VarType = (int)VariableType.VARTYPE_CONDITION },
+                },
+            };
+        }
+
+        internal static ExamViewContentContainer LoadTest()
+        {
+            return ExamViewFile.Load(F.Save(F.TestV6("Unit 1 Quiz", MultipleChoice(), TrueFalse(), ShortAnswerWithVariables()), ".tst"));
+        }
+
+        [Fact]
+        public void VersionSixTestLoadsItsQuestionsAndAnswers()
+        {
+            var test = LoadTest();
+
+            Assert.IsType<ExamViewTest>(test);
+            Assert.Equal(6, test.MajorVersion);
+            Assert.Equal("Unit 1 Quiz", test.Name);
+            Assert.Equal(new[] { QuestionType.MultipleChoice, QuestionType.TrueFalse, QuestionType.ShortAnswer }, test.Questions.Select(q => q.Type).ToArray());
+
+            var mc = test.Questions[0];
+            Assert.Equal("What is 2 + 3?", mc.ExtractedValues.QuestionText);
+            Assert.Equal(new[] { "4", "5", "6" }, mc.AnswerChoices);
+            Assert.Equal(new[] { "5" }, mc.CorrectAnswers);
+            Assert.Equal(2, mc.QuestionInfo.Points);
+
+            Assert.Equal(new[] { bool.TrueString }, test.Questions[1].CorrectAnswers);
+            Assert.Equal(new[] { "b" }, test.Questions[2].CorrectAnswers);
+            Assert.Equal(4, test.Questions[2].AllVariables.Length);
+        }
+
+        [Fact]
+        public void VersionSixBankLoadsItsQuestions()
+        {
+            var bank = ExamViewFile.Load(F.Save(F.BankV6(7, "Algebra Bank", MultipleChoice(), TrueFalse()), ".bnk"));
+
+            Assert.IsType<ExamViewBank>(bank);
+            Assert.Equal("Algebra Bank", bank.Name);
+            Assert.Equal(7u, bank.BankHeaderInfo.BankId);
+            Assert.Equal(2, bank.Questions.Count);
+            Assert.Equal(new[] { "5" }, bank.Questions[0].CorrectAnswers);
+            Assert.Equal(QuestionType.TrueFalse, bank.Questions[1].Type);
+        }
+
+        [Fact]
+        public void AFileWithoutAnExamViewSignatureIsRejected()
+        {
+            string path = F.Save(System.Text.Encoding.ASCII.GetBytes("NOTANEXAMVIEWFILE..."), ".tst");
+            Assert.Throws<System.FormatException>(() => ExamViewFile.Load(path));
+        }
+
+        [Fact]
+        public void VariablesRecalculateToTheValuesTheirDefinitionsGive()
+        {
+            var test = LoadTest();
+
+            Assert.True(ExamViewFile.RecalculateVariables(2, test));
+
+            var variables = test.Questions[2].AllVariables.ToDictionary(v => v.name);
+            Assert.Equal(13, variables["b"].value);
+            Assert.Equal("13", variables["b"].stringValue);
+            Assert.Equal(10, variables["c"].value);
+            Assert.Equal(1, variables["(condition)"].value);
+        }
+
+        [Fact]
+        public void AnEquationRendersToANonEmptyBitmap()
+        {
+            // Equation block: DataSize, the 40-byte header, then the packed text: a style
+            // (tag 9: master, override, size) and the characters, ended by 0.
+            var text = new MemoryStream();
+            var t = new BinaryWriter(text);
+            t.Write((byte)9); t.Write(-1); t.Write(-1); t.Write(-1);
+            t.Write(System.Text.Encoding.ASCII.GetBytes("x+1=2"));
+            t.Write((byte)0);
+            byte[] packed = text.ToArray();
+
+            var block = new MemoryStream();
+            var w = new BinaryWriter(block);
+            w.Write(40 + packed.Length);             // DataSize
+            w.Write(6); w.Write(40 + packed.Length); w.Write(packed.Length);
+            w.Write(1); w.Write(1); w.Write(0); w.Write(1); w.Write(0); w.Write(0); w.Write(0);
+            w.Write(packed);
+
+            var record = new EquationRecord { DataSize = 40 + packed.Length };
+            var equation = new WPEquation { fVersion = 6, objEQRect = new RECT { right = 200, bottom = 60 } };
+            equation.SetDefaultPreferences(record);
+            block.Seek(4, SeekOrigin.Begin);
+            equation.UnpackEquationHeader(record, block);
+
+            using (Bitmap bitmap = equation.InitNUnpackDrawingEQ(record, block, 0, block.Position - 4, null))
+            {
+                Assert.True(Drawn(bitmap) > 0);
+            }
+        }
+
+        [Fact]
+        public void AGraphRendersToANonEmptyBitmap()
+        {
+            var font = new globalFontInfo { FontName = "Arial", PointSize = 8 };
+            var axis = new WPGraphAxisRecordW { label = "x", unitsPerTick = 1, ticksPerInch = 4, ticksPerLabel = 2, axisWidth = 1, axisColor = 1, fontInfo = font, showTickMarks = true, labelTickMarks = true };
+            var parabola = new WPGraphEquationRecordW
+            {
+                equationType = 0, color = 2, shade = -1, continuous = 1, drawEquation = 1, minDomain = "-3", maxDomain = "3", condition = string.Empty,
+                info = new WPGraphEqRecordW { function = new WPGraphEqFunctionRecordW { f = "x^2 - 2" } },
+            };
+            var graphObject = new ExamViewGraph
+            {
+                centerX = "0", centerY = "0", minX = "-5", minY = "-5", graphType = 0, numEquations = 1,
+                axis = new[] { axis, axis }, display = new WPGraphDisplayRecordW { backgroundColor = 8 }, wpEq = new[] { parabola },
+            };
+            var graph = new WPGraph { objGraphRect = new RECT { right = 240, bottom = 240 } };
+
+            using (Bitmap bitmap = graph.ConvertGraphObjectToBitmap(graphObject, null))
+            {
+                Assert.True(Drawn(bitmap) > 100);
+            }
+        }
+
+        /// <summary>Pixels that are neither transparent nor white.</summary>
+        private static int Drawn(Bitmap bitmap)
+        {
+            int count = 0;
+            for (int y = 0; y < bitmap.Height; y++)
+            {
+                for (int x = 0; x < bitmap.Width; x++)
+                {
+                    Color c = bitmap.GetPixel(x, y);
+                    if (c.A > 0 && !(c.R > 240 && c.G > 240 && c.B > 240))
+                    {
+                        count++;
+                    }
+                }
+            }
+            return count;
+        }
+    }
+}

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace Tests.ExamView
+{
+    /// <summary>
+    /// Lays out small test (.tst) and bank (.bnk) files field by field, in the order the readers
+    /// read them (ExamViewTest.Load, ExamViewBank.Load, ExamViewTestV5.Load). Fields the tests do
+    /// not look at are zero.
+    /// </summary>
+    internal static class ExamViewFiles
+    {
+        public class Question
+        {
+            public int Id;
+            public int Type;
+            public int[] TypeArea = new int[6];
+            public int Points;
+            public string Text;
+            public string Answer;
+            public Variable[] Variables = new Variable[0];
+        }
+
+        public class Variable
+        {
+            public string Name;
+            public string Definition = string.Empty;
+            public int VarType;
+            public int AlgType = 1;
+            public double Value;
+        }
+
+        /// <summary>Question stem, then the choice table: \x10 a. \x11 text \x11 b. ...</summary>
+        public static string Choices(string stem, params string[] choices)
+        {
+            var sb = new StringBuilder(stem).Append('\x10');
+            for (int i = 0; i < choices.Length; i++)
+            {
+                sb.Append((char)('a' + i)).Append('.').Append('\x11').Append(choices[i]).Append('\x11');
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>A version 6 test: 16-byte signature and a zlib body (1968-byte header, no banks).</summary>
+        public static byte[] TestV6(string name, params Question[] questions)
+        {
+            var body = new BinaryWriter(new MemoryStream());
+            Wide(body, name, 360);
+            body.Write(new byte[1800 - 360]);
+            body.Write(questions.Length);            // 1800 NumQuestions
+            body.Write(new byte[1968 - 1804]);       // narratives, groups, ..., numBanks = 0
+            foreach (var q in questions)
+            {
+                WriteQuestion(body, q);
+            }
+            return Signed("FSCTST", 6, body);
+        }
+
+        /// <summary>A version 6 bank: 4092-byte header (BankId, Name, ... NumQuestions at 3928).</summary>
+        public static byte[] BankV6(int bankId, string name, params Question[] questions)
+        {
+            var body = new BinaryWriter(new MemoryStream());
+            body.Write(bankId);
+            Wide(body, name, 360);
+            body.Write(new byte[3928 - 364]);
+            body.Write(questions.Length);
+            body.Write(new byte[4092 - 3932]);
+            foreach (var q in questions)
+            {
+                WriteQuestion(body, q);
+            }
+            return Signed("FSCBNK", 6, body);
+        }
+
+        /// <summary>The 540-byte question record, its variables and its two WP blocks.</summary>
+        private static void WriteQuestion(BinaryWriter w, Question q)
+        {
+            w.Write(q.Id);
+            w.Write(1);                              // bank
+            w.Write(q.Type);
+            w.Write(0);                              // narrative id
+            w.Write(0);                              // narrative bank
+            w.Write(q.Text != null ? 1 : 0);
+            w.Write(q.Answer != null ? 1 : 0);
+            foreach (int v in q.TypeArea)
+            {
+                w.Write(v);
+            }
+            w.Write(0);                              // VarGroupId
+            w.Write(0);                              // CreateTime
+            w.Write(q.Variables.Length);
+            w.Write(0);                              // Flags
+            w.Write(new byte[4 * (4 + 51 + 5 + 51 + 2)]);
+            w.Write(0);                              // AnswerSpace
+            w.Write(q.Points);
+            w.Write(0);                              // four flag bytes
+            w.Write(0);                              // info block size
+            byte[] variables = VariableBlock(q.Variables);
+            w.Write(variables.Length > 0 ? variables.Length + 4 : 0);
+            w.Write(variables);
+            if (q.Text != null)
+            {
+                w.Write(WPBlock(q.Text));
+            }
+            if (q.Answer != null)
+            {
+                w.Write(WPBlock(q.Answer));
+            }
+        }
+
+        /// <summary>Variables: 8 ints and a double each, then name, definition and value text.</summary>
+        private static byte[] VariableBlock(Variable[] variables)
+        {
+            var w = new BinaryWriter(new MemoryStream());
+            foreach (var v in variables)
+            {
+                w.Write(v.Name.Length);
+                w.Write(v.Definition.Length);
+                w.Write(0);                          // string length
+                w.Write(v.VarType);
+                w.Write(v.AlgType);
+                w.Write(0);                          // format
+                w.Write(0);                          // decimals
+                w.Write(1);                          // flags: leading zeros
+                w.Write(v.Value);
+                w.Write(Encoding.Unicode.GetBytes(v.Name + "\0"));
+                if (v.Definition.Length > 0)
+                {
+                    w.Write(Encoding.Unicode.GetBytes(v.Definition + "\0"));
+                }
+                w.Write((short)0);                   // value terminator
+            }
+            return ((MemoryStream)w.BaseStream).ToArray();
+        }
+
+        /// <summary>
+        /// A word-processor block: size, 14 header ints, wide text, then one 20-byte table record
+        /// and a 52-byte cell record for every cell separator (\x11) when the text has a table.
+        /// </summary>
+        public static byte[] WPBlock(string text)
+        {
+            int cells = text.Split('\x11').Length - 1;
+            int tables = cells > 0 ? 1 : 0;
+            var w = new BinaryWriter(new MemoryStream());
+            w.Write(4 + 56 + (text.Length + 1) * 2 + tables * 20 + cells * 52);
+            w.Write(6);                              // DataVersion
+            w.Write(text.Length);
+            w.Write(new byte[4 * 7]);                // rulers .. sections: none
+            w.Write(tables);
+            w.Write(cells);
+            w.Write(0);                              // objects
+            w.Write(1);                              // WideChars
+            w.Write(0);                              // ContentFlags
+            w.Write(Encoding.Unicode.GetBytes(text + "\0"));
+            w.Write(new byte[tables * 20 + cells * 52]);
+            return ((MemoryStream)w.BaseStream).ToArray();
+        }
+
+        public static void Wide(BinaryWriter w, string text, int bytes)
+        {
+            byte[] field = new byte[bytes];
+            byte[] encoded = Encoding.Unicode.GetBytes(text);
+            Array.Copy(encoded, field, Math.Min(encoded.Length, bytes));
+            w.Write(field);
+        }
+
+        private static byte[] Signed(string kind, int major, BinaryWriter body)
+        {
+            byte[] raw = ((MemoryStream)body.BaseStream).ToArray();
+            var file = new List<byte>(Encoding.ASCII.GetBytes((kind + "#W#" + major + "#0").PadRight(16, '#')));
+            file.AddRange(major >= 6 ? Ionic.Zlib.ZlibStream.CompressBuffer(raw) : raw);
+            return file.ToArray();
+        }
+
+        public static string Save(byte[] contents, string extension)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "ev-" + Guid.NewGuid().ToString("N") + extension);
+            File.WriteAllBytes(path, contents);
+            return path;
+        }
+    }
+}
