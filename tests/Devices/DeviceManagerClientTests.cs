@@ -32,7 +32,20 @@ namespace Tests.Devices
             {
                 using (var dm = new DeviceManagerServer())
                 {
-                    dm.Start();
+                    // The client's port is fixed; another test run on this machine may hold it for a moment.
+                    var deadline = System.DateTime.UtcNow.AddSeconds(90);
+                    while (true)
+                    {
+                        try
+                        {
+                            dm.Start();
+                            break;
+                        }
+                        catch (System.Net.Sockets.SocketException) when (System.DateTime.UtcNow < deadline)
+                        {
+                            Thread.Sleep(500);
+                        }
+                    }
                     SrsCapabilitiesChangedMessage caps = null;
                     router.AddHandler<SrsCapabilitiesChangedMessage>(m => caps = m);
                     var voted = new ManualResetEventSlim();
