@@ -9,7 +9,6 @@ using garviNo.FlowUtils.Services;
 using FlowDomain;
 using System.Collections.Generic;
 using System.IO;
-using FlowGUI.HibernateObjects;
 using garviNo.Cornerstone.Domain.Entities;
 
 

@@ -19,6 +19,7 @@ namespace FlowDomain
         File,
         Applet,
         Question,
-        ResourceSurvey
+        ResourceSurvey,
+        Screenshot
     }
 }

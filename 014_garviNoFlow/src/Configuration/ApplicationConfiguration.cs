@@ -1,5 +1,4 @@
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Configuration.Interfaces;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Log4NetWrapper;

@@ -136,7 +136,6 @@ namespace garviNo.Flow.Data
             switch (type)
             {
                 case FlowDeviceType.vPad:
-                case FlowDeviceType.vPad:
                     if (Status == FlowParticipantStatus.Connected.ToString() || Status == FlowParticipantStatus.Connected.ToString())
                     {
                         DeviceIcon = VPAD_CONNECTED_ICON;

@@ -2,7 +2,6 @@ using FlowDomain;
 using garviNo.FlowUtils;
 using System;
 using garviNo.Cornerstone.Messaging;
-using DomainLibrary;
 
 
 namespace garviNo.Flow.Messages

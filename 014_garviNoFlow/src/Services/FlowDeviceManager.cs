@@ -7,8 +7,6 @@ namespace garviNo.Flow.Services
     using garviNo.Cornerstone.Utility;
     using garviNo.Flow.Messages;
     using FlowDomain;
-    using FlowDomain.ShortAnswer;
-    using FlowDomain.WidgetInterfaces;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -748,9 +746,6 @@ namespace garviNo.Flow.Services
                     break;
                 case QuestionType.Numeric:
                     result = "NUMERIC";
-                    break;
-                case QuestionType.ShortAnswer:
-                    result = test ? "SHORT_ANSWER" : "ESSAY";
                     break;
                 case QuestionType.Unsupported:
                     result = test ? "SHORT_ANSWER" : "ESSAY";

@@ -8,7 +8,6 @@ using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Flow.Messages;
 using System.Resources;
-using garviNo.Cornerstone.Utility.Dependency;
 
 
 

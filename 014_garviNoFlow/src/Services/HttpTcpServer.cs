@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Sockets;
 using garviNo;
 using AlraNia;
-using garviNo.DeviceManagerClient;
 
 namespace garviNo.Flow.Services
 {

@@ -2,20 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using garviNo.AlraNia;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
-using garviNo.Cornerstone.Messaging.Repository;
 using garviNo.Cornerstone.Utility;
-using garviNo.Desktop.ClassroomSystem;
 using garviNo.Flow.Messages;
 using FlowDomain;
 using FlowDomainDTO;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.Services;
 using System.Linq;
-using DomainLibrary;
 
 namespace garviNo.Flow.Services
 {

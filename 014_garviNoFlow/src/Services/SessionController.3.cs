@@ -559,9 +559,6 @@ namespace garviNo.Flow.Services
                 switch (question.QuestionSource)
                 {
                     case FlowQuestionSource.PPT:
-                    // default(FlowQuestionSource) is the enum's zero value, so questions with an
-                    // unset source are treated like REGULAR here.
-                    case default(FlowQuestionSource):
                         if (ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().GetOfficeCapabilities().Contains(FlowCapabilities.ImportFromPPT))
                         {
                             ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>()
@@ -641,7 +638,7 @@ namespace garviNo.Flow.Services
         {
             switch (question.getQuestionDefinition().QuestionType)
             {
-                case QuestionType.MultipleChoice:
+                case QuestionType.ConstructedResponse:
                     if (!Capability.CoQuestions)
                     {
                         return true;
@@ -651,7 +648,7 @@ namespace garviNo.Flow.Services
                         CheckConstructedCapableDevices();
                     }
                     break;
-                case QuestionType.MultipleChoice:
+                case QuestionType.MultipleSelect:
                     if (!Capability.MaQuestions)
                     {
                         return true;
@@ -663,7 +660,7 @@ namespace garviNo.Flow.Services
                         return true;
                     }
                     break;
-                case QuestionType.TrueFalse:
+                case QuestionType.ShortAnswer:
                     if (!Capability.StQuestions)
                     {
                         return true;

@@ -12,18 +12,12 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Services;
 using garviNo.Cornerstone.Utility;
 using garviNo.Flow.Messages;
-using garviNo.Flow.Objects;
-using garviNo.Flow.Services.DeviceService;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using FlowDomain.Events;
 using OfficeOpenXml;
-using FlowBase.Services.DatabaseService;
 using System.Text;
 using System.Timers;
-using FlowDataProvider;
-using garviNo.Cornerstone.DomainDTO;
 using FlowDomainDTO;
 
 namespace garviNo.Flow.Services

@@ -9,14 +9,8 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Configuration;
 using System.Threading;
 using garviNo.Cornerstone.Domain.Entities;
-using FlowUtils;
-using FlowDomain.DTO;
 using System.Security.Cryptography;
-using garviNo.Cornerstone.Domain.Interfaces;
 using System.Xml;
-using garviNo.Cornerstone.Transfer;
-using garviNo.Cornerstone.Transfer.HibernateDataProvider.Repositories;
-using garviNo.Cornerstone.Transfer.HibernateDataProvider.Entities;
 
 namespace garviNo.Flow.Services
 {
@@ -305,9 +299,6 @@ namespace garviNo.Flow.Services
                 // A device that refreshes while a question is sent or running gets the question
                 // again; during a test it gets the test; in any other state it gets the welcome
                 // message.
-                case FlowSessionStatus.Voting:
-                    ReSendQuestion(msg.DeviceId, msg.Content);
-                    break;
                 case FlowSessionStatus.Voting:
                     ReSendQuestion(msg.DeviceId, msg.Content);
                     break;

@@ -9,22 +9,15 @@ using garviNo.Cornerstone.Utility;
 using garviNo.Flow.Messages;
 using garviNo.Flow.ViewModels;
 using garviNo.FlowUtils;
-using garviNo.FlowUtils.Annotations;
 using garviNo.FlowUtils.Services;
-using garviNo.FlowUtils.Managers;
-using garviNo.FlowUtils.Log;
-using garviNo.FlowUtils.Properties;
 using System.Threading;
 using System.Windows;
 using garviNo.Flow.Properties;
 using System.IO.Ports;
-using garviNo.Flow.Serial;
 using System.Linq.Expressions;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using garviNo.FlowMessages;
 using FlowDomain;
-using DomainDTO.CornerstoneDTO;
 
 namespace garviNo.Flow.Services
 {

@@ -1,5 +1,4 @@
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Flow.Exceptions;
 using garviNo.Flow.Messages;
 using FlowDomain;
 using FlowDomainDTO;

@@ -15,13 +15,10 @@ using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Cornerstone.Utility;
 using garviNo.Flow.Messages;
 using garviNo.Flow.ViewModels;
-using garviNo.FlowMigration;
 using garviNo.FlowUtils;
-using garviNo.FlowUtils.Exceptions;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using FlowDomain.DataProviders;
 using FlowDomainDTO;
 using OfficeOpenXml;
 

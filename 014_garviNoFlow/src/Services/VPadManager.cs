@@ -21,7 +21,6 @@ using garviNo.Flow.Messages;
 using System.Resources;
 using System.Reflection;
 using garviNo.Cornerstone.Domain.Entities;
-using FlowDomain.Settings;
 
 namespace garviNo.Flow.Services
 {
@@ -48,7 +47,7 @@ namespace garviNo.Flow.Services
         System.Resources.ResourceManager rm = new System.Resources.ResourceManager("garviNo.Flow.Locale.lstrings", System.Reflection.Assembly.Load("FlowBase"));
         #endregion
 
-        private AlraNia.A2ANetworkStats.level lastNetworkLevel = AlraNia.A2ANetworkStats.level.GOOD;
+        private AlraNia.A2ANetworkStats.level lastNetworkLevel = AlraNia.A2ANetworkStats.level.Low;
 
         private static garviNo.Cornerstone.Utility.ILog log = garviNo.Cornerstone.Configuration.ApplicationContainer.Instance.ResolveConcrete<ILogManager>().GetLogger(typeof(SessionController));
 
@@ -1339,19 +1338,19 @@ namespace garviNo.Flow.Services
         public void NetworkStatsEvent(AlraNia.A2ANetworkStats stats)
         {
             INotificationCenter nCenter = ApplicationContainer.Instance.ResolveConcrete<INotificationCenter>();            
-            AlraNia.A2ANetworkStats.level messagelevel = AlraNia.A2ANetworkStats.level.GOOD ;
+            AlraNia.A2ANetworkStats.level messagelevel = AlraNia.A2ANetworkStats.level.Low ;
 
-            if (stats.localService == AlraNia.A2ANetworkStats.level.CRITICAL ||
-                stats.onlineService == AlraNia.A2ANetworkStats.level.CRITICAL)
-            { messagelevel = AlraNia.A2ANetworkStats.level.CRITICAL; }
+            if (stats.localService == AlraNia.A2ANetworkStats.level.Critical ||
+                stats.onlineService == AlraNia.A2ANetworkStats.level.Critical)
+            { messagelevel = AlraNia.A2ANetworkStats.level.Critical; }
 
-            if (stats.localService == AlraNia.A2ANetworkStats.level.BAD ||
-                stats.onlineService == AlraNia.A2ANetworkStats.level.BAD)
-            { messagelevel = AlraNia.A2ANetworkStats.level.BAD; }
+            if (stats.localService == AlraNia.A2ANetworkStats.level.High ||
+                stats.onlineService == AlraNia.A2ANetworkStats.level.High)
+            { messagelevel = AlraNia.A2ANetworkStats.level.High; }
 
-            if (stats.localService == AlraNia.A2ANetworkStats.level.MEDIUM ||
-                stats.onlineService == AlraNia.A2ANetworkStats.level.MEDIUM)
-            { messagelevel = AlraNia.A2ANetworkStats.level.MEDIUM; }
+            if (stats.localService == AlraNia.A2ANetworkStats.level.Medium ||
+                stats.onlineService == AlraNia.A2ANetworkStats.level.Medium)
+            { messagelevel = AlraNia.A2ANetworkStats.level.Medium; }
 
 
             if (messagelevel == lastNetworkLevel) return;
@@ -1359,18 +1358,18 @@ namespace garviNo.Flow.Services
             lastNetworkLevel = messagelevel;
             switch (messagelevel)
             {
-                case AlraNia.A2ANetworkStats.level.CRITICAL:
+                case AlraNia.A2ANetworkStats.level.Critical:
                     nCenter.ShowMessage("vpad_manager_network_quality_critical", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
-                case AlraNia.A2ANetworkStats.level.BAD:
+                case AlraNia.A2ANetworkStats.level.High:
                      nCenter.ShowMessage("vpad_manager_network_quality_bad", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
 
-                case AlraNia.A2ANetworkStats.level.MEDIUM:
+                case AlraNia.A2ANetworkStats.level.Medium:
                     nCenter.ShowMessage("vpad_manager_network_quality_medium", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
 
-                case AlraNia.A2ANetworkStats.level.GOOD:
+                case AlraNia.A2ANetworkStats.level.Low:
                     nCenter.ShowMessage("vpad_manager_network_quality_good", 8, nCenter.WARN_ICON, NotificationType.System);
                     break;
 

@@ -1,8 +1,6 @@
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Communication.Entities;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow.Messages;
-using garviNo.FlowAssembler.Entities;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using FlowDomain;

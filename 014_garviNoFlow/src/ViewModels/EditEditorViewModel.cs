@@ -1,10 +1,8 @@
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Communication.Entities;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
-using garviNo.FlowAssembler.Entities;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using FlowDomain;

@@ -243,5 +243,8 @@ namespace garviNo.Flow.ViewModels
 		
 		public override void HandleChangeToTouchMode (TouchModeMessage msg)
 		{}
+
+		public override void Close ()
+		{}
 	}
 }

@@ -297,7 +297,7 @@ namespace garviNo.Flow.ViewModels
         _contentType = _questionDefinition.QuestionExtContentType;
 
       if (_contentType == FlowContentType.Unknown)
-        _contentType = FlowContentType.Image;
+        _contentType = FlowContentType.Screenshot;
 
       //Update the text being displayed 
       ContentType = _getContentTypeStr(_contentType);
@@ -559,6 +559,14 @@ namespace garviNo.Flow.ViewModels
         public override void HandleChangeToTouchMode(TouchModeMessage msg)
         {
             IsTouchModeHeader = (msg.TouchMode) ? "headerAll touchMode" : "headerAll";
+        }
+
+        public override void Close()
+        {
+        }
+
+        public virtual void ResetQDefAnswers()
+        {
         }
         #endregion
     }

@@ -2,13 +2,11 @@ using System;
 using System.Globalization;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Logging;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Properties;
 using garviNo.FlowUtils.Services;
 using garviNo.FlowUtils.messages;
 using Spin = Spinnaker.Core;
-using garviNo.Flow.Resources.lang;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -9,7 +9,6 @@ using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
 using FlowDomai;
-using FlowGUI.HibernateObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -515,7 +514,7 @@ namespace garviNo.Flow.ViewModels
         {
             PopUpViewModel.ContentMessage = rm.GetString("mainvm_loading");
             PopUpViewModel.HeaderText = rm.GetString("mainvm_loading");
-            PopUpViewModel.MessageType = (int)PopUpViewModel.MESSAGE_TYPE.LOADER;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.Show = true;
             ShowAlert = true;
 

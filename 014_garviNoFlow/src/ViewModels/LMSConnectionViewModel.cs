@@ -8,13 +8,11 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Flow.Messages;
 using System.Collections;
-using garviNo.Flow.Resources.lang;
 using garviNo.FlowUtils;
 using garviNo.Flow.Properties;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils.Services;
 using garviNo.FlowUtils.messages;
-using garviNo.Cornerstone.Logging;
 
 using Spin = Spinnaker.Core;
 
@@ -669,7 +667,7 @@ namespace garviNo.Flow.ViewModels
         {
             this.PopUpViewModel.ContentMessage = rm.GetString("lms_con_popup_connecting");
             this.PopUpViewModel.HeaderText = rm.GetString("lms_con_popup_connecting_title");
-            this.PopUpViewModel.MessageType = (int)MessageBoxType.PROGRESSBOX;
+            this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             this.PopUpViewModel.Show = true;
 
             ShowAlert = true;

@@ -1,11 +1,9 @@
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Flow.Messages;
-using garviNo.Flow.Resources.lang;
 using garviNo.FlowUtils;
 using Spin = Spinnaker.Core;
 using garviNo.Flow.Services;
-using garviNo.Flow.Domain;
 
 namespace garviNo.Flow.ViewModels
 {

@@ -8,16 +8,8 @@ using Spinnaker.Core;
 using FlowDomainDTO;
 using garviNo.Flow.Messages;
 using FlowDomain;
-using garviNo.Flow.DataProvider;
-using garviNo.Cornerstone.Globalization;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Utility;
-using garviNo.Cornerstone.Logging;
-using garviNo.Cornerstone.Services.Messaging;
-using garviNo.Flow.Controls;
-using garviNo.Flow.Globalization;
-using garviNo.Flow.Services.Messaging;
-using FlowUtils.FlowControls.ViewModel;
 using garviNo.Flow.Services;
 using garviNo.Flow.Properties;
 using garviNo.FlowUtils;
@@ -613,7 +605,7 @@ namespace garviNo.Flow.ViewModels
         public void ShowLoadingMask()
         {
             PopUpViewModel.Show = true;
-            PopUpViewModel.MessageType = (int)PopUpType.Loading;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.HeaderText = rm.GetString("license_info_popup_error_title");
             ShowAlert = true;
         }
@@ -622,7 +614,7 @@ namespace garviNo.Flow.ViewModels
         {
             // This switches the shared popup from the loading mask to an error message. Accepting
             // it only hides the popup and leaves the entered values in place for correction.
-            PopUpViewModel.MessageType = (int)PopUpType.Prof;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ClickAcceptButtonCallback = HandleErrorCallback;
             PopUpViewModel.HeaderText = rm.GetString("license_info_popup_error_title");
             PopUpViewModel.ContentMessage = message;

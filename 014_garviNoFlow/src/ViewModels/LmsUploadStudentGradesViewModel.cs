@@ -1,4 +1,3 @@
-using Cornerstone.Presentation;
 using System;
 using System.Linq;
 using garviNo.Cornerstone.Configuration;
@@ -287,7 +286,7 @@ namespace garviNo.Flow.ViewModels
             // The waiting popup uses the same resource string for header and body.
             PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("mainvm_exit_warining_saved");
             PopUpViewModel.HeaderText = FlowViewModel.rm.GetString("mainvm_exit_warining_saved");
-            PopUpViewModel.MessageType = (int)MessageType.CUSTOM;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.Show = true;
             ShowAlert = true;
             try
@@ -308,7 +307,7 @@ namespace garviNo.Flow.ViewModels
                     ShowAlert = false;
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("lms_up_upload_ok");
                     PopUpViewModel.HeaderText = FlowViewModel.rm.GetString("lms_up_upload_ok_title");
-                    PopUpViewModel.MessageType = (int)MessageType.OK;
+                    PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
                     PopUpViewModel.ClickAcceptButtonCallback = BackToMenu;
                     PopUpViewModel.Show = true;
                     ShowAlert = true;
@@ -320,7 +319,7 @@ namespace garviNo.Flow.ViewModels
                     ShowAlert = false;
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("lms_up_upload_error");
                     PopUpViewModel.HeaderText = FlowViewModel.rm.GetString("lms_up_upload_error_title");
-                    PopUpViewModel.MessageType = (int)MessageType.ERROR;
+                    PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
                     // An error result only closes the popup on accept. Reconnect logic runs only
                     // when resCode is -2, which happens when the client reported that status or
                     // threw.

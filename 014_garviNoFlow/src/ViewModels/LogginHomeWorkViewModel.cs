@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Cornerstone.Presentation;
 using garviNo.FlowUtils.messages;
 using garviNo.Flow.ViewModels;
 using System.Management.Instrumentation;
@@ -277,7 +276,7 @@ namespace garviNo.Flow.ViewModels
 
         private void LoadingTestDefnition()
         {
-            PopUpViewModel.MessageType = (int)MessageType.MESSAGE;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ContentMessage = rm.GetString("hw_log_get_homework_definition");
             PopUpViewModel.HeaderText = rm.GetString("hw_log_get_homework_definition");
             PopUpViewModel.Show = true;

@@ -12,8 +12,6 @@ using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.ViewModel;
 using System.Reflection;
 
 
@@ -532,6 +530,10 @@ namespace garviNo.Flow.ViewModels
         }
 
         public override void HandleChangeToTouchMode(TouchModeMessage msg)
+        {
+        }
+
+        public override void Close()
         {
         }
 

@@ -1,11 +1,8 @@
-using Cornerstone.ViewModels;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Flow.Config;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using FlowDomainDTO.Utils;
 using Spinnaker.Core;
 using System;
 using System.Collections.Generic;

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Exceptions;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Utility;
 using garviNo.Flow;
-using garviNo.Flow.Common.Config;
-using garviNo.Flow.Common.Utils;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using FlowDomain;
@@ -627,7 +624,7 @@ namespace garviNo.Flow.ViewModels
                 PopUpViewModel.HeaderText = rm.GetString("MAINVM_Exit_Warining_Title");
             }
 
-            PopUpViewModel.MessageType = (int)MessageType.ALERT;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             PopUpViewModel.ClickAcceptButtonCallback = CloseAplication;
             PopUpViewModel.ClickCancelButtonCallback = HidePopupAlert;
             PopUpViewModel.Show = true;
@@ -712,7 +709,7 @@ namespace garviNo.Flow.ViewModels
 
         public void HandleAdviceSessionSavedOKMessage(AdviceSessionSavedOKMessage msg)
         {
-            PopUpViewModel.MessageType = (int)MessageType.SUCCESS;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ContentMessage = rm.GetString("MAINVM_save_session_html_ok");
             PopUpViewModel.HeaderText = rm.GetString("MAINVM_save_session_title");
             PopUpViewModel.ClickAcceptButtonCallback = HidePopupAlert;
@@ -1056,7 +1053,7 @@ namespace garviNo.Flow.ViewModels
                 // Questions coming from history do not show the working pop-up in touch mode.
                 if (msg.source != FlowQuestionSource.Session)
                 {
-                    PopUpViewModel.MessageType = (int)MessageType.WORKING;
+                    PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
                     if (msg.loadSession)
                     {
                         PopUpViewModel.ContentMessage = rm.GetString("MAINVM_Loading");
@@ -1111,7 +1108,7 @@ namespace garviNo.Flow.ViewModels
             ExecuteScriptFunction("gotoHomePageTouch");
             PopUpViewModel.Show = false;
             ShowAlert = false;
-            PopUpViewModel.MessageType = (int)MessageType.WORKING;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.ContentMessage = rm.GetString("mainVm_Ending");
             PopUpViewModel.HeaderText = rm.GetString("mainVm_Ending");
             PopUpViewModel.Show = true;
@@ -1257,7 +1254,7 @@ namespace garviNo.Flow.ViewModels
         public void ShowGenericErrorMessageHandler(MainShowGenericErrorMessage message)
         {
             PopUpViewModel.Show = true;
-            PopUpViewModel.MessageType = (int)MessageType.ERROR;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             ShowAlert = true;
             PopUpViewModel.ClickAcceptButtonCallback = HidePopupAlert;
 

@@ -5,7 +5,6 @@ using System.Resources;
 using System.Text;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Utility;
-using garviNo.Flow.Enumerable.ExtensionMethods;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using garviNo.Cornerstone.Messaging;
@@ -1419,7 +1418,7 @@ namespace garviNo.Flow.ViewModels
                 case FlowErrorCodes.TooMuchOptions:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("main_warning_too_much_options");
                     break;
-                case FlowErrorCodes.Exception:
+                case FlowErrorCodes.HWConnectionError:
                     PopUpViewModel.ContentMessage = FlowViewModel.rm.GetString("homework_server_error_message");
                     break;
                 default :

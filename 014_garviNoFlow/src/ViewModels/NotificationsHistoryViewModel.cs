@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Flow.Config;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using System.Threading;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using FlowUtils;
-using FlowUtils.Services;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils;
 

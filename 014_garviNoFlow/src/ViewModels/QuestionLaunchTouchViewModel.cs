@@ -1,7 +1,6 @@
 using System;
 using garviNo.Flow.Services;
 using FlowDomain;
-using FlowDomain.FlowQuestionColorado;
 using garviNo.FlowUtils;
 using Spinnaker.Core;
 using System.Drawing.Imaging;
@@ -297,7 +296,7 @@ namespace garviNo.Flow.ViewModels
         private void AskForConfirmation()
         {
             IsPausedTouch = true;
-            PopUpViewModel.MessageType = (int)MessageTypePopUp.CONFIRMATION;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.CONFIRM;
             PopUpViewModel.ContentMessage = rm.GetString("qlvm_end_voting");
             PopUpViewModel.HeaderText = rm.GetString("qlvm_end_voting_title");
             PopUpViewModel.ClickAcceptButtonCallback = EndQuestionTouch;

@@ -11,7 +11,6 @@ using garviNo.Cornerstone.Messaging;
 
 using garviNo.FlowUtils.messages;
 using garviNo.Flow.Messages;
-using garviNo.Utils;
 using garviNo.Flow.Services;
 
 using FlowDomain;

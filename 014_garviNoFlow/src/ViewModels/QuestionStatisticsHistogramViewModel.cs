@@ -8,7 +8,6 @@ using FlowDomain;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Flow.Services;
-using Messages;
 
 namespace garviNo.Flow.ViewModels
 {

@@ -1,20 +1,14 @@
 using System.Text;
 using System.Windows;
 using System.Windows.Threading;
-using GalaSoft.MvvmLight.Messaging;
 using garviNo.Flow.Messages;
 using garviNo.FlowUtils.messages;
 using System.ServiceModel;
 using garviNo.FlowUtils;
-using Flow.WCF.Contracts;
 using FlowDomain;
-using System.Web.Http.SelfHost;
-using FlowUtils;
-using GalaSoft.MvvmLight;
 using System.Timers;
 using garviNo.Flow.Services;
 using garviNo.Messaging;
-using FlowDomain.DTO;
 
 
 namespace garviNo.Flow.ViewModels

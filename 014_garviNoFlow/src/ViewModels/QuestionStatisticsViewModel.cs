@@ -8,7 +8,6 @@ using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
-using FlowBase;
 using FlowDomain;
 using Newtonsoft.Json;
 using garviNo.FlowUtils;
@@ -1091,14 +1090,6 @@ namespace garviNo.Flow.ViewModels
                 case QuestionType.YesNo:
                     break;
                 case QuestionType.Survey:
-                    break;
-                case QuestionType.ConstructedResponse:
-                    break;
-                case QuestionType.ConstructedResponse:
-                    break;
-                case QuestionType.ConstructedResponse:
-                    break;
-                case QuestionType.Visual:
                     break;
                 case QuestionType.ConstructedResponse:
                     // Resize and load data.

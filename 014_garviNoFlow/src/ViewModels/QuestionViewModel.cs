@@ -14,12 +14,10 @@ using garviNo.Flow.Services;
 using eiFlowUtils = garviNo.FlowUtils.Services;
 
 using garviNo.Flow.Messages;
-using garviNo.Flow.ViewModels.Base;
 
 using System.Threading;
 using garviNo.Flow.ViewModels;
 using FlowDomain;
-using garviNo.Flow.ViewModels.Impromptu;
 using garviNo.FlowUtils;
 using garviNo.Cornerstone.Domain;
 

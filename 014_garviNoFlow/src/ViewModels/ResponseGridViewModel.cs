@@ -12,7 +12,6 @@ using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using Spinnaker.Core;
-using garviNo.Cornerstone.Domain.ExternalEntities;
 
 namespace garviNo.Flow.ViewModels
 {
@@ -120,7 +119,7 @@ namespace garviNo.Flow.ViewModels
         public void ShowLoading(string text)
         {
             // The same text goes to both content and header of the loading pop-up.
-            PopUpViewModel.MessageType = LayoutMessageBoxButtons.Loading;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.ContentMessage = text;
             PopUpViewModel.HeaderText = text;
             PopUpViewModel.Show = true;

@@ -10,11 +10,8 @@ using System.Xml;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
-using garviNo.Flow.CornerstoneExtensions;
 using garviNo.Flow.Messages;
-using garviNo.Flow.Mvvm;
 using garviNo.Flow.Services;
-using garviNo.Flow.ViewModels.PickResults;
 using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
@@ -886,7 +883,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void AceptExportResults()
         {
-            PopUpViewModel.MessageType = PopUpType.exporting;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.HeaderText = rm.GetString("qa_main_export_html"); ;
             PopUpViewModel.Show = true;
             ShowAlert = true;
@@ -900,7 +897,7 @@ namespace garviNo.Flow.ViewModels
             PopUpViewModel.Show = false;
             ShowAlert = false;
 
-            PopUpViewModel.MessageType = PopUpType.information;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.TextTitleSending = rm.GetString("sr_save_results_message_title"); ;
             PopUpViewModel.ContentMessage = rm.GetString("sr_save_results_message");
             PopUpViewModel.ClickAcceptButtonCallback = OpenFile;
@@ -916,7 +913,7 @@ namespace garviNo.Flow.ViewModels
 
         public void EndExportResultsToExcelCallback()
         {
-            PopUpViewModel.MessageType = PopUpType.information;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.TextTitleSending = rm.GetString("sr_save_results_message_title"); ;
             PopUpViewModel.ContentMessage = rm.GetString("sr_save_results_message");
             PopUpViewModel.ClickAcceptButtonCallback = OpenFile;
@@ -1066,7 +1063,7 @@ namespace garviNo.Flow.ViewModels
             }
 
             TimeSpan total = new TimeSpan();
-            PopUpViewModel.MessageType = PopUpType.customSaveFieldsFlowTest;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
 
             PopUpViewModel.TextTitleSending = rm.GetString("sr_save_results_message_title");
             PopUpViewModel.ContentMessage = rm.GetString("sr_save_results_message");
@@ -1183,7 +1180,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void SendToVpad()
         {
-            PopUpViewModel.MessageType = PopUpType.backToVpadBS;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.IsProgressBarVisible = false;
             this.PopUpViewModel.ProgressBar = "0%";
             PopUpViewModel.ClickAcceptButtonCallback = ClickSendToVpads;
@@ -1252,7 +1249,7 @@ namespace garviNo.Flow.ViewModels
         //Dialog for remove all questions
         public void SendingResumenOfQuestionToVpad()
         {
-            PopUpViewModel.MessageType = PopUpType.information;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ContentMessage = rm.GetString("sr_main_clear_warining");
             PopUpViewModel.HeaderText = rm.GetString("sr_main_clear_warining_title");
             PopUpViewModel.ClickAcceptButtonCallback = AcceptRemoveAllQuestions;
@@ -1269,7 +1266,7 @@ namespace garviNo.Flow.ViewModels
         public void SaveSession()
         {
             //Pop-up
-            this.PopUpViewModel.MessageType = PopUpType.exporting;
+            this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             this.PopUpViewModel.ContentMessage = String.Empty;
             this.PopUpViewModel.HeaderText = string.Empty;
             this.PopUpViewModel.ClickAcceptButtonCallback = HidePopUp;
@@ -1302,7 +1299,7 @@ namespace garviNo.Flow.ViewModels
             //Save is OK
             if (!IsError)
             {
-                this.PopUpViewModel.MessageType = PopUpType.succes;
+                this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
 
                 if (IsSessionSave)
                 {
@@ -1325,7 +1322,7 @@ namespace garviNo.Flow.ViewModels
             //Error
             else
             {
-                this.PopUpViewModel.MessageType = PopUpType.mistake;
+                this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
                 this.PopUpViewModel.HeaderText = rm.GetString("sr_main_testsaveerror_title");
 
                 this.PopUpViewModel.ClickAcceptButtonCallback = HidePopUp;
@@ -1362,7 +1359,7 @@ namespace garviNo.Flow.ViewModels
             //Save is OK
             if (!message.IsError)
             {
-                this.PopUpViewModel.MessageType = PopUpType.succes;
+                this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
 
                 if (IsSessionSave)
                 {
@@ -1385,7 +1382,7 @@ namespace garviNo.Flow.ViewModels
             //Error
             else
             {
-                this.PopUpViewModel.MessageType = PopUpType.mistake;
+                this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
                 this.PopUpViewModel.HeaderText = rm.GetString("sr_main_testsaveerror_title");
 
                 this.PopUpViewModel.ClickAcceptButtonCallback = HidePopUp;

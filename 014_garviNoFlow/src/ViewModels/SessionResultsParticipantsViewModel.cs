@@ -1,20 +1,14 @@
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Domain.DataAccess.Repository;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Flow.Messages;
-using garviNo.FlowUtils.utils;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils.messages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using garviNo.Cornerstone.Configuration.IoC;
-using garviNo.Cornerstone.Domain.Licensing;
-using garviNo.FlowDomain.device.adapter;
 using garviNo.Cornerstone.Domain;
 
 using FlowDomain;
-using FlowDomain.device.adapter;
 using Newtonsoft.Json;
 
 namespace garviNo.Flow.ViewModels

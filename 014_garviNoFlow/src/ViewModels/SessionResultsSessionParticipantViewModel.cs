@@ -1,18 +1,15 @@
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow.Messages;
-using garviNo.Flow.Reports;
 using garviNo.Flow.Services;
 using garviNo.Flow.ViewModels;
 using garviNo.Cornerstone.Domain.Entities;
 using FlowDomain;
-using garviNo.FlowDomain.Reporting;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using Spinnaker.Core;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using garviNo.Cornerstone.Domain.ExternalEntities;
 
 namespace garviNo.Flow.ViewModels
 {

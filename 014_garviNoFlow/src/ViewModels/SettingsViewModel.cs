@@ -7,12 +7,10 @@ using System.Threading;
 using garviNo.Flow.Services;
 using garviNo.Flow.Messages;
 using System.Windows.Input;
-using Cornerstone.Presentation;
 using garviNo.FlowUtils;
 
 using garviNo.FlowUtils.Services;
 
-using Cornerstone.Core;
 using System.Web;
 using garviNo.Cornerstone.Configuration;
 using FlowDomain;
@@ -751,7 +749,7 @@ namespace garviNo.Flow.ViewModels
         #region loading popup
         public void ShowLoading()
         {
-            PopUpViewModel.MessageType = MessageViewType.Loading;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.ContentMessage = String.Empty;
             PopUpViewModel.HeaderText = String.Empty;
             PopUpViewModel.Show = true;

@@ -11,13 +11,10 @@ using garviNo.FlowUtils.messages;
 using garviNo.Flow.Messages;
 using garviNo.FlowUtils.Services;
 using garviNo.Flow.Services;
-using garviNo.Flow.DTO;
 using System.Text.RegularExpressions;
 using garviNo.Cornerstone.Domain.Entities;
 using FlowDomain;
-using garviNo.Cornerstone.Zip;
 using System.Globalization;
-using garviNo.Cornerstone.Caching;
 using FlowDomainDTO;
 using System.Diagnostics;
 

@@ -7,7 +7,6 @@ using garviNo.FlowUtils;
 using garviNo.Flow.Messages;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow.Services;
-using garviNo.Cornerstone.ViewModel;
 using garviNo.FlowUtils.messages;
 using garviNo.Cornerstone.Configuration;
 
@@ -338,7 +337,7 @@ namespace garviNo.Flow.ViewModels
             //If the type is None of the above equals the content is a screenshot type.
             if (_contentType == FlowContentType.Unknown)
             {
-                _contentType = FlowContentType.Image;
+                _contentType = FlowContentType.Screenshot;
             }
 
             switch (_contentType)
@@ -379,7 +378,7 @@ namespace garviNo.Flow.ViewModels
                     ContentTypeRadioSelector = CONTENTYPE_RADIO_TEXT;
                     _customizedText = _flowQuestionDefinition.QuestionContent;
                     break;
-                case FlowContentType.Image:
+                case FlowContentType.Screenshot:
                     SetUrl = "selectBox disabledSelector";
                     ContentTypeRadioSelector = CONTENTYPE_RADIO_SCREENSHOT;
                     break;
@@ -563,7 +562,7 @@ namespace garviNo.Flow.ViewModels
                         _flowQuestionDefinition.QuestionContentType = FlowContentType.Unknown;
                         _flowQuestionDefinition.QuestionContent = string.Empty;
                         _flowQuestionDefinition.FlowScreenShotType = FlowScreenShotType.FullScreenShot;
-                        _flowQuestionDefinition.QuestionExtContentType = FlowContentType.Image;
+                        _flowQuestionDefinition.QuestionExtContentType = FlowContentType.Screenshot;
 
                         break;
                     case CONTENTYPE_RADIO_TEXT:

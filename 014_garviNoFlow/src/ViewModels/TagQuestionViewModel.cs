@@ -8,7 +8,6 @@ using FlowDomain;
 using garviNo.FlowUtils.Services;
 using System.Collections.Generic;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.DomainLibrary.Validation;
 using garviNo.Cornerstone.Domain.Entities;
 
 namespace garviNo.Flow.ViewModels
@@ -191,6 +190,10 @@ namespace garviNo.Flow.ViewModels
             RaisePropertyChanged("IsValid");
         }
 
+        public virtual void ResetQDefAnswers()
+        {
+        }
+
         /* Question Type */
         public KeyValuePair<string, int> getQuestionTypeKVPFromFlowQT(QuestionType flowQuestionType)
         {
@@ -218,7 +221,7 @@ namespace garviNo.Flow.ViewModels
             }
             if (fct == FlowContentType.Unknown)
             {
-                fct = FlowContentType.Image;
+                fct = FlowContentType.Screenshot;
             }
 
             ContentType = _getContentTypeStr(fct);

@@ -14,7 +14,7 @@ namespace garviNo.Flow.ViewModels
         public TestPopUpViewModel()
         {
             // Type is stored as the enum's integer value for the view.
-            MessageType = (int)PopUpMessageType.INFO;
+            MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
 
             ContentMessage = rm.GetString("poppuptest_vm_default_body");
             HeaderText = rm.GetString("poppuptest_vm_default_title");

@@ -2,7 +2,6 @@ using System;
 using Spinnaker.Core;
 using garviNo.Cornerstone.Domain.Entities;
 using FlowDomain;
-using garviNo.Cornerstone.Domain.ExternalContent;
 using garviNo.Cornerstone.Utility;
 using garviNo.FlowUtils.Services;
 using garviNo.Cornerstone.Configuration;

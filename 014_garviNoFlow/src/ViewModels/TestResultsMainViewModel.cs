@@ -13,10 +13,7 @@ using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
-using garviNo.Cornerstone.Domain.Services;
-using garviNo.Cornerstone.Factories;
 using garviNo.FlowUtils.Services;
-using garviNo.FlowUtils.Services.AlraNiaService;
 using FlowDomain;
 using Newtonsoft.Json;
 
@@ -661,7 +658,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void SendingResumenOfQuestionToVpad()
         {            
-            PopUpViewModel.MessageType = PopUpViewModel.MessageTypes.Alert;                                
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;                                
             PopUpViewModel.ContentMessage = rm.GetString("trvm_sending_to_devices");  
             PopUpViewModel.HeaderText = rm.GetString("trvm_sending_to_devices_title");
             PopUpViewModel.Show = true;

@@ -701,7 +701,7 @@ namespace garviNo.Flow.ViewModels
         {
             if (msg.source == FlowQuestionSource.Survey)
                 return;
-            PopUpViewModel.MessageType = (int)MessageType.SENDING_DEVICES;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.SENDTOVPADQUESTION;
             // When devices are being detected, the channel text is replaced by a searching
             // message. The field is set directly, and the change is then raised by hand.
             if (msg.detectDevices)
@@ -897,7 +897,7 @@ namespace garviNo.Flow.ViewModels
         {
             // A sending popup is shown for the duration of the end. It is hidden by
             // HandleEndTestProcessMessage or HandleQuestionEndProcessMessage.
-            PopUpViewModel.MessageType = (int)MessageType.SENDING_DEVICES;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.SENDTOVPADQUESTION;
             PopUpViewModel.ContentMessage = string.Empty;
             PopUpViewModel.HeaderText = string.Empty;
             PopUpViewModel.Show = true;
@@ -961,7 +961,7 @@ namespace garviNo.Flow.ViewModels
         {
             if (msg.Open)
             {
-                PopUpViewModel.MessageType = (int)MessageType.SENDING_DEVICES;
+                PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.SENDTOVPADQUESTION;
                 PopUpViewModel.ContentMessage=rm.GetString("mainvm_loading");
                 PopUpViewModel.HeaderText = rm.GetString("mainvm_loading");
                 PopUpViewModel.Show = true;                
@@ -977,7 +977,7 @@ namespace garviNo.Flow.ViewModels
         public void ShowGenericErrorMessageHandler(MainShowGenericErrorMessage message)
         {
             PopUpViewModel.Show = true;
-            PopUpViewModel.MessageType = (int)MessageType.ALERT;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             ShowAlert = true;
             // The Accept button on an error popup only closes it. This replaces any callback set
             // by a confirmation dialog.
@@ -1018,7 +1018,7 @@ namespace garviNo.Flow.ViewModels
         }
         private void AskForQuestionConfirmation()
         {
-            PopUpViewModel.MessageType = (int)MessageType.CONFIRMATION_END_QUESTION;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.CONFIRM;
             PopUpViewModel.ContentMessage = rm.GetString("testvm_end_voting");
             // The extra line is only shown outside participative mode when TurningDevicesConnected
             // reports true.
@@ -1042,7 +1042,7 @@ namespace garviNo.Flow.ViewModels
             // Pausing makes HandleQuestionStatsUpdateMessage ignore countdown updates until the
             // dialog is answered.
             IsPaused = true ;
-            PopUpViewModel.MessageType =(int) MessageType.CONFIRMATION_END_QUESTION;
+            PopUpViewModel.MessageType =(int)PopUpViewModel.PopupMessageTypes.CONFIRM;
             PopUpViewModel.ContentMessage = rm.GetString("testvm_end_voting");
             PopUpViewModel.HeaderText = rm.GetString("testvm_end_voting_title");
             PopUpViewModel.ExtraContentMessage = string.Empty;
@@ -1105,7 +1105,7 @@ namespace garviNo.Flow.ViewModels
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
             // Essay questions skip the confirmation even when not everyone has answered.
-            if (session.Participants.Count != ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentQuestion.GetResponsesOfParticipants() && _currentQuestion.getQuestionDefinition().QuestionType != DomainQuestionType.ESSAY)
+            if (session.Participants.Count != ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentQuestion.GetResponsesOfParticipants() && _currentQuestion.getQuestionDefinition().QuestionType != DomainQuestionType.Essay)
             {
                 AskForQuestionParticipativeConfirmation();
             }
@@ -1119,7 +1119,7 @@ namespace garviNo.Flow.ViewModels
         {
             PausedNot = true;
             IsPaused = false;
-            PopUpViewModel.MessageType = (int)MessageType.SENDING_DEVICES;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.SENDTOVPADQUESTION;
             PopUpViewModel.ContentMessage = rm.GetString("testvm_sending_to_devices");
             PopUpViewModel.HeaderText = rm.GetString("testvm_sending_to_devices_title");
             PopUpViewModel.Show = true;
@@ -1274,7 +1274,7 @@ namespace garviNo.Flow.ViewModels
                 };
                 question.QuestionTypeTraslator = q.QuestionTypeDescription();
 
-                if (q.QuestionType == DomainQuestionType.TRUE_FALSE || q.QuestionType == DomainQuestionType.MULTIPLE_CHOICE || q.QuestionType == DomainQuestionType.SINGLE_CHOICE)
+                if (q.QuestionType == DomainQuestionType.TrueFalse || q.QuestionType == DomainQuestionType.MultipleChoice || q.QuestionType == DomainQuestionType.MultipleChoice)
                 {
                     question.ShowNumChoices = true;
                 }
@@ -1308,7 +1308,7 @@ namespace garviNo.Flow.ViewModels
         {
             switch (question.QuestionTypeEnum)
             {
-                case DomainQuestionType.CONSTRUCTED_RESPONSE:
+                case DomainQuestionType.ConstructedResponse:
                     // Constructed-response questions are enabled and selected exactly when the
                     // CoQuestions capability is set.
                     question.QuestionDisabled = !ApplicationContainer.Instance.ResolveConcrete<SessionController>().Capability.CoQuestions;
@@ -1326,7 +1326,7 @@ namespace garviNo.Flow.ViewModels
                     }
 
                     break;
-                case DomainQuestionType.MULTIPLE_CHOICE:
+                case DomainQuestionType.MultipleChoice:
                     if (!ApplicationContainer.Instance.ResolveConcrete<SessionController>().Capability.MaQuestions)
                     {
                         question.QuestionDisabled = true;
@@ -1339,7 +1339,7 @@ namespace garviNo.Flow.ViewModels
                         question.QuestionSelected = true;
                     }
                     break;
-                case DomainQuestionType.NUMERIC:
+                case DomainQuestionType.Numeric:
                     if (!ApplicationContainer.Instance.ResolveConcrete<SessionController>().Capability.NuQuestions)
                     {
                         question.QuestionDisabled = true;
@@ -1352,7 +1352,7 @@ namespace garviNo.Flow.ViewModels
                         question.QuestionSelected = true;
                     }
                     break;
-                case DomainQuestionType.SINGLE_CHOICE:
+                case DomainQuestionType.MultipleChoice:
                     if (!ApplicationContainer.Instance.ResolveConcrete<SessionController>().Capability.StQuestions)
                     {
                         question.QuestionDisabled = true;
@@ -1453,7 +1453,7 @@ namespace garviNo.Flow.ViewModels
         {
             if (msg.source != FlowQuestionSource.Survey)
                 return;
-            PopUpViewModel.MessageType =(int) MessageType.SENDING_DEVICES;
+            PopUpViewModel.MessageType =(int)PopUpViewModel.PopupMessageTypes.SENDTOVPADQUESTION;
             PopUpViewModel.ContentMessage = rm.GetString("testvm_sending_to_devices");
             PopUpViewModel.HeaderText = rm.GetString("testvm_sending_to_devices_title");
             PopUpViewModel.Show = true;
@@ -1468,7 +1468,7 @@ namespace garviNo.Flow.ViewModels
 
         public void HandleShowSendingToDevicesMessage(ShowSendingToDevicesMessage msg)
         {
-            PopUpViewModel.MessageType = (int)MessageType.SENDING_DEVICES;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.SENDTOVPADQUESTION;
             PopUpViewModel.ContentMessage = rm.GetString("testvm_sending_to_devices");
             PopUpViewModel.HeaderText = rm.GetString("testvm_sending_to_devices_title");
             PopUpViewModel.Show = true;

@@ -10,8 +10,6 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Flow.Data;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
-using garviNo.Flow.Services.Command;
-using garviNo.Flow.Tags;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using FlowDomain;
@@ -496,7 +494,7 @@ namespace garviNo.Flow.ViewModels
         public void RemoveSelectedStudents(string id)
         {
             _idStudentSelected = id;
-            PopUpViewModel.MessageType = MessageType.Warning;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             PopUpViewModel.ContentMessage = rm.GetString("um_delete_student");
             PopUpViewModel.HeaderText = rm.GetString("um_delete_student_title");
             PopUpViewModel.ClickAcceptButtonCallback = () => RemoveSelectedStudentById();
@@ -695,7 +693,7 @@ namespace garviNo.Flow.ViewModels
         public void RemoveSelectedParticipants(string id)
         {
             _idParticipantSelected = id;
-            PopUpViewModel.MessageType = MessageType.Warning;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             PopUpViewModel.ContentMessage = rm.GetString("um_delete_participant");
             PopUpViewModel.HeaderText = rm.GetString("um_delete_participant_title");
             PopUpViewModel.ClickAcceptButtonCallback = () => RemoveSelectedParticipantById();
@@ -837,7 +835,7 @@ namespace garviNo.Flow.ViewModels
             bool hasMatchedStudents = list.Cast<FlowParticipant>().Any(p => p.IsMatched != null);
             if (hasMatchedStudents)
             {
-                PopUpViewModel.MessageType = MessageType.Warning;
+                PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
                 PopUpViewModel.ContentMessage = rm.GetString("um_remove_all_data_warning");
                 PopUpViewModel.HeaderText = rm.GetString("um_remove_all_data_warning_title");
                 PopUpViewModel.ClickAcceptButtonCallback = () => LoadStudentsByLMS();
@@ -865,7 +863,7 @@ namespace garviNo.Flow.ViewModels
             bool hasMatchedStudents = list.Cast<FlowParticipant>().Any(p => p.IsMatched != null);
             if (hasMatchedStudents)
             {
-                PopUpViewModel.MessageType = MessageType.Warning;
+                PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
                 PopUpViewModel.ContentMessage = rm.GetString("um_remove_all_data_warning");
                 PopUpViewModel.HeaderText = rm.GetString("um_remove_all_data_warning_title");
                 PopUpViewModel.ClickAcceptButtonCallback = () => RemoveStudentsRosterForLoadNewCSV();
@@ -928,7 +926,7 @@ namespace garviNo.Flow.ViewModels
 
         public void ShowProgress(string text)
         {
-            PopUpViewModel.MessageType = MessageType.Progress;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.ContentMessage = text;
             PopUpViewModel.HeaderText = text;
             PopUpViewModel.Show = true;
@@ -969,7 +967,7 @@ namespace garviNo.Flow.ViewModels
 
         public void ClearRosters()
         {
-            PopUpViewModel.MessageType = MessageType.Warning;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             PopUpViewModel.ContentMessage = rm.GetString("um_load_roster_clear_warning");
             PopUpViewModel.HeaderText = rm.GetString("um_load_roster_clear_warning_Title");
             PopUpViewModel.ClickAcceptButtonCallback = () => ClearStudentRoster();
@@ -1072,7 +1070,7 @@ namespace garviNo.Flow.ViewModels
 
         public void ClearParticipants()
         {
-            PopUpViewModel.MessageType = MessageType.Warning;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             PopUpViewModel.ContentMessage = rm.GetString("um_load_registered_students_clear_warning");
             PopUpViewModel.HeaderText = rm.GetString("um_load_registered_students_clear_warning_title");
             PopUpViewModel.ClickAcceptButtonCallback = () => ClearParticipantsAcpet();
@@ -1162,7 +1160,7 @@ namespace garviNo.Flow.ViewModels
         }
         void ShowMessage(string text)
         {
-            PopUpViewModel.MessageType = MessageType.Information;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ContentMessage = text;
             PopUpViewModel.HeaderText = text;
             PopUpViewModel.ClickAcceptButtonCallback = () => HideMessage();
@@ -1177,7 +1175,7 @@ namespace garviNo.Flow.ViewModels
 
         private void ShowMessageError(string text)
         {
-            PopUpViewModel.MessageType = MessageType.Information;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ContentMessage = text;
             PopUpViewModel.HeaderText = text;
             PopUpViewModel.ClickAcceptButtonCallback = () => AcceptMatchingFailed();
@@ -1319,7 +1317,7 @@ namespace garviNo.Flow.ViewModels
         public void ShowUsersManagementPopupMessageHandler(ShowUsersManagementPopupMessage msg)
         {
             PopUpViewModel.Show = true;
-            PopUpViewModel.MessageType = MessageType.Error;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             ShowAlert = true;
             PopUpViewModel.ClickAcceptButtonCallback = () => HidePopupAlert();
             // Only EmptyRoster sets a message. Other codes show the error popup with whatever

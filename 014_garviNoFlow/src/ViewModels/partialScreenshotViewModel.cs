@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using garviNo.Cornerstone.Messaging;
-using garviNo.Flow.Factories;
 using garviNo.Flow.Messages;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.Services;

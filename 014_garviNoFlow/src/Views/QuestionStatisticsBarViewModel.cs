@@ -3,20 +3,13 @@ using System.Windows;
 using System.Windows.Threading;
 using garviNo.Flow.ViewModels;
 using garviNo.Flow;
-using GalaSoft.MvvmLight.Messaging;
 using System.ServiceModel;
 using garviNo.FlowUtils;
-using Flow.WCF.Contracts;
 using FlowDomain;
-using System.Web.Http.SelfHost;
-using FlowUtils;
-using GalaSoft.MvvmLight;
 using System.Timers;
 using garviNo.Flow.Services;
 using garviNo.Messaging;
-using FlowDomain.DTO;
 using garviNo.Flow.Messages;
-using mshtml;
 using garviNo.FlowUtils.messages;
 
 namespace garviNo.Flow.Views
