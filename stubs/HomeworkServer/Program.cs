@@ -1,0 +1,30 @@
+// Stand-in for the homework web server the TestBuilder publishes homework to. Runs until stopped:
+//   mono HomeworkServer.exe [--port N] [--data FOLDER]
+// and prints the address to give the TestBuilder's homework setting.
+using System;
+using System.IO;
+using System.Threading;
+
+namespace HomeworkServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int port = 8642;
+            string data = Path.Combine(Path.GetTempPath(), "homework-server");
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--port") port = int.Parse(args[i + 1]);
+                else if (args[i] == "--data") data = args[i + 1];
+            }
+            using (HomeworkHttpServer server = new HomeworkHttpServer(data, port))
+            {
+                server.Start();
+                Console.WriteLine("Homework server on " + server.BaseUrl + " storing in " + data);
+                new ManualResetEvent(false).WaitOne();
+            }
+            return 0;
+        }
+    }
+}
