@@ -267,7 +267,9 @@ namespace garviNo.ExamViewContent
         /// <summary>Case question type.</summary>
         Case,
         /// <summary>Other question type.</summary>
-        Other
+        Other,
+        /// <summary>Yes, no or uncertain; no file code carries it.</summary>
+        YesNoUncertain
     }
 
     /// <summary>
@@ -338,6 +340,8 @@ namespace garviNo.ExamViewContent
         /// Horizontal codes are 1 to 4 and vertical codes are 5 to 7, so the two sets never share a
         /// value.
         /// </summary>
+        /// <summary>No ruler alignment recorded for the cell.</summary>
+        OffTheLeft                      = 0,
         JUST_LEFT                       = 1,
         JUST_CENTER                     = 2,
         JUST_RIGHT                      = 3,

@@ -59,7 +59,7 @@ namespace garviNo.ExamViewHTMLConverter
         private bool HasChoices(ExamViewQuestion question)
         {
             return
-                ((question.Type == QuestionType.Multiple && question.QuestionType.bi.DisplayMode == 0) ||
+                ((question.Type == QuestionType.Bimodal && question.QuestionType.bi.DisplayMode == 0) ||
                  question.Type == QuestionType.TrueFalse ||
                  question.Type == QuestionType.YesNo ||
                  question.Type == QuestionType.YesNoUncertain) &&
@@ -219,7 +219,7 @@ namespace garviNo.ExamViewHTMLConverter
                 ObjectRecord record = wpData.objectList[objectIndex];
 
                 //Pictures
-                if (record.objType == ObjectType.ObjectTypePicture)
+                if (record.objType == ObjectType.PICTURE)
                 {
                     if (record.PictureObject == null || record.PictureObject.pDIB == null || record.PictureObject.pDIB.ImageBitmap == null)
                     {
@@ -232,12 +232,12 @@ namespace garviNo.ExamViewHTMLConverter
                     }
                 }
                 //Fields (stock phrases)
-                else if (record.objType == ObjectType.ObjectTypeField)
+                else if (record.objType == ObjectType.FIELD)
                 {
                     result = result.Replace("[" + objectIndexType + " Object Index:" + objectIndex + "]", record.FieldObject.FieldName);
                 }
                 //Equations
-                else if (record.objType == ObjectType.ObjectTypeEquation)
+                else if (record.objType == ObjectType.EQUATION)
                 {
                     if (record.EquationObject == null || record.EquationObject.equationBitmap == null)
                     {
@@ -254,7 +254,7 @@ namespace garviNo.ExamViewHTMLConverter
                     }
                 }
                 //Graphs
-                else if (record.objType == ObjectType.ObjectTypeGraph)
+                else if (record.objType == ObjectType.GRAPH)
                 {
                     if (record.GraphObject == null || record.GraphObject.graphBitmap == null)
                     {
@@ -267,7 +267,7 @@ namespace garviNo.ExamViewHTMLConverter
                     }
                 }
                 //Variables
-                else if (record.objType == ObjectType.ObjectTypeVariable)
+                else if (record.objType == ObjectType.VARIABLE)
                 {
                     if (record.VariableInfo == null)
                     {
@@ -293,7 +293,7 @@ namespace garviNo.ExamViewHTMLConverter
                     }
                 }
                 //Hyperlinks
-                else if (record.objType == ObjectType.ObjectTypeHyperlink)
+                else if (record.objType == ObjectType.HYPERLINK)
                 {
                     string encodedUrl = WebUtility.HtmlEncode(record.HyperlinkObject.UrlText);
                     string encodedDisplayText = WebUtility.HtmlEncode(record.HyperlinkObject.DisplayText);
@@ -307,7 +307,7 @@ namespace garviNo.ExamViewHTMLConverter
                     }
                 }
                 //Labels
-                else if (record.objType == ObjectType.ObjectTypeLabel)
+                else if (record.objType == ObjectType.Label)
                 {
                     result = result.Replace("[" + objectIndexType + " Object Index:" + objectIndex + "]", "[LABEL]");
                 }
@@ -476,15 +476,15 @@ namespace garviNo.ExamViewHTMLConverter
                             cellStyle += "border-right:1px solid " + GetHTMLColor(wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.borderInfo.rightInfo.bColor, false, false) + ";";
                         }
 
-                        if (wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.hAlignment == HorizontalAlignment.Center || wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.hAlignment == HorizontalAlignment.OffTheLeft)
+                        if (wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.hAlignment == HorizontalAlignment.JUST_CENTER || wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.hAlignment == HorizontalAlignment.OffTheLeft)
                         {
                             cellExtendedStyle = "text-align: center;";
                         }
-                        else if (wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.hAlignment == HorizontalAlignment.Left)
+                        else if (wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.hAlignment == HorizontalAlignment.JUST_LEFT)
                         {
                             cellExtendedStyle = "text-align: left;";
                         }
-                        else if (wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.hAlignment == HorizontalAlignment.Right)
+                        else if (wpData.TablesInfo[tableIndex].Rows[i].Columns[j].Info.hAlignment == HorizontalAlignment.JUST_RIGHT)
                         {
                             cellExtendedStyle = "text-align: right;";
                         }
@@ -898,7 +898,7 @@ namespace garviNo.ExamViewHTMLConverter
 
         public void Convert(ExamViewContentContainer content, string outputFilename, bool generateFeedback, string pageTemplateName)
         {
-            string cwd = Assembly.GetEntryAssembly().Location;
+            string cwd = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location;
             cwd = cwd.Substring(0, cwd.LastIndexOf(Path.DirectorySeparatorChar));
 
             if (!cwd.EndsWith(string.Empty + Path.DirectorySeparatorChar))
@@ -981,7 +981,7 @@ namespace garviNo.ExamViewHTMLConverter
                     {
                         ApplyStyles(question.QuestionWPData);
                     }
-                    if (question.AnswerWPData != null && question.Type != QuestionType.WorkShowAndRecall)
+                    if (question.AnswerWPData != null && question.Type != QuestionType.Problem)
                     {
                         ApplyStyles(question.AnswerWPData);
                     }
