@@ -537,7 +537,12 @@ namespace garviNo.Device
             Three = 12,
             Four = 13,
             All = 14,
-            None = 15
+            None = 15,
+            Student1Lock = One,
+            Student2Lock = Two,
+            Student3Lock = Three,
+            Student4Lock = Four,
+            StudentAllLock = All
         }
 
 		/// <summary>
@@ -567,7 +572,12 @@ namespace garviNo.Device
 			/// Here All is 15, but in the Locks and Zoom enums All is 14.
 			/// </summary>
 			All = 15,
-            None = 15
+            None = 15,
+			Student1Show = One,
+			Student2Show = Two,
+			Student3Show = Three,
+			Student4Show = Four,
+			StudentAllShow = All
 		}
 
         /// <summary>
@@ -580,7 +590,13 @@ namespace garviNo.Device
 			Three = 12,
 			Four = 13,
 			All = 14,
-            None = 15
+            None = 15,
+			Student1Zoom = One,
+			Student2Zoom = Two,
+			Student3Zoom = Three,
+			Student4Zoom = Four,
+			StudentAllZoom = All,
+			StudentAllFit = None
         }
 
 		/// <summary>
@@ -736,7 +752,68 @@ namespace garviNo.Device
 			EnglishLowerLayout = 74,
 			EnglishUpperLayout = 75,
 			EnglishLowerNumbersLayout = 76,
-			EnglishLowerSymbolsLayout = 77
+			EnglishLowerSymbolsLayout = 77,
+			// Names used by the desktop presenters for the pages above.
+			LessonZonePage = Lesson,
+			LessonNotes = Notes,
+			LessonAnnotationColorsPage = PenColor,
+			LessonAnnotationWidthsPage = PenWidth,
+			LessonAnnotationFontColorsPageHighlighter = HighlighterColor,
+			LessonAnnotationFontWidthsPageHighlighter = HighlighterWidth,
+			LessonAnnotationFontColorsPageLine = LineColor,
+			LessonAnnotationFontWidthsPageLine = LineWidth,
+			LessonAnnotationShapeColorsPage = ShapeColor,
+			LessonAnnotationShapesPage = Shape,
+			LessonAnnotationSizesPageEraser = EraserWidth,
+			ResultAnswerDistribution = AnswerDistributionReport,
+			ResultAnswerDistributionOptions = AnswerDistributionDisplayOptions,
+			ResultGrid = ResponseGridReport,
+			ResultItemSummary = ItemSummaryReport,
+			ResultItemSummaryOptions = ItemSummaryReportFilterOptions,
+			ResultPerformanceSummary = PerformanceSummaryReport,
+			ResultPerformanceSummaryOptions = PerformanceSummaryReportSortOptions,
+			ResultStudentPerformance = StudentPerformanceReport,
+			ResultStudentPerformanceOptions = StudentPerformanceReportSortOptions,
+			SelectClasses = SelectClass,
+			Classroom = TeachClass,
+			TeachSettings = TeachClass,
+			QuestionZone = Question,
+			QuestionTypeQZ = QuestionType,
+			AnswerFormatQZ = MultipleChoiceAnswer,
+			TrueFalseYesNoAnswerFormatQZ = TrueFalseYesNoAnswer,
+			TimerSetHH = Timer,
+			MonitorMonitorControl = MultiUserLocks,
+			MonitorMonitorControlVisible = MultiUserVisibility,
+			MonitorMonitorControlZoom = MultiUserZoom,
+			StandardQwerty = ShortAnswerKeyboardUSEnglish,
+			AccentedChars = ShortAnswerInternationalCharacters,
+			ExtendedQwerty = ShortAnswerKeyboardNumeric,
+			/// <summary>
+			/// Pages the desktop presenters name that have no id above.
+			/// </summary>
+			ResultOverview = 80,
+			ExamViewAnswerFormatQZ = 81,
+			ExamViewTFYNAnswerFormat = 82,
+			ShortAnswerA = 83,
+			ShortAnswerB = 84,
+			ShortAnswerC = 85,
+			RosterManager = 86,
+			END_CLASS_VIEW = 87,
+			AdminPage = 88,
+			LessonTools = 89,
+			QuizBuilderQuiz = 90,
+			LessonManageViewPage = 91,
+			AttendanceAnywhereStatsPage = 92,
+			AttendanceAnywhereQuestionScreenPage = 93,
+			AttendanceAnywhereQuestionStatsPage = 94,
+			AttendanceAnywhereQuestionScreenQuickPollPage = 95,
+			AttendanceAnywhereQuestionStatsQuickPollPage = 96,
+			AttendanceAnywhereQuestionScreenResultsPage = 97,
+			StudentQuizAnswer = 98,
+			StudentOversizedTestPage = 99,
+			StudentTestPage = 100,
+			StudentQuickPollAnswerPage = 101,
+			StudentQuizLeaderboardPage = 102
 		}
 
 		/// <summary>
@@ -1044,6 +1121,8 @@ namespace garviNo.Device
         {
             Anonymous = 13,
             StartClass = 15,
+            LogicalClassButton = Anonymous,
+            EditRosterLogical = Anonymous
         }
 
         /// <summary>
@@ -1056,6 +1135,30 @@ namespace garviNo.Device
             Clear = 5,
             Choice1 = TrueYes,
             Choice2 = FalseNo
+        }
+
+        /// <summary>
+        /// identifiers for embedded controls in Admin page
+        /// </summary>
+        public enum AdminButtonId
+        {
+            EndClass = 10
+        }
+
+        /// <summary>
+        /// identifiers for embedded controls in Lesson Tools page
+        /// </summary>
+        public enum LessonToolButtonId
+        {
+            EndClass = 10
+        }
+
+        /// <summary>
+        /// identifiers for embedded controls in Quiz Builder Quiz page
+        /// </summary>
+        public enum QuizBuilderQuizButtonId
+        {
+            End_Class = 10
         }
 	}
 }
