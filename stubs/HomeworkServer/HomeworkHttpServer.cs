@@ -2,7 +2,8 @@
 // makes (PostHomeworkServlet?action=postHomeworkDefinition|postTestDefinition|postImages|
 // uploadCompleted and GetImagesServlet?action=getImage) on 127.0.0.1. Every post is answered with
 // <UploadResponse><status>..</status><homeworkId>..</homeworkId></UploadResponse>; status is "OK"
-// when the data was stored.
+// when the data was stored, else one of the texts the TestBuilder knows: "MALFORMED XML",
+// "INVALID HOMEWORK ID", "NO IMAGES", "INVALID PARAMS".
 using System;
 using System.IO;
 using System.Linq;
@@ -143,14 +144,14 @@ namespace HomeworkServer
                     break;
                 case "uploadCompleted":
                     homeworkId = Field(form, "homeworkId");
-                    status = _store.Exists(homeworkId) ? "OK" : "UNKNOWN_HOMEWORK";
+                    status = _store.Exists(homeworkId) ? "OK" : "INVALID HOMEWORK ID";
                     if (status == "OK")
                     {
                         _store.SaveText(homeworkId, "completed", DateTime.UtcNow.ToString("o"));
                     }
                     break;
                 default:
-                    status = "UNKNOWN_ACTION";
+                    status = "INVALID PARAMS";
                     break;
             }
 
@@ -166,7 +167,7 @@ namespace HomeworkServer
             XElement homework = ParseXml(Field(form, "HomeworkDefinition"));
             if (homework == null)
             {
-                return "INVALID_HOMEWORK";
+                return "MALFORMED XML";
             }
             homeworkId = _store.CreateHomework((string)homework.Element("HomeworkIdPrefix"), homework.ToString());
             return "OK";
@@ -180,12 +181,12 @@ namespace HomeworkServer
             XElement test = post == null ? null : post.Element("FlowTestDefinition");
             if (homework == null || test == null)
             {
-                return "INVALID_TEST";
+                return "MALFORMED XML";
             }
             homeworkId = (string)homework.Element("HomeworkId");
             if (!_store.Exists(homeworkId))
             {
-                return "UNKNOWN_HOMEWORK";
+                return "INVALID HOMEWORK ID";
             }
             _store.SaveText(homeworkId, "homework.xml", homework.ToString());
             _store.SaveText(homeworkId, "test.xml", test.ToString());
@@ -198,12 +199,12 @@ namespace HomeworkServer
             XElement images = ParseXml(Field(form, "postImages"));
             if (images == null)
             {
-                return "INVALID_IMAGES";
+                return "MALFORMED XML";
             }
             homeworkId = (string)images.Element("HomeworkId");
             if (!_store.Exists(homeworkId))
             {
-                return "UNKNOWN_HOMEWORK";
+                return "INVALID HOMEWORK ID";
             }
             XElement list = images.Element("Images");
             foreach (XElement image in list == null ? Enumerable.Empty<XElement>() : list.Elements("Image"))
@@ -211,7 +212,7 @@ namespace HomeworkServer
                 string reference = (string)image.Element("reqReference");
                 if (string.IsNullOrEmpty(reference) || !form.Files.ContainsKey(reference))
                 {
-                    return "MISSING_IMAGE";
+                    return "NO IMAGES";
                 }
                 _store.SaveImage(homeworkId, reference, form.Files[reference].Value);
             }

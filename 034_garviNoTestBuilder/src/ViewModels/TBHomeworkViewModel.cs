@@ -550,12 +550,12 @@ namespace garviNo.TestBuilder.ViewModels
         private void UploadHomeworkProcessResponseMessageHandler(UploadHomeworkProcessResponseMessage message)
         {
 
-            // 0 means an unexpected failure, -1 shows the MessageCode value and hides the
-            // progress, 1 means the server rejected the upload, and any other value is treated as
-            // unexpected. Every branch clears UploadInProgress.
+            // 0 means the upload finished (the message carries the homework id), -1 shows the
+            // MessageCode value and hides the progress, 1 means the server rejected the upload,
+            // and any other value is treated as unexpected. Every branch clears UploadInProgress.
             if (message.StatusCode == 0)
             {
-                Status = rm.GetString("homework_unexpected_error") + " " + message.CustomMessage;
+                Status = rm.GetString("homework_upload_st4_process_completed") + " " + message.CustomMessage;
                 UploadInProgress = false;
             }
             else if (message.StatusCode == -1)
