@@ -1,5 +1,6 @@
 using System;
 
+namespace AlraNia {
 /// <summary>
 /// A single delivered message as reported by a check response.
 /// </summary>
@@ -12,4 +13,5 @@ public class A2AMessageInfo {
 
     public A2AMessageInfo() {
     }
+}
 }

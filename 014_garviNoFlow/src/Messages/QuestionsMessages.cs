@@ -1,6 +1,7 @@
 using FlowDomain;
 using System;
 using garviNo.Cornerstone.Messaging;
+using AlraNia;
 
 namespace garviNo.Flow.Messages
 {

@@ -73,9 +73,9 @@ namespace garviNo.Flow.Services
             int numberOfParticipantsNoVpad = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetNumberOfParticipantsNoVpad();
 
             var translator = new FlowSessionTranslator();
-            // Deserialization runs on the UI thread and blocks this worker until it ends. On any
+            // Deserialization runs on this worker and ends before the check below. On any
             // failure the session stays null and the method returns after showing the error.
-            Locate.Application.UtilityProvider.UIInvoke(() =>
+            new Action(() =>
             {
                 try
                 {
@@ -86,9 +86,9 @@ namespace garviNo.Flow.Services
                 {
                     _messageRouter.HandleMessage(new LoadsessionAndRefreshParticipantsListMessage());
                     _messageRouter.HandleMessage(new BacktoQuestionLaunchPage());
-                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.FileLoadingErrors));
+                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.FileError));
                 }
-            });
+            }).Invoke();
 
             if (session == null)
             {

@@ -863,7 +863,7 @@ namespace garviNo.Flow.Services
                    string.IsNullOrEmpty(qd.tempImageFile) //and also without the url vesion, we still need the url the most, so we will override it
                    )
                 {
-                    string embeddedFileName = BaseImageUtils.Base64ToTempImageFile(qd.questionEmbedded, embeddedfile: true);
+                    string embeddedFileName = BaseImageUtils.Base64ToTempImageFile(qd.questionEmbedded);
                     qdAux.QuestionExtContent = Path.GetFullPath(embeddedFileName);//it even checks that it exists
                     qdAux.questionEmbedded = null; //no need for encrypted embedded file
                 }

@@ -78,7 +78,7 @@ namespace garviNo.Flow.Services
             {
                 if (q.getQuestionDefinition().QuestionExtContentType != FlowContentType.File)
                 {
-                    StartQuestion(q);
+                    StartQuestion(q, false);
                     questiontime = q.getQuestionDefinition().MaxTime;
                     currentQuestion = q;
                 }

@@ -861,7 +861,7 @@ namespace garviNo.Flow.Services
             bool newResponse = false;
             // newResponse is true only the first time this student answers, so test statistics are
             // counted once per student and question.
-            FlowResponse res = q.AddOrUpdateResponseByStudent(participant, response, elapsedTime, false, out newResponse);
+            FlowResponse res = q.AddOrUpdateResponseByStudent(participant, response, elapsedTime, false, ref newResponse);
 
             if (res == null)
                 return;

@@ -71,7 +71,7 @@ namespace garviNo.Flow.ViewModels
 
             QuestionContentType = (int)question.QuestionContentType;
 
-            if( QuestionContentType == (int)FlowQuestionContentTypes.TEXT )
+            if( QuestionContentType == (int)FlowContentType.Text )
             {
                 QuestionContent = !String.IsNullOrEmpty(question.QuestionContent) ? question.QuestionContent.Replace("\n", "<br />") : String.Empty;
             }
@@ -87,13 +87,13 @@ namespace garviNo.Flow.ViewModels
 
             // URL content is passed through the video URL helper, replacing the raw text set just
             // above.
-            if (QuestionExtContentType == (int)FlowQuestionContentTypes.URL)
+            if (QuestionExtContentType == (int)FlowContentType.YOUTUBEURL)
             {
                 QuestionExtContent = URLUtils.GetYoutubeUrl(question.QuestionExtContent);
             }
             
            // Added Image
-            if(QuestionExtContentType == (int)FlowQuestionContentTypes.IMAGE)
+            if(QuestionExtContentType == (int)FlowContentType.Image)
             {
                 // A missing image gets the placeholder path, and that path is also written back to
                 // the question, so the question object changes.

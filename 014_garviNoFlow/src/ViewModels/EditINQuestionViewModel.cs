@@ -35,7 +35,7 @@ namespace garviNo.Flow.ViewModels
         public override void ResetQDefAnswers()
         {
             _questionDefinition.Answers = new List<FlowAnswer>();
-            _questionDefinition.QuestionType = QuestionType.INSRForYesNoDoesntApply;
+            _questionDefinition.QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.Informative;
             _questionDefinition.Value = 0;
             var ans = new FlowAnswer()
             {

@@ -577,13 +577,13 @@ namespace garviNo.Flow.ViewModels
                 // If both flags are set, both windows are opened.
                 if(OpenGroups)
                 {
-                    this.messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.LMSConnection });
+                    messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.LMSConnection });
                     messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage() { Event = EventWindows.Open });
                 }
 
                 if(OpenStudentGrades)
                 {
-                    this.messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.LMSConnection });
+                    messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.LMSConnection });
                     messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage() { Event = EventWindows.Open });
                 }
                 

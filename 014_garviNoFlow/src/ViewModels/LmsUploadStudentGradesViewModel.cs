@@ -359,7 +359,7 @@ namespace garviNo.Flow.ViewModels
                 ApplicationContainer.Instance.ResolveConcrete<SessionController>().LmsClient.disconnect();
                 ApplicationContainer.Instance.ResolveConcrete<SessionController>().LmsClient = null;
                 ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.currentLmsCourse = null;
-                FlowDomain.FlowBaseConfig.Conect = false;
+                FlowBaseConfig.Conect = false;
                 messageRouter.HandleMessage(new DisconnectLmsMessage());
                 messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage() { Event = EventWindows.Close });
                 messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.Open, OpenStudentGrades = true });

@@ -376,7 +376,7 @@ namespace garviNo.Flow.ViewModels
             lock (_participants)
             {
                 // if a session participant is not in current student list, add it
-                ITeachingSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
+                FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
                 List<ITeachingSessionStudent> tempParticipants = session.Participants;
                 lock (tempParticipants)
                     foreach (FlowParticipant participant in tempParticipants)

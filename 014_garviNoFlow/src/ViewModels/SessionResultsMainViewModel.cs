@@ -875,7 +875,7 @@ namespace garviNo.Flow.ViewModels
 
         public void ExportResultsToHTML()
         {
-            ApplicationContainer.Instance.ResolveConcrete<SessionController>().ExportToHTML(model:this, launch:EndExportResultsToHTMLCallback, cancel:AceptExportResults);
+            ApplicationContainer.Instance.ResolveConcrete<SessionController>().ExportToHTML(this, EndExportResultsToHTMLCallback, AceptExportResults);
         }
         /// <summary>
         /// Serves as the cancel callback of the export calls and shows the exporting popup with the
@@ -908,7 +908,7 @@ namespace garviNo.Flow.ViewModels
 
         public void ExportResultsToExcel()
         {
-            ApplicationContainer.Instance.ResolveConcrete<SessionController>().ExportSessionResultsToExcel(model:this, launch: EndExportResultsToExcelCallback, cancel: AceptExportResults);
+            ApplicationContainer.Instance.ResolveConcrete<SessionController>().ExportSessionResultsToExcel(this, EndExportResultsToExcelCallback, AceptExportResults);
         }
 
         public void EndExportResultsToExcelCallback()
@@ -968,7 +968,7 @@ namespace garviNo.Flow.ViewModels
             }
             else
             {
-                tempFilename = BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(content), isbase64WithType: false);
+                tempFilename = BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(content));
             }
 
             // The path is encoded as a JavaScript string literal, so backslashes in Windows paths
@@ -994,7 +994,7 @@ namespace garviNo.Flow.ViewModels
             // replaces the earlier callback, so images must be requested one at a time.
             _responseImageGeneratedCallback = callback;
 
-            var deviceId = r.TeachingSessionStudent.FlowDevice.DeviceId;
+            var deviceId = ((FlowParticipant)r.TeachingSessionStudent).FlowDevice.DeviceId;
             var response = r.Response;
             // With a null response the callback is stored but no script is run.
             // ResponseImageGenerated is then never reached for this response, and the caller is
@@ -1492,7 +1492,7 @@ namespace garviNo.Flow.ViewModels
             _constructedStudentId = studentId;
             _constructedQuestiontId = q.QuestionNumber.ToString();
 
-            var tempFilename = q.getQuestionDefinition().QuestionExtContentType == FlowContentType.HTMLURL ? BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent) : BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(q.getQuestionDefinition().QuestionExtContent), isbase64WithType: false);
+            var tempFilename = q.getQuestionDefinition().QuestionExtContentType == FlowContentType.HTMLURL ? BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent) : BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(q.getQuestionDefinition().QuestionExtContent));
             // The page loads the background first and then calls BackgroundImageLoaded, which
             // starts the viewer with the student's data.
             ExecuteScriptFunction("pucv_loadImage",
@@ -1659,7 +1659,7 @@ namespace garviNo.Flow.ViewModels
             }
 
             FlowResponse r = _currentQuestion.GetResponseByDeviceId(deviceId);
-            TeacherCommentViewModel.QuestionValue = r.TeachingSessionQuestion.getQuestionDefinition().Value;
+            TeacherCommentViewModel.QuestionValue = ((FlowQuestion)r.TeachingSessionQuestion).getQuestionDefinition().Value;
             TeacherCommentViewModel.gradeTextNota = r.Value.ToString();
             TeacherCommentViewModel.GradeTeacher = r.TeacherValue.ToString();
             TeacherCommentViewModel.TeacherComment = r.TeacherComment;

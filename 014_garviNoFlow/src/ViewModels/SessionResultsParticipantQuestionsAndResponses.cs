@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Media;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils;
+using garviNo.Flow.Messages;
 using System.Linq;
 
 namespace garviNo.Flow.ViewModels

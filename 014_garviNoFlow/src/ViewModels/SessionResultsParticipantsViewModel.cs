@@ -426,7 +426,7 @@ namespace garviNo.Flow.ViewModels
 
             participantsQuestions = new List<SessionResultsParticipantQuestionsAndResponses>();
 
-             Iesi.Collections.Generic.ISet<ITeachingSessionQuestion> newListOfTeachingSessionQuestion = ((TeachingSession)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession).Questions;
+             System.Collections.Generic.ISet<ITeachingSessionQuestion> newListOfTeachingSessionQuestion = ((TeachingSession)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession).Questions;
             
             // In Test mode only the current test's questions are kept, matched by TestId; in any
             // other mode every question of the session is walked.

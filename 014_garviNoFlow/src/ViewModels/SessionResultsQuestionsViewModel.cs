@@ -363,7 +363,7 @@ namespace garviNo.Flow.ViewModels
             // The empty set is only filled in the test modes. In Session mode it is replaced by
             // the session's own set, which is only read below. Any other mode leaves the list
             // empty.
-            Iesi.Collections.Generic.ISet<ITeachingSessionQuestion> sessionQuestions = new EISet<ITeachingSessionQuestion>();
+            System.Collections.Generic.ISet<ITeachingSessionQuestion> sessionQuestions = new EISet<ITeachingSessionQuestion>();
             switch (mode)
             {
                 case ResultsMode.Session:

@@ -557,7 +557,7 @@ namespace garviNo.Flow.ViewModels
                     TeacherCommentViewModel.Constructed = true;
                 }
                 FlowResponse r = _currentQuestion.GetResponseByDeviceId(deviceId);
-                TeacherCommentViewModel.QuestionValue = r.TeachingSessionQuestion.getQuestionDefinition().Value;
+                TeacherCommentViewModel.QuestionValue = ((FlowQuestion)r.TeachingSessionQuestion).getQuestionDefinition().Value;
                 TeacherCommentViewModel.gradeTextNota = r.Value.ToString();
                 TeacherCommentViewModel.GradeTeacher = r.TeacherValue.ToString();
                 TeacherCommentViewModel.TeacherComment = r.TeacherComment;

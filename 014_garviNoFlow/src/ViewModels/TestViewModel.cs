@@ -13,6 +13,7 @@ using garviNo.Flow.Services;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.Services;
 using garviNo.FlowUtils.messages;
+using garviNo.Utility;
 using garviNo.Cornerstone.Domain.Entities;
 using DomainQuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType;
 
@@ -1274,7 +1275,7 @@ namespace garviNo.Flow.ViewModels
                 };
                 question.QuestionTypeTraslator = q.QuestionTypeDescription();
 
-                if (q.QuestionType == DomainQuestionType.TrueFalse || q.QuestionType == DomainQuestionType.MultipleChoice || q.QuestionType == DomainQuestionType.MultipleChoice)
+                if (q.QuestionType == DomainQuestionType.TrueFalse || q.QuestionType == DomainQuestionType.MultipleChoice || q.QuestionType == DomainQuestionType.MultipleSelect)
                 {
                     question.ShowNumChoices = true;
                 }
@@ -1326,7 +1327,7 @@ namespace garviNo.Flow.ViewModels
                     }
 
                     break;
-                case DomainQuestionType.MultipleChoice:
+                case DomainQuestionType.MultipleSelect:
                     if (!ApplicationContainer.Instance.ResolveConcrete<SessionController>().Capability.MaQuestions)
                     {
                         question.QuestionDisabled = true;
@@ -1352,7 +1353,7 @@ namespace garviNo.Flow.ViewModels
                         question.QuestionSelected = true;
                     }
                     break;
-                case DomainQuestionType.MultipleChoice:
+                case DomainQuestionType.ShortAnswer:
                     if (!ApplicationContainer.Instance.ResolveConcrete<SessionController>().Capability.StQuestions)
                     {
                         question.QuestionDisabled = true;

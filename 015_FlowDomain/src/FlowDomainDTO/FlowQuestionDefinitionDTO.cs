@@ -10,7 +10,7 @@ namespace FlowDomainDTO
     /// One question of a test file. Times are in seconds; an image shown with the question travels
     /// in QuestionEmbedded as the Base64 of its file.
     /// </summary>
-    public class FlowQuestionDefinitionDTO
+    public class FlowQuestionDefinitionDTO : FlowBaseDTO
     {
         public FlowQuestionDefinitionDTO()
         {

@@ -37,7 +37,7 @@ namespace FlowDomainDTO
 
             foreach (FlowQuestionDefinition question in entity.QuestionDefinitions)
             {
-                dto.QuestionDefinitions.Add(StoreQuestion(question));
+                dto.QuestionDefinitions.Add(StoreQuestion<FlowQuestionDefinitionDTO>(question));
             }
             foreach (FlowTestModel model in entity.TestModels)
             {
@@ -90,9 +90,9 @@ namespace FlowDomainDTO
             return entity;
         }
 
-        private static FlowQuestionDefinitionDTO StoreQuestion(FlowQuestionDefinition question)
+        internal static T StoreQuestion<T>(FlowQuestionDefinition question) where T : FlowQuestionDefinitionDTO, new()
         {
-            FlowQuestionDefinitionDTO dto = new FlowQuestionDefinitionDTO();
+            T dto = new T();
             dto.Id = question.Id;
             dto.InternalId = question.InternalId;
             dto.ExternalId = question.ExternalId;
@@ -138,7 +138,7 @@ namespace FlowDomainDTO
             return dto;
         }
 
-        private static FlowQuestionDefinition RestoreQuestion(FlowQuestionDefinitionDTO dto)
+        internal static FlowQuestionDefinition RestoreQuestion(FlowQuestionDefinitionDTO dto)
         {
             FlowQuestionDefinition question = new FlowQuestionDefinition();
             if (dto.Id != Guid.Empty)
@@ -187,7 +187,7 @@ namespace FlowDomainDTO
             return question;
         }
 
-        private static DateTime ParseDate(string text)
+        internal static DateTime ParseDate(string text)
         {
             DateTime date;
             if (DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out date)
