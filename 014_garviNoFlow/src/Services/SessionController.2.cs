@@ -2,20 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using garviNo.AlraNia;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
-using garviNo.Cornerstone.Messaging.Repository;
 using garviNo.Cornerstone.Utility;
-using garviNo.Desktop.ClassroomSystem;
 using garviNo.Flow.Messages;
 using FlowDomain;
 using FlowDomainDTO;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.Services;
 using System.Linq;
-using DomainLibrary;
 
 namespace garviNo.Flow.Services
 {
@@ -77,9 +73,9 @@ namespace garviNo.Flow.Services
             int numberOfParticipantsNoVpad = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetNumberOfParticipantsNoVpad();
 
             var translator = new FlowSessionTranslator();
-            // Deserialization runs on the UI thread and blocks this worker until it ends. On any
+            // Deserialization runs on this worker and ends before the check below. On any
             // failure the session stays null and the method returns after showing the error.
-            Locate.Application.UtilityProvider.UIInvoke(() =>
+            new Action(() =>
             {
                 try
                 {
@@ -90,9 +86,9 @@ namespace garviNo.Flow.Services
                 {
                     _messageRouter.HandleMessage(new LoadsessionAndRefreshParticipantsListMessage());
                     _messageRouter.HandleMessage(new BacktoQuestionLaunchPage());
-                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.FileLoadingErrors));
+                    _messageRouter.HandleMessage(new MainShowGenericErrorMessage(FlowErrorCodes.FileError));
                 }
-            });
+            }).Invoke();
 
             if (session == null)
             {

@@ -6,10 +6,7 @@ using System.Text;
 using Spinnaker.Core;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
-using garviNo.Cornerstone.Results.Utility;
-using garviNo.Cornerstone.Results.ViewModels;
 using garviNo.Cornerstone.Utility;
-using garviNo.Flow.Domain;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils;
@@ -366,7 +363,7 @@ namespace garviNo.Flow.ViewModels
             // The empty set is only filled in the test modes. In Session mode it is replaced by
             // the session's own set, which is only read below. Any other mode leaves the list
             // empty.
-            Iesi.Collections.Generic.ISet<ITeachingSessionQuestion> sessionQuestions = new EISet<ITeachingSessionQuestion>();
+            System.Collections.Generic.ISet<ITeachingSessionQuestion> sessionQuestions = new EISet<ITeachingSessionQuestion>();
             switch (mode)
             {
                 case ResultsMode.Session:
