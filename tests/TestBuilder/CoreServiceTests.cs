@@ -1,0 +1,181 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Xml.Linq;
+using FlowDomain;
+using garviNo.FlowUtils.Services;
+using garviNo.TestBuilder.Services;
+using garviNo.TestBuilder.ViewModels;
+using HomeworkServer;
+using Xunit;
+
+namespace Tests.TestBuilder
+{
+    /// <summary>Question content, printing, homework publishing and the language option.</summary>
+    [Collection("TestBuilder")]
+    public class CoreServiceTests
+    {
+        private readonly CoreTestBuilder tb = CoreTestBuilder.Started;
+
+        private FlowQuestionDefinition FirstQuestion
+        {
+            get { return tb.Controller.GetTestDefinition().QuestionDefinitions[0]; }
+        }
+
+        private static string NewPicture()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "tbcore-" + Guid.NewGuid().ToString("N") + ".png");
+            using (Bitmap picture = new Bitmap(64, 48))
+            {
+                using (Graphics g = Graphics.FromImage(picture))
+                {
+                    g.Clear(Color.SteelBlue);
+                }
+                picture.Save(file, ImageFormat.Png);
+            }
+            return file;
+        }
+
+        private static void WaitFor(Func<bool> done)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(50);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>The first question gets a text and a local picture through the content editor.</summary>
+        private void GivePictureToFirstQuestion()
+        {
+            tb.NewTest();
+            tb.Main.MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick();
+            Assert.True(tb.Main.IsMainBlocked);
+            tb.Editor.saveHTMLContent("<b>Which river is this?</b>");
+            tb.Editor.SetQuesitonContentType(TBContentEditorViewModel.CTIMAGE.ToString());
+            tb.FileDialog.Answer(NewPicture());
+            tb.Editor.ContentImageVM.ImportImageClick();
+            tb.Editor.ContentImageVM.SelectImage();
+            tb.Editor.SaveChanges();
+        }
+
+        [Fact]
+        public void ContentEditorSavesTextPictureAndVideo()
+        {
+            GivePictureToFirstQuestion();
+
+            Assert.False(tb.Main.IsMainBlocked);
+            Assert.Equal(FlowContentType.Text, FirstQuestion.QuestionContentType);
+            Assert.Equal("<b>Which river is this?</b>", FirstQuestion.QuestionContent);
+            Assert.Equal(FlowContentType.Image, FirstQuestion.QuestionExtContentType);
+            // The editor's default picture quality halves the picture.
+            using (Image saved = Image.FromFile(FirstQuestion.QuestionExtContent))
+            {
+                Assert.Equal(new Size(32, 24), saved.Size);
+            }
+
+            tb.Main.MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick();
+            tb.Editor.SetQuesitonContentType(TBContentEditorViewModel.CTYT.ToString());
+            tb.Editor.ContentUrlYTVM.ContentURL = "https://www.youtube.com/watch?v=abcdefghijk";
+            tb.Editor.SaveChanges();
+            Assert.Equal(FlowContentType.YOUTUBEURL, FirstQuestion.QuestionExtContentType);
+            Assert.Equal("abcdefghijk", FirstQuestion.QuestionExtContent);
+        }
+
+        [Fact]
+        public void PrintWritesTheTestAsHtmlWithPageBreaks()
+        {
+            tb.NewTest();
+            tb.Main.MainContainterViewModel.AddQuestion();
+            tb.Main.MainContainterViewModel.AddQuestion();
+            Assert.True(tb.Main.PrintAvailable);
+            int printed = tb.Printer.Printed.Count;
+
+            tb.Main.PrintOptionsClick();
+            tb.Main.PrintAssistantVM.SelectPageBreak("1");
+            tb.Main.PrintAssistantVM.SelectPictureSize("50%");
+            tb.Main.PrintAssistantVM.PrintAction();
+
+            WaitFor(() => tb.Printer.Printed.Count > printed);
+            string html = File.ReadAllText(tb.Printer.Printed.Last());
+            Assert.Contains("Question 1", html);
+            Assert.Contains("Question 3", html);
+            Assert.Equal(2, html.Split(new[] { "page-break-after:always" }, StringSplitOptions.None).Length - 1);
+            Assert.False(tb.Main.PrintAssistantVM.ShowAssistant);
+        }
+
+        [Fact]
+        public void HomeworkIsPublishedToTheHomeworkServer()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "tbcore-hw-" + Guid.NewGuid().ToString("N"));
+            using (HomeworkHttpServer server = new HomeworkHttpServer(data, 0))
+            {
+                server.Start();
+                string configured = URLUtils.UrlHomeworkConnetions["#pub"];
+                URLUtils.UrlHomeworkConnetions["#pub"] = server.BaseUrl;
+                try
+                {
+                    GivePictureToFirstQuestion();
+                    tb.Main.PublishHomeworkClick();
+                    TBHomeworkViewModel homework = tb.Main.HomeworkVM;
+                    homework.TeacherName = "Ann";
+                    homework.TeacherEmail = "ann@school.test";
+                    homework.HwIdPrefix = "GEO";
+                    homework.Password = "secret1";
+                    homework.SetDatePicker("2030-05-01 10:00");
+                    homework.StartHomeworkUpload2();
+                    WaitFor(() => !homework.UploadInProgress);
+
+                    string id = Directory.GetDirectories(data).Select(Path.GetFileName).Single();
+                    Assert.Equal("Upload completed. " + id, homework.Status);
+                    string folder = Path.Combine(data, id);
+                    Assert.Equal("ann@school.test", (string)XElement.Load(Path.Combine(folder, "homework.xml")).Element("InstructorEmail"));
+                    Assert.True(File.Exists(Path.Combine(folder, "completed")));
+                    XElement question = XElement.Load(Path.Combine(folder, "test.xml")).Descendants("Question").Single();
+                    Assert.Equal("ImageURL", (string)question.Element("QuestionExtContentType"));
+                    byte[] picture = new WebClient().DownloadData((string)question.Element("QuestionExtContent"));
+                    using (Image served = Image.FromStream(new MemoryStream(picture)))
+                    {
+                        Assert.Equal(24, served.Height);
+                    }
+                }
+                finally
+                {
+                    URLUtils.UrlHomeworkConnetions["#pub"] = configured;
+                }
+            }
+        }
+
+        [Fact]
+        public void LanguageIsSavedAndEveryViewModelReloadsItsStrings()
+        {
+            TBMainOptionsViewModel options = tb.Main.MainOptionsVM;
+            tb.Main.OptionsClick();
+            tb.Main.TextNewTest = "stale";
+            tb.Editor.TextPreview = "stale";
+            try
+            {
+                options.setNewLanguage(options.AvailableLocales.First(l => l.Value == 1).Key);
+                options.saveProperties();
+
+                Assert.Equal("es-ES", TBGlobalConfig.getLocale());
+                Assert.Equal("es-ES", Thread.CurrentThread.CurrentUICulture.Name);
+                Assert.Equal("New test", tb.Main.TextNewTest);
+                Assert.NotEqual("stale", tb.Editor.TextPreview);
+                Assert.False(options.ShowOptionsPopup);
+            }
+            finally
+            {
+                options.setNewLanguage(options.AvailableLocales.First(l => l.Value == 0).Key);
+                options.saveProperties();
+            }
+            Assert.Equal("en-US", TBGlobalConfig.getLocale());
+        }
+    }
+}
