@@ -27,6 +27,14 @@ namespace Lightwave.Core.Presenters
 
         public abstract void StartMultiUser();
 
+        /// <summary>
+        /// Does nothing: a caller touches the presenter this way so that the presenter manager has
+        /// created it, as Entity.DummyAccess does for lazily loaded values.
+        /// </summary>
+        public void DummyAccess()
+        {
+        }
+
         public override PageId AnnotationPageId
         {
             get { return PageId.SendingAnnotationLessonZone; }
