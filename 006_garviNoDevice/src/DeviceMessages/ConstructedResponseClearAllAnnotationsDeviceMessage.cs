@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using garviNo.Cornerstone.Messaging;
+using ProtoBuf;
 
 namespace garviNo.Device.DeviceMessages
 {
     /// <summary>
     /// Signals to clear all annotations from request
     /// </summary>
+    [ProtoContract]
     public class ConstructedResponseClearAllAnnotationsDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         /// <summary>
@@ -20,6 +22,7 @@ namespace garviNo.Device.DeviceMessages
         /// <summary>
         /// Gets or sets the ID of the student that has sent the message
         /// </summary>
+        [ProtoMember(1)]
         public Guid StudentDatabaseID { get; set; }
 
         public override DeviceMessageId MessageId

@@ -1,11 +1,13 @@
 using System.IO;
 using garviNo.Cornerstone.Messaging;
+using ProtoBuf;
 
 namespace garviNo.Device.DeviceMessages
 {
     /// <summary>
     /// Represents the is the response message to the DesktopScreenCaptureRequest.
     /// </summary>
+    [ProtoContract]
     public class ConstructedResponseTeacherAppRequestDesktopScreenCapture : DeviceMessageBase, IProtoBufSerialization
     {
         /// <summary>

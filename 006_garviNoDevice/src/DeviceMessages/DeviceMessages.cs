@@ -5,6 +5,7 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Cornerstone.Services.ServiceModel.Starfish;
 using garviNo.Cornerstone.Utility;
+using ProtoBuf;
 
 namespace garviNo.Device.DeviceMessages
 {
@@ -12,17 +13,26 @@ namespace garviNo.Device.DeviceMessages
     /// Fields travel through the protobuf path, so ReadPacket and WritePacket are deliberately
     /// empty; HostName is not included in ToString.
     /// </summary>
+    [ProtoContract]
     public class RequestDesktopInfoDeviceMessage:DeviceMessageBase, IProtoBufSerialization
     {
         public RequestDesktopInfoDeviceMessage()
         { }
+        [ProtoMember(1)]
         public bool IsStickerIDRequired { get; set; }
+        [ProtoMember(2)]
         public bool IsJoinCodeRequired { get; set; }
+        [ProtoMember(3)]
         public bool IsClassOrTestRunning { get; set; }
+        [ProtoMember(4)]
         public bool IsClassSessionGuestOnly { get; set; }
+        [ProtoMember(5)]
         public bool EnableStudentTablet { get; set; }
+        [ProtoMember(6)]
         public string BroadCastName { get; set; }
+        [ProtoMember(7)]
         public string DesktopID { get; set; }
+        [ProtoMember(8)]
         public string HostName { get; set; }
 
         #region DeviceMessageBase
@@ -47,11 +57,13 @@ namespace garviNo.Device.DeviceMessages
     /// <summary>
     /// Carried only through the protobuf path; the binary packet is empty.
     /// </summary>
+    [ProtoContract]
     public class StudentConfirmedIdentityMessage : DeviceMessageBase, IProtoBufSerialization
     {
         public StudentConfirmedIdentityMessage()
         {}
 
+        [ProtoMember(1)]
         public Guid StudentDatabaseID{get;set;}
 
         #region DeviceMessageBase
@@ -61,11 +73,13 @@ namespace garviNo.Device.DeviceMessages
         #endregion
     }
 
+    [ProtoContract]
     public class TeacherConfirmedStudentRejoinMessage : DeviceMessageBase, IProtoBufSerialization
     {
         public TeacherConfirmedStudentRejoinMessage()
         {}
 
+        [ProtoMember(1)]
         public Guid StudentDatabaseID{get;set;}
 
         #region DeviceMessageBase
@@ -104,6 +118,7 @@ namespace garviNo.Device.DeviceMessages
         #endregion
     }
 
+    [ProtoContract]
     public class OnStudentJoinDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         /// <summary>
@@ -115,7 +130,9 @@ namespace garviNo.Device.DeviceMessages
             Message = string.Empty;
         }
 
+        [ProtoMember(1)]
         public bool IsJoined {get;set;}
+        [ProtoMember(2)]
         public string Message{get;set;}
 
         #region DeviceMessageBase
@@ -734,10 +751,12 @@ namespace garviNo.Device.DeviceMessages
         { }
     }
 
+    [ProtoContract]
     public class StudentAllowReconnectDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         public StudentAllowReconnectDeviceMessage()
         { }
+        [ProtoMember(1)]
         public Guid StudentDatabaseID { get; set; }
         public override DeviceMessageId MessageId { get { return DeviceMessageId.StudentAllowReconnectDeviceMessage; } }
 

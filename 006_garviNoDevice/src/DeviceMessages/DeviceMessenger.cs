@@ -6,6 +6,7 @@ namespace garviNo.Device.DeviceMessages {
     using garviNo.Cornerstone.Services.ServiceModel;
     using PufferFish.Core.DataModel.Entities;
     using System.Collections.Generic;
+    using ProtoBuf;
 
     /// <summary>
     /// Base class for messages that carry the state of the annotation tools.
@@ -1069,6 +1070,7 @@ namespace garviNo.Device.DeviceMessages {
         }
     }
 
+    [ProtoContract]
     public class EndConstructedResponseDeviceMessage : DeviceMessageBase, IProtoBufSerialization {
         public EndConstructedResponseDeviceMessage() {
         }

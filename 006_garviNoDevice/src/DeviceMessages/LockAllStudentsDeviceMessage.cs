@@ -1,11 +1,13 @@
 using System.IO;
 using garviNo.Cornerstone.Messaging;
+using ProtoBuf;
 
 namespace garviNo.Device.DeviceMessages
 {
     /// <summary>
     /// A message that represents locking a device
     /// </summary>
+    [ProtoContract]
     public class LockAllStudentsDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         /// <summary>
@@ -21,6 +23,7 @@ namespace garviNo.Device.DeviceMessages
         /// Gets or sets a value indicating whether the student device has been locked
         /// If false, the student device has been unlocked
         /// </summary>
+        [ProtoMember(1)]
         public bool IsLocked { get; set; }
 
         public override DeviceMessageId MessageId

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using garviNo.Cornerstone.Messaging;
+using ProtoBuf;
 
 namespace garviNo.Device.DeviceMessages
 {
     /// <summary>
     /// A message that signals to lock some particular student's device
     /// </summary>
+    [ProtoContract]
     public class LockStudentDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         /// <summary>
@@ -20,12 +22,14 @@ namespace garviNo.Device.DeviceMessages
         /// <summary>
         /// Gets or sets the ID of the student that is receiving this message
         /// </summary>
+        [ProtoMember(1)]
         public Guid StudentDatabaseID { get; set; }
 
         /// <summary>
         /// Gets or sets a value indicating whether the student device has been locked
         /// If false, the student device has been unlocked
         /// </summary>
+        [ProtoMember(2)]
         public bool IsLocked { get; set; }
 
         public override DeviceMessageId MessageId

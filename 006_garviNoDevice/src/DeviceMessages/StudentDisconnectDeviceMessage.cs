@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using garviNo.Cornerstone.Messaging;
+using ProtoBuf;
 
 namespace garviNo.Device.DeviceMessages
 {
     /// <summary>
     /// A message that signals to disconnect a student device
     /// </summary>
+    [ProtoContract]
     public class StudentDisconnectDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         /// <summary>
@@ -20,11 +22,13 @@ namespace garviNo.Device.DeviceMessages
         /// <summary>
         /// Gets or sets the ID of the student that is receiving this message
         /// </summary>
+        [ProtoMember(1)]
         public Guid StudentDatabaseID { get; set; }
 
         /// <summary>
         /// Gets or sets the disconnect reason
         /// </summary>
+        [ProtoMember(2)]
         public StudentDisconnectReason DisconnectReason { get; set; }
 
         public override DeviceMessageId MessageId
