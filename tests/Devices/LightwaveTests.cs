@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Utility;
 using garviNo.Device;
 using garviNo.Device.DeviceMessages;
 using Lightwave.Core;
 using Lightwave.Core.AnnotationTools;
+using Lightwave.Core.Presenters;
+using Lightwave.Core.Views;
 using Xunit;
 
 namespace Tests.Devices
@@ -32,6 +35,28 @@ namespace Tests.Devices
             public bool HandleMessage(IDeviceTransceiver source, IDeviceMessage message) { return false; }
             public bool IsConnected { get { return true; } }
             public bool SendMessage(IDeviceMessage message) { Clicks.Add((ButtonClickDeviceMessage)message); return true; }
+            public bool CanShowPrompts { get { return false; } }
+        }
+
+
+        private class PadView : IStudentAnnotationDeviceView
+        {
+            public MultiUserRegion Region { get; set; }
+            public bool IsPresenter { get; set; }
+            public string MultiUserName { get; set; }
+            public bool IsAnnotationLocked { get; set; }
+            public void HandleMultiUserSessionEnded() { }
+        }
+
+        private class Pad : IDeviceTransceiver
+        {
+            public Pad(uint id) { DeviceId = id; }
+            public event DeviceMessenger.CommunicationErrorHandler OnCommunicationError { add { } remove { } }
+            public uint DeviceId { get; private set; }
+            public void Disconnect() { }
+            public bool HandleMessage(IDeviceTransceiver source, IDeviceMessage message) { return false; }
+            public bool IsConnected { get { return true; } }
+            public bool SendMessage(IDeviceMessage message) { return true; }
             public bool CanShowPrompts { get { return false; } }
         }
 
@@ -89,6 +114,42 @@ namespace Tests.Devices
             pen.ColorProperty.CurrentColor = ToolColor.HighlighterYellow;
             pen.SendColorMessage();
             Assert.Empty(device.Clicks);
+        }
+
+        /// <summary>
+        /// In two-user mode the first two student pads take the left and right halves of the screen, a third waits
+        /// without a region, and each join is announced with the number of pads.
+        /// </summary>
+        [Fact]
+        public void StudentPadsJoinTheMultiUserRegions()
+        {
+            DeviceTestContainer.Ensure();
+            var container = ApplicationContainer.Instance;
+            var sharedRouter = container.ResolveConcrete<IMessageRouter>();
+            var router = new MessageRouter();
+            container.RegisterInstanceAsSingleton<IMessageRouter>(router);
+            try
+            {
+                var joins = new List<int>();
+                router.AddHandler<StudentDeviceConnectionMessage>(m =>
+                {
+                    if (m.ConnectionEventType == StudentDeviceConnectionEventType.Connected) joins.Add(m.NumberOfConnectedStudentDevices);
+                });
+                var session = new MultiUserSession { MultiUserMode = MultiUserMode.TwoUsers };
+                for (uint id = 1; id <= 3; id++)
+                {
+                    session.AddPotentialStudentAnnotationDevice(new StudentAnnotationDevicePresenter(new PadView { MultiUserName = "pad" + id, Region = MultiUserRegion.Inactive }, new Pad(id)));
+                }
+
+                Assert.Equal(MultiUserRegion.DualSplitLeft, session.GetAssignedRegionForStudentDevice(1));
+                Assert.Equal(MultiUserRegion.DualSplitRight, session.GetAssignedRegionForStudentDevice(2));
+                Assert.Equal(MultiUserRegion.Inactive, session.GetAssignedRegionForStudentDevice(3));
+                Assert.Equal(new[] { 1, 2, 3 }, joins);
+            }
+            finally
+            {
+                container.RegisterInstanceAsSingleton(sharedRouter);
+            }
         }
     }
 }
