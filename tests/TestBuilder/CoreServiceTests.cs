@@ -114,42 +114,50 @@ namespace Tests.TestBuilder
         public void HomeworkIsPublishedToTheHomeworkServer()
         {
             string data = Path.Combine(Path.GetTempPath(), "tbcore-hw-" + Guid.NewGuid().ToString("N"));
-            using (HomeworkHttpServer server = new HomeworkHttpServer(data, 0))
+            // The server chosen by a "#local" ending on the homework prefix, from the code's settings.
+            int port = new Uri(URLUtils.UrlHomeworkConnetions["#local"]).Port;
+            using (HomeworkHttpServer server = new HomeworkHttpServer(data, port))
             {
                 server.Start();
-                string configured = URLUtils.UrlHomeworkConnetions["#pub"];
-                URLUtils.UrlHomeworkConnetions["#pub"] = server.BaseUrl;
-                try
-                {
-                    GivePictureToFirstQuestion();
-                    tb.Main.PublishHomeworkClick();
-                    TBHomeworkViewModel homework = tb.Main.HomeworkVM;
-                    homework.TeacherName = "Ann";
-                    homework.TeacherEmail = "ann@school.test";
-                    homework.HwIdPrefix = "GEO";
-                    homework.Password = "secret1";
-                    homework.SetDatePicker("2030-05-01 10:00");
-                    homework.StartHomeworkUpload2();
-                    WaitFor(() => !homework.UploadInProgress);
+                GivePictureToFirstQuestion();
+                tb.Main.PublishHomeworkClick();
+                TBHomeworkViewModel homework = tb.Main.HomeworkVM;
+                homework.TeacherName = "Ann";
+                homework.TeacherEmail = "ann@school.test";
+                homework.HwIdPrefix = "GEO#local";
+                homework.Password = "secret1";
+                homework.SetDatePicker("2030-05-01 10:00");
+                homework.StartHomeworkUpload2();
+                WaitFor(() => !homework.UploadInProgress);
 
-                    string id = Directory.GetDirectories(data).Select(Path.GetFileName).Single();
-                    Assert.Equal("Upload completed. " + id, homework.Status);
-                    string folder = Path.Combine(data, id);
-                    Assert.Equal("ann@school.test", (string)XElement.Load(Path.Combine(folder, "homework.xml")).Element("InstructorEmail"));
-                    Assert.True(File.Exists(Path.Combine(folder, "completed")));
-                    XElement question = XElement.Load(Path.Combine(folder, "test.xml")).Descendants("Question").Single();
-                    Assert.Equal("ImageURL", (string)question.Element("QuestionExtContentType"));
-                    byte[] picture = new WebClient().DownloadData((string)question.Element("QuestionExtContent"));
-                    using (Image served = Image.FromStream(new MemoryStream(picture)))
-                    {
-                        Assert.Equal(24, served.Height);
-                    }
-                }
-                finally
+                string id = Directory.GetDirectories(data).Select(Path.GetFileName).Single();
+                Assert.Equal("Upload completed. " + id, homework.Status);
+                string folder = Path.Combine(data, id);
+                Assert.Equal("ann@school.test", (string)XElement.Load(Path.Combine(folder, "homework.xml")).Element("InstructorEmail"));
+                Assert.True(File.Exists(Path.Combine(folder, "completed")));
+                XElement question = XElement.Load(Path.Combine(folder, "test.xml")).Descendants("Question").Single();
+                Assert.Equal("ImageURL", (string)question.Element("QuestionExtContentType"));
+                byte[] picture = new WebClient().DownloadData((string)question.Element("QuestionExtContent"));
+                using (Image served = Image.FromStream(new MemoryStream(picture)))
                 {
-                    URLUtils.UrlHomeworkConnetions["#pub"] = configured;
+                    Assert.Equal(24, served.Height);
                 }
             }
+        }
+
+        [Fact]
+        public void HomeworkUploadWithNoServerSaysSo()
+        {
+            tb.NewTest();
+            tb.Main.PublishHomeworkClick();
+            TBHomeworkViewModel homework = tb.Main.HomeworkVM;
+            homework.TeacherEmail = "ann@school.test";
+            homework.HwIdPrefix = "GEO#local";
+            homework.Password = "secret1";
+            homework.StartHomeworkUpload2();
+            WaitFor(() => !homework.UploadInProgress);
+
+            Assert.Equal("Cannot connect to the homework server.", homework.Status);
         }
 
         [Fact]

@@ -26,7 +26,9 @@ namespace garviNo.FlowUtils.Services {
             {"#alv","http://192.168.1.7:8080/"},         
 	        {"#alvMac","http://192.168.1.8:8081/HWServer/"},
             {"#dev","http://203.0.113.60/"},              
-	        {"#pub","https://hws-main.example/"}
+	        {"#pub","https://hws-main.example/"},
+            // A homework server on this computer (stubs/HomeworkServer listens here by default).
+            {"#local","http://127.0.0.1:8642/"}
         };
 
         public static string GetYouTubeID(string youTubeUrl) {
