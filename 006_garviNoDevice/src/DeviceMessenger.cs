@@ -71,8 +71,13 @@ namespace garviNo.Device {
                 types = ex.Types.Where(t => t != null).ToArray();
             }
             foreach (var type in types.Where(t => typeof(IDeviceMessage).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)) {
-                var message = (IDeviceMessage)Activator.CreateInstance(type);
-                messages[(byte)message.MessageId] = message;
+                try {
+                    var message = (IDeviceMessage)Activator.CreateInstance(type);
+                    messages[(byte)message.MessageId] = message;
+                }
+                catch (Exception ex) {
+                    log.Warn("Device message " + type + " left out of the catalogue", ex);
+                }
             }
 
             SerializeMessage = WriteMessage;
