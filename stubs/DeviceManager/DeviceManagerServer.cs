@@ -290,6 +290,12 @@ namespace DeviceManagerStandIn
                     XmlElement question = root["question"];
                     CurrentQuestion = question != null ? ParseInt(question.GetAttribute("id")) : 0;
                     CurrentChoices = question != null ? ParseInt(question.GetAttribute("choices")) : 0;
+                    // A test started this way lists its questions as IQuestion elements under tests/ITest.
+                    List<int> testIds = root.GetElementsByTagName("IQuestion").OfType<XmlElement>().Select(q => ParseInt(q.GetAttribute("id"))).ToList();
+                    if (testIds.Count > 0)
+                    {
+                        TestQuestions = testIds;
+                    }
                     IsVotingOpen = true;
                     IsVotingPaused = false;
                     return Success();
