@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using Gtk;
+using Spinnaker.Core;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Cornerstone.Utility;
+using garviNo.Flow;
+using garviNo.Flow.Messages;
+using garviNo.Flow.ViewModels;
+using garviNo.FlowUtils;
+using garviNo.LinuxSupport;
+
+namespace FlowLinux
+{
+    /// <summary>
+    /// The Flow main window: starts the application, shows MainViewModel in MainView.html and
+    /// keeps one window for each view model that the EventWindows messages open.
+    /// </summary>
+    public class FlowMainWindow : FlowWindow
+    {
+        private static IMessageRouter messageRouter;
+
+        private readonly List<FlowWindow> _windows = new List<FlowWindow>();
+        private FlowWindow _notificationWindow;
+
+        public FlowMainWindow() : base("Flow", "MainView.html", null)
+        {
+            // The container is configured from the Flow assembly and the platform assembly is set
+            // before Start, so startup finds both the application and the Linux types.
+            ApplicationContainer.Instance.Reconfigure(typeof(FlowApplication).Assembly);
+            IApplication application = ApplicationContainer.Instance.ResolveConcrete<IApplication>();
+            application.PlatformSupportAssembly = typeof(LinuxFingerprint).Assembly;
+            application.Start();
+            // File dialogs take their parent window from the platform host.
+            ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().PlatformGUIAnchor = this;
+
+            messageRouter = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
+            messageRouter.AddHandler<EventWindowsMainViewMessage>(msg => HandleEvent(msg.Event));
+            messageRouter.AddHandler<HideAndShowMainFormMessage>(msg => HandleEvent(msg.show ? EventWindows.Open : EventWindows.Hide));
+            messageRouter.AddHandler<MainWindowCloseMessage>(msg => InvokeOnUISafeThread(Exit));
+            DeleteEvent += (o, args) =>
+            {
+                Exit();
+                args.RetVal = true;
+            };
+
+            // The windows and their view models are made once, before the main view, so that the
+            // view models' own handlers of the open messages are in place when the first one comes.
+            AddWindow<EventWindowsUsersManagementMessage>("UsersManagementView.html", new UsersManagementViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsSessionManagement>("SessionResultsView.html", new SessionResultsMainViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsTestResultsMessage>("TestResultsView.html", new TestResultsMainViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsQuestionStatisticsMessage>("QuestionStatisticsView.html", new QuestionStatisticsMainViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsResponseGridMessage>("ResponseGridView.html", new ResponseGridViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsTestMessage>("TestView.html", new TestViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsNotificationsHistoryMessage>("NotificationsHistoryView.html", new NotificationsHistoryViewModel(), msg => msg.Event);
+            FlowWindow settings = AddWindow<EventWindowsSettingsPanelMessage>("SettingsView.html", new SettingsViewModel(),
+                msg => msg.Event == EventWindows.OpenSettingsPanel ? EventWindows.Open : msg.Event);
+            messageRouter.AddHandler<EventWindowsSettingsVpadMessage>(msg => settings.HandleEvent(msg.Event));
+            AddWindow<EventwindowsLicenseInfoMessage>("LicenseInfoView.html", new LicenseInfoViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsAboutUsMessage>("AboutUsView.html", new AboutUsViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsHelpMessage>("HelpView.html", new HelpViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsTagEditorMessage>("TagEditorView.html", new TagEditorViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsHomeworkMessage>("HomeworkView.html", new LogginHomeWorkViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsAssistedRegistryMessage>("AssistedRegistryView.html", new AssistedRegistryViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsPartialScreenshotMessage>("PartialScreenshotView.html", new PartialScreenshotViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsLmsConnectMessage>("LMSConnectionView.html", new LMSConnectionViewModel(), msg => EventWindows.Open);
+            AddWindow<EventWindowsLMSConnectionGroupMessage>("LMSConnectionGroupsView.html", new LMSConnectionGroupsViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsLmsUploadStudentGradesMessage>("LmsUploadStudentGradesView.html", new LmsUploadStudentGradesViewModel(), msg => msg.Event);
+
+            // Notifications pop up in their own window, shown and sized as the notification
+            // centre asks.
+            _notificationWindow = new FlowWindow("Flow", "NotificationCenterView.html", new NotificationCenterViewModel());
+            _notificationWindow.TransientFor = this;
+            _notificationWindow.InitWindow();
+            messageRouter.AddHandler<NotificationCenterChangeMessage>(HandleNotificationCenterChangeMessage);
+
+            ViewModel = new MainViewModel();
+            InitWindow();
+            ShowAll();
+        }
+
+        private FlowWindow AddWindow<TMessage>(string view, ViewModel viewModel, Func<TMessage, EventWindows> eventOf)
+        {
+            FlowWindow window = new FlowWindow("Flow", view, viewModel);
+            window.TransientFor = this;
+            _windows.Add(window);
+            messageRouter.AddHandler<TMessage>(msg => window.HandleEvent(eventOf(msg)));
+            return window;
+        }
+
+        private void HandleNotificationCenterChangeMessage(NotificationCenterChangeMessage msg)
+        {
+            InvokeOnUISafeThread(() =>
+            {
+                if (msg.forceVisible && msg.visible)
+                {
+                    _notificationWindow.ShowAll();
+                }
+                else
+                {
+                    _notificationWindow.Hide();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Closing the main window ends the program; the services are told first, so the session
+        /// ends and the servers stop.
+        /// </summary>
+        private void Exit()
+        {
+            messageRouter.HandleMessage(new ApplicationExitMessage());
+            Application.Quit();
+        }
+    }
+}
