@@ -80,6 +80,8 @@ namespace garviNo.Device {
                 }
             }
 
+            // Report items travel as their data contracts, whose members carry no order: tags come from the names.
+            ProtoBuf.Meta.RuntimeTypeModel.Default.InferTagFromNameDefault = true;
             SerializeMessage = WriteMessage;
             DeserializeMessage = ReadMessage;
         }

@@ -287,6 +287,7 @@ namespace garviNo.Device.DeviceMessages
     /// <summary>
     /// The report rows travel only through the protobuf path.
     /// </summary>
+    [ProtoContract]
     public class AnswerDistributionReportDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         public AnswerDistributionReportDeviceMessage()
@@ -296,6 +297,7 @@ namespace garviNo.Device.DeviceMessages
 
         public override DeviceMessageId MessageId{ get { return DeviceMessageId.AnswerDistributionReport; } }
 
+        [ProtoMember(1)]
         public List<AnswerDistributionItemDTO> Data { get; set; }
 
         #region ReadPacket
@@ -312,6 +314,7 @@ namespace garviNo.Device.DeviceMessages
     /// <summary>
     /// The report rows travel only through the protobuf path.
     /// </summary>
+    [ProtoContract]
     public class StudentPerformanceReportDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         public StudentPerformanceReportDeviceMessage()
@@ -321,6 +324,7 @@ namespace garviNo.Device.DeviceMessages
 
         public override DeviceMessageId MessageId { get { return DeviceMessageId.StudentPerformanceReport; } }
 
+        [ProtoMember(1)]
         public List<StudentPerformanceItemDTO> Data { get; set; }
 
 
@@ -340,6 +344,7 @@ namespace garviNo.Device.DeviceMessages
     /// <summary>
     /// NumberOfQuestions and the rows travel only through the protobuf path.
     /// </summary>
+    [ProtoContract]
     public class PerformanceSummaryReportDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         public PerformanceSummaryReportDeviceMessage()
@@ -349,8 +354,10 @@ namespace garviNo.Device.DeviceMessages
 
         public override DeviceMessageId MessageId { get { return DeviceMessageId.PerformanceSummaryReport; } }
 
+        [ProtoMember(1)]
         public int NumberOfQuestions { get; set; }
 
+        [ProtoMember(2)]
         public List<PerformanceSummaryItemDTO> Data { get; set; }
 
         #region ReadPacket
@@ -369,6 +376,7 @@ namespace garviNo.Device.DeviceMessages
     /// <summary>
     /// All fields travel only through the protobuf path.
     /// </summary>
+    [ProtoContract]
     public class ItemSummaryReportDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         public ItemSummaryReportDeviceMessage()
@@ -378,12 +386,16 @@ namespace garviNo.Device.DeviceMessages
 
         public override DeviceMessageId MessageId { get { return DeviceMessageId.ItemSummaryReport; } }
 
+        [ProtoMember(1)]
         public int ClassSize { get; set; }
 
+        [ProtoMember(2)]
         public string ClassAverageText { get; set;}
 
+        [ProtoMember(3)]
         public bool IsEmpty { get; set; }
 
+        [ProtoMember(4)]
         public List<ItemSummaryItemDTO> Data { get; set; }
 
         #region ReadPacket
