@@ -559,9 +559,6 @@ namespace garviNo.Flow.Services
                 switch (question.QuestionSource)
                 {
                     case FlowQuestionSource.PPT:
-                    // default(FlowQuestionSource) is the enum's zero value, so questions with an
-                    // unset source are treated like REGULAR here.
-                    case default(FlowQuestionSource):
                         if (ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>().GetOfficeCapabilities().Contains(FlowCapabilities.ImportFromPPT))
                         {
                             ApplicationContainer.Instance.ResolveConcrete<IOfficeUtils>()
@@ -641,7 +638,7 @@ namespace garviNo.Flow.Services
         {
             switch (question.getQuestionDefinition().QuestionType)
             {
-                case QuestionType.MultipleChoice:
+                case QuestionType.ConstructedResponse:
                     if (!Capability.CoQuestions)
                     {
                         return true;
@@ -651,7 +648,7 @@ namespace garviNo.Flow.Services
                         CheckConstructedCapableDevices();
                     }
                     break;
-                case QuestionType.MultipleChoice:
+                case QuestionType.MultipleSelect:
                     if (!Capability.MaQuestions)
                     {
                         return true;
@@ -663,7 +660,7 @@ namespace garviNo.Flow.Services
                         return true;
                     }
                     break;
-                case QuestionType.TrueFalse:
+                case QuestionType.ShortAnswer:
                     if (!Capability.StQuestions)
                     {
                         return true;
@@ -866,7 +863,7 @@ namespace garviNo.Flow.Services
                    string.IsNullOrEmpty(qd.tempImageFile) //and also without the url vesion, we still need the url the most, so we will override it
                    )
                 {
-                    string embeddedFileName = BaseImageUtils.Base64ToTempImageFile(qd.questionEmbedded, embeddedfile: true);
+                    string embeddedFileName = BaseImageUtils.Base64ToTempImageFile(qd.questionEmbedded);
                     qdAux.QuestionExtContent = Path.GetFullPath(embeddedFileName);//it even checks that it exists
                     qdAux.questionEmbedded = null; //no need for encrypted embedded file
                 }

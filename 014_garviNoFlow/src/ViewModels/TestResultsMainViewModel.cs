@@ -13,10 +13,7 @@ using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
-using garviNo.Cornerstone.Domain.Services;
-using garviNo.Cornerstone.Factories;
 using garviNo.FlowUtils.Services;
-using garviNo.FlowUtils.Services.AlraNiaService;
 using FlowDomain;
 using Newtonsoft.Json;
 
@@ -560,7 +557,7 @@ namespace garviNo.Flow.ViewModels
                     TeacherCommentViewModel.Constructed = true;
                 }
                 FlowResponse r = _currentQuestion.GetResponseByDeviceId(deviceId);
-                TeacherCommentViewModel.QuestionValue = r.TeachingSessionQuestion.getQuestionDefinition().Value;
+                TeacherCommentViewModel.QuestionValue = ((FlowQuestion)r.TeachingSessionQuestion).getQuestionDefinition().Value;
                 TeacherCommentViewModel.gradeTextNota = r.Value.ToString();
                 TeacherCommentViewModel.GradeTeacher = r.TeacherValue.ToString();
                 TeacherCommentViewModel.TeacherComment = r.TeacherComment;
@@ -661,7 +658,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void SendingResumenOfQuestionToVpad()
         {            
-            PopUpViewModel.MessageType = PopUpViewModel.MessageTypes.Alert;                                
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;                                
             PopUpViewModel.ContentMessage = rm.GetString("trvm_sending_to_devices");  
             PopUpViewModel.HeaderText = rm.GetString("trvm_sending_to_devices_title");
             PopUpViewModel.Show = true;
