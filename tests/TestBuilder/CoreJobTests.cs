@@ -13,14 +13,14 @@ namespace Tests.TestBuilder
         public void NewTestAsksBeforeDroppingUnsavedQuestions()
         {
             tb.NewTest();
-            tb.Main.MainContainterViewModel.AddQuestion();
+            tb.MainPage.Call("MainContainterViewModel.AddQuestion");
             Assert.Equal(2, tb.Controller.GetTestDefinition().QuestionDefinitions.Count);
 
-            tb.Main.NewTestClick();
+            tb.MainPage.Call("NewTestClick");
 
             Assert.True(tb.Main.PopupViewModel.Show);
             Assert.Equal(2, tb.Controller.GetTestDefinition().QuestionDefinitions.Count);
-            tb.Main.PopupViewModel.ClickAcceptButton();
+            tb.MainPage.Call("PopupViewModel.ClickAcceptButton");
             var question = tb.Controller.GetTestDefinition().QuestionDefinitions.Single();
             Assert.Equal(QuestionType.MultipleChoice, question.QuestionType);
             Assert.Single(tb.Main.MainContainterViewModel._questionVMList);

@@ -22,31 +22,38 @@ namespace Tests.TestBuilder
             get { return tb.Controller.GetTestDefinition().QuestionDefinitions; }
         }
 
-        /// <summary>As the page's type selector does: the type's label from the editor's list.</summary>
-        private void ChooseType(TBQuestionViewModel editor, int typeValue)
+        private void Call(string path, params object[] args)
         {
-            editor.setQuestionType(editor.QuestionTypes.First(t => t.Value == typeValue).Key);
+            tb.MainPage.Call("MainContainterViewModel." + path, args);
+        }
+
+        /// <summary>As the page's type selector does: the type's label from the editor's list.</summary>
+        private void ChooseType(string editor, int typeValue)
+        {
+            TBQuestionViewModel shown = (TBQuestionViewModel)typeof(TBMainContainerViewModel).GetProperty(editor).GetValue(Container, null);
+            Call(editor + ".setQuestionType", shown.QuestionTypes.First(t => t.Value == typeValue).Key);
         }
 
         [Fact]
         public void QuestionsAreAddedMovedPreviewedAndRemoved()
         {
             tb.NewTest();
-            Container.AddQuestion();
-            Container.AddQuestion();
+            Call("AddQuestion");
+            Call("AddQuestion");
             Assert.Equal(new[] { "Question 1", "Question 2", "Question 3" }, Questions.Select(q => q.Stem));
             Assert.Equal(Questions[2].Id.ToString(), Container.PreviewedQuestionViewModel.QuestionGuid);
 
-            Container.ChangeQuestionOrder(Questions[2].Id + "&0");
+            Call("ChangeQuestionOrder", Questions[2].Id + "&0");
             Assert.Equal(new[] { "Question 3", "Question 1", "Question 2" }, Questions.Select(q => q.Stem));
             Assert.Equal(new[] { 0, 1, 2 }, Questions.Select(q => q.QuestionOrder));
 
             string secondId = Questions[1].Id.ToString();
-            Container.PreviewQuestion(secondId);
+            Call("PreviewQuestion", secondId);
             Assert.Equal(secondId, Container.PreviewedQuestionViewModel.QuestionGuid);
 
-            Container.QuestionVMList.First(q => q.QuestionGuid == secondId).IsSelected = true;
-            Container.RemoveQuestion();
+            int row = Container.QuestionVMList.ToList().FindIndex(q => q.QuestionGuid == secondId);
+            tb.MainPage.Set("MainContainterViewModel.QuestionVMList." + row + ".IsSelected", true);
+            Call("RemoveQuestion");
             Assert.Equal(new[] { "Question 3", "Question 2" }, Questions.Select(q => q.Stem));
             Assert.Equal(Questions[0].Id.ToString(), Container.PreviewedQuestionViewModel.QuestionGuid);
         }
@@ -57,64 +64,63 @@ namespace Tests.TestBuilder
             tb.NewTest();
             FlowQuestionDefinition question = Questions[0];
 
-            ChooseType(Container.QuestionMCVM, 0);
+            ChooseType("QuestionMCVM", 0);
             Assert.Equal(QuestionType.TrueFalse, question.QuestionType);
-            TBQuestionTFViewModel tf = Container.QuestionTFVM;
-            tf.setTFCorrectAnswer(tf.QuestionPossibleAnswersTF.First(a => a.Value == 2).Key);
+            Call("QuestionTFVM.setTFCorrectAnswer", Container.QuestionTFVM.QuestionPossibleAnswersTF.First(a => a.Value == 2).Key);
             Assert.Equal(new[] { false, true }, question.Answers.Select(a => a.IsCorrect));
 
-            ChooseType(tf, 1);
+            ChooseType("QuestionTFVM", 1);
             Assert.Equal(QuestionType.MultipleChoice, question.QuestionType);
-            TBQuestionMCViewModel mc = Container.QuestionMCVM;
-            mc.setAnswersNumber("5");
-            mc.setMCCorrectAnswer("C");
+            Call("QuestionMCVM.setAnswersNumber", "5");
+            Call("QuestionMCVM.setMCCorrectAnswer", "C");
             Assert.Equal(5, question.Answers.Count);
             Assert.Equal("C", question.GetCorrectAnserwsLabel());
 
-            ChooseType(mc, 2);
+            ChooseType("QuestionMCVM", 2);
             Assert.Equal(QuestionType.MultipleSelect, question.QuestionType);
-            TBQuestionMAViewModel ma = Container.QuestionMAVM;
-            ma.PartialCredit = true;
-            ma.setPartialCredit();
-            foreach (MAMCAnswerViewModel row in ma.MCMAAnswers.Where(r => r.Value == "A" || r.Value == "C").ToList())
+            tb.MainPage.Set("MainContainterViewModel.QuestionMAVM.PartialCredit", true);
+            Call("QuestionMAVM.setPartialCredit");
+            List<MAMCAnswerViewModel> rows = Container.QuestionMAVM.MCMAAnswers.ToList();
+            foreach (int row in new[] { rows.FindIndex(r => r.Value == "A"), rows.FindIndex(r => r.Value == "C") })
             {
-                row.IsCorrect = true;
-                ma.updateMACorrectAnswer(row.Key);
+                tb.MainPage.Set("MainContainterViewModel.QuestionMAVM.MCMAAnswers." + row + ".IsCorrect", true);
+                Call("QuestionMAVM.updateMACorrectAnswer", rows[row].Key);
             }
             Assert.True(question.AllowPartialCredit);
             Assert.Equal("AC", question.GetCorrectAnserwsLabel());
+            Assert.Equal(new[] { 50.0, 50.0 }, question.GetCorrectAnswers().Select(a => a.PercentValue));
 
-            ChooseType(ma, 3);
+            ChooseType("QuestionMAVM", 3);
             Assert.Equal(QuestionType.ShortAnswer, question.QuestionType);
-            TBQuestionSTViewModel st = Container.QuestionSTVM;
-            st.STCorrectAnswer = "paris";
-            st.AddTextAnswer();
-            st.STCorrectAnswer = "Lutetia";
-            st.AddTextAnswer();
-            st.RemoveTextAnswer("LUTETIA");
+            tb.MainPage.Set("MainContainterViewModel.QuestionSTVM.STCorrectAnswer", "paris");
+            Call("QuestionSTVM.AddTextAnswer");
+            tb.MainPage.Set("MainContainterViewModel.QuestionSTVM.STCorrectAnswer", "Lutetia");
+            Call("QuestionSTVM.AddTextAnswer");
+            Call("QuestionSTVM.RemoveTextAnswer", "LUTETIA");
             Assert.Equal(new[] { "PARIS" }, question.Answers.Select(a => a.Answer));
 
-            ChooseType(st, 4);
+            ChooseType("QuestionSTVM", 4);
             Assert.Equal(QuestionType.Numeric, question.QuestionType);
-            TBQuestionNUViewModel nu = Container.QuestionNUVM;
-            nu.NuCorrectAnswer = "12.5";
-            nu.updateCorrectAnswerStr();
-            nu.NuErrorMargin = "0.5";
-            nu.updateErrorMarginStr();
+            Assert.NotNull(tb.MainPage.TrySet("MainContainterViewModel.QuestionNUVM.NuCorrectAnswer", "-3"));
+            tb.MainPage.Set("MainContainterViewModel.QuestionNUVM.NuCorrectAnswer", "12.5");
+            Call("QuestionNUVM.updateCorrectAnswerStr");
+            tb.MainPage.Set("MainContainterViewModel.QuestionNUVM.NuErrorMargin", "0.5");
+            Call("QuestionNUVM.updateErrorMarginStr");
             Assert.Equal(0.5, question.ErrorMargin);
             Assert.Equal("12.5", question.Answers[0].Answer);
 
-            ChooseType(nu, 5);
+            ChooseType("QuestionNUVM", 5);
             Assert.Equal(QuestionType.ConstructedResponse, question.QuestionType);
-            ChooseType(Container.QuestionCOVM, 6);
+            ChooseType("QuestionCOVM", 6);
             Assert.Equal(QuestionType.Informative, question.QuestionType);
             Assert.Equal(0, question.Value);
 
-            ChooseType(Container.QuestionINVM, 1);
-            mc.Title = "Capital of France";
-            mc.ExternalId = "Q-7";
-            mc.addTime();
-            mc.setQuestionPenalty("25");
+            ChooseType("QuestionINVM", 1);
+            Assert.NotNull(tb.MainPage.TrySet("MainContainterViewModel.QuestionMCVM.Title", " "));
+            tb.MainPage.Set("MainContainterViewModel.QuestionMCVM.Title", "Capital of France");
+            tb.MainPage.Set("MainContainterViewModel.QuestionMCVM.ExternalId", "Q-7");
+            Call("QuestionMCVM.addTime");
+            Call("QuestionMCVM.setQuestionPenalty", "25");
             Assert.Equal("Capital of France", question.Stem);
             Assert.Equal("Q-7", question.ExternalId);
             Assert.True(question.MaxTime.TotalSeconds > 30);

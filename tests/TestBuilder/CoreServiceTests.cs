@@ -55,14 +55,14 @@ namespace Tests.TestBuilder
         private void GivePictureToFirstQuestion()
         {
             tb.NewTest();
-            tb.Main.MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick();
+            tb.MainPage.Call("MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick");
             Assert.True(tb.Main.IsMainBlocked);
-            tb.Editor.saveHTMLContent("<b>Which river is this?</b>");
-            tb.Editor.SetQuesitonContentType(TBContentEditorViewModel.CTIMAGE.ToString());
+            tb.EditorPage.Call("saveHTMLContent", "<b>Which river is this?</b>");
+            tb.EditorPage.Call("SetQuesitonContentType", TBContentEditorViewModel.CTIMAGE.ToString());
             tb.FileDialog.Answer(NewPicture());
-            tb.Editor.ContentImageVM.ImportImageClick();
-            tb.Editor.ContentImageVM.SelectImage();
-            tb.Editor.SaveChanges();
+            tb.EditorPage.Call("ContentImageVM.ImportImageClick");
+            tb.EditorPage.Call("ContentImageVM.SelectImage");
+            tb.EditorPage.Call("SaveChanges");
         }
 
         [Fact]
@@ -80,10 +80,11 @@ namespace Tests.TestBuilder
                 Assert.Equal(new Size(32, 24), saved.Size);
             }
 
-            tb.Main.MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick();
-            tb.Editor.SetQuesitonContentType(TBContentEditorViewModel.CTYT.ToString());
-            tb.Editor.ContentUrlYTVM.ContentURL = "https://www.youtube.com/watch?v=abcdefghijk";
-            tb.Editor.SaveChanges();
+            tb.MainPage.Call("MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick");
+            tb.EditorPage.Call("SetQuesitonContentType", TBContentEditorViewModel.CTYT.ToString());
+            Assert.NotNull(tb.EditorPage.TrySet("ContentUrlYTVM.ContentURL", "https://www.example.org/page"));
+            tb.EditorPage.Set("ContentUrlYTVM.ContentURL", "https://www.youtube.com/watch?v=abcdefghijk");
+            tb.EditorPage.Call("SaveChanges");
             Assert.Equal(FlowContentType.YOUTUBEURL, FirstQuestion.QuestionExtContentType);
             Assert.Equal("abcdefghijk", FirstQuestion.QuestionExtContent);
         }
@@ -92,15 +93,15 @@ namespace Tests.TestBuilder
         public void PrintWritesTheTestAsHtmlWithPageBreaks()
         {
             tb.NewTest();
-            tb.Main.MainContainterViewModel.AddQuestion();
-            tb.Main.MainContainterViewModel.AddQuestion();
+            tb.MainPage.Call("MainContainterViewModel.AddQuestion");
+            tb.MainPage.Call("MainContainterViewModel.AddQuestion");
             Assert.True(tb.Main.PrintAvailable);
             int printed = tb.Printer.Printed.Count;
 
-            tb.Main.PrintOptionsClick();
-            tb.Main.PrintAssistantVM.SelectPageBreak("1");
-            tb.Main.PrintAssistantVM.SelectPictureSize("50%");
-            tb.Main.PrintAssistantVM.PrintAction();
+            tb.MainPage.Call("PrintOptionsClick");
+            tb.MainPage.Call("PrintAssistantVM.SelectPageBreak", "1");
+            tb.MainPage.Call("PrintAssistantVM.SelectPictureSize", "50%");
+            tb.MainPage.Call("PrintAssistantVM.PrintAction");
 
             WaitFor(() => tb.Printer.Printed.Count > printed);
             string html = File.ReadAllText(tb.Printer.Printed.Last());
@@ -120,14 +121,16 @@ namespace Tests.TestBuilder
             {
                 server.Start();
                 GivePictureToFirstQuestion();
-                tb.Main.PublishHomeworkClick();
+                tb.MainPage.Call("PublishHomeworkClick");
                 TBHomeworkViewModel homework = tb.Main.HomeworkVM;
-                homework.TeacherName = "Ann";
-                homework.TeacherEmail = "ann@school.test";
-                homework.HwIdPrefix = "GEO#local";
-                homework.Password = "secret1";
-                homework.SetDatePicker("2030-05-01 10:00");
-                homework.StartHomeworkUpload2();
+                tb.MainPage.Set("HomeworkVM.TeacherName", "Ann");
+                tb.MainPage.Set("HomeworkVM.TeacherEmail", "ann@school.test");
+                tb.MainPage.Set("HomeworkVM.HwIdPrefix", "GEO#local");
+                tb.MainPage.Set("HomeworkVM.Password", "secret1");
+                // The upload button asks the page for the picked date, which answers with SetDatePicker.
+                tb.MainPage.Call("HomeworkVM.StartHomeworkUpload");
+                tb.MainPage.Call("HomeworkVM.SetDatePicker", "2030-05-01 10:00");
+                tb.MainPage.Call("HomeworkVM.StartHomeworkUpload2");
                 WaitFor(() => !homework.UploadInProgress);
 
                 string id = Directory.GetDirectories(data).Select(Path.GetFileName).Single();
@@ -149,12 +152,12 @@ namespace Tests.TestBuilder
         public void HomeworkUploadWithNoServerSaysSo()
         {
             tb.NewTest();
-            tb.Main.PublishHomeworkClick();
+            tb.MainPage.Call("PublishHomeworkClick");
             TBHomeworkViewModel homework = tb.Main.HomeworkVM;
-            homework.TeacherEmail = "ann@school.test";
-            homework.HwIdPrefix = "GEO#local";
-            homework.Password = "secret1";
-            homework.StartHomeworkUpload2();
+            tb.MainPage.Set("HomeworkVM.TeacherEmail", "ann@school.test");
+            tb.MainPage.Set("HomeworkVM.HwIdPrefix", "GEO#local");
+            tb.MainPage.Set("HomeworkVM.Password", "secret1");
+            tb.MainPage.Call("HomeworkVM.StartHomeworkUpload2");
             WaitFor(() => !homework.UploadInProgress);
 
             Assert.Equal("Cannot connect to the homework server.", homework.Status);
@@ -164,13 +167,13 @@ namespace Tests.TestBuilder
         public void LanguageIsSavedAndEveryViewModelReloadsItsStrings()
         {
             TBMainOptionsViewModel options = tb.Main.MainOptionsVM;
-            tb.Main.OptionsClick();
+            tb.MainPage.Call("OptionsClick");
             tb.Main.TextNewTest = "stale";
             tb.Editor.TextPreview = "stale";
             try
             {
-                options.setNewLanguage(options.AvailableLocales.First(l => l.Value == 1).Key);
-                options.saveProperties();
+                tb.MainPage.Call("MainOptionsVM.setNewLanguage", options.AvailableLocales.First(l => l.Value == 1).Key);
+                tb.MainPage.Call("MainOptionsVM.saveProperties");
 
                 Assert.Equal("es-ES", TBGlobalConfig.getLocale());
                 Assert.Equal("es-ES", Thread.CurrentThread.CurrentUICulture.Name);
@@ -180,8 +183,8 @@ namespace Tests.TestBuilder
             }
             finally
             {
-                options.setNewLanguage(options.AvailableLocales.First(l => l.Value == 0).Key);
-                options.saveProperties();
+                tb.MainPage.Call("MainOptionsVM.setNewLanguage", options.AvailableLocales.First(l => l.Value == 0).Key);
+                tb.MainPage.Call("MainOptionsVM.saveProperties");
             }
             Assert.Equal("en-US", TBGlobalConfig.getLocale());
         }

@@ -13,8 +13,9 @@ namespace Tests.TestBuilder
     /// <summary>
     /// One TestBuilder started for all the job tests, joined as MainClass and MainWindow join it:
     /// container, TBApplication.Start, the OS utilities, the content editor and import view
-    /// models, the main view model and the initial test. The windows' part (showing the editor and
-    /// import views when asked) is done here on the same messages.
+    /// models, the main view model and the initial test, each view model shown in its view through
+    /// the bridge. The windows' part (showing the editor and import views when asked) is done here
+    /// on the same messages.
     /// </summary>
     public sealed class CoreTestBuilder
     {
@@ -26,6 +27,9 @@ namespace Tests.TestBuilder
         public TBMainViewModel Main { get; private set; }
         public TBContentEditorViewModel Editor { get; private set; }
         public TBImportViewModel Import { get; private set; }
+        public CorePage MainPage { get; private set; }
+        public CorePage EditorPage { get; private set; }
+        public CorePage ImportPage { get; private set; }
         public IMessageRouter Router { get; private set; }
 
         public static CoreTestBuilder Started
@@ -69,18 +73,21 @@ namespace Tests.TestBuilder
             Router.HandleMessage(new ConfigureOSUtilsMessage());
 
             Editor = new TBContentEditorViewModel();
+            EditorPage = new CorePage("TBContentEditorView.html", Editor);
             Import = new TBImportViewModel();
+            ImportPage = new CorePage("TBImportView.html", Import);
             Main = new TBMainViewModel();
+            MainPage = new CorePage("TBMainView.html", Main);
             Controller.LoadInitTest();
         }
 
         /// <summary>A new test of one default question, with nothing unsaved.</summary>
         public void NewTest()
         {
-            Main.NewTestClick();
+            MainPage.Call("NewTestClick");
             if (Main.PopupViewModel.Show)
             {
-                Main.PopupViewModel.ClickAcceptButton();
+                MainPage.Call("PopupViewModel.ClickAcceptButton");
             }
         }
     }

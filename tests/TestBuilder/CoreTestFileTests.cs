@@ -32,25 +32,30 @@ namespace Tests.TestBuilder
             return Path.Combine(Path.GetTempPath(), "tbcore-" + Guid.NewGuid().ToString("N") + ".fll");
         }
 
-        private static void ChooseType(TBQuestionViewModel editor, int typeValue)
+        private void Call(string path, params object[] args)
         {
-            editor.setQuestionType(editor.QuestionTypes.First(t => t.Value == typeValue).Key);
+            tb.MainPage.Call(path, args);
+        }
+
+        private void ChooseType(int typeValue)
+        {
+            Call("MainContainterViewModel.QuestionMCVM.setQuestionType", Container.QuestionMCVM.QuestionTypes.First(t => t.Value == typeValue).Key);
         }
 
         /// <summary>A test of three questions: true/false, numeric and short text.</summary>
         private void BuildThreeQuestionTest()
         {
             tb.NewTest();
-            ChooseType(Container.QuestionMCVM, 0);
-            Container.QuestionTFVM.setTFCorrectAnswer(Container.QuestionTFVM.QuestionPossibleAnswersTF.First(a => a.Value == 2).Key);
-            Container.AddQuestion();
-            ChooseType(Container.QuestionMCVM, 4);
-            Container.QuestionNUVM.NuCorrectAnswer = "12.5";
-            Container.QuestionNUVM.NuErrorMargin = "0.5";
-            Container.AddQuestion();
-            ChooseType(Container.QuestionMCVM, 3);
-            Container.QuestionSTVM.STCorrectAnswer = "paris";
-            Container.QuestionSTVM.AddTextAnswer();
+            ChooseType(0);
+            Call("MainContainterViewModel.QuestionTFVM.setTFCorrectAnswer", Container.QuestionTFVM.QuestionPossibleAnswersTF.First(a => a.Value == 2).Key);
+            Call("MainContainterViewModel.AddQuestion");
+            ChooseType(4);
+            tb.MainPage.Set("MainContainterViewModel.QuestionNUVM.NuCorrectAnswer", "12.5");
+            tb.MainPage.Set("MainContainterViewModel.QuestionNUVM.NuErrorMargin", "0.5");
+            Call("MainContainterViewModel.AddQuestion");
+            ChooseType(3);
+            tb.MainPage.Set("MainContainterViewModel.QuestionSTVM.STCorrectAnswer", "paris");
+            Call("MainContainterViewModel.QuestionSTVM.AddTextAnswer");
         }
 
         /// <summary>Save: the properties popup comes first, then the file dialog.</summary>
@@ -58,11 +63,11 @@ namespace Tests.TestBuilder
         {
             string file = NewFile();
             tb.FileDialog.Answer(file);
-            tb.Main.SaveTestClick();
+            Call("SaveTestClick");
             Assert.True(tb.Main.TestPropsVM.ShowTestPropertiesPopUp);
-            tb.Main.TestPropsVM.TestName = "Capitals";
-            tb.Main.TestPropsVM.TestAuthor = "Ann";
-            tb.Main.TestPropsVM.saveProperties();
+            tb.MainPage.Set("TestPropsVM.TestName", "Capitals");
+            tb.MainPage.Set("TestPropsVM.TestAuthor", "Ann");
+            Call("TestPropsVM.saveProperties");
             Assert.True(File.Exists(file));
             return file;
         }
@@ -78,21 +83,22 @@ namespace Tests.TestBuilder
         public void PropertiesAndModelsAreSavedToTheTest()
         {
             tb.NewTest();
-            Container.AddQuestion();
-            Container.AddQuestion();
-            tb.Main.TestPropertiesClick();
+            Call("MainContainterViewModel.AddQuestion");
+            Call("MainContainterViewModel.AddQuestion");
+            Call("TestPropertiesClick");
             TestDefinitionPropertiesViewModel props = tb.Main.TestPropsVM;
             Assert.Equal("3", props.TotalQuestions);
             Assert.Equal("3", props.TotalGrade);
             Assert.Equal("00:01:30", props.TestTotalQuestionsTime);
 
-            props.TestName = "Rivers";
-            props.TotalTime = "00:01:00";
+            tb.MainPage.Set("TestPropsVM.TestName", "Rivers");
+            Assert.NotNull(tb.MainPage.TrySet("TestPropsVM.TotalTime", "ten minutes"));
+            tb.MainPage.Set("TestPropsVM.TotalTime", "00:01:00");
             Assert.True(props.ShowTestTimeAdvice);
-            props.AddTestModel();
-            props.AddTestModel();
-            props.RemoveTestModel(props.TestModels.First().TestModelId);
-            props.saveProperties();
+            Call("TestPropsVM.AddTestModel");
+            Call("TestPropsVM.AddTestModel");
+            Call("TestPropsVM.RemoveTestModel", props.TestModels.First().TestModelId);
+            Call("TestPropsVM.saveProperties");
 
             Assert.Equal("Rivers", Test.Title);
             Assert.Equal(TimeSpan.FromMinutes(1), Test.Time);
@@ -109,11 +115,11 @@ namespace Tests.TestBuilder
             string file = Save();
             Assert.Equal("fll", tb.FileDialog.LastDialog.FilterType.filterTypes[0].ToString());
             FlowTestDefinition saved = Test;
-            tb.Main.PopupViewModel.ClickAcceptButton();
+            Call("PopupViewModel.ClickAcceptButton");
 
             tb.NewTest();
             tb.FileDialog.Answer(file);
-            tb.Main.LoadClick();
+            Call("LoadClick");
 
             FlowTestDefinition opened = Test;
             Assert.NotSame(saved, opened);
@@ -131,7 +137,7 @@ namespace Tests.TestBuilder
         {
             BuildThreeQuestionTest();
             string file = Save();
-            tb.Main.PopupViewModel.ClickAcceptButton();
+            Call("PopupViewModel.ClickAcceptButton");
             tb.NewTest();
 
             TBGlobalConfig.HasCommandLineArgs = true;
@@ -158,7 +164,7 @@ namespace Tests.TestBuilder
             File.WriteAllText(file, "<html/>");
             tb.FileDialog.Answer(file);
 
-            tb.Main.LoadClick();
+            Call("LoadClick");
 
             Assert.Single(Test.QuestionDefinitions);
             Assert.True(tb.Main.PopupViewModel.Show);
@@ -170,16 +176,16 @@ namespace Tests.TestBuilder
         {
             BuildThreeQuestionTest();
             string file = Save();
-            tb.Main.PopupViewModel.ClickAcceptButton();
+            Call("PopupViewModel.ClickAcceptButton");
             tb.NewTest();
 
             tb.FileDialog.Answer(file);
-            tb.Main.ImportFromFlowClick();
+            Call("ImportFromFlowClick");
             Assert.Equal(3, tb.Import.Questions.Count());
-            tb.Import.PreviewQuestion("1");
-            tb.Import.Questions.First().IsSelected = false;
-            tb.Import.UpdateAllSelected();
-            tb.Import.ImportAction();
+            tb.ImportPage.Call("PreviewQuestion", "1");
+            tb.ImportPage.Set("Questions.0.IsSelected", false);
+            tb.ImportPage.Call("UpdateAllSelected");
+            tb.ImportPage.Call("ImportAction");
 
             Assert.Equal("MultipleChoice Numeric ShortAnswer", string.Join(" ", Test.QuestionDefinitions.Select(q => q.QuestionType)));
             Assert.Equal(new[] { "1", "2", "3" }, Test.QuestionDefinitions.Select(q => q.InternalId));
