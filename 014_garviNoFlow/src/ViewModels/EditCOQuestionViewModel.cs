@@ -1,11 +1,9 @@
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Communication.Entities;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow.Messages;
-using garviNo.FlowAssembler.Entities;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
-using garviNo.FlowDomain;
+using FlowDomain;
 using System.Collections.Generic;
 
 using System;

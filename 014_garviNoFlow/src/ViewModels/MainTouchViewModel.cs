@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Exceptions;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Utility;
 using garviNo.Flow;
-using garviNo.Flow.Common.Config;
-using garviNo.Flow.Common.Utils;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using FlowDomain;
@@ -627,7 +624,7 @@ namespace garviNo.Flow.ViewModels
                 PopUpViewModel.HeaderText = rm.GetString("MAINVM_Exit_Warining_Title");
             }
 
-            PopUpViewModel.MessageType = (int)MessageType.ALERT;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             PopUpViewModel.ClickAcceptButtonCallback = CloseAplication;
             PopUpViewModel.ClickCancelButtonCallback = HidePopupAlert;
             PopUpViewModel.Show = true;
@@ -712,7 +709,7 @@ namespace garviNo.Flow.ViewModels
 
         public void HandleAdviceSessionSavedOKMessage(AdviceSessionSavedOKMessage msg)
         {
-            PopUpViewModel.MessageType = (int)MessageType.SUCCESS;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ContentMessage = rm.GetString("MAINVM_save_session_html_ok");
             PopUpViewModel.HeaderText = rm.GetString("MAINVM_save_session_title");
             PopUpViewModel.ClickAcceptButtonCallback = HidePopupAlert;
@@ -779,7 +776,7 @@ namespace garviNo.Flow.ViewModels
             // While an impromptu question is deploying, the participant count and button state are
             // kept frozen. Participant updates that arrive during deployment are ignored until the
             // next refresh.
-            if (sessionInDb.Status == FlowSessionStatus.ImpromptuQuestionDeploying)
+            if (sessionInDb.Status == FlowSessionStatus.Voting)
             {
                 return;
             }
@@ -796,7 +793,7 @@ namespace garviNo.Flow.ViewModels
 
             // An ended session stays ended. Only sessions in other states go back to ready when
             // the main window is restored.
-            if (sessionInDb.Status == FlowSessionStatus.Ended)
+            if (sessionInDb.Status == FlowSessionStatus.End)
             {
                 return;
             }
@@ -820,7 +817,7 @@ namespace garviNo.Flow.ViewModels
 
         public void OpenUsersManagement()
         {
-            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage { Event = EventWindows.FLOW_TOUCH_MAIN });
+            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage { Event = EventWindows.FlowTouchMain });
         }
 
         public void BlockTeacherAttention()
@@ -840,13 +837,13 @@ namespace garviNo.Flow.ViewModels
 
             // Switching screens is refused while a question is deploying, running or showing
             // results, without a license, or after the session has ended.
-            if (FlowSessionStatus.Deploying == sessionStatus ||
-                FlowSessionStatus.ImpromptuQuestionInProgress == sessionStatus ||
+            if (FlowSessionStatus.Voting == sessionStatus ||
+                FlowSessionStatus.Voting == sessionStatus ||
                 FlowSessionStatus.Results == sessionStatus ||
-                FlowSessionStatus.QuestionInProgress == sessionStatus ||
-                FlowSessionStatus.ImpromptuQuestionResults == sessionStatus ||
+                FlowSessionStatus.Voting == sessionStatus ||
+                FlowSessionStatus.Results == sessionStatus ||
                 FlowSessionStatus.NoLicense == sessionStatus ||
-                FlowSessionStatus.Ended == sessionStatus)
+                FlowSessionStatus.End == sessionStatus)
             {
                 return;
             }
@@ -855,7 +852,7 @@ namespace garviNo.Flow.ViewModels
             // this message opens the normal main window, and the other way round.
             messageRouter.HandleMessage(new EventWindowOpenTouchModeMessage
             {
-                Event = FlowBaseConfig.TouchMode ? EventWindows.FLOW_MAIN : EventWindows.FLOW_TOUCH_MAIN
+                Event = FlowBaseConfig.TouchMode ? EventWindows.FlowMain : EventWindows.FlowTouchMain
             });
 
             // The flag flips only after the window message, so TouchModeMessage carries the new
@@ -867,7 +864,7 @@ namespace garviNo.Flow.ViewModels
 
         private void HandleEventWindowOpenTouchModeMessage(EventWindowOpenTouchModeMessage msg)
         {
-            if (msg.Event == EventWindows.FLOW_TOUCH_MAIN)
+            if (msg.Event == EventWindows.FlowTouchMain)
             {
                 // Opening touch mode refreshes the raised-hand count, subscribes the touch
                 // handlers, and then re-evaluates the question button from the participant count.
@@ -876,7 +873,7 @@ namespace garviNo.Flow.ViewModels
                 EnableQuestionButton();
             }
             
-            else if (msg.Event == EventWindows.FLOW_MAIN)
+            else if (msg.Event == EventWindows.FlowMain)
             {
                 // Leaving touch mode resets to the home page so the next entry starts there, and
                 // unsubscribes the touch handlers.
@@ -892,12 +889,12 @@ namespace garviNo.Flow.ViewModels
 
         public void OpenShowNotificationsWindow()
         {
-            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Event = EventWindows.FLOW_TOUCH_MAIN });
+            messageRouter.HandleMessage(new EventWindowsNotificationsHistoryMessage { Event = EventWindows.FlowTouchMain });
         }
 
         public void OpenSessionManagement()
         {
-            messageRouter.HandleMessage(new EventWindowsSessionManagement { Event = EventWindows.FLOW_TOUCH_MAIN });
+            messageRouter.HandleMessage(new EventWindowsSessionManagement { Event = EventWindows.FlowTouchMain });
         }
 
         public TfQuestionViewModel TfQuestionViewModel
@@ -1007,7 +1004,7 @@ namespace garviNo.Flow.ViewModels
             // In touch mode, minimizing is refused while the session has ended or a question is in
             // progress.
             if (FlowBaseConfig.TouchMode &&
-                (sessionStatus == FlowSessionStatus.Ended || sessionStatus == FlowSessionStatus.QuestionInProgress))
+                (sessionStatus == FlowSessionStatus.End || sessionStatus == FlowSessionStatus.Voting))
             {
                 return;
             }
@@ -1054,9 +1051,9 @@ namespace garviNo.Flow.ViewModels
             else
             {
                 // Questions coming from history do not show the working pop-up in touch mode.
-                if (msg.source != FlowQuestionSource.HISTORY)
+                if (msg.source != FlowQuestionSource.Session)
                 {
-                    PopUpViewModel.MessageType = (int)MessageType.WORKING;
+                    PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
                     if (msg.loadSession)
                     {
                         PopUpViewModel.ContentMessage = rm.GetString("MAINVM_Loading");
@@ -1111,7 +1108,7 @@ namespace garviNo.Flow.ViewModels
             ExecuteScriptFunction("gotoHomePageTouch");
             PopUpViewModel.Show = false;
             ShowAlert = false;
-            PopUpViewModel.MessageType = (int)MessageType.WORKING;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.ContentMessage = rm.GetString("mainVm_Ending");
             PopUpViewModel.HeaderText = rm.GetString("mainVm_Ending");
             PopUpViewModel.Show = true;
@@ -1159,12 +1156,12 @@ namespace garviNo.Flow.ViewModels
         {
             // Only touch-mode and impromptu touch sources move to the launching page. Every other
             // source just closes the pop-up.
-            if (msg.source != FlowQuestionSource.TF_TOUCH_NORMAL &&
-                msg.source != FlowQuestionSource.MC_TOUCH_NORMAL &&
-                msg.source != FlowQuestionSource.OTHERS_TOUCH_NORMAL &&
-                msg.source != FlowQuestionSource.IMPROMPTU_TOUCH_PARTIAL &&
-                msg.source != FlowQuestionSource.IMPROMPTU_TOUCH_FULL &&
-                msg.source != FlowQuestionSource.IMPROMPTU_TOUCH_NORMAL)
+            if (msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.impromptu)
             {
                 PopUpViewModel.Show = false;
                 ShowAlert = false;
@@ -1257,31 +1254,31 @@ namespace garviNo.Flow.ViewModels
         public void ShowGenericErrorMessageHandler(MainShowGenericErrorMessage message)
         {
             PopUpViewModel.Show = true;
-            PopUpViewModel.MessageType = (int)MessageType.ERROR;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
             ShowAlert = true;
             PopUpViewModel.ClickAcceptButtonCallback = HidePopupAlert;
 
             switch (message.ErrorCode)
             {
-                case FlowErrorCodes.BLOCKED_PPT_ORIGIN_FILE:
+                case FlowErrorCodes.UnauthorizedAccessException:
                     PopUpViewModel.ContentMessage = rm.GetString("main_loadTest_warn_blockedfile");
                     break;
-                case FlowErrorCodes.ERROR_UNKNOWN:
+                case FlowErrorCodes.Exception:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_unknown");
                     break;
-                case FlowErrorCodes.CORRUPTED_FILE:
+                case FlowErrorCodes.FileError:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_corruptedFile");
                     break;
-                case FlowErrorCodes.PPT_BUSY:
+                case FlowErrorCodes.PowerPointBusy:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_pptbusy");
                     break;
-                case FlowErrorCodes.PPT_EXCEPTION:
+                case FlowErrorCodes.PowerPointException:
                     PopUpViewModel.ContentMessage = rm.GetString("main_error_pptexception");
                     break;
-                case FlowErrorCodes.UNSOPORTED_CONTENT_ON_CONSTRUCTED_QUESTION:
+                case FlowErrorCodes.UnsuportedQuestionContent:
                     PopUpViewModel.ContentMessage = rm.GetString("main_unsoported_question_content");
                     break;
-                case FlowErrorCodes.CONSTRUCTED_QUESTION_TOO_MUCH_OPTIONS:
+                case FlowErrorCodes.TooMuchOptions:
                     PopUpViewModel.ContentMessage = rm.GetString("main_warning_too_much_options");
                     break;
                 default:

@@ -10,12 +10,9 @@ using System.Xml;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
-using garviNo.Flow.CornerstoneExtensions;
 using garviNo.Flow.Messages;
-using garviNo.Flow.Mvvm;
 using garviNo.Flow.Services;
-using garviNo.Flow.ViewModels.PickResults;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
@@ -689,7 +686,7 @@ namespace garviNo.Flow.ViewModels
         {
             switch (msg.Event)
             {
-                case EventWindows.Show:
+                case EventWindows.Open:
                     InitViewModel();
                     break;
                 case EventWindows.Hide:
@@ -698,7 +695,7 @@ namespace garviNo.Flow.ViewModels
                     break;
                 case EventWindows.Pin:
                     break;
-                case EventWindows.Maximize:
+                case EventWindows.Maximice:
                     break;
                 case EventWindows.Close:
                     // On close, the per-question statistics handlers are also removed, because
@@ -839,11 +836,11 @@ namespace garviNo.Flow.ViewModels
             // grades upload can follow the connection.
             if (FlowBaseConfig.Conect)
             {
-                messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage { Event = EventWindows.Show });
+                messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage { Event = EventWindows.Open });
             }
             else
             {
-                messageRouter.HandleMessage(new EventWindowsLmsConnectMessage { Event = EventWindows.Show, OpenStudentGrades = true });
+                messageRouter.HandleMessage(new EventWindowsLmsConnectMessage { Event = EventWindows.Open, OpenStudentGrades = true });
             }
 
         }
@@ -878,7 +875,7 @@ namespace garviNo.Flow.ViewModels
 
         public void ExportResultsToHTML()
         {
-            ApplicationContainer.Instance.ResolveConcrete<SessionController>().ExportToHTML(model:this, launch:EndExportResultsToHTMLCallback, cancel:AceptExportResults);
+            ApplicationContainer.Instance.ResolveConcrete<SessionController>().ExportToHTML(this, EndExportResultsToHTMLCallback, AceptExportResults);
         }
         /// <summary>
         /// Serves as the cancel callback of the export calls and shows the exporting popup with the
@@ -886,7 +883,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void AceptExportResults()
         {
-            PopUpViewModel.MessageType = PopUpType.exporting;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.HeaderText = rm.GetString("qa_main_export_html"); ;
             PopUpViewModel.Show = true;
             ShowAlert = true;
@@ -900,7 +897,7 @@ namespace garviNo.Flow.ViewModels
             PopUpViewModel.Show = false;
             ShowAlert = false;
 
-            PopUpViewModel.MessageType = PopUpType.information;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.TextTitleSending = rm.GetString("sr_save_results_message_title"); ;
             PopUpViewModel.ContentMessage = rm.GetString("sr_save_results_message");
             PopUpViewModel.ClickAcceptButtonCallback = OpenFile;
@@ -911,12 +908,12 @@ namespace garviNo.Flow.ViewModels
 
         public void ExportResultsToExcel()
         {
-            ApplicationContainer.Instance.ResolveConcrete<SessionController>().ExportSessionResultsToExcel(model:this, launch: EndExportResultsToExcelCallback, cancel: AceptExportResults);
+            ApplicationContainer.Instance.ResolveConcrete<SessionController>().ExportSessionResultsToExcel(this, EndExportResultsToExcelCallback, AceptExportResults);
         }
 
         public void EndExportResultsToExcelCallback()
         {
-            PopUpViewModel.MessageType = PopUpType.information;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.TextTitleSending = rm.GetString("sr_save_results_message_title"); ;
             PopUpViewModel.ContentMessage = rm.GetString("sr_save_results_message");
             PopUpViewModel.ClickAcceptButtonCallback = OpenFile;
@@ -965,13 +962,13 @@ namespace garviNo.Flow.ViewModels
 
             // External URL content is downloaded. Any other content is treated as a file name,
             // read as base64 without a type prefix, and written out again as a temp file.
-            if (q.getQuestionDefinition().QuestionExtContentType == FlowContentType.ExternalUrl)
+            if (q.getQuestionDefinition().QuestionExtContentType == FlowContentType.HTMLURL)
             {
                 tempFilename = BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent);
             }
             else
             {
-                tempFilename = BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(content), isbase64WithType: false);
+                tempFilename = BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(content));
             }
 
             // The path is encoded as a JavaScript string literal, so backslashes in Windows paths
@@ -997,7 +994,7 @@ namespace garviNo.Flow.ViewModels
             // replaces the earlier callback, so images must be requested one at a time.
             _responseImageGeneratedCallback = callback;
 
-            var deviceId = r.TeachingSessionStudent.FlowDevice.DeviceId;
+            var deviceId = ((FlowParticipant)r.TeachingSessionStudent).FlowDevice.DeviceId;
             var response = r.Response;
             // With a null response the callback is stored but no script is run.
             // ResponseImageGenerated is then never reached for this response, and the caller is
@@ -1066,7 +1063,7 @@ namespace garviNo.Flow.ViewModels
             }
 
             TimeSpan total = new TimeSpan();
-            PopUpViewModel.MessageType = PopUpType.customSaveFieldsFlowTest;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
 
             PopUpViewModel.TextTitleSending = rm.GetString("sr_save_results_message_title");
             PopUpViewModel.ContentMessage = rm.GetString("sr_save_results_message");
@@ -1183,7 +1180,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void SendToVpad()
         {
-            PopUpViewModel.MessageType = PopUpType.backToVpadBS;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.IsProgressBarVisible = false;
             this.PopUpViewModel.ProgressBar = "0%";
             PopUpViewModel.ClickAcceptButtonCallback = ClickSendToVpads;
@@ -1252,7 +1249,7 @@ namespace garviNo.Flow.ViewModels
         //Dialog for remove all questions
         public void SendingResumenOfQuestionToVpad()
         {
-            PopUpViewModel.MessageType = PopUpType.information;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ContentMessage = rm.GetString("sr_main_clear_warining");
             PopUpViewModel.HeaderText = rm.GetString("sr_main_clear_warining_title");
             PopUpViewModel.ClickAcceptButtonCallback = AcceptRemoveAllQuestions;
@@ -1269,7 +1266,7 @@ namespace garviNo.Flow.ViewModels
         public void SaveSession()
         {
             //Pop-up
-            this.PopUpViewModel.MessageType = PopUpType.exporting;
+            this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             this.PopUpViewModel.ContentMessage = String.Empty;
             this.PopUpViewModel.HeaderText = string.Empty;
             this.PopUpViewModel.ClickAcceptButtonCallback = HidePopUp;
@@ -1302,7 +1299,7 @@ namespace garviNo.Flow.ViewModels
             //Save is OK
             if (!IsError)
             {
-                this.PopUpViewModel.MessageType = PopUpType.succes;
+                this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
 
                 if (IsSessionSave)
                 {
@@ -1325,7 +1322,7 @@ namespace garviNo.Flow.ViewModels
             //Error
             else
             {
-                this.PopUpViewModel.MessageType = PopUpType.mistake;
+                this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
                 this.PopUpViewModel.HeaderText = rm.GetString("sr_main_testsaveerror_title");
 
                 this.PopUpViewModel.ClickAcceptButtonCallback = HidePopUp;
@@ -1340,7 +1337,7 @@ namespace garviNo.Flow.ViewModels
                     case FlowErrorCodes.FileError:
                         this.PopUpViewModel.ContentMessage = rm.GetString("sr_main_testsaveerror_fileerror");
                         break;
-                    case FlowErrorCodes.InvalidAccess:
+                    case FlowErrorCodes.UnauthorizedAccessException:
                         this.PopUpViewModel.ContentMessage = rm.GetString("sr_main_testsaveerror_fileerror");
                         break;
                 }
@@ -1362,7 +1359,7 @@ namespace garviNo.Flow.ViewModels
             //Save is OK
             if (!message.IsError)
             {
-                this.PopUpViewModel.MessageType = PopUpType.succes;
+                this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
 
                 if (IsSessionSave)
                 {
@@ -1385,7 +1382,7 @@ namespace garviNo.Flow.ViewModels
             //Error
             else
             {
-                this.PopUpViewModel.MessageType = PopUpType.mistake;
+                this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
                 this.PopUpViewModel.HeaderText = rm.GetString("sr_main_testsaveerror_title");
 
                 this.PopUpViewModel.ClickAcceptButtonCallback = HidePopUp;
@@ -1398,7 +1395,7 @@ namespace garviNo.Flow.ViewModels
                     case FlowErrorCodes.FileError:
                         this.PopUpViewModel.ContentMessage = rm.GetString("sr_main_testsaveerror_fileerror");
                         break;
-                    case FlowErrorCodes.InvalidAccess:
+                    case FlowErrorCodes.UnauthorizedAccessException:
                         this.PopUpViewModel.ContentMessage = rm.GetString("sr_main_testsaveerror_fileerror");
                         break;
                 }
@@ -1440,7 +1437,7 @@ namespace garviNo.Flow.ViewModels
         public void Restore()
         {
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsSessionManagement { Maximize = this.Maximize, Event = EventWindows.Maximize });
+            messageRouter.HandleMessage(new EventWindowsSessionManagement { Maximize = this.Maximize, Event = EventWindows.Maximice });
         }
         //Pin
         public void SetPin()
@@ -1495,7 +1492,7 @@ namespace garviNo.Flow.ViewModels
             _constructedStudentId = studentId;
             _constructedQuestiontId = q.QuestionNumber.ToString();
 
-            var tempFilename = q.getQuestionDefinition().QuestionExtContentType == FlowContentType.ExternalUrl ? BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent) : BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(q.getQuestionDefinition().QuestionExtContent), isbase64WithType: false);
+            var tempFilename = q.getQuestionDefinition().QuestionExtContentType == FlowContentType.HTMLURL ? BaseImageUtils.UrlRemoteImageToTempImageFile(q.getQuestionDefinition().QuestionExtContent) : BaseImageUtils.Base64ToTempImageFile(BaseImageUtils.FilenameToBase64(q.getQuestionDefinition().QuestionExtContent));
             // The page loads the background first and then calls BackgroundImageLoaded, which
             // starts the viewer with the student's data.
             ExecuteScriptFunction("pucv_loadImage",
@@ -1656,13 +1653,13 @@ namespace garviNo.Flow.ViewModels
             }
 
             // Constructed is only ever set to true here and never reset within this method.
-            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Constructed)
+            if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
             {
                 TeacherCommentViewModel.Constructed = true;
             }
 
             FlowResponse r = _currentQuestion.GetResponseByDeviceId(deviceId);
-            TeacherCommentViewModel.QuestionValue = r.TeachingSessionQuestion.getQuestionDefinition().Value;
+            TeacherCommentViewModel.QuestionValue = ((FlowQuestion)r.TeachingSessionQuestion).getQuestionDefinition().Value;
             TeacherCommentViewModel.gradeTextNota = r.Value.ToString();
             TeacherCommentViewModel.GradeTeacher = r.TeacherValue.ToString();
             TeacherCommentViewModel.TeacherComment = r.TeacherComment;
@@ -1698,7 +1695,7 @@ namespace garviNo.Flow.ViewModels
                     break;
                     case Section.Questions:
                     SessionResultsQuestionsViewModel.QuestionStatisticsViewModel.QuestionStatisticsParticipantsViewModel.UpdateParticipants();
-                    if (_currentQuestion.Question.QuestionType == QuestionType.Constructed)
+                    if (_currentQuestion.Question.QuestionType == QuestionType.ConstructedResponse)
                     {
                         SessionResultsQuestionsViewModel.QuestionStatisticsViewModel.QuestionStatisticsConstructedViewModel.CRViewManagerViewModel.RefreshControlBox(deviceId, studentId);
                     }

@@ -6,10 +6,7 @@ using System.Text;
 using Spinnaker.Core;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
-using garviNo.Cornerstone.Results.Utility;
-using garviNo.Cornerstone.Results.ViewModels;
 using garviNo.Cornerstone.Utility;
-using garviNo.Flow.Domain;
 using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils;
@@ -231,7 +228,7 @@ namespace garviNo.Flow.ViewModels
 
             QuestionStatisticsViewModel.SetQuestion(SelectedQuestion);
             //Se ignora si se trata de una pregunta tipo equation
-            if (SelectedQuestion.getQuestionDefinition().QuestionType == QuestionType.Equation)
+            if (SelectedQuestion.getQuestionDefinition().QuestionType == QuestionType.Numeric)
                 return;
 
             ContinueWithSelectedQuestion();
@@ -247,10 +244,10 @@ namespace garviNo.Flow.ViewModels
             var sessionStatus = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status;
             switch (sessionStatus)
             {
-                case FlowSessionStatus.TestRunning:
+                case FlowSessionStatus.TestVoting:
                     QuestionStatisticsViewModel.SetResultsMode(ResultsMode.Test);
                     break;
-                case FlowSessionStatus.TestEnded:
+                case FlowSessionStatus.End:
                     QuestionStatisticsViewModel.SetResultsMode(ResultsMode.TestEnded);
                     break;
                 default:
@@ -366,7 +363,7 @@ namespace garviNo.Flow.ViewModels
             // The empty set is only filled in the test modes. In Session mode it is replaced by
             // the session's own set, which is only read below. Any other mode leaves the list
             // empty.
-            Iesi.Collections.Generic.ISet<ITeachingSessionQuestion> sessionQuestions = new EISet<ITeachingSessionQuestion>();
+            System.Collections.Generic.ISet<ITeachingSessionQuestion> sessionQuestions = new EISet<ITeachingSessionQuestion>();
             switch (mode)
             {
                 case ResultsMode.Session:
@@ -550,7 +547,7 @@ namespace garviNo.Flow.ViewModels
             {
                 InternalId = question.getQuestionDefinition().InternalId,
                 QuestionId = question.getQuestionDefinition().InternalId,
-                Event = EventWindows.NEWQUESTION,
+                Event = EventWindows.NewQuestion,
                 IsSessionManagement = true
             });
             MessageRouter.AddHandler<EventWindowsEditQuestionMessage>(HandleEventWindowsEditQuestionMessage);
@@ -564,7 +561,7 @@ namespace garviNo.Flow.ViewModels
         {
             switch (msg.Event)
             {
-                case EventWindows.EDITQUESTION:
+                case EventWindows.EditQuestion:
                     UpdateQuestions(_mode);
                     MessageRouter.RemoveHandler<EventWindowsEditQuestionMessage>(HandleEventWindowsEditQuestionMessage);
                     break;

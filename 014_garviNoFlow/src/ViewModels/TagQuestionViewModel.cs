@@ -8,7 +8,6 @@ using FlowDomain;
 using garviNo.FlowUtils.Services;
 using System.Collections.Generic;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.DomainLibrary.Validation;
 using garviNo.Cornerstone.Domain.Entities;
 
 namespace garviNo.Flow.ViewModels
@@ -191,6 +190,10 @@ namespace garviNo.Flow.ViewModels
             RaisePropertyChanged("IsValid");
         }
 
+        public virtual void ResetQDefAnswers()
+        {
+        }
+
         /* Question Type */
         public KeyValuePair<string, int> getQuestionTypeKVPFromFlowQT(QuestionType flowQuestionType)
         {
@@ -212,13 +215,13 @@ namespace garviNo.Flow.ViewModels
             // screenshot.
             FlowContentType fct = _questionDefinition.QuestionContentType;
 
-            if (fct == FlowContentType.None)
+            if (fct == FlowContentType.Unknown)
             {
                 fct = _questionDefinition.QuestionExtContentType;
             }
-            if (fct == FlowContentType.None)
+            if (fct == FlowContentType.Unknown)
             {
-                fct = FlowContentType.ScreenShot;
+                fct = FlowContentType.Screenshot;
             }
 
             ContentType = _getContentTypeStr(fct);
@@ -418,13 +421,13 @@ namespace garviNo.Flow.ViewModels
             string retString = string.Empty;
             switch(contentType)
             {
-                case FlowContentType.Html:
+                case FlowContentType.HTMLContent:
                     retString = rm.GetString("tag_qcontent_ct_html");
                     break;
                 case FlowContentType.ImageURL:
                     retString = rm.GetString("tag_qcontent_ct_imageurl");
                     break;
-                case FlowContentType.YouTube:
+                case FlowContentType.YOUTUBEURL:
                     retString = rm.GetString("tag_qcontent_ct_yt");
                     break;
                 case FlowContentType.Text:

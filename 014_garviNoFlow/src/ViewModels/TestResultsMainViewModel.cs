@@ -13,10 +13,7 @@ using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
-using garviNo.Cornerstone.Domain.Services;
-using garviNo.Cornerstone.Factories;
 using garviNo.FlowUtils.Services;
-using garviNo.FlowUtils.Services.AlraNiaService;
 using FlowDomain;
 using Newtonsoft.Json;
 
@@ -223,10 +220,10 @@ namespace garviNo.Flow.ViewModels
                 case EventWindows.Pin:
                     break;
 
-                case EventWindows.SwitchMax:
+                case EventWindows.Maximice:
                     break;
 
-                case EventWindows.ExitFullScreen:
+                case EventWindows.Restore:
                     break;
 
                 case EventWindows.Close:
@@ -337,7 +334,7 @@ namespace garviNo.Flow.ViewModels
             // Launch-control questions are left out of the chart. Each remaining question is keyed
             // by its number, with its response count as the value.
             foreach(var i in from a in (from q in questions
-                            where q.Question.QuestionType != QuestionType.BRLaunchControl 
+                            where q.Question.QuestionType != QuestionType.Unsupported 
                             select new { q, numResponses = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.getNumberOfResponsesByInternalId(q.getQuestionDefinition().InternalId) })
                             select new KeyValuePair<string, double>(a.q.QuestionNumber.ToString(), a.numResponses))
                 _questionStats.Add(i);
@@ -555,12 +552,12 @@ namespace garviNo.Flow.ViewModels
                     // SelectQuestion has not set one.
                     _currentQuestion = SessionResultsQuestionsViewModel.SelectedQuestion;
                 }
-                if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Constructed)
+                if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
                 {
                     TeacherCommentViewModel.Constructed = true;
                 }
                 FlowResponse r = _currentQuestion.GetResponseByDeviceId(deviceId);
-                TeacherCommentViewModel.QuestionValue = r.TeachingSessionQuestion.getQuestionDefinition().Value;
+                TeacherCommentViewModel.QuestionValue = ((FlowQuestion)r.TeachingSessionQuestion).getQuestionDefinition().Value;
                 TeacherCommentViewModel.gradeTextNota = r.Value.ToString();
                 TeacherCommentViewModel.GradeTeacher = r.TeacherValue.ToString();
                 TeacherCommentViewModel.TeacherComment = r.TeacherComment;
@@ -572,7 +569,7 @@ namespace garviNo.Flow.ViewModels
                 TeacherCommentViewModel.Selected = true;
                 // Launch-control questions carry no grade, so they are shown read-only with both
                 // grades forced to "0".
-                if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.BRLaunchControl)
+                if (_currentQuestion.getQuestionDefinition().QuestionType == QuestionType.Unsupported)
                 {
                     TeacherCommentViewModel.ReadOnly = true;
                     TeacherCommentViewModel.GradeTeacher = "0";
@@ -661,7 +658,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void SendingResumenOfQuestionToVpad()
         {            
-            PopUpViewModel.MessageType = PopUpViewModel.MessageTypes.Alert;                                
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;                                
             PopUpViewModel.ContentMessage = rm.GetString("trvm_sending_to_devices");  
             PopUpViewModel.HeaderText = rm.GetString("trvm_sending_to_devices_title");
             PopUpViewModel.Show = true;
@@ -910,7 +907,7 @@ namespace garviNo.Flow.ViewModels
         {
             // The state is toggled first, so the message carries the new value.
             Maximize = !Maximize;
-            messageRouter.HandleMessage(new EventWindowsTestResultsMessage() { Maximize = Maximize, Event = EventWindows.SwitchMax });
+            messageRouter.HandleMessage(new EventWindowsTestResultsMessage() { Maximize = Maximize, Event = EventWindows.Maximice });
         }
 
         public void SetPin()
