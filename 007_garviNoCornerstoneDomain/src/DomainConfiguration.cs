@@ -5,7 +5,8 @@ namespace garviNo.Cornerstone.Domain
 {
     /// <summary>
     /// Maps each entity interface to its entity class, so repositories can create entities
-    /// through the container. Entities are normal instances: every resolve builds a new one.
+    /// through the container. Entities are normal instances: every resolve builds a new one. The
+    /// authorization manager is one shared instance.
     /// </summary>
     public static class DomainConfiguration
     {
@@ -57,6 +58,7 @@ namespace garviNo.Cornerstone.Domain
             ApplicationContainer.Instance.RegisterTypeAsNormalInstance(typeof(ITeachingSessionYesNoResponse), typeof(TeachingSessionYesNoResponse));
             ApplicationContainer.Instance.RegisterTypeAsNormalInstance(typeof(IUsage), typeof(Usage));
             ApplicationContainer.Instance.RegisterTypeAsNormalInstance(typeof(IUser), typeof(User));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IAuthorizationManager), typeof(AuthorizationManager));
         }
     }
 }
