@@ -34,7 +34,7 @@ namespace Tests.Domain
         public void UserTakesOnlyHashedPasswordsAndTheHashChecksOut()
         {
             var hasher = ApplicationContainer.Instance.ResolveConcrete<IHasher>();
-            var user = new User { Username = "teacher1", Role = new Role() };
+            var user = new User { Username = "teacher1", Role = new Role { Name = "Instructor" } };
 
             user.PasswordHash = "secret1";
             Assert.False(user.Validate());
