@@ -39,5 +39,29 @@ namespace Tests.ExamView
                 Assert.Null(new SpectrumTagProcessor().FindTags(screen, false));
             }
         }
+
+        [Fact]
+        public void CueTagIsFoundAgainWithItsPayload()
+        {
+            var processor = new CueTagProcessor();
+            byte[] payload = { 42, 0, 255, 7, 19, 128, 3, 200, 64, 1 };
+            using (var screen = OnScreen(processor.CreateTag(payload, Color.White)))
+            {
+                var tags = processor.FindTags(screen, false);
+                Assert.Single(tags);
+                Assert.Equal(payload, tags[0].Payload);
+                Assert.Equal(30, tags[0].LocationX);
+            }
+        }
+
+        [Fact]
+        public void CueFindsNoTagInAPlainBitmap()
+        {
+            using (var screen = new Bitmap(300, 60))
+            {
+                using (var g = Graphics.FromImage(screen)) g.Clear(Color.White);
+                Assert.Empty(new CueTagProcessor().FindTags(screen, false));
+            }
+        }
     }
 }
