@@ -6,6 +6,7 @@ using F = Tests.ExamView.ExamViewFiles;
 
 namespace Tests.ExamView
 {
+    [Collection("Drawing")]
     public class EVHTMLConverterTests
     {
         [Fact]

@@ -7,6 +7,7 @@ using F = Tests.ExamView.ExamViewFiles;
 
 namespace Tests.ExamView
 {
+    [Collection("Drawing")]
     public class ExamViewContentTests
     {
         internal static F.Question MultipleChoice()

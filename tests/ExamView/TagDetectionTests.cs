@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Tests.ExamView
 {
+    [Collection("Drawing")]
     public class TagDetectionTests
     {
         private static Bitmap OnScreen(Bitmap tag)
