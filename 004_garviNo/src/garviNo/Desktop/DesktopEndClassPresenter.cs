@@ -10,7 +10,6 @@ using garviNo.Desktop.SRS;
 using SteamPunkMessaging;
 using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Utility;
-using garviNo.Desktop.Views;
 
 namespace garviNo.Desktop
 {

@@ -18,11 +18,9 @@ using SteamPunkMessaging;
 using Iesi.Collections.Generic;
 using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.DomainLibrary;
-using garviNo.Desktop.SpectrumTag;
 using garviNo.Desktop.Messages;
 using SteamPunkMessaging.ExamViewReaderMessages;
 using garviNo.Starfish.UsageReporting;
-using garviNo.Cornerstone.Domain.Constants;
 
 namespace garviNo.Desktop
 {

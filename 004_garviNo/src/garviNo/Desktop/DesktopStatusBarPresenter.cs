@@ -1,6 +1,5 @@
 using Lightwave.Core;
 using Lightwave.Core.Presenters;
-using Lightwave.Core.Strings;
 using Lightwave.Core.Views;
 using garviNo.Cornerstone.Configuration;
 using static garviNo.Device.ControlMap;

@@ -1,7 +1,6 @@
 namespace garviNo.Desktop
 {
     using System.Collections.Generic;
-    using Cornerstone.Domain.Entities.Starfish;
     using Cornerstone.Utility;
     using PufferFish.Core.DataModel.Entities;
 

@@ -5,7 +5,6 @@ namespace garviNo.Desktop
     using System.Drawing;
     using Cornerstone.Configuration;
     using Cornerstone.Domain.Entities;
-    using Cornerstone.Domain.Entities.Starfish;
     using Cornerstone.Utility;
 
     /// <summary>

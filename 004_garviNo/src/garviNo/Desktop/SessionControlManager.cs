@@ -16,7 +16,6 @@ using garviNo.Desktop.SRS;
 using System.Net;
 using garviNo.Cornerstone.Domain;
 using SteamPunk.HostSystemUtility;
-using garviNo.Cornerstone.Services.MobileService;
 using SteamPunkMessaging;
 
 namespace garviNo.Desktop

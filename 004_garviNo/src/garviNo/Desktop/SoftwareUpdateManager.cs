@@ -14,7 +14,6 @@ using static garviNo.Cornerstone.DomainLibrary.SessionWork;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Utility.Io;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.Services.ServiceModel;
 

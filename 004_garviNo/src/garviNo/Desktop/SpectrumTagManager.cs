@@ -13,6 +13,7 @@ using garviNo.Cornerstone.Utility;
 using garviNo.TagBase;
 using garviNo.TagDetection;
 using Lightwave.Core;
+using AnswerFormat = garviNo.Cornerstone.Domain.Entities.AnswerFormat;
 using SteamPunkMessaging;
 
 namespace garviNo.Desktop

@@ -4,7 +4,6 @@ using System.Drawing;
 using Lightwave.Core;
 using Lightwave.Core.Presenters;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Presentation;
 using garviNo.Cornerstone.Utility;
 
 namespace garviNo.Desktop.Annotation

@@ -1,5 +1,4 @@
 using System.Drawing;
-using garviNo.Cornerstone.Annotation;
 
 namespace garviNo.Desktop.Annotation
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using garviNo.Cornerstone.Annotation;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Utility;
 using Lightwave.Core;

@@ -5,7 +5,6 @@ using garviNo.Device;
 using Lightwave.Core;
 using garviNo.Device.DeviceMessages;
 using static garviNo.Device.ControlMap;
-using garviNo.Desktop.Views;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 

@@ -5,7 +5,6 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Domain.Entities;
 using Lightwave.Core;
-using Spinnaker.Core.Utilities;
 using Srs.Core;
 using SteamPunkMessaging;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Utility;
-using Spinnaker.Core.Utilities;
 using SteamPunkMessaging;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain.Repositories;

@@ -1,4 +1,3 @@
-using garviNo.Cornerstone.ApplicationServices.Views;
 namespace garviNo.Desktop.SRS
 {
 	public class CountDownTimer : ICountDownTimer

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.Cornerstone.Domain.Messages;
 using Lightwave.Core;
 using SteamPunkMessaging;
 

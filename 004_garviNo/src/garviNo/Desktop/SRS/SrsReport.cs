@@ -5,9 +5,7 @@ using garviNo.Cornerstone.Domain.Entities;
 using SteamPunkMessaging;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Configuration;
-using garviNo.Cornerstone.Domain.DateTimeUtilities;
 using garviNo.Cornerstone.Domain;
-using garviNo.Cornerstone.Domain.Base;
 
 namespace garviNo.Desktop.SRS
 {

@@ -11,7 +11,6 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Utility;
 using garviNo.Starfish.UsageReporting;
-using garviNo.Cornerstone.Messaging.Messages;
 
 namespace garviNo.Desktop.SRS
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using garviNo.Desktop.StudentApplication.Entity;
 
 using PufferFish.Core.DataModel.Entities;
 using PufferFish.Core.DataModel;

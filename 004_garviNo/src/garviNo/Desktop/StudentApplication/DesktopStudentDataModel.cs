@@ -20,6 +20,7 @@ using garviNo.Cornerstone.Utility;
 using garviNo.Device;
 using garviNo.Device.DeviceMessages;
 using garviNo.ExamViewContent;
+using QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType;
 using garviNo.ExamViewHTMLConverter;
 using Srs.Core;
 using garviNo.Starfish.UsageReporting;

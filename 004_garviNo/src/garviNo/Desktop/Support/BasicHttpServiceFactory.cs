@@ -10,7 +10,6 @@ using garviNo.SteamPunkDesktop.StarfishFirmwareUpdateService;
 using garviNo.SteamPunkDesktop.StarfishRegistrationService;
 using garviNo.SteamPunkDesktop.StarfishSoftwareUpdateService;
 using garviNo.SteamPunkDesktop.StarfishUsageReportingService;
-using garviNo.SteamPunkDesktop.StarfishUsageUploadService;
 
 namespace garviNo.Desktop.Support
 {

@@ -8,11 +8,11 @@ namespace garviNo.Desktop.Support
     /// </summary>
     public interface IServiceFactory
     {
-        StarfishActivationService.ActivationServiceClient CreateStarfishActivationServiceClient();
-        StarfishErrorReportingService.ErrorReportingServiceClient CreateStarfishErrorReportingServiceCleint();
-        StarfishRegistrationService.RegistrationServiceClient CreateStarfishRegistrationServiceClient();
-        StarfishFirmwareUpdateService.FirmwareUpdateServiceClient CreateStarfishFirmwareUpdateServiceClient();
-        StarfishSoftwareUpdateService.SoftwareUpdateServiceClient CreateStarfishSoftwareUpdateServiceClient();
-        StarfishUsageReportingService.UsageReportingServiceClient CreateStarfishUsageReportingServiceClient();
+        SteamPunkDesktop.StarfishActivationService.ActivationServiceClient CreateStarfishActivationServiceClient();
+        SteamPunkDesktop.StarfishErrorReportingService.ErrorReportingServiceClient CreateStarfishErrorReportingServiceCleint();
+        SteamPunkDesktop.StarfishRegistrationService.RegistrationServiceClient CreateStarfishRegistrationServiceClient();
+        SteamPunkDesktop.StarfishFirmwareUpdateService.FirmwareUpdateServiceClient CreateStarfishFirmwareUpdateServiceClient();
+        SteamPunkDesktop.StarfishSoftwareUpdateService.SoftwareUpdateServiceClient CreateStarfishSoftwareUpdateServiceClient();
+        SteamPunkDesktop.StarfishUsageReportingService.UsageReportingServiceClient CreateStarfishUsageReportingServiceClient();
     }
 }

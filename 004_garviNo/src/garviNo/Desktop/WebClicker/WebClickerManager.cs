@@ -25,13 +25,14 @@ namespace garviNo.Desktop.WebClicker
     using garviNo.Desktop.SRS;
     using garviNo.Device.DeviceMessages;
     using garviNo.ExamViewContent;
+    using QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType;
     using garviNo.ExamViewHTMLConverter;
     using Lightwave.Core;
-    using Microsoft.AspNet.SignalR.Client.Hubs;
+    using Microsoft.AspNet.SignalR.Client;
     using Newtonsoft.Json.Linq;
     using PufferFish.Core;
     using ServiceStack.Text;
-    using SteamPunk.HostSystemUtility;
+    using global::SteamPunk.HostSystemUtility;
     using SteamPunkMessaging;
     using Srs.Core;
 
@@ -1254,7 +1255,7 @@ namespace garviNo.Desktop.WebClicker
 
         private void HandleStartVerbalQuestionMessage(StartVerbalQuestionMessage questionStartedMsg)
         {
-            UserPreferences teacherPreferences = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>().Preferences;
+            IPreferences teacherPreferences = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>().Preferences;
             sendScores = teacherPreferences.ShowCorrectIncorrectOnHandset;
 
             lock (recordedVotes)

@@ -6,7 +6,6 @@ namespace garviNo.Cornerstone.Services.ServiceModel
 
     using garviNo.Cornerstone.Configuration;
     using garviNo.Cornerstone.Domain.Entities;
-    using garviNo.Cornerstone.Domain.Entities.Starfish;
     using garviNo.Cornerstone.Domain.Repositories;
     using garviNo.Cornerstone.DomainLibrary;
     using garviNo.Cornerstone.Utility;
