@@ -97,8 +97,8 @@ namespace garviNo.Desktop
             colorQuantizer = ApplicationContainer.Instance.ResolveConcrete<IColorQuantizer>();
             // Palette and map files are read from the resources folder when the controller is
             // constructed; a missing file surfaces here.
-            colorQuantizer.LoadPalette(ApplicationContainer.Instance.ResolveConcrete<IPlatformPathManager>().ResourcesPath + "StandardPalette.palette");
-            colorQuantizer.LoadMap(ApplicationContainer.Instance.ResolveConcrete<IPlatformPathManager>().ResourcesPath + "StandardPaletteMap.map");
+            colorQuantizer.LoadPalette(ApplicationContainer.Instance.ResolveConcrete<IPlatformPathManager>().GetResourceFilename("StandardPalette.palette"));
+            colorQuantizer.LoadMap(ApplicationContainer.Instance.ResolveConcrete<IPlatformPathManager>().GetResourceFilename("StandardPaletteMap.map"));
         }
 
         #endregion
