@@ -7,6 +7,7 @@ using garviNo.TestBuilder;
 using garviNo.TestBuilder.Messages;
 using garviNo.TestBuilder.Services;
 using garviNo.TestBuilder.ViewModels;
+using Xunit;
 
 namespace Tests.TestBuilder
 {
@@ -51,7 +52,8 @@ namespace Tests.TestBuilder
         private CoreTestBuilder()
         {
             ApplicationContainer.Instance.Reconfigure(typeof(TBApplication).Assembly);
-            TBApplication app = new TBApplication();
+            IApplication app = ApplicationContainer.Instance.ResolveConcrete<IApplication>();
+            Assert.IsType<TBApplication>(app);
             app.PlatformSupportAssembly = typeof(CorePlatform).Assembly;
             app.Start();
 

@@ -651,7 +651,7 @@ namespace garviNo.Desktop.Annotation
 			{
 				HandleDrawing(deviceId, tool, drawable, position, lButtonDown, rButtonDown);
 				if (AreDeviceAnnotationsVisible(deviceId)) {
-					hasChanges = drawable.Draw(position, lButtonDown, rButtonDown, ref dirtyRect, out gotGhosts);
+					hasChanges = drawable.Draw(position, lButtonDown, rButtonDown, ref dirtyRect, ref gotGhosts);
 				} else {
 					// When a device's annotations are hidden, nothing is drawn, but the step is
 					// still reported to HandleDrew as a change.

@@ -41,7 +41,7 @@ namespace garviNo.Desktop.Annotation
         if ( this.annotationManager == null )
         {
           // Resolved lazily on first use and then cached.
-          this.annotationManager = garviNo.Cornerstone.Configuration.ApplicationContainer.Instance.ResolveConcrete<Annotation.IAnnotationManager>();
+          this.annotationManager = garviNo.Cornerstone.Configuration.ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>();
         }
         return this.annotationManager;
       }
@@ -144,7 +144,7 @@ namespace garviNo.Desktop.Annotation
         // Fixed 34 pixel margin around anchor, old and new end points covers the ghost pen.
         dirtyRect = base.GetDirtyRectangle( this.AnchorPosition, this.PreviousMousePosition, this.MousePosition, 34 );
         hasGhosts = true;
-        base.ClearBitmap( this.Surfaces.GhostSurface, dirtyRect );
+        DrawableBase.ClearBitmap( this.Surfaces.GhostSurface, dirtyRect );
 
         using ( System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage( this.Surfaces.GhostSurface ) )
         {
