@@ -144,7 +144,7 @@ namespace garviNo.Desktop.Annotation
         // Fixed 34 pixel margin around anchor, old and new end points covers the ghost pen.
         dirtyRect = base.GetDirtyRectangle( this.AnchorPosition, this.PreviousMousePosition, this.MousePosition, 34 );
         hasGhosts = true;
-        ClearBitmap( this.Surfaces.GhostSurface, dirtyRect );
+        DrawableBase.ClearBitmap( this.Surfaces.GhostSurface, dirtyRect );
 
         using ( System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage( this.Surfaces.GhostSurface ) )
         {
