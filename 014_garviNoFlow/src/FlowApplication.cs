@@ -82,12 +82,13 @@ namespace garviNo.Flow
 
             FlowLicenseManager licenseManager = new FlowLicenseManager();
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(licenseManager);
-            licenseManager.RequestLicense();
-
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<WorkspaceController>(new WorkspaceController());
-
             SessionController sessionController = new SessionController();
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(sessionController);
+
+            // The licence is found on a thread of its own, which tells the session controller when
+            // it is done, so the controller is registered first.
+            licenseManager.RequestLicense();
             sessionController.StartSession();
         }
 
