@@ -27,20 +27,6 @@ namespace Tests.TestBuilder
             get { return tb.Controller.GetTestDefinition().QuestionDefinitions[0]; }
         }
 
-        private static string NewPicture()
-        {
-            string file = Path.Combine(Path.GetTempPath(), "tbcore-" + Guid.NewGuid().ToString("N") + ".png");
-            using (Bitmap picture = new Bitmap(64, 48))
-            {
-                using (Graphics g = Graphics.FromImage(picture))
-                {
-                    g.Clear(Color.SteelBlue);
-                }
-                picture.Save(file, ImageFormat.Png);
-            }
-            return file;
-        }
-
         private static void WaitFor(Func<bool> done)
         {
             Stopwatch clock = Stopwatch.StartNew();
@@ -51,24 +37,10 @@ namespace Tests.TestBuilder
             Assert.True(done());
         }
 
-        /// <summary>The first question gets a text and a local picture through the content editor.</summary>
-        private void GivePictureToFirstQuestion()
-        {
-            tb.NewTest();
-            tb.MainPage.Call("MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick");
-            Assert.True(tb.Main.IsMainBlocked);
-            tb.EditorPage.Call("saveHTMLContent", "<b>Which river is this?</b>");
-            tb.EditorPage.Call("SetQuesitonContentType", TBContentEditorViewModel.CTIMAGE.ToString());
-            tb.FileDialog.Answer(NewPicture());
-            tb.EditorPage.Call("ContentImageVM.ImportImageClick");
-            tb.EditorPage.Call("ContentImageVM.SelectImage");
-            tb.EditorPage.Call("SaveChanges");
-        }
-
         [Fact]
         public void ContentEditorSavesTextPictureAndVideo()
         {
-            GivePictureToFirstQuestion();
+            tb.GivePictureToFirstQuestion();
 
             Assert.False(tb.Main.IsMainBlocked);
             Assert.Equal(FlowContentType.Text, FirstQuestion.QuestionContentType);
@@ -120,7 +92,7 @@ namespace Tests.TestBuilder
             using (HomeworkHttpServer server = new HomeworkHttpServer(data, port))
             {
                 server.Start();
-                GivePictureToFirstQuestion();
+                tb.GivePictureToFirstQuestion();
                 tb.MainPage.Call("PublishHomeworkClick");
                 TBHomeworkViewModel homework = tb.Main.HomeworkVM;
                 tb.MainPage.Set("HomeworkVM.TeacherName", "Ann");

@@ -1,4 +1,7 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.FlowUtils.messages;
@@ -81,6 +84,34 @@ namespace Tests.TestBuilder
             Main = new TBMainViewModel();
             MainPage = new CorePage("TBMainView.html", Main);
             Controller.LoadInitTest();
+        }
+
+        public static string NewPicture()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "tbcore-" + Guid.NewGuid().ToString("N") + ".png");
+            using (Bitmap picture = new Bitmap(64, 48))
+            {
+                using (Graphics g = Graphics.FromImage(picture))
+                {
+                    g.Clear(Color.SteelBlue);
+                }
+                picture.Save(file, ImageFormat.Png);
+            }
+            return file;
+        }
+
+        /// <summary>The first question gets a text and a local picture through the content editor.</summary>
+        public void GivePictureToFirstQuestion()
+        {
+            NewTest();
+            MainPage.Call("MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick");
+            Assert.True(Main.IsMainBlocked);
+            EditorPage.Call("saveHTMLContent", "<b>Which river is this?</b>");
+            EditorPage.Call("SetQuesitonContentType", TBContentEditorViewModel.CTIMAGE.ToString());
+            FileDialog.Answer(NewPicture());
+            EditorPage.Call("ContentImageVM.ImportImageClick");
+            EditorPage.Call("ContentImageVM.SelectImage");
+            EditorPage.Call("SaveChanges");
         }
 
         /// <summary>A new test of one default question, with nothing unsaved.</summary>

@@ -67,6 +67,7 @@ namespace Tests.TestBuilder
             Assert.True(tb.Main.TestPropsVM.ShowTestPropertiesPopUp);
             tb.MainPage.Set("TestPropsVM.TestName", "Capitals");
             tb.MainPage.Set("TestPropsVM.TestAuthor", "Ann");
+            Call("TestPropsVM.AddTestModel");
             Call("TestPropsVM.saveProperties");
             Assert.True(File.Exists(file));
             return file;
@@ -130,6 +131,26 @@ namespace Tests.TestBuilder
             Assert.Equal(Xml(saved), Xml(opened));
             Assert.Equal(new[] { "1", "2", "3" }, opened.QuestionDefinitions.Select(q => q.InternalId));
             Assert.Equal(3, Container.QuestionVMList.Count());
+        }
+
+        [Fact]
+        public void PictureTravelsInsideTheTestFile()
+        {
+            tb.GivePictureToFirstQuestion();
+            string picture = Test.QuestionDefinitions[0].QuestionExtContent;
+            byte[] pictureBytes = File.ReadAllBytes(picture);
+            string file = Save();
+            Call("PopupViewModel.ClickAcceptButton");
+            File.Delete(picture);
+
+            tb.NewTest();
+            tb.FileDialog.Answer(file);
+            Call("LoadClick");
+
+            FlowQuestionDefinition opened = Test.QuestionDefinitions[0];
+            Assert.Equal(FlowContentType.Image, opened.QuestionExtContentType);
+            Assert.NotEqual(picture, opened.QuestionExtContent);
+            Assert.Equal(pictureBytes, File.ReadAllBytes(opened.QuestionExtContent));
         }
 
         [Fact]
