@@ -1,4 +1,7 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.FlowUtils.messages;
@@ -7,14 +10,16 @@ using garviNo.TestBuilder;
 using garviNo.TestBuilder.Messages;
 using garviNo.TestBuilder.Services;
 using garviNo.TestBuilder.ViewModels;
+using Xunit;
 
 namespace Tests.TestBuilder
 {
     /// <summary>
     /// One TestBuilder started for all the job tests, joined as MainClass and MainWindow join it:
     /// container, TBApplication.Start, the OS utilities, the content editor and import view
-    /// models, the main view model and the initial test. The windows' part (showing the editor and
-    /// import views when asked) is done here on the same messages.
+    /// models, the main view model and the initial test, each view model shown in its view through
+    /// the bridge. The windows' part (showing the editor and import views when asked) is done here
+    /// on the same messages.
     /// </summary>
     public sealed class CoreTestBuilder
     {
@@ -26,6 +31,9 @@ namespace Tests.TestBuilder
         public TBMainViewModel Main { get; private set; }
         public TBContentEditorViewModel Editor { get; private set; }
         public TBImportViewModel Import { get; private set; }
+        public CorePage MainPage { get; private set; }
+        public CorePage EditorPage { get; private set; }
+        public CorePage ImportPage { get; private set; }
         public IMessageRouter Router { get; private set; }
 
         public static CoreTestBuilder Started
@@ -47,7 +55,8 @@ namespace Tests.TestBuilder
         private CoreTestBuilder()
         {
             ApplicationContainer.Instance.Reconfigure(typeof(TBApplication).Assembly);
-            TBApplication app = new TBApplication();
+            IApplication app = ApplicationContainer.Instance.ResolveConcrete<IApplication>();
+            Assert.IsType<TBApplication>(app);
             app.PlatformSupportAssembly = typeof(CorePlatform).Assembly;
             app.Start();
 
@@ -69,18 +78,49 @@ namespace Tests.TestBuilder
             Router.HandleMessage(new ConfigureOSUtilsMessage());
 
             Editor = new TBContentEditorViewModel();
+            EditorPage = new CorePage("TBContentEditorView.html", Editor);
             Import = new TBImportViewModel();
+            ImportPage = new CorePage("TBImportView.html", Import);
             Main = new TBMainViewModel();
+            MainPage = new CorePage("TBMainView.html", Main);
             Controller.LoadInitTest();
+        }
+
+        public static string NewPicture()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "tbcore-" + Guid.NewGuid().ToString("N") + ".png");
+            using (Bitmap picture = new Bitmap(64, 48))
+            {
+                using (Graphics g = Graphics.FromImage(picture))
+                {
+                    g.Clear(Color.SteelBlue);
+                }
+                picture.Save(file, ImageFormat.Png);
+            }
+            return file;
+        }
+
+        /// <summary>The first question gets a text and a local picture through the content editor.</summary>
+        public void GivePictureToFirstQuestion()
+        {
+            NewTest();
+            MainPage.Call("MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick");
+            Assert.True(Main.IsMainBlocked);
+            EditorPage.Call("saveHTMLContent", "<b>Which river is this?</b>");
+            EditorPage.Call("SetQuesitonContentType", TBContentEditorViewModel.CTIMAGE.ToString());
+            FileDialog.Answer(NewPicture());
+            EditorPage.Call("ContentImageVM.ImportImageClick");
+            EditorPage.Call("ContentImageVM.SelectImage");
+            EditorPage.Call("SaveChanges");
         }
 
         /// <summary>A new test of one default question, with nothing unsaved.</summary>
         public void NewTest()
         {
-            Main.NewTestClick();
+            MainPage.Call("NewTestClick");
             if (Main.PopupViewModel.Show)
             {
-                Main.PopupViewModel.ClickAcceptButton();
+                MainPage.Call("PopupViewModel.ClickAcceptButton");
             }
         }
     }
