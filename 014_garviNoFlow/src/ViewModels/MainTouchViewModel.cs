@@ -615,13 +615,13 @@ namespace garviNo.Flow.ViewModels
         {
             if (FlowBaseConfig.SessionSaved)
             {
-                PopUpViewModel.ContentMessage = rm.GetString("MAINVM_Exit_Warining_Saved");
-                PopUpViewModel.HeaderText = rm.GetString("MAINVM_Exit_Warining_Title");
+                PopUpViewModel.ContentMessage = rm.GetString("mainvm_exit_warining_saved");
+                PopUpViewModel.HeaderText = rm.GetString("mainvm_exit_warining_title");
             }
             else
             {
                 PopUpViewModel.ContentMessage = rm.GetString("MAINVM_Exit_Warining_NotSaved");
-                PopUpViewModel.HeaderText = rm.GetString("MAINVM_Exit_Warining_Title");
+                PopUpViewModel.HeaderText = rm.GetString("mainvm_exit_warining_title");
             }
 
             PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.ERROR;
@@ -710,8 +710,8 @@ namespace garviNo.Flow.ViewModels
         public void HandleAdviceSessionSavedOKMessage(AdviceSessionSavedOKMessage msg)
         {
             PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
-            PopUpViewModel.ContentMessage = rm.GetString("MAINVM_save_session_html_ok");
-            PopUpViewModel.HeaderText = rm.GetString("MAINVM_save_session_title");
+            PopUpViewModel.ContentMessage = rm.GetString("mainvm_save_session_html_ok");
+            PopUpViewModel.HeaderText = rm.GetString("mainvm_save_session_title");
             PopUpViewModel.ClickAcceptButtonCallback = HidePopupAlert;
             PopUpViewModel.Show = true;
             ShowAlert = true;
@@ -1056,13 +1056,13 @@ namespace garviNo.Flow.ViewModels
                     PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
                     if (msg.loadSession)
                     {
-                        PopUpViewModel.ContentMessage = rm.GetString("MAINVM_Loading");
-                        PopUpViewModel.HeaderText = rm.GetString("MAINVM_Loading");
+                        PopUpViewModel.ContentMessage = rm.GetString("mainvm_loading");
+                        PopUpViewModel.HeaderText = rm.GetString("mainvm_loading");
                     }
                     else
                     {
-                        PopUpViewModel.ContentMessage = rm.GetString("MAINVM_Sending_To_Devices");
-                        PopUpViewModel.HeaderText = rm.GetString("MAINVM_Sending_To_Devices_Title");
+                        PopUpViewModel.ContentMessage = rm.GetString("mainvm_sending_to_devices");
+                        PopUpViewModel.HeaderText = rm.GetString("mainvm_sending_to_devices_Title");
                     }
                     
                     PopUpViewModel.Show = true;
@@ -1109,8 +1109,8 @@ namespace garviNo.Flow.ViewModels
             PopUpViewModel.Show = false;
             ShowAlert = false;
             PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
-            PopUpViewModel.ContentMessage = rm.GetString("mainVm_Ending");
-            PopUpViewModel.HeaderText = rm.GetString("mainVm_Ending");
+            PopUpViewModel.ContentMessage = rm.GetString("mainvm_ending");
+            PopUpViewModel.HeaderText = rm.GetString("mainvm_ending");
             PopUpViewModel.Show = true;
             ShowAlert = true;
         }
