@@ -90,6 +90,16 @@ namespace Tests.TestBuilder
             Assert.Equal("AC", question.GetCorrectAnserwsLabel());
             Assert.Equal(new[] { 50.0, 50.0 }, question.GetCorrectAnswers().Select(a => a.PercentValue));
 
+            // Advanced mode takes the place of partial credit and lets each answer carry its own share.
+            tb.MainPage.Set("MainContainterViewModel.QuestionMAVM.AdvancedMode", true);
+            Call("QuestionMAVM.setAdvancedMode");
+            Assert.True(question.AdvancedMode);
+            Assert.False(question.AllowPartialCredit);
+            int first = rows.FindIndex(r => r.Value == "A");
+            tb.MainPage.Set("MainContainterViewModel.QuestionMAVM.MCMAAnswers." + first + ".AMPercentValue", "70");
+            Call("QuestionMAVM.updateMAMC_AMPercentValue", rows[first].Key);
+            Assert.Equal(70.0, question.Answers.First(a => a.DisplayValue == "A").PercentValue);
+
             ChooseType("QuestionMAVM", 3);
             Assert.Equal(QuestionType.ShortAnswer, question.QuestionType);
             tb.MainPage.Set("MainContainterViewModel.QuestionSTVM.STCorrectAnswer", "paris");

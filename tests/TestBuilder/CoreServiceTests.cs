@@ -9,6 +9,7 @@ using System.Threading;
 using System.Xml.Linq;
 using FlowDomain;
 using garviNo.FlowUtils.Services;
+using garviNo.TestBuilder.Messages;
 using garviNo.TestBuilder.Services;
 using garviNo.TestBuilder.ViewModels;
 using HomeworkServer;
@@ -59,6 +60,48 @@ namespace Tests.TestBuilder
             tb.EditorPage.Call("SaveChanges");
             Assert.Equal(FlowContentType.YOUTUBEURL, FirstQuestion.QuestionExtContentType);
             Assert.Equal("abcdefghijk", FirstQuestion.QuestionExtContent);
+
+            tb.MainPage.Call("MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick");
+            tb.EditorPage.Call("SetQuesitonContentType", TBContentEditorViewModel.CTURL.ToString());
+            tb.EditorPage.Set("ContentUrlVM.ContentURL", "www.example.org/rivers");
+            tb.EditorPage.Call("SaveChanges");
+            Assert.Equal(FlowContentType.HTMLURL, FirstQuestion.QuestionExtContentType);
+            Assert.Equal("http://www.example.org/rivers", FirstQuestion.QuestionExtContent);
+
+            tb.MainPage.Call("MainContainterViewModel.QuestionMCVM.OpenSetUpContentClick");
+            tb.EditorPage.Call("SetQuesitonContentType", TBContentEditorViewModel.CTIMAGE.ToString());
+            tb.EditorPage.Call("ContentImageVM.ImportImageFromGalleryClick");
+            string circle = tb.Editor.ContentImageVM.GalleryImagePaths.First(i => i.Name.StartsWith("circle")).Name;
+            tb.EditorPage.Call("ContentImageVM.selectGalleryImage", circle);
+            tb.EditorPage.Call("ContentImageVM.AcceptGalleryImage");
+            tb.EditorPage.Call("SaveChanges");
+            Assert.Equal(FlowContentType.Image, FirstQuestion.QuestionExtContentType);
+            Assert.Equal("circle.png", Path.GetFileName(FirstQuestion.QuestionExtContent));
+        }
+
+        [Fact]
+        public void WindowControlsReachTheWindows()
+        {
+            var sent = new System.Collections.Generic.List<garviNo.FlowUtils.EventWindows>();
+            Action<EventWindowsMainWindowMessage> window = msg => sent.Add(msg.EventW);
+            tb.Router.AddHandler(window);
+            try
+            {
+                tb.NewTest();
+                tb.MainPage.Call("MainContainterViewModel.AddQuestion");
+                tb.MainPage.Call("MinimizeApp");
+                tb.MainPage.Call("MaximizeApp");
+                tb.MainPage.Call("CloseApp");
+                Assert.True(tb.Main.PopupViewModel.Show);
+                Assert.StartsWith("The test \"New test\" has unsaved changes.", tb.Main.PopupViewModel.ContentMessage);
+                tb.MainPage.Call("PopupViewModel.ClickCancelButton");
+                Assert.False(tb.Main.PopupViewModel.Show);
+            }
+            finally
+            {
+                tb.Router.RemoveHandler(window);
+            }
+            Assert.Equal("Minimice Maximice", string.Join(" ", sent));
         }
 
         [Fact]
