@@ -80,6 +80,21 @@ namespace Tests.ExamView
         }
 
         [Fact]
+        public void VersionFiveTestLoadsItsQuestionsAndAnswers()
+        {
+            var coder = ExamViewFile.Load(F.Save(F.TestV6("coder"), ".tst"));
+            var test = ExamViewFile.Load(F.Save(F.TestV5("Old Quiz", coder.Encrypt, MultipleChoice(), TrueFalse()), ".tst"));
+
+            Assert.IsType<ExamViewTestV5>(test);
+            Assert.Equal("Old Quiz", test.Name.TrimEnd('\0'));
+            Assert.Equal(2, test.Questions.Count);
+            Assert.Equal("What is 2 + 3?", test.Questions[0].ExtractedValues.QuestionText);
+            Assert.Equal(new[] { "5" }, test.Questions[0].CorrectAnswers);
+            Assert.Equal(2, test.Questions[0].QuestionInfo.Points);
+            Assert.Equal(new[] { bool.TrueString }, test.Questions[1].CorrectAnswers);
+        }
+
+        [Fact]
         public void AFileWithoutAnExamViewSignatureIsRejected()
         {
             string path = F.Save(System.Text.Encoding.ASCII.GetBytes("NOTANEXAMVIEWFILE..."), ".tst");

@@ -74,6 +74,72 @@ namespace Tests.ExamView
             return Signed("FSCBNK", 6, body);
         }
 
+        /// <summary>
+        /// A version 5 test (uncompressed, narrow text): 1276-byte header, a 340-byte head per
+        /// question whose WP offsets count from the start of the file, then the WP blocks, each
+        /// passed through the format's block coder (the container's Encrypt).
+        /// </summary>
+        public static byte[] TestV5(string name, Func<byte[], byte[]> coder, params Question[] questions)
+        {
+            var body = new BinaryWriter(new MemoryStream());
+            byte[] field = new byte[180];
+            Encoding.ASCII.GetBytes(name).CopyTo(field, 0);
+            body.Write(field);
+            body.Write(new byte[1152 - 180]);
+            body.Write(questions.Length);            // 1152 NumQuestions
+            body.Write(new byte[1276 - 1156]);       // narratives, groups, ..., numBanks = 0
+            long blocks = 1276 + 340 * questions.Length;
+            var data = new MemoryStream();
+            foreach (var q in questions)
+            {
+                body.Write(q.Id);
+                body.Write(1);
+                body.Write(q.Type);
+                body.Write(0);
+                body.Write(0);
+                foreach (string text in new[] { q.Text, q.Answer })
+                {
+                    body.Write(text != null ? (int)(16 + blocks + data.Length) : 0);
+                    byte[] block = text != null ? NarrowWPBlock(text, coder) : new byte[0];
+                    data.Write(block, 0, block.Length);
+                }
+                foreach (int v in q.TypeArea)
+                {
+                    body.Write(v);
+                }
+                body.Write(new byte[4 * 7]);         // variable group, sizes and offsets: none
+                body.Write(new byte[4 * (4 + 51 + 5 + 2)]);
+                body.Write(0);                       // AnswerSpace
+                body.Write(q.Points);
+                body.Write(0);                       // four flag bytes
+            }
+            body.Write(data.ToArray());
+            return Signed("FSCTST", 5, body);
+        }
+
+        /// <summary>A version 5 WP block: size, then the coded header ints, narrow text and table records.</summary>
+        private static byte[] NarrowWPBlock(string text, Func<byte[], byte[]> coder)
+        {
+            int cells = text.Split('\x11').Length - 1;
+            int tables = cells > 0 ? 1 : 0;
+            var w = new BinaryWriter(new MemoryStream());
+            w.Write(6);
+            w.Write(text.Length);
+            w.Write(new byte[4 * 7]);
+            w.Write(tables);
+            w.Write(cells);
+            w.Write(0);
+            w.Write(0);                              // narrow characters
+            w.Write(0);
+            w.Write(Encoding.ASCII.GetBytes(text + "\0"));
+            w.Write(new byte[tables * 20 + cells * 52]);
+            byte[] coded = coder(((MemoryStream)w.BaseStream).ToArray());
+            var block = new BinaryWriter(new MemoryStream());
+            block.Write(coded.Length + 4);
+            block.Write(coded);
+            return ((MemoryStream)block.BaseStream).ToArray();
+        }
+
         /// <summary>The 540-byte question record, its variables and its two WP blocks.</summary>
         private static void WriteQuestion(BinaryWriter w, Question q)
         {
