@@ -72,8 +72,8 @@ namespace AlraNia
         public event UserEventEventHandler UserEvent;
 
         /// <summary>
-        /// The timers are created but not started; startCheckingMessages starts polling, and
-        /// outQueueTimer is started nowhere in this class.
+        /// The timers are created but not started; startCheckingMessages starts polling, and a
+        /// successful connect starts outQueueTimer, which retries queued posts.
         /// </summary>
         public A2ASession(string serviceId)
         {
@@ -198,6 +198,7 @@ namespace AlraNia
                 // bool.Parse throws on anything but true/false, which lands in the catch and
                 // returns false without retrying.
                 connected = bool.Parse(crm.rsOk);
+                if (connected) outQueueTimer.Start();
 
             }
             catch (Exception ex)

@@ -125,6 +125,7 @@ namespace garviNo.Flow
             FlowBaseConfig.Vpad_UsePassword = settings.vpad_use_password;
             FlowBaseConfig.Vpad_SessionPassword = settings.vpad_session_password;
             FlowBaseConfig.Vpad_EnableBroadcast = settings.vpad_enableBroadcast;
+            FlowBaseConfig.Vpad_RelayUrl = settings.vpad_relayUrl;
             DomainConfig.Vpad_PictureQuality = settings.vpad_pictureQuality;
 
             DomainConfig.Grading_max = settings.grading_max;

@@ -61,6 +61,11 @@ namespace garviNo.Flow
         public static string Vpad_CurrentLocalSessionId;
         public static string Vpad_SessionName;
         public static string Vpad_SessionPassword;
+        /// <summary>
+        /// Address of the AlraNia relay the vPads reach the session through (scheme, host, port and
+        /// base path of its Connect call).
+        /// </summary>
+        public static string Vpad_RelayUrl = "http://127.0.0.1:8080/AlraNiaGlobal";
 
         public static bool disableOfficeWarnings = false;
         public static int Screen_Dpi = 96;

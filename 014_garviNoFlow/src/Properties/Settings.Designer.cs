@@ -362,6 +362,18 @@ namespace garviNo.Flow.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8080/AlraNiaGlobal")]
+        public string vpad_relayUrl {
+            get {
+                return ((string)(this["vpad_relayUrl"]));
+            }
+            set {
+                this["vpad_relayUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool vpad_enableBroadcast {
             get {

@@ -65,6 +65,11 @@ namespace garviNo.Flow.Services
             _currentCulture = lenguage;
 
             a2aSession = new AlraNia.A2AHost("FREE_TEST", true);
+            Uri relay = new Uri(FlowBaseConfig.Vpad_RelayUrl);
+            a2aSession.remote._protocol = relay.Scheme;
+            a2aSession.remote._server = relay.Host;
+            a2aSession.remote._port = relay.Port;
+            a2aSession.remote._base = relay.AbsolutePath.Trim('/');
             a2aSession.MessageReceived += new AlraNia.A2AHost.messageReceivedEventHandler(EventMessageArrived);
             a2aSession.UserEvent += new AlraNia.A2AHost.userEventEventHandler(EventUserEvent);
             a2aSession.NetworkStatsEvent += new AlraNia.A2AHost.NetworkStatsEventHandler(NetworkStatsEvent);
