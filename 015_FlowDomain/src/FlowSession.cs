@@ -36,7 +36,7 @@ namespace FlowDomain
             Participants = new List<ITeachingSessionStudent>();
             Status = FlowSessionStatus.Ready;
             PreviousStatus = FlowSessionStatus.Ready;
-            SessionVersion = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
+            SessionVersion = (System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly()).GetName().Version;
         }
 
         #region MISC

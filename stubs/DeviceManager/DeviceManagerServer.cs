@@ -87,12 +87,12 @@ namespace DeviceManagerStandIn
             Stop();
         }
 
-        /// <summary>A clicker joins; reported on the next request-joins poll.</summary>
+        /// <summary>A clicker joins (a receiver confirmation); reported on the next request-joins poll.</summary>
         public void FeedJoin(string serial, string padId, string studentId = "", string type = "cpsrf")
         {
             lock (sync)
             {
-                pendingJoins.Add(new ClickerEvent { Serial = serial, PadId = padId ?? "", StudentId = studentId ?? "", Type = type, Vote = "", JoinType = "JOIN" });
+                pendingJoins.Add(new ClickerEvent { Serial = serial, PadId = padId ?? "", StudentId = studentId ?? "", Type = type, Vote = "", JoinType = "CONFIRMATION" });
             }
         }
 

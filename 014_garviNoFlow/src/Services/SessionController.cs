@@ -142,8 +142,9 @@ namespace garviNo.Flow.Services {
         public SessionController() {
             _sessionId = "1";
             // The session name includes the entry assembly version, so it changes with each
-            // release. The session id is always "1".
-            _sessionName = "Flow Session " + Assembly.GetEntryAssembly().GetName().Version;
+            // release (the calling assembly's where no program started the process). The session id
+            // is always "1".
+            _sessionName = "Flow Session " + (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version;
             _sessionDescription = String.Empty;
             this.currentSession = new FlowSession(_sessionId, _sessionName, _sessionDescription);
 

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Resources;
+using System.Threading;
+using AlraNiaRelay;
+using DeviceManagerStandIn;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Flow;
+using garviNo.Flow.Services;
+using Tests.Devices;
+
+namespace Tests.Flow
+{
+    /// <summary>
+    /// One Flow classroom for the classroom tests, started as FlowApplication starts its session: the string
+    /// table, notification centre and licence manager (never asked for a licence, so the trial it starts with
+    /// applies), then SessionController.StartSession, which connects the Device Manager stand-in and, through
+    /// the relay stand-in, the vPad session. Both stand-ins run on 127.0.0.1.
+    /// </summary>
+    public sealed class ClassroomFlow
+    {
+        private static readonly object sync = new object();
+        private static ClassroomFlow started;
+
+        public readonly DeviceManagerServer DeviceManager;
+        public readonly RelayServer Relay;
+        public SessionController Controller { get; private set; }
+        public IMessageRouter Router { get; private set; }
+
+        public static ClassroomFlow Started
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return started ?? (started = new ClassroomFlow());
+                }
+            }
+        }
+
+        private ClassroomFlow()
+        {
+            DeviceTestContainer.Ensure();
+            Router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
+            ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(new ResourceManager("garviNo.Flow.Locale.lstrings", typeof(FlowBaseConfig).Assembly));
+            // The notification centre and its interface are internal to FlowBase.
+            Assembly flowBase = typeof(FlowBaseConfig).Assembly;
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(flowBase.GetType("garviNo.Flow.Services.INotificationCenter"), flowBase.GetType("garviNo.Flow.Services.FlowNotificationCenter"));
+
+            string temp = Path.Combine(Path.GetTempPath(), "flow-classroom-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            FlowBaseConfig.temp_folder = temp;
+            FlowBaseConfig.temp_http_folder = temp + "http_server";
+            Directory.CreateDirectory(FlowBaseConfig.temp_http_folder);
+            FlowBaseConfig.IsoLenguage = "en";
+            FlowBaseConfig.Vpad_EnableBroadcast = false;
+
+            DeviceManager = new DeviceManagerServer(FreePort());
+            DeviceManager.Start();
+            FlowBaseConfig.CurrentDeviceManagerPort = DeviceManager.Port;
+            Relay = new RelayServer(FreePort(), temp + "relay");
+            Relay.Start();
+            FlowBaseConfig.Vpad_RelayUrl = Relay.ConnectUrl;
+
+            ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Desktop.IVideoFeedSource>(new ClassroomScreen());
+            ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(new FlowLicenseManager());
+            Controller = new SessionController();
+            ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
+            Controller.StartSession();
+            WaitFor(() => Controller.flowDeviceManager.isConnected, 20);
+        }
+
+        public static int FreePort()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>Waits up to the given seconds for the condition; returns whether it came true.</summary>
+        public static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                if (condition()) return true;
+                Thread.Sleep(100);
+            }
+            return condition();
+        }
+    }
+}
