@@ -1,0 +1,63 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests.TestBuilder
+{
+    /// <summary>
+    /// The TestBuilder program's start, as MainClass starts it, in its own process
+    /// (tests/TestBuilderStart): the main window shows TBMainView through the Spinnaker bridge in
+    /// the web view, with the default test, and the page's messages reach TBMainViewModel.
+    /// </summary>
+    public class StartTests
+    {
+        [Fact]
+        public void MainWindowShowsTheDefaultTestAndTakesMainViewCommandsFromThePage()
+        {
+            string[] lines = Start("MainContainterViewModel.AddQuestion", "NewTestClick", "PopupViewModel.ClickAcceptButton");
+
+            Assert.Contains("0 window=True TestBuilder", lines);
+            Assert.Contains(lines, l => l.StartsWith("0 view=TBMainView.html file://") && l.EndsWith("/TBMainView.html"));
+            Assert.Contains("0 loaded=True", lines);
+            Assert.Contains("0 types=MultipleChoice", lines);
+            Assert.Contains("0 listed=1", lines);
+            Assert.Contains("0 page=1", lines);
+
+            Assert.Contains("1 questions=2", lines);
+            Assert.Contains("1 page=2", lines);
+            // The test is no longer saved, so a new test asks first.
+            Assert.Contains("2 popup=True", lines);
+            Assert.Contains("2 questions=2", lines);
+            Assert.Contains("3 popup=False", lines);
+            Assert.Contains("3 types=MultipleChoice", lines);
+            Assert.Contains("3 page=1", lines);
+        }
+
+        private static string[] Start(params string[] commands)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "TestBuilderStart.exe " + string.Join(" ", commands))
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process process = Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                var output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(120000))
+                {
+                    process.Kill();
+                    Assert.Fail("TestBuilderStart did not end");
+                }
+                string[] lines = output.Result.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+                Assert.True(lines.Any(l => l.StartsWith("3 ")), output.Result + error.Result);
+                return lines;
+            }
+        }
+    }
+}
