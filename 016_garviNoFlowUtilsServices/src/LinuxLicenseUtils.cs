@@ -9,7 +9,7 @@ using garviNo.FlowUtils.Services;
 using garviNo.Flow.Services;
 using UDisk;
 using org.freedesktop.DBus;
-using NDesk.DBus;
+using DBus;
 
 namespace garviNo.FlowUtils.Services
 {
