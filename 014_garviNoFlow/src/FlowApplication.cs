@@ -82,12 +82,13 @@ namespace garviNo.Flow
 
             FlowLicenseManager licenseManager = new FlowLicenseManager();
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(licenseManager);
-            licenseManager.RequestLicense();
-
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<WorkspaceController>(new WorkspaceController());
-
             SessionController sessionController = new SessionController();
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(sessionController);
+
+            // The licence is found on a thread of its own, which tells the session controller when
+            // it is done, so the controller is registered first.
+            licenseManager.RequestLicense();
             sessionController.StartSession();
         }
 
@@ -125,6 +126,7 @@ namespace garviNo.Flow
             FlowBaseConfig.Vpad_UsePassword = settings.vpad_use_password;
             FlowBaseConfig.Vpad_SessionPassword = settings.vpad_session_password;
             FlowBaseConfig.Vpad_EnableBroadcast = settings.vpad_enableBroadcast;
+            FlowBaseConfig.Vpad_RelayUrl = settings.vpad_relayUrl;
             DomainConfig.Vpad_PictureQuality = settings.vpad_pictureQuality;
 
             DomainConfig.Grading_max = settings.grading_max;
