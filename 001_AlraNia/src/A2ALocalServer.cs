@@ -109,7 +109,10 @@ namespace AlraNia
         {
             if (message.token == null) return;
 
+            // A token this server never issued (the master's local client reached another
+            // server holding the port) has no user to send as.
             A2AUserInfo user = (A2AUserInfo)usersInfo[message.token];
+            if (user == null) return;
 
             A2ACheckResponseMessage ret = new A2ACheckResponseMessage();
             ret.rsOk = true;

@@ -1,12 +1,12 @@
 using System.Linq;
-using AlraNia;
+using System.Xml.Linq;
 using FlowDomain;
-using garviNo.Flow.Messages;
 using garviNo.Flow.ViewModels;
 using Xunit;
 
 namespace Tests.Flow
 {
+    /// <summary>Flow's classroom jobs through SessionController, the device managers and the view models.</summary>
     public class ClassroomTests
     {
         [Fact]
@@ -19,12 +19,27 @@ namespace Tests.Flow
             ClassroomVPad pad = new ClassroomVPad(flow.Relay.ConnectUrl, vpads.getRemoteSessionId(), vpads.getSessionId(), "pad-1");
             pad.Send("JOIN2", "V01");
             flow.DeviceManager.FeedJoin("C0FFEE", "7");
-            Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession.Participants.Count == 2, 15));
+            FlowSession session = flow.Controller.currentSession;
+            Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("pad-1") != null && session.GetParticipantByDeviceId("C0FFEE") != null, 15));
 
+            QuestionStatisticsViewModel stats = new QuestionStatisticsViewModel(ResultsMode.Voting);
+            stats.EnableHandlers();
             MCQuestionViewModel question = new MCQuestionViewModel();
+            question.setAnswersNumber("4");
             question.QuestionValue = "1";
             question.StartQuestion();
             Assert.True(ClassroomFlow.WaitFor(() => pad.Last("QDEF") != null && flow.DeviceManager.IsVotingOpen, 15));
+
+            // The vPad answers the question it was sent, by the question id in its definition.
+            string questionId = XDocument.Parse(pad.Last("QDEF").messageContent).Root.Element("InternalId").Value;
+            pad.Send("CANS:r1:" + questionId, "1");
+            Assert.True(flow.DeviceManager.FeedVote("C0FFEE", "7", "2"));
+            FlowQuestion asked = flow.Controller.currentQuestion;
+            Assert.Equal(questionId, asked.getQuestionDefinition().InternalId);
+            Assert.True(ClassroomFlow.WaitFor(() => asked.StudentResponses.Count == 2, 15));
+            Assert.True(ClassroomFlow.WaitFor(() => stats.AnswerDistributionStats.Count(s => s.Value > 0) == 2, 10));
+            Assert.Equal(new[] { 1.0, 1.0, 0.0, 0.0 }, stats.AnswerDistributionStats.Select(s => s.Value));
+            stats.DisableHandlers();
         }
     }
 }

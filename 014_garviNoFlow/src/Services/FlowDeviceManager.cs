@@ -958,7 +958,9 @@ namespace garviNo.Flow.Services
             questionDefinition.SetAttribute("ans", this.checkCorrectAnswer(q));
             questionDefinition.SetAttribute("qstem", "stem");
             var questionId = question.getQuestionDefinition().InternalId;
-            questionDefinition.SetAttribute("id", questionId);
+            // Receivers report a vote's qNum as the id sent here, and RequestVotes maps it back
+            // through _internalIDs[qNum - 1], so the id is the question's position there.
+            questionDefinition.SetAttribute("id", (this._internalIDs.IndexOf(questionId) + 1).ToString());
             questionDefinition.SetAttribute("timeAllowed", "-1");
             questionDefinition.SetAttribute("allRequiredForCorrect", "false");
             questionDefinition.SetAttribute("isTemporary", "true");
