@@ -126,7 +126,12 @@ namespace garviNo.Flow
             FlowBaseConfig.Vpad_UsePassword = settings.vpad_use_password;
             FlowBaseConfig.Vpad_SessionPassword = settings.vpad_session_password;
             FlowBaseConfig.Vpad_EnableBroadcast = settings.vpad_enableBroadcast;
-            FlowBaseConfig.Vpad_RelayUrl = settings.vpad_relayUrl;
+            // Mono's settings provider saves settings that were read but never set as empty
+            // values, so an empty relay address keeps the configured one.
+            if (!string.IsNullOrEmpty(settings.vpad_relayUrl))
+            {
+                FlowBaseConfig.Vpad_RelayUrl = settings.vpad_relayUrl;
+            }
             DomainConfig.Vpad_PictureQuality = settings.vpad_pictureQuality;
 
             DomainConfig.Grading_max = settings.grading_max;

@@ -31,6 +31,8 @@ namespace garviNo.FlowUtils.Services
 			// is set.
 			Thread dbusClientThread = new Thread(startDBusClient);
 			dbusClientThread.Start();
+			// GetUsbDevices locks on disks, so the constructor returns once the thread has it.
+			while (disks == null && dbusClientThread.IsAlive) Thread.Sleep(10);
 		}
 
 		private void startDBusClient()

@@ -1,0 +1,108 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using Gtk;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using FlowLinux;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Flow.Services;
+using garviNo.Flow.ViewModels;
+
+namespace FlowStart
+{
+    /// <summary>
+    /// Starts Flow as its MainClass does (GTK, FlowMainWindow) and runs the main loop until the main
+    /// view has loaded in the web view. Then it plays the page: each argument is a view-model command
+    /// the page sends ("Path.Method" or "Path.Method:argument"), as the page's title message. After
+    /// the start and after each command it prints what the program shows, as "step name=value" lines.
+    /// </summary>
+    internal static class Program
+    {
+        private static int messages;
+
+        private static int Main(string[] args)
+        {
+            Application.Init();
+            FlowMainWindow win = new FlowMainWindow();
+            win.Show();
+            RunLoop(() => win.Bridge != null && win.Bridge.PageLoaded, 60);
+            Report(0, win);
+
+            for (int i = 0; i < args.Length; i++)
+            {
+                string[] command = args[i].Split(new[] { ':' }, 2);
+                JObject message = new JObject { ["call"] = command[0], ["args"] = new JArray(command.Skip(1).ToArray()) };
+                messages++;
+                win.WebView.RaisePageTitle("spinnaker:" + messages + ":" + message.ToString(Formatting.None));
+                RunLoop(() => false, 1);
+                Report(i + 1, win);
+            }
+            Console.Out.Flush();
+            Environment.Exit(0);
+            return 0;
+        }
+
+        /// <summary>Runs the GTK main loop until done, or for at most the given seconds.</summary>
+        private static void RunLoop(Func<bool> done, double seconds)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < seconds)
+            {
+                while (Application.EventsPending())
+                {
+                    Application.RunIteration(false);
+                }
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        private static void Report(int step, FlowMainWindow win)
+        {
+            MainViewModel main = (MainViewModel)win.ViewModel;
+            SessionController session = ApplicationContainer.Instance.ResolveConcrete<SessionController>();
+            FlowWindow users = Window.ListToplevels().OfType<FlowWindow>().Single(w => w.View == "UsersManagementView.html");
+            Print(step, "window", win.Visible + " " + win.Title);
+            Print(step, "view", win.Bridge.View + " " + win.WebView.Uri);
+            Print(step, "loaded", win.Bridge.PageLoaded);
+            Print(step, "session", session.currentSession.Status);
+            Print(step, "tfpage", main.TfPage);
+            Print(step, "page", PageModel(win)?.SelectToken("TfPage"));
+            Print(step, "users", users.Visible + " " + (users.Bridge != null ? users.Bridge.View : string.Empty));
+        }
+
+        /// <summary>The view model as the page holds it: the last whole model with the updates sent since.</summary>
+        private static JToken PageModel(FlowWindow win)
+        {
+            JToken model = null;
+            foreach (string script in win.WebView.ExecutedScripts)
+            {
+                string inner = script.Substring(script.IndexOf('(') + 1).TrimEnd(';').TrimEnd(')');
+                if (script.StartsWith("spinnaker.load("))
+                {
+                    model = JToken.Parse(inner);
+                }
+                else if (script.StartsWith("spinnaker.update(") && model != null)
+                {
+                    JArray update = JArray.Parse("[" + inner + "]");
+                    string[] path = ((string)update[0]).Split('.');
+                    JToken owner = model;
+                    for (int i = 0; i < path.Length - 1 && owner != null; i++)
+                    {
+                        owner = owner is JArray ? owner[int.Parse(path[i])] : owner[path[i]];
+                    }
+                    if (owner is JObject)
+                    {
+                        owner[path[path.Length - 1]] = update[1];
+                    }
+                }
+            }
+            return model;
+        }
+
+        private static void Print(int step, string name, object value)
+        {
+            Console.WriteLine(step + " " + name + "=" + value);
+        }
+    }
+}
