@@ -116,6 +116,21 @@ namespace Tests.ExamView
         }
 
         [Fact]
+        public void AConditionThatNeverHoldsStopsTheRecalculation()
+        {
+            var question = ShortAnswerWithVariables();
+            question.Variables = new[]
+            {
+                new F.Variable { Name = "a", Definition = "rand(1, 3)", VarType = (int)VariableType.VARTYPE_NORMAL },
+                new F.Variable { Name = "", Definition = "a > 5", VarType = (int)VariableType.VARTYPE_CONDITION },
+            };
+            var test = ExamViewFile.Load(F.Save(F.TestV6("Never", question), ".tst"));
+
+            Assert.Throws<System.FormatException>(() => ExamViewFile.RecalculateVariables(0, test));
+            Assert.InRange(test.Questions[0].AllVariables[0].value, 1, 3);
+        }
+
+        [Fact]
         public void AnEquationRendersToANonEmptyBitmap()
         {
             // Equation block: DataSize, the 40-byte header, then the packed text: a style

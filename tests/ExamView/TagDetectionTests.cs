@@ -64,5 +64,15 @@ namespace Tests.ExamView
                 Assert.Empty(new CueTagProcessor().FindTags(screen, false));
             }
         }
+
+        [Fact]
+        public void TheScreenIsGrabbedAtItsSize()
+        {
+            using (Bitmap grabbed = new ScreenGrabber(PlatformType.Unix).GrabBitmap())
+            {
+                Assert.True(ScreenGrabber.NumberScreens >= 1);
+                Assert.True(grabbed.Width > 0 && grabbed.Height > 0);
+            }
+        }
     }
 }
