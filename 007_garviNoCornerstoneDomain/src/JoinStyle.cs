@@ -7,6 +7,13 @@ namespace garviNo.Cornerstone.Domain
     {
         StickerId,
         StudentId,
-        DeviceId
+        DeviceId,
+        // Names the Desktop code uses: the same styles under other names, then the pad-number and device-then-student styles.
+        StickerID = StickerId,
+        Hardware = StickerId,
+        TextID = StudentId,
+        SerialNumber = DeviceId,
+        PadID = 3,
+        DeviceStudentId = 4
     }
 }

@@ -13,7 +13,16 @@ namespace garviNo.Cornerstone.Services.ServiceModel {
         Lined = 6,
         Handwriting = 7,
         CameraCapture = 8,
-        None = BlankScreen
+        None = BlankScreen,
+        // Names the Desktop code uses: the same templates under other names, then a slide as background.
+        Blank = BlankScreen,
+        BlankWhite = BlankScreen,
+        Complete = Handwriting,
+        Screenshot = DesktopScreenShot,
+        Image = Gallery,
+        Venn = VennDiagram,
+        XyCoordinate = XYCoordinates,
+        Slide = 9
     }
 
 }

@@ -17,7 +17,9 @@ namespace garviNo.Cornerstone.Domain.Entities
         Application,
         ExamView,
         WorkSpace,
-        OtherFiles
+        OtherFiles,
+        // Name the Desktop code uses for the same icon.
+        Exam = ExamView
     }
 
     public interface IFavorite : IEntity

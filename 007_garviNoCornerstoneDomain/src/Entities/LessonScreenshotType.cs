@@ -11,6 +11,9 @@ namespace garviNo.Cornerstone.Domain.Entities
         ExamViewQuestion,
         MultiUserOrConstructedResponse,
         PrivateNote,
-        PublicNote
+        PublicNote,
+        // Names the Desktop code uses for the same kinds.
+        Full = Manual,
+        ConstructedResponse = MultiUserOrConstructedResponse
     }
 }

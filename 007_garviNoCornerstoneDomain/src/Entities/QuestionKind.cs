@@ -7,6 +7,10 @@ namespace garviNo.Cornerstone.Domain.Entities
     {
         Unknown,
         ExamView,
-        ConstructedResponse
+        ConstructedResponse,
+        // Names the Desktop code uses: questions from an existing test, on the handhelds, online.
+        Existing = ExamView,
+        HandHelds = 3,
+        Online = 4
     }
 }

@@ -19,6 +19,27 @@ namespace garviNo.Cornerstone.Domain.Entities
         ConstructedResponse,
         Informative,
         Visual,
-        PowerPoint
+        PowerPoint,
+        // Names the Desktop code uses: the same kinds under other names, then kinds with no counterpart.
+        MC = MultipleChoice,
+        TF = TrueFalse,
+        YN = YesNo,
+        MixedMathMix = YesNo,
+        FreeText = ShortAnswer,
+        FreeResponse = ShortAnswer,
+        NumericGroup = Numeric,
+        NumericResponse = Numeric,
+        Number = Numeric,
+        MultipleResponse = MultipleSelect,
+        MultipleChoiceMultipleSelect = MultipleSelect,
+        LongAnswer = Essay,
+        Review = Unsupported,
+        Custom = 15,
+        CustomMultipleChoice = Custom,
+        AgreeDisagree = 16,
+        Scaled1 = 17,
+        Scaled2 = 18,
+        Rating = 19,
+        Multipart = 20
     }
 }

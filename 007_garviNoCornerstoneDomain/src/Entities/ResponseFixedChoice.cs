@@ -17,5 +17,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         No,
         Correct,
         Incorrect,
+        // A constructed response, which has no fixed choice.
+        ConstructedResponse
     }
 }

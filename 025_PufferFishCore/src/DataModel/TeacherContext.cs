@@ -6,6 +6,9 @@ namespace PufferFish.Core.DataModel
     public enum TeacherApplicationState
     {
         Wait,
+        // Names the Desktop code uses: no teacher yet, then a connected teacher.
+        None = Wait,
+        Connected = 1
     }
 
     internal class TeacherContext

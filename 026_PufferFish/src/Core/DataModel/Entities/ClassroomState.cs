@@ -12,7 +12,14 @@ namespace PufferFish.Core.DataModel.Entities {
         SMAStarted,
         SMAEnded,
         ConstructedResponseStarted,
-        ConstructedResponseEnded
+        ConstructedResponseEnded,
+        // Names the Desktop code uses: the same states under other names, then annotation during a running test.
+        QuestionRunning = VerbalStarted,
+        TestStopped = VerbalEnded,
+        SmaRunning = SMAStarted,
+        SmaStopped = SMAEnded,
+        ConstructedResponseRunning = ConstructedResponseStarted,
+        CornerstoneRunningTestAnnotation = 6
         
     }
 }

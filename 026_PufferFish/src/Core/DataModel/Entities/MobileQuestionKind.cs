@@ -4,6 +4,9 @@ namespace PufferFish.Core.DataModel.Entities {
     /// </summary>
     public enum MobileQuestionKind {
         Unknown,
-        ExamView
+        ExamView,
+        // Names the Desktop code uses for the same kinds.
+        Regular = Unknown,
+        HandHelds = ExamView
     }
 }

@@ -13,6 +13,15 @@ namespace PufferFish.Core.DataModel.Entities {
         Essay,
         YesNo,
         Unknown,
-        Unsupported
+        Unsupported,
+        // Names the Desktop code uses: the same types under other names, then the types with no counterpart.
+        TrueOrFalse = TrueFalse,
+        YesOrNo = YesNo,
+        AgreeOrDisagree = 11,
+        Custom = 12,
+        Scaled1 = 13,
+        Scaled2 = 14,
+        Rating = 15,
+        MultiPart = 16
     }
 }

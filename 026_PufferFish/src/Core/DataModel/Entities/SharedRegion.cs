@@ -10,6 +10,9 @@ namespace PufferFish.Core.DataModel.Entities {
         BottomRight,
         Left,
         Right,
-        Full
+        Full,
+        // Names the Desktop code uses for the same regions.
+        TopLeft = UpperLeft,
+        TopRight = UpperRight
     }
 }

@@ -10,6 +10,12 @@ namespace PufferFish.Core.DataModel.Entities {
         MultiUser,
         Disconnect,
         TMAResults,
-        SMAResults
+        SMAResults,
+        // Names the Desktop code uses: the same states under other names, then identity confirmed.
+        None = Wait,
+        WaitingForTeacher = ConstructedTeaching,
+        Active = VerbalQuestion,
+        SelfPacedTesting = SMA,
+        Validated = 8
     }
 }

@@ -7,6 +7,9 @@ namespace PufferFish.Core.DataModel.Entities {
         Registered,
         Connected,
         Disconnected,
-        RemovedFromRoster
+        RemovedFromRoster,
+        // Names the Desktop code uses: on the roster and expected, then allowed to join.
+        ExpectedToJoin = Registered,
+        AllowedToJoin = 5
     }
 }
