@@ -8,11 +8,7 @@ namespace garviNo.Cornerstone.Domain
         StickerId,
         StudentId,
         DeviceId,
-        // Names the Desktop code uses: the same styles under other names, then the pad-number and device-then-student styles.
-        StickerID = StickerId,
-        Hardware = StickerId,
-        TextID = StudentId,
-        SerialNumber = DeviceId,
+        // Used by the Desktop code; no member above means the same.
         PadID = 3,
         DeviceStudentId = 4
     }

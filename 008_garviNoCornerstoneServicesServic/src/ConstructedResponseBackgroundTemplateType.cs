@@ -14,14 +14,7 @@ namespace garviNo.Cornerstone.Services.ServiceModel {
         Handwriting = 7,
         CameraCapture = 8,
         None = BlankScreen,
-        // Names the Desktop code uses: the same templates under other names, then a slide as background.
-        Blank = BlankScreen,
-        BlankWhite = BlankScreen,
-        Complete = Handwriting,
-        Screenshot = DesktopScreenShot,
-        Image = Gallery,
-        Venn = VennDiagram,
-        XyCoordinate = XYCoordinates,
+        // Used by the Desktop code; no member above means the same.
         Slide = 9
     }
 

@@ -17,9 +17,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         Application,
         ExamView,
         WorkSpace,
-        OtherFiles,
-        // Name the Desktop code uses for the same icon.
-        Exam = ExamView
+        OtherFiles
     }
 
     public interface IFavorite : IEntity

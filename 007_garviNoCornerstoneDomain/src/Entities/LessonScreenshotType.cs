@@ -11,9 +11,6 @@ namespace garviNo.Cornerstone.Domain.Entities
         ExamViewQuestion,
         MultiUserOrConstructedResponse,
         PrivateNote,
-        PublicNote,
-        // Names the Desktop code uses for the same kinds.
-        Full = Manual,
-        ConstructedResponse = MultiUserOrConstructedResponse
+        PublicNote
     }
 }

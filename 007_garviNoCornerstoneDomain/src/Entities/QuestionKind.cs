@@ -8,8 +8,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         Unknown,
         ExamView,
         ConstructedResponse,
-        // Names the Desktop code uses: questions from an existing test, on the handhelds, online.
-        Existing = ExamView,
+        // Used by the Desktop code; no member above means the same.
         HandHelds = 3,
         Online = 4
     }

@@ -6,8 +6,7 @@ namespace PufferFish.Core.DataModel
     public enum TeacherApplicationState
     {
         Wait,
-        // Names the Desktop code uses: no teacher yet, then a connected teacher.
-        None = Wait,
+        // Used by the Desktop code; no member above means the same.
         Connected = 1
     }
 

@@ -29,11 +29,11 @@ namespace garviNo.Desktop
                 // the fallback.
                 bkgImage = LoadImage("GraphBackground");
             }
-            else if (bkgType == ConstructedResponseBackgroundTemplateType.Blank)
+            else if (bkgType == ConstructedResponseBackgroundTemplateType.BlankScreen)
             {
                 bkgImage = LoadImage("BlankBackground");
             }
-            else if (bkgType == ConstructedResponseBackgroundTemplateType.Complete)
+            else if (bkgType == ConstructedResponseBackgroundTemplateType.Handwriting)
             {
                 bkgImage = LoadImage("HandwritingBackground");
             }

@@ -226,7 +226,7 @@ namespace garviNo.Desktop
             }
 
             string backgroundImageFilename = null;
-            if (activeConstructedResponseSession.ConstructedResponseSession.TemplateType == ConstructedResponseBackgroundTemplateType.BlankWhite) {
+            if (activeConstructedResponseSession.ConstructedResponseSession.TemplateType == ConstructedResponseBackgroundTemplateType.BlankScreen) {
                 backgroundImageFilename = "BlankBackground.png";
             }
             else if (activeConstructedResponseSession.ConstructedResponseSession.TemplateType == ConstructedResponseBackgroundTemplateType.Graph) {
@@ -238,10 +238,10 @@ namespace garviNo.Desktop
             else if (activeConstructedResponseSession.ConstructedResponseSession.TemplateType == ConstructedResponseBackgroundTemplateType.Lined) {
                 backgroundImageFilename = "LinedBackground.png";
             }
-            else if (activeConstructedResponseSession.ConstructedResponseSession.TemplateType == ConstructedResponseBackgroundTemplateType.Venn) {
+            else if (activeConstructedResponseSession.ConstructedResponseSession.TemplateType == ConstructedResponseBackgroundTemplateType.VennDiagram) {
                 backgroundImageFilename = "VennDiagramBackground.png";
             }
-            else if (activeConstructedResponseSession.ConstructedResponseSession.TemplateType == ConstructedResponseBackgroundTemplateType.XyCoordinate) {
+            else if (activeConstructedResponseSession.ConstructedResponseSession.TemplateType == ConstructedResponseBackgroundTemplateType.XYCoordinates) {
                 backgroundImageFilename = "XYCoordinatesBackground.png";
             }
 
@@ -284,13 +284,13 @@ namespace garviNo.Desktop
             else if (region == SharedRegion.Right) {
                 return rightDrawingCanvas;
             }
-            else if (region == SharedRegion.TopLeft) {
+            else if (region == SharedRegion.UpperLeft) {
                 return upperLeftDrawingCanvas;
             }
             else if (region == SharedRegion.BottomLeft) {
                 return lowerLeftDrawingCanvas;
             }
-            else if (region == SharedRegion.TopRight) {
+            else if (region == SharedRegion.UpperRight) {
                 return upperRightDrawingCanvas;
             }
             else if (region == SharedRegion.BottomRight) {
@@ -351,7 +351,7 @@ namespace garviNo.Desktop
 
                             break;
                         }
-                    case SharedRegion.TopLeft: {
+                    case SharedRegion.UpperLeft: {
                             DrawableBase.ClearBitmap(compositeSurface, upperLeftRect);
                             using (Bitmap image = upperLeftDrawingCanvas.CreateFinalImage()) {
                                 compositeGraphics.DrawImage(image, upperLeftRect);
@@ -367,7 +367,7 @@ namespace garviNo.Desktop
 
                             break;
                         }
-                    case SharedRegion.TopRight: {
+                    case SharedRegion.UpperRight: {
                             DrawableBase.ClearBitmap(compositeSurface, upperRightRect);
                             using (Bitmap image = upperRightDrawingCanvas.CreateFinalImage()) {
                                 compositeGraphics.DrawImage(image, upperRightRect);

@@ -292,7 +292,7 @@ namespace garviNo.Desktop
                 try
                 {
                     log.Debug("favorite path: " + favorite.FilePath);
-                    if (favorite.Icon == FavoriteIcon.Exam)
+                    if (favorite.Icon == FavoriteIcon.ExamView)
                     {
                         var exrm = ApplicationContainer.Instance.ResolveConcrete<IExamViewReaderManager>();
                         if (exrm.ExamViewFileLoaded)

@@ -27,7 +27,7 @@ namespace garviNo.Desktop
         private const int ConstructedResponseAnnotationWidth = 1024;
         private const int ConstructedResponseAnnotationHeight = 768;
         private int totalScreenshots;
-        private LessonScreenshotType currentScreenshotType = LessonScreenshotType.Full;
+        private LessonScreenshotType currentScreenshotType = LessonScreenshotType.Manual;
         private Guid currentBackgroundImageId;
         private int currentScreenshotOrder;
         private int currentScreenshotWidth;
@@ -462,7 +462,7 @@ namespace garviNo.Desktop
         public bool CaptureConstructedResponse(Bitmap background, IList<IAnnotationMetaCommand> annotationMetaData, ITeachingSessionQuestion sessionQuestion)
         {
             return CaptureScreenshot(
-                LessonScreenshotType.ConstructedResponse, 
+                LessonScreenshotType.MultiUserOrConstructedResponse, 
                 sessionQuestion, 
                 background, 
                 annotationMetaData,
@@ -578,7 +578,7 @@ namespace garviNo.Desktop
                 CurrentScreenshotNumber = (CurrentScreenshotId == Guid.Empty ? 0 : currentScreenshotOrder + 1),
                 ScreenshotCount = TotalScreenshots,
 
-                ScreenshotType = (CurrentScreenshotId == Guid.Empty ? LessonScreenshotType.Full
+                ScreenshotType = (CurrentScreenshotId == Guid.Empty ? LessonScreenshotType.Manual
                     : currentScreenshotType),
             };
         }

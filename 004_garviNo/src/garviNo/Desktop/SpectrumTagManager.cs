@@ -522,7 +522,7 @@ namespace garviNo.Desktop
                             }
 
                         }
-                        else if (questionType == QuestionType.YN)
+                        else if (questionType == QuestionType.YesNo)
                         {
                             var correctNumeric = br.ReadByte();
 
@@ -543,7 +543,7 @@ namespace garviNo.Desktop
                                 AddResponseChoice(question, DomainStrings.DesktopNo, 1.0);
                             }
                         }
-                        else if (questionType == QuestionType.TF)
+                        else if (questionType == QuestionType.TrueFalse)
                         {
                             var correctNumeric = br.ReadByte();
 
@@ -710,7 +710,7 @@ namespace garviNo.Desktop
 						}
                         log.Debug( string.Format("HasCorrect:{0} CorrectText:{1} Numeric:{2} MOE:{3}",hasCorrectAnswer,correctTextAnswer,correctNumericAnswer,numericMarginOfError));
                     }
-                    else if(questionType == QuestionType.TF || questionType == QuestionType.YN)
+                    else if(questionType == QuestionType.TrueFalse || questionType == QuestionType.YesNo)
 					{
 
                         if (hasCorrectAnswer)

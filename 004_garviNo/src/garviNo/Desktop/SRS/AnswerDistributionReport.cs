@@ -393,12 +393,12 @@ namespace garviNo.Desktop.SRS
                 {
                     aggregatedAnswerDistribution = SortByTotalResponses(aggregatedAnswerDistribution, SortOrder.Descending);
                 }
-                else if (tsq.Question.QuestionType == QuestionType.MultipleChoiceMultipleSelect)
+                else if (tsq.Question.QuestionType == QuestionType.MultipleSelect)
                 {
                     aggregatedAnswerDistribution = SortByTotalResponsesThenByAnswer(aggregatedAnswerDistribution, SortOrder.Descending);
                 }
                 else if (tsq.Question.QuestionType == QuestionType.TrueFalse || 
-                    tsq.Question.QuestionType == QuestionType.FreeResponse)
+                    tsq.Question.QuestionType == QuestionType.ShortAnswer)
                 {
                     aggregatedAnswerDistribution = SortByAnswer(aggregatedAnswerDistribution, SortOrder.Descending);
                 }

@@ -111,7 +111,7 @@ namespace garviNo.Desktop.SRS
                                 }
 
                                 // long answer must be converted to True/False
-                                if (question.QuestionType == QuestionType.LongAnswer)
+                                if (question.QuestionType == QuestionType.Essay)
                                 {
                                     // The question is relabelled as a two-choice multiple choice
                                     // question and marked omitted, so it can still be shown but is
@@ -245,7 +245,7 @@ namespace garviNo.Desktop.SRS
                                     else
                                     {
                                         log.Debug("Numeric question answer is more than 12 characters! Question will be ommited from the test.");
-                                        question.QuestionType = QuestionType.LongAnswer;
+                                        question.QuestionType = QuestionType.Essay;
                                     }
 
                                     break;
@@ -271,7 +271,7 @@ namespace garviNo.Desktop.SRS
                                 default:
                                     log.Debug("Unable to assign question type [" + q.Type + "] while converting ExamViewQuestions");
 
-                                    question.QuestionType = QuestionType.LongAnswer;
+                                    question.QuestionType = QuestionType.Essay;
                                     break;
                             }
 
@@ -283,7 +283,7 @@ namespace garviNo.Desktop.SRS
                                 // if more then 6 options then convert to long answer
                                 if (q.AnswerChoices.Count() > 6)
                                 {
-                                    question.QuestionType = QuestionType.LongAnswer;
+                                    question.QuestionType = QuestionType.Essay;
                                 }
                             }
 
@@ -401,7 +401,7 @@ namespace garviNo.Desktop.SRS
             }
             else
             {
-                question.QuestionType = QuestionType.LongAnswer;
+                question.QuestionType = QuestionType.Essay;
                 log.Debug("Unable to assign question type [" + q.Type + "] while converting ExamViewQuestions");
             }
         }

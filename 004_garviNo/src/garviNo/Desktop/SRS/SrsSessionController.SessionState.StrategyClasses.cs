@@ -135,7 +135,7 @@ namespace garviNo.Desktop.SRS
                 // Under TextID, a numeric typed ID becomes the pad number itself. Non-numeric text
                 // falls back to the next free anonymous pad, and the text is still kept as the
                 // student's ID.
-                if (sessionController.Preferences.JoinStyle == JoinStyle.TextID)
+                if (sessionController.Preferences.JoinStyle == JoinStyle.StudentId)
                 {
                     int textId;
                     // if the joinID is set then use it instead of the padId
@@ -147,7 +147,7 @@ namespace garviNo.Desktop.SRS
                     {
                         sessionStudent.PadId = sessionController.GetNextAvailableAnonymousPadID();
                     }
-                } else if(sessionController.Preferences.JoinStyle == JoinStyle.SerialNumber)
+                } else if(sessionController.Preferences.JoinStyle == JoinStyle.DeviceId)
                 {
                     // The serial number identifies the device, and the pad number is still drawn
                     // from the anonymous pool.
@@ -208,7 +208,7 @@ namespace garviNo.Desktop.SRS
                 sessionResponseArg = new SessionResponseArgs();
                 // Under the SerialNumber join style, students and prior responses are matched by
                 // device serial. Every other style matches by pad number.
-                if (sessionController.Preferences.JoinStyle == JoinStyle.SerialNumber)
+                if (sessionController.Preferences.JoinStyle == JoinStyle.DeviceId)
                 {
                     sessionResponseArg.SessionStudent = FindSessionStudentByDeviceId(vote.DeviceId);
                 } else 
@@ -216,7 +216,7 @@ namespace garviNo.Desktop.SRS
                     sessionResponseArg.SessionStudent = FindSessionStudent(vote.PadId);
                 }
                 sessionResponseArg.SessionQuestion = FindSessionQuestion(vote.QuestionNumber);
-                if (sessionController.Preferences.JoinStyle == JoinStyle.SerialNumber)
+                if (sessionController.Preferences.JoinStyle == JoinStyle.DeviceId)
                 {
                     sessionResponseArg.SessionResponse = FindSessionResponseByDeviceId(sessionResponseArg.SessionQuestion, vote.DeviceId);
                 }
@@ -680,7 +680,7 @@ namespace garviNo.Desktop.SRS
                         sessionResponseArg.SessionResponse.Response = sessionResponseArg.Response;
                         yesNoResponseRepo.Save((ITeachingSessionYesNoResponse)sessionResponseArg.SessionResponse);
                         break;
-                    case QuestionType.Number:
+                    case QuestionType.Numeric:
                         sessionResponseArg.SessionResponse = numericResponseRepo.Create();
                         sessionResponseArg.SessionResponse.Response = sessionResponseArg.Response;
                         numericResponseRepo.Save((ITeachingSessionNumericResponse)sessionResponseArg.SessionResponse);

@@ -197,7 +197,7 @@ namespace garviNo.Desktop.SRS
             IQuestionRepository questionRepository
                 = ApplicationContainer.Instance.ResolveConcrete<IQuestionRepository>();
             IQuestion question = questionRepository.Create();
-            question.QuestionType = QuestionType.MC;
+            question.QuestionType = QuestionType.MultipleChoice;
             // Numbered one past the current count. For example, after 3 questions the default
             // question is "DesktopQuestion 4".
             question.Order = QuestionCount + 1;

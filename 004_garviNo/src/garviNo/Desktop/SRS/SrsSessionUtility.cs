@@ -68,11 +68,11 @@ namespace garviNo.Desktop.SRS
             }
             else if (type == Lightwave.Core.QuestionTypes.FreeText)
             {
-                qt = QuestionType.FreeText;
+                qt = QuestionType.ShortAnswer;
             }
             else if (type == Lightwave.Core.QuestionTypes.Numeric)
             {
-                qt = QuestionType.NumericGroup;
+                qt = QuestionType.Numeric;
             }
             else if (type == Lightwave.Core.QuestionTypes.TrueFalse)
             {
@@ -373,7 +373,7 @@ namespace garviNo.Desktop.SRS
                         result = 2; // F
                     }
                     break;
-                case QuestionType.MultipleResponse:
+                case QuestionType.MultipleSelect:
                 case QuestionType.MultipleChoice:
                     // Check multiple choice a through f and 1 through 6.
                     if (answer.IndexOf('A') >= 0 || answer.IndexOf('1') >= 0)
@@ -446,7 +446,7 @@ namespace garviNo.Desktop.SRS
                 strLog = key;
                 int intVal;
                 // Free text, numeric and non-numeric keys are shown as they are.
-                if (type != QuestionType.FreeText && type != QuestionType.NumericGroup && int.TryParse(key, out intVal))
+                if (type != QuestionType.ShortAnswer && type != QuestionType.Numeric && int.TryParse(key, out intVal))
                 {
                     if (type == QuestionType.TrueFalse)
                     {
@@ -532,7 +532,7 @@ namespace garviNo.Desktop.SRS
             // Multiple choice with a choice count outside 2 to 6, and any unmapped type, fall back
             // to TwoAnswers.
             Lightwave.Core.QuestionTypes type = Lightwave.Core.QuestionTypes.TwoAnswers;
-            if (q.QuestionType == QuestionType.MultipleChoice || q.QuestionType == QuestionType.MultipleResponse)
+            if (q.QuestionType == QuestionType.MultipleChoice || q.QuestionType == QuestionType.MultipleSelect)
             {
                 int responseChoiceCount = q.ResponseChoices.Count;
                 switch (responseChoiceCount)
@@ -554,11 +554,11 @@ namespace garviNo.Desktop.SRS
                         break;
                 }
             }
-            else if (q.QuestionType == QuestionType.FreeText)
+            else if (q.QuestionType == QuestionType.ShortAnswer)
             {
                 type = Lightwave.Core.QuestionTypes.FreeText;
             }
-            else if (q.QuestionType == QuestionType.NumericGroup)
+            else if (q.QuestionType == QuestionType.Numeric)
             {
                 type = Lightwave.Core.QuestionTypes.Numeric;
             }

@@ -39,10 +39,10 @@ namespace garviNo.Desktop.StudentApplication
 
         private IDeviceTransceiver registeredTeacher=null;
 
-        private TeacherApplicationState currentTeacherApplicationState = TeacherApplicationState.None;
+        private TeacherApplicationState currentTeacherApplicationState = TeacherApplicationState.Wait;
 
-        private StudentApplicationState currentStudentApplicationState = StudentApplicationState.None;
-        private StudentApplicationState previousStudentApplicationState = StudentApplicationState.None;
+        private StudentApplicationState currentStudentApplicationState = StudentApplicationState.Wait;
+        private StudentApplicationState previousStudentApplicationState = StudentApplicationState.Wait;
 
         private Dictionary<Guid, StudentContext> studentRoster = new Dictionary<Guid, StudentContext>();
         //<stickerID, studentContext>

@@ -373,11 +373,11 @@ namespace garviNo.Desktop.StudentApplication
 								sc.StudentDataEntity.StudentId = student.Student.StudentId;
 								sc.StudentDataEntity.StudentDatabaseID = student.Student.Id;
 								sc.StudentDataEntity.StudentName = student.Student.FullName;
-								sc.StudentDataEntity.ConnectionState = StudentConnectionState.ExpectedToJoin;
+								sc.StudentDataEntity.ConnectionState = StudentConnectionState.Registered;
 							}
 							else
 							{
-								if (sc.StudentDataEntity.ConnectionState != StudentConnectionState.ExpectedToJoin)
+								if (sc.StudentDataEntity.ConnectionState != StudentConnectionState.Registered)
 								{
 									this.InitializeStudentBasedOnJoinCount(sc);
 								}
@@ -424,7 +424,7 @@ namespace garviNo.Desktop.StudentApplication
 									sc.StudentDataEntity.JoinCount = 0;
 								}
 
-								if (sc.StudentDataEntity.ConnectionState != StudentConnectionState.ExpectedToJoin)
+								if (sc.StudentDataEntity.ConnectionState != StudentConnectionState.Registered)
 								{
 									this.InitializeStudentBasedOnJoinCount(sc);
 								}
@@ -471,7 +471,7 @@ namespace garviNo.Desktop.StudentApplication
 				}
 
 				// Student is already joined before.
-				sc.StudentDataEntity.ApplicationState = (this.isVerbalSessionStarted && sc.StudentDataEntity.JoinCount > 1) ? StudentApplicationState.None : this.clientContextManager.CurrentStudentApplicationState;
+				sc.StudentDataEntity.ApplicationState = (this.isVerbalSessionStarted && sc.StudentDataEntity.JoinCount > 1) ? StudentApplicationState.Wait : this.clientContextManager.CurrentStudentApplicationState;
 			}
 		}
 
@@ -551,7 +551,7 @@ namespace garviNo.Desktop.StudentApplication
                     sc.StudentDataEntity.StudentId = tss.Student.StudentId;
                     sc.StudentDataEntity.StudentDatabaseID = databaseId;
                     sc.StudentDataEntity.StudentName = tss.Student.FullName;
-                    sc.StudentDataEntity.ConnectionState = StudentConnectionState.ExpectedToJoin;
+                    sc.StudentDataEntity.ConnectionState = StudentConnectionState.Registered;
                     sc.StudentDataEntity.Guest = student.Guest;
 
                     this.clientContextManager.AddStudentContextToDesktop(sc);
@@ -616,7 +616,7 @@ namespace garviNo.Desktop.StudentApplication
                 sc.StudentDataEntity.StudentId = tss.Student.StudentId;
 				sc.StudentDataEntity.StudentDatabaseID = tss.Id;
 				sc.StudentDataEntity.StudentName = tss.Student.FullName;
-				sc.StudentDataEntity.ConnectionState = StudentConnectionState.ExpectedToJoin;
+				sc.StudentDataEntity.ConnectionState = StudentConnectionState.Registered;
 				sc.StudentDataEntity.Guest = student.Guest;
                 this.clientContextManager.AddStudentContextToDesktop(sc);
 				unique = sc.Student.Id;
@@ -856,7 +856,7 @@ namespace garviNo.Desktop.StudentApplication
                     {
                         DataUpdateDeviceMessage deviceMessage = new DataUpdateDeviceMessage();
 
-                        student.StudentDataEntity.ApplicationState = StudentApplicationState.None;
+                        student.StudentDataEntity.ApplicationState = StudentApplicationState.Wait;
                         deviceMessage.DeltaEntityList.Add(student.StudentDataEntity.GetDeltaEntity());
 
                         if(student.StudentClient != null)
@@ -919,7 +919,7 @@ namespace garviNo.Desktop.StudentApplication
 					synced = true;
 				}
 
-				student.StudentDataEntity.ConnectionState = StudentConnectionState.ExpectedToJoin;
+				student.StudentDataEntity.ConnectionState = StudentConnectionState.Registered;
 			
 				if (synced)
 				{
@@ -1031,7 +1031,7 @@ namespace garviNo.Desktop.StudentApplication
         
 		private void UpdateTeacheriPadRosterForDisconnectedNoniPadDevice(StudentContext student)
         {
-            student.StudentDataEntity.ConnectionState = StudentConnectionState.ExpectedToJoin;
+            student.StudentDataEntity.ConnectionState = StudentConnectionState.Registered;
 
             if (student.StudentDataEntity.Guest.HasValue && student.StudentDataEntity.Guest.Value)
             {
@@ -1218,7 +1218,7 @@ namespace garviNo.Desktop.StudentApplication
 					IEnumerable<IPreferences> prefs = ApplicationContainer.Instance.ResolveConcrete<IPreferencesRepository>().GetAll();
 					foreach (IPreferences pref in prefs)
 					{
-						useStickerID = pref.JoinStyle == JoinStyle.StickerID;
+						useStickerID = pref.JoinStyle == JoinStyle.StickerId;
 						break;
 					}
 				}
@@ -1266,7 +1266,7 @@ namespace garviNo.Desktop.StudentApplication
             {
                 ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
                 Srs.Core.Join join = new Srs.Core.Join();
-                if (controller.Preferences.JoinStyle == JoinStyle.StickerID)
+                if (controller.Preferences.JoinStyle == JoinStyle.StickerId)
                 {
                     // The join ID is the sticker ID under the StickerID join style and the student
                     // ID otherwise. It must match what ValidateNonGuest looked up.
@@ -1288,7 +1288,7 @@ namespace garviNo.Desktop.StudentApplication
 		private void DisconnectWithSrsSessionManager(StudentContext student)
         {
             // Only students that are expected or allowed to join are handled
-            if (student.StudentDataEntity.ConnectionState == StudentConnectionState.ExpectedToJoin || student.StudentDataEntity.ConnectionState == StudentConnectionState.AllowedToJoin)
+            if (student.StudentDataEntity.ConnectionState == StudentConnectionState.Registered || student.StudentDataEntity.ConnectionState == StudentConnectionState.AllowedToJoin)
             {
                 // Only those that confirmed their identity can be disconnected.
                 if (student.IsIdentityConfirmed)
@@ -1354,10 +1354,10 @@ namespace garviNo.Desktop.StudentApplication
             switch (questionType)
             {
                 case QuestionType.TrueFalse:
-                    retType = MobileQuestionType.TrueOrFalse;
+                    retType = MobileQuestionType.TrueFalse;
                     break;
                 case QuestionType.YesNo:
-                    retType = MobileQuestionType.YesOrNo;
+                    retType = MobileQuestionType.YesNo;
                     break;
                 case QuestionType.AgreeDisagree:
                     retType = MobileQuestionType.AgreeOrDisagree;
@@ -1365,7 +1365,7 @@ namespace garviNo.Desktop.StudentApplication
                 case QuestionType.Numeric:
                     retType = MobileQuestionType.Numeric;
                     break;
-                case QuestionType.CustomMultipleChoice:
+                case QuestionType.Custom:
                     retType = MobileQuestionType.Custom;
                     break;
                 case QuestionType.Scaled1:
@@ -1392,11 +1392,11 @@ namespace garviNo.Desktop.StudentApplication
         /// <returns>The SRS.iOS MobileQuestionKind</returns>
         private MobileQuestionKind? TranslateQuestionKind(QuestionKind questionKind)
         {
-            MobileQuestionKind retType = MobileQuestionKind.Regular;
+            MobileQuestionKind retType = MobileQuestionKind.Unknown;
 
             if (questionKind == QuestionKind.HandHelds)
             {
-                retType = MobileQuestionKind.HandHelds;
+                retType = MobileQuestionKind.ExamView;
             }
 
             return retType;
@@ -1410,7 +1410,7 @@ namespace garviNo.Desktop.StudentApplication
         private MobileAnswerFormat? TranslateAnswerFormat(AnswerFormat answerFormat)
         {
             // Any answer format that is not listed falls back to LetterOrFractionAndDecimal.
-            MobileAnswerFormat retType = MobileAnswerFormat.LetterOrFractionAndDecimal;
+            MobileAnswerFormat retType = MobileAnswerFormat.LET_USER_CHOOSE_KEY_TYPE;
 
             switch (answerFormat)
             {
@@ -1418,10 +1418,10 @@ namespace garviNo.Desktop.StudentApplication
                     retType = MobileAnswerFormat.Fraction;
                     break;
                 case AnswerFormat.DecimalAndFractions:
-                    retType = MobileAnswerFormat.DecimalAndFraction;
+                    retType = MobileAnswerFormat.NUMERIC;
                     break;
                 case AnswerFormat.Letters:
-                    retType = MobileAnswerFormat.Letter;
+                    retType = MobileAnswerFormat.ALPHA;
                     break;
             }
 
@@ -1565,7 +1565,7 @@ namespace garviNo.Desktop.StudentApplication
 		public void StartVerbalQuestion(ITeachingSessionQuestion currentQuestion)
         {
 			// set default application state back to Active for the question
-			this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.Active);
+			this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.VerbalQuestion);
 
 			TestEntity test = this.mobileDataFactory.GetTestEntity(VerbalTestKey);
             QuestionEntity question = this.mobileDataFactory.GetQuestionEntity(VerbalQuestionKey);
@@ -1593,7 +1593,7 @@ namespace garviNo.Desktop.StudentApplication
             question.Answered = null;
             question.HasCorrectAnswer = currentQuestion.Question.HasCorrectAnswer;
             
-            if (question.QuestionKind == MobileQuestionKind.HandHelds)
+            if (question.QuestionKind == MobileQuestionKind.ExamView)
             {
                 question.EvQuestionIndex = ApplicationContainer.Instance.ResolveConcrete<IExamViewReaderManager>().CurrentQuestionIndex;
             }
@@ -1629,7 +1629,7 @@ namespace garviNo.Desktop.StudentApplication
             {
                 GetActiveClassSession();
             }
-            this.ActiveClass.Classroom.State = ClassroomState.QuestionRunning;
+            this.ActiveClass.Classroom.State = ClassroomState.VerbalStarted;
 
             MobileEntityBase activeClassDeltaEntity = this.ActiveClass.Classroom.GetDeltaEntity();
             List<IMobileStudentDataModelClient> connectedClientList = new List<IMobileStudentDataModelClient>();
@@ -1692,11 +1692,11 @@ namespace garviNo.Desktop.StudentApplication
             {
                 if (this.currentConstructedResponseSession != null)
                 {
-                    this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.WaitingForTeacher);
+                    this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.ConstructedTeaching);
                 }
                 else
                 {
-                    this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.None);
+                    this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.Wait);
                 }
                 question.QuestionStarted = false;
                 this.currentVerbalTest.TestStarted = false;
@@ -1710,7 +1710,7 @@ namespace garviNo.Desktop.StudentApplication
                 MobileEntityBase testDeltaEntity = this.currentVerbalTest.GetDeltaEntity();
                 MobileEntityBase questionDeltaEntity = question.GetDeltaEntity();
 
-                this.ActiveClass.Classroom.State = ClassroomState.TestStopped;
+                this.ActiveClass.Classroom.State = ClassroomState.VerbalEnded;
                 MobileEntityBase activeClassDeltaEntity = this.ActiveClass.Classroom.GetDeltaEntity();
 
                 foreach (StudentContext student in this.clientContextManager.StudentRoster)
@@ -1723,7 +1723,7 @@ namespace garviNo.Desktop.StudentApplication
                         deviceMessage.DeltaEntityList.Add(questionDeltaEntity);
                         deviceMessage.DeltaEntityList.Add(activeClassDeltaEntity);
 
-                        if (this.clientContextManager.CurrentStudentApplicationState == StudentApplicationState.WaitingForTeacher)
+                        if (this.clientContextManager.CurrentStudentApplicationState == StudentApplicationState.ConstructedTeaching)
                         {
                             // WaitingForTeacher sends the whole student entity so that the device
                             // rebuilds its state for the constructed-response session. Otherwise
@@ -1749,7 +1749,7 @@ namespace garviNo.Desktop.StudentApplication
             QuestionEntity question = this.currentVerbalTest.Questions.First();
             if (question != null)
             {
-                this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.Active);
+                this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.VerbalQuestion);
 
                 List<IMobileStudentDataModelClient> connectedClientList = new List<IMobileStudentDataModelClient>();
 
@@ -1766,7 +1766,7 @@ namespace garviNo.Desktop.StudentApplication
                 {
                     GetActiveClassSession();
                 }
-                this.ActiveClass.Classroom.State = ClassroomState.QuestionRunning;
+                this.ActiveClass.Classroom.State = ClassroomState.VerbalStarted;
 
                 MobileEntityBase activeClassDeltaEntity = this.ActiveClass.Classroom.GetDeltaEntity();
 
@@ -1832,7 +1832,7 @@ namespace garviNo.Desktop.StudentApplication
             // Old annotations are cleared before a new session begins, so the new session starts
             // with blank drawings for everyone.
             this.clientContextManager.ClearAllStudentAnnotationDataAndNotifyStudentsAndTeacher();
-            this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.WaitingForTeacher);
+            this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.ConstructedTeaching);
 
             this.currentConstructedResponseSession = new ActiveConstructedResponseSession();
 
@@ -1849,8 +1849,8 @@ namespace garviNo.Desktop.StudentApplication
             bool hasImageContent = false;
 
             // image based templates carry their content in the message
-            if (crSession.TemplateType == ConstructedResponseBackgroundTemplateType.Screenshot ||
-                crSession.TemplateType == ConstructedResponseBackgroundTemplateType.Image ||
+            if (crSession.TemplateType == ConstructedResponseBackgroundTemplateType.DesktopScreenShot ||
+                crSession.TemplateType == ConstructedResponseBackgroundTemplateType.Gallery ||
                 crSession.TemplateType == ConstructedResponseBackgroundTemplateType.Slide)
             {
                 if (message.DataBuffer != null)
@@ -1910,7 +1910,7 @@ namespace garviNo.Desktop.StudentApplication
             {
                 GetActiveClassSession();
             }
-            this.activeClass.Classroom.State = ClassroomState.ConstructedResponseRunning;
+            this.activeClass.Classroom.State = ClassroomState.ConstructedResponseStarted;
             MobileEntityBase activeClassDeltaEntity = this.activeClass.Classroom.GetDeltaEntity();
 
             foreach (StudentContext student in this.clientContextManager.StudentRoster)
@@ -2064,11 +2064,11 @@ namespace garviNo.Desktop.StudentApplication
                 // override default state set by StopVerbal() call before this method is called.
                 if (this.currentVerbalTest != null && this.currentVerbalTest.TestStarted.Value)
                 {
-                    clientContextManager.ChangeStudentApplicationState(StudentApplicationState.Active);
+                    clientContextManager.ChangeStudentApplicationState(StudentApplicationState.VerbalQuestion);
                 }
                 else
                 {
-                    clientContextManager.ChangeStudentApplicationState(StudentApplicationState.None);
+                    clientContextManager.ChangeStudentApplicationState(StudentApplicationState.Wait);
                 }
 
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, a =>
@@ -2240,7 +2240,7 @@ namespace garviNo.Desktop.StudentApplication
                 this.ActiveClass.Classroom.IsTimerOn = message.UseTimer;
                 this.ActiveClass.Classroom.IsTimerRunning = false;
                 this.ActiveClass.Classroom.MinutesRemaining = message.TestTime;
-                this.ActiveClass.Classroom.State = ClassroomState.SmaRunning; 
+                this.ActiveClass.Classroom.State = ClassroomState.SMAStarted; 
 
                 MobileEntityBase activeClassDeltaEntity = this.ActiveClass.Classroom.GetDeltaEntity();
                 // set teaching session s.m.a test properties
@@ -2390,7 +2390,7 @@ namespace garviNo.Desktop.StudentApplication
                     session = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(sessionId);
                     if (session != null && session.IsSelfPaced)
                     {
-                        this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.None);
+                        this.clientContextManager.ChangeStudentApplicationState(StudentApplicationState.Wait);
 
                         // session printing
                         this.clientContextManager.UpdateStudentContextTestScores(session);
@@ -2399,7 +2399,7 @@ namespace garviNo.Desktop.StudentApplication
                         this.currentSelfPacedTest.Questions = new List<QuestionEntity>();
                         this.currentSelfPacedTest.ContentURL = NoContent;
 
-                        this.ActiveClass.Classroom.State = ClassroomState.SmaStopped;
+                        this.ActiveClass.Classroom.State = ClassroomState.SMAEnded;
                         this.ActiveClass.Classroom.IsSelfPaced = false;
 
                         this.isSmaSessionStarted = false;
@@ -2462,7 +2462,7 @@ namespace garviNo.Desktop.StudentApplication
             if (currentSelfPacedTest != null)
             {
                 // Set the student state.
-                this.clientContextManager.ChangeStudentApplicationState(play ? StudentApplicationState.SelfPacedTesting : StudentApplicationState.None);
+                this.clientContextManager.ChangeStudentApplicationState(play ? StudentApplicationState.SMA : StudentApplicationState.Wait);
 
                 this.currentSelfPacedTest.AllowQuestionNavigation = play;
 

@@ -717,7 +717,7 @@ namespace garviNo.Desktop.WebClicker
 
                 if (this.currentQuestion != null && this.currentQuestion.Question != null)
                 {
-                    if (this.currentQuestion.Question.QuestionType == QuestionType.TF)
+                    if (this.currentQuestion.Question.QuestionType == QuestionType.TrueFalse)
                     {
                         if (voteMsg.Vote != null && voteMsg.Vote.ToLower().StartsWith("t"))
                         {
@@ -728,7 +728,7 @@ namespace garviNo.Desktop.WebClicker
                             voteMsg.Vote = "B";
                         }
                     }
-                    else if (this.currentQuestion.Question.QuestionType == QuestionType.MixedMathMix)
+                    else if (this.currentQuestion.Question.QuestionType == QuestionType.YesNo)
                     {
                         if (voteMsg.Vote != null && voteMsg.Vote.ToLower().StartsWith("y"))
                         {
@@ -978,7 +978,7 @@ namespace garviNo.Desktop.WebClicker
             ISrsSessionController sessionController = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
 
             var join = new Join();
-            if (sessionController.Preferences.JoinStyle == JoinStyle.Hardware)
+            if (sessionController.Preferences.JoinStyle == JoinStyle.StickerId)
             {
                 join.JoinId = stickerId.ToString();
             }

@@ -13,12 +13,7 @@ namespace PufferFish.Core.DataModel.Entities {
         SMAEnded,
         ConstructedResponseStarted,
         ConstructedResponseEnded,
-        // Names the Desktop code uses: the same states under other names, then annotation during a running test.
-        QuestionRunning = VerbalStarted,
-        TestStopped = VerbalEnded,
-        SmaRunning = SMAStarted,
-        SmaStopped = SMAEnded,
-        ConstructedResponseRunning = ConstructedResponseStarted,
+        // Used by the Desktop code; no member above means the same.
         CornerstoneRunningTestAnnotation = 6
         
     }

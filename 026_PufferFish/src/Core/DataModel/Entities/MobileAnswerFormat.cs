@@ -7,10 +7,7 @@ namespace PufferFish.Core.DataModel.Entities {
         ALPHA,
         LET_USER_CHOOSE_KEY_TYPE,
         SMS_TEXT_MESSAGING,
-        // Names the Desktop code uses: the same formats under other names, then fractions only.
-        DecimalAndFraction = NUMERIC,
-        Letter = ALPHA,
-        LetterOrFractionAndDecimal = LET_USER_CHOOSE_KEY_TYPE,
+        // Used by the Desktop code; no member above means the same.
         Fraction = 4
     }
 }

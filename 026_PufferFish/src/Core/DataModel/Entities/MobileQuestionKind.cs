@@ -4,9 +4,6 @@ namespace PufferFish.Core.DataModel.Entities {
     /// </summary>
     public enum MobileQuestionKind {
         Unknown,
-        ExamView,
-        // Names the Desktop code uses for the same kinds.
-        Regular = Unknown,
-        HandHelds = ExamView
+        ExamView
     }
 }

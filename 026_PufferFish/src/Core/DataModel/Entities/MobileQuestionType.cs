@@ -14,9 +14,7 @@ namespace PufferFish.Core.DataModel.Entities {
         YesNo,
         Unknown,
         Unsupported,
-        // Names the Desktop code uses: the same types under other names, then the types with no counterpart.
-        TrueOrFalse = TrueFalse,
-        YesOrNo = YesNo,
+        // Used by the Desktop code; no member above means the same.
         AgreeOrDisagree = 11,
         Custom = 12,
         Scaled1 = 13,

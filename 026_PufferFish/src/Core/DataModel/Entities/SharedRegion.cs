@@ -10,9 +10,6 @@ namespace PufferFish.Core.DataModel.Entities {
         BottomRight,
         Left,
         Right,
-        Full,
-        // Names the Desktop code uses for the same regions.
-        TopLeft = UpperLeft,
-        TopRight = UpperRight
+        Full
     }
 }

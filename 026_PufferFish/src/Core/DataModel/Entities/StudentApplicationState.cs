@@ -11,11 +11,7 @@ namespace PufferFish.Core.DataModel.Entities {
         Disconnect,
         TMAResults,
         SMAResults,
-        // Names the Desktop code uses: the same states under other names, then identity confirmed.
-        None = Wait,
-        WaitingForTeacher = ConstructedTeaching,
-        Active = VerbalQuestion,
-        SelfPacedTesting = SMA,
+        // Used by the Desktop code; no member above means the same.
         Validated = 8
     }
 }

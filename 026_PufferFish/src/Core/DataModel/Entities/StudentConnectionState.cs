@@ -8,8 +8,7 @@ namespace PufferFish.Core.DataModel.Entities {
         Connected,
         Disconnected,
         RemovedFromRoster,
-        // Names the Desktop code uses: on the roster and expected, then allowed to join.
-        ExpectedToJoin = Registered,
+        // Used by the Desktop code; no member above means the same.
         AllowedToJoin = 5
     }
 }

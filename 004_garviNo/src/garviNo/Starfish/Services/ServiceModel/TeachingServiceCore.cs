@@ -437,7 +437,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             {
                 Question.CreateMultipleChoiceResponseChoices(question, numberOfChoices);
             }
-            else if (type == QuestionType.NumericResponse)
+            else if (type == QuestionType.Numeric)
             {
                 Question.CreateNumericResponseChoice(question, answer, marginOfError, gradeFormat);   
             }
@@ -504,7 +504,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                 // Numeric and short answer questions keep the answer text itself on their single
                 // response choice. Other types mark existing choices, so their choices must
                 // already exist.
-                if (q.QuestionType == QuestionType.NumericResponse || q.QuestionType == QuestionType.ShortAnswer)
+                if (q.QuestionType == QuestionType.Numeric || q.QuestionType == QuestionType.ShortAnswer)
                 {
                     var rc = q.ResponseChoices.FirstOrDefault();
                     if (rc != null)
@@ -629,7 +629,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                             }
 
                             // review questions are kept as omitted multiple choice questions
-                            if (question.QuestionType == QuestionType.Review)
+                            if (question.QuestionType == QuestionType.Unsupported)
                             {
                                 sessionQuestion.Question.QuestionType = QuestionType.MultipleChoice;
                                 Question.CreateMultipleChoiceResponseChoices(sessionQuestion.Question, 2);
@@ -830,7 +830,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                         }
                         break;
 
-                    case QuestionType.NumericResponse:
+                    case QuestionType.Numeric:
                         {
                             var sr = numericResponseRepo.Create();
                             sr.Response = sessionResponseArg.Response;
@@ -891,7 +891,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                         }
                         break;
 
-                    case QuestionType.NumericResponse:
+                    case QuestionType.Numeric:
                         {
                             var sr = numericResponseRepo.GetById(sessionResponseArg.SessionResponse.Id);
                             sr.Response = sessionResponseArg.Response;
@@ -997,7 +997,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                                 case garviNo.ExamViewContent.QuestionType.NumericResponse:
                                     bool gradeFormat;
                                     answerString = GetNumericAnswer(q, out gradeFormat);
-                                    question.QuestionType = QuestionType.NumericResponse;
+                                    question.QuestionType = QuestionType.Numeric;
                                     // The numeric choice is built without saving. It is only
                                     // stored after it passes validation.
                                     Question.CreateNumericResponseChoice(question, answerString, 0, gradeFormat, false);
@@ -1018,7 +1018,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                                             // but is not graded.
                                             log.Debug("Numeric question answer failed validation rules.  Question will be omitted from the test. [" + messages.ToNewLineSeparatedString() + "]");
                                             question.RemoveAllResponseChoices();
-                                            question.QuestionType = QuestionType.Review;
+                                            question.QuestionType = QuestionType.Unsupported;
                                         }
                                     }
                                     break;
@@ -1046,7 +1046,7 @@ namespace garviNo.Starfish.Services.ServiceModel
 
                                 default:
                                     log.Debug("Unable to assign question type [" + q.Type + "] while converting ExamViewQuestions");
-                                    question.QuestionType = QuestionType.Review;
+                                    question.QuestionType = QuestionType.Unsupported;
                                     break;
                             }
 
@@ -1055,13 +1055,13 @@ namespace garviNo.Starfish.Services.ServiceModel
                             {
                                 if (q.AnswerChoices.Count() > 6)
                                 {
-                                    question.QuestionType = QuestionType.Review;
+                                    question.QuestionType = QuestionType.Unsupported;
                                 }
                             }
                             
                             // These fields are copied for every question, including ones that
                             // became Review.
-                            question.QuestionKind = QuestionKind.Existing;
+                            question.QuestionKind = QuestionKind.ExamView;
                             question.Difficulty = q.QuestionInfo.Difficulty;
                             question.LearningObjective = q.QuestionInfo.LearningObjective;
                             question.MultiMediaLink = q.QuestionInfo.LinkString;
@@ -1155,7 +1155,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             }
             else
             {
-                question.QuestionType = QuestionType.Review; // review question type
+                question.QuestionType = QuestionType.Unsupported; // review question type
                 log.Debug("Unable to assign question type [" + q.Type + "] while converting ExamViewQuestions");
             }
         }
