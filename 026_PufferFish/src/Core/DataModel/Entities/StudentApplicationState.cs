@@ -10,6 +10,8 @@ namespace PufferFish.Core.DataModel.Entities {
         MultiUser,
         Disconnect,
         TMAResults,
-        SMAResults
+        SMAResults,
+        // Used by the Desktop code; no member above means the same.
+        Validated = 8
     }
 }

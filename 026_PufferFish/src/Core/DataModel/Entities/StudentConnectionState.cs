@@ -7,6 +7,8 @@ namespace PufferFish.Core.DataModel.Entities {
         Registered,
         Connected,
         Disconnected,
-        RemovedFromRoster
+        RemovedFromRoster,
+        // Used by the Desktop code; no member above means the same.
+        AllowedToJoin = 5
     }
 }
