@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using System.Resources;
 using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Flow.Messages;
 using garviNo.Cornerstone.Utility;
 using garviNo.Flow.Properties;
 using garviNo.Flow.Services;
@@ -83,6 +85,7 @@ namespace garviNo.Flow
             FlowLicenseManager licenseManager = new FlowLicenseManager();
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(licenseManager);
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<WorkspaceController>(new WorkspaceController());
+            StartUrlServer();
             SessionController sessionController = new SessionController();
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(sessionController);
 
@@ -90,6 +93,23 @@ namespace garviNo.Flow
             // it is done, so the controller is registered first.
             licenseManager.RequestLicense();
             sessionController.StartSession();
+        }
+
+        /// <summary>
+        /// Starts the URL server that vote:// links reach Flow through, hands its launch, prepare
+        /// and clear requests to the session controller as messages, and publishes the port it
+        /// took (flow_rt.dat) for the link handler.
+        /// </summary>
+        public static HttpLiteURLServer StartUrlServer()
+        {
+            IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
+            HttpLiteURLServer.questionLaunchRequest += (source, question) => router.HandleMessage(new UrlQuestionLaunchRequestMessage { source = source, question = question });
+            HttpLiteURLServer.questionPrepareRequest += (source, question) => router.HandleMessage(new UrlQuestionPrepareRequestMessage { source = source, question = question });
+            HttpLiteURLServer.clearRequest += source => router.HandleMessage(new UrlClearRequestQuestionMessage { source = source });
+            HttpLiteURLServer server = new HttpLiteURLServer();
+            server.startListening();
+            FlowBaseConfig.httpVotingInterfacePort = server.portNumber;
+            return server;
         }
 
         /// <summary>

@@ -25,6 +25,9 @@ namespace FlowDomain
         StoppingForClass,
         Break,
         Locked,
-        PartialSession
+        PartialSession,
+        Waiting,                //!< Session waiting: URL and Workspace questions are neither launched nor prepared.
+        QuestionPrepareOk,      //!< A URL question prepared.
+        QuestionLaunchOk        //!< A URL question launched.
     }
 }

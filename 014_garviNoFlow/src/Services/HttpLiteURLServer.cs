@@ -267,7 +267,7 @@ namespace garviNo.Flow.Services
 
             HttpUrlClient aux_temp_ED_Net_TCPClient = null;
 
-            aux_temp_ED_Net_TCPClient = (HttpUrlClient)HttpTcpClient.AllClients[whoConnected];
+            aux_temp_ED_Net_TCPClient = (HttpUrlClient)HttpUrlClient.AllClients[whoConnected];
 
             if (clientConnectedEvent != null)
             {
@@ -365,7 +365,7 @@ namespace garviNo.Flow.Services
                 try
                 {
                     HttpUrlClient disClient = null;
-                    foreach (HttpUrlClient disClient_loopVariable in HttpUrlClient.AllClients)
+                    foreach (HttpUrlClient disClient_loopVariable in new System.Collections.ArrayList(HttpUrlClient.AllClients.Values))
                     {
                         disClient = disClient_loopVariable;
                         disClient.disconnect();
@@ -375,7 +375,8 @@ namespace garviNo.Flow.Services
                 {
 
                 }
-                this.listenThread.Abort();
+                // The listening thread belongs to the HttpUrlLServer, which stops it.
+                if (this.listenThread != null) this.listenThread.Abort();
                 this.srv.stopListener();
                 this.srv = null;
             }
@@ -394,7 +395,7 @@ namespace garviNo.Flow.Services
             try
             {
                 HttpUrlClient disClient = null;
-                foreach (HttpUrlClient disClient_loopVariable in HttpUrlClient.AllClients)
+                foreach (HttpUrlClient disClient_loopVariable in HttpUrlClient.AllClients.Values)
                 {
                     disClient = disClient_loopVariable;
                     if ((disClient._clientIP != exceptClient))
@@ -414,7 +415,7 @@ namespace garviNo.Flow.Services
             try
             {
                 HttpUrlClient disClient = null;
-                foreach (HttpUrlClient disClient_loopVariable in HttpUrlClient.AllClients)
+                foreach (HttpUrlClient disClient_loopVariable in HttpUrlClient.AllClients.Values)
                 {
                     disClient = disClient_loopVariable;
                     disClient.SendMessage(msg);

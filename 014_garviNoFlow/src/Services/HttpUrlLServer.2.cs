@@ -25,6 +25,8 @@ namespace garviNo.Flow.Services
             // listenPort must be set before this call; binds on all interfaces.
             listener = new TcpListener(IPAddress.Any, listenPort);
             listener.Start();
+            // Port 0 takes a free port; the port taken is kept.
+            listenPort = ((IPEndPoint)listener.LocalEndpoint).Port;
             listenThread = new Thread(DoListen);
             // A background thread does not keep the process alive on exit.
             listenThread.IsBackground = true;

@@ -98,10 +98,10 @@ namespace garviNo.Flow.Services
         {
             switch (currentSession.Status)
             {
-                case FlowSessionStatus.Ready:
+                case FlowSessionStatus.QuestionPrepareOk:
                     currentSession.ChangeStatusToReady();
                     break;
-                case FlowSessionStatus.Voting:
+                case FlowSessionStatus.QuestionLaunchOk:
                     currentSession.ChangeStatusToTestLoaded();
                     break;
             }

@@ -334,7 +334,7 @@ namespace garviNo.Flow.Services
 
                 // In Waiting, Closed or Testing status only desktop questions get past this check;
                 // every other source returns here.
-                if (currentSession.Status == FlowSessionStatus.Ready || currentSession.Status == FlowSessionStatus.End || currentSession.Status == FlowSessionStatus.TestVoting)
+                if (currentSession.Status == FlowSessionStatus.Waiting || currentSession.Status == FlowSessionStatus.End || currentSession.Status == FlowSessionStatus.TestVoting)
                 {
                     if (msg.question.QuestionSource == FlowQuestionSource.Tag || (msg.question.QuestionSource != FlowQuestionSource.Tag && msg.question.QuestionSource != FlowQuestionSource.Session))
                     {
@@ -430,7 +430,7 @@ namespace garviNo.Flow.Services
         public void event_urlQuestionPrepareRequest(UrlQuestionPrepareRequestMessage msg)
         {
             if (currentSession.Participants.Count > 0 && currentSession.Status != FlowSessionStatus.Voting &&
-                currentSession.Status != FlowSessionStatus.Ready && currentSession.Status != FlowSessionStatus.End &&
+                currentSession.Status != FlowSessionStatus.Waiting && currentSession.Status != FlowSessionStatus.End &&
                 currentSession.Status != FlowSessionStatus.TestVoting)
             {
                 // The new FlowQuestion is replaced at once by the incoming question, so it is
