@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Cryptography;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Domain.Repositories;
+using garviNo.Cornerstone.Domain.Repositories.Mappings;
+using garviNo.Cornerstone.DomainLibrary;
+using garviNo.Cornerstone.DomainLibrary.NativeDatabaseSupport;
+using garviNo.Cornerstone.Hibernate;
+using garviNo.Cornerstone.Hibernate.NativeDatabaseSupport;
+using garviNo.Cornerstone.InfrastructureUtility;
+using garviNo.Cornerstone.Log4NetWrapper;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Cornerstone.Services.ServiceModel;
+using garviNo.Cornerstone.Utility;
+using garviNo.Desktop.Support;
+using garviNo.PluginFramework;
+using garviNo.Starfish.UsageReporting;
+using garviNo.SteamPunk.DesktopHost.Configuration;
+using SteamPunk.HostSystemUtility;
+
+[assembly: DependencyInjectionConfigurationAssembly]
+
+namespace garviNo.Desktop.Configuration
+{
+    /// <summary>
+    /// Registers what the Desktop program resolves: logging and messaging, its settings, the
+    /// local SQLite database through NHibernate with the entities, repositories and translators,
+    /// then the Desktop's own services and the application itself.
+    /// </summary>
+    public static class ApplicationConfiguration
+    {
+        public static void AddConfigurationToApplicationContainer()
+        {
+            AddCommonConfiguration();
+            AddPersistenceConfiguration();
+            AddApplicationSpecificConfiguration();
+        }
+
+        private static void AddCommonConfiguration()
+        {
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ILogManager), typeof(LogManagerWrapper));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ILogEvents), typeof(LogEvents));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IMessageRouter), typeof(MessageRouter));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHasher), typeof(Hasher));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IVideoFeed), typeof(VideoFeed));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHostSettings), typeof(DesktopHostSettings));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceSettings), typeof(ServiceSettings));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IInfrastructureSettings), typeof(InfrastructureSettings));
+        }
+
+        /// <summary>
+        /// Each entity, repository and translator interface gets the class of the same name.
+        /// </summary>
+        private static void AddPersistenceConfiguration()
+        {
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IPersistenceSessionFactory), typeof(HibernateSessionFactory));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IPersistenceSessionManager), typeof(DesktopSessionManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IDatabaseManager), typeof(HibernateDatabaseManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(INativeDatabaseSupport), typeof(SQLiteHibernateSupport));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IPersistenceConfiguration), typeof(CornerstonePersistenceConfiguration));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IApplicationProperties), typeof(ApplicationProperties));
+            ApplicationContainer.Instance.RegisterTypeAsNormalInstance(typeof(ISchemaGenerationAttributes), typeof(SchemaGenerationAttributes));
+
+            Type[] types = typeof(Role).Assembly.GetTypes();
+            foreach (Type type in types.Where(t => t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition))
+            {
+                Type contract = type.GetInterface("I" + type.Name);
+                if (type.Namespace == typeof(Role).Namespace && contract != null && type.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    ApplicationContainer.Instance.RegisterTypeAsNormalInstance(contract, type);
+                }
+                else if (type.Namespace == typeof(IRoleRepository).Namespace && IsHibernateRepository(type))
+                {
+                    foreach (Type repository in type.GetInterfaces().Where(i => i.Namespace == typeof(IRoleRepository).Namespace && i.Name.EndsWith("Repository")))
+                    {
+                        ApplicationContainer.Instance.RegisterTypeAsSingleton(repository, type);
+                    }
+                }
+                else if (type.Namespace == typeof(ICourseTranslator).Namespace && type.Name.EndsWith("Translator") && contract != null)
+                {
+                    ApplicationContainer.Instance.RegisterTypeAsSingleton(contract, type);
+                }
+            }
+        }
+
+        private static bool IsHibernateRepository(Type type)
+        {
+            for (Type t = type.BaseType; t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(HibernateRepository<>))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static void AddApplicationSpecificConfiguration()
+        {
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IDatabaseService), typeof(DatabaseService));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ILicenseManager), typeof(LicenseManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IUsageLog), typeof(UsageLog));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IPluginManager), typeof(PluginManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IApplication), typeof(DesktopApplication));
+        }
+    }
+}

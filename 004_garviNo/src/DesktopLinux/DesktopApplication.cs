@@ -1,0 +1,41 @@
+using garviNo.Cornerstone.Configuration;
+using garviNo.Desktop.Support;
+
+namespace garviNo.Desktop
+{
+    /// <summary>
+    /// The Desktop program: the classroom application on the shared Application start, with its
+    /// data under ~/.Cornerstone/Desktop.
+    /// </summary>
+    public class DesktopApplication : Application
+    {
+        public override string ShortInternalName
+        {
+            get { return "Desktop"; }
+        }
+
+        public override string CurrentUsageContextKey
+        {
+            get { return "Desktop"; }
+        }
+
+        public override string CurrentUsageContextValue
+        {
+            get { return "TeachingSession"; }
+        }
+
+        public override int MaxStudentsInSession
+        {
+            get { return 1000; }
+        }
+
+        /// <summary>
+        /// The local database is named before the shared start opens or creates it.
+        /// </summary>
+        public override void Start()
+        {
+            ApplicationContainer.Instance.ResolveConcrete<IDatabaseService>().DatabaseName = "DesktopDB.s3db";
+            base.Start();
+        }
+    }
+}
