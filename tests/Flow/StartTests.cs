@@ -16,19 +16,24 @@ namespace Tests.Flow
         [Fact]
         public void MainWindowStartsASessionAndTakesMainViewCommandsFromThePage()
         {
-            string[] lines = Start("SetTfPage", "OpenUsersManagement");
+            // The page first says it has its data (MainView's handleSpinnakerReady), as a loaded page does.
+            string[] lines = Start("OnSpinnakerReady", "SetTfPage", "OpenUsersManagement", "OptionsViewModel.LoadLicenseInfo",
+                "OptionsViewModel.OpenSettingsPanel");
 
             Assert.Contains("0 window=True Flow", lines);
             Assert.Contains(lines, l => l.StartsWith("0 view=MainView.html file://") && l.EndsWith("/MainView.html"));
             Assert.Contains("0 loaded=True", lines);
             Assert.Contains("0 session=Ready", lines);
             Assert.Contains("0 tfpage=False", lines);
-            Assert.Contains("0 users=False ", lines);
+            Assert.Contains("1 tfpage=False", lines);
+            Assert.Contains("0 open=", lines);
 
-            Assert.Contains("1 tfpage=True", lines);
-            Assert.Contains("1 page=True", lines);
-            // The users management window opens with its view.
-            Assert.Contains("2 users=True UsersManagementView.html", lines);
+            Assert.Contains("2 tfpage=True", lines);
+            Assert.Contains("2 page=True", lines);
+            // The windows of the users and the licence open with their views.
+            Assert.Contains("3 open=UsersManagementView.html", lines);
+            Assert.Contains("4 open=LicenseInfoView.html,UsersManagementView.html", lines);
+            Assert.Contains("5 open=LicenseInfoView.html,SettingsView.html,UsersManagementView.html", lines);
         }
 
         private static string[] Start(params string[] commands)
@@ -53,7 +58,7 @@ namespace Tests.Flow
                     Assert.Fail("FlowStart did not end");
                 }
                 string[] lines = output.Result.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
-                Assert.True(lines.Any(l => l.StartsWith("2 ")), output.Result + error.Result);
+                Assert.True(lines.Any(l => l.StartsWith(commands.Length + " ")), output.Result + error.Result);
                 return lines;
             }
         }

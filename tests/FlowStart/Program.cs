@@ -61,14 +61,14 @@ namespace FlowStart
         {
             MainViewModel main = (MainViewModel)win.ViewModel;
             SessionController session = ApplicationContainer.Instance.ResolveConcrete<SessionController>();
-            FlowWindow users = Window.ListToplevels().OfType<FlowWindow>().Single(w => w.View == "UsersManagementView.html");
+            string[] open = Window.ListToplevels().OfType<FlowWindow>().Where(w => w != win && w.Visible).Select(w => w.View).OrderBy(v => v).ToArray();
             Print(step, "window", win.Visible + " " + win.Title);
             Print(step, "view", win.Bridge.View + " " + win.WebView.Uri);
             Print(step, "loaded", win.Bridge.PageLoaded);
             Print(step, "session", session.currentSession.Status);
             Print(step, "tfpage", main.TfPage);
             Print(step, "page", PageModel(win)?.SelectToken("TfPage"));
-            Print(step, "users", users.Visible + " " + (users.Bridge != null ? users.Bridge.View : string.Empty));
+            Print(step, "open", string.Join(",", open));
         }
 
         /// <summary>The view model as the page holds it: the last whole model with the updates sent since.</summary>

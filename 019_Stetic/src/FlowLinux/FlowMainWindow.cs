@@ -23,6 +23,8 @@ namespace FlowLinux
 
         private readonly List<FlowWindow> _windows = new List<FlowWindow>();
         private FlowWindow _notificationWindow;
+        private FlowWindow _editQuestionWindow;
+        private FlowWindow _contentEditorWindow;
 
         public FlowMainWindow() : base("Flow", "MainView.html", null)
         {
@@ -67,6 +69,31 @@ namespace FlowLinux
             AddWindow<EventWindowsLmsConnectMessage>("LMSConnectionView.html", new LMSConnectionViewModel(), msg => EventWindows.Open);
             AddWindow<EventWindowsLMSConnectionGroupMessage>("LMSConnectionGroupsView.html", new LMSConnectionGroupsViewModel(), msg => msg.Event);
             AddWindow<EventWindowsLmsUploadStudentGradesMessage>("LmsUploadStudentGradesView.html", new LmsUploadStudentGradesViewModel(), msg => msg.Event);
+            AddWindow<EventWindowsContentViewerMessage>("ContentViewerView.html", new ContentViewerViewModel(), msg => msg.Event);
+
+            // The question editors get a new view model for each question they open; a finished
+            // edit (Question) or Close hides them.
+            messageRouter.AddHandler<EventWindowsEditQuestionMessage>(msg => InvokeOnUISafeThread(() =>
+            {
+                if (msg.Event == EventWindows.Open || msg.Event == EventWindows.NewQuestion)
+                    OpenEditor(ref _editQuestionWindow, "EditEditorView.html", new EditEditorViewModel(msg.InternalId));
+                else if (msg.Event == EventWindows.Question || msg.Event == EventWindows.Close)
+                    _editQuestionWindow?.Hide();
+            }));
+            messageRouter.AddHandler<EventWindowsEditQuestionImpromtuMessage>(msg => InvokeOnUISafeThread(() =>
+            {
+                if (msg.Event == EventWindows.EditQuestion)
+                    OpenEditor(ref _editQuestionWindow, "EditEditorView.html", new EditEditorViewModel(msg.quest));
+                else if (msg.Event == EventWindows.Question || msg.Event == EventWindows.Close)
+                    _editQuestionWindow?.Hide();
+            }));
+            messageRouter.AddHandler<EventWindowsTagContentEditorMessage>(msg => InvokeOnUISafeThread(() =>
+            {
+                if (msg.Event == EventWindows.Edit)
+                    OpenEditor(ref _contentEditorWindow, "TagContentEditorView.html", new TagQuestionContentEditorViewModel(msg.QuestionDefinition));
+                else
+                    _contentEditorWindow?.HandleEvent(msg.Event);
+            }));
 
             // Notifications pop up in their own window, shown and sized as the notification
             // centre asks.
@@ -87,6 +114,17 @@ namespace FlowLinux
             _windows.Add(window);
             messageRouter.AddHandler<TMessage>(msg => window.HandleEvent(eventOf(msg)));
             return window;
+        }
+
+        private void OpenEditor(ref FlowWindow window, string view, ViewModel viewModel)
+        {
+            if (window != null)
+            {
+                window.Destroy();
+            }
+            window = new FlowWindow("Flow", view, viewModel);
+            window.TransientFor = this;
+            window.ShowWindow();
         }
 
         private void HandleNotificationCenterChangeMessage(NotificationCenterChangeMessage msg)
