@@ -84,9 +84,6 @@ namespace garviNo.LinuxSupport
         private static extern IntPtr XOpenDisplay(string name);
 
         [DllImport("libX11.so.6")]
-        private static extern int XFlush(IntPtr display);
-
-        [DllImport("libX11.so.6")]
         private static extern byte XKeysymToKeycode(IntPtr display, UIntPtr keysym);
 
         [DllImport("libX11.so.6")]
@@ -229,7 +226,9 @@ namespace garviNo.LinuxSupport
                 if (display != IntPtr.Zero)
                 {
                     work();
-                    XFlush(display);
+                    // Waits until the server has carried out the input, so it has happened when
+                    // the call returns.
+                    XSync(display, false);
                 }
             }
         }
