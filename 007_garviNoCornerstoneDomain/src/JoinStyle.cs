@@ -7,6 +7,9 @@ namespace garviNo.Cornerstone.Domain
     {
         StickerId,
         StudentId,
-        DeviceId
+        DeviceId,
+        // Used by the Desktop code; no member above means the same.
+        PadID = 3,
+        DeviceStudentId = 4
     }
 }
