@@ -269,7 +269,19 @@ namespace garviNo.ExamViewContent
         /// <summary>Other question type.</summary>
         Other,
         /// <summary>Yes, no or uncertain; no file code carries it.</summary>
-        YesNoUncertain
+        YesNoUncertain,
+        // Kinds the Desktop converters name that have no member above.
+        General,
+        Dual,
+        WriteMultipleChoiceEquationTable,
+        Embedded,
+        FillInTheBlankWithWordList,
+        Sorting,
+        Prioritizing,
+        OpenEnded,
+        DragAndDrop,
+        TBox,
+        GrammarCheck
     }
 
     /// <summary>

@@ -42,7 +42,7 @@ namespace garviNo.Starfish.UsageReporting
 			this.Add(usagelist.ToArray());
 		}
 
-		public void Add(IUsage[] usagearray)
+		public void Add(params IUsage[] usagearray)
 		{
 			if (this.EnableUsageLogging)
 			{

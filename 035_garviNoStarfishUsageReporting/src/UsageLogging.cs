@@ -11,7 +11,7 @@ namespace garviNo.Starfish.UsageReporting
 	{
 		void Add(IUsage usage);
 		void Add(List<IUsage> usagelist);
-		void Add(IUsage[] usagearray);
+		void Add(params IUsage[] usagearray);
 		void AddDistinct(IUsage usage);
 		void AddDistinct(List<IUsage> usagelist);
 		void AddDistinct(IUsage[] usagearray);

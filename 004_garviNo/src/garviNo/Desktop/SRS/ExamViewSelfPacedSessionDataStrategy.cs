@@ -225,10 +225,10 @@ namespace garviNo.Desktop.SRS
 
                                     break;
                                 case ExamViewContent.QuestionType.MultipleChoice:
-                                case ExamViewContent.QuestionType.MultipleAnswer:
+                                case ExamViewContent.QuestionType.MultipleResponse:
                                     CreateMultipleChoiceQuestion(q, question);
                                     break;
-                                case ExamViewContent.QuestionType.Numeric:
+                                case ExamViewContent.QuestionType.NumericResponse:
                                     bool gradeFormat;
                                     pointFourAnswer = GetNumericAnswer(q, out gradeFormat);
 
@@ -259,8 +259,8 @@ namespace garviNo.Desktop.SRS
                                 case ExamViewContent.QuestionType.Matching:
                                 case ExamViewContent.QuestionType.TBox:
                                 case ExamViewContent.QuestionType.GrammarCheck:
-                                case ExamViewContent.QuestionType.LongAnswer:
-                                case ExamViewContent.QuestionType.FillInTheBlank:
+                                case ExamViewContent.QuestionType.Essay:
+                                case ExamViewContent.QuestionType.Completion:
                                     // These types have no direct equivalent, so the rendered
                                     // answer text becomes a short answer; if it is over 70
                                     // characters, CreateShortAnswerQuestion turns it into
@@ -278,7 +278,7 @@ namespace garviNo.Desktop.SRS
                             // This is checked after the choices are built, so an item with 7 or
                             // more choices keeps its choices but is typed LongAnswer, and is then
                             // omitted in the session.
-                            if (q.Type == ExamViewContent.QuestionType.MultipleChoice || q.Type == ExamViewContent.QuestionType.MultipleAnswer)
+                            if (q.Type == ExamViewContent.QuestionType.MultipleChoice || q.Type == ExamViewContent.QuestionType.MultipleResponse)
                             {
                                 // if more then 6 options then convert to long answer
                                 if (q.AnswerChoices.Count() > 6)

@@ -597,7 +597,7 @@ namespace garviNo.Desktop.SRS
                             // A response that fails CanSave is neither aggregated nor returned. It
                             // stays out of the caller's refresh, and only a debug line records the
                             // rejection.
-                            if (sessionResponse.CanSave(ref validationMessages))
+                            if (sessionResponse.CanSave(out validationMessages))
                             {
                                 // Aggregates are recomputed only after a valid save. That way the
                                 // student object picked up by ReloadSessionData already reflects

@@ -1399,7 +1399,7 @@ namespace garviNo.Desktop.WebClicker
                         webMsg.AnnotationMetaCommands = new List<AnnotationMetaCommand>();
                         foreach (var cmd in cResponseMsg.AnnotationMetaCommands)
                         {
-                            webMsg.AnnotationMetaCommands.Add(cmd);
+                            webMsg.AnnotationMetaCommands.Add((AnnotationMetaCommand)cmd);
                         }
                         this.SendMessageToStudents(webMsg);
                     }

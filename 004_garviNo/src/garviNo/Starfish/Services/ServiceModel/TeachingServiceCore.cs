@@ -451,7 +451,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             }
             else if (type == QuestionType.ShortAnswer)
             {
-                Question.CreateShortAnswerResponseChoice(question, answer);
+                Question.CreateShortAnswerResponseChoice(question, answer, true);
             }
 
             // The response choices have to be built above before this call, because
@@ -1151,7 +1151,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             if (String.IsNullOrEmpty(answer) ||  answer.Length <= 70)
             {
                 question.QuestionType = QuestionType.ShortAnswer;
-                Question.CreateShortAnswerResponseChoice(question, answer);
+                Question.CreateShortAnswerResponseChoice(question, answer, true);
             }
             else
             {
