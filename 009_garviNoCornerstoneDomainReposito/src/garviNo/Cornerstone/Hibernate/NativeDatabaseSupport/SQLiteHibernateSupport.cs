@@ -333,6 +333,27 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 		/// <param name="parameters">The command parameters.</param>
 		private void ExecuteSQLCommand(string commandText, string errorText, params SqliteParameter[] parameters)
 		{
+			// While schema generation work holds a transaction on the Hibernate session, SQLite lets
+			// no other connection write, so the command joins that transaction.
+			HibernateDatabaseSession session = ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().GetOpenSession() as HibernateDatabaseSession;
+			if (session != null && session.Transaction != null)
+			{
+				try
+				{
+					using (SqliteCommand command = new SqliteCommand(commandText, (SqliteConnection)session.HibernateSession.Connection))
+					{
+						session.HibernateSession.Transaction.Enlist(command);
+						command.Parameters.AddRange(parameters);
+						command.ExecuteNonQuery();
+					}
+				}
+				catch (Exception ex)
+				{
+					log.Error(errorText, ex);
+				}
+				return;
+			}
+
 			Connect();
 			try
 			{
