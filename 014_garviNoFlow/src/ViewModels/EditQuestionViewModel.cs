@@ -1,6 +1,6 @@
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Flow.Messages;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using garviNo.Messaging;
@@ -512,9 +512,9 @@ namespace garviNo.Flow.ViewModels
             string retval = string.Empty;
             switch (_contentType)
             {
-                case FlowContentType.Html: retval = rm.GetString("tag_qcontent_ct_html"); break;
+                case FlowContentType.HTMLContent: retval = rm.GetString("tag_qcontent_ct_html"); break;
                 case FlowContentType.ImageURL: retval = rm.GetString("tag_qcontent_ct_imageurl"); break;
-                case FlowContentType.YouTube: retval = rm.GetString("tag_qcontent_ct_yt"); break;
+                case FlowContentType.YOUTUBEURL: retval = rm.GetString("tag_qcontent_ct_yt"); break;
                 case FlowContentType.Text: retval = rm.GetString("tag_qcontent_ct_text"); break;
                 // Unknown and Screenshot both show the screenshot label.
                 default: retval = rm.GetString("tag_qcontent_ct_screenshot"); break;
@@ -559,6 +559,14 @@ namespace garviNo.Flow.ViewModels
         public override void HandleChangeToTouchMode(TouchModeMessage msg)
         {
             IsTouchModeHeader = (msg.TouchMode) ? "headerAll touchMode" : "headerAll";
+        }
+
+        public override void Close()
+        {
+        }
+
+        public virtual void ResetQDefAnswers()
+        {
         }
         #endregion
     }

@@ -9,7 +9,6 @@ using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
 using FlowDomai;
-using FlowGUI.HibernateObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -385,7 +384,7 @@ namespace garviNo.Flow.ViewModels
         {
             messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage()
             {
-                Event = EventWindows.WINDOW_CLOSE
+                Event = EventWindows.Close
             });
         }
 
@@ -515,7 +514,7 @@ namespace garviNo.Flow.ViewModels
         {
             PopUpViewModel.ContentMessage = rm.GetString("mainvm_loading");
             PopUpViewModel.HeaderText = rm.GetString("mainvm_loading");
-            PopUpViewModel.MessageType = (int)PopUpViewModel.MESSAGE_TYPE.LOADER;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.Show = true;
             ShowAlert = true;
 
@@ -583,11 +582,11 @@ namespace garviNo.Flow.ViewModels
 
             messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage()
             {
-                Event = EventWindows.WINDOW_CLOSE
+                Event = EventWindows.Close
             });
             messageRouter.HandleMessage(new EventWindowsLmsConnectMessage()
             {
-                Event = EventWindows.PRELOAD
+                Event = EventWindows.Preload
                 ,OpenGroups=true
             });
 
@@ -622,10 +621,10 @@ namespace garviNo.Flow.ViewModels
             // session's users and course unchanged.
             if (uReutrn == null || uReutrn.Count <= 0)
             {
-                messageRouter.HandleMessage(new ShowUsersManagementPopupMessage(FlowErrorCodes.CONECTION_FAILLED_NO_USERS));
+                messageRouter.HandleMessage(new ShowUsersManagementPopupMessage(FlowErrorCodes.EmptyRoster));
                 messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage()
                 {
-                    Event = EventWindows.WINDOW_CLOSE
+                    Event = EventWindows.Close
                 });
                 return;
             }

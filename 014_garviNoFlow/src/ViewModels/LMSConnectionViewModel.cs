@@ -8,13 +8,11 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Flow.Messages;
 using System.Collections;
-using garviNo.Flow.Resources.lang;
 using garviNo.FlowUtils;
 using garviNo.Flow.Properties;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils.Services;
 using garviNo.FlowUtils.messages;
-using garviNo.Cornerstone.Logging;
 
 using Spin = Spinnaker.Core;
 
@@ -523,7 +521,7 @@ namespace garviNo.Flow.ViewModels
         public override void Close()
         {
             EventWindowsLmsConnectMessage msg = new EventWindowsLmsConnectMessage();
-            msg.Event = EventWindows.windowLMSConnection;
+            msg.Event = EventWindows.LMSConnection;
             messageRouter.HandleMessage(msg);
         }
         
@@ -533,7 +531,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void HandleOpenLmsConect(EventWindowsLmsConnectMessage msg)
         {
-            if (msg.Event == EventWindows.openWindow)
+            if (msg.Event == EventWindows.Open)
             {
                 OpenStudentGrades = msg.OpenStudentGrades;
                 OpenGroups = msg.OpenGroups;
@@ -579,14 +577,14 @@ namespace garviNo.Flow.ViewModels
                 // If both flags are set, both windows are opened.
                 if(OpenGroups)
                 {
-                    this.messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.windowLMSConnection });
-                    messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage() { Event = EventWindows.openWindow });
+                    messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.LMSConnection });
+                    messageRouter.HandleMessage(new EventWindowsLMSConnectionGroupMessage() { Event = EventWindows.Open });
                 }
 
                 if(OpenStudentGrades)
                 {
-                    this.messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.windowLMSConnection });
-                    messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage() { Event = EventWindows.openWindow });
+                    messageRouter.HandleMessage(new EventWindowsLmsConnectMessage() { Event = EventWindows.LMSConnection });
+                    messageRouter.HandleMessage(new EventWindowsLmsUploadStudentGradesMessage() { Event = EventWindows.Open });
                 }
                 
             }
@@ -669,7 +667,7 @@ namespace garviNo.Flow.ViewModels
         {
             this.PopUpViewModel.ContentMessage = rm.GetString("lms_con_popup_connecting");
             this.PopUpViewModel.HeaderText = rm.GetString("lms_con_popup_connecting_title");
-            this.PopUpViewModel.MessageType = (int)MessageBoxType.PROGRESSBOX;
+            this.PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             this.PopUpViewModel.Show = true;
 
             ShowAlert = true;

@@ -5,19 +5,11 @@ using System.Text;
 using Cryptography;
 using System.Resources;
 using Spinnaker.Core;
-using garviNo.FlowDomainDTO;
+using FlowDomainDTO;
 using garviNo.Flow.Messages;
-using garviNo.FlowDomain;
-using garviNo.Flow.DataProvider;
-using garviNo.Cornerstone.Globalization;
+using FlowDomain;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Utility;
-using garviNo.Cornerstone.Logging;
-using garviNo.Cornerstone.Services.Messaging;
-using garviNo.Flow.Controls;
-using garviNo.Flow.Globalization;
-using garviNo.Flow.Services.Messaging;
-using FlowUtils.FlowControls.ViewModel;
 using garviNo.Flow.Services;
 using garviNo.Flow.Properties;
 using garviNo.FlowUtils;
@@ -613,7 +605,7 @@ namespace garviNo.Flow.ViewModels
         public void ShowLoadingMask()
         {
             PopUpViewModel.Show = true;
-            PopUpViewModel.MessageType = (int)PopUpType.Loading;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.HeaderText = rm.GetString("license_info_popup_error_title");
             ShowAlert = true;
         }
@@ -622,7 +614,7 @@ namespace garviNo.Flow.ViewModels
         {
             // This switches the shared popup from the loading mask to an error message. Accepting
             // it only hides the popup and leaves the entered values in place for correction.
-            PopUpViewModel.MessageType = (int)PopUpType.Prof;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.MESSAGE;
             PopUpViewModel.ClickAcceptButtonCallback = HandleErrorCallback;
             PopUpViewModel.HeaderText = rm.GetString("license_info_popup_error_title");
             PopUpViewModel.ContentMessage = message;
@@ -662,13 +654,13 @@ namespace garviNo.Flow.ViewModels
             // raised.
             switch (_licenseType)
             {
-                case LicenseType.NORMAL:
+                case LicenseType.Normal:
                     LicenseTypeStr = rm.GetString("license_info_license_type_normal");
                     break;
-                case LicenseType.PREMIUM:
+                case LicenseType.Premium:
                     LicenseTypeStr = rm.GetString("license_info_license_type_premium");
                     break;
-                case LicenseType.TRIAL:
+                case LicenseType.Trial:
                     LicenseTypeStr = rm.GetString("license_info_license_type_trial");
                     break;
             }
@@ -682,8 +674,8 @@ namespace garviNo.Flow.ViewModels
             {
                 // A valid trial licence gets its own status text. This depends on _licenseType
                 // already being set, so the type has to be updated before the status.
-                case LicenseStatus.VALID:
-                    if (_licenseType == LicenseType.TRIAL)
+                case LicenseStatus.Valid:
+                    if (_licenseType == LicenseType.Trial)
                     {
                         LicenseStatusStr = rm.GetString("license_info_license_status_trial_valid");
                     }
@@ -693,7 +685,7 @@ namespace garviNo.Flow.ViewModels
                     } 
                     break;
 
-                case LicenseStatus.INVALID:
+                case LicenseStatus.Expired:
                     LicenseStatusStr = rm.GetString("license_info_license_status_invalid");
                     break;
             }
@@ -976,7 +968,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public override void Close()
         {
-            messageRouter.HandleMessage(new EventwindowsLicenseInfoMessage(EventWindows.fowLicenseInfo));
+            messageRouter.HandleMessage(new EventwindowsLicenseInfoMessage(EventWindows.LicenseInfo));
         }
     }
 }

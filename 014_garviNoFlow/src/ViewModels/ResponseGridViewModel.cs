@@ -8,11 +8,10 @@ using garviNo.Flow.Services;
 using garviNo.Flow.ViewModels;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
-using garviNo.FlowDomain;
+using FlowDomain;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using Spinnaker.Core;
-using garviNo.Cornerstone.Domain.ExternalEntities;
 
 namespace garviNo.Flow.ViewModels
 {
@@ -120,7 +119,7 @@ namespace garviNo.Flow.ViewModels
         public void ShowLoading(string text)
         {
             // The same text goes to both content and header of the loading pop-up.
-            PopUpViewModel.MessageType = LayoutMessageBoxButtons.Loading;
+            PopUpViewModel.MessageType = (int)PopUpViewModel.PopupMessageTypes.LOADING;
             PopUpViewModel.ContentMessage = text;
             PopUpViewModel.HeaderText = text;
             PopUpViewModel.Show = true;
@@ -304,7 +303,7 @@ namespace garviNo.Flow.ViewModels
 
             // For open-ended questions on devices other than Mimio the answer is read from
             // Comment; all other cases read Response.
-            if ((QuestionType)currentQuestion.getQuestionDefinition().QuestionType == QuestionType.OpenEnded && p.FlowDevice.DeviceInfo.Type != FlowDeviceType.Mimio)
+            if ((QuestionType)currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse && p.FlowDevice.DeviceInfo.Type != FlowDeviceType.Other)
             {
                 //Open Ended Student Tablet  
                 if (currentResponse != null && !String.IsNullOrEmpty(currentResponse.Comment))
@@ -412,7 +411,7 @@ namespace garviNo.Flow.ViewModels
             Maximize = !Maximize;
             var response = new EventWindowsResponseGridMessage();
             response.Maximize = Maximize;
-            response.Event = EventWindows.Maximize;
+            response.Event = EventWindows.Maximice;
 
             messageRouter.HandleMessage(response as IMessage);
         }

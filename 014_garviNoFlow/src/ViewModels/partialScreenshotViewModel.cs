@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using garviNo.Cornerstone.Messaging;
-using garviNo.Flow.Factories;
 using garviNo.Flow.Messages;
 using garviNo.FlowUtils;
 using garviNo.FlowUtils.Services;
@@ -62,7 +61,7 @@ namespace garviNo.Flow.ViewModels
 		*/
 		public void DoCropCancel()
 		{
-            messageRouter.HandleMessage(new EventWindowsPartialScreenshotMessage { Event = EventWindows.CLOSE });
+            messageRouter.HandleMessage(new EventWindowsPartialScreenshotMessage { Event = EventWindows.Close });
             if (cancelCallback != null)
                 cancelCallback();
 		}
@@ -136,7 +135,7 @@ namespace garviNo.Flow.ViewModels
 
                 // The window is closed before the success callback runs, the same order as in a
                 // cancel.
-                messageRouter.HandleMessage(new EventWindowsPartialScreenshotMessage { Event = EventWindows.CLOSE });
+                messageRouter.HandleMessage(new EventWindowsPartialScreenshotMessage { Event = EventWindows.Close });
 			    if (successCallback != null)
                     successCallback(finalPath);
 
