@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Domain.Repositories;
+using garviNo.Cornerstone.DomainLibrary;
+using garviNo.Cornerstone.DomainLibrary.NativeDatabaseSupport;
+using garviNo.Cornerstone.DomainLibrary.Query;
+using Xunit;
+
+namespace Tests.Persistence
+{
+    /// <summary>
+    /// NHibernate on a SQLite file: schema and seed rows, repositories, a reopened database.
+    /// </summary>
+    [Collection("Container")]
+    public class HibernatePersistenceTests : IDisposable
+    {
+        private readonly string file = PersistenceSetup.NewDatabaseFile();
+
+        public HibernatePersistenceTests()
+        {
+            PersistenceSetup.RegisterHibernate(file);
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionFactory>().Configure(PersistenceScheme.Sqlite);
+            ApplicationContainer.Instance.ResolveConcrete<IDatabaseManager>().GenerateSchema(false);
+        }
+
+        public void Dispose()
+        {
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().KillCurrentSession();
+            File.Delete(file);
+        }
+
+        private static void Work(SessionWork.DoTransactedWork work)
+        {
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, work);
+        }
+
+        private static IStudentRepository Students
+        {
+            get { return ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>(); }
+        }
+
+        private static void SaveStudents(params string[] names)
+        {
+            Work(session =>
+            {
+                foreach (string name in names)
+                {
+                    IStudent student = Students.Create();
+                    student.FirstName = name;
+                    student.LastName = name.Length % 2 == 0 ? "Even" : "Odd";
+                    student.StudentId = "S-" + name;
+                    Students.Save(student);
+                }
+            });
+        }
+
+        [Fact]
+        public void NewDatabaseHasItsSchemaSeedRowsAndVersion()
+        {
+            INativeDatabaseSupport native = ApplicationContainer.Instance.ResolveConcrete<INativeDatabaseSupport>();
+            Assert.True(native.DatabaseHasBeenCreated());
+            Assert.Equal(DomainApplication.GetCornerstoneVersionInformation().ApplicationVersion, native.GetDatabaseVersion());
+
+            List<string> roles = null;
+            Work(session => roles = ApplicationContainer.Instance.ResolveConcrete<IRoleRepository>().GetAll().Select(r => r.Name).ToList());
+            Assert.Contains("Administrator", roles);
+            Assert.Contains("Instructor", roles);
+        }
+
+        [Fact]
+        public void UpgradeRecordsTheApplicationVersionAgain()
+        {
+            INativeDatabaseSupport native = ApplicationContainer.Instance.ResolveConcrete<INativeDatabaseSupport>();
+            Work(session =>
+            {
+                IServerSettings settings = ApplicationContainer.Instance.ResolveConcrete<IServerSettingsRepository>().GetAll().Single();
+                settings.DatabaseVersion = "1.2.3.4";
+            });
+            Assert.Equal("1.2.3.4", native.GetDatabaseVersion());
+
+            native.UpgradeSchema();
+
+            Assert.Equal(DomainApplication.GetCornerstoneVersionInformation().ApplicationVersion, native.GetDatabaseVersion());
+        }
+
+        [Fact]
+        public void SavedEntitiesAreReadBackFilteredAndSorted()
+        {
+            SaveStudents("Ann", "Bea", "Carl", "Dora");
+
+            List<string> evenDescending = null;
+            IStudent carl = null;
+            Work(session =>
+            {
+                var filters = new List<IDataFilter> { new DataFilter { FieldName = "LastName", Operator = Operator.Equal, Operand1 = "Even" } };
+                var sorts = new List<ISortOrder> { new SortOrder { SortPropertyName = "FirstName", IsAscending = false } };
+                evenDescending = Students.GetFiltered(filters, sorts).Select(s => s.FirstName).ToList();
+                carl = Students.GetByStudentId("S-Carl");
+            });
+
+            Assert.Equal(new[] { "Dora", "Carl" }, evenDescending);
+            Assert.Equal("Carl", carl.FirstName);
+            Assert.Equal("Even", carl.LastName);
+        }
+
+        [Fact]
+        public void ReopenedDatabaseKeepsItsEntitiesAndDeletesStick()
+        {
+            SaveStudents("Eve", "Finn");
+            Work(session => Students.Delete(Students.GetByStudentId("S-Finn")));
+
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().KillCurrentSession();
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionFactory>().Configure(PersistenceScheme.Sqlite);
+
+            List<string> names = null;
+            Work(session => names = Students.GetAll().Select(s => s.FirstName).ToList());
+            Assert.Equal(new[] { "Eve" }, names);
+        }
+    }
+}
