@@ -7,6 +7,9 @@ namespace garviNo.Cornerstone.Domain.Entities
     {
         Unknown,
         ExamView,
-        ConstructedResponse
+        ConstructedResponse,
+        // Used by the Desktop code; no member above means the same.
+        HandHelds = 3,
+        Online = 4
     }
 }
