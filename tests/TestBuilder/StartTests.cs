@@ -16,7 +16,7 @@ namespace Tests.TestBuilder
         [Fact]
         public void MainWindowShowsTheDefaultTestAndTakesMainViewCommandsFromThePage()
         {
-            string[] lines = Start("MainContainterViewModel.AddQuestion", "NewTestClick", "PopupViewModel.ClickAcceptButton");
+            string[] lines = Start("OnSpinnakerReady", "MainContainterViewModel.AddQuestion", "NewTestClick", "PopupViewModel.ClickAcceptButton");
 
             Assert.Contains("0 window=True TestBuilder", lines);
             Assert.Contains(lines, l => l.StartsWith("0 view=TBMainView.html file://") && l.EndsWith("/TBMainView.html"));
@@ -25,14 +25,17 @@ namespace Tests.TestBuilder
             Assert.Contains("0 listed=1", lines);
             Assert.Contains("0 page=1", lines);
 
-            Assert.Contains("1 questions=2", lines);
-            Assert.Contains("1 page=2", lines);
-            // The test is no longer saved, so a new test asks first.
-            Assert.Contains("2 popup=True", lines);
+            // The page's ready call asks the main window for an event it must know.
+            Assert.Contains("1 errors=0", lines);
             Assert.Contains("2 questions=2", lines);
-            Assert.Contains("3 popup=False", lines);
-            Assert.Contains("3 types=MultipleChoice", lines);
-            Assert.Contains("3 page=1", lines);
+            Assert.Contains("2 page=2", lines);
+            // The test is no longer saved, so a new test asks first.
+            Assert.Contains("3 popup=True", lines);
+            Assert.Contains("3 questions=2", lines);
+            Assert.Contains("4 popup=False", lines);
+            Assert.Contains("4 types=MultipleChoice", lines);
+            Assert.Contains("4 page=1", lines);
+            Assert.Contains("4 errors=0", lines);
         }
 
         private static string[] Start(params string[] commands)
@@ -55,7 +58,7 @@ namespace Tests.TestBuilder
                     Assert.Fail("TestBuilderStart did not end");
                 }
                 string[] lines = output.Result.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
-                Assert.True(lines.Any(l => l.StartsWith("3 ")), output.Result + error.Result);
+                Assert.True(lines.Any(l => l.StartsWith(commands.Length + " ")), output.Result + error.Result);
                 return lines;
             }
         }

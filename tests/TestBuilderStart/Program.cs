@@ -4,6 +4,7 @@ using System.Linq;
 using Gtk;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Spinnaker.Core;
 using garviNo.Cornerstone.Configuration;
 using garviNo.TestBuilder;
 using garviNo.TestBuilder.Services;
@@ -21,6 +22,7 @@ namespace TestBuilderStart
     internal static class Program
     {
         private static int messages;
+        private static int errors;
 
         private static int Main(string[] args)
         {
@@ -28,6 +30,16 @@ namespace TestBuilderStart
             TBApplication.RetrieveCommandLineArgs();
             MainWindow win = new MainWindow();
             win.Show();
+            // Page messages the bridge cannot carry out are logged as errors; they are counted.
+            Action<SpinnakerLogLevel, string, Exception> logged = SpinnakerConfiguration.CurrentConfig.LogHandler;
+            SpinnakerConfiguration.CurrentConfig.LogHandler = (level, text, ex) =>
+            {
+                if (level >= SpinnakerLogLevel.ERROR)
+                {
+                    errors++;
+                }
+                logged?.Invoke(level, text, ex);
+            };
             RunLoop(() => win.Bridge != null && win.Bridge.PageLoaded, 60);
             Report(0, win);
 
@@ -70,6 +82,7 @@ namespace TestBuilderStart
             Print(step, "types", string.Join(",", test.QuestionDefinitions.Select(q => q.QuestionType)));
             Print(step, "listed", main.MainContainterViewModel.QuestionVMList.Count());
             Print(step, "popup", main.PopupViewModel.Show);
+            Print(step, "errors", errors);
             Print(step, "page", PageModel(win)?.SelectToken("MainContainterViewModel.QuestionVMList")?.Count() ?? -1);
         }
 
