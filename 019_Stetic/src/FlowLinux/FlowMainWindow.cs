@@ -70,6 +70,9 @@ namespace FlowLinux
             AddWindow<EventWindowsLMSConnectionGroupMessage>("LMSConnectionGroupsView.html", new LMSConnectionGroupsViewModel(), msg => msg.Event);
             AddWindow<EventWindowsLmsUploadStudentGradesMessage>("LmsUploadStudentGradesView.html", new LmsUploadStudentGradesViewModel(), msg => msg.Event);
             AddWindow<EventWindowsContentViewerMessage>("ContentViewerView.html", new ContentViewerViewModel(), msg => msg.Event);
+            // Touch mode has a main window of its own; FlowTouchMain goes to it and FlowMain back.
+            AddWindow<EventWindowOpenTouchModeMessage>("MainTouchView.html", new MainTouchViewModel(),
+                msg => msg.Event == EventWindows.FlowTouchMain ? EventWindows.Open : msg.Event == EventWindows.FlowMain ? EventWindows.Close : msg.Event);
 
             // The question editors get a new view model for each question they open; a finished
             // edit (Question) or Close hides them.
