@@ -915,7 +915,7 @@ namespace garviNo.Flow.ViewModels
 
             // Touch mode cannot be switched while a question is running or a session is finishing
             // or closed. Only the remaining statuses reach the toggle.
-            if (status == FlowSessionStatus.Ready ||
+            if (status == FlowSessionStatus.Voting ||
                 status == FlowSessionStatus.Results ||
                 status == FlowSessionStatus.End ||
                 status == FlowSessionStatus.Results ||
