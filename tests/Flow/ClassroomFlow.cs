@@ -11,7 +11,9 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow;
 using garviNo.Flow.Services;
+using garviNo.FlowUtils.Services;
 using Tests.Devices;
+using Tests.TestBuilder;
 
 namespace Tests.Flow
 {
@@ -71,6 +73,31 @@ namespace Tests.Flow
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
             Controller.StartSession();
             WaitFor(() => Controller.flowDeviceManager.isConnected, 20);
+        }
+
+        /// <summary>
+        /// The file dialog the session asks for roster files: the one registered (the TestBuilder tests
+        /// register the same kind), or a new one.
+        /// </summary>
+        public CoreFileDialog FileDialog
+        {
+            get
+            {
+                CoreFileDialog dialog = null;
+                try
+                {
+                    dialog = ApplicationContainer.Instance.ResolveConcrete<IFileUtils>() as CoreFileDialog;
+                }
+                catch (Exception)
+                {
+                }
+                if (dialog == null)
+                {
+                    dialog = new CoreFileDialog();
+                    ApplicationContainer.Instance.RegisterInstanceAsSingleton<IFileUtils>(dialog);
+                }
+                return dialog;
+            }
         }
 
         public static int FreePort()
