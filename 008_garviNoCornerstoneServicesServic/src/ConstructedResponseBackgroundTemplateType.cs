@@ -13,7 +13,9 @@ namespace garviNo.Cornerstone.Services.ServiceModel {
         Lined = 6,
         Handwriting = 7,
         CameraCapture = 8,
-        None = BlankScreen
+        None = BlankScreen,
+        // Used by the Desktop code; no member above means the same.
+        Slide = 9
     }
 
 }

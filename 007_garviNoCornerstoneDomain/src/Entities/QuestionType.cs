@@ -19,6 +19,13 @@ namespace garviNo.Cornerstone.Domain.Entities
         ConstructedResponse,
         Informative,
         Visual,
-        PowerPoint
+        PowerPoint,
+        // Used by the Desktop code; no member above means the same.
+        Custom = 15,
+        AgreeDisagree = 16,
+        Scaled1 = 17,
+        Scaled2 = 18,
+        Rating = 19,
+        Multipart = 20
     }
 }

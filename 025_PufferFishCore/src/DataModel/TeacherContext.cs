@@ -6,6 +6,8 @@ namespace PufferFish.Core.DataModel
     public enum TeacherApplicationState
     {
         Wait,
+        // Used by the Desktop code; no member above means the same.
+        Connected = 1
     }
 
     internal class TeacherContext

@@ -12,7 +12,9 @@ namespace PufferFish.Core.DataModel.Entities {
         SMAStarted,
         SMAEnded,
         ConstructedResponseStarted,
-        ConstructedResponseEnded
+        ConstructedResponseEnded,
+        // Used by the Desktop code; no member above means the same.
+        CornerstoneRunningTestAnnotation = 6
         
     }
 }

@@ -6,6 +6,8 @@ namespace PufferFish.Core.DataModel.Entities {
         NUMERIC,
         ALPHA,
         LET_USER_CHOOSE_KEY_TYPE,
-        SMS_TEXT_MESSAGING
+        SMS_TEXT_MESSAGING,
+        // Used by the Desktop code; no member above means the same.
+        Fraction = 4
     }
 }
