@@ -46,8 +46,14 @@ namespace Tests.Flow
 
         private ClassroomFlow()
         {
+            // The TestBuilder tests' start reconfigures the process-wide container, which drops every
+            // singleton made before it; it is made first so that the session's stay.
+            CoreTestBuilder testBuilder = CoreTestBuilder.Started;
             DeviceTestContainer.Ensure();
             Router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
+            // Flow's string table stands in the container while Flow's services are made (the licence
+            // manager takes it from there); the TestBuilder's is put back after.
+            ResourceManager testBuilderStrings = ApplicationContainer.Instance.ResolveConcrete<ResourceManager>();
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(new ResourceManager("garviNo.Flow.Locale.lstrings", typeof(FlowBaseConfig).Assembly));
             // The notification centre and its interface are internal to FlowBase.
             Assembly flowBase = typeof(FlowBaseConfig).Assembly;
@@ -73,6 +79,7 @@ namespace Tests.Flow
             ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
             Controller.StartSession();
             WaitFor(() => Controller.flowDeviceManager.isConnected, 20);
+            ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(testBuilderStrings);
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ namespace Tests.Flow
         public void QuestionReachesClickersAndVPadAndTheirVotesAreCounted()
         {
             ClassroomFlow flow = ClassroomFlow.Started;
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             var vpads = flow.Controller.vPadManager;
             Assert.True(vpads.isConnected);
 
@@ -40,6 +41,9 @@ namespace Tests.Flow
             Assert.True(ClassroomFlow.WaitFor(() => stats.AnswerDistributionStats.Count(s => s.Value > 0) == 2, 10));
             Assert.Equal(new[] { 1.0, 1.0, 0.0, 0.0 }, stats.AnswerDistributionStats.Select(s => s.Value));
             stats.DisableHandlers();
+            // The statistics set the thread's culture to Flow's language.
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
         }
     }
 }
