@@ -21,7 +21,9 @@ namespace Tests.Flow
     /// One Flow classroom for the classroom tests, started as FlowApplication starts its session: the string
     /// table, notification centre and licence manager (never asked for a licence, so the trial it starts with
     /// applies), then SessionController.StartSession, which connects the Device Manager stand-in and, through
-    /// the relay stand-in, the vPad session. Both stand-ins run on 127.0.0.1.
+    /// the relay stand-in, the vPad session. Both stand-ins run on 127.0.0.1. Flow has a message router and
+    /// string table of its own, put in the process-wide container while a Flow test runs (Enter), so the
+    /// TestBuilder's messages (the same FlowUtils types) do not reach Flow's view models, nor Flow's theirs.
     /// </summary>
     public sealed class ClassroomFlow
     {
@@ -30,8 +32,9 @@ namespace Tests.Flow
 
         public readonly DeviceManagerServer DeviceManager;
         public readonly RelayServer Relay;
+        public readonly IMessageRouter Router = new MessageRouter();
+        private readonly ResourceManager strings = new ResourceManager("garviNo.Flow.Locale.lstrings", typeof(FlowBaseConfig).Assembly);
         public SessionController Controller { get; private set; }
-        public IMessageRouter Router { get; private set; }
 
         public static ClassroomFlow Started
         {
@@ -50,36 +53,57 @@ namespace Tests.Flow
             // singleton made before it; it is made first so that the session's stay.
             CoreTestBuilder testBuilder = CoreTestBuilder.Started;
             DeviceTestContainer.Ensure();
-            Router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
-            // Flow's string table stands in the container while Flow's services are made (the licence
-            // manager takes it from there); the TestBuilder's is put back after.
-            ResourceManager testBuilderStrings = ApplicationContainer.Instance.ResolveConcrete<ResourceManager>();
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(new ResourceManager("garviNo.Flow.Locale.lstrings", typeof(FlowBaseConfig).Assembly));
-            // The notification centre and its interface are internal to FlowBase.
-            Assembly flowBase = typeof(FlowBaseConfig).Assembly;
-            ApplicationContainer.Instance.RegisterTypeAsSingleton(flowBase.GetType("garviNo.Flow.Services.INotificationCenter"), flowBase.GetType("garviNo.Flow.Services.FlowNotificationCenter"));
+            using (Enter())
+            {
+                // The notification centre and its interface are internal to FlowBase.
+                Assembly flowBase = typeof(FlowBaseConfig).Assembly;
+                ApplicationContainer.Instance.RegisterTypeAsSingleton(flowBase.GetType("garviNo.Flow.Services.INotificationCenter"), flowBase.GetType("garviNo.Flow.Services.FlowNotificationCenter"));
 
-            string temp = Path.Combine(Path.GetTempPath(), "flow-classroom-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-            FlowBaseConfig.temp_folder = temp;
-            FlowBaseConfig.temp_http_folder = temp + "http_server";
-            Directory.CreateDirectory(FlowBaseConfig.temp_http_folder);
-            FlowBaseConfig.IsoLenguage = "en";
-            FlowBaseConfig.Vpad_EnableBroadcast = false;
+                string temp = Path.Combine(Path.GetTempPath(), "flow-classroom-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+                FlowBaseConfig.temp_folder = temp;
+                FlowBaseConfig.temp_http_folder = temp + "http_server";
+                Directory.CreateDirectory(FlowBaseConfig.temp_http_folder);
+                FlowBaseConfig.IsoLenguage = "en";
+                FlowBaseConfig.Vpad_EnableBroadcast = false;
 
-            DeviceManager = new DeviceManagerServer(FreePort());
-            DeviceManager.Start();
-            FlowBaseConfig.CurrentDeviceManagerPort = DeviceManager.Port;
-            Relay = new RelayServer(FreePort(), temp + "relay");
-            Relay.Start();
-            FlowBaseConfig.Vpad_RelayUrl = Relay.ConnectUrl;
+                DeviceManager = new DeviceManagerServer(FreePort());
+                DeviceManager.Start();
+                FlowBaseConfig.CurrentDeviceManagerPort = DeviceManager.Port;
+                Relay = new RelayServer(FreePort(), temp + "relay");
+                Relay.Start();
+                FlowBaseConfig.Vpad_RelayUrl = Relay.ConnectUrl;
 
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Desktop.IVideoFeedSource>(new ClassroomScreen());
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(new FlowLicenseManager());
-            Controller = new SessionController();
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
-            Controller.StartSession();
-            WaitFor(() => Controller.flowDeviceManager.isConnected, 20);
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(testBuilderStrings);
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Desktop.IVideoFeedSource>(new ClassroomScreen());
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(new FlowLicenseManager());
+                Controller = new SessionController();
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
+                Controller.StartSession();
+                WaitFor(() => Controller.flowDeviceManager.isConnected, 20);
+            }
+        }
+
+        /// <summary>Flow's router and string table stand in the container until the result is disposed.</summary>
+        public IDisposable Enter()
+        {
+            return new FlowScope(this);
+        }
+
+        private sealed class FlowScope : IDisposable
+        {
+            private readonly IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
+            private readonly ResourceManager strings = ApplicationContainer.Instance.ResolveConcrete<ResourceManager>();
+
+            public FlowScope(ClassroomFlow flow)
+            {
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<IMessageRouter>(flow.Router);
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(flow.strings);
+            }
+
+            public void Dispose()
+            {
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<IMessageRouter>(router);
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(strings);
+            }
         }
 
         /// <summary>

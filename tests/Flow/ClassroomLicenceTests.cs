@@ -25,30 +25,33 @@ namespace Tests.Flow
         public void TrialTakesVPadsUpToItsCapAndClickersBeyondIt()
         {
             ClassroomFlow flow = ClassroomFlow.Started;
-            FlowSession session = flow.Controller.currentSession;
-            LicenseInfo licence = ApplicationContainer.Instance.ResolveConcrete<FlowLicenseManager>().GetCurrentLicense();
-            Assert.True(licence.MaxVpads < licence.MaxParticipants);
-
-            // Delete all, as DeleteAllParticipants does on its thread; the vPad count starts again.
-            flow.Controller.ClearParticipants();
-            Assert.Empty(session.Participants);
-
-            for (int i = 1; i <= licence.MaxVpads + 2; i++)
+            using (flow.Enter())
             {
-                flow.Router.HandleMessage(VPadJoins("cap-" + i));
+                FlowSession session = flow.Controller.currentSession;
+                LicenseInfo licence = ApplicationContainer.Instance.ResolveConcrete<FlowLicenseManager>().GetCurrentLicense();
+                Assert.True(licence.MaxVpads < licence.MaxParticipants);
+
+                // Delete all, as DeleteAllParticipants does on its thread; the vPad count starts again.
+                flow.Controller.ClearParticipants();
+                Assert.Empty(session.Participants);
+
+                for (int i = 1; i <= licence.MaxVpads + 2; i++)
+                {
+                    flow.Router.HandleMessage(VPadJoins("cap-" + i));
+                }
+                Assert.Equal(licence.MaxVpads, session.Participants.Count);
+                Assert.Null(session.GetParticipantByDeviceId("cap-" + (licence.MaxVpads + 1)));
+
+                // A vPad already in the session may join again at the cap; a clicker is under the participant cap.
+                flow.Router.HandleMessage(VPadJoins("cap-1"));
+                flow.DeviceManager.FeedJoin("BEEF01", "9");
+                Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("BEEF01") != null, 15));
+                Assert.Equal(licence.MaxVpads + 1, session.Participants.Count);
+
+                // Delete all, as DeleteAllParticipants does on its thread; the vPad count starts again.
+                flow.Controller.ClearParticipants();
+                Assert.Empty(session.Participants);
             }
-            Assert.Equal(licence.MaxVpads, session.Participants.Count);
-            Assert.Null(session.GetParticipantByDeviceId("cap-" + (licence.MaxVpads + 1)));
-
-            // A vPad already in the session may join again at the cap; a clicker is under the participant cap.
-            flow.Router.HandleMessage(VPadJoins("cap-1"));
-            flow.DeviceManager.FeedJoin("BEEF01", "9");
-            Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("BEEF01") != null, 15));
-            Assert.Equal(licence.MaxVpads + 1, session.Participants.Count);
-
-            // Delete all, as DeleteAllParticipants does on its thread; the vPad count starts again.
-            flow.Controller.ClearParticipants();
-            Assert.Empty(session.Participants);
         }
     }
 }

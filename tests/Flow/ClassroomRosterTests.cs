@@ -14,45 +14,48 @@ namespace Tests.Flow
         public void RosterComesFromCsvAndExcelAndGoesBackToExcel()
         {
             ClassroomFlow flow = ClassroomFlow.Started;
-            FlowSession session = flow.Controller.currentSession;
-            UsersManagementViewModel users = new UsersManagementViewModel();
-            string folder = Path.Combine(Path.GetTempPath(), "flow-roster-" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-
-            string csv = Path.Combine(folder, "class.csv");
-            File.WriteAllLines(csv, new[] { "STUDENT_ID;FIRST_NAME;LAST_NAME;DEVICE_ID", "11;Ann;Lee", "12;Bob;Ray" });
-            flow.FileDialog.Answer(csv);
-            users.RemoveStudentsRosterForLoadNewCSV();
-            Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert && session.RosterStudents.Count == 2, 15));
-            Assert.Equal("Bob", session.RosterStudents.Cast<FlowStudent>().Single(s => s.StudentId == "12").FirstName);
-
-            string xlsx = Path.Combine(folder, "class.xlsx");
-            using (ExcelPackage package = new ExcelPackage(new FileInfo(xlsx)))
+            using (flow.Enter())
             {
-                ExcelWorksheet sheet = package.Workbook.Worksheets.Add("Roster");
-                string[,] rows = { { "21", "Cid", "Moe" }, { "22", "Dee", "Fox" }, { "23", "Eve", "Gil" } };
-                for (int r = 0; r < 3; r++)
+                FlowSession session = flow.Controller.currentSession;
+                UsersManagementViewModel users = new UsersManagementViewModel();
+                string folder = Path.Combine(Path.GetTempPath(), "flow-roster-" + System.Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+
+                string csv = Path.Combine(folder, "class.csv");
+                File.WriteAllLines(csv, new[] { "STUDENT_ID;FIRST_NAME;LAST_NAME;DEVICE_ID", "11;Ann;Lee", "12;Bob;Ray" });
+                flow.FileDialog.Answer(csv);
+                users.RemoveStudentsRosterForLoadNewCSV();
+                Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert && session.RosterStudents.Count == 2, 15));
+                Assert.Equal("Bob", session.RosterStudents.Cast<FlowStudent>().Single(s => s.StudentId == "12").FirstName);
+
+                string xlsx = Path.Combine(folder, "class.xlsx");
+                using (ExcelPackage package = new ExcelPackage(new FileInfo(xlsx)))
                 {
-                    for (int c = 0; c < 3; c++) sheet.Cells[r + 1, c + 1].Value = rows[r, c];
+                    ExcelWorksheet sheet = package.Workbook.Worksheets.Add("Roster");
+                    string[,] rows = { { "21", "Cid", "Moe" }, { "22", "Dee", "Fox" }, { "23", "Eve", "Gil" } };
+                    for (int r = 0; r < 3; r++)
+                    {
+                        for (int c = 0; c < 3; c++) sheet.Cells[r + 1, c + 1].Value = rows[r, c];
+                    }
+                    package.Save();
                 }
-                package.Save();
-            }
-            flow.FileDialog.Answer(xlsx);
-            users.RemoveStudentsRosterForLoadNewCSV();
-            Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert && session.RosterStudents.Count == 3, 15));
-            Assert.Equal(new[] { "Cid", "Dee", "Eve" }, session.RosterStudents.Cast<FlowStudent>().Select(s => s.FirstName));
+                flow.FileDialog.Answer(xlsx);
+                users.RemoveStudentsRosterForLoadNewCSV();
+                Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert && session.RosterStudents.Count == 3, 15));
+                Assert.Equal(new[] { "Cid", "Dee", "Eve" }, session.RosterStudents.Cast<FlowStudent>().Select(s => s.FirstName));
 
-            string exported = Path.Combine(folder, "export.xlsx");
-            users.RefreshViewModel();
-            flow.FileDialog.Answer(exported);
-            users.ExportToStudentsCSVFile();
-            // The file dialog answers at once, so the export is written when the call returns.
-            Assert.True(File.Exists(exported));
-            using (ExcelPackage package = new ExcelPackage(new FileInfo(exported)))
-            {
-                ExcelWorksheet sheet = package.Workbook.Worksheets[1];
-                Assert.Equal(new[] { "21", "22", "23" }, Enumerable.Range(1, 3).Select(r => sheet.Cells[r, 1].GetValue<string>()));
-                Assert.Equal("Fox", sheet.Cells[2, 3].GetValue<string>());
+                string exported = Path.Combine(folder, "export.xlsx");
+                users.RefreshViewModel();
+                flow.FileDialog.Answer(exported);
+                users.ExportToStudentsCSVFile();
+                // The file dialog answers at once, so the export is written when the call returns.
+                Assert.True(File.Exists(exported));
+                using (ExcelPackage package = new ExcelPackage(new FileInfo(exported)))
+                {
+                    ExcelWorksheet sheet = package.Workbook.Worksheets[1];
+                    Assert.Equal(new[] { "21", "22", "23" }, Enumerable.Range(1, 3).Select(r => sheet.Cells[r, 1].GetValue<string>()));
+                    Assert.Equal("Fox", sheet.Cells[2, 3].GetValue<string>());
+                }
             }
         }
     }
