@@ -23,7 +23,9 @@ namespace Tests.Flow
     /// applies), then SessionController.StartSession, which connects the Device Manager stand-in and, through
     /// the relay stand-in, the vPad session. Both stand-ins run on 127.0.0.1. Flow has a message router and
     /// string table of its own, put in the process-wide container while a Flow test runs (Enter), so the
-    /// TestBuilder's messages (the same FlowUtils types) do not reach Flow's view models, nor Flow's theirs.
+    /// TestBuilder's messages (the same FlowUtils types) do not reach Flow's view models, nor Flow's theirs;
+    /// Enter also puts back the session's singletons, which the TestBuilder tests' start drops when it
+    /// reconfigures the container.
     /// </summary>
     public sealed class ClassroomFlow
     {
@@ -34,6 +36,8 @@ namespace Tests.Flow
         public readonly RelayServer Relay;
         public readonly IMessageRouter Router = new MessageRouter();
         private readonly ResourceManager strings = new ResourceManager("garviNo.Flow.Locale.lstrings", typeof(FlowBaseConfig).Assembly);
+        private readonly ClassroomScreen screen = new ClassroomScreen();
+        private FlowLicenseManager licenceManager;
         public SessionController Controller { get; private set; }
 
         public static ClassroomFlow Started
@@ -49,9 +53,6 @@ namespace Tests.Flow
 
         private ClassroomFlow()
         {
-            // The TestBuilder tests' start reconfigures the process-wide container, which drops every
-            // singleton made before it; it is made first so that the session's stay.
-            CoreTestBuilder testBuilder = CoreTestBuilder.Started;
             DeviceTestContainer.Ensure();
             using (Enter())
             {
@@ -73,8 +74,8 @@ namespace Tests.Flow
                 Relay.Start();
                 FlowBaseConfig.Vpad_RelayUrl = Relay.ConnectUrl;
 
-                ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Desktop.IVideoFeedSource>(new ClassroomScreen());
-                ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(new FlowLicenseManager());
+                licenceManager = new FlowLicenseManager();
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(licenceManager);
                 Controller = new SessionController();
                 ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
                 Controller.StartSession();
@@ -97,6 +98,12 @@ namespace Tests.Flow
             {
                 ApplicationContainer.Instance.RegisterInstanceAsSingleton<IMessageRouter>(flow.Router);
                 ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(flow.strings);
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Desktop.IVideoFeedSource>(flow.screen);
+                if (flow.Controller != null)
+                {
+                    ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(flow.licenceManager);
+                    ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(flow.Controller);
+                }
             }
 
             public void Dispose()
