@@ -91,8 +91,20 @@ namespace Tests.Flow
 
         private sealed class FlowScope : IDisposable
         {
-            private readonly IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
-            private readonly ResourceManager strings = ApplicationContainer.Instance.ResolveConcrete<ResourceManager>();
+            private readonly IMessageRouter router = Registered<IMessageRouter>();
+            private readonly ResourceManager strings = Registered<ResourceManager>();
+
+            private static T Registered<T>() where T : class
+            {
+                try
+                {
+                    return ApplicationContainer.Instance.ResolveConcrete<T>();
+                }
+                catch (ArgumentException)
+                {
+                    return null;
+                }
+            }
 
             public FlowScope(ClassroomFlow flow)
             {
@@ -106,10 +118,11 @@ namespace Tests.Flow
                 }
             }
 
+            /// <summary>What stood before is put back; where nothing did, Flow's stays.</summary>
             public void Dispose()
             {
-                ApplicationContainer.Instance.RegisterInstanceAsSingleton<IMessageRouter>(router);
-                ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(strings);
+                if (router != null) ApplicationContainer.Instance.RegisterInstanceAsSingleton<IMessageRouter>(router);
+                if (strings != null) ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(strings);
             }
         }
 
