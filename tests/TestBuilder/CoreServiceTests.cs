@@ -80,6 +80,33 @@ namespace Tests.TestBuilder
         }
 
         [Fact]
+        public void HelpOpensTheUserGuideThroughTheDesktopOpener()
+        {
+            // The desktop opener the Help command starts: a stand-in xdg-open that writes down what
+            // it was asked to open.
+            string folder = Path.Combine(Path.GetTempPath(), "tbcore-opener-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string opened = Path.Combine(folder, "opened");
+            string opener = Path.Combine(folder, "xdg-open");
+            File.WriteAllText(opener, "#!/bin/sh\nprintf '%s' \"$1\" > '" + opened + "'\n");
+            Process.Start("chmod", "+x " + opener).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            try
+            {
+                tb.MainPage.Call("HelpClick");
+                WaitFor(() => File.Exists(opened) && new FileInfo(opened).Length > 0);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+            string guide = File.ReadAllText(opened);
+            Assert.Equal("user_guide.pdf", Path.GetFileName(guide));
+            Assert.StartsWith("%PDF", File.ReadAllText(guide));
+        }
+
+        [Fact]
         public void WindowControlsReachTheWindows()
         {
             var sent = new System.Collections.Generic.List<garviNo.FlowUtils.EventWindows>();
