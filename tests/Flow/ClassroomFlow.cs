@@ -11,7 +11,9 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Flow;
 using garviNo.Flow.Services;
+using garviNo.FlowUtils.Services;
 using Tests.Devices;
+using Tests.TestBuilder;
 
 namespace Tests.Flow
 {
@@ -19,7 +21,11 @@ namespace Tests.Flow
     /// One Flow classroom for the classroom tests, started as FlowApplication starts its session: the string
     /// table, notification centre and licence manager (never asked for a licence, so the trial it starts with
     /// applies), then SessionController.StartSession, which connects the Device Manager stand-in and, through
-    /// the relay stand-in, the vPad session. Both stand-ins run on 127.0.0.1.
+    /// the relay stand-in, the vPad session. Both stand-ins run on 127.0.0.1. Flow has a message router and
+    /// string table of its own, put in the process-wide container while a Flow test runs (Enter), so the
+    /// TestBuilder's messages (the same FlowUtils types) do not reach Flow's view models, nor Flow's theirs;
+    /// Enter also puts back the session's singletons, which the TestBuilder tests' start drops when it
+    /// reconfigures the container.
     /// </summary>
     public sealed class ClassroomFlow
     {
@@ -28,8 +34,11 @@ namespace Tests.Flow
 
         public readonly DeviceManagerServer DeviceManager;
         public readonly RelayServer Relay;
+        public readonly IMessageRouter Router = new MessageRouter();
+        private readonly ResourceManager strings = new ResourceManager("garviNo.Flow.Locale.lstrings", typeof(FlowBaseConfig).Assembly);
+        private readonly ClassroomScreen screen = new ClassroomScreen();
+        private FlowLicenseManager licenceManager;
         public SessionController Controller { get; private set; }
-        public IMessageRouter Router { get; private set; }
 
         public static ClassroomFlow Started
         {
@@ -45,32 +54,101 @@ namespace Tests.Flow
         private ClassroomFlow()
         {
             DeviceTestContainer.Ensure();
-            Router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(new ResourceManager("garviNo.Flow.Locale.lstrings", typeof(FlowBaseConfig).Assembly));
-            // The notification centre and its interface are internal to FlowBase.
-            Assembly flowBase = typeof(FlowBaseConfig).Assembly;
-            ApplicationContainer.Instance.RegisterTypeAsSingleton(flowBase.GetType("garviNo.Flow.Services.INotificationCenter"), flowBase.GetType("garviNo.Flow.Services.FlowNotificationCenter"));
+            using (Enter())
+            {
+                // The notification centre and its interface are internal to FlowBase.
+                Assembly flowBase = typeof(FlowBaseConfig).Assembly;
+                ApplicationContainer.Instance.RegisterTypeAsSingleton(flowBase.GetType("garviNo.Flow.Services.INotificationCenter"), flowBase.GetType("garviNo.Flow.Services.FlowNotificationCenter"));
 
-            string temp = Path.Combine(Path.GetTempPath(), "flow-classroom-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-            FlowBaseConfig.temp_folder = temp;
-            FlowBaseConfig.temp_http_folder = temp + "http_server";
-            Directory.CreateDirectory(FlowBaseConfig.temp_http_folder);
-            FlowBaseConfig.IsoLenguage = "en";
-            FlowBaseConfig.Vpad_EnableBroadcast = false;
+                string temp = Path.Combine(Path.GetTempPath(), "flow-classroom-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+                FlowBaseConfig.temp_folder = temp;
+                FlowBaseConfig.temp_http_folder = temp + "http_server";
+                Directory.CreateDirectory(FlowBaseConfig.temp_http_folder);
+                FlowBaseConfig.IsoLenguage = "en";
+                FlowBaseConfig.Vpad_EnableBroadcast = false;
 
-            DeviceManager = new DeviceManagerServer(FreePort());
-            DeviceManager.Start();
-            FlowBaseConfig.CurrentDeviceManagerPort = DeviceManager.Port;
-            Relay = new RelayServer(FreePort(), temp + "relay");
-            Relay.Start();
-            FlowBaseConfig.Vpad_RelayUrl = Relay.ConnectUrl;
+                DeviceManager = new DeviceManagerServer(FreePort());
+                DeviceManager.Start();
+                FlowBaseConfig.CurrentDeviceManagerPort = DeviceManager.Port;
+                Relay = new RelayServer(FreePort(), temp + "relay");
+                Relay.Start();
+                FlowBaseConfig.Vpad_RelayUrl = Relay.ConnectUrl;
 
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Desktop.IVideoFeedSource>(new ClassroomScreen());
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(new FlowLicenseManager());
-            Controller = new SessionController();
-            ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
-            Controller.StartSession();
-            WaitFor(() => Controller.flowDeviceManager.isConnected, 20);
+                licenceManager = new FlowLicenseManager();
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(licenceManager);
+                Controller = new SessionController();
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
+                Controller.StartSession();
+                WaitFor(() => Controller.flowDeviceManager.isConnected, 20);
+            }
+        }
+
+        /// <summary>Flow's router and string table stand in the container until the result is disposed.</summary>
+        public IDisposable Enter()
+        {
+            return new FlowScope(this);
+        }
+
+        private sealed class FlowScope : IDisposable
+        {
+            private readonly IMessageRouter router = Registered<IMessageRouter>();
+            private readonly ResourceManager strings = Registered<ResourceManager>();
+
+            private static T Registered<T>() where T : class
+            {
+                try
+                {
+                    return ApplicationContainer.Instance.ResolveConcrete<T>();
+                }
+                catch (ArgumentException)
+                {
+                    return null;
+                }
+            }
+
+            public FlowScope(ClassroomFlow flow)
+            {
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<IMessageRouter>(flow.Router);
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(flow.strings);
+                ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Desktop.IVideoFeedSource>(flow.screen);
+                if (flow.Controller != null)
+                {
+                    ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(flow.licenceManager);
+                    ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(flow.Controller);
+                }
+            }
+
+            /// <summary>What stood before is put back; where nothing did, Flow's stays.</summary>
+            public void Dispose()
+            {
+                if (router != null) ApplicationContainer.Instance.RegisterInstanceAsSingleton<IMessageRouter>(router);
+                if (strings != null) ApplicationContainer.Instance.RegisterInstanceAsSingleton<ResourceManager>(strings);
+            }
+        }
+
+        /// <summary>
+        /// The file dialog the session asks for roster files: the one registered (the TestBuilder tests
+        /// register the same kind), or a new one.
+        /// </summary>
+        public CoreFileDialog FileDialog
+        {
+            get
+            {
+                CoreFileDialog dialog = null;
+                try
+                {
+                    dialog = ApplicationContainer.Instance.ResolveConcrete<IFileUtils>() as CoreFileDialog;
+                }
+                catch (Exception)
+                {
+                }
+                if (dialog == null)
+                {
+                    dialog = new CoreFileDialog();
+                    ApplicationContainer.Instance.RegisterInstanceAsSingleton<IFileUtils>(dialog);
+                }
+                return dialog;
+            }
         }
 
         public static int FreePort()
