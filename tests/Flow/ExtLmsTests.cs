@@ -24,46 +24,49 @@ namespace Tests.Flow
         public void RosterComesFromMoodleAndGradesGoBackToIt()
         {
             ClassroomFlow flow = ClassroomFlow.Started;
-            ExtFlow.EndQuestion(flow);
-            FlowSession session = flow.Controller.currentSession;
-            using (LmsHttpServer lms = new LmsHttpServer(new LmsData(XElement.Parse(Roster), null), 0))
+            using (flow.Enter())
             {
-                lms.Start();
-                LMSConnectionViewModel connect = new LMSConnectionViewModel();
-                connect.setLmsServer("0");
-                connect.ServerURL = lms.BaseUrl + "/";
-                connect.UserName = "ann";
-                connect.Password = "secret";
-                connect.ConnectToLMS();
-                Assert.True(ClassroomFlow.WaitFor(() => FlowBaseConfig.Conect && flow.Controller.LmsClient != null, 15));
-
-                LMSConnectionGroupsViewModel courses = new LMSConnectionGroupsViewModel();
-                courses.LoadUI();
-                Assert.Equal(new[] { "Geography" }, courses.LMSCourses.Select(c => c.Name));
-                courses.LoadUsersFromLms();
-                Assert.True(ClassroomFlow.WaitFor(() => session.RosterStudents.Count == 1 && session.currentLmsCourse != null, 15));
-
-                // The student's clicker joins and the teacher matches it to the student, as in the
-                // users window; the student answers.
-                ExtFlow.AskAndAnswer(flow, "EE0002", "32", "1");
-                FlowParticipant john = session.GetParticipantByDeviceId("EE0002");
-                bool matched = false;
-                flow.Controller.MatchParticipant(john.InternalId, 1001, (student, participant) => matched = true);
-                Assert.True(ClassroomFlow.WaitFor(() => matched, 10));
-                Assert.Equal("u1", john.getStudent().LmsUserId);
                 ExtFlow.EndQuestion(flow);
+                FlowSession session = flow.Controller.currentSession;
+                using (LmsHttpServer lms = new LmsHttpServer(new LmsData(XElement.Parse(Roster), null), 0))
+                {
+                    lms.Start();
+                    LMSConnectionViewModel connect = new LMSConnectionViewModel();
+                    connect.setLmsServer("0");
+                    connect.ServerURL = lms.BaseUrl + "/";
+                    connect.UserName = "ann";
+                    connect.Password = "secret";
+                    connect.ConnectToLMS();
+                    Assert.True(ClassroomFlow.WaitFor(() => FlowBaseConfig.Conect && flow.Controller.LmsClient != null, 15));
 
-                // The upload the window's save button starts (the other participants of this shared
-                // classroom are not on the roster, so the window itself would refuse).
-                LmsUploadStudentGradesViewModel upload = new LmsUploadStudentGradesViewModel();
-                upload.UploadGradesThread();
-                Assert.Equal(1, lms.Data.Grades.Count);
-                XElement grades = lms.Data.Grades.Single();
-                Assert.Equal("7", (string)grades.Element("courseid"));
-                XElement grade = grades.Elements("grade").Single(g => (string)g.Element("userid") == "u1");
-                Assert.Equal(session.GetUserTotalGrade(john), double.Parse((string)grade.Element("ugrade"), System.Globalization.CultureInfo.InvariantCulture), 2);
-                Assert.Equal(upload.BackToMenu, upload.PopUpViewModel.ClickAcceptButtonCallback);
-                connect.DisconnectFromLMS();
+                    LMSConnectionGroupsViewModel courses = new LMSConnectionGroupsViewModel();
+                    courses.LoadUI();
+                    Assert.Equal(new[] { "Geography" }, courses.LMSCourses.Select(c => c.Name));
+                    courses.LoadUsersFromLms();
+                    Assert.True(ClassroomFlow.WaitFor(() => session.RosterStudents.Count == 1 && session.currentLmsCourse != null, 15));
+
+                    // The student's clicker joins and the teacher matches it to the student, as in the
+                    // users window; the student answers.
+                    ExtFlow.AskAndAnswer(flow, "EE0002", "32", "1");
+                    FlowParticipant john = session.GetParticipantByDeviceId("EE0002");
+                    bool matched = false;
+                    flow.Controller.MatchParticipant(john.InternalId, 1001, (student, participant) => matched = true);
+                    Assert.True(ClassroomFlow.WaitFor(() => matched, 10));
+                    Assert.Equal("u1", john.getStudent().LmsUserId);
+                    ExtFlow.EndQuestion(flow);
+
+                    // The upload the window's save button starts (the other participants of this shared
+                    // classroom are not on the roster, so the window itself would refuse).
+                    LmsUploadStudentGradesViewModel upload = new LmsUploadStudentGradesViewModel();
+                    upload.UploadGradesThread();
+                    Assert.Equal(1, lms.Data.Grades.Count);
+                    XElement grades = lms.Data.Grades.Single();
+                    Assert.Equal("7", (string)grades.Element("courseid"));
+                    XElement grade = grades.Elements("grade").Single(g => (string)g.Element("userid") == "u1");
+                    Assert.Equal(session.GetUserTotalGrade(john), double.Parse((string)grade.Element("ugrade"), System.Globalization.CultureInfo.InvariantCulture), 2);
+                    Assert.Equal(upload.BackToMenu, upload.PopUpViewModel.ClickAcceptButtonCallback);
+                    connect.DisconnectFromLMS();
+                }
             }
         }
     }
