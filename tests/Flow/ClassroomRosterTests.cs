@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using FlowDomain;
 using garviNo.Flow.ViewModels;
 using OfficeOpenXml;
@@ -11,7 +12,7 @@ namespace Tests.Flow
     public class ClassroomRosterTests
     {
         [Fact]
-        public void RosterComesFromCsvAndExcelAndGoesBackToExcel()
+        public void RosterComesFromCsvAndExcelGoesBackToExcelAndIsMatched()
         {
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
@@ -56,6 +57,22 @@ namespace Tests.Flow
                     Assert.Equal(new[] { "21", "22", "23" }, Enumerable.Range(1, 3).Select(r => sheet.Cells[r, 1].GetValue<string>()));
                     Assert.Equal("Fox", sheet.Cells[2, 3].GetValue<string>());
                 }
+
+                // A clicker that joins is matched to a roster student, then unmatched.
+                flow.DeviceManager.FeedJoin("FACE01", "98");
+                Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("FACE01") != null, 15));
+                FlowParticipant clicker = session.GetParticipantByDeviceId("FACE01");
+                FlowStudent dee = session.RosterStudents.Cast<FlowStudent>().Single(s => s.FirstName == "Dee");
+                ManualResetEventSlim matched = new ManualResetEventSlim();
+                flow.Controller.MatchParticipant(clicker.InternalId, dee.InternalId, (student, participant) => matched.Set());
+                Assert.True(matched.Wait(10000));
+                Assert.Equal("22", clicker.Student.StudentId);
+                Assert.Equal(clicker.InternalId, dee.IsMatched);
+                ManualResetEventSlim unmatched = new ManualResetEventSlim();
+                flow.Controller.UnmatchParticipant(clicker.InternalId, participant => unmatched.Set());
+                Assert.True(unmatched.Wait(10000));
+                Assert.Null(dee.IsMatched);
+                Assert.Equal("98", clicker.Student.StudentId);
             }
         }
     }

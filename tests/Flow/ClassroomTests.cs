@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Xml.Linq;
 using FlowDomain;
+using garviNo.Flow.Messages;
 using garviNo.Flow.ViewModels;
 using Xunit;
 
@@ -10,7 +11,7 @@ namespace Tests.Flow
     public class ClassroomTests
     {
         [Fact]
-        public void QuestionReachesClickersAndVPadAndTheirVotesAreCounted()
+        public void QuestionReachesClickersAndVPadAndTheirVotesAreCountedAndReported()
         {
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
@@ -43,6 +44,10 @@ namespace Tests.Flow
                 Assert.True(ClassroomFlow.WaitFor(() => stats.AnswerDistributionStats.Count(s => s.Value > 0) == 2, 10), "statistics: " + string.Join(",", stats.AnswerDistributionStats.Select(s => s.Key + "=" + s.Value)));
                 Assert.Equal(new[] { 1.0, 1.0, 0.0, 0.0 }, stats.AnswerDistributionStats.Select(s => s.Value));
                 stats.DisableHandlers();
+
+                // The results go back to the vPad as its report.
+                flow.Router.HandleMessage(new SendingResponsesToVpadMessage { cSendAverage = true });
+                Assert.True(ClassroomFlow.WaitFor(() => pad.Last("RPT") != null, 15));
                 // The statistics set the thread's culture to Flow's language.
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                 System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
