@@ -15,8 +15,12 @@ using garviNo.Cornerstone.Log4NetWrapper;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Cornerstone.Utility;
+using garviNo.Desktop.DeviceManagement;
+using garviNo.Desktop.SRS;
 using garviNo.Desktop.Support;
+using garviNo.Desktop.WebClicker;
 using garviNo.PluginFramework;
+using garviNo.Starfish.Services.ServiceModel;
 using garviNo.Starfish.UsageReporting;
 using garviNo.SteamPunk.DesktopHost.Configuration;
 using SteamPunk.HostSystemUtility;
@@ -104,6 +108,15 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ILicenseManager), typeof(LicenseManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IUsageLog), typeof(UsageLog));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IPluginManager), typeof(PluginManager));
+            // What StartServices starts, and the teaching and course services.
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISrsSessionController), typeof(SrsSessionController));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISessionControlManager), typeof(SessionControlManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IWebClickerManager), typeof(WebClickerManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHardwareDeviceManager), typeof(HardwareDeviceManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(WebSelfHost));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceFactory), typeof(BasicHttpServiceFactory));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ITeachingService), typeof(TeachingServiceCore));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ICourseService), typeof(CourseServiceCore));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IApplication), typeof(DesktopApplication));
         }
     }

@@ -491,7 +491,7 @@ namespace garviNo.Desktop
                                     credit = 1.0;
                                 }
 
-                                AddResponseChoice(question, GetMCChoiceStemFromPosition(i, answerFormat == AnswerFormat.MCAlpha), credit);
+                                AddResponseChoice(question, GetMCChoiceStemFromPosition(i, answerFormat == AnswerFormat.ALPHA), credit);
                             }
                         }
                         else if (questionType == QuestionType.ShortAnswer)

@@ -1,14 +1,16 @@
 namespace garviNo.Desktop.DeviceManagement
 {
     using System;
+    using System.Threading;
     using garviNo.Cornerstone.Configuration;
     using garviNo.Cornerstone.DeviceManagerClient;
     using garviNo.Cornerstone.Utility;
 
     /// <summary>
     /// Reaches the clicker receivers through the Device Manager process: on start it connects the
-    /// Device Manager client, whose own thread then passes joins and votes on to the session.
-    /// Without a Device Manager the program runs on without hardware devices.
+    /// Device Manager client, whose own thread then passes joins and votes on to the session. The
+    /// client keeps asking until a Device Manager answers, so connecting runs on its own thread and
+    /// the program runs on without hardware devices meanwhile.
     /// </summary>
     public class HardwareDeviceManager : IHardwareDeviceManager
     {
@@ -31,7 +33,8 @@ namespace garviNo.Desktop.DeviceManagement
         public void Start()
         {
             IsShuttingDown = false;
-            Connect();
+            Thread connectThread = new Thread(Connect) { IsBackground = true, Name = "HardwareDeviceManager Connect" };
+            connectThread.Start();
         }
 
         public void Shutdown()
