@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Flow
 {
-    /// <summary>The vPad session announced over UPnP, as a vPad on the network finds it.</summary>
+    /// <summary>The vPad session announced over UPnP, as a vPad on the network finds it (Mono.Upnp's client).</summary>
     public class ClassroomAnnouncementTests
     {
         [Fact]
@@ -36,7 +36,9 @@ namespace Tests.Flow
                 {
                     flow.Controller.UpdateUPnPStatus();
                     Assert.True(found.Wait(20000));
-                    Assert.Equal(flow.Controller.vPadManager.getLocalSessionId(), model);
+                    // The local session where this process holds the local A2A server, else the relay's.
+                    var vpads = flow.Controller.vPadManager;
+                    Assert.Equal(vpads.isLocalSessionConnected() ? vpads.getLocalSessionId() : vpads.getFriendlyRemoteSessionId(), model);
                 }
                 finally
                 {

@@ -75,5 +75,36 @@ namespace Tests.Flow
                 Assert.Equal("98", clicker.Student.StudentId);
             }
         }
+
+        [Fact]
+        public void ClickerRegistersItselfByTypingAStudentId()
+        {
+            ClassroomFlow flow = ClassroomFlow.Started;
+            using (flow.Enter())
+            {
+                FlowSession session = flow.Controller.currentSession;
+                UsersManagementViewModel users = new UsersManagementViewModel();
+                string csv = Path.Combine(Path.GetTempPath(), "flow-selfreg-" + System.Guid.NewGuid().ToString("N") + ".csv");
+                File.WriteAllLines(csv, new[] { "41;Ivy;Kim", "42;Jon;Lam" });
+                flow.FileDialog.Answer(csv);
+                users.RemoveStudentsRosterForLoadNewCSV();
+                Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert && session.RosterStudents.Count == 2, 15));
+
+                flow.DeviceManager.FeedJoin("5EED01", "77");
+                Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("5EED01") != null, 15));
+                ManualResetEventSlim started = new ManualResetEventSlim();
+                flow.Controller.StartSelfRegistration(started.Set);
+                Assert.True(started.Wait(10000));
+
+                Assert.True(flow.DeviceManager.FeedVote("5EED01", "77", "42"));
+                FlowParticipant clicker = session.GetParticipantByDeviceId("5EED01");
+                Assert.True(ClassroomFlow.WaitFor(() => clicker.IsMatched != null, 15));
+                Assert.Equal("Jon", clicker.Student.FirstName);
+
+                ManualResetEventSlim ended = new ManualResetEventSlim();
+                flow.Controller.EndSelfRegistration(ended.Set);
+                Assert.True(ended.Wait(10000));
+            }
+        }
     }
 }
