@@ -108,6 +108,23 @@ namespace Tests.Persistence
         }
 
         [Fact]
+        public void ChangedEntityIdIsFoundUnderTheNewId()
+        {
+            SaveStudents("Gil");
+            Guid oldId = Guid.Empty;
+            Work(session => oldId = Students.GetByStudentId("S-Gil").Id);
+            Guid newId = Guid.NewGuid();
+
+            ((BaseRepository<IStudent>)Students).ChangeEntityId(oldId, newId);
+
+            Work(session =>
+            {
+                Assert.Null(Students.GetById(oldId));
+                Assert.Equal("Gil", Students.GetById(newId).FirstName);
+            });
+        }
+
+        [Fact]
         public void ReopenedDatabaseKeepsItsEntitiesAndDeletesStick()
         {
             SaveStudents("Eve", "Finn");
