@@ -52,6 +52,7 @@ namespace Tests.Flow
                     Assert.True(ClassroomFlow.WaitFor(() => session.Questions.Count == asked + 1 && session.Status == FlowSessionStatus.Voting, 15));
                     Assert.Equal(FlowQuestionSource.Tag, flow.Controller.currentQuestion.QuestionSource);
                     Assert.True(ClassroomFlow.WaitFor(() => flow.DeviceManager.FeedVote("EE0004", "34", "2"), 15));
+                    ExtFlow.EndQuestion(flow);
                 }
                 finally
                 {
