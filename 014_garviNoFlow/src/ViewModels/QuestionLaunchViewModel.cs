@@ -141,7 +141,7 @@ namespace garviNo.Flow.ViewModels
         {
             calculateStudentProgress();
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if(session.Status != FlowDomain.FlowSessionStatus.Ready)
+            if(session.Status != FlowDomain.FlowSessionStatus.Voting)
             {
                 return;
             }
@@ -211,7 +211,7 @@ namespace garviNo.Flow.ViewModels
         public void EndQuestion()
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if(session.Status != FlowDomain.FlowSessionStatus.Ready)
+            if(session.Status != FlowDomain.FlowSessionStatus.Voting)
             {
                 return;
             }
@@ -311,9 +311,9 @@ namespace garviNo.Flow.ViewModels
         public void HandleMinimiceMainMessage(MinimiceMainMessage msg)
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            // The state is compared as a string against the STARTED status name, so the message
+            // The state is compared as a string against the voting status name, so the message
             // must carry exactly that text.
-            if (msg.aplicationStatus.CompareTo(FlowDomain.FlowSessionStatus.Ready.ToString()) == 0)
+            if (msg.aplicationStatus.CompareTo(FlowDomain.FlowSessionStatus.Voting.ToString()) == 0)
             {
                 messageRouter.HandleMessage(new SetTimeExtendMinimiceMessage() { time = questiontime, question = (FlowQuestion)session.GetLastQuestion() });
             }
@@ -322,7 +322,7 @@ namespace garviNo.Flow.ViewModels
         public void HandleDesMinimiceMainMessage(DesMinimiceMainMessage msg)
         {
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            if(session.Status == FlowDomain.FlowSessionStatus.Ready)
+            if(session.Status == FlowDomain.FlowSessionStatus.Voting)
             {
                 calculateStudentProgress();
             }
@@ -384,7 +384,7 @@ namespace garviNo.Flow.ViewModels
 
         private void calculateStudentProgress()
         {
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowDomain.FlowSessionStatus.Ready)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status != FlowDomain.FlowSessionStatus.Voting)
             {
                 return;
             }
@@ -414,7 +414,7 @@ namespace garviNo.Flow.ViewModels
 
         public void HandleQuestionSendAllDevicesMessage(QuestionSendAllDevicesMessage msg)
         {
-            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowDomain.FlowSessionStatus.Ready)
+            if (ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Status == FlowDomain.FlowSessionStatus.Voting)
             {
                 calculateStudentProgress();
             }

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using FlowDomain;
+using garviNo.Flow;
+using garviNo.Flow.Messages;
+using garviNo.Flow.ViewModels;
+using Xunit;
+
+namespace Tests.Flow
+{
+    /// <summary>Flow's session: a question's answers auto-saved at its end, saved to a file and loaded back.</summary>
+    public class CoreSessionTests
+    {
+        [Fact]
+        public void SessionWithAnsweredQuestionIsAutoSavedSavedAndLoadedBackEqual()
+        {
+            ClassroomFlow flow = ClassroomFlow.Started;
+            using (flow.Enter())
+            {
+                string folder = Path.Combine(Path.GetTempPath(), "flow-session-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                FlowBaseConfig.Auto_Save_Enabled = true;
+                FlowBaseConfig.Auto_Save_Folder = folder;
+                flow.Controller.ClearParticipants();
+                flow.DeviceManager.FeedJoin("5E5501", "11");
+                flow.DeviceManager.FeedJoin("5E5502", "12");
+                FlowSession session = flow.Controller.currentSession;
+                Assert.True(ClassroomFlow.WaitFor(() => session.Participants.Count == 2, 15));
+
+                MCQuestionViewModel question = new MCQuestionViewModel();
+                question.setAnswersNumber("4");
+                question.QuestionValue = "3";
+                question.StartQuestion();
+                Assert.True(ClassroomFlow.WaitFor(() => flow.DeviceManager.IsVotingOpen, 15));
+                FlowQuestion asked = flow.Controller.currentQuestion;
+                Assert.True(flow.DeviceManager.FeedVote("5E5501", "11", "3"));
+                Assert.True(flow.DeviceManager.FeedVote("5E5502", "12", "1"));
+                Assert.True(ClassroomFlow.WaitFor(() => asked.StudentResponses.Count == 2, 15));
+
+                // The question ends as its launch page ends it (pause, then accept); the session is auto-saved.
+                QuestionLaunchViewModel launch = new QuestionLaunchViewModel();
+                launch.EndQuestion();
+                launch.EndQuestion();
+                Assert.True(ClassroomFlow.WaitFor(() => Directory.GetFiles(folder, "Flow_*.fls").Length == 1 && session.Status == FlowSessionStatus.Ready, 15), "status " + session.Status);
+                FlowBaseConfig.Auto_Save_Enabled = false;
+
+                // Saved from the results window into the file the dialog answers.
+                string file = Path.Combine(folder, "saved.fls");
+                flow.FileDialog.Answer(file);
+                SessionResultsMainViewModel results = new SessionResultsMainViewModel();
+                results.SaveSession();
+                Assert.True(ClassroomFlow.WaitFor(() => results.PopUpViewModel.Show, 15));
+                Assert.Equal((int)PopUpViewModel.PopupMessageTypes.MESSAGE, results.PopUpViewModel.MessageType);
+
+                // Loaded back, as the main view's load does after its warning.
+                flow.FileDialog.Answer(file);
+                flow.Router.HandleMessage(new SessionLoadMessage());
+                Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession != session, 15));
+                FlowSession loaded = flow.Controller.currentSession;
+                Assert.Equal(session.Participants.Cast<FlowParticipant>().Select(p => p.FlowDevice.DeviceId).OrderBy(d => d),
+                    loaded.Participants.Cast<FlowParticipant>().Select(p => p.FlowDevice.DeviceId).OrderBy(d => d));
+                Assert.Equal(session.Questions.Count, loaded.Questions.Count);
+                FlowQuestion back = loaded.Questions.Cast<FlowQuestion>().Last();
+                Assert.Equal(asked.getQuestionDefinition().QuestionType, back.getQuestionDefinition().QuestionType);
+                Assert.Equal(asked.getQuestionDefinition().Answers.Count, back.getQuestionDefinition().Answers.Count);
+                Assert.Equal(Responses(asked), Responses(back));
+                Assert.Equal(FlowSessionStatus.Ready, loaded.Status);
+            }
+        }
+
+        private static string[] Responses(FlowQuestion question)
+        {
+            return question.StudentResponses.Cast<FlowResponse>()
+                .Select(r => ((FlowParticipant)r.TeachingSessionStudent).FlowDevice.DeviceId + "=" + r.Response + ":" + r.IsCorrectResponse)
+                .OrderBy(s => s).ToArray();
+        }
+    }
+}
