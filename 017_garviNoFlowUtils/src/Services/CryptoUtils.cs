@@ -269,6 +269,10 @@ namespace garviNo.FlowUtils.Services
         {
             byte[] secretKey, otherKey;
 
+            // A key or host id that is no hex string derives no key, so nothing decodes with it.
+            if (HexStringToByteArray(hostId) == null || HexStringToByteArray(clientKey) == null)
+                return null;
+
             // We not assume hostId is greater that clientKey
             if (HexStringToByteArray(hostId).Length > HexStringToByteArray(clientKey).Length+7)
             {
