@@ -562,11 +562,11 @@ namespace garviNo.Flow.Services
                 // The notification's id is its position in the history, counting from 1.
                 // RemoveNotificationHistory renumbers the list so ids stay consecutive.
                 notifyModel.SetValues((HistoryNotificationsOfSession.Count + 1).ToString(), msg.notification, msg.notification.NotifyType.ToString(), msg.notification.Arguments);
-                if (msg.notification.NotifyType.ToString() == NotificationType.Others.ToString())
+                if (msg.notification.NotifyType.ToString() == NotificationType.RaiseHand.ToString())
                     notifyModel.DeviceId = msg.notification.info;
                 HistoryNotificationsOfSession.Add(notifyModel);
 
-                if (msg.notification.NotifyType.ToString() == NotificationType.Others.ToString())
+                if (msg.notification.NotifyType.ToString() == NotificationType.RaiseHand.ToString())
                     this._messageRouter.HandleMessage(new RiseHandMessage() {riseHandMessage = true});
             }
         }
@@ -590,7 +590,7 @@ namespace garviNo.Flow.Services
 
             // The device id is passed as the notification's info, and
             // HandleShowNotificationMessage stores it as the DeviceId of Help notifications.
-            messageRouter.ShowMessage("vpm_notification_participant_raise_hand", 3, icon, NotificationType.Others,
+            messageRouter.ShowMessage("vpm_notification_participant_raise_hand", 3, icon, NotificationType.RaiseHand,
                 (int) DateTime.Now.TimeOfDay.TotalSeconds, values, deviveId);
         }
 
@@ -605,7 +605,7 @@ namespace garviNo.Flow.Services
                     HistoryNotificationsOfSession.Where(
                         notification =>
                             notification.DeviceId == deviceId &&
-                            notification.notification.NotifyType == NotificationType.Others))
+                            notification.notification.NotifyType == NotificationType.RaiseHand))
                 {
                     this.HistoryNotificationsOfSession.Remove(notification);
                     this._messageRouter.HandleMessage(new RiseHandMessage()
@@ -629,7 +629,7 @@ namespace garviNo.Flow.Services
             var aux = this.HistoryNotificationsOfSession.ToList();
             int notifiations = 0;
             foreach (NotificationViewModel notification in
-                    participantsToRemove.Select(internalId => this.currentSession.GetParticipantByInternalId(internalId)).SelectMany(p => aux.Where(noti => noti.Type == NotificationType.Others.ToString() && noti.DeviceId == p.FlowDevice.DeviceId)))
+                    participantsToRemove.Select(internalId => this.currentSession.GetParticipantByInternalId(internalId)).SelectMany(p => aux.Where(noti => noti.Type == NotificationType.RaiseHand.ToString() && noti.DeviceId == p.FlowDevice.DeviceId)))
             {
                 this.HistoryNotificationsOfSession.Remove(notification);
                 notifiations++;
@@ -653,7 +653,7 @@ namespace garviNo.Flow.Services
                 foreach (NotificationViewModel notification in
                     HistoryNotificationsOfSession.Where(
                         noti =>
-                            noti.Type == NotificationType.Others.ToString() &&
+                            noti.Type == NotificationType.RaiseHand.ToString() &&
                             noti.DeviceId == DeviceId))
                 {
                     this.HistoryNotificationsOfSession.Remove(notification);
@@ -681,7 +681,7 @@ namespace garviNo.Flow.Services
                     HistoryNotificationsOfSession.Where(noti => noti.NotifyId == id))
                 {
                     this.HistoryNotificationsOfSession.Remove(notification);
-                    if (notification.Type == NotificationType.Others.ToString())
+                    if (notification.Type == NotificationType.RaiseHand.ToString())
                     {
                         this._messageRouter.HandleMessage(new RiseHandMessage()
                         {
@@ -713,7 +713,7 @@ namespace garviNo.Flow.Services
             // the pads, unlike a single removal.
             var aux = this.HistoryNotificationsOfSession.ToList();
 
-            foreach (NotificationViewModel notification in aux.Where(noti => noti.Type == NotificationType.Others.ToString()))
+            foreach (NotificationViewModel notification in aux.Where(noti => noti.Type == NotificationType.RaiseHand.ToString()))
             {
                 this.HistoryNotificationsOfSession.Remove(notification);
             }
