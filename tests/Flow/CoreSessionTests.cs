@@ -50,7 +50,7 @@ namespace Tests.Flow
                 flow.FileDialog.Answer(file);
                 SessionResultsMainViewModel results = new SessionResultsMainViewModel();
                 results.SaveSession();
-                Assert.True(ClassroomFlow.WaitFor(() => results.PopUpViewModel.Show, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => results.PopUpViewModel.MessageType != (int)PopUpViewModel.PopupMessageTypes.LOADING, 15));
                 Assert.Equal((int)PopUpViewModel.PopupMessageTypes.MESSAGE, results.PopUpViewModel.MessageType);
 
                 // Loaded back, as the main view's load does after its warning.
