@@ -21,14 +21,16 @@ namespace Tests.Flow
                 NotificationCenterViewModel center = new NotificationCenterViewModel();
                 int hands = 0;
                 flow.Router.AddHandler<RiseHandMessage>(m => { if (m.riseHandMessage) hands++; });
+                // Flow and the test vPads share this process and its connections to the relay; Flow's posts must not wait behind the vPads' polls.
+                System.Net.ServicePointManager.FindServicePoint(new Uri(flow.Relay.ConnectUrl)).ConnectionLimit = 32;
                 var vpads = flow.Controller.vPadManager;
                 ClassroomVPad pad = new ClassroomVPad(flow.Relay.ConnectUrl, vpads.getRemoteSessionId(), vpads.getSessionId(), "hand-1");
                 pad.Send("JOIN2", "V01");
-                Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession.GetParticipantByDeviceId("hand-1") != null, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession.GetParticipantByDeviceId("hand-1") != null, 15), "joined");
                 int history = flow.Controller.HistoryNotificationsOfSession.Count;
 
                 pad.Send("RAISEHAND", "");
-                Assert.True(ClassroomFlow.WaitFor(() => center.Notifications.Any(n => n.DeviceId == "hand-1" || n.MessageNoLocale == "vpm_notification_participant_raise_hand"), 15));
+                Assert.True(ClassroomFlow.WaitFor(() => center.Notifications.Any(n => n.DeviceId == "hand-1" || n.MessageNoLocale == "vpm_notification_participant_raise_hand"), 15), "notified");
                 NotificationViewModel shown = center.Notifications.First(n => n.MessageNoLocale == "vpm_notification_participant_raise_hand");
                 Assert.Equal(NotificationType.RaiseHand.ToString(), shown.Type);
                 Assert.StartsWith("Notification participant raise hand:", shown.message);
