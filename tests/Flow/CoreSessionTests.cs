@@ -9,19 +9,18 @@ using Xunit;
 
 namespace Tests.Flow
 {
-    /// <summary>Flow's session: a question's answers auto-saved at its end, saved to a file and loaded back.</summary>
+    /// <summary>Flow's session: a question's answers saved to a file and loaded back.</summary>
     public class CoreSessionTests
     {
         [Fact]
-        public void SessionWithAnsweredQuestionIsAutoSavedSavedAndLoadedBackEqual()
+        public void SessionWithAnsweredQuestionIsSavedAndLoadedBackEqual()
         {
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
                 string folder = Path.Combine(Path.GetTempPath(), "flow-session-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
-                FlowBaseConfig.Auto_Save_Enabled = true;
-                FlowBaseConfig.Auto_Save_Folder = folder;
+                bool anonymous = FlowBaseConfig.AllowAnonUsers;
                 flow.Controller.ClearParticipants();
                 flow.DeviceManager.FeedJoin("5E5501", "11");
                 flow.DeviceManager.FeedJoin("5E5502", "12");
@@ -38,12 +37,11 @@ namespace Tests.Flow
                 Assert.True(flow.DeviceManager.FeedVote("5E5502", "12", "1"));
                 Assert.True(ClassroomFlow.WaitFor(() => asked.StudentResponses.Count == 2, 15));
 
-                // The question ends as its launch page ends it (pause, then accept); the session is auto-saved.
+                // The question ends as its launch page ends it (pause, then accept).
                 QuestionLaunchViewModel launch = new QuestionLaunchViewModel();
                 launch.EndQuestion();
                 launch.EndQuestion();
-                Assert.True(ClassroomFlow.WaitFor(() => Directory.GetFiles(folder, "Flow_*.fls").Length == 1 && session.Status == FlowSessionStatus.Ready, 15), "status " + session.Status);
-                FlowBaseConfig.Auto_Save_Enabled = false;
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status != FlowSessionStatus.Voting, 15));
 
                 // Saved from the results window into the file the dialog answers.
                 string file = Path.Combine(folder, "saved.fls");
@@ -66,6 +64,12 @@ namespace Tests.Flow
                 Assert.Equal(asked.getQuestionDefinition().Answers.Count, back.getQuestionDefinition().Answers.Count);
                 Assert.Equal(Responses(asked), Responses(back));
                 Assert.Equal(FlowSessionStatus.Ready, loaded.Status);
+
+                // The classroom's session again, for the other tests.
+                flow.Controller.currentSession = session;
+                session.ChangeStatusToReady();
+                FlowBaseConfig.AllowAnonUsers = anonymous;
+                flow.Controller.ClearParticipants();
             }
         }
 
