@@ -767,5 +767,23 @@ namespace garviNo.Desktop
             //Announce to subscribers that we are changing states
             OnScreenshotManagerStatusChanged();
         }
+
+        /// <summary>
+        /// The picture scaled to ThumbWidth pixels wide, keeping its proportions.
+        /// </summary>
+        private static Bitmap CreateThumbImage(Bitmap image)
+        {
+            int height = Math.Max(1, image.Height * ThumbWidth / Math.Max(1, image.Width));
+            Bitmap thumb = new Bitmap(ThumbWidth, height, PixelFormat.Format24bppRgb);
+            using (Graphics graphics = Graphics.FromImage(thumb))
+            {
+                graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBilinear;
+                graphics.DrawImage(image, new Rectangle(0, 0, ThumbWidth, height));
+            }
+
+            return thumb;
+        }
+
+        private const int ThumbWidth = 200;
     }
 }
