@@ -25,6 +25,7 @@ namespace DesktopLinux
             ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().PlatformGUIAnchor = window;
 
             application.StartServices();
+            ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
             window.ShowAll();
             Gtk.Application.Run();
         }

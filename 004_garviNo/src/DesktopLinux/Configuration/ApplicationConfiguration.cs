@@ -115,6 +115,7 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHardwareDeviceManager), typeof(HardwareDeviceManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(WebSelfHost));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceFactory), typeof(BasicHttpServiceFactory));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISoftwareUpdateManager), typeof(SoftwareUpdateManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ITeachingService), typeof(TeachingServiceCore));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ICourseService), typeof(CourseServiceCore));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IApplication), typeof(DesktopApplication));

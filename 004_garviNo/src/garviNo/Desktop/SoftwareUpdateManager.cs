@@ -738,6 +738,8 @@ namespace garviNo.Desktop
             {
                 log.Debug(string.Format("Sent software download progress message to RIA {0:n1}%", percentDownloaded * 100.00f));
             }
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new Messages.SoftwareUpdateAvailabilityMessage() { AvailableUpdateVersion = availableVersion, CurrentVersion = currentVersion,
+                IsUpdateAvailable = isUpdateAvailable, IsUpdateDownloaded = isDownloaded, IsUpdateDownloading = isDownloading, PercentDownloaded = percentDownloaded });
         }
 
         private void SendStandardsUpdateAvailabilityMessage(string availableVersion, string currentVersion, bool isDownloading, float percentDownloaded)
