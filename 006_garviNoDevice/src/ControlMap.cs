@@ -775,7 +775,7 @@ namespace garviNo.Device
 			ResultStudentPerformance = StudentPerformanceReport,
 			ResultStudentPerformanceOptions = StudentPerformanceReportSortOptions,
 			SelectClasses = SelectClass,
-			Classroom = TeachClass,
+			Classroom = Class,
 			TeachSettings = TeachClass,
 			QuestionZone = Question,
 			QuestionTypeQZ = QuestionType,
@@ -1156,9 +1156,127 @@ namespace garviNo.Device
         /// <summary>
         /// identifiers for embedded controls in Quiz Builder Quiz page
         /// </summary>
-        public enum QuizBuilderQuizButtonId
+        public static class QuizBuilderQuizButtonId
         {
-            End_Class = 10
+            public const ushort End_Class = 10;
+        }
+
+        /// <summary>
+        /// Button ids of the multi-user monitor pages as the presenters compare them with a
+        /// ButtonClickDeviceMessage's ButtonId: the locks page (which also carries the show
+        /// buttons), the visibility page and the zoom page.
+        /// </summary>
+        public static class MonitorControlButtonId
+        {
+            public const ushort Student1Lock = (ushort)MultiUserLockButtonId.Student1Lock;
+            public const ushort Student2Lock = (ushort)MultiUserLockButtonId.Student2Lock;
+            public const ushort Student3Lock = (ushort)MultiUserLockButtonId.Student3Lock;
+            public const ushort Student4Lock = (ushort)MultiUserLockButtonId.Student4Lock;
+            public const ushort StudentAllLock = (ushort)MultiUserLockButtonId.StudentAllLock;
+            public const ushort Student1Show = (ushort)MultiUserVisibilityButtonId.Student1Show;
+            public const ushort Student2Show = (ushort)MultiUserVisibilityButtonId.Student2Show;
+            public const ushort Student3Show = (ushort)MultiUserVisibilityButtonId.Student3Show;
+            public const ushort Student4Show = (ushort)MultiUserVisibilityButtonId.Student4Show;
+            public const ushort StudentAllShow = (ushort)MultiUserVisibilityButtonId.StudentAllShow;
+        }
+
+        public static class MonitorVisibleControlButtonId
+        {
+            public const ushort Student1Show = (ushort)MultiUserVisibilityButtonId.Student1Show;
+            public const ushort Student2Show = (ushort)MultiUserVisibilityButtonId.Student2Show;
+            public const ushort Student3Show = (ushort)MultiUserVisibilityButtonId.Student3Show;
+            public const ushort Student4Show = (ushort)MultiUserVisibilityButtonId.Student4Show;
+            public const ushort StudentAllShow = (ushort)MultiUserVisibilityButtonId.StudentAllShow;
+        }
+
+        public static class MonitorZoomControlButtonId
+        {
+            public const ushort Student1Zoom = (ushort)MultiUserZoomButtonId.Student1Zoom;
+            public const ushort Student2Zoom = (ushort)MultiUserZoomButtonId.Student2Zoom;
+            public const ushort Student3Zoom = (ushort)MultiUserZoomButtonId.Student3Zoom;
+            public const ushort Student4Zoom = (ushort)MultiUserZoomButtonId.Student4Zoom;
+            public const ushort StudentAllZoom = (ushort)MultiUserZoomButtonId.StudentAllZoom;
+            public const ushort StudentAllFit = (ushort)MultiUserZoomButtonId.StudentAllFit;
+        }
+
+        /// <summary>
+        /// Control ids of the select class page (and End Class on the class page) as the presenters
+        /// compare them with a ButtonClickDeviceMessage's ButtonId.
+        /// </summary>
+        public static class ControlId
+        {
+            public const ushort OpenAdmin = (ushort)SelectClassButtonId.CreateAClass;
+            public const ushort PageUp = (ushort)SelectClassButtonId.PageUp;
+            public const ushort PageDown = (ushort)SelectClassButtonId.PageDown;
+            public const ushort Anonymous = (ushort)SelectClassButtonId.Anonymous;
+            public const ushort Select0 = (ushort)SelectClassButtonId.Row0;
+            public const ushort Select1 = (ushort)SelectClassButtonId.Row1;
+            public const ushort Select2 = (ushort)SelectClassButtonId.Row2;
+            public const ushort Select3 = (ushort)SelectClassButtonId.Row3;
+            public const ushort Select4 = (ushort)SelectClassButtonId.Row4;
+
+            public static class Classroom
+            {
+                public const ushort EndClass = (ushort)ClassButtonId.EndClass;
+            }
+        }
+
+        /// <summary>
+        /// Keys of the three short answer keyboard pages (StandardQwerty, ExtendedQwerty,
+        /// AccentedChars). The ids are those of KeyboardUSEnglishButtonId, KeyboardNumericButtonId
+        /// and ShortAnswerInternationalCharactersButtonId; Backspace (29), Clear (5) and the arrows
+        /// (13, 15) are the same on all three pages.
+        /// </summary>
+        public static class Buttons
+        {
+            public enum QwertyPage
+            {
+                Q = 19, W = 20, E = 21, R = 22, T = 23, Y = 24, U = 25, I = 26, O = 27, P = 28,
+                A = 30, S = 31, D = 32, F = 33, G = 34, H = 35, J = 36, K = 37, L = 38,
+                Z = 41, X = 42, C = 43, V = 44, B = 45, N = 46, M = 47,
+                Period = 48,
+                Slash = 49,
+                Space = 52,
+                /// <summary>
+                /// The back quote key; KeyboardUSEnglishButtonId has no id for it, 53 is free there.
+                /// </summary>
+                Caret = 53
+            }
+
+            public enum MathPage
+            {
+                Plus = 19, Minus = 20, Slash = 21, Multiply = 22, Equals = 23, Number = 24,
+                Num7 = 25, Num8 = 26, Num9 = 27, Comma = 30, Point = 31, Percent = 32, Money = 33,
+                Tilde = 34, Num4 = 36, Num5 = 37, Num6 = 38, LeftParen = 41, RightParen = 42,
+                Caret = 43, LessThan = 44, GreaterThan = 45, Num1 = 47, Num2 = 48, Num3 = 49,
+                SquareRoot = 52, Epsilon = 53, Pound = 54, Space = 55, Num0 = 58
+            }
+
+            public enum LatinPage
+            {
+                Esc = 5,
+                Right = 13,
+                Left = 15,
+                LowerA = 19, LowerE = 20, LowerI = 21, LowerO = 22, LowerU = 23, LowerUDieresis = 24,
+                LowerNTilde = 26,
+                Backspace = 29,
+                Space = 52
+            }
+        }
+
+        /// <summary>
+        /// Pen colours of the notes sketch pad, as the annotation tool colour ids (Lightwave
+        /// ToolColor) that annotation meta commands carry; Blue is ToolColor's Indigo.
+        /// </summary>
+        public enum AnnotationColor
+        {
+            Red = 3,
+            Orange = 4,
+            Yellow = 5,
+            Green = 6,
+            Blue = 8,
+            Black = 19,
+            White = 20
         }
 	}
 }

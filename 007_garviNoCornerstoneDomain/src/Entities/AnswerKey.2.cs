@@ -15,7 +15,9 @@ namespace garviNo.Cornerstone.Domain.Entities
         NUMERIC,
         ALPHA,
         LET_USER_CHOOSE_KEY_TYPE,
-        SMS_TEXT_MESSAGING
+        SMS_TEXT_MESSAGING,
+        // The desktop's verbal short answer questions; no member above means the same.
+        ShortAnswer
     }
 
     /// <summary>

@@ -364,6 +364,20 @@ namespace garviNo.Desktop
             notes.Clear();
         }
 
+        // The device's notes page has no clear, undo or redo buttons; as in DesktopLessonZonePresenter
+        // these are not implemented.
+        public override void ClearAll() {
+            throw new NotImplementedException();
+        }
+
+        public override void Undo() {
+            throw new NotImplementedException();
+        }
+
+        public override void Redo() {
+            throw new NotImplementedException();
+        }
+
         public override void Dispose() {
             IMessageRouter messageRouter = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
             messageRouter.RemoveHandler<ButtonClickDeviceMessage>(HandleButtonClickDeviceMessage);

@@ -21,6 +21,7 @@ using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Desktop.Messages;
 using SteamPunkMessaging.ExamViewReaderMessages;
 using garviNo.Starfish.UsageReporting;
+using AnswerFormat = Lightwave.Core.AnswerFormat;
 
 namespace garviNo.Desktop
 {
@@ -426,41 +427,41 @@ namespace garviNo.Desktop
             sessionController.CurrentTeachingSessionQuestion.Question.QuestionType = SrsSessionUtility.LightwaveCoreQuestionTypeToDomainQuestionType(qType);
             if (qType == QuestionTypes.MC2)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateMultipleChoiceResponseChoices(2, false);
+                Question.CreateMultipleChoiceResponseChoices(sessionController.CurrentTeachingSessionQuestion.Question, 2, false);
             }
             else if (qType == QuestionTypes.MC3)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateMultipleChoiceResponseChoices(3, false);
+                Question.CreateMultipleChoiceResponseChoices(sessionController.CurrentTeachingSessionQuestion.Question, 3, false);
             }
             else if (qType == QuestionTypes.MC4)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateMultipleChoiceResponseChoices(4, false);
+                Question.CreateMultipleChoiceResponseChoices(sessionController.CurrentTeachingSessionQuestion.Question, 4, false);
             }
             else if (qType == QuestionTypes.MC5)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateMultipleChoiceResponseChoices(5, false);
+                Question.CreateMultipleChoiceResponseChoices(sessionController.CurrentTeachingSessionQuestion.Question, 5, false);
             }
             else if (qType == QuestionTypes.MC6)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateMultipleChoiceResponseChoices(6, false);
+                Question.CreateMultipleChoiceResponseChoices(sessionController.CurrentTeachingSessionQuestion.Question, 6, false);
             }
             else if (qType == QuestionTypes.Numeric)
             {
                 sessionController.CurrentTeachingSessionQuestion.Question.AnswerFormat = garviNo.Cornerstone.Domain.Entities.AnswerFormat.NUMERIC;
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateNumericResponseChoice(correctAnswerString, moe, gradeFormat, false);
+                Question.CreateNumericResponseChoice(sessionController.CurrentTeachingSessionQuestion.Question, correctAnswerString, moe, gradeFormat, false);
             }
             else if (qType == QuestionTypes.ShortAnswer)
             {
                 sessionController.CurrentTeachingSessionQuestion.Question.AnswerFormat = garviNo.Cornerstone.Domain.Entities.AnswerFormat.ShortAnswer;
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateShortAnswerResponseChoice(correctAnswerString, false);
+                Question.CreateShortAnswerResponseChoice(sessionController.CurrentTeachingSessionQuestion.Question, correctAnswerString, false);
             }
             else if (qType == QuestionTypes.TF)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateTrueFalseResponseChoices(false);
+                Question.CreateTrueFalseResponseChoices(sessionController.CurrentTeachingSessionQuestion.Question, false);
             }
             else if (qType == QuestionTypes.YesNo)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.CreateYesNoResponseChoices(false);
+                Question.CreateYesNoResponseChoices(sessionController.CurrentTeachingSessionQuestion.Question, false);
             }
             // There are instances, such as when the user uses the check box to hide the answer format option,
             //  where they do not get set to a MC lightwave question type but also display the letter option.
@@ -470,7 +471,7 @@ namespace garviNo.Desktop
                 sessionController.CurrentTeachingSessionQuestion.Question.AnswerFormat = garviNo.Cornerstone.Domain.Entities.AnswerFormat.NUMERIC;
             }
             sessionController.CurrentTeachingSessionQuestion.Question.Description = title;
-            sessionController.CurrentTeachingSessionQuestion.Question.QuestionKind = qKind;
+            sessionController.CurrentTeachingSessionQuestion.Question.QuestionKind = (QuestionKind)qKind;
             sessionController.CurrentTeachingSessionQuestion.Question.Topic = topic;
             sessionController.CurrentTeachingSessionQuestion.Question.Difficulty = difficulty;
             sessionController.CurrentTeachingSessionQuestion.Question.LearningObjective = objective;
@@ -478,7 +479,7 @@ namespace garviNo.Desktop
             sessionController.CurrentTeachingSessionQuestion.Question.StandardId = standardId;
             if (qType != QuestionTypes.Numeric || qType != QuestionTypes.ShortAnswer)
             {
-                sessionController.CurrentTeachingSessionQuestion.Question.SetCorrectAnswer(correctAnswerString, moe, gradeFormat);
+                Question.SetCorrectAnswer(sessionController.CurrentTeachingSessionQuestion.Question, correctAnswerString, moe, gradeFormat);
             }
         }
 
@@ -2054,7 +2055,7 @@ namespace garviNo.Desktop
                 tabType = convertedType.Value;
                 if (tabType >= QuestionTypes.MC2 && tabType <= QuestionTypes.MC6)
                 {
-                    tabLetterEnabled = tagEvent.Question.AnswerFormat == garviNo.Cornerstone.Domain.Entities.AnswerFormat.Display;
+                    tabLetterEnabled = tagEvent.Question.AnswerFormat == garviNo.Cornerstone.Domain.Entities.AnswerFormat.ALPHA;
                     letterChanged = true;
                 }
             }
@@ -2202,7 +2203,7 @@ namespace garviNo.Desktop
             string stem = null;
             if (question.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Numeric)
             {
-                Iesi.Collections.Generic.ISet<garviNo.Cornerstone.Domain.Entities.IResponseChoice> choices = question.ResponseChoices;
+                ISet<garviNo.Cornerstone.Domain.Entities.IResponseChoice> choices = question.ResponseChoices;
 
                 // Only the first full-credit choice is used. ISet has no defined order, so with
                 // several such choices the one picked is arbitrary.
@@ -2222,7 +2223,7 @@ namespace garviNo.Desktop
             bool extracted = false;
             if (question.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.ShortAnswer)
             {
-                Iesi.Collections.Generic.ISet<garviNo.Cornerstone.Domain.Entities.IResponseChoice> choices = question.ResponseChoices;
+                ISet<garviNo.Cornerstone.Domain.Entities.IResponseChoice> choices = question.ResponseChoices;
 
                 garviNo.Cornerstone.Domain.Entities.IResponseChoice result = choices.Where(c => c.CreditValue == 1.0).FirstOrDefault();
                 if (result != null)

@@ -8,6 +8,7 @@ using garviNo.Cornerstone.Utility;
 using garviNo.Desktop.SRS;
 using garviNo.Device;
 using static garviNo.Device.ControlMap;
+using ButtonId = garviNo.Device.ControlMap.TeachClassButtonId;
 using garviNo.Device.DeviceMessages;
 using Lightwave.Core;
 using Lightwave.Core.Presenters;
