@@ -117,6 +117,11 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceFactory), typeof(BasicHttpServiceFactory));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ITeachingService), typeof(TeachingServiceCore));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ICourseService), typeof(CourseServiceCore));
+            // The presenter device's presenters and what they resolve.
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(garviNo.TagDetection.ITagProcessor), typeof(garviNo.TagDetection.SpectrumTagProcessor));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISpectrumTagManager), typeof(SpectrumTagManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(Lightwave.Core.IMultiUserSession), typeof(Lightwave.Core.MultiUserSession));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(Lightwave.Core.Presenters.IPresenterManager), typeof(PresenterManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IApplication), typeof(DesktopApplication));
         }
     }
