@@ -161,6 +161,7 @@ namespace Tests.Desktop
                 Assert.NotNull(sentOff);
                 Assert.Equal(7, sentOff.PadId);
             }
+            router.HandleMessage(new SessionStateChangeMessage { State = SessionStateChangeMessage.SessionState.Ended, TeachingSession = teaching });
             web.Stop();
         }
     }
