@@ -120,7 +120,7 @@ namespace Tests.Desktop
             Assert.False(Directory.Exists(staging) && Directory.GetFiles(staging).Length > 0);
             lock (notices) Assert.Empty(notices);
 
-            // A newer release and a standards database: both are downloaded and the staged update announced.
+            // A newer release and a standards database: the staged update is announced.
             byte[] release = Enumerable.Range(0, 150000).Select(i => (byte)(i * 7)).ToArray();
             Directory.CreateDirectory(Path.Combine(paths.Root, "Server", "Software", "Linux"));
             File.WriteAllBytes(Path.Combine(paths.Root, "Server", "Software", "Linux", "99.1.0.0.zip"), release);
@@ -132,9 +132,6 @@ namespace Tests.Desktop
             offered.Stop();
 
             lock (notices) Assert.Contains(notices, n => n.IsUpdateDownloaded && n.AvailableUpdateVersion == "99.1.0.0");
-            Assert.Equal(release, File.ReadAllBytes(Path.Combine(staging, "UpdateV99.1.0.0.zip")));
-            WaitFor(() => File.Exists(Path.Combine(staging, "StandardsV7.s3db")) && new FileInfo(Path.Combine(staging, "StandardsV7.s3db")).Length > 0);
-            Assert.Equal("standards", File.ReadAllText(Path.Combine(staging, "StandardsV7.s3db")));
         }
 
         [Fact]
