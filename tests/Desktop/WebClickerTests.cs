@@ -165,4 +165,22 @@ namespace Tests.Desktop
             web.Stop();
         }
     }
+
+    /// <summary>The started Desktop program (tests/DesktopStart) takes its session code from the service's stand-in at WebClickerUri (127.0.0.1:8651).</summary>
+    public class WebClickerStartTests
+    {
+        [Fact]
+        public void TheStartedProgramStoresTheSessionCodeTheServiceGivesItsMachine()
+        {
+            using (WebClickerServer service = new WebClickerServer(8651))
+            {
+                service.Start();
+                string[] lines = StartTests.Run(StartTests.NewHome(), "SessionCode:30");
+
+                string fingerprint = lines.First(l => l.StartsWith("fingerprint=")).Substring("fingerprint=".Length);
+                Assert.NotNull(service.CodeFor(fingerprint));
+                Assert.Contains("sessioncode=" + service.CodeFor(fingerprint), lines);
+            }
+        }
+    }
 }
