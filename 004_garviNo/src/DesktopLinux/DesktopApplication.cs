@@ -1,5 +1,6 @@
 using garviNo.Cornerstone.Configuration;
 using garviNo.Desktop.Support;
+using garviNo.PluginFramework;
 
 namespace garviNo.Desktop
 {
@@ -36,6 +37,17 @@ namespace garviNo.Desktop
         {
             ApplicationContainer.Instance.ResolveConcrete<IDatabaseService>().DatabaseName = "DesktopDB.s3db";
             base.Start();
+        }
+
+        /// <summary>
+        /// With the services, the screen tag manager starts (the session controller scans with it
+        /// when a class starts) and the plugins (*.InsightPlugin.dll in the program folder) are loaded.
+        /// </summary>
+        public override void StartServices()
+        {
+            base.StartServices();
+            ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>().Start();
+            ApplicationContainer.Instance.ResolveConcrete<IPluginManager>().LoadPlugins();
         }
     }
 }

@@ -26,8 +26,8 @@ namespace garviNo.Cornerstone.Domain.Repositories.Mappings
             Map(x => x.StartDate);
             Map(x => x.EndDate);
             Map(x => x.PartnerId);
-            HasMany<CourseStudent>(x => x.Students).KeyColumn("CourseId").AsBag().Inverse().Cascade.All();
-            HasMany<CourseRecurrence>(x => x.Recurrences).KeyColumn("CourseId").AsBag().Inverse().Cascade.All();
+            HasMany<CourseStudent>(x => x.Students).KeyColumn("CourseId").AsSet().Inverse().Cascade.All();
+            HasMany<CourseRecurrence>(x => x.Recurrences).KeyColumn("CourseId").AsSet().Inverse().Cascade.All();
         }
     }
 }

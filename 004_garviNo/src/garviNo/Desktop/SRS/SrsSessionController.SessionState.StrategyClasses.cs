@@ -72,9 +72,9 @@ namespace garviNo.Desktop.SRS
                     usageRepository.Create("SESSIONID", TeachingSession.Id.ToString(), "SESSION_ISSELFPACED", TeachingSession.IsSelfPaced.ToString()),
                     usageRepository.Create("SESSIONID", TeachingSession.Id.ToString(), "SESSION_CURRENTCULTURE", System.Globalization.CultureInfo.CurrentCulture.Name));
                 // A course without a name, or a missing course, is recorded as an anonymous
-                // session. This dereferences Course, so it assumes a course object exists.
+                // session.
                 usageLog.Add(
-                    usageRepository.Create("SESSIONID", TeachingSession.Id.ToString(), "SESSION_ISANONYMOUS", !String.IsNullOrWhiteSpace( TeachingSession.Course.Name)?"FALSE":"TRUE"));
+                    usageRepository.Create("SESSIONID", TeachingSession.Id.ToString(), "SESSION_ISANONYMOUS", TeachingSession.Course != null && !String.IsNullOrWhiteSpace( TeachingSession.Course.Name)?"FALSE":"TRUE"));
                 usageLog.Add(
                     usageRepository.Create("SESSIONID", TeachingSession.Id.ToString(), "SESSION_JOINBY", ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>().Preferences.JoinStyle.ToString()));
                 // This must run after TeachingSession is assigned, because AddAllSessionStudents

@@ -532,8 +532,9 @@ namespace garviNo.Desktop.SRS
 
                 teachingSessionDataStrategy = sessionDataManager.CreateTeachingSession();
                 // Requires TeachingSessionCourseDTO to be set before the call, because its Id is
-                // read directly here.
-                teachingSessionDataStrategy.StartSession(null, teachingSessionCourseDTO.Id);
+                // read directly here. The anonymous class (no Id) names its session after itself and
+                // the time, as a course session is named after its course.
+                teachingSessionDataStrategy.StartSession(teachingSessionCourseDTO.Id == Guid.Empty ? teachingSessionCourseDTO.Name + " - " + DateTime.Now : null, teachingSessionCourseDTO.Id);
 
                 if (UseSpectrumTags)
                 {

@@ -1,0 +1,46 @@
+using System.Linq;
+using Xunit;
+
+namespace Tests.Desktop
+{
+    /// <summary>
+    /// The Desktop program's services from its start (tests/DesktopStart), each job on data made in
+    /// one run and read back in a second run with the same HOME (a restart).
+    /// </summary>
+    public class ServicesTests
+    {
+        [Fact]
+        public void CoursesFavoritesAndTeachingSessionsAreStoredAcrossARestart()
+        {
+            string home = StartTests.NewHome();
+            string[] first = StartTests.Run(home, "SaveCourse:Biology", "Teach", "Session", "MoveFavorite:0>1");
+            // The anonymous class starts and its session is stored under its own name.
+            Assert.Contains("state=StartClass", first);
+            Assert.Contains(first, l => l.StartsWith("session=Anonymous - ") && l.EndsWith(" students=0"));
+
+            string[] second = StartTests.Run(home, "Courses", "Session", "Favorites", "Teach:Biology", "Session");
+            Assert.Contains("course.Biology=1 Ann Lee,2 Ann Ray", second);
+            Assert.Contains(second, l => l.StartsWith("session=Anonymous - "));
+            Assert.Contains("favorites.0=1 Software Tutorial,2 Example Flashcards", second);
+            Assert.Contains("favorites.1=0 garviNo \"CS\" Web,1 Software Tutorial,2 Example Flashcards,3 garviNo \"CS\" Web", second);
+            // The course's class takes its students into the session.
+            Assert.Contains(second, l => l.StartsWith("session=Biology ") && l.EndsWith(" students=2"));
+        }
+
+        [Fact]
+        public void PluginFromTheProgramFolderIsLoadedAndKeepsItsSettings()
+        {
+            string home = StartTests.NewHome();
+            Assert.Contains("plugin=Sample active=True", StartTests.Run(home, "Plugin", "PluginActive:False"));
+            Assert.Contains("plugin=Sample active=False", StartTests.Run(home, "Plugin"));
+        }
+
+        [Fact]
+        public void QuestionTagMadeByTheTagManagerIsFoundOnTheScreen()
+        {
+            string[] lines = StartTests.Run(StartTests.NewHome(), "Tag:Sky");
+            Assert.Contains("tags=1", lines);
+            Assert.Contains("tag=TrueFalse Sky at 100,50", lines);
+        }
+    }
+}
