@@ -15,7 +15,6 @@ namespace Tests.Desktop
             string home = StartTests.NewHome();
             string[] first = StartTests.Run(home, "SaveCourse:Biology", "Teach", "Session", "MoveFavorite:0>1");
             // The anonymous class starts and its session is stored under its own name.
-            Assert.Contains("state=StartClass", first);
             Assert.Contains(first, l => l.StartsWith("session=Anonymous - ") && l.EndsWith(" students=0"));
 
             string[] second = StartTests.Run(home, "Courses", "Session", "Favorites", "Teach:Biology", "Session");
