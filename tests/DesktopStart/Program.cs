@@ -32,6 +32,7 @@ namespace DesktopStart
             ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().PlatformGUIAnchor = window;
 
             application.StartServices();
+            ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>().Start();
             window.ShowAll();
             RunLoop(1);
 

@@ -26,6 +26,7 @@ namespace DesktopLinux
 
             application.StartServices();
             ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
+            ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>().Start();
             window.ShowAll();
             Gtk.Application.Run();
         }
