@@ -33,6 +33,7 @@ namespace DesktopStart
 
             application.StartServices();
             ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
+            ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>().Start();
             window.ShowAll();
             RunLoop(1);
 
