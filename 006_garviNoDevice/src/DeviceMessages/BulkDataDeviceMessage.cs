@@ -27,6 +27,8 @@ namespace garviNo.Device.DeviceMessages
 		{
 			ActiveTest = 0,
 			ActiveConstructedResponseSession,
+			// The question screenshot of a verbal session; no member above means the same.
+			VerbalSession,
 		}
 
 		/// <summary>

@@ -15,7 +15,9 @@ namespace garviNo.Cornerstone.Domain.Entities
         NUMERIC,
         ALPHA,
         LET_USER_CHOOSE_KEY_TYPE,
-        SMS_TEXT_MESSAGING
+        SMS_TEXT_MESSAGING,
+        // Fraction answers, which the student tablets take; no member above means the same.
+        Fractions
     }
 
     /// <summary>

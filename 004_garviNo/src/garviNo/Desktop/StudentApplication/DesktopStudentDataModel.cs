@@ -800,7 +800,7 @@ namespace garviNo.Desktop.StudentApplication
                                 {
                                     List<IMobileStudentDataModelClient> connectedClientList = new List<IMobileStudentDataModelClient>();
                                     connectedClientList.Add(student.StudentClient);
-                                    SendQuestionScreenshot(currentQuestion.ScreenshotPath, currentQuestion.ScreenshotId, connectedClientList);
+                                    SendQuestionScreenshot(currentQuestion.ScreenshotPath, currentQuestion.ScreenshotId.Value, connectedClientList);
                                 }
                             }
                             else if (isSmaSessionStarted && currentSelfPacedTest != null && student.StudentClient != null)
@@ -808,16 +808,16 @@ namespace garviNo.Desktop.StudentApplication
                                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, a =>
                                 {
                                     ITeachingSession session = GetCurrentTeachingSession();
-                                    if (currentSelfPacedTest.TestType == PufferFish.Domain.SelfPacedTestType.Scroll ||
+                                    if (currentSelfPacedTest.TestType == PufferFish.Domain.SelfPacedTestType.AnswerKey ||
                                         currentSelfPacedTest.TestType == PufferFish.Domain.SelfPacedTestType.Verbal)
                                     {
                                         if (BulkDataDeviceMessage.IsPathDirectory(session.AnswerKey.TestFilename))
                                         {
-                                            BulkDataDeviceMessage.TransferFiles(BulkDataDeviceMessage.ContentBelongsTo.SelfPacedSession, session.Id, session.AnswerKey.TestFilename, student.StudentClient);
+                                            BulkDataDeviceMessage.TransferFiles(BulkDataDeviceMessage.ContentBelongsTo.ActiveTest, session.Id, session.AnswerKey.TestFilename, student.StudentClient);
                                         }
                                         else if (BulkDataDeviceMessage.CanOpenFile(session.AnswerKey.TestFilename))
                                         {
-                                            BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.SelfPacedSession, session.Id, session.AnswerKey.TestFilename, student.StudentClient);
+                                            BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ActiveTest, session.Id, session.AnswerKey.TestFilename, student.StudentClient);
                                         }
                                     }
                                     else
@@ -829,7 +829,7 @@ namespace garviNo.Desktop.StudentApplication
 
                                         if (File.Exists(fullFileName))
                                         {
-                                            BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.SelfPacedSession, session.Id, fullFileName, student.StudentClient);
+                                            BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ActiveTest, session.Id, fullFileName, student.StudentClient);
                                         }
                                     }
                                 });
@@ -841,7 +841,7 @@ namespace garviNo.Desktop.StudentApplication
                                 List<byte> dataBuffer = this.GetContentForStudent(this.currentConstructedResponseSession.Content);
                                 if (dataBuffer != null)
                                 {
-                                    BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ConstructedResponseSession, this.currentConstructedResponseSession.FileID, this.currentConstructedResponseSession.FileName, dataBuffer, student.StudentClient);
+                                    BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ActiveConstructedResponseSession, this.currentConstructedResponseSession.FileID, this.currentConstructedResponseSession.FileName, dataBuffer, student.StudentClient);
                                 }
                             }
                             #endregion
@@ -1087,7 +1087,7 @@ namespace garviNo.Desktop.StudentApplication
 					{	// send the bg content
 						// The teacher gets the full-size original content, while students get the
 						// 1024x768 JPEG made by GetContentForStudent.
-						BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ConstructedResponseSession, this.currentConstructedResponseSession.FileID, "crsessionscreenshot.png", this.currentConstructedResponseSession.Content, this.clientContextManager.RegisteredTeacher);
+						BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ActiveConstructedResponseSession, this.currentConstructedResponseSession.FileID, "crsessionscreenshot.png", this.currentConstructedResponseSession.Content, this.clientContextManager.RegisteredTeacher);
 					}
 				}
 			}
@@ -1417,10 +1417,10 @@ namespace garviNo.Desktop.StudentApplication
                 case AnswerFormat.Fractions:
                     retType = MobileAnswerFormat.Fraction;
                     break;
-                case AnswerFormat.DecimalAndFractions:
+                case AnswerFormat.NUMERIC:
                     retType = MobileAnswerFormat.NUMERIC;
                     break;
-                case AnswerFormat.Letters:
+                case AnswerFormat.ALPHA:
                     retType = MobileAnswerFormat.ALPHA;
                     break;
             }
@@ -1794,7 +1794,7 @@ namespace garviNo.Desktop.StudentApplication
                 // send question screenshot
                 if (!String.IsNullOrWhiteSpace(question.ScreenshotPath))
                 {
-                    SendQuestionScreenshot(question.ScreenshotPath, question.ScreenshotId, connectedClientList);
+                    SendQuestionScreenshot(question.ScreenshotPath, question.ScreenshotId.Value, connectedClientList);
                 }
             }
         }
@@ -1950,7 +1950,7 @@ namespace garviNo.Desktop.StudentApplication
                 List<byte> dataBuffer = this.GetContentForStudent(this.currentConstructedResponseSession.Content);
                 if (dataBuffer != null)
                 {
-                    BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ConstructedResponseSession, this.currentConstructedResponseSession.FileID, this.currentConstructedResponseSession.FileName, dataBuffer, connectedClientList.ToArray());
+                    BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ActiveConstructedResponseSession, this.currentConstructedResponseSession.FileID, this.currentConstructedResponseSession.FileName, dataBuffer, connectedClientList.ToArray());
                 }
             }
 
@@ -2249,7 +2249,7 @@ namespace garviNo.Desktop.StudentApplication
                 {
                     log.Info("StartSelfPacedSession: setting content url");
 
-                    test.TestType = PufferFish.Domain.SelfPacedTestType.Scroll;
+                    test.TestType = PufferFish.Domain.SelfPacedTestType.AnswerKey;
 
                     log.Debug("StartSelfPacedSession: The test file name specifed was: " + session.AnswerKey.TestFilename);
 
@@ -2351,15 +2351,15 @@ namespace garviNo.Desktop.StudentApplication
 
                 #region FILE TRANSFER TO STUDENTS.
 
-                if (this.currentSelfPacedTest.TestType == PufferFish.Domain.SelfPacedTestType.Scroll || this.currentSelfPacedTest.TestType == PufferFish.Domain.SelfPacedTestType.Verbal)
+                if (this.currentSelfPacedTest.TestType == PufferFish.Domain.SelfPacedTestType.AnswerKey || this.currentSelfPacedTest.TestType == PufferFish.Domain.SelfPacedTestType.Verbal)
                 {
                     if (BulkDataDeviceMessage.IsPathDirectory(session.AnswerKey.TestFilename))
                     {
-                        BulkDataDeviceMessage.TransferFiles(BulkDataDeviceMessage.ContentBelongsTo.SelfPacedSession, session.Id, session.AnswerKey.TestFilename, connectedClientList.ToArray());
+                        BulkDataDeviceMessage.TransferFiles(BulkDataDeviceMessage.ContentBelongsTo.ActiveTest, session.Id, session.AnswerKey.TestFilename, connectedClientList.ToArray());
                     }
                     else if (BulkDataDeviceMessage.CanOpenFile(session.AnswerKey.TestFilename))
                     {
-                        BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.SelfPacedSession, session.Id, session.AnswerKey.TestFilename, connectedClientList.ToArray());
+                        BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ActiveTest, session.Id, session.AnswerKey.TestFilename, connectedClientList.ToArray());
                     }
                 }
                 else
@@ -2368,7 +2368,7 @@ namespace garviNo.Desktop.StudentApplication
 
                     if (File.Exists(fullFileName))
                     {
-                        BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.SelfPacedSession, session.Id, fullFileName, connectedClientList.ToArray());
+                        BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ActiveTest, session.Id, fullFileName, connectedClientList.ToArray());
                     }
                 }
                 #endregion
@@ -2541,7 +2541,7 @@ namespace garviNo.Desktop.StudentApplication
 
 				if (this.clientContextManager.RegisteredTeacher != null)
 				{
-					BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ConstructedResponseSession, Guid.NewGuid(), "crsessionscreenshot.png", dataBuffer, this.clientContextManager.RegisteredTeacher);
+					BulkDataDeviceMessage.TransferFile(BulkDataDeviceMessage.ContentBelongsTo.ActiveConstructedResponseSession, Guid.NewGuid(), "crsessionscreenshot.png", dataBuffer, this.clientContextManager.RegisteredTeacher);
 				}
 			}
 		}
