@@ -82,6 +82,7 @@ namespace garviNo.Device {
 
             // Report items travel as their data contracts, whose members carry no order: tags come from the names.
             ProtoBuf.Meta.RuntimeTypeModel.Default.InferTagFromNameDefault = true;
+            MobileEntityContracts.Register(ProtoBuf.Meta.RuntimeTypeModel.Default);
             SerializeMessage = WriteMessage;
             DeserializeMessage = ReadMessage;
         }

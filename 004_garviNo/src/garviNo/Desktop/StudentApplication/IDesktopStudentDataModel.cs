@@ -12,6 +12,8 @@ namespace garviNo.Desktop.StudentApplication
     /// </summary>
     public interface IDesktopStudentDataModel
     {
+        void Init();
+
         ClassroomEntity GetActiveClassSession();
 
         void StudentInitiatedDisconnect(Guid id);
