@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Domain.Repositories;
+using garviNo.Cornerstone.DomainLibrary;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Cornerstone.Services.ServiceModel;
+using garviNo.Cornerstone.Utility;
+using garviNo.Desktop.SRS;
+using garviNo.Device;
+using garviNo.Device.DeviceMessages;
+using PufferFish.Core.DataModel.Entities;
+using PufferFish.Domain;
+using SteamPunkMessaging;
+
+namespace DesktopStart
+{
+    internal static partial class Scenarios
+    {
+        /// <summary>
+        /// A class of one student starts; a student tablet, played with the device messenger over 127.0.0.1,
+        /// joins with the student's sticker, confirms its identity, receives the question the teacher pushes
+        /// (and its screenshot) and answers it. Prints what the tablet received and what the session stored.
+        /// </summary>
+        public static void StudentTablet(string argument)
+        {
+            ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
+            Guid courseId = Guid.Empty;
+            Guid screenshotId = Guid.Empty;
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, s =>
+            {
+                IStudent student = ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().Create();
+                student.StudentId = "S-17";
+                student.FirstName = "Ada";
+                student.LastName = "Byron";
+                ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().Save(student);
+                ICourse course = ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().Create();
+                course.Name = "Algebra";
+                course.Period = "1";
+                course.AddStudent(student, 7);
+                ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().Save(course);
+                courseId = course.Id;
+            });
+            controller.TeachingSessionCourseDTO = new CourseDTO { Id = courseId, Name = "Algebra", Period = "1" };
+            controller.StartTeachingSession();
+            Program.Print("tablet.class", controller.State);
+
+            BlockingCollection<IMessage> received = new BlockingCollection<IMessage>();
+            IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
+            router.AddHandler<DataUpdateDeviceMessage>(received.Add);
+            router.AddHandler<BulkDataDeviceMessage>(received.Add);
+
+            StudentEntity me = new StudentEntity { ApplicationId = "SMLA", StickerId = 7, UniqueDeviceID = Guid.NewGuid() };
+            DeviceMessenger tablet = new DeviceMessenger { HostEndpoint = new IPEndPoint(IPAddress.Loopback, (int)StarfishWellKnownPorts.SoftMobiLearnerServer) };
+            tablet.ConnectStudentToHost(StudentEntity.CreateBytePacketFromStudentEntity(me), (connected, reason) => { });
+            Program.Print("tablet.connected", tablet.IsConnected);
+            StudentEntity joined = Next<StudentEntity>(received);
+            Program.Print("tablet.student", joined.StudentName + " " + joined.ConnectionState + " " + joined.ApplicationState);
+
+            tablet.SendMessage(new StudentConfirmedIdentityMessage { StudentDatabaseID = joined.StudentDatabaseID.Value });
+            ClassroomEntity classroom = Next<ClassroomEntity>(received);
+            Program.Print("tablet.classroom", classroom.ClassName + " " + classroom.Teacher.TeacherName.Length);
+
+            // The teacher pushes a question with its screenshot, as the question zone does.
+            TeachingSessionQuestion pushed = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Which is prime?" } };
+            Question.CreateMultipleChoiceResponseChoices(pushed.Question, 4);
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, s =>
+            {
+                pushed.Screenshot = ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().Create();
+                pushed.Screenshot.FullImageId = Guid.NewGuid();
+                ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().Save(pushed.Screenshot);
+            });
+            string imageRefs = Path.Combine(ApplicationContainer.Instance.ResolveConcrete<IPlatformPathManager>().DefaultDataPath, "ImageRefs");
+            Directory.CreateDirectory(imageRefs);
+            using (Bitmap screen = new Bitmap(800, 600))
+            {
+                screen.Save(Path.Combine(imageRefs, pushed.Screenshot.FullImageId.ToString("N") + ".png"));
+            }
+            router.HandleMessage(new StartVerbalQuestionMessage(pushed, Lightwave.Core.QuestionMode.Verbal));
+            TestEntity test = Next<TestEntity>(received);
+            QuestionEntity question = test.Questions.Single();
+            Program.Print("tablet.question", question.QuestionDescription + " " + question.QuestionType + " " + question.NumChoices);
+            BulkDataDeviceMessage screenshot = Next<BulkDataDeviceMessage>(received);
+            Program.Print("tablet.screenshot", screenshot.ContentOwner + " " + screenshot.Name);
+
+            tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "C" });
+            QuestionEntity answered = Next<QuestionEntity>(received);
+            Program.Print("tablet.answered", answered.Answered + " " + answered.Answer);
+            ITeachingSessionResponse stored = controller.CurrentTeachingSessionQuestion.StudentResponses.Single();
+            Program.Print("tablet.stored", stored.TeachingSessionStudent.Student.StudentId + " " + stored.DisplayValue);
+            tablet.Disconnect();
+        }
+
+        /// <summary>The first entity of type T the tablet receives in a data update (within 10 s), the GTK loop running meanwhile.</summary>
+        private static T Next<T>(BlockingCollection<IMessage> received) where T : class
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < 10)
+            {
+                IMessage message;
+                while (received.TryTake(out message))
+                {
+                    T found = message as T ?? (message is DataUpdateDeviceMessage ? ((DataUpdateDeviceMessage)message).DeltaEntityList.OfType<T>().FirstOrDefault() : null);
+                    if (found != null)
+                    {
+                        return found;
+                    }
+                }
+                Program.RunLoop(0.1);
+            }
+            throw new TimeoutException("The tablet received no " + typeof(T).Name);
+        }
+    }
+}
