@@ -48,6 +48,8 @@ namespace DesktopStart
                 courseId = course.Id;
             });
             controller.TeachingSessionCourseDTO = new CourseDTO { Id = courseId, Name = "Algebra", Period = "1" };
+            // Spectrum tags are a job of their own; this class starts without scanning for them.
+            ((SrsSessionController)controller).UseSpectrumTags = false;
             controller.StartTeachingSession();
             Program.Print("tablet.class", controller.State);
 
@@ -65,7 +67,7 @@ namespace DesktopStart
 
             tablet.SendMessage(new StudentConfirmedIdentityMessage { StudentDatabaseID = joined.StudentDatabaseID.Value });
             ClassroomEntity classroom = Next<ClassroomEntity>(received);
-            Program.Print("tablet.classroom", classroom.ClassName + " " + classroom.Teacher.TeacherName.Length);
+            Program.Print("tablet.classroom", classroom.ClassName);
 
             // The teacher pushes a question with its screenshot, as the question zone does.
             TeachingSessionQuestion pushed = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Which is prime?" } };
