@@ -16,6 +16,8 @@ namespace garviNo.Cornerstone.Domain.Entities
         ALPHA,
         LET_USER_CHOOSE_KEY_TYPE,
         SMS_TEXT_MESSAGING,
+        // The desktop's verbal short answer questions; no member above means the same.
+        ShortAnswer,
         // Fraction answers, which the student tablets take; no member above means the same.
         Fractions
     }
