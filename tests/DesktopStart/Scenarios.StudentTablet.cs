@@ -70,8 +70,8 @@ namespace DesktopStart
             Program.Print("tablet.classroom", classroom.ClassName);
 
             // The teacher pushes a question with its screenshot, as the question zone does.
-            TeachingSessionQuestion pushed = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Which is prime?" } };
-            Question.CreateMultipleChoiceResponseChoices(pushed.Question, 4);
+            TeachingSessionQuestion pushed = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.TrueFalse, Description = "Is 7 prime?" } };
+            Question.CreateTrueFalseResponseChoices(pushed.Question);
             ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, s =>
             {
                 pushed.Screenshot = ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().Create();
@@ -91,7 +91,7 @@ namespace DesktopStart
             BulkDataDeviceMessage screenshot = Next<BulkDataDeviceMessage>(received);
             Program.Print("tablet.screenshot", screenshot.ContentOwner + " " + screenshot.Name);
 
-            tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "C" });
+            tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "A" });
             QuestionEntity answered = Next<QuestionEntity>(received);
             Program.Print("tablet.answered", answered.Answered + " " + answered.Answer);
             ITeachingSessionResponse stored = controller.CurrentTeachingSessionQuestion.StudentResponses.Single();

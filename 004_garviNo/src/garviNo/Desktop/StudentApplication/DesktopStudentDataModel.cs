@@ -371,7 +371,7 @@ namespace garviNo.Desktop.StudentApplication
 							{
 								sc.Student = student;
 								sc.StudentDataEntity.StudentId = student.Student.StudentId;
-								sc.StudentDataEntity.StudentDatabaseID = student.Student.Id;
+								sc.StudentDataEntity.StudentDatabaseID = student.Id;
 								sc.StudentDataEntity.StudentName = student.Student.FullName;
 								sc.StudentDataEntity.ConnectionState = StudentConnectionState.Registered;
 							}
