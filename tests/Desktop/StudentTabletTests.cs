@@ -4,8 +4,9 @@ namespace Tests.Desktop
 {
     /// <summary>
     /// Student tablets, through the started Desktop (tests/DesktopStart, scenario StudentTablet): a tablet
-    /// played over 127.0.0.1 joins a class with its student's sticker, confirms its identity, receives the
-    /// pushed question and its screenshot, answers, and the answer is stored for the student and sent back.
+    /// whose sticker no student of the class has is refused; a tablet played over 127.0.0.1 joins with its
+    /// student's sticker, confirms its identity, receives the pushed question and its screenshot, answers,
+    /// and the answer is stored for the student and sent back.
     /// </summary>
     public class StudentTabletTests
     {
@@ -14,13 +15,14 @@ namespace Tests.Desktop
         {
             string[] lines = StartTests.Run(StartTests.NewHome(), "StudentTablet");
 
+            Assert.Contains("tablet.stranger=False", lines);
             Assert.Contains("tablet.connected=True", lines);
             Assert.Contains("tablet.student=Ada Byron Connected Validated", lines);
             Assert.Contains("tablet.classroom=Algebra", lines);
-            Assert.Contains("tablet.question=Which is prime? MC 4", lines);
+            Assert.Contains("tablet.question=Is 7 prime? TrueFalse 2", lines);
             Assert.Contains("tablet.screenshot=VerbalSession question.jpg", lines);
-            Assert.Contains("tablet.answered=True C", lines);
-            Assert.Contains("tablet.stored=S-17 C", lines);
+            Assert.Contains("tablet.answered=True True", lines);
+            Assert.Contains("tablet.stored=S-17 True", lines);
         }
     }
 }

@@ -58,6 +58,12 @@ namespace DesktopStart
             router.AddHandler<DataUpdateDeviceMessage>(received.Add);
             router.AddHandler<BulkDataDeviceMessage>(received.Add);
 
+            // A tablet with a sticker no student of the class has is refused.
+            DeviceMessenger stranger = new DeviceMessenger { HostEndpoint = new IPEndPoint(IPAddress.Loopback, (int)StarfishWellKnownPorts.SoftMobiLearnerServer) };
+            stranger.ConnectStudentToHost(StudentEntity.CreateBytePacketFromStudentEntity(new StudentEntity { ApplicationId = "SMLA", StickerId = 9 }), (connected, reason) => { });
+            Program.Print("tablet.stranger", stranger.IsConnected);
+            stranger.Disconnect();
+
             StudentEntity me = new StudentEntity { ApplicationId = "SMLA", StickerId = 7, UniqueDeviceID = Guid.NewGuid() };
             DeviceMessenger tablet = new DeviceMessenger { HostEndpoint = new IPEndPoint(IPAddress.Loopback, (int)StarfishWellKnownPorts.SoftMobiLearnerServer) };
             tablet.ConnectStudentToHost(StudentEntity.CreateBytePacketFromStudentEntity(me), (connected, reason) => { });
