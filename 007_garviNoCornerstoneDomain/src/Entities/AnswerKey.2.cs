@@ -17,7 +17,9 @@ namespace garviNo.Cornerstone.Domain.Entities
         LET_USER_CHOOSE_KEY_TYPE,
         SMS_TEXT_MESSAGING,
         // The desktop's verbal short answer questions; no member above means the same.
-        ShortAnswer
+        ShortAnswer,
+        // Fraction answers, which the student tablets take; no member above means the same.
+        Fractions
     }
 
     /// <summary>
