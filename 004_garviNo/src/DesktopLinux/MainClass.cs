@@ -25,6 +25,9 @@ namespace DesktopLinux
             ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().PlatformGUIAnchor = window;
 
             application.StartServices();
+            // The annotation overlay, and the annotation manager's drawing thread.
+            new AnnotationWindow(ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>());
+            ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>().Start();
             window.ShowAll();
             Gtk.Application.Run();
         }

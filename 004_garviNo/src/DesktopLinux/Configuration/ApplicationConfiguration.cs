@@ -15,6 +15,7 @@ using garviNo.Cornerstone.Log4NetWrapper;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Cornerstone.Utility;
+using garviNo.Desktop.Annotation;
 using garviNo.Desktop.DeviceManagement;
 using garviNo.Desktop.SRS;
 using garviNo.Desktop.Support;
@@ -22,6 +23,7 @@ using garviNo.Desktop.WebClicker;
 using garviNo.PluginFramework;
 using garviNo.Starfish.Services.ServiceModel;
 using garviNo.Starfish.UsageReporting;
+using Lightwave.Core;
 using garviNo.SteamPunk.DesktopHost.Configuration;
 using SteamPunk.HostSystemUtility;
 
@@ -50,6 +52,9 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IMessageRouter), typeof(MessageRouter));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHasher), typeof(Hasher));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IVideoFeed), typeof(VideoFeed));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IAnnotationManager), typeof(DesktopAnnotationManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IMultiUserSession), typeof(MultiUserSession));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IBitmapManager), typeof(BitmapManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHostSettings), typeof(DesktopHostSettings));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceSettings), typeof(ServiceSettings));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IInfrastructureSettings), typeof(InfrastructureSettings));

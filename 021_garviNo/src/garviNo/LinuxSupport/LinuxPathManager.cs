@@ -23,8 +23,8 @@ namespace garviNo.LinuxSupport
                 if (resourcesPath == null)
                 {
                     // Resources sit in a "Resources" folder next to this assembly and are computed
-                    // once.
-                    resourcesPath = Path.Combine( Path.GetDirectoryName(GetType().Assembly.Location), "Resources" );
+                    // once; the path ends with a separator, as callers join names to it directly.
+                    resourcesPath = Path.Combine( Path.GetDirectoryName(GetType().Assembly.Location), "Resources" ) + Path.DirectorySeparatorChar;
                 }
                 return resourcesPath;
             }
