@@ -316,9 +316,9 @@ namespace garviNo.Desktop.Annotation
         /// <returns>A new pen</returns>
         protected Pen CreatePen(System.Drawing.Color color, float width)
         {
-            // Off Windows, the red and blue channels are swapped before the pen is made, unless
-            // ShouldSwapRedAndBlue is turned off.
-            if(!Platform.isWindows && ShouldSwapRedAndBlue) {
+            // On the Mac, whose surfaces hold the other pixel order, the red and blue channels are
+            // swapped before the pen is made, unless ShouldSwapRedAndBlue is turned off.
+            if(Platform.isMac && ShouldSwapRedAndBlue) {
                 color = System.Drawing.Color.FromArgb(color.A, color.B, color.G, color.R);
             }
             Pen ret = new Pen(new SolidBrush(color), width);
@@ -392,9 +392,9 @@ namespace garviNo.Desktop.Annotation
             }
             if(ret != null) {
                 System.Drawing.Color color = System.Drawing.Color.FromArgb(tool.ColorProperty.ARGB);
-                // The shape brush swaps red and blue off Windows without checking
+                // The shape brush swaps red and blue on the Mac without checking
                 // ShouldSwapRedAndBlue.
-                if(!Platform.isWindows) {
+                if(Platform.isMac) {
                     color = System.Drawing.Color.FromArgb(color.A, color.B, color.G, color.R);
                 }
                 ret.SetBrush(new SolidBrush(color));
