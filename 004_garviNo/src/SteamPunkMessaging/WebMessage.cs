@@ -5,9 +5,10 @@ namespace SteamPunkMessaging
 {
 
     /// <summary>
-    /// An abstract WebMessage to be sent to forward background or students via SignalR
+    /// An abstract WebMessage to be sent to forward background or students via SignalR. The JSON
+    /// serializer reads the concrete message from its "__type" only for runtime-serializable types.
     /// </summary>
-    public abstract class WebMessage
+    public abstract class WebMessage : ServiceStack.Text.IRuntimeSerializable
     {
 
         /// <summary>

@@ -169,7 +169,16 @@ namespace garviNo.Desktop
                     {
                         while (continueRunning)
                         {
-                            HttpListenerContext context = httpListener.GetContext();
+                            HttpListenerContext context;
+                            try
+                            {
+                                context = httpListener.GetContext();
+                            }
+                            catch (Exception) when (!continueRunning)
+                            {
+                                // Stop closed the listener.
+                                break;
+                            }
                             HttpListenerRequest request = context.Request;
 
                             // Default html page
@@ -195,7 +204,7 @@ namespace garviNo.Desktop
                             // This allows us to try-connect to see if the server is running.
                             else if (request.Url.AbsolutePath == "/Attach")
                             {
-                                // do nothing
+                                Respond(context, String.Empty, HttpStatusCode.OK);
                             }
 
                             // Students can push this messages to explicitly remove themselves from self host server.
@@ -212,6 +221,7 @@ namespace garviNo.Desktop
                                         log.Debug("Detached student");
                                     }
                                 }
+                                Respond(context, String.Empty, HttpStatusCode.OK);
                             }
 
                             // This is the main server pull method.
@@ -264,6 +274,7 @@ namespace garviNo.Desktop
                                 {
                                     log.Error("Error handling message from student", e);
                                 }
+                                Respond(context, String.Empty, HttpStatusCode.OK);
                             }
 
                             // This method returns a guid. When the student connects, they send this guid back.
@@ -362,12 +373,12 @@ namespace garviNo.Desktop
         {
             if (serverThread != null)
             {
+                continueRunning = false;
                 if (httpListener != null)
                 {
                     httpListener.Stop();
                 }
 
-                continueRunning = false;
                 serverThread.Join(5000);
                 serverThread = null;
             }
