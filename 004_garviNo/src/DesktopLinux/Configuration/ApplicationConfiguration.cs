@@ -23,7 +23,6 @@ using garviNo.Desktop.WebClicker;
 using garviNo.PluginFramework;
 using garviNo.Starfish.Services.ServiceModel;
 using garviNo.Starfish.UsageReporting;
-using Lightwave.Core;
 using garviNo.SteamPunk.DesktopHost.Configuration;
 using SteamPunk.HostSystemUtility;
 
@@ -53,7 +52,6 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHasher), typeof(Hasher));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IVideoFeed), typeof(VideoFeed));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IAnnotationManager), typeof(DesktopAnnotationManager));
-            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IMultiUserSession), typeof(MultiUserSession));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IBitmapManager), typeof(BitmapManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHostSettings), typeof(DesktopHostSettings));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceSettings), typeof(ServiceSettings));
@@ -120,8 +118,14 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IHardwareDeviceManager), typeof(HardwareDeviceManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(WebSelfHost));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceFactory), typeof(BasicHttpServiceFactory));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISoftwareUpdateManager), typeof(SoftwareUpdateManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ITeachingService), typeof(TeachingServiceCore));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ICourseService), typeof(CourseServiceCore));
+            // The presenter device's presenters and what they resolve.
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(garviNo.TagDetection.ITagProcessor), typeof(garviNo.TagDetection.SpectrumTagProcessor));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISpectrumTagManager), typeof(SpectrumTagManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(Lightwave.Core.IMultiUserSession), typeof(Lightwave.Core.MultiUserSession));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(Lightwave.Core.Presenters.IPresenterManager), typeof(PresenterManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IApplication), typeof(DesktopApplication));
         }
     }
