@@ -124,6 +124,12 @@ namespace Tests.Desktop
                 course = courses.Create();
                 course.Name = "Period 1";
                 courses.Save(course);
+                // The teacher's preferences, which the class reads (join style).
+                IPreferencesRepository preferences = c.ResolveConcrete<IPreferencesRepository>();
+                if (!preferences.GetAll().Any())
+                {
+                    preferences.Save(preferences.Create());
+                }
             });
 
             // As StartServices starts them.
