@@ -32,6 +32,8 @@ namespace DesktopStart
             ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().PlatformGUIAnchor = window;
 
             application.StartServices();
+            new AnnotationWindow(ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>());
+            ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>().Start();
             window.ShowAll();
             RunLoop(1);
 
