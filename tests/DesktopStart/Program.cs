@@ -33,7 +33,8 @@ namespace DesktopStart
 
             application.StartServices();
             ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
-            ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>().Start();
+            new AnnotationWindow(ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>());
+            ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>().Start();
             window.ShowAll();
             RunLoop(1);
 

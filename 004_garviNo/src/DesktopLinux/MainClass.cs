@@ -26,7 +26,9 @@ namespace DesktopLinux
 
             application.StartServices();
             ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
-            ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>().Start();
+            // The annotation overlay, and the annotation manager's drawing thread.
+            new AnnotationWindow(ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>());
+            ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>().Start();
             window.ShowAll();
             Gtk.Application.Run();
         }
