@@ -583,7 +583,7 @@ namespace garviNo.Flow.Services
                         switch (currentSession.Status)
                         {
                             case FlowSessionStatus.Voting:
-                            case FlowSessionStatus.Ready:
+                            case FlowSessionStatus.QuestionPrepareOk:
                                 vPadManager.StartQuestion(currentQuestion, p);
                                 break;
                             case FlowSessionStatus.TestVoting:
