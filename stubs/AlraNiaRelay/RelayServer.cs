@@ -215,7 +215,7 @@ namespace AlraNiaRelay
             }
             else
             {
-                user = new RelayUser { Id = userId };
+                user = new RelayUser { Id = userId, JoinedAfter = session.LastMessageId };
                 foreach (RelayUser other in session.Users)
                 {
                     other.PendingEvents.Add(new KeyValuePair<RelayUser, string>(user, "join"));
@@ -253,7 +253,7 @@ namespace AlraNiaRelay
             long.TryParse(RelayXml.Value(frame, "ack"), out ack);
 
             StringBuilder items = new StringBuilder();
-            foreach (RelayMessage message in session.Messages.Where(m => m.Id > ack && m.IsFor(user)))
+            foreach (RelayMessage message in session.Messages.Where(m => m.Id > Math.Max(ack, user.JoinedAfter) && m.IsFor(user)))
             {
                 items.Append(RelayXml.Message(message));
             }

@@ -106,5 +106,47 @@ namespace Tests.Flow
                 Assert.True(ended.Wait(10000));
             }
         }
+
+        [Fact]
+        public void ClickerPressedInAssistedRegistrationTakesTheStudentShown()
+        {
+            ClassroomFlow flow = ClassroomFlow.Started;
+            using (flow.Enter())
+            {
+                ExtFlow.EndQuestion(flow);
+                FlowSession session = flow.Controller.currentSession;
+                UsersManagementViewModel users = new UsersManagementViewModel();
+                string csv = Path.Combine(Path.GetTempPath(), "flow-assisted-" + System.Guid.NewGuid().ToString("N") + ".csv");
+                File.WriteAllLines(csv, new[] { "51;Kai;Orr", "52;Lia;Pym" });
+                flow.FileDialog.Answer(csv);
+                users.RemoveStudentsRosterForLoadNewCSV();
+                Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert && session.RosterStudents.Count == 2, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => flow.DeviceManager.IsClassStarted && flow.DeviceManager.IsVotingOpen, 15));
+                flow.DeviceManager.FeedJoin("A55151", "81");
+                Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("A55151") != null, 15));
+
+                // The teacher starts the registration from the users window and shows the second student.
+                users.RefreshViewModel();
+                users.StartAssistedRegistry();
+                Assert.Equal(FlowSessionStatus.AssistedRegistration, session.Status);
+                AssistedRegistryViewModel registry = new AssistedRegistryViewModel();
+                registry.InitViewModel();
+                registry.GoToNextStudent();
+                Assert.Equal("52", registry.CurrentStudent.StudentId);
+
+                // Any key on the clicker registers it as that student.
+                Assert.True(flow.DeviceManager.FeedVote("A55151", "81", "1"));
+                FlowParticipant clicker = session.GetParticipantByDeviceId("A55151");
+                Assert.True(ClassroomFlow.WaitFor(() => clicker.IsMatched != null, 15));
+                Assert.Equal("Lia", clicker.Student.FirstName);
+                Assert.True(ClassroomFlow.WaitFor(() => registry.Students.Single(s => s.StudentId == "52").IsMatched, 10));
+                Assert.Equal("A55151", registry.Students.Single(s => s.StudentId == "52").DeviceId);
+                Assert.False(registry.Students.Single(s => s.StudentId == "51").IsMatched);
+
+                flow.Controller.EndAssistedRegistry();
+                registry.DisableHandlers();
+                Assert.Equal(FlowSessionStatus.Ready, session.Status);
+            }
+        }
     }
 }

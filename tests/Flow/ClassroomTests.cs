@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using FlowDomainDTO;
 using System.Xml.Linq;
 using FlowDomain;
 using garviNo.Flow.Messages;
@@ -34,7 +37,7 @@ namespace Tests.Flow
                 question.setAnswersNumber("4");
                 question.QuestionValue = "1";
                 question.StartQuestion();
-                Assert.True(ClassroomFlow.WaitFor(() => pad.Last("QDEF") != null && flow.DeviceManager.IsVotingOpen, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => pad.Last("QDEF") != null && session.Status == FlowSessionStatus.Voting, 15));
                 FlowQuestion asked = flow.Controller.currentQuestion;
                 Assert.True(ClassroomFlow.WaitFor(() => XDocument.Parse(pad.Last("QDEF").messageContent).Root.Element("InternalId").Value == asked.getQuestionDefinition().InternalId, 15));
                 // A vPad that joined between questions is sent only the question asked after, not one ended before.
@@ -49,6 +52,15 @@ namespace Tests.Flow
                 Assert.Equal(new[] { 1.0, 1.0, 0.0, 0.0 }, stats.AnswerDistributionStats.Select(s => s.Value));
                 stats.DisableHandlers();
 
+                // The response grid marks both as answered; the session results show each one's answer.
+                ResponseGridViewModel grid = new ResponseGridViewModel();
+                grid.LoadParticipants();
+                Assert.All(new[] { "pad-1", "C0FFEE" }, device => Assert.Equal("OneResponse", grid.Participants.Single(row => row.Participant.FlowDevice.DeviceId == device).Status));
+                SessionResultsParticipantsViewModel results = new SessionResultsParticipantsViewModel(ResultsMode.Voting);
+                results.UpdateListOfParticipantsResults();
+                results.SelectShowQuestionStatistics(session.GetParticipantByDeviceId("C0FFEE").Student.StudentId);
+                Assert.Equal("2", results.ParticipantsQuestions.Single(row => row.InternalIdQues == questionId).Response);
+
                 // The results go back to the vPad as its report.
                 flow.Router.HandleMessage(new SendingResponsesToVpadMessage { cSendAverage = true });
                 Assert.True(ClassroomFlow.WaitFor(() => pad.Last("RPT") != null, 15));
@@ -56,6 +68,61 @@ namespace Tests.Flow
                 // The statistics set the thread's culture to Flow's language.
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                 System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
+            }
+        }
+
+        [Fact]
+        public void TestFromAFileIsStartedAndItsQuestionsAnsweredByAClicker()
+        {
+            ClassroomFlow flow = ClassroomFlow.Started;
+            using (flow.Enter())
+            {
+                ExtFlow.EndQuestion(flow);
+                FlowSession session = flow.Controller.currentSession;
+                flow.DeviceManager.FeedJoin("7E5701", "61");
+                Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("7E5701") != null, 15));
+
+                // A test of two four-choice questions, in a file as Flow writes one.
+                FlowTestDefinition written = new FlowTestDefinition { TestId = "bank-" + Guid.NewGuid().ToString("N"), Title = "Bank", Time = TimeSpan.FromMinutes(5) };
+                for (int q = 1; q <= 2; q++)
+                {
+                    FlowQuestionDefinition definition = new FlowQuestionDefinition { Stem = "Q" + q, QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleChoice, MaxTime = TimeSpan.FromMinutes(1), Value = 1 };
+                    for (int a = 1; a <= 4; a++)
+                    {
+                        definition.Answers.Add(new FlowAnswer { InternalId = a.ToString(), Answer = a.ToString(), DisplayValue = a.ToString(), IsCorrect = a == q, PercentValue = a == q ? 100 : 0 });
+                    }
+                    written.QuestionDefinitions.Add(definition);
+                }
+                FlowTestDefinitionDTO dto = new FlowTestDefinitionTranslator().StoreEntity(written);
+                string file = Path.Combine(ExtFlow.Folder("bank"), "bank.fll");
+                File.WriteAllBytes(file, dto.ToXMLMemoryStream(dto).ToArray());
+
+                // Loaded from the options menu and started from the test window.
+                TestViewModel test = new TestViewModel();
+                flow.FileDialog.Answer(file);
+                new OptionsViewModel().LoadTest();
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestLoaded && test.Questions != null && test.Questions.Count() == 2, 15), "test not loaded: " + session.Status);
+                int before = session.Questions.Count;
+                test.ClickStartButton();
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestVoting && flow.DeviceManager.IsVotingOpen && flow.DeviceManager.TestQuestions != null && flow.DeviceManager.TestQuestions.Count == 2, 15), "test not started: " + session.Status);
+                FlowQuestion[] asked = session.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).Skip(before).ToArray();
+                Assert.Equal(new[] { "Q1", "Q2" }, asked.Select(q => q.getQuestionDefinition().Stem));
+                Assert.All(asked, q => Assert.Equal(FlowQuestionSource.Test, q.QuestionSource));
+
+                // The clicker answers the second question, then the first.
+                Assert.True(flow.DeviceManager.FeedVote("7E5701", "61", "2", 2));
+                Assert.True(flow.DeviceManager.FeedVote("7E5701", "61", "3", 1));
+                FlowParticipant clicker = session.GetParticipantByDeviceId("7E5701");
+                Assert.True(ClassroomFlow.WaitFor(() => asked.All(q => q.GetResponseByStudent(clicker) != null), 15), "responses: " + string.Join(",", asked.Select(q => q.StudentResponses.Count)));
+                Assert.Equal(new[] { "3", "2" }, asked.Select(q => q.GetResponseByStudent(clicker).Response));
+                Assert.Equal(new[] { false, true }, asked.Select(q => q.GetResponseByStudent(clicker).IsCorrectResponse));
+
+                // Ended as the test window ends it (confirmed), then back to the main window.
+                test.ClickEndVotingButton();
+                test.PopUpViewModel.ClickAcceptButton();
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestLoaded, 15), "test not ended: " + session.Status);
+                test.BackToMain();
+                Assert.Equal(FlowSessionStatus.Ready, session.Status);
             }
         }
     }

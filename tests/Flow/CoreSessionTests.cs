@@ -31,7 +31,8 @@ namespace Tests.Flow
                 question.setAnswersNumber("4");
                 question.QuestionValue = "3";
                 question.StartQuestion();
-                Assert.True(ClassroomFlow.WaitFor(() => flow.DeviceManager.IsVotingOpen, 15));
+                // The Device Manager keeps an idle question open between questions; this one is open once the session votes.
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.Voting && flow.DeviceManager.IsVotingOpen, 15));
                 FlowQuestion asked = flow.Controller.currentQuestion;
                 Assert.True(flow.DeviceManager.FeedVote("5E5501", "11", "3"));
                 Assert.True(flow.DeviceManager.FeedVote("5E5502", "12", "1"));

@@ -1519,7 +1519,7 @@ namespace garviNo.Flow.Services
                             var qNumber = int.Parse(currentNode.Attributes["qNum"].Value);
                             // Indexes in internalIDs list start at 0, so reduce 1 when calculating index
                             internalId =  this._internalIDs[qNumber == 0 ? qNumber : qNumber - 1];
-                        }else if(sessionStatus == FlowSessionStatus.Voting){
+                        }else if(sessionStatus == FlowSessionStatus.Voting || sessionStatus == FlowSessionStatus.TestVoting || sessionStatus == FlowSessionStatus.TestQuestionVoting){
 			                // With more than one test model, each student may have received a
 			                // shuffled version. The version attribute (1-based) picks the model,
 			                // and that model's QuestionOrder maps the 1-based qNum back to the
