@@ -73,6 +73,39 @@ namespace Tests.Flow
             }
         }
 
+        [Fact]
+        public void SessionIsAutosavedWhenAQuestionEnds()
+        {
+            ClassroomFlow flow = ClassroomFlow.Started;
+            using (flow.Enter())
+            {
+                string folder = Path.Combine(Path.GetTempPath(), "flow-autosave-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                FlowBaseConfig.Auto_Save_Folder = folder;
+                FlowBaseConfig.Auto_Save_Enabled = true;
+                flow.DeviceManager.FeedJoin("5E5503", "13");
+                try
+                {
+                    Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession.Participants.Count > 0, 15));
+                    MCQuestionViewModel question = new MCQuestionViewModel();
+                    question.setAnswersNumber("4");
+                    question.QuestionValue = "1";
+                    question.StartQuestion();
+                    Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession.Status == FlowSessionStatus.Voting, 15));
+                    QuestionLaunchViewModel launch = new QuestionLaunchViewModel();
+                    launch.EndQuestion();
+                    launch.EndQuestion();
+                    Assert.True(ClassroomFlow.WaitFor(() => Directory.GetFiles(folder, "Flow_*.fls").Length == 1, 15));
+                    Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession.Status == FlowSessionStatus.Ready, 15));
+                }
+                finally
+                {
+                    FlowBaseConfig.Auto_Save_Enabled = false;
+                    flow.Controller.ClearParticipants();
+                }
+            }
+        }
+
         private static string[] Responses(FlowQuestion question)
         {
             return question.StudentResponses.Cast<FlowResponse>()
