@@ -94,6 +94,29 @@ namespace Tests.ExamView
             Assert.Equal(new[] { bool.TrueString }, test.Questions[1].CorrectAnswers);
         }
 
+        /// <summary>
+        /// The version 1-4 readers keep what they read in private fields; the Desktop's self-paced
+        /// start refuses those files as too old before anything reads their questions.
+        /// </summary>
+        [Fact]
+        public void SelfPacedStartRefusesAVersionFourTestAndTakesAVersionSixOne()
+        {
+            byte[] header = System.Text.Encoding.ASCII.GetBytes("FSCTST#W#4#0####");
+            string v4 = F.Save(header.Concat(new byte[2048]).ToArray(), ".tst");
+            var start = new SteamPunkMessaging.StartSelfPacedTestMessage { TestType = SteamPunkMessaging.SelfPacedTestType.ExamView, ExamViewFilePath = v4 };
+            ExamViewContentContainer content;
+
+            var result = garviNo.Desktop.SRS.SrsSessionUtility.CheckSelfPacedTestFailure(start, null, out content);
+            Assert.IsType<ExamViewTestV4>(content);
+            Assert.False(result.Success);
+            Assert.Equal(SteamPunkMessaging.StartSelfPacedFailure.ExamViewVersionTooOld, result.FailureReason);
+
+            start.ExamViewFilePath = F.Save(F.TestV6("Unit 1 Quiz", MultipleChoice()), ".tst");
+            result = garviNo.Desktop.SRS.SrsSessionUtility.CheckSelfPacedTestFailure(start, null, out content);
+            Assert.True(result.Success);
+            Assert.Equal(new[] { "5" }, content.Questions[0].CorrectAnswers);
+        }
+
         [Fact]
         public void AFileWithoutAnExamViewSignatureIsRejected()
         {
