@@ -83,7 +83,7 @@ namespace Tests.Flow
                 Directory.CreateDirectory(folder);
                 FlowBaseConfig.Auto_Save_Folder = folder;
                 FlowBaseConfig.Auto_Save_Enabled = true;
-                flow.DeviceManager.FeedJoin("5E5503", "13");
+                flow.DeviceManager.FeedJoin("5E5501", "11");
                 try
                 {
                     Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession.Participants.Count > 0, 15));
