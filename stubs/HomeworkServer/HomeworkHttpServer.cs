@@ -114,6 +114,13 @@ namespace HomeworkServer
                 context.Response.Close(image, false);
                 return;
             }
+            if (path.EndsWith("/GetHomeworkSessionServlet") && context.Request.HttpMethod == "POST")
+            {
+                string reply = GetHomework(ReadForm(context), action);
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.Close(Encoding.UTF8.GetBytes(reply), false);
+                return;
+            }
             if (!path.EndsWith("/PostHomeworkServlet") || context.Request.HttpMethod != "POST")
             {
                 context.Response.StatusCode = 404;
@@ -121,13 +128,7 @@ namespace HomeworkServer
                 return;
             }
 
-            byte[] body;
-            using (MemoryStream buffer = new MemoryStream())
-            {
-                context.Request.InputStream.CopyTo(buffer);
-                body = buffer.ToArray();
-            }
-            MultipartForm form = MultipartForm.Parse(body, context.Request.ContentType);
+            MultipartForm form = ReadForm(context);
 
             string status;
             string homeworkId = string.Empty;
@@ -159,6 +160,61 @@ namespace HomeworkServer
                 + "</status><homeworkId>" + SecurityElement.Escape(homeworkId ?? string.Empty) + "</homeworkId></UploadResponse>";
             context.Response.ContentType = "text/xml; charset=utf-8";
             context.Response.Close(Encoding.UTF8.GetBytes(answer), false);
+        }
+
+        private static MultipartForm ReadForm(HttpListenerContext context)
+        {
+            using (MemoryStream buffer = new MemoryStream())
+            {
+                context.Request.InputStream.CopyTo(buffer);
+                return MultipartForm.Parse(buffer.ToArray(), context.Request.ContentType);
+            }
+        }
+
+        /// <summary>
+        /// The definition answer (status, teacher, class, description) or, for getHomeworkSession
+        /// with the right password, the session; a refused request is answered with its status.
+        /// </summary>
+        private string GetHomework(MultipartForm form, string action)
+        {
+            bool session = action == "getHomeworkSession";
+            XElement request = session || action == "getHomeworkDefinition" ? ParseXml(Field(form, session ? "GetHomeworkSession" : "GetHomeworkDefinition")) : null;
+            XElement homework = null;
+            string status = "OK";
+            if (request == null)
+            {
+                status = action == null || !(session || action == "getHomeworkDefinition") ? "INVALID PARAMS" : "MALFORMED XML";
+            }
+            else if (!_store.Exists((string)request.Element("homeworkId")) || _store.LoadXml((string)request.Element("homeworkId"), "test.xml") == null)
+            {
+                status = "INVALID HOMEWORK ID";
+            }
+            else
+            {
+                string id = (string)request.Element("homeworkId");
+                homework = _store.LoadXml(id, "homework.xml");
+                if ((string)homework.Element("InstructorPassword") != (string)request.Element("password"))
+                {
+                    status = "WRONG PASSWORD";
+                }
+                else if (_store.Submissions(id).Count == 0)
+                {
+                    status = "NO PARTICIPANTS";
+                }
+                else if (session)
+                {
+                    return HomeworkSession.Build(id, homework, _store.LoadXml(id, "test.xml"), _store.Submissions(id)).ToString();
+                }
+            }
+            XElement answer = new XElement(session ? "GetHomeworkSessionResponse" : "GetHomeworkDefinitionResponse", new XElement("status", status));
+            if (status == "OK")
+            {
+                answer.Add(new XElement("teacherName", (string)homework.Element("InstructorName")),
+                    new XElement("teacherEmail", (string)homework.Element("InstructorEmail")),
+                    new XElement("className", (string)homework.Element("ClassName")),
+                    new XElement("hwDescription", (string)homework.Element("Description")));
+            }
+            return new XDeclaration("1.0", "utf-8", null) + answer.ToString();
         }
 
         private string PostHomeworkDefinition(MultipartForm form, out string homeworkId)

@@ -1,9 +1,13 @@
 // Part of the stand-in for the homework web server: keeps what the TestBuilder uploads, one folder
-// per homework under the data folder (homework.xml, test.xml, images/, completed).
+// per homework under the data folder (homework.xml, test.xml, images/, completed), and the answers
+// students hand in (answers/<student>.xml).
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace HomeworkServer
 {
@@ -79,6 +83,45 @@ namespace HomeworkServer
             }
             string file = Path.Combine(FolderOf(id), "images", Path.GetFileName(externalId));
             return File.Exists(file) ? File.ReadAllBytes(file) : null;
+        }
+
+        /// <summary>
+        /// Null when the homework or the file is unknown.
+        /// </summary>
+        public XElement LoadXml(string id, string fileName)
+        {
+            string file = Exists(id) ? Path.Combine(FolderOf(id), fileName) : null;
+            return file != null && File.Exists(file) ? XElement.Load(file) : null;
+        }
+
+        /// <summary>
+        /// A student hands in the homework: one answer per question, in question order ("" for none).
+        /// A second hand-in of the same student replaces the first.
+        /// </summary>
+        public void Submit(string id, string studentId, string firstName, string lastName, params string[] answers)
+        {
+            if (!Exists(id) || !IsValidId(studentId))
+            {
+                throw new ArgumentException("unknown homework or bad student id");
+            }
+            string folder = Path.Combine(FolderOf(id), "answers");
+            Directory.CreateDirectory(folder);
+            new XElement("Submission", new XAttribute("studentId", studentId), new XAttribute("firstName", firstName ?? string.Empty),
+                new XAttribute("lastName", lastName ?? string.Empty), new XAttribute("time", DateTime.UtcNow.ToString("o")),
+                answers.Select(a => new XElement("Answer", a))).Save(Path.Combine(folder, studentId + ".xml"));
+        }
+
+        /// <summary>
+        /// The hand-ins, in the order they came.
+        /// </summary>
+        public List<XElement> Submissions(string id)
+        {
+            string folder = Path.Combine(FolderOf(id), "answers");
+            if (!Directory.Exists(folder))
+            {
+                return new List<XElement>();
+            }
+            return Directory.GetFiles(folder, "*.xml").Select(f => XElement.Load(f)).OrderBy(s => (string)s.Attribute("time")).ToList();
         }
 
         private string FolderOf(string id)

@@ -229,8 +229,9 @@ namespace garviNo.Flow.Services
                 questionNumber++;
 
                 // An image hosted on the selected homework server is downloaded to a temporary
-                // local file and marked as image content.
-                if (qq.QuestionExtContent.StartsWith(FlowBaseConfig.SelectedHomeWorkServerUrl))
+                // local file and marked as image content. A question without one may carry no
+                // content at all (a test file leaves an empty one out).
+                if (qq.QuestionExtContent != null && qq.QuestionExtContent.StartsWith(FlowBaseConfig.SelectedHomeWorkServerUrl))
                 {
                     qq.QuestionExtContent = BaseImageUtils.UrlRemoteImageToTempImageFile(qq.QuestionExtContent);
                     qq.QuestionExtContentType = FlowContentType.Image;
