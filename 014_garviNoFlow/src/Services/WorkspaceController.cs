@@ -264,7 +264,7 @@ namespace garviNo.Flow.Services
 
             // With no participants, or while the session is in one of these states, the close is
             // only acknowledged and nothing is stopped.
-            if (session.Participants.Count <= 0 || session.Status == FlowSessionStatus.Ready || session.Status == FlowSessionStatus.Voting || session.Status == FlowSessionStatus.Results || session.Status == FlowSessionStatus.Ready || session.Status == FlowSessionStatus.Ready)
+            if (session.Participants.Count <= 0 || session.Status == FlowSessionStatus.Results || session.Status == FlowSessionStatus.Waiting)
             {
                 WsitcpServer.BroadcastMessage(CloseSessionToken);
                 return;
