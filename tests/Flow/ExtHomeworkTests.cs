@@ -16,8 +16,10 @@ namespace Tests.Flow
     /// <summary>
     /// Issue 10, job 3: a homework the TestBuilder published, handed in by its students, is
     /// downloaded into Flow's session through the homework window's view model and HomeWorkService,
-    /// keeping no more students than the licence's homework downloads.
+    /// keeping no more students than the licence's homework downloads. It runs with the TestBuilder
+    /// tests, whose started TestBuilder it publishes from.
     /// </summary>
+    [Collection("TestBuilder")]
     public class ExtHomeworkTests
     {
         [Fact]
