@@ -70,6 +70,8 @@ namespace Tests.Flow
                     FlowSession homework = flow.Controller.currentSession;
                     try
                     {
+                        // The load's thread ends by making the downloaded session ready.
+                        Assert.True(ClassroomFlow.WaitFor(() => homework.Status == FlowSessionStatus.Ready, 15));
                         Assert.Equal(2, homework.Questions.Count);
                         Assert.Equal(cap, homework.Participants.Count);
                         FlowQuestion first = homework.Questions.Cast<FlowQuestion>().Single(q => q.QuestionNumber == 1);
