@@ -18,6 +18,8 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
+                // The shared classroom may have a question open from an earlier test; none is open now.
+                ExtFlow.EndQuestion(flow);
                 string folder = Path.Combine(Path.GetTempPath(), "flow-session-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 bool anonymous = FlowBaseConfig.AllowAnonUsers;
@@ -80,6 +82,8 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
+                // The shared classroom may have a question open from an earlier test; none is open now.
+                ExtFlow.EndQuestion(flow);
                 string folder = Path.Combine(Path.GetTempPath(), "flow-autosave-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 FlowBaseConfig.Auto_Save_Folder = folder;
