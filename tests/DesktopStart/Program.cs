@@ -32,7 +32,6 @@ namespace DesktopStart
             ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().PlatformGUIAnchor = window;
 
             application.StartServices();
-            ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
             new AnnotationWindow(ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>());
             ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>().Start();
             window.ShowAll();

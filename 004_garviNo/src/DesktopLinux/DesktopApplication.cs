@@ -41,13 +41,15 @@ namespace garviNo.Desktop
 
         /// <summary>
         /// With the services, the screen tag manager starts (the session controller scans with it
-        /// when a class starts) and the plugins (*.InsightPlugin.dll in the program folder) are loaded.
+        /// when a class starts), the plugins (*.InsightPlugin.dll in the program folder) are loaded and the
+        /// software update check starts.
         /// </summary>
         public override void StartServices()
         {
             base.StartServices();
             ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>().Start();
             ApplicationContainer.Instance.ResolveConcrete<IPluginManager>().LoadPlugins();
+            ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
         }
     }
 }

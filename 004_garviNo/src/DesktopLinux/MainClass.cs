@@ -25,7 +25,6 @@ namespace DesktopLinux
             ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().PlatformGUIAnchor = window;
 
             application.StartServices();
-            ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
             // The annotation overlay, and the annotation manager's drawing thread.
             new AnnotationWindow(ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>());
             ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>().Start();
