@@ -90,7 +90,8 @@ namespace DesktopLinux
 
         public void Invoke(Action work)
         {
-            if (Thread.CurrentThread == guiThread)
+            // Within the GTK loop's own work (another thread may be running the loop for a while) waiting would block it.
+            if (Thread.CurrentThread == guiThread || GLib.MainContext.Depth > 0)
             {
                 work();
                 return;

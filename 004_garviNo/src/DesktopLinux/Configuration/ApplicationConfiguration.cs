@@ -122,6 +122,10 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IDesktopStudentDataModel), typeof(DesktopStudentDataModel));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISoftDeviceManager), typeof(SoftDeviceManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IConstructedResponseSharedDisplay), typeof(ConstructedResponseSharedDisplay));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IScreenshotManager), typeof(ScreenshotManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IRemoteVideoStreamController), typeof(RemoteVideoStreamController));
+            ApplicationContainer.Instance.RegisterTypeAsNormalInstance(typeof(garviNo.Video.IVideoTranscoder), typeof(garviNo.Video.QuadtreeTranscoder));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(garviNo.Video.IColorQuantizer), typeof(garviNo.Video.ColorQuantizer));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceFactory), typeof(BasicHttpServiceFactory));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISoftwareUpdateManager), typeof(SoftwareUpdateManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ITeachingService), typeof(TeachingServiceCore));

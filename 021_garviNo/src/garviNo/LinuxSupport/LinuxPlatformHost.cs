@@ -313,6 +313,13 @@ namespace garviNo.LinuxSupport
         /// <param name="work">The task to accomplish on the main thread</param>
         public void InvokeOnMainThread (System.Action work)
         {
+            // Called from within the main loop's work, the work runs now, so it is done on return.
+            if (GLib.MainContext.Depth > 0)
+            {
+                work ();
+                return;
+            }
+
             try
             {
                 // Work is queued, not run, so exceptions thrown inside work are not caught by this

@@ -1,0 +1,22 @@
+using Xunit;
+
+namespace Tests.Desktop
+{
+    /// <summary>
+    /// The started Desktop program's screen (tests/DesktopStart, scenario Screen; under Xvfb the Xvfb display) with a
+    /// red window over its top left quarter: the screenshot manager stores a screenshot of it in a class, and a device
+    /// played over 127.0.0.1 that asks the video stream controller for the feed receives a 1024x768 frame of it.
+    /// </summary>
+    public class ScreenTests
+    {
+        [Fact]
+        public void ScreenshotIsStoredAndAFrameOfTheScreenReachesADevice()
+        {
+            string[] lines = StartTests.Run(StartTests.NewHome(), "Screen");
+
+            Assert.Contains("screen.captured=True", lines);
+            Assert.Contains("screen.shot=1280x1024 red=True,False", lines);
+            Assert.Contains("screen.frame=1024x768 red=True,False", lines);
+        }
+    }
+}
