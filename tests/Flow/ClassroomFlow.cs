@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -38,6 +39,15 @@ namespace Tests.Flow
         private readonly ResourceManager strings = new ResourceManager("garviNo.Flow.Locale.lstrings", typeof(FlowBaseConfig).Assembly);
         private readonly ClassroomScreen screen = new ClassroomScreen();
         private FlowLicenseManager licenceManager;
+        // The centre the session shows its notifications through, made on Flow's router; it is put back
+        // on entering, since the in-process TestBuilder's Reconfigure drops the container's singletons.
+        private Type notificationCenterType;
+        private object notificationCenter;
+
+        private static MethodInfo Container(string method, Type type)
+        {
+            return typeof(ApplicationContainer).GetMethods().First(m => m.Name == method && m.IsGenericMethodDefinition).MakeGenericMethod(type);
+        }
         public SessionController Controller { get; private set; }
 
         public static ClassroomFlow Started
@@ -58,7 +68,8 @@ namespace Tests.Flow
             {
                 // The notification centre and its interface are internal to FlowBase.
                 Assembly flowBase = typeof(FlowBaseConfig).Assembly;
-                ApplicationContainer.Instance.RegisterTypeAsSingleton(flowBase.GetType("garviNo.Flow.Services.INotificationCenter"), flowBase.GetType("garviNo.Flow.Services.FlowNotificationCenter"));
+                notificationCenterType = flowBase.GetType("garviNo.Flow.Services.INotificationCenter");
+                ApplicationContainer.Instance.RegisterTypeAsSingleton(notificationCenterType, flowBase.GetType("garviNo.Flow.Services.FlowNotificationCenter"));
 
                 string temp = Path.Combine(Path.GetTempPath(), "flow-classroom-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
                 FlowBaseConfig.temp_folder = temp;
@@ -79,6 +90,7 @@ namespace Tests.Flow
                 Controller = new SessionController();
                 ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(Controller);
                 Controller.StartSession();
+                notificationCenter = Container("ResolveConcrete", notificationCenterType).Invoke(ApplicationContainer.Instance, null);
                 WaitFor(() => Controller.flowDeviceManager.isConnected, 20);
             }
         }
@@ -115,6 +127,7 @@ namespace Tests.Flow
                 {
                     ApplicationContainer.Instance.RegisterInstanceAsSingleton<FlowLicenseManager>(flow.licenceManager);
                     ApplicationContainer.Instance.RegisterInstanceAsSingleton<SessionController>(flow.Controller);
+                    Container("RegisterInstanceAsSingleton", flow.notificationCenterType).Invoke(ApplicationContainer.Instance, new[] { flow.notificationCenter });
                 }
             }
 
