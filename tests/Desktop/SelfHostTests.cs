@@ -152,7 +152,14 @@ namespace Tests.Desktop
                 Put(id, new JoinWebMessage { ConnectionId = id, StudentId = string.Empty });
                 c.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(srs.CurrentTeachingSessionQuestion, Lightwave.Core.QuestionMode.Verbal));
 
-                TMAQuestionWebMessage question = JsonSerializer.DeserializeFromString<WebMessage[]>(Get("/GetMessages?id=" + id)).OfType<TMAQuestionWebMessage>().Single();
+                // The question reaches the student's queue on another thread.
+                TMAQuestionWebMessage question = null;
+                for (int i = 0; i < 50 && question == null; i++)
+                {
+                    question = JsonSerializer.DeserializeFromString<WebMessage[]>(Get("/GetMessages?id=" + id)).OfType<TMAQuestionWebMessage>().SingleOrDefault();
+                    Thread.Sleep(question == null ? 100 : 0);
+                }
+                Assert.NotNull(question);
                 Assert.True(question.IsActive);
 
                 Put(id, new VoteWebMessage { ConnectionId = id, Vote = "B", QuestionNumber = 1, VoteSequenceNumber = 1 });
