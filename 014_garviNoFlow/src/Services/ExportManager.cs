@@ -5,7 +5,9 @@ using System.Linq;
 using System.Net;
 using System.Resources;
 using System.Text;
+using System.Threading;
 using FlowDomain;
+using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Utility;
 using OfficeOpenXml;
@@ -16,6 +18,8 @@ namespace garviNo.Flow.Services
     /// Writes the results of a session: an HTML page (a file, or the report sent to an LMS) and an
     /// Excel workbook, one row a participant and one column a question. Grades are the session's
     /// own: the teacher's grade where the teacher graded by hand, the automatic one otherwise.
+    /// A constructed (drawn) answer is exported as the picture the exporter, the results page,
+    /// draws of it over its question's background.
     /// </summary>
     public static class ExportManager
     {
@@ -39,7 +43,7 @@ namespace garviNo.Flow.Services
         {
             cancelled = false;
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            string html = GetSessionHtmlReport(session, HTMLType.FILE_EMBEDDED_IMAGES, HTMLMenuType.STANDARD, string.Empty, string.Empty, true, true);
+            string html = GetSessionHtmlReport(session, HTMLType.FILE_EMBEDDED_IMAGES, HTMLMenuType.STANDARD, string.Empty, string.Empty, true, true, DrawnAnswers(exporter, session));
             if (cancelled)
             {
                 return;
@@ -57,6 +61,7 @@ namespace garviNo.Flow.Services
             cancelled = false;
             FlowSession session = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
             List<FlowQuestion> questions = Questions(session);
+            Dictionary<FlowResponse, string> drawn = DrawnAnswers(exporter, session);
             using (ExcelPackage package = new ExcelPackage())
             {
                 ExcelWorksheet sheet = package.Workbook.Worksheets.Add(Text("sr_results", "Results"));
@@ -84,7 +89,15 @@ namespace garviNo.Flow.Services
                     for (int q = 0; q < questions.Count; q++)
                     {
                         FlowResponse response = questions[q].GetResponseByStudent(participant);
-                        sheet.Cells[row, 4 + q].Value = response == null ? string.Empty : response.Response;
+                        sheet.Cells[row, 4 + q].Value = response == null || drawn.ContainsKey(response) ? string.Empty : response.Response;
+                        if (response != null && drawn.ContainsKey(response))
+                        {
+                            using (System.Drawing.Image picture = System.Drawing.Image.FromStream(new MemoryStream(Convert.FromBase64String(drawn[response].Substring(drawn[response].IndexOf(',') + 1)))))
+                            {
+                                OfficeOpenXml.Drawing.ExcelPicture cell = sheet.Drawings.AddPicture("answer" + row + "_" + q, picture);
+                                cell.SetPosition(row - 1, 0, 3 + q, 0);
+                            }
+                        }
                     }
                     double score = session.GetUserTotalGrade(participant);
                     sheet.Cells[row, 4 + questions.Count].Value = score;
@@ -118,7 +131,7 @@ namespace garviNo.Flow.Services
         /// asked, each participant's own report. The menu type picks a plain page or one whose
         /// section titles fold their sections.
         /// </summary>
-        public static string GetSessionHtmlReport(FlowSession session, HTMLType type, HTMLMenuType menu, string sessionId, string courseId, bool personalReports, bool images)
+        public static string GetSessionHtmlReport(FlowSession session, HTMLType type, HTMLMenuType menu, string sessionId, string courseId, bool personalReports, bool images, Dictionary<FlowResponse, string> drawn = null)
         {
             List<FlowQuestion> questions = Questions(session);
             double average = getSessionAverageGrade(session);
@@ -157,7 +170,7 @@ namespace garviNo.Flow.Services
                         continue;
                     }
                     double value = response.CorrectResponseByTeacher ? response.TeacherValue : response.Value;
-                    sb.AppendLine("<tr><td>" + Html(Name(participant)) + "</td><td>" + Html(response.Response) + "</td><td>" + value.ToString("0.0") + "</td></tr>");
+                    sb.AppendLine("<tr><td>" + Html(Name(participant)) + "</td><td>" + Answer(response, drawn) + "</td><td>" + value.ToString("0.0") + "</td></tr>");
                 }
                 sb.AppendLine("</table>");
             }
@@ -168,7 +181,7 @@ namespace garviNo.Flow.Services
                 sb.AppendLine("<h2>" + Text("lms_personal_reports", "Participants") + "</h2><div class=\"participants\">");
                 foreach (FlowParticipant participant in session.Participants)
                 {
-                    sb.AppendLine(GetStudentHTMLReport(session, participant, average));
+                    sb.AppendLine(GetStudentHTMLReport(session, participant, average, drawn));
                 }
                 sb.AppendLine("</div>");
             }
@@ -179,7 +192,7 @@ namespace garviNo.Flow.Services
         /// <summary>
         /// One participant's answers and grade beside the session average.
         /// </summary>
-        public static string GetStudentHTMLReport(FlowSession session, FlowParticipant participant, double avgGrade)
+        public static string GetStudentHTMLReport(FlowSession session, FlowParticipant participant, double avgGrade, Dictionary<FlowResponse, string> drawn = null)
         {
             StringBuilder sb = new StringBuilder();
             double score = session.GetUserTotalGrade(participant);
@@ -190,7 +203,7 @@ namespace garviNo.Flow.Services
             {
                 FlowResponse response = question.GetResponseByStudent(participant);
                 string correct = string.Join(", ", question.getQuestionDefinition().Answers.Where(a => a.IsCorrect).Select(a => a.DisplayValue));
-                sb.AppendLine("<tr><td>" + Html(QuestionTitle(question)) + "</td><td>" + Html(response == null ? string.Empty : response.Response) + "</td><td>" + Html(correct) + "</td></tr>");
+                sb.AppendLine("<tr><td>" + Html(QuestionTitle(question)) + "</td><td>" + (response == null ? string.Empty : Answer(response, drawn)) + "</td><td>" + Html(correct) + "</td></tr>");
             }
             sb.AppendLine("</table></div>");
             return sb.ToString();
@@ -211,6 +224,71 @@ namespace garviNo.Flow.Services
                 return "<img src=\"data:image/" + Path.GetExtension(imageContent).TrimStart('.').ToLowerInvariant() + ";base64," + Convert.ToBase64String(File.ReadAllBytes(imageContent)) + "\"/>";
             }
             return "<img src=\"" + Html(imageContent) + "\"/>";
+        }
+
+        /// <summary>
+        /// The pictures of the session's constructed answers (answer to Base64 image), asked of the
+        /// exporter one at a time: the question's background first, then each answer, each waiting
+        /// for the page's reply. A cancelled export stops asking.
+        /// </summary>
+        private static Dictionary<FlowResponse, string> DrawnAnswers(IExport exporter, FlowSession session)
+        {
+            Dictionary<FlowResponse, string> drawn = new Dictionary<FlowResponse, string>();
+            foreach (FlowQuestion question in Questions(session).Where(q => exporter != null && q.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse))
+            {
+                ManualResetEvent replied = new ManualResetEvent(false);
+                exporter.LoadBackgroundImage(question, () => replied.Set());
+                if (!Replied(replied))
+                {
+                    break;
+                }
+                List<FlowResponse> responses;
+                lock (question.StudentResponses)
+                {
+                    // The page draws nothing for an answer without text, and never replies.
+                    responses = question.StudentResponses.Cast<FlowResponse>().Where(r => r.Response != null).ToList();
+                }
+                foreach (FlowResponse response in responses)
+                {
+                    string picture = null;
+                    replied.Reset();
+                    exporter.GetResponseImage(response, image => { picture = image; replied.Set(); });
+                    if (!Replied(replied))
+                    {
+                        return drawn;
+                    }
+                    if (!string.IsNullOrEmpty(picture))
+                    {
+                        drawn[response] = picture;
+                    }
+                }
+            }
+            return drawn;
+        }
+
+        private static bool Replied(ManualResetEvent replied)
+        {
+            while (!replied.WaitOne(100))
+            {
+                if (cancelled)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// An answer's cell: its drawn picture where there is one, else its text.
+        /// </summary>
+        private static string Answer(FlowResponse response, Dictionary<FlowResponse, string> drawn)
+        {
+            if (drawn != null && drawn.ContainsKey(response))
+            {
+                string picture = drawn[response];
+                return "<img src=\"" + (picture.StartsWith("data:") ? picture : "data:image/png;base64," + picture) + "\"/>";
+            }
+            return Html(response.Response);
         }
 
         private static List<FlowQuestion> Questions(FlowSession session)
