@@ -183,6 +183,7 @@ namespace garviNo.Flow
             }
             FlowBaseConfig.temp_http_folder = FlowBaseConfig.temp_folder + "http_server";
             Directory.CreateDirectory(FlowBaseConfig.temp_http_folder);
+            BaseImageUtils.TempImagePath = FlowBaseConfig.temp_folder;
         }
 
         /// <summary>

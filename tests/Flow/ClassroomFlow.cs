@@ -62,10 +62,13 @@ namespace Tests.Flow
 
                 string temp = Path.Combine(Path.GetTempPath(), "flow-classroom-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
                 FlowBaseConfig.temp_folder = temp;
+                BaseImageUtils.TempImagePath = temp;
                 FlowBaseConfig.temp_http_folder = temp + "http_server";
                 Directory.CreateDirectory(FlowBaseConfig.temp_http_folder);
                 FlowBaseConfig.IsoLenguage = "en";
                 FlowBaseConfig.Vpad_EnableBroadcast = false;
+                // The devices setting's default (vPad), as FlowApplication.LoadSettings reads it before the session starts.
+                FlowBaseConfig.DevicesCapabilities = FlowDomain.FlowDevicesCapabilities.vPad;
 
                 DeviceManager = new DeviceManagerServer(FreePort());
                 DeviceManager.Start();

@@ -84,54 +84,66 @@ namespace Tests.Flow
                 pad.ChangeParticipantStatusToConnected();
                 flow.Router.HandleMessage(new ParticipantJoinsMessage { participant = pad });
                 CRQuestionViewModel ask = new CRQuestionViewModel();
+                ask.MaxTimeSelectedSpinnerCo = "00:01:30";
                 ask.QuestionValue = "1";
                 ask.StartQuestion();
                 Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.Voting, 15), "no drawing question: " + session.Status);
                 FlowQuestion drawing = flow.Controller.currentQuestion;
-                flow.Router.HandleMessage(new ResponseReceivedMessage { DeviceId = "cr-pad", Response = "<shapes><shape type='line'/></shapes>", InternalId = drawing.getQuestionDefinition().InternalId });
-                Assert.True(ClassroomFlow.WaitFor(() => drawing.StudentResponses.Count == 1, 15), "no drawn answer " + drawing.getQuestionDefinition().QuestionType);
-                ExtFlow.EndQuestion(flow);
-                string picture;
-                using (Bitmap bitmap = new Bitmap(6, 4))
-                using (MemoryStream png = new MemoryStream())
+                try
                 {
-                    bitmap.Save(png, ImageFormat.Png);
-                    picture = Convert.ToBase64String(png.ToArray());
-                }
-                string folder = ExtFlow.Folder("drawn");
+                    flow.Router.HandleMessage(new ResponseReceivedMessage { DeviceId = "cr-pad", Response = "<shapes><shape type='line'/></shapes>", InternalId = drawing.getQuestionDefinition().InternalId });
+                    Assert.True(ClassroomFlow.WaitFor(() => drawing.StudentResponses.Count == 1, 15), "no drawn answer " + drawing.getQuestionDefinition().QuestionType);
+                    ExtFlow.EndQuestion(flow);
+                    string picture;
+                    using (Bitmap bitmap = new Bitmap(6, 4))
+                    using (MemoryStream png = new MemoryStream())
+                    {
+                        bitmap.Save(png, ImageFormat.Png);
+                        picture = Convert.ToBase64String(png.ToArray());
+                    }
+                    string folder = ExtFlow.Folder("drawn");
 
-                // The results page's side: it loads the background, then draws the answer.
-                Action<SessionResultsMainViewModel> page = results =>
-                {
-                    Assert.True(ClassroomFlow.WaitFor(() => results.CRExportBackgroundImage != null, 15), "background not asked");
-                    results.BackgroundImageLoadedExport();
-                    Assert.True(ClassroomFlow.WaitFor(() => { try { results.ResponseImageGenerated("data:image/png;base64," + picture); return true; } catch (NullReferenceException) { return false; } }, 15));
-                };
-                string html = Path.Combine(folder, "drawn.html");
-                flow.FileDialog.Answer(html);
-                SessionResultsMainViewModel toHtml = new SessionResultsMainViewModel();
-                toHtml.ExportResultsToHTML();
-                page(toHtml);
-                Assert.True(ClassroomFlow.WaitFor(() => File.Exists(html), 15));
-                Assert.Contains("<img src=\"data:image/png;base64," + picture + "\"/>", File.ReadAllText(html));
-                Assert.DoesNotContain("shapes", File.ReadAllText(html));
+                    // The results page's side: it loads the background, then draws the answer.
+                    Action<SessionResultsMainViewModel> page = results =>
+                    {
+                        Assert.True(ClassroomFlow.WaitFor(() => results.CRExportBackgroundImage != null, 15), "background not asked");
+                        results.BackgroundImageLoadedExport();
+                        Assert.True(ClassroomFlow.WaitFor(() => { try { results.ResponseImageGenerated("data:image/png;base64," + picture); return true; } catch (NullReferenceException) { return false; } }, 15));
+                    };
+                    string html = Path.Combine(folder, "drawn.html");
+                    flow.FileDialog.Answer(html);
+                    SessionResultsMainViewModel toHtml = new SessionResultsMainViewModel();
+                    toHtml.ExportResultsToHTML();
+                    page(toHtml);
+                    Assert.True(ClassroomFlow.WaitFor(() => File.Exists(html), 15));
+                    Assert.Contains("<img src=\"data:image/png;base64," + picture + "\"/>", File.ReadAllText(html));
+                    Assert.DoesNotContain("shapes", File.ReadAllText(html));
 
-                string excel = Path.Combine(folder, "drawn.xlsx");
-                flow.FileDialog.Answer(excel);
-                SessionResultsMainViewModel toExcel = new SessionResultsMainViewModel();
-                toExcel.ExportResultsToExcel();
-                page(toExcel);
-                Assert.True(ClassroomFlow.WaitFor(() => File.Exists(excel) && new FileInfo(excel).Length > 0, 15));
-                using (ExcelPackage book = new ExcelPackage(new FileInfo(excel)))
-                {
-                    ExcelWorksheet sheet = book.Workbook.Worksheets.First();
-                    int row = 2 + session.Participants.Cast<FlowParticipant>().ToList().IndexOf(session.GetParticipantByDeviceId("cr-pad"));
-                    int column = 4 + session.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).ToList().IndexOf(drawing);
-                    OfficeOpenXml.Drawing.ExcelDrawing drawn = sheet.Drawings.Single();
-                    Assert.Equal(new[] { row - 1, column - 1 }, new[] { drawn.From.Row, drawn.From.Column });
-                    Assert.Equal(string.Empty, sheet.Cells[row, column].Text);
+                    string excel = Path.Combine(folder, "drawn.xlsx");
+                    flow.FileDialog.Answer(excel);
+                    SessionResultsMainViewModel toExcel = new SessionResultsMainViewModel();
+                    toExcel.ExportResultsToExcel();
+                    page(toExcel);
+                    Assert.True(ClassroomFlow.WaitFor(() => File.Exists(excel) && new FileInfo(excel).Length > 0, 15));
+                    using (ExcelPackage book = new ExcelPackage(new FileInfo(excel)))
+                    {
+                        ExcelWorksheet sheet = book.Workbook.Worksheets.First();
+                        int row = 2 + session.Participants.Cast<FlowParticipant>().ToList().IndexOf(session.GetParticipantByDeviceId("cr-pad"));
+                        int column = 4 + session.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).ToList().IndexOf(drawing);
+                        OfficeOpenXml.Drawing.ExcelDrawing drawn = sheet.Drawings.Single();
+                        Assert.Equal(new[] { row - 1, column - 1 }, new[] { drawn.From.Row, drawn.From.Column });
+                        Assert.Equal(string.Empty, sheet.Cells[row, column].Text);
+                    }
                 }
-                flow.Controller.ClearParticipants();
+                finally
+                {
+                    // A drawn answer left in the shared session would wait for a page in later exports.
+                    lock (session.Questions)
+                    {
+                        session.Questions.Remove(drawing);
+                    }
+                    flow.Controller.ClearParticipants();
+                }
             }
         }
     }
