@@ -9,7 +9,6 @@ namespace garviNo.Cornerstone.Domain
         StudentId,
         DeviceId,
         // Used by the Desktop code; no member above means the same.
-        PadID = 3,
         DeviceStudentId = 4
     }
 }

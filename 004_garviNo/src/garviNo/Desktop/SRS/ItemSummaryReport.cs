@@ -33,6 +33,12 @@ namespace garviNo.Desktop.SRS
         /// </summary>
         private bool isEmpty;
 
+        public ItemSummaryReport()
+        {
+            this.questionSummaryList = new List<QuestionSummaryItem>();
+            this.filterOptions = new HashSet<QuestionMode> { QuestionMode.Voted, QuestionMode.Tagged, QuestionMode.ExamViewClient };
+        }
+
         /// <summary>
         /// Check if filter option contains the specified mode.
         /// </summary>

@@ -1528,10 +1528,10 @@ namespace garviNo.Desktop.SRS
         {
             ITeachingSessionStudent existingTeachingSessionStudent = null;
 
-            // Lookup depends on the join style. PadID accepts only numeric text; DeviceStudentId
+            // Lookup depends on the join style. StickerId (the pad id) accepts only numeric text; DeviceStudentId
             // tries the device id first and then the student id; any other style uses the student
             // id.
-            if(Preferences.JoinStyle == JoinStyle.PadID)
+            if(Preferences.JoinStyle == JoinStyle.StickerId)
             {
                 existingTeachingSessionStudent = FindByPadId(joinId);
             }

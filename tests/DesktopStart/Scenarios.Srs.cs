@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using DeviceManagerStandIn;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Domain.Repositories;
+using garviNo.Cornerstone.DomainLibrary;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Cornerstone.Services.ServiceModel;
+using garviNo.Desktop.DeviceManagement;
+using garviNo.Desktop.SRS;
+using garviNo.Device;
+using garviNo.Device.DeviceMessages;
+using Lightwave.Core;
+using Lightwave.Core.Presenters;
+using Lightwave.Core.Views;
+using PufferFish.Core.DataModel.Entities;
+using SteamPunkMessaging;
+
+namespace DesktopStart
+{
+    internal static partial class Scenarios
+    {
+        /// <summary>
+        /// SrsVerbal — the Device Manager stand-in runs on its port and the started program's hardware device
+        /// manager connects to it; a class of one student (sticker 7) starts; the student's tablet joins and confirms
+        /// its identity, two clickers join through the Device Manager; the teacher asks a multiple-choice question;
+        /// the tablet answers A, the clickers B; prints the responses stored and the answer distribution the results
+        /// zone shows.
+        /// </summary>
+        public static void SrsVerbal(string argument)
+        {
+            using (DeviceManagerServer dm = StartDeviceManager())
+            {
+                HardwareDeviceManager hardware = (HardwareDeviceManager)ApplicationContainer.Instance.ResolveConcrete<IHardwareDeviceManager>();
+                WaitUntil(() => hardware.IsConnected, "the hardware device manager connects");
+                Program.Print("srs.dm", hardware.IsConnected);
+
+                ReportView view = new ReportView();
+                ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>().CreateResultsZonePresenter(view, null);
+
+                ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
+                controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Biology", 7), Name = "Biology", Period = "2" };
+                ((SrsSessionController)controller).UseSpectrumTags = false;
+                controller.StartTeachingSession();
+                Program.Print("srs.class", controller.State + " " + dm.IsClassStarted);
+
+                BlockingCollection<IMessage> received = new BlockingCollection<IMessage>();
+                ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<DataUpdateDeviceMessage>(received.Add);
+                DeviceMessenger tablet = new DeviceMessenger { HostEndpoint = new IPEndPoint(IPAddress.Loopback, (int)StarfishWellKnownPorts.SoftMobiLearnerServer) };
+                tablet.ConnectStudentToHost(StudentEntity.CreateBytePacketFromStudentEntity(new StudentEntity { ApplicationId = "SMLA", StickerId = 7, UniqueDeviceID = Guid.NewGuid() }), (connected, reason) => { });
+                tablet.SendMessage(new StudentConfirmedIdentityMessage { StudentDatabaseID = Next<StudentEntity>(received).StudentDatabaseID.Value });
+                dm.FeedJoin("AB4712", "0");
+                dm.FeedJoin("AB4713", "0");
+                WaitUntil(() => controller.NumberOfJoinedStudents == 3, "three students join");
+                // The clickers join by serial as anonymous students; the pads the session gave them are the pads they vote with.
+                Dictionary<string, int> pads = controller.JoinedStudents.ToDictionary(st => st.StudentIdInputForSession, st => st.PadId);
+                Program.Print("srs.joined", string.Join(",", pads.OrderBy(p => p.Value).Select(p => p.Key + ":" + p.Value)));
+
+                TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Which organelle makes ATP?" } };
+                Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
+                ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
+                Program.Print("srs.question", controller.State + " " + dm.IsVotingOpen + " " + dm.CurrentQuestion);
+
+                tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "A" });
+                dm.FeedVote("AB4712", pads["4712"].ToString(), "B");
+                dm.FeedVote("AB4713", pads["4713"].ToString(), "B");
+                WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 3, "three responses are stored");
+                Program.Print("srs.stored", string.Join(",", controller.CurrentTeachingSessionQuestion.StudentResponses
+                    .OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.TeachingSessionStudent.PadId + ":" + r.DisplayValue)));
+                WaitUntil(() => view.Total == 3, "the results zone shows three answers");
+                Program.Print("srs.report", view.Distribution);
+                tablet.Disconnect();
+            }
+        }
+
+        /// <summary>The Device Manager stand-in on the port the program's client uses (another run may hold it a moment).</summary>
+        private static DeviceManagerServer StartDeviceManager()
+        {
+            DeviceManagerServer dm = new DeviceManagerServer();
+            DateTime deadline = DateTime.UtcNow.AddSeconds(60);
+            while (true)
+            {
+                try
+                {
+                    dm.Start();
+                    return dm;
+                }
+                catch (SocketException) when (DateTime.UtcNow < deadline)
+                {
+                    Program.RunLoop(0.5);
+                }
+            }
+        }
+
+        /// <summary>A course of one student per pad id, stored as the class list would store it.</summary>
+        private static Guid NewCourse(string name, params int[] padIds)
+        {
+            Guid courseId = Guid.Empty;
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, s =>
+            {
+                ICourse course = ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().Create();
+                course.Name = name;
+                course.Period = "2";
+                foreach (int padId in padIds)
+                {
+                    IStudent student = ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().Create();
+                    student.StudentId = "P" + padId;
+                    student.FirstName = "Pad";
+                    student.LastName = padId.ToString();
+                    ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().Save(student);
+                    course.AddStudent(student, padId);
+                }
+                ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().Save(course);
+                courseId = course.Id;
+            });
+            return courseId;
+        }
+
+        private static void WaitUntil(Func<bool> condition, string what)
+        {
+            DateTime deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                {
+                    throw new TimeoutException("Not seen: " + what);
+                }
+                Program.RunLoop(0.1);
+            }
+        }
+
+        /// <summary>Stands where the results zone window would: keeps the answer distribution the presenter shows.</summary>
+        private class ReportView : IResultsZoneView
+        {
+            private AnswerDistributionState shown;
+
+            public int Total
+            {
+                get { return shown == null || shown.Data == null ? 0 : shown.Data.Sum(d => d.TotalResponses); }
+            }
+
+            public string Distribution
+            {
+                get { return string.Join(",", shown.Data.OrderBy(d => d.Answer).Select(d => d.Answer + ":" + d.TotalResponses)); }
+            }
+
+            public void SetResultsZoneState(ResultsZoneState state)
+            {
+                if (state is AnswerDistributionState)
+                {
+                    shown = (AnswerDistributionState)state;
+                }
+            }
+
+            public int StudentPerformanceReportMaxItemsPerPage { get { return 10; } }
+            public int PerformanceSummaryReportMaxItemsPerPage { get { return 10; } }
+            public int ItemSummaryReportMaxItemsPerPage { get { return 10; } }
+        }
+    }
+}
