@@ -27,37 +27,37 @@ namespace Tests.Flow
                 flow.DeviceManager.FeedJoin("5E5501", "11");
                 flow.DeviceManager.FeedJoin("5E5502", "12");
                 FlowSession session = flow.Controller.currentSession;
-                Assert.True(ClassroomFlow.WaitFor(() => session.Participants.Count == 2, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => session.Participants.Count == 2, 15), "joined " + session.Participants.Count);
 
                 MCQuestionViewModel question = new MCQuestionViewModel();
                 question.setAnswersNumber("4");
                 question.QuestionValue = "3";
                 question.StartQuestion();
                 // The Device Manager keeps an idle question open between questions; this one is open once the session votes.
-                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.Voting && flow.DeviceManager.IsVotingOpen, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.Voting && flow.DeviceManager.IsVotingOpen, 15), "voting " + session.Status + " " + flow.DeviceManager.IsVotingOpen);
                 FlowQuestion asked = flow.Controller.currentQuestion;
                 Assert.True(flow.DeviceManager.FeedVote("5E5501", "11", "3"));
                 Assert.True(flow.DeviceManager.FeedVote("5E5502", "12", "1"));
-                Assert.True(ClassroomFlow.WaitFor(() => asked.StudentResponses.Count == 2, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => asked.StudentResponses.Count == 2, 15), "responses " + asked.StudentResponses.Count);
 
                 // The question ends as its launch page ends it (pause, then accept).
                 QuestionLaunchViewModel launch = new QuestionLaunchViewModel();
                 launch.EndQuestion();
                 launch.EndQuestion();
-                Assert.True(ClassroomFlow.WaitFor(() => session.Status != FlowSessionStatus.Voting, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status != FlowSessionStatus.Voting, 15), "ended");
 
                 // Saved from the results window into the file the dialog answers.
                 string file = Path.Combine(folder, "saved.fls");
                 flow.FileDialog.Answer(file);
                 SessionResultsMainViewModel results = new SessionResultsMainViewModel();
                 results.SaveSession();
-                Assert.True(ClassroomFlow.WaitFor(() => results.PopUpViewModel.MessageType != (int)PopUpViewModel.PopupMessageTypes.LOADING, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => results.PopUpViewModel.MessageType != (int)PopUpViewModel.PopupMessageTypes.LOADING, 15), "saved");
                 Assert.Equal((int)PopUpViewModel.PopupMessageTypes.MESSAGE, results.PopUpViewModel.MessageType);
 
                 // Loaded back, as the main view's load does after its warning.
                 flow.FileDialog.Answer(file);
                 flow.Router.HandleMessage(new SessionLoadMessage());
-                Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession != session, 15));
+                Assert.True(ClassroomFlow.WaitFor(() => flow.Controller.currentSession != session, 15), "loaded");
                 FlowSession loaded = flow.Controller.currentSession;
                 Assert.Equal(session.Participants.Cast<FlowParticipant>().Select(p => p.FlowDevice.DeviceId).OrderBy(d => d),
                     loaded.Participants.Cast<FlowParticipant>().Select(p => p.FlowDevice.DeviceId).OrderBy(d => d));
