@@ -38,7 +38,7 @@ namespace Tests.TestBuilder
             Assert.Contains("4 errors=0", lines);
         }
 
-        private static string[] Start(params string[] commands)
+        internal static string[] Start(params string[] commands)
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "TestBuilderStart.exe " + string.Join(" ", commands))
             {

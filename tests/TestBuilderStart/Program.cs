@@ -15,8 +15,8 @@ namespace TestBuilderStart
     /// <summary>
     /// Starts the TestBuilder as MainClass does (GTK, command line, MainWindow) and runs the main
     /// loop until the main view has loaded in the web view. Then it plays the page: each argument is
-    /// a view-model command the page sends ("Path.Method" or "Path.Method:argument"), as the page's
-    /// title message. After the start and after each command it prints what the program shows, as
+    /// a view-model command the page sends ("Path.Method" or "Path.Method:argument", or "Path=value" to set a
+    /// property), as the page's title message. After the start and after each command it prints what the program shows, as
     /// "step name=value" lines.
     /// </summary>
     internal static class Program
@@ -47,9 +47,17 @@ namespace TestBuilderStart
             {
                 string[] command = args[i].Split(new[] { ':' }, 2);
                 JObject message = new JObject { ["call"] = command[0], ["args"] = new JArray(command.Skip(1).ToArray()) };
+                // "Path=value" sets a bound property, as the page does when the user types.
+                string[] set = args[i].Split(new[] { '=' }, 2);
+                if (set.Length == 2 && !set[0].Contains(":"))
+                {
+                    message = new JObject { ["set"] = set[0], ["value"] = set[1] };
+                }
                 messages++;
                 win.WebView.RaisePageTitle("spinnaker:" + messages + ":" + message.ToString(Formatting.None));
                 RunLoop(() => false, 1);
+                // A homework upload the command started is waited out.
+                RunLoop(() => !(((TBMainViewModel)win.ViewModel).HomeworkVM?.UploadInProgress ?? false), 30);
                 Report(i + 1, win);
             }
             Console.Out.Flush();
@@ -83,6 +91,7 @@ namespace TestBuilderStart
             Print(step, "listed", main.MainContainterViewModel.QuestionVMList.Count());
             Print(step, "popup", main.PopupViewModel.Show);
             Print(step, "errors", errors);
+            Print(step, "homework", main.HomeworkVM?.Status);
             Print(step, "page", PageModel(win)?.SelectToken("MainContainterViewModel.QuestionVMList")?.Count() ?? -1);
         }
 
