@@ -264,10 +264,11 @@ namespace DeviceManagerStandIn
                         + "<isShortAnswerSupported>true</isShortAnswerSupported></receiverCaps></SrsCapabilities></srs>";
                 case "start-class":
                     IsClassStarted = true;
-                    IsVotingOpen = false;
                     CurrentQuestion = 0;
                     XmlElement config = root["config"];
                     IsSelfPaced = config != null && config.GetAttribute("selfPaced") == "true";
+                    // A self-paced class answers the test built for it (the Desktop builds the test first).
+                    IsVotingOpen = IsSelfPaced && TestQuestions.Count > 0;
                     Roster = ReadRoster(root["roster"]);
                     return Success();
                 case "end-class":

@@ -1,4 +1,6 @@
+using Tests.ExamView;
 using Xunit;
+using F = Tests.ExamView.ExamViewFiles;
 
 namespace Tests.Desktop
 {
@@ -17,12 +19,31 @@ namespace Tests.Desktop
         {
             string[] lines = StartTests.Run(StartTests.NewHome(), "SrsVerbal");
 
-            Assert.Contains("srs.dm=True", lines);
             Assert.Contains("srs.class=StartClass True", lines);
-            Assert.Contains("srs.joined=4712:1,4713:2,P7:7", lines);
+            Assert.Contains("srs.joined=4712:1,4713:2,Biol7:7", lines);
             Assert.Contains("srs.question=StartQuestion True 1", lines);
             Assert.Contains("srs.stored=1:B,2:B,7:A", lines);
             Assert.Contains("srs.report=A:1,B:2", lines);
+        }
+
+        /// <summary>
+        /// Self-paced tests with no class running, their answers played on the clickers of the Device Manager
+        /// stand-in: from an answer key of three questions (keys A, C, B; pad 3 answers A C D, pad 4 B C B) and from
+        /// a test file (the multiple-choice question keyed B, the true/false one keyed true; pad 3 answers A B, pad 4
+        /// B A). Each starts, its keys reach the start result and the Device Manager (which takes multiple-choice
+        /// questions only), the clickers' answers are stored under their questions, and the test ends.
+        /// </summary>
+        [Fact]
+        public void SelfPacedTestsFromAnAnswerKeyAndATestFileStartStoreTheClickersAnswersAndEnd()
+        {
+            string file = F.Save(F.TestV6("Unit 1 Quiz", ExamViewContentTests.MultipleChoice(), ExamViewContentTests.TrueFalse()), ".tst");
+            string[] lines = StartTests.Run(StartTests.NewHome(), "SrsAnswerKey", "SrsTestFile:" + file);
+
+            Assert.Contains("srs.test=True StartTest keys=A,C,B gradable=3 dm=1,2,3", lines);
+            Assert.Contains("srs.stored=1:A,B;2:C,C;3:D,B", lines);
+            Assert.Contains("srs.test=True StartTest keys=B,True gradable=2 dm=1", lines);
+            Assert.Contains(lines, l => l.StartsWith("srs.stored=1:A,B;2:"));
+            Assert.Equal(2, System.Array.FindAll(lines, l => l == "srs.ended=EndClass").Length);
         }
     }
 }

@@ -34,47 +34,128 @@ namespace DesktopStart
         /// </summary>
         public static void SrsVerbal(string argument)
         {
-            using (DeviceManagerServer dm = StartDeviceManager())
+            DeviceManagerServer dm = DeviceManager;
+            ReportView view = new ReportView();
+            ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>().CreateResultsZonePresenter(view, null);
+
+            ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
+            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Biology", 7), Name = "Biology", Period = "2" };
+            ((SrsSessionController)controller).UseSpectrumTags = false;
+            controller.StartTeachingSession();
+            Program.Print("srs.class", controller.State + " " + dm.IsClassStarted);
+
+            BlockingCollection<IMessage> received = new BlockingCollection<IMessage>();
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<DataUpdateDeviceMessage>(received.Add);
+            DeviceMessenger tablet = new DeviceMessenger { HostEndpoint = new IPEndPoint(IPAddress.Loopback, (int)StarfishWellKnownPorts.SoftMobiLearnerServer) };
+            tablet.ConnectStudentToHost(StudentEntity.CreateBytePacketFromStudentEntity(new StudentEntity { ApplicationId = "SMLA", StickerId = 7, UniqueDeviceID = Guid.NewGuid() }), (connected, reason) => { });
+            tablet.SendMessage(new StudentConfirmedIdentityMessage { StudentDatabaseID = Next<StudentEntity>(received).StudentDatabaseID.Value });
+            dm.FeedJoin("AB4712", "0");
+            dm.FeedJoin("AB4713", "0");
+            WaitUntil(() => controller.NumberOfJoinedStudents == 3, "three students join");
+            // The clickers join by serial as anonymous students; the pads the session gave them are the pads they vote with.
+            Dictionary<string, int> pads = controller.JoinedStudents.ToDictionary(st => st.StudentIdInputForSession, st => st.PadId);
+            Program.Print("srs.joined", string.Join(",", pads.OrderBy(p => p.Value).Select(p => p.Key + ":" + p.Value)));
+
+            TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Which organelle makes ATP?" } };
+            Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
+            Program.Print("srs.question", controller.State + " " + dm.IsVotingOpen + " " + dm.CurrentQuestion);
+
+            tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "A" });
+            dm.FeedVote("AB4712", pads["4712"].ToString(), "B");
+            dm.FeedVote("AB4713", pads["4713"].ToString(), "B");
+            WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 3, "three responses are stored");
+            Program.Print("srs.stored", string.Join(",", controller.CurrentTeachingSessionQuestion.StudentResponses
+                .OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.TeachingSessionStudent.PadId + ":" + r.DisplayValue)));
+            WaitUntil(() => view.Total == 3, "the results zone shows three answers");
+            Program.Print("srs.report", view.Distribution);
+            tablet.Disconnect();
+        }
+
+        /// <summary>
+        /// SrsAnswerKey — with no class running, the teacher starts a self-paced test of a class of two (pads 3, 4)
+        /// from an answer key of three multiple-choice questions (keys A, C, B); the students' clickers answer through
+        /// the Device Manager stand-in (pad 3: A C D, pad 4: B C B); the test ends. Prints the start result and each
+        /// question's stored answers.
+        /// </summary>
+        public static void SrsAnswerKey(string argument)
+        {
+            Guid answerKeyId = Guid.Empty;
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, s =>
             {
-                HardwareDeviceManager hardware = (HardwareDeviceManager)ApplicationContainer.Instance.ResolveConcrete<IHardwareDeviceManager>();
-                WaitUntil(() => hardware.IsConnected, "the hardware device manager connects");
-                Program.Print("srs.dm", hardware.IsConnected);
+                IAnswerKey key = ApplicationContainer.Instance.ResolveConcrete<IAnswerKeyRepository>().Create();
+                key.Name = "Quiz 1";
+                string[] masks = { "1", "4", "2" };
+                for (int i = 0; i < masks.Length; i++)
+                {
+                    IQuestion question = ApplicationContainer.Instance.ResolveConcrete<IQuestionRepository>().Create();
+                    question.QuestionType = QuestionType.MultipleChoice;
+                    question.Order = i + 1;
+                    question.Description = "Question " + (i + 1);
+                    Question.CreateMultipleChoiceResponseChoices(question, 4, false);
+                    Question.SetCorrectAnswer(question, masks[i], 0, false);
+                    key.AddQuestion(question);
+                }
+                ApplicationContainer.Instance.ResolveConcrete<IAnswerKeyRepository>().Save(key);
+                answerKeyId = key.Id;
+            });
+            SelfPacedTest(new StartSelfPacedTestMessage { TestType = SelfPacedTestType.AnswerKey, SelectedAnswerKeyId = answerKeyId, SessionName = "Quiz 1" },
+                new[] { "A C D", "B C B" });
+        }
 
-                ReportView view = new ReportView();
-                ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>().CreateResultsZonePresenter(view, null);
+        /// <summary>
+        /// SrsTestFile:Path — as SrsAnswerKey, from the test file at Path (the test names its questions and keys):
+        /// pad 3 answers A B, pad 4 answers B A.
+        /// </summary>
+        public static void SrsTestFile(string path)
+        {
+            SelfPacedTest(new StartSelfPacedTestMessage { TestType = SelfPacedTestType.ExamView, ExamViewFilePath = path, SessionName = "File test" },
+                new[] { "A B", "B A" });
+        }
 
-                ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
-                controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Biology", 7), Name = "Biology", Period = "2" };
-                ((SrsSessionController)controller).UseSpectrumTags = false;
-                controller.StartTeachingSession();
-                Program.Print("srs.class", controller.State + " " + dm.IsClassStarted);
+        /// <summary>Starts the self-paced test for a new class of pads 3 and 4, plays their clickers' answers, prints them as stored and ends the test.</summary>
+        private static void SelfPacedTest(StartSelfPacedTestMessage start, string[] answers)
+        {
+            DeviceManagerServer dm = DeviceManager;
+            IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
+            ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
+            StartSelfPacedTestResultMessage result = null;
+            router.AddHandler<StartSelfPacedTestResultMessage>(m => result = m);
+            start.SelectedCourseId = NewCourse(start.SessionName, 3, 4);
+            router.HandleMessage(start);
+            WaitUntil(() => result != null, "the test starts");
+            Program.Print("srs.test", result.Success + " " + controller.State + " keys=" + string.Join(",", result.QuestionAnswerStrings ?? new List<string>())
+                + " gradable=" + result.TotalGradableQuestions + " dm=" + string.Join(",", dm.TestQuestions));
 
-                BlockingCollection<IMessage> received = new BlockingCollection<IMessage>();
-                ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<DataUpdateDeviceMessage>(received.Add);
-                DeviceMessenger tablet = new DeviceMessenger { HostEndpoint = new IPEndPoint(IPAddress.Loopback, (int)StarfishWellKnownPorts.SoftMobiLearnerServer) };
-                tablet.ConnectStudentToHost(StudentEntity.CreateBytePacketFromStudentEntity(new StudentEntity { ApplicationId = "SMLA", StickerId = 7, UniqueDeviceID = Guid.NewGuid() }), (connected, reason) => { });
-                tablet.SendMessage(new StudentConfirmedIdentityMessage { StudentDatabaseID = Next<StudentEntity>(received).StudentDatabaseID.Value });
-                dm.FeedJoin("AB4712", "0");
-                dm.FeedJoin("AB4713", "0");
-                WaitUntil(() => controller.NumberOfJoinedStudents == 3, "three students join");
-                // The clickers join by serial as anonymous students; the pads the session gave them are the pads they vote with.
-                Dictionary<string, int> pads = controller.JoinedStudents.ToDictionary(st => st.StudentIdInputForSession, st => st.PadId);
-                Program.Print("srs.joined", string.Join(",", pads.OrderBy(p => p.Value).Select(p => p.Key + ":" + p.Value)));
+            for (int pad = 3; pad <= 4; pad++)
+            {
+                string[] votes = answers[pad - 3].Split(' ');
+                for (int q = 0; q < votes.Length; q++)
+                {
+                    dm.FeedVote("AB470" + pad, pad.ToString(), votes[q], q + 1);
+                }
+            }
+            WaitUntil(() => controller.TeachingSessionQuestions.Sum(tq => tq.StudentResponses.Count) == 2 * answers[0].Split(' ').Length, "every answer is stored");
+            Program.Print("srs.stored", string.Join(";", controller.TeachingSessionQuestions.OrderBy(tq => tq.Question.Order).Select(tq => tq.Question.Order + ":"
+                + string.Join(",", tq.StudentResponses.OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.DisplayValue)))));
+            router.HandleMessage(new EndSelfPacedTestMessage());
+            Program.Print("srs.ended", controller.State);
+        }
 
-                TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Which organelle makes ATP?" } };
-                Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
-                ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
-                Program.Print("srs.question", controller.State + " " + dm.IsVotingOpen + " " + dm.CurrentQuestion);
+        private static DeviceManagerServer deviceManager;
 
-                tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "A" });
-                dm.FeedVote("AB4712", pads["4712"].ToString(), "B");
-                dm.FeedVote("AB4713", pads["4713"].ToString(), "B");
-                WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 3, "three responses are stored");
-                Program.Print("srs.stored", string.Join(",", controller.CurrentTeachingSessionQuestion.StudentResponses
-                    .OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.TeachingSessionStudent.PadId + ":" + r.DisplayValue)));
-                WaitUntil(() => view.Total == 3, "the results zone shows three answers");
-                Program.Print("srs.report", view.Distribution);
-                tablet.Disconnect();
+        /// <summary>The Device Manager stand-in, started once for the program's run, and the program connected to it.</summary>
+        private static DeviceManagerServer DeviceManager
+        {
+            get
+            {
+                if (deviceManager == null)
+                {
+                    deviceManager = StartDeviceManager();
+                    HardwareDeviceManager hardware = (HardwareDeviceManager)ApplicationContainer.Instance.ResolveConcrete<IHardwareDeviceManager>();
+                    WaitUntil(() => hardware.IsConnected, "the hardware device manager connects");
+                }
+                return deviceManager;
             }
         }
 
@@ -109,7 +190,7 @@ namespace DesktopStart
                 foreach (int padId in padIds)
                 {
                     IStudent student = ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().Create();
-                    student.StudentId = "P" + padId;
+                    student.StudentId = name.Substring(0, 4) + padId;
                     student.FirstName = "Pad";
                     student.LastName = padId.ToString();
                     ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().Save(student);
