@@ -31,7 +31,8 @@ namespace Tests.Desktop
         /// stand-in: from an answer key of three questions (keys A, C, B; pad 3 answers A C D, pad 4 B C B) and from
         /// a test file (the multiple-choice question keyed B, the true/false one keyed true; pad 3 answers A B, pad 4
         /// B A). Each starts, its keys reach the start result and the Device Manager (which takes multiple-choice
-        /// questions only), the clickers' answers are stored under their questions, and the test ends.
+        /// questions only), the clickers' answers are stored under their questions, each answer announces its student's
+        /// number correct so far, and the test ends with each student's percent correct and the average stored.
         /// </summary>
         [Fact]
         public void SelfPacedTestsFromAnAnswerKeyAndATestFileStartStoreTheClickersAnswersAndEnd()
@@ -41,8 +42,12 @@ namespace Tests.Desktop
 
             Assert.Contains("srs.test=True StartTest keys=A,C,B gradable=3 dm=1,2,3", lines);
             Assert.Contains("srs.stored=1:A,B;2:C,C;3:D,B", lines);
+            Assert.Contains("srs.scores=3:2,4:2", lines);
+            Assert.Contains("srs.results=3:67,4:67 average=67", lines);
             Assert.Contains("srs.test=True StartTest keys=B,True gradable=2 dm=1", lines);
             Assert.Contains(lines, l => l.StartsWith("srs.stored=1:A,B;2:"));
+            Assert.Contains("srs.scores=3:0,4:2", lines);
+            Assert.Contains("srs.results=3:0,4:100 average=50", lines);
             Assert.Equal(2, System.Array.FindAll(lines, l => l == "srs.ended=EndClass").Length);
         }
     }

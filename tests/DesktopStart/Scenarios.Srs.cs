@@ -75,8 +75,8 @@ namespace DesktopStart
         /// <summary>
         /// SrsAnswerKey — with no class running, the teacher starts a self-paced test of a class of two (pads 3, 4)
         /// from an answer key of three multiple-choice questions (keys A, C, B); the students' clickers answer through
-        /// the Device Manager stand-in (pad 3: A C D, pad 4: B C B); the test ends. Prints the start result and each
-        /// question's stored answers.
+        /// the Device Manager stand-in (pad 3: A C D, pad 4: B C B); the test ends. Prints the start result, each
+        /// question's stored answers, each pad's number correct as last announced, and the ended session's percents.
         /// </summary>
         public static void SrsAnswerKey(string argument)
         {
@@ -113,7 +113,7 @@ namespace DesktopStart
                 new[] { "A B", "B A" });
         }
 
-        /// <summary>Starts the self-paced test for a new class of pads 3 and 4, plays their clickers' answers, prints them as stored and ends the test.</summary>
+        /// <summary>Starts the self-paced test for a new class of pads 3 and 4, plays their clickers' answers, prints them as stored and the scores announced, ends the test and prints its results as stored.</summary>
         private static void SelfPacedTest(StartSelfPacedTestMessage start, string[] answers)
         {
             DeviceManagerServer dm = DeviceManager;
@@ -121,6 +121,8 @@ namespace DesktopStart
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
             StartSelfPacedTestResultMessage result = null;
             router.AddHandler<StartSelfPacedTestResultMessage>(m => result = m);
+            ConcurrentQueue<StudentAggregate> announced = new ConcurrentQueue<StudentAggregate>();
+            router.AddHandler<LatestJoinsVotesMessage>(m => m.StudentAggregates.ForEach(announced.Enqueue));
             start.SelectedCourseId = NewCourse(start.SessionName, 3, 4);
             router.HandleMessage(start);
             WaitUntil(() => result != null, "the test starts");
@@ -138,8 +140,17 @@ namespace DesktopStart
             WaitUntil(() => controller.TeachingSessionQuestions.Sum(tq => tq.StudentResponses.Count) == 2 * answers[0].Split(' ').Length, "every answer is stored");
             Program.Print("srs.stored", string.Join(";", controller.TeachingSessionQuestions.OrderBy(tq => tq.Question.Order).Select(tq => tq.Question.Order + ":"
                 + string.Join(",", tq.StudentResponses.OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.DisplayValue)))));
+            WaitUntil(() => announced.Count == 2 * answers[0].Split(' ').Length, "every answer's score is announced");
+            Program.Print("srs.scores", string.Join(",", announced.GroupBy(a => a.PadId).OrderBy(g => g.Key).Select(g => g.Key + ":" + g.Last().TotalCorrect)));
+            Guid sessionId = controller.CurrentTeachingSession.Id;
             router.HandleMessage(new EndSelfPacedTestMessage());
             Program.Print("srs.ended", controller.State);
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, s =>
+            {
+                ITeachingSession ended = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(sessionId);
+                Program.Print("srs.results", string.Join(",", ended.Students.OrderBy(st => st.PadId).Select(st => st.PadId + ":" + Math.Round(st.PercentCorrect * 100)))
+                    + " average=" + Math.Round(ended.Average * 100));
+            });
         }
 
         private static DeviceManagerServer deviceManager;

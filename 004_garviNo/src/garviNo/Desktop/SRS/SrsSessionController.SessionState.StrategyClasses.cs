@@ -349,6 +349,12 @@ namespace garviNo.Desktop.SRS
                 // replaces it entirely.
                 SessionQuestions.Clear();
                 SessionQuestions.AddRange(sessionQuestions);
+                // The questions were attached to a copy of the session loaded in their own transaction; the
+                // session students score against (their TeachingSession) takes them too.
+                foreach (ITeachingSessionQuestion sessionQuestion in sessionQuestions)
+                {
+                    TeachingSession.AddQuestion(sessionQuestion);
+                }
                 // Assumes a session is active; TeachingSession is dereferenced.
                 if (TeachingSession.IsSelfPaced)
                 {
