@@ -27,6 +27,18 @@ namespace Tests.Desktop
         }
 
         /// <summary>
+        /// With students joining by serial number, two clickers of the Device Manager stand-in join a class as
+        /// anonymous students and answer a verbal question: their votes are stored and announced under their serials.
+        /// </summary>
+        [Fact]
+        public void ClickersJoiningBySerialHaveTheirVotesStored()
+        {
+            string[] lines = StartTests.Run(StartTests.NewHome(), "SrsSerial");
+
+            Assert.Contains("srs.serial=4714:B,4715:C", lines);
+        }
+
+        /// <summary>
         /// Self-paced tests with no class running, their answers played on the clickers of the Device Manager
         /// stand-in: from an answer key of three questions (keys A, C, B; pad 3 answers A C D, pad 4 B C B) and from
         /// a test file (the multiple-choice question keyed B, the true/false one keyed true; pad 3 answers A B, pad 4

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using DeviceManagerStandIn;
 using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
@@ -56,7 +57,7 @@ namespace DesktopStart
             Dictionary<string, int> pads = controller.JoinedStudents.ToDictionary(st => st.StudentIdInputForSession, st => st.PadId);
             Program.Print("srs.joined", string.Join(",", pads.OrderBy(p => p.Value).Select(p => p.Key + ":" + p.Value)));
 
-            TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Which organelle makes ATP?" } };
+            TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Organelles" } };
             Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
             ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
             Program.Print("srs.question", controller.State + " " + dm.IsVotingOpen + " " + dm.CurrentQuestion);
@@ -70,6 +71,35 @@ namespace DesktopStart
             WaitUntil(() => view.Total == 3, "the results zone shows three answers");
             Program.Print("srs.report", view.Distribution);
             tablet.Disconnect();
+        }
+
+        /// <summary>
+        /// SrsSerial — with students joining by serial number (join style DeviceId), a class starts; two clickers of the
+        /// Device Manager stand-in join by serial as anonymous students; a multiple-choice question is asked and they
+        /// answer B and C. Prints the votes stored and announced, under their students' device ids.
+        /// </summary>
+        public static void SrsSerial(string argument)
+        {
+            DeviceManagerServer dm = DeviceManager;
+            ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
+            ConcurrentQueue<Srs.Core.Vote> announced = new ConcurrentQueue<Srs.Core.Vote>();
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<LatestJoinsVotesMessage>(m => m.Votes.ForEach(announced.Enqueue));
+            controller.Preferences.JoinStyle = JoinStyle.DeviceId;
+            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Chemistry", 7), Name = "Chemistry", Period = "2" };
+            ((SrsSessionController)controller).UseSpectrumTags = false;
+            controller.StartTeachingSession();
+            dm.FeedJoin("AB4714", "0");
+            dm.FeedJoin("AB4715", "0");
+            WaitUntil(() => controller.NumberOfJoinedStudents == 2, "two clickers join");
+            Dictionary<string, int> pads = controller.JoinedStudents.ToDictionary(st => st.StudentIdInputForSession, st => st.PadId);
+
+            TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Bonds" } };
+            Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
+            dm.FeedVote("AB4714", pads["4714"].ToString(), "B");
+            dm.FeedVote("AB4715", pads["4715"].ToString(), "C");
+            WaitUntil(() => announced.Count == 2, "two votes are stored and announced");
+            Program.Print("srs.serial", string.Join(",", announced.OrderBy(v => v.DeviceId).Select(v => v.DeviceId + ":" + v.Answer)));
         }
 
         /// <summary>

@@ -181,8 +181,8 @@ namespace garviNo.Desktop.SRS
                 // null check.
                 usageLog.Add(usageRepository.Create("SESSIONID", TeachingSession.Id.ToString(), "SESSION_STUDENTDEVICEJOIN", join.ToString()));
 
-                // Only pad, ID and name are copied into the persisted student. DeviceId set above
-                // does not reach the saved entity, and an exception here propagates to the caller.
+                // Pad, device, ID and name are copied into the persisted student; an exception here
+                // propagates to the caller.
                 List<ITeachingSessionStudent> anonymoustudents = AddAnonymousSessionStudents(TeachingSession.Id, sessionStudents);
 
                 // If the session id no longer resolves, no student is created and the result stays
@@ -192,6 +192,9 @@ namespace garviNo.Desktop.SRS
                     joinResult.Success = true;
                     joinResult.SessionStudent = anonymoustudents[0];
                     this.SessionStudents.Add(joinResult.SessionStudent);
+                    // Saved with a copy of the session loaded in its own transaction, the student scores
+                    // against the session held here, as the class's students do.
+                    TeachingSession.AddStudent(joinResult.SessionStudent);
                 }
             }
             return joinResult;
@@ -554,6 +557,7 @@ namespace garviNo.Desktop.SRS
                             // Create the session student
                             ITeachingSessionStudent teachingSessionStudent = repository.Create();
                             teachingSessionStudent.PadId = join.PadId;
+                            teachingSessionStudent.DeviceId = join.DeviceId;
                             teachingSessionStudent.StudentIdInputForSession = join.StudentIdInputForSession;
                             teachingSessionStudent.StudentNameForSession = join.StudentNameForSession;
 
@@ -623,8 +627,12 @@ namespace garviNo.Desktop.SRS
                                         // The value is only touched so that it loads. It is not
                                         // used for anything else.
                                         Entity.DummyAccess(deviceId);
-                                        string firstName = sr.TeachingSessionStudent.Student.FirstName;
-                                        Entity.DummyAccess(firstName);
+                                        // Anonymous students have no student to load, as below.
+                                        if (sr.TeachingSessionStudent.Student != null)
+                                        {
+                                            string firstName = sr.TeachingSessionStudent.Student.FirstName;
+                                            Entity.DummyAccess(firstName);
+                                        }
                                     }
                                 }
                                 if (sessionResponse.TeachingSessionStudent.Student != null)
