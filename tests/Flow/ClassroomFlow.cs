@@ -177,6 +177,27 @@ namespace Tests.Flow
         }
 
         /// <summary>Waits up to the given seconds for the condition; returns whether it came true.</summary>
+        /// <summary>
+        /// Clears the session's participants. That restarts the Device Manager's class on its own thread, which ends
+        /// by opening the idle question and saying the devices are available again; until then a question started
+        /// would lose its id to that idle question, so this returns once the devices are available.
+        /// </summary>
+        public bool ClearParticipants()
+        {
+            bool available = !Controller.flowDeviceManager.isConnected;
+            Action<garviNo.Flow.Messages.ResponseDevicesAvailabilityMessage> handler = m => available = m.Available;
+            Router.AddHandler(handler);
+            try
+            {
+                Controller.ClearParticipants();
+                return WaitFor(() => available, 20);
+            }
+            finally
+            {
+                Router.RemoveHandler(handler);
+            }
+        }
+
         public static bool WaitFor(Func<bool> condition, int seconds)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);

@@ -32,7 +32,7 @@ namespace Tests.Flow
                 Assert.True(licence.MaxVpads < licence.MaxParticipants);
 
                 // Delete all, as DeleteAllParticipants does on its thread; the vPad count starts again.
-                flow.Controller.ClearParticipants();
+                Assert.True(flow.ClearParticipants(), "devices not available again");
                 Assert.Empty(session.Participants);
 
                 for (int i = 1; i <= licence.MaxVpads + 2; i++)
@@ -49,7 +49,7 @@ namespace Tests.Flow
                 Assert.Equal(licence.MaxVpads + 1, session.Participants.Count);
 
                 // Delete all, as DeleteAllParticipants does on its thread; the vPad count starts again.
-                flow.Controller.ClearParticipants();
+                Assert.True(flow.ClearParticipants(), "devices not available again");
                 Assert.Empty(session.Participants);
             }
         }

@@ -23,7 +23,7 @@ namespace Tests.Flow
                 string folder = Path.Combine(Path.GetTempPath(), "flow-session-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 bool anonymous = FlowBaseConfig.AllowAnonUsers;
-                flow.Controller.ClearParticipants();
+                Assert.True(flow.ClearParticipants(), "devices not available again");
                 flow.DeviceManager.FeedJoin("5E5501", "11");
                 flow.DeviceManager.FeedJoin("5E5502", "12");
                 FlowSession session = flow.Controller.currentSession;
@@ -72,7 +72,7 @@ namespace Tests.Flow
                 flow.Controller.currentSession = session;
                 session.ChangeStatusToReady();
                 FlowBaseConfig.AllowAnonUsers = anonymous;
-                flow.Controller.ClearParticipants();
+                Assert.True(flow.ClearParticipants(), "devices not available again");
             }
         }
 
@@ -106,7 +106,7 @@ namespace Tests.Flow
                 finally
                 {
                     FlowBaseConfig.Auto_Save_Enabled = false;
-                    flow.Controller.ClearParticipants();
+                    Assert.True(flow.ClearParticipants(), "devices not available again");
                 }
             }
         }

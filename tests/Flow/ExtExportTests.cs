@@ -142,7 +142,7 @@ namespace Tests.Flow
                     {
                         session.Questions.Remove(drawing);
                     }
-                    flow.Controller.ClearParticipants();
+                    Assert.True(flow.ClearParticipants(), "devices not available again");
                 }
             }
         }

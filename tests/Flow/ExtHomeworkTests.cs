@@ -39,7 +39,7 @@ namespace Tests.Flow
                     ExtFlow.EndQuestion(flow);
                     FlowSession classroom = flow.Controller.currentSession;
                     bool anonymous = FlowBaseConfig.AllowAnonUsers;
-                    flow.Controller.ClearParticipants();
+                    Assert.True(flow.ClearParticipants(), "devices not available again");
                     int cap = ApplicationContainer.Instance.ResolveConcrete<FlowLicenseManager>().GetCurrentLicense().MaxHomeworkDownloads;
                     for (int i = 1; i <= cap + 1; i++)
                     {
