@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace Tests.ExamView
@@ -21,6 +22,9 @@ namespace Tests.ExamView
             public string Text;
             public string Answer;
             public Variable[] Variables = new Variable[0];
+            public string NationalStandard;
+            public string State;                     // a test's state names are its questions' states
+            public string StateStandard;
         }
 
         public class Variable
@@ -48,12 +52,18 @@ namespace Tests.ExamView
         {
             var body = new BinaryWriter(new MemoryStream());
             Wide(body, name, 360);
-            body.Write(new byte[1800 - 360]);
+            body.Write(new byte[504 - 360]);
+            string[] states = questions.Select(q => q.State).Where(st => st != null).Distinct().ToArray();
+            for (int i = 0; i < 51; i++)
+            {
+                Wide(body, i < states.Length ? states[i] : string.Empty, 8);   // 504 StateNames
+            }
+            body.Write(new byte[1800 - 912]);
             body.Write(questions.Length);            // 1800 NumQuestions
             body.Write(new byte[1968 - 1804]);       // narratives, groups, ..., numBanks = 0
             foreach (var q in questions)
             {
-                WriteQuestion(body, q);
+                WriteQuestion(body, q, states);
             }
             return Signed("FSCTST", 6, body);
         }
@@ -69,7 +79,7 @@ namespace Tests.ExamView
             body.Write(new byte[4092 - 3932]);
             foreach (var q in questions)
             {
-                WriteQuestion(body, q);
+                WriteQuestion(body, q, new string[0]);
             }
             return Signed("FSCBNK", 6, body);
         }
@@ -140,8 +150,8 @@ namespace Tests.ExamView
             return ((MemoryStream)block.BaseStream).ToArray();
         }
 
-        /// <summary>The 540-byte question record, its variables and its two WP blocks.</summary>
-        private static void WriteQuestion(BinaryWriter w, Question q)
+        /// <summary>The 540-byte question record, its info strings (standards), variables and two WP blocks.</summary>
+        private static void WriteQuestion(BinaryWriter w, Question q, string[] states)
         {
             w.Write(q.Id);
             w.Write(1);                              // bank
@@ -158,11 +168,19 @@ namespace Tests.ExamView
             w.Write(0);                              // CreateTime
             w.Write(q.Variables.Length);
             w.Write(0);                              // Flags
-            w.Write(new byte[4 * (4 + 51 + 5 + 51 + 2)]);
+            w.Write(new byte[4 * 3]);                // difficulty .. objective offsets
+            w.Write(q.NationalStandard != null ? 1 : 0);
+            for (int i = 0; i < 51; i++)
+            {
+                w.Write(i == Array.IndexOf(states, q.State) ? 1 : 0);
+            }
+            w.Write(new byte[4 * (5 + 51 + 2)]);
             w.Write(0);                              // AnswerSpace
             w.Write(q.Points);
             w.Write(0);                              // four flag bytes
-            w.Write(0);                              // info block size
+            string info = string.Concat(new[] { q.NationalStandard, q.StateStandard }.Where(st => st != null).Select(st => st + "\0"));
+            w.Write(info.Length > 0 ? 4 + info.Length * 2 : 0);
+            w.Write(Encoding.Unicode.GetBytes(info));
             byte[] variables = VariableBlock(q.Variables);
             w.Write(variables.Length > 0 ? variables.Length + 4 : 0);
             w.Write(variables);
