@@ -197,6 +197,7 @@ namespace AlraNia
                 Stream stream2 = wresp.GetResponseStream();
                 StreamReader reader2 = new StreamReader(stream2);
                 result = reader2.ReadToEnd();
+                wresp.Close();
                 log.Debug(string.Format("File uploaded, server response is: {0}", result));
             }
             catch (Exception ex)

@@ -65,6 +65,19 @@ namespace Tests.Flow
                 flow.Router.HandleMessage(new SendingResponsesToVpadMessage { cSendAverage = true });
                 Assert.True(ClassroomFlow.WaitFor(() => pad.Last("RPT") != null, 15));
                 ExtFlow.EndQuestion(flow);
+
+                // Each question's screen image is uploaded to the relay; with the two connections to
+                // a host the program has, the questions after it still reach the vPad.
+                for (int asks = 2; asks <= 3; asks++)
+                {
+                    System.Net.ServicePointManager.FindServicePoint(new Uri(flow.Relay.ConnectUrl)).ConnectionLimit = 2;
+                    question = new MCQuestionViewModel();
+                    question.setAnswersNumber("4");
+                    question.QuestionValue = "1";
+                    question.StartQuestion();
+                    Assert.True(ClassroomFlow.WaitFor(() => pad.Received.ToArray().Count(m => m.messageType == "QDEF") == asks, 15), "question " + asks + " has not reached the vPad");
+                    ExtFlow.EndQuestion(flow);
+                }
                 // The statistics set the thread's culture to Flow's language.
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                 System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
@@ -77,10 +90,10 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
+                // A question asked before the test, answered by the clicker.
+                ExtFlow.AskAndAnswer(flow, "7E5701", "61", "1");
                 ExtFlow.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
-                flow.DeviceManager.FeedJoin("7E5701", "61");
-                Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("7E5701") != null, 15));
 
                 // A test of two four-choice questions, in a file as Flow writes one.
                 FlowTestDefinition written = new FlowTestDefinition { TestId = "bank-" + Guid.NewGuid().ToString("N"), Title = "Bank", Time = TimeSpan.FromMinutes(5) };
@@ -121,6 +134,13 @@ namespace Tests.Flow
                 test.ClickEndVotingButton();
                 test.PopUpViewModel.ClickAcceptButton();
                 Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestLoaded, 15), "test not ended: " + session.Status);
+
+                // The clicker's test results list the test's questions; the session keeps all it asked.
+                int inSession = session.Questions.Count;
+                TestResultsMainViewModel results = new TestResultsMainViewModel();
+                results.GoToSelectedParticipantDetail(clicker.Student.StudentId);
+                Assert.Equal(new[] { 1, 2 }, results.SessionResultsParticipantsViewModel.ParticipantsQuestions.Select(r => r.Number - before).OrderBy(n => n));
+                Assert.Equal(inSession, session.Questions.Count);
                 test.BackToMain();
                 Assert.Equal(FlowSessionStatus.Ready, session.Status);
             }

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Gtk;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using FlowLinux;
+using FlowDomain;
 using garviNo.Cornerstone.Configuration;
+using garviNo.Flow;
 using garviNo.Flow.Services;
 using garviNo.Flow.ViewModels;
 
@@ -14,12 +17,17 @@ namespace FlowStart
     /// <summary>
     /// Starts Flow as its MainClass does (GTK, FlowMainWindow) and runs the main loop until the main
     /// view has loaded in the web view. Then it plays the page: each argument is a view-model command
-    /// the page sends ("Path.Method" or "Path.Method:argument"), as the page's title message. After
-    /// the start and after each command it prints what the program shows, as "step name=value" lines.
+    /// the page sends ("Path.Method" or "Path.Method:argument"), as the page's title message; a command
+    /// "View.html/Path.Method" goes to the open window of that view. Other arguments play the user and
+    /// the devices: "file:PATH" answers the next file dialog with PATH, "vpad:ID" joins a vPad through the
+    /// relay, "vpad:ID:ANSWER" answers the last question the vPad was sent, "wait:SECONDS" runs the main
+    /// loop (while clickers are fed to the Device Manager stand-in). After the start and after each
+    /// command it prints what the program shows, as "step name=value" lines.
     /// </summary>
     internal static class Program
     {
         private static int messages;
+        private static readonly Dictionary<string, Tests.Flow.ClassroomVPad> vpads = new Dictionary<string, Tests.Flow.ClassroomVPad>();
 
         private static int Main(string[] args)
         {
@@ -32,9 +40,17 @@ namespace FlowStart
             for (int i = 0; i < args.Length; i++)
             {
                 string[] command = args[i].Split(new[] { ':' }, 2);
-                JObject message = new JObject { ["call"] = command[0], ["args"] = new JArray(command.Skip(1).ToArray()) };
+                string[] target = command[0].Split(new[] { '/' }, 2);
+                FlowWindow window = target.Length == 1 ? win : Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == target[0]);
+                if (command[0] == "file" || command[0] == "vpad" || command[0] == "wait")
+                {
+                    Play(command[0], command[1]);
+                    Report(i + 1, win);
+                    continue;
+                }
+                JObject message = new JObject { ["call"] = target.Last(), ["args"] = new JArray(command.Skip(1).ToArray()) };
                 messages++;
-                win.WebView.RaisePageTitle("spinnaker:" + messages + ":" + message.ToString(Formatting.None));
+                window.WebView.RaisePageTitle("spinnaker:" + messages + ":" + message.ToString(Formatting.None));
                 RunLoop(() => false, 1);
                 Report(i + 1, win);
             }
@@ -69,6 +85,59 @@ namespace FlowStart
             Print(step, "tfpage", main.TfPage);
             Print(step, "page", PageModel(win)?.SelectToken("TfPage"));
             Print(step, "open", string.Join(",", open));
+            FlowSession current = session.currentSession;
+            Print(step, "roster", string.Join(",", current.RosterStudents.Cast<FlowStudent>().Select(s => s.StudentId + ":" + s.FirstName + ":" + s.DeviceId)));
+            Print(step, "participants", string.Join(",", current.Participants.Cast<FlowParticipant>().Select(p => p.FlowDevice.DeviceId + ":" + p.Student.StudentId)));
+            Print(step, "questions", string.Join(",", current.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).Select(q => q.QuestionNumber + ":" + q.QuestionSource)));
+            FlowQuestion question = session.currentQuestion;
+            Print(step, "question", question == null ? "" : question.QuestionNumber + " " + string.Join(",", question.StudentResponses.Cast<FlowResponse>().Select(r => ((FlowParticipant)r.TeachingSessionStudent)?.FlowDevice.DeviceId + "=" + r.Response)));
+            QuestionStatisticsMainViewModel stats = (QuestionStatisticsMainViewModel)Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == "QuestionStatisticsView.html").ViewModel;
+            Print(step, "stats", string.Join(",", (stats.QuestionStatisticsViewModel.AnswerDistributionStats ?? new KeyValuePair<string, double>[0]).Select(s => s.Key + "=" + s.Value)));
+            ResponseGridViewModel grid = (ResponseGridViewModel)Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == "ResponseGridView.html").ViewModel;
+            Print(step, "grid", string.Join(",", grid.Participants.Select(p => p.StudentId + "=" + p.Status)));
+            Print(step, "vpads", string.Join(",", vpads.Select(v => v.Key + ":" + string.Join("+", v.Value.Received.Select(m => m.messageType)))));
+        }
+
+        /// <summary>Plays the user at a file dialog, a vPad, or waits for the clickers.</summary>
+        private static void Play(string what, string argument)
+        {
+            SessionController session = ApplicationContainer.Instance.ResolveConcrete<SessionController>();
+            string[] words = argument.Split(new[] { ':' }, 2);
+            if (what == "file")
+            {
+                // The next file chooser the program runs gets the path chosen and Open pressed.
+                GLib.Timeout.Add(100, () =>
+                {
+                    FileChooserDialog dialog = Window.ListToplevels().OfType<FileChooserDialog>().FirstOrDefault(d => d.Visible);
+                    if (dialog == null) return true;
+                    if (dialog.Filename != argument)
+                    {
+                        dialog.SetFilename(argument);
+                        return true;
+                    }
+                    dialog.Respond(ResponseType.Ok);
+                    return false;
+                });
+            }
+            else if (what == "vpad" && words.Length == 1)
+            {
+                var pad = new Tests.Flow.ClassroomVPad(FlowBaseConfig.Vpad_RelayUrl, session.vPadManager.getRemoteSessionId(), session.vPadManager.getSessionId(), argument);
+                vpads[argument] = pad;
+                pad.Send("JOIN2", "V02");
+                RunLoop(() => false, 3);
+            }
+            else if (what == "vpad")
+            {
+                // The vPad answers the question it was sent last, by the question id in its definition.
+                var pad = vpads[words[0]];
+                string questionId = System.Xml.Linq.XDocument.Parse(pad.Last("QDEF").messageContent).Root.Element("InternalId").Value;
+                pad.Send("CANS:r1:" + questionId, words[1]);
+                RunLoop(() => false, 3);
+            }
+            else
+            {
+                RunLoop(() => false, double.Parse(argument));
+            }
         }
 
         /// <summary>The view model as the page holds it: the last whole model with the updates sent since.</summary>

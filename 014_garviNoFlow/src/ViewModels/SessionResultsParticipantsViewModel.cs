@@ -432,8 +432,8 @@ namespace garviNo.Flow.ViewModels
             // other mode every question of the session is walked.
             if (_mode == ResultsMode.Test)
             {
-                // The matching questions are copied into a separate list first, because the set is
-                // then cleared and refilled from that list.
+                // The matching questions are copied into a separate list, which then stands for the
+                // session's set here; the session keeps all its questions.
                 List<FlowQuestion> newListOfTeachingTestQuestion = new List<FlowQuestion>();
                 string currentTestId = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentTest.TestId;
                 foreach (FlowQuestion testQuestion in ((TeachingSession)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession).Questions)
@@ -443,11 +443,7 @@ namespace garviNo.Flow.ViewModels
                         newListOfTeachingTestQuestion.Add(testQuestion);
                     }
                 }
-                newListOfTeachingSessionQuestion.Clear();
-                foreach (FlowQuestion sessionQuestion in newListOfTeachingTestQuestion)
-                {
-                    newListOfTeachingSessionQuestion.Add(sessionQuestion);
-                }
+                newListOfTeachingSessionQuestion = new HashSet<ITeachingSessionQuestion>(newListOfTeachingTestQuestion);
             } 
             
             // Selection marks the one row whose StudentId matches, and clears all the others.
