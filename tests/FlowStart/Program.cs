@@ -87,15 +87,15 @@ namespace FlowStart
             Print(step, "open", string.Join(",", open));
             FlowSession current = session.currentSession;
             Print(step, "roster", string.Join(",", current.RosterStudents.Cast<FlowStudent>().Select(s => s.StudentId + ":" + s.FirstName + ":" + s.DeviceId)));
-            Print(step, "participants", string.Join(",", current.Participants.Cast<FlowParticipant>().Select(p => p.FlowDevice.DeviceId + ":" + p.Student.StudentId)));
-            Print(step, "questions", string.Join(",", current.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).Select(q => q.QuestionNumber + ":" + q.QuestionSource)));
+            Print(step, "participants", string.Join(",", current.Participants.ToArray().Cast<FlowParticipant>().Select(p => p.FlowDevice.DeviceId + ":" + p.Student.StudentId)));
+            Print(step, "questions", string.Join(",", current.Questions.ToArray().Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).Select(q => q.QuestionNumber + ":" + q.QuestionSource)));
             FlowQuestion question = session.currentQuestion;
-            Print(step, "question", question == null ? "" : question.QuestionNumber + " " + string.Join(",", question.StudentResponses.Cast<FlowResponse>().Select(r => ((FlowParticipant)r.TeachingSessionStudent)?.FlowDevice.DeviceId + "=" + r.Response)));
+            Print(step, "question", question == null ? "" : question.QuestionNumber + " " + string.Join(",", question.StudentResponses.ToArray().Cast<FlowResponse>().Select(r => ((FlowParticipant)r.TeachingSessionStudent)?.FlowDevice.DeviceId + "=" + r.Response)));
             QuestionStatisticsMainViewModel stats = (QuestionStatisticsMainViewModel)Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == "QuestionStatisticsView.html").ViewModel;
             Print(step, "stats", string.Join(",", (stats.QuestionStatisticsViewModel.AnswerDistributionStats ?? new KeyValuePair<string, double>[0]).Select(s => s.Key + "=" + s.Value)));
             ResponseGridViewModel grid = (ResponseGridViewModel)Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == "ResponseGridView.html").ViewModel;
             Print(step, "grid", string.Join(",", grid.Participants.Select(p => p.StudentId + "=" + p.Status)));
-            Print(step, "vpads", string.Join(",", vpads.Select(v => v.Key + ":" + string.Join("+", v.Value.Received.Select(m => m.messageType)))));
+            Print(step, "vpads", string.Join(",", vpads.Select(v => v.Key + ":" + string.Join("+", v.Value.Received.ToArray().Select(m => m.messageType)))));
         }
 
         /// <summary>Plays the user at a file dialog, a vPad, or waits for the clickers.</summary>
