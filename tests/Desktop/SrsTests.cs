@@ -12,7 +12,7 @@ namespace Tests.Desktop
         /// <summary>
         /// A class starts; a student tablet (sticker 7) and two clickers of the Device Manager stand-in join; a
         /// verbal question is asked; the tablet answers A, the clickers B: the votes are stored for their students
-        /// and the results zone's answer distribution counts them.
+        /// and the results zone's answer distribution counts them, also on the projected screen when the presenter asks.
         /// </summary>
         [Fact]
         public void VerbalQuestionVotesFromATabletAndClickersAreStoredAndCountedInTheReport()
@@ -24,6 +24,7 @@ namespace Tests.Desktop
             Assert.Contains("srs.question=StartQuestion True 1", lines);
             Assert.Contains("srs.stored=1:B,2:B,7:A", lines);
             Assert.Contains("srs.report=A:1,B:2", lines);
+            Assert.Contains("srs.projected=A:1,B:2", lines);
         }
 
         /// <summary>

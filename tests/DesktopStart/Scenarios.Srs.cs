@@ -70,6 +70,12 @@ namespace DesktopStart
                 .OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.TeachingSessionStudent.PadId + ":" + r.DisplayValue)));
             WaitUntil(() => view.Total == 3, "the results zone shows three answers");
             Program.Print("srs.report", view.Distribution);
+
+            // The presenter device asks for the distribution on the projected screen: it goes to the main window's page.
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new DisplayOnScreenResponseDistributionMessage { IsVisible = true });
+            RiaHost.RiaMessageReceiver pages = (RiaHost.RiaMessageReceiver)ApplicationContainer.Instance.ResolveConcrete<IMessageReceiver>();
+            WaitUntil(() => pages.Received("Main").OfType<garviNo.Desktop.Messages.AnswerDistributionReportMessage>().Any(), "the distribution reaches the projected screen");
+            Program.Print("srs.projected", string.Join(",", pages.Received("Main").OfType<garviNo.Desktop.Messages.AnswerDistributionReportMessage>().Last().ReportData.Select(d => d.Answer + ":" + d.TotalResponses)));
             tablet.Disconnect();
         }
 

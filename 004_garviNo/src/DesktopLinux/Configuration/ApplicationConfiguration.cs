@@ -135,6 +135,8 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISpectrumTagManager), typeof(SpectrumTagManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(Lightwave.Core.IMultiUserSession), typeof(Lightwave.Core.MultiUserSession));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(Lightwave.Core.Presenters.IPresenterManager), typeof(PresenterManager));
+            // The rich UI pages of the main and admin windows, which the presenters send their messages to.
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IMessageReceiver), typeof(RiaHost.RiaMessageReceiver));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IApplication), typeof(DesktopApplication));
         }
     }
