@@ -11,8 +11,9 @@ namespace Tests.Desktop
     {
         /// <summary>
         /// A class starts; a student tablet (sticker 7) and two clickers of the Device Manager stand-in join; a
-        /// verbal question is asked; the tablet answers A, the clickers B: the votes are stored for their students
-        /// and the results zone's answer distribution counts them, also on the projected screen when the presenter asks.
+        /// verbal question is asked and B marked correct; the tablet answers A, the clickers B: the votes are stored for
+        /// their students, each clicker scores one correct, and the results zone's answer distribution counts them,
+        /// also on the projected screen when the presenter asks.
         /// </summary>
         [Fact]
         public void VerbalQuestionVotesFromATabletAndClickersAreStoredAndCountedInTheReport()
@@ -24,7 +25,8 @@ namespace Tests.Desktop
             Assert.Contains("srs.question=StartQuestion True 1", lines);
             Assert.Contains("srs.stored=1:B,2:B,7:A", lines);
             Assert.Contains("srs.report=A:1,B:2", lines);
-            Assert.Contains("srs.projected=A:1,B:2", lines);
+            Assert.Contains("srs.scores=1:1,2:1,7:0", lines);
+            Assert.Contains("srs.projected=B:2,A:1", lines);
         }
 
         /// <summary>

@@ -29,9 +29,9 @@ namespace DesktopStart
         /// <summary>
         /// SrsVerbal — the Device Manager stand-in runs on its port and the started program's hardware device
         /// manager connects to it; a class of one student (sticker 7) starts; the student's tablet joins and confirms
-        /// its identity, two clickers join through the Device Manager; the teacher asks a multiple-choice question;
-        /// the tablet answers A, the clickers B; prints the responses stored and the answer distribution the results
-        /// zone shows.
+        /// its identity, two clickers join through the Device Manager; the teacher asks a multiple-choice question and
+        /// marks B correct; the tablet answers A, the clickers B; prints the responses stored, the answer distribution
+        /// the results zone shows, each pad's number correct as announced, and the distribution on the projected screen.
         /// </summary>
         public static void SrsVerbal(string argument)
         {
@@ -61,6 +61,10 @@ namespace DesktopStart
             Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
             ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
             Program.Print("srs.question", controller.State + " " + dm.IsVotingOpen + " " + dm.CurrentQuestion);
+            // The teacher marks B correct; each vote announces its student's number correct.
+            ConcurrentQueue<StudentAggregate> scores = new ConcurrentQueue<StudentAggregate>();
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<LatestJoinsVotesMessage>(m => m.StudentAggregates.ForEach(scores.Enqueue));
+            controller.UpdateSessionQuestionCorrectAnswer("2", "", false);   // the answer set: bit 2 is B
 
             tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "A" });
             dm.FeedVote("AB4712", pads["4712"].ToString(), "B");
@@ -70,6 +74,8 @@ namespace DesktopStart
                 .OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.TeachingSessionStudent.PadId + ":" + r.DisplayValue)));
             WaitUntil(() => view.Total == 3, "the results zone shows three answers");
             Program.Print("srs.report", view.Distribution);
+            WaitUntil(() => scores.Select(a => a.PadId).Distinct().Count() == 3, "every vote's score is announced");
+            Program.Print("srs.scores", string.Join(",", scores.GroupBy(a => a.PadId).OrderBy(g => g.Key).Select(g => g.Key + ":" + g.Last().TotalCorrect)));
 
             // The presenter device asks for the distribution on the projected screen: it goes to the main window's page.
             ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new DisplayOnScreenResponseDistributionMessage { IsVisible = true });

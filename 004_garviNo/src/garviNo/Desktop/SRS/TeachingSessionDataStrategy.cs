@@ -51,6 +51,9 @@ namespace garviNo.Desktop.SRS
         {
             AddSessionQuestion(TeachingSession.Id, sessionQuestion);
             SessionQuestions.Add(sessionQuestion);
+            // Saved with a copy of the session loaded in its own transaction; the session the students
+            // score against takes the question too.
+            TeachingSession.AddQuestion(sessionQuestion);
         }
 
         public ITeachingSessionQuestion UpdateSessionQuestionCorrectAnswer(
@@ -66,6 +69,12 @@ namespace garviNo.Desktop.SRS
                 }
 
                 newSessionQuestion = UpdateSessionQuestionCorrectAnswer(sessionQuestion, answer, marginOfErrorValue, gradeFormat);
+                // The students score against the question with its new answer.
+                if (newSessionQuestion != null)
+                {
+                    TeachingSession.RemoveQuestion(sessionQuestion);
+                    TeachingSession.AddQuestion(newSessionQuestion);
+                }
 
                 if (SessionQuestions.Count > 0)
                 {
