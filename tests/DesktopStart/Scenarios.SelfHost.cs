@@ -1,0 +1,67 @@
+using System.Linq;
+using System.Net;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Cornerstone.Services.ServiceModel;
+using garviNo.Desktop.SRS;
+using garviNo.Desktop.WebClicker;
+using garviNo.Device;
+using Lightwave.Core;
+using ServiceStack.Text;
+using SteamPunkMessaging;
+
+namespace DesktopStart
+{
+    internal static partial class Scenarios
+    {
+        private static readonly string SelfHostAddress = "http://127.0.0.1:" + (int)StarfishWellKnownPorts.SelfHostHttp;
+
+        /// <summary>
+        /// SelfHost — a browser student, played by an HTTP client, opens the started program's class page, takes an id
+        /// and attaches; the teacher starts a class and the student joins it; the teacher asks a multiple-choice question,
+        /// the student reads it from its messages and answers C. Prints the page's title line, whether the question the student
+        /// received is open, its number of choices, and the answer stored.
+        /// </summary>
+        public static void SelfHost(string argument)
+        {
+            Program.Print("selfhost.page", Browse("/Class").Contains("Join Class"));
+            string id = JsonSerializer.DeserializeFromString<GuidWebMessage>(Browse("/Guid")).NakedGuid;
+            Browse("/Attach?id=" + id);
+
+            ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
+            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Chemistry", 5), Name = "Chemistry", Period = "3" };
+            ((SrsSessionController)controller).UseSpectrumTags = false;
+            controller.StartTeachingSession();
+            Send(new JoinWebMessage { ConnectionId = id, StudentId = string.Empty });
+            TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Bonds" } };
+            Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
+
+            TMAQuestionWebMessage question = null;
+            WaitUntil(() => (question = JsonSerializer.DeserializeFromString<WebMessage[]>(Browse("/GetMessages?id=" + id)).OfType<TMAQuestionWebMessage>().LastOrDefault()) != null, "the question reaches the browser");
+            Program.Print("selfhost.question", question.IsActive + " " + question.NumberOfResponseChoices);
+            Send(new VoteWebMessage { ConnectionId = id, Vote = "C", QuestionNumber = 1, VoteSequenceNumber = 1 });
+            WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 1, "the answer is stored");
+            Program.Print("selfhost.stored", string.Join(",", controller.CurrentTeachingSessionQuestion.StudentResponses.Select(r => r.DisplayValue)));
+            Browse("/Detach?id=" + id);
+            controller.EndTeachingSession();
+        }
+
+        private static string Browse(string path)
+        {
+            using (WebClient client = new WebClient())
+            {
+                return client.DownloadString(SelfHostAddress + path);
+            }
+        }
+
+        private static void Send(WebMessage message)
+        {
+            using (WebClient client = new WebClient())
+            {
+                client.UploadString(SelfHostAddress + "/PutMessage", JsonSerializer.SerializeToString<WebMessage>(message));
+            }
+        }
+    }
+}
