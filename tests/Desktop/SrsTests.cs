@@ -65,5 +65,22 @@ namespace Tests.Desktop
             Assert.Contains("srs.results=3:0,4:100 average=50", lines);
             Assert.Equal(2, System.Array.FindAll(lines, l => l == "srs.ended=EndClass").Length);
         }
+
+        /// <summary>
+        /// A self-paced test from the sample plugin loaded from the program folder: the program imports the plugin's
+        /// test (keys B, D, A) into an answer key and starts it; pad 3 answers B D C, pad 4 A D A on the clickers of the
+        /// Device Manager stand-in: the answers are stored under the plugin's questions, scored against its keys, and
+        /// the test ends with each student's percent correct and the average stored.
+        /// </summary>
+        [Fact]
+        public void SelfPacedTestFromAPluginImportsItsTestAndRunsToItsResults()
+        {
+            string[] lines = StartTests.Run(StartTests.NewHome(), "SrsPlugin");
+
+            Assert.Contains("srs.test=True StartTest keys=B,D,A gradable=3 dm=1,2,3", lines);
+            Assert.Contains("srs.stored=1:B,A;2:D,D;3:C,A", lines);
+            Assert.Contains("srs.scores=3:2,4:2", lines);
+            Assert.Contains("srs.results=3:67,4:67 average=67", lines);
+        }
     }
 }
