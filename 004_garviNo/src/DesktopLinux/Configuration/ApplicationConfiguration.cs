@@ -137,6 +137,7 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(Lightwave.Core.Presenters.IPresenterManager), typeof(PresenterManager));
             // The rich UI pages of the main and admin windows, which the presenters send their messages to.
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IMessageReceiver), typeof(RiaHost.RiaMessageReceiver));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IExamViewReaderManager), typeof(RiaHost.ExamViewReader));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IApplication), typeof(DesktopApplication));
         }
     }

@@ -949,7 +949,11 @@ namespace garviNo.Desktop.SRS
                 CurrentTeachingSessionQuestion = msg.CurrentVerbalQuestion;
             }
 
-            StartQuestion();
+            // The question zone presenter starts its question before it announces it with this message.
+            if (!IsQuestionStarted)
+            {
+                StartQuestion();
+            }
         }
 
         private void HandleEndVerbalQuestionMessage(EndVerbalQuestionMessage msg)

@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using garviNo.Cornerstone.Configuration;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Cornerstone.Services.ServiceModel;
+using garviNo.Desktop.SRS;
+using garviNo.Device;
+using garviNo.Device.DeviceMessages;
+using Lightwave.Core.Presenters;
+using SteamPunkMessaging;
+using static garviNo.Device.ControlMap;
+
+namespace DesktopStart
+{
+    internal static partial class Scenarios
+    {
+        /// <summary>
+        /// QuestionTimer — a class starts; a played presenter device drives the registered question zone and status
+        /// bar presenters: it switches the question timer on and takes it down five steps of 15 s, starts a verbal
+        /// question, lets it count down to its next sync, pauses the question, resumes it and takes the rest off so the
+        /// time runs out. Prints the timer the session holds and the timer updates the main window's page receives
+        /// (running or stopped, minutes:seconds left).
+        /// </summary>
+        public static void QuestionTimer(string argument)
+        {
+            IPresenterManager presenters = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>();
+            ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
+            RiaHost.RiaMessageReceiver pages = (RiaHost.RiaMessageReceiver)ApplicationContainer.Instance.ResolveConcrete<IMessageReceiver>();
+            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("History", 5), Name = "History", Period = "2" };
+            ((SrsSessionController)controller).UseSpectrumTags = false;
+            controller.StartTeachingSession();
+
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Socket device = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            device.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+            DeviceMessenger desktopSide = new DeviceMessenger();
+            desktopSide.ConnectClient(32, listener.AcceptSocket());
+            presenters.CreateStatusBarPresenter(null, desktopSide).Activate();
+            presenters.CreateQuestionZonePresenter(null, desktopSide).Activate();
+            device.Send(DeviceMessenger.BuildPacket(new PageActiveDeviceMessage { PageId = PageId.QuestionZone }));
+            Action<QuestionButtonId> click = button => device.Send(DeviceMessenger.BuildPacket(new ButtonClickDeviceMessage { PageId = PageId.QuestionZone, ButtonId = (ushort)button }));
+            Func<string> shown = () => string.Join(",", pages.Received("Main").OfType<TimerUpdateMessage>()
+                .Select(m => (m.IsTimerRunning ? "run " : "stop ") + m.MinutesRemaining + ":" + m.SecondsRemaining.ToString("00")));
+
+            click(QuestionButtonId.TimerStartStop);
+            for (int i = 0; i < 5; i++)
+            {
+                click(QuestionButtonId.TimerSub);
+            }
+            WaitUntil(() => controller.TimerEnabled && controller.TimerSetting == 15, "the device sets the timer on, to 15 s");
+            Program.Print("timer.on", controller.TimerEnabled + " " + controller.TimerSetting);
+
+            int before = pages.Received("Main").OfType<TimerUpdateMessage>().Count();
+            click(QuestionButtonId.StartStop);
+            WaitUntil(() => shown().EndsWith("run 0:10"), "the question's timer counts down to its sync at 0:10");
+            Program.Print("timer.counting", controller.QuestionCount + " " + string.Join(",", shown().Split(',').Skip(before)));
+            click(QuestionButtonId.StartStop);
+            WaitUntil(() => controller.State == SrsSessionState.EndQuestion, "the device pauses the question");
+            Program.RunLoop(0.5);
+            int left = controller.CountDownTimer;
+            Program.RunLoop(1.5);
+            Program.Print("timer.paused", controller.State + " " + shown().Split(',').Last() + " still=" + (controller.CountDownTimer == left));
+
+            before = pages.Received("Main").OfType<TimerUpdateMessage>().Count();
+            click(QuestionButtonId.StartStop);
+            WaitUntil(() => controller.IsQuestionStarted, "the device resumes the question");
+            click(QuestionButtonId.TimerSub);
+            WaitUntil(() => controller.State == SrsSessionState.EndQuestion, "the time runs out");
+            Program.RunLoop(0.5);
+            Program.Print("timer.resumed", string.Join(",", shown().Split(',').Skip(before)));
+            Program.Print("timer.ended", controller.State + " " + controller.TimerEnabled + " " + controller.CountDownTimer);
+            device.Close();
+            desktopSide.Disconnect();
+            listener.Stop();
+        }
+    }
+}
