@@ -948,12 +948,13 @@ namespace garviNo.Desktop.SRS
             {
                 CurrentTeachingSessionQuestion = msg.CurrentVerbalQuestion;
             }
-
-            // The question zone presenter starts its question before it announces it with this message.
-            if (!IsQuestionStarted)
+            else if (IsQuestionStarted)
             {
-                StartQuestion();
+                // The question zone presenter starts its question before it announces it with this message.
+                return;
             }
+
+            StartQuestion();
         }
 
         private void HandleEndVerbalQuestionMessage(EndVerbalQuestionMessage msg)
