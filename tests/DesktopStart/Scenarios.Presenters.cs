@@ -20,12 +20,8 @@ namespace DesktopStart
         public static void PresenterDevice(string argument)
         {
             IPresenterManager presenters = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>();
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Socket device = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            device.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
-            DeviceMessenger desktopSide = new DeviceMessenger();
-            desktopSide.ConnectClient(31, listener.AcceptSocket());
+            DeviceMessenger desktopSide;
+            Socket device = PlayPresenterDevice(31, out desktopSide);
             var multiUser = (DesktopMultiUserControlPresenter)presenters.CreateMultiUserControlPresenter(null, desktopSide);
             multiUser.Activate();
 
@@ -49,7 +45,19 @@ namespace DesktopStart
             multiUser.Deactivate();
             device.Close();
             desktopSide.Disconnect();
+        }
+
+        /// <summary>A played presenter device: its socket, connected to a desktop-side device messenger with the given id.</summary>
+        private static Socket PlayPresenterDevice(uint deviceId, out DeviceMessenger desktopSide)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Socket device = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            device.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+            desktopSide = new DeviceMessenger();
+            desktopSide.ConnectClient(deviceId, listener.AcceptSocket());
             listener.Stop();
+            return device;
         }
     }
 }

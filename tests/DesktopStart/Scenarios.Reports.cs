@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using DeviceManagerStandIn;
 using garviNo.Cornerstone.Configuration;
@@ -34,12 +33,8 @@ namespace DesktopStart
         {
             DeviceManagerServer dm = DeviceManager;
             IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Socket device = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            device.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
-            DeviceMessenger desktopSide = new DeviceMessenger();
-            desktopSide.ConnectClient(32, listener.AcceptSocket());
+            DeviceMessenger desktopSide;
+            Socket device = PlayPresenterDevice(32, out desktopSide);
             ResultsView view = new ResultsView();
             ResultsZonePresenterBase results = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>().CreateResultsZonePresenter(view, desktopSide);
             results.Reconnect(view, desktopSide);   // as for a device connecting again: the page sizes come from the view
@@ -93,7 +88,6 @@ namespace DesktopStart
             results.Deactivate();
             device.Close();
             desktopSide.Disconnect();
-            listener.Stop();
         }
 
         /// <summary>The presenter device shows the page; returns the report state the results zone then shows.</summary>

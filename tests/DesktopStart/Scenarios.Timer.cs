@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
@@ -32,12 +31,8 @@ namespace DesktopStart
             ((SrsSessionController)controller).UseSpectrumTags = false;
             controller.StartTeachingSession();
 
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Socket device = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            device.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
-            DeviceMessenger desktopSide = new DeviceMessenger();
-            desktopSide.ConnectClient(32, listener.AcceptSocket());
+            DeviceMessenger desktopSide;
+            Socket device = PlayPresenterDevice(32, out desktopSide);
             presenters.CreateStatusBarPresenter(null, desktopSide).Activate();
             presenters.CreateQuestionZonePresenter(null, desktopSide).Activate();
             device.Send(DeviceMessenger.BuildPacket(new PageActiveDeviceMessage { PageId = PageId.QuestionZone }));
@@ -74,7 +69,6 @@ namespace DesktopStart
             Program.Print("timer.ended", controller.State + " " + controller.TimerEnabled + " " + controller.CountDownTimer);
             device.Close();
             desktopSide.Disconnect();
-            listener.Stop();
         }
     }
 }
