@@ -41,9 +41,7 @@ namespace DesktopStart
             results.Activate();
 
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
-            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Physics", 3, 4, 5), Name = "Physics", Period = "2" };
-            ((SrsSessionController)controller).UseSpectrumTags = false;
-            controller.StartTeachingSession();
+            StartClass("Physics", 3, 4, 5);
             // A clicker joins by its serial without the two-letter prefix, read as a sticker (pad) number: 0003 joins pad 3.
             for (int pad = 3; pad <= 5; pad++)
             {

@@ -30,9 +30,7 @@ namespace DesktopStart
             Browse("/Attach?id=" + id);
 
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
-            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Chemistry", 5), Name = "Chemistry", Period = "3" };
-            ((SrsSessionController)controller).UseSpectrumTags = false;
-            controller.StartTeachingSession();
+            StartClass("Chemistry", 5);
             Send(new JoinWebMessage { ConnectionId = id, StudentId = string.Empty });
             TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Bonds" } };
             Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);

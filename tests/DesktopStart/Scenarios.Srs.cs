@@ -36,13 +36,11 @@ namespace DesktopStart
         public static void SrsVerbal(string argument)
         {
             DeviceManagerServer dm = DeviceManager;
-            ReportView view = new ReportView();
+            ResultsView view = new ResultsView();
             ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>().CreateResultsZonePresenter(view, null);
 
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
-            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Biology", 7), Name = "Biology", Period = "2" };
-            ((SrsSessionController)controller).UseSpectrumTags = false;
-            controller.StartTeachingSession();
+            StartClass("Biology", 7);
             Program.Print("srs.class", controller.State + " " + dm.IsClassStarted);
 
             BlockingCollection<IMessage> received = new BlockingCollection<IMessage>();
@@ -72,8 +70,9 @@ namespace DesktopStart
             WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 3, "three responses are stored");
             Program.Print("srs.stored", string.Join(",", controller.CurrentTeachingSessionQuestion.StudentResponses
                 .OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.TeachingSessionStudent.PadId + ":" + r.DisplayValue)));
-            WaitUntil(() => view.Total == 3, "the results zone shows three answers");
-            Program.Print("srs.report", view.Distribution);
+            Func<AnswerDistributionState> shown = () => view.Since(0).OfType<AnswerDistributionState>().LastOrDefault();
+            WaitUntil(() => shown() != null && shown().Data != null && shown().Data.Sum(d => d.TotalResponses) == 3, "the results zone shows three answers");
+            Program.Print("srs.report", string.Join(",", shown().Data.OrderBy(d => d.Answer).Select(d => d.Answer + ":" + d.TotalResponses)));
             WaitUntil(() => scores.Select(a => a.PadId).Distinct().Count() == 3, "every vote's score is announced");
             Program.Print("srs.scores", string.Join(",", scores.GroupBy(a => a.PadId).OrderBy(g => g.Key).Select(g => g.Key + ":" + g.Last().TotalCorrect)));
 
@@ -97,9 +96,7 @@ namespace DesktopStart
             ConcurrentQueue<Srs.Core.Vote> announced = new ConcurrentQueue<Srs.Core.Vote>();
             ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<LatestJoinsVotesMessage>(m => m.Votes.ForEach(announced.Enqueue));
             controller.Preferences.JoinStyle = JoinStyle.DeviceId;
-            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("Chemistry", 7), Name = "Chemistry", Period = "2" };
-            ((SrsSessionController)controller).UseSpectrumTags = false;
-            controller.StartTeachingSession();
+            StartClass("Chemistry", 7);
             dm.FeedJoin("AB4714", "0");
             dm.FeedJoin("AB4715", "0");
             WaitUntil(() => controller.NumberOfJoinedStudents == 2, "two clickers join");
@@ -231,6 +228,15 @@ namespace DesktopStart
             }
         }
 
+        /// <summary>Starts the class of a new course of one student per pad id, without scanning the screen for question tags (their own job).</summary>
+        private static void StartClass(string name, params int[] padIds)
+        {
+            ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
+            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse(name, padIds), Name = name, Period = "2" };
+            ((SrsSessionController)controller).UseSpectrumTags = false;
+            controller.StartTeachingSession();
+        }
+
         /// <summary>A course of one student per pad id, stored as the class list would store it.</summary>
         private static Guid NewCourse(string name, params int[] padIds)
         {
@@ -266,34 +272,6 @@ namespace DesktopStart
                 }
                 Program.RunLoop(0.1);
             }
-        }
-
-        /// <summary>Stands where the results zone window would: keeps the answer distribution the presenter shows.</summary>
-        private class ReportView : IResultsZoneView
-        {
-            private AnswerDistributionState shown;
-
-            public int Total
-            {
-                get { return shown == null || shown.Data == null ? 0 : shown.Data.Sum(d => d.TotalResponses); }
-            }
-
-            public string Distribution
-            {
-                get { return string.Join(",", shown.Data.OrderBy(d => d.Answer).Select(d => d.Answer + ":" + d.TotalResponses)); }
-            }
-
-            public void SetResultsZoneState(ResultsZoneState state)
-            {
-                if (state is AnswerDistributionState)
-                {
-                    shown = (AnswerDistributionState)state;
-                }
-            }
-
-            public int StudentPerformanceReportMaxItemsPerPage { get { return 10; } }
-            public int PerformanceSummaryReportMaxItemsPerPage { get { return 10; } }
-            public int ItemSummaryReportMaxItemsPerPage { get { return 10; } }
         }
     }
 }

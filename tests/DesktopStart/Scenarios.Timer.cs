@@ -27,9 +27,7 @@ namespace DesktopStart
             IPresenterManager presenters = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>();
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
             RiaHost.RiaMessageReceiver pages = (RiaHost.RiaMessageReceiver)ApplicationContainer.Instance.ResolveConcrete<IMessageReceiver>();
-            controller.TeachingSessionCourseDTO = new CourseDTO { Id = NewCourse("History", 5), Name = "History", Period = "2" };
-            ((SrsSessionController)controller).UseSpectrumTags = false;
-            controller.StartTeachingSession();
+            StartClass("History", 5);
 
             DeviceMessenger desktopSide;
             Socket device = PlayPresenterDevice(32, out desktopSide);
