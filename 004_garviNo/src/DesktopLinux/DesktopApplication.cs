@@ -42,7 +42,7 @@ namespace garviNo.Desktop
         /// <summary>
         /// With the services, the screen tag manager starts (the session controller scans with it
         /// when a class starts), the plugins (*.InsightPlugin.dll in the program folder) are loaded and the
-        /// software update check starts.
+        /// software update check starts, and the window launchers watch for admin.ei and tag.ei.
         /// </summary>
         public override void StartServices()
         {
@@ -50,6 +50,7 @@ namespace garviNo.Desktop
             ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>().Start();
             ApplicationContainer.Instance.ResolveConcrete<IPluginManager>().LoadPlugins();
             ApplicationContainer.Instance.ResolveConcrete<ISoftwareUpdateManager>().Start();
+            ApplicationContainer.Instance.ResolveConcrete<IWindowLauncher>().InitWindowLaunchers();
         }
     }
 }

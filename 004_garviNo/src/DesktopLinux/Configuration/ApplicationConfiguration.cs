@@ -124,6 +124,7 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IConstructedResponseSharedDisplay), typeof(ConstructedResponseSharedDisplay));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IScreenshotManager), typeof(ScreenshotManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IRemoteVideoStreamController), typeof(RemoteVideoStreamController));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IWindowLauncher), typeof(RIAWindowLauncher));
             ApplicationContainer.Instance.RegisterTypeAsNormalInstance(typeof(garviNo.Video.IVideoTranscoder), typeof(garviNo.Video.QuadtreeTranscoder));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(garviNo.Video.IColorQuantizer), typeof(garviNo.Video.ColorQuantizer));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IServiceFactory), typeof(BasicHttpServiceFactory));

@@ -22,6 +22,7 @@ namespace garviNo.LinuxSupport
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISystemRequirements), typeof(LinuxSystemRequirements));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IFingerprint), typeof(LinuxFingerprint));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IDeviceManagerInterop), typeof(MacDeviceManagerInterop));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(RIAWindowManagerBase), typeof(LinuxRIAWindowManager));
             // Must come after the IPlatformHost registration: the same host singleton is resolved
             // and registered again as the video feed source, so the host type has to implement
             // IVideoFeedSource or this cast throws.
