@@ -41,5 +41,14 @@ namespace Tests.Desktop
             Assert.Contains("tags=1", lines);
             Assert.Contains("tag=TrueFalse Sky at 100,50", lines);
         }
+
+        [Fact]
+        public void AdminAndTagFilesInTheTempFolderAndTheClassManagementRequestReachTheirPages()
+        {
+            string[] lines = StartTests.Run(StartTests.NewHome(), "WindowLauncher");
+            Assert.Contains("launcher.admin=ShowAdminWindowMessage left=False", lines);
+            Assert.Contains("launcher.tag=visible=True left=False", lines);
+            Assert.Contains("launcher.classes=ShowAdminWindowMessage,LaunchAdminClassManagementMessage", lines);
+        }
     }
 }
