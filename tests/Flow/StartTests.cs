@@ -36,6 +36,60 @@ namespace Tests.Flow
             Assert.Contains("5 open=LicenseInfoView.html,SettingsView.html,UsersManagementView.html", lines);
         }
 
+        [Fact]
+        public void MinimizeGivesWayToThePadOfTheRunningQuestion()
+        {
+            // Flow saves its settings in the user's data folder: this start keeps them in one of its own,
+            // so the automatic minimize it turns on reaches no other start.
+            string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "flow-pad-" + Guid.NewGuid().ToString("N")));
+            string[] lines;
+            // Three clickers join once Flow has started its class; two answer once the question's voting starts.
+            using (DeviceManagerStandIn.DeviceManagerServer clickers = new DeviceManagerStandIn.DeviceManagerServer())
+            {
+                clickers.Start();
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    ClassroomFlow.WaitFor(() => clickers.IsClassStarted, 60);
+                    clickers.FeedJoin("C1", "1");
+                    clickers.FeedJoin("C2", "2");
+                    clickers.FeedJoin("C3", "3");
+                    ClassroomFlow.WaitFor(() => clickers.Requests.Count(r => r == "start-voting") == 2, 90);
+                    clickers.FeedVote("C1", "1", "1");
+                    clickers.FeedVote("C2", "2", "2");
+                });
+                try
+                {
+                    lines = Start("OnSpinnakerReady", "OptionsViewModel.OpenSettingsPanel", "SettingsView.html/MinimizeUI=true", "SettingsView.html/saveOptions",
+                        "wait:5", "SetTrueFalseQuestion", "ImpromptuStartQuestionFullScreen", "wait:8", "ExtendMinimiceView.html/ResponseGrid",
+                        "ExtendMinimiceView.html/QuestionStatistics", "close:ExtendMinimiceView.html", "Minimize");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+                }
+            }
+
+            // With automatic minimize on, the started question minimizes the main window to the pad.
+            Assert.Contains("7 session=Voting", lines);
+            Assert.Contains("7 window=False Flow", lines);
+            Assert.Contains("7 open=ExtendMinimiceView.html", lines);
+            // Two of three answered: the pad shows the running time and 66 %; its commands open the
+            // response grid and the statistics of the question.
+            string running = lines.Single(l => l.StartsWith("8 pad="));
+            Assert.Matches(@"^8 pad=00:01:\d\d 66%$", running);
+            Assert.NotEqual(lines.Single(l => l.StartsWith("7 pad=")).Substring(6, 8), running.Substring(6, 8));
+            Assert.Contains("9 open=ExtendMinimiceView.html,ResponseGridView.html", lines);
+            Assert.Contains("9 grid=1=OneResponse,2=OneResponse,3=Pending", lines);
+            Assert.Contains("10 open=ExtendMinimiceView.html,QuestionStatisticsView.html,ResponseGridView.html", lines);
+            Assert.Contains("10 stats=True=1,False=1", lines);
+            // Closing the pad restores the main window; the main view's Minimize gives way to the pad again.
+            Assert.Contains("11 window=True Flow", lines);
+            Assert.Contains("11 open=QuestionStatisticsView.html,ResponseGridView.html", lines);
+            Assert.Contains("12 window=False Flow", lines);
+            Assert.Contains("12 open=ExtendMinimiceView.html,QuestionStatisticsView.html,ResponseGridView.html", lines);
+        }
+
         private static string[] Start(params string[] commands)
         {
             // As scripts/start-flow.sh starts Flow: with the UDisks stand-in on a private system bus.

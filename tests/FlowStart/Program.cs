@@ -21,7 +21,8 @@ namespace FlowStart
     /// "View.html/Path.Method" goes to the open window of that view. Other arguments play the user and
     /// the devices: "file:PATH" answers the next file dialog with PATH, "vpad:ID" joins a vPad through the
     /// relay, "vpad:ID:ANSWER" answers the last question the vPad was sent, "wait:SECONDS" runs the main
-    /// loop (while clickers are fed to the Device Manager stand-in). After the start and after each
+    /// loop (while clickers are fed to the Device Manager stand-in), "close:View.html" closes that view's
+    /// window; "Path=value" sets a property, as the page does. After the start and after each
     /// command it prints what the program shows, as "step name=value" lines.
     /// </summary>
     internal static class Program
@@ -42,13 +43,19 @@ namespace FlowStart
                 string[] command = args[i].Split(new[] { ':' }, 2);
                 string[] target = command[0].Split(new[] { '/' }, 2);
                 FlowWindow window = target.Length == 1 ? win : Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == target[0]);
-                if (command[0] == "file" || command[0] == "vpad" || command[0] == "wait")
+                if (command[0] == "file" || command[0] == "vpad" || command[0] == "wait" || command[0] == "close")
                 {
                     Play(command[0], command[1]);
                     Report(i + 1, win);
                     continue;
                 }
                 JObject message = new JObject { ["call"] = target.Last(), ["args"] = new JArray(command.Skip(1).ToArray()) };
+                // "Path=value" sets a bound property, as the page does when the user changes it.
+                string[] set = target.Last().Split(new[] { '=' }, 2);
+                if (set.Length == 2 && command.Length == 1)
+                {
+                    message = new JObject { ["set"] = set[0], ["value"] = set[1] };
+                }
                 messages++;
                 window.WebView.RaisePageTitle("spinnaker:" + messages + ":" + message.ToString(Formatting.None));
                 RunLoop(() => false, 1);
@@ -95,6 +102,8 @@ namespace FlowStart
             Print(step, "stats", string.Join(",", (stats.QuestionStatisticsViewModel.AnswerDistributionStats ?? new KeyValuePair<string, double>[0]).Select(s => s.Key + "=" + s.Value)));
             ResponseGridViewModel grid = (ResponseGridViewModel)Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == "ResponseGridView.html").ViewModel;
             Print(step, "grid", string.Join(",", grid.Participants.Select(p => p.StudentId + "=" + p.Status)));
+            FlowWindow pad = Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == "ExtendMinimiceView.html");
+            Print(step, "pad", PageModel(pad)?.SelectToken("TimeQuestion") + " " + PageModel(pad)?.SelectToken("PercentStudentsBar"));
             Print(step, "vpads", string.Join(",", vpads.Select(v => v.Key + ":" + string.Join("+", v.Value.Received.ToArray().Select(m => m.messageType)))));
         }
 
@@ -133,6 +142,12 @@ namespace FlowStart
                 string questionId = System.Xml.Linq.XDocument.Parse(pad.Last("QDEF").messageContent).Root.Element("InternalId").Value;
                 pad.Send("CANS:r1:" + questionId, words[1]);
                 RunLoop(() => false, 3);
+            }
+            else if (what == "close")
+            {
+                // The user closes the window of that view.
+                Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == argument).ProcessEvent(Gdk.EventHelper.New(Gdk.EventType.Delete));
+                RunLoop(() => false, 1);
             }
             else
             {

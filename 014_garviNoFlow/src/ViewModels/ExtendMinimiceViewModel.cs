@@ -261,12 +261,12 @@ namespace garviNo.Flow.ViewModels
 
         public void ResponseGrid()
         {
-            messageRouter.HandleMessage(new EventWindowsResponseGridMessage { Event = EventWindows.NoInformation });
+            messageRouter.HandleMessage(new EventWindowsResponseGridMessage { Event = EventWindows.Open });
         }
 
         public void QuestionStatistics()
         {
-            messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage() { Event = EventWindows.NoInformation });
+            messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage() { Event = EventWindows.Open });
         }
     }
 }

@@ -73,6 +73,16 @@ namespace FlowLinux
             // Touch mode has a main window of its own; FlowTouchMain goes to it and FlowMain back.
             AddWindow<EventWindowOpenTouchModeMessage>("MainTouchView.html", new MainTouchViewModel(),
                 msg => msg.Event == EventWindows.FlowTouchMain ? EventWindows.Open : msg.Event == EventWindows.FlowMain ? EventWindows.Close : msg.Event);
+            // The minimized pad stands for the main window: minimizing hides the main window and
+            // shows the pad, restoring (or closing the pad) hides the pad and shows the main window.
+            FlowWindow pad = AddWindow<MinimiceMainMessage>("ExtendMinimiceView.html", new ExtendMinimiceViewModel(), msg => EventWindows.Open);
+            messageRouter.AddHandler<MinimiceMainMessage>(msg => HandleEvent(EventWindows.Hide));
+            messageRouter.AddHandler<DesMinimiceMainMessage>(msg =>
+            {
+                pad.HandleEvent(EventWindows.Close);
+                HandleEvent(EventWindows.Open);
+            });
+            pad.DeleteEvent += (o, args) => messageRouter.HandleMessage(new DesMinimiceMainMessage());
 
             // The question editors get a new view model for each question they open; a finished
             // edit (Question) or Close hides them.
