@@ -679,7 +679,7 @@ namespace garviNo.TestBuilder.Services
             // both worth zero percent.
             FlowAnswer ans = new FlowAnswer()
             {
-                DisplayValue = rm.GetString("main_qprops_answer_true"),
+                DisplayValue = "A",
                 Answer = "A",
                 InternalId = "1",
                 CreatedTime = DateTime.Now,
@@ -691,7 +691,7 @@ namespace garviNo.TestBuilder.Services
 
             ans = new FlowAnswer()
             {
-                DisplayValue = rm.GetString("main_qprops_answer_false"),
+                DisplayValue = "B",
                 Answer = "B",
                 InternalId = "2",
                 CreatedTime = DateTime.Now,
