@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Gtk;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -16,8 +17,9 @@ namespace TestBuilderStart
     /// Starts the TestBuilder as MainClass does (GTK, command line, MainWindow) and runs the main
     /// loop until the main view has loaded in the web view. Then it plays the page: each argument is
     /// a view-model command the page sends ("Path.Method" or "Path.Method:argument", or "Path=value" to set a
-    /// property), as the page's title message. After the start and after each command it prints what the program shows, as
-    /// "step name=value" lines.
+    /// property), as the page's title message; "{json.path}" in a command is the value the page holds
+    /// there (e.g. a row's QuestionGuid). "file:PATH" answers the next save dialog with PATH. After the start and after
+    /// each command it prints what the program shows, as "step name=value" lines.
     /// </summary>
     internal static class Program
     {
@@ -45,7 +47,14 @@ namespace TestBuilderStart
 
             for (int i = 0; i < args.Length; i++)
             {
+                args[i] = Regex.Replace(args[i], @"\{([^}]+)\}", m => (string)PageModel(win).SelectToken(m.Groups[1].Value));
                 string[] command = args[i].Split(new[] { ':' }, 2);
+                if (command[0] == "file")
+                {
+                    AnswerFileDialog(command[1]);
+                    Report(i + 1, win);
+                    continue;
+                }
                 JObject message = new JObject { ["call"] = command[0], ["args"] = new JArray(command.Skip(1).ToArray()) };
                 // "Path=value" sets a bound property, as the page does when the user types.
                 string[] set = args[i].Split(new[] { '=' }, 2);
@@ -79,6 +88,24 @@ namespace TestBuilderStart
             }
         }
 
+        /// <summary>The next save dialog the program runs gets the path typed in and its Save pressed.</summary>
+        private static void AnswerFileDialog(string path)
+        {
+            GLib.Timeout.Add(100, () =>
+            {
+                FileChooserDialog dialog = Window.ListToplevels().OfType<FileChooserDialog>().FirstOrDefault(d => d.Visible);
+                if (dialog == null) return true;
+                if (dialog.Filename != path)
+                {
+                    dialog.SetCurrentFolder(System.IO.Path.GetDirectoryName(path));
+                    dialog.CurrentName = System.IO.Path.GetFileName(path);
+                    return true;
+                }
+                dialog.Respond(ResponseType.Ok);
+                return false;
+            });
+        }
+
         private static void Report(int step, MainWindow win)
         {
             TBMainViewModel main = (TBMainViewModel)win.ViewModel;
@@ -92,6 +119,9 @@ namespace TestBuilderStart
             Print(step, "popup", main.PopupViewModel.Show);
             Print(step, "errors", errors);
             Print(step, "homework", main.HomeworkVM?.Status);
+            Print(step, "answers", string.Join("|", test.QuestionDefinitions[0].Answers.Select(a => a.Answer + "/" + a.DisplayValue + "/" + a.IsCorrect + "/" + a.PercentValue)));
+            Print(step, "penalty", test.QuestionDefinitions[0].Penalty);
+            Print(step, "order", string.Join(",", test.QuestionDefinitions.Select(q => q.Stem)));
             Print(step, "page", PageModel(win)?.SelectToken("MainContainterViewModel.QuestionVMList")?.Count() ?? -1);
         }
 
