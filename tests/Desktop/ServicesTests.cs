@@ -39,7 +39,7 @@ namespace Tests.Desktop
         {
             string[] lines = StartTests.Run(StartTests.NewHome(), "Tag:Sky");
             Assert.Contains("tags=1", lines);
-            Assert.Contains("tag=TrueFalse Sky at 100,50", lines);
+            Assert.Contains("tag=MultipleChoice Sky A,B,C*,D,E at 100,50", lines);
         }
     }
 }

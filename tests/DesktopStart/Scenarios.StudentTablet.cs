@@ -25,8 +25,8 @@ namespace DesktopStart
     {
         /// <summary>
         /// A class of one student starts; a student tablet, played with the device messenger over 127.0.0.1,
-        /// joins with the student's sticker, confirms its identity, receives the question the teacher pushes
-        /// (and its screenshot) and answers it. Prints what the tablet received and what the session stored.
+        /// joins with the student's sticker, confirms its identity, receives the multiple-choice question the
+        /// teacher pushes (and its screenshot) and answers it. Prints what the tablet received and what the session stored.
         /// </summary>
         public static void StudentTablet(string argument)
         {
@@ -76,8 +76,8 @@ namespace DesktopStart
             Program.Print("tablet.classroom", classroom.ClassName);
 
             // The teacher pushes a question with its screenshot, as the question zone does.
-            TeachingSessionQuestion pushed = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.TrueFalse, Description = "Is 7 prime?" } };
-            Question.CreateTrueFalseResponseChoices(pushed.Question);
+            TeachingSessionQuestion pushed = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Which is prime?" } };
+            Question.CreateMultipleChoiceResponseChoices(pushed.Question, 5);
             ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, s =>
             {
                 pushed.Screenshot = ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().Create();

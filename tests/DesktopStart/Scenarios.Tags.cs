@@ -10,11 +10,11 @@ namespace DesktopStart
 {
     internal static partial class Scenarios
     {
-        /// <summary>Tag:Description — a true/false question's tag made by the tag manager, shown on a screen and found again.</summary>
+        /// <summary>Tag:Description — a multiple-choice question's tag (five choices, C correct) made by the tag manager, shown on a screen and found again.</summary>
         public static void Tag(string description)
         {
             ISpectrumTagManager tags = ApplicationContainer.Instance.ResolveConcrete<ISpectrumTagManager>();
-            using (Bitmap tag = tags.CreateTag(QuestionType.TrueFalse, AnswerFormat.ALPHA, 2, 0, 0, null, new MCAnswerChoice[0], true, description, 0, TagOrientation.Horizontal, true))
+            using (Bitmap tag = tags.CreateTag(QuestionType.MultipleChoice, AnswerFormat.ALPHA, 5, 0, 0, null, new[] { MCAnswerChoice.C }, false, description, 0, TagOrientation.Horizontal, true))
             using (Bitmap screen = new Bitmap(tag.Width + 200, tag.Height + 100))
             {
                 using (Graphics g = Graphics.FromImage(screen))
@@ -28,7 +28,7 @@ namespace DesktopStart
                 {
                     TagInfo each = info;
                     IQuestion question = tags.ExtractQuestionPayload(ref each);
-                    Program.Print("tag", question.QuestionType + " " + question.Description + " at " + info.LocationX + "," + info.LocationY);
+                    Program.Print("tag", question.QuestionType + " " + question.Description + " " + string.Join(",", question.ResponseChoices.OrderBy(c => c.Stem).Select(c => c.Stem + (c.CreditValue > 0 ? "*" : ""))) + " at " + info.LocationX + "," + info.LocationY);
                 }
             }
         }

@@ -21,7 +21,6 @@ namespace garviNo.Cornerstone.Domain.Entities
         Visual,
         PowerPoint,
         // Used by the Desktop code; no member above means the same.
-        Custom = 15,
         AgreeDisagree = 16,
         Scaled1 = 17,
         Scaled2 = 18,

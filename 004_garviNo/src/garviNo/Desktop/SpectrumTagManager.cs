@@ -453,7 +453,7 @@ namespace garviNo.Desktop
                         }
                         question.Standard = standard;
 
-                        if (questionType == QuestionType.Custom)
+                        if (questionType == QuestionType.MultipleChoice)
                         {
                             var answerFormat = (AnswerFormat)br.ReadByte();
                             question.AnswerFormat = answerFormat;
@@ -629,7 +629,7 @@ namespace garviNo.Desktop
         /// Writes the tag payload that ExtractQuestionPayload reads back, so field order and widths
         /// must stay in step on both sides. The layout is a 16-byte id, one question-type byte, the
         /// description as a BinaryWriter length-prefixed string, the standard id as a 4-byte uint,
-        /// then a block that depends on the type. Any type other than Custom, ShortAnswer, TF, YN
+        /// then a block that depends on the type. Any type other than MultipleChoice, ShortAnswer, TF, YN
         /// or Essay throws ArgumentException.
         /// </summary>
         public byte[] BuildPayload(QuestionType questionType, AnswerFormat answerFormat,int numChoices, double correctNumericAnswer, double numericMarginOfError, String correctTextAnswer, MCAnswerChoice[] correctMcAnswers, bool correctYNOrTFAnswer, String description, uint standardId, bool hasCorrectAnswer)
@@ -658,7 +658,7 @@ namespace garviNo.Desktop
                     bw.Write(standardId);
 
                     // write specific question type data  
-                    if (questionType == QuestionType.Custom)
+                    if (questionType == QuestionType.MultipleChoice)
                     {
                         // Each correct choice sets one bit, A = 0x1 up to F = 0x20; for example A
                         // and C correct gives 0x05. Choices beyond F cannot be marked correct.

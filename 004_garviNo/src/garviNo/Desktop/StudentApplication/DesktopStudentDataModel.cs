@@ -1365,8 +1365,8 @@ namespace garviNo.Desktop.StudentApplication
                 case QuestionType.Numeric:
                     retType = MobileQuestionType.Numeric;
                     break;
-                case QuestionType.Custom:
-                    retType = MobileQuestionType.Custom;
+                case QuestionType.MultipleChoice:
+                    retType = MobileQuestionType.MultipleChoice;
                     break;
                 case QuestionType.Scaled1:
                     retType = MobileQuestionType.Scaled1;

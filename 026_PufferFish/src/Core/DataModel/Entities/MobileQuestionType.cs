@@ -16,7 +16,6 @@ namespace PufferFish.Core.DataModel.Entities {
         Unsupported,
         // Used by the Desktop code; no member above means the same.
         AgreeOrDisagree = 11,
-        Custom = 12,
         Scaled1 = 13,
         Scaled2 = 14,
         Rating = 15,
