@@ -19,9 +19,10 @@ namespace DesktopStart
 
         /// <summary>
         /// SelfHost — a browser student, played by an HTTP client, opens the started program's class page, takes an id
-        /// and attaches; the teacher starts a class and the student joins it; the teacher asks a multiple-choice question,
-        /// the student reads it from its messages and answers C. Prints the page's title line, whether the question the student
-        /// received is open, its number of choices, and the answer stored.
+        /// and attaches; the teacher starts a class and the student joins it (the cloud off); the teacher asks a multiple-choice
+        /// question, the student reads it from its messages and answers C. Prints the page's title line, the join result the
+        /// student received, whether the question it received is open, its number of choices, the answer stored and the
+        /// acknowledgement the student received.
         /// </summary>
         public static void SelfHost(string argument)
         {
@@ -32,6 +33,9 @@ namespace DesktopStart
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
             StartClass("Chemistry", 5);
             Send(new JoinWebMessage { ConnectionId = id, StudentId = string.Empty });
+            JoinResultWebMessage joined = null;
+            WaitUntil(() => (joined = JsonSerializer.DeserializeFromString<WebMessage[]>(Browse("/GetMessages?id=" + id)).OfType<JoinResultWebMessage>().LastOrDefault()) != null, "the join result reaches the browser");
+            Program.Print("selfhost.joined", joined.Success + " " + joined.StudentName + " " + joined.PadId);
             TeachingSessionQuestion asked = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.MultipleChoice, Description = "Bonds" } };
             Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
             ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
@@ -42,6 +46,9 @@ namespace DesktopStart
             Send(new VoteWebMessage { ConnectionId = id, Vote = "C", QuestionNumber = 1, VoteSequenceNumber = 1 });
             WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 1, "the answer is stored");
             Program.Print("selfhost.stored", string.Join(",", controller.CurrentTeachingSessionQuestion.StudentResponses.Select(r => r.DisplayValue)));
+            VoteAckWebMessage ack = null;
+            WaitUntil(() => (ack = JsonSerializer.DeserializeFromString<WebMessage[]>(Browse("/GetMessages?id=" + id)).OfType<VoteAckWebMessage>().LastOrDefault()) != null, "the vote acknowledgement reaches the browser");
+            Program.Print("selfhost.ack", ack.QuestionNumber + " " + ack.VoteSequenceNumber);
             Browse("/Detach?id=" + id);
             controller.EndTeachingSession();
         }

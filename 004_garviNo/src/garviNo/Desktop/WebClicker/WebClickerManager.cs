@@ -488,13 +488,13 @@ namespace garviNo.Desktop.WebClicker
         
         private void SendMessageToIndividual(WebMessage msg, string connectionId, bool async)
         {
+            if (this.WebSelfHost != null)
+            {
+                this.WebSelfHost.SendMessageToStudent(connectionId, msg);
+            }
+
             if (IsWebAllowed)
             {
-                if (this.WebSelfHost != null)
-                {
-                    this.WebSelfHost.SendMessageToStudent(connectionId, msg);
-                }
-
                 if (EnsureStarted())
                 {
                     string payload = JsonSerializer.SerializeToString<WebMessage>(msg);
