@@ -1810,7 +1810,7 @@ namespace garviNo.Cornerstone.Domain {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Favorites.
+        ///   Looks up a localized string similar to Favorites {0}.
         /// </summary>
         public static string FavoritePageEntityDefaultName {
             get {

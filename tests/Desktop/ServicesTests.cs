@@ -20,8 +20,11 @@ namespace Tests.Desktop
             string[] second = StartTests.Run(home, "Courses", "Session", "Favorites", "Teach:Biology", "Session");
             Assert.Contains("course.Biology=1 Ann Lee,2 Ann Ray", second);
             Assert.Contains(second, l => l.StartsWith("session=Anonymous - "));
-            Assert.Contains("favorites.0=1 Software Tutorial,2 Example Flashcards", second);
-            Assert.Contains("favorites.1=0 garviNo \"CS\" Web,1 Software Tutorial,2 Example Flashcards,3 garviNo \"CS\" Web", second);
+            // The four pages are named apart; only the first holds the default favourites.
+            Assert.Contains("favorites.0=Favorites 1: 1 Software Tutorial,2 Example Flashcards", second);
+            Assert.Contains("favorites.1=Favorites 2: 0 garviNo \"CS\" Web", second);
+            Assert.Contains("favorites.2=Favorites 3: ", second);
+            Assert.Contains("favorites.3=Favorites 4: ", second);
             // The course's class takes its students into the session.
             Assert.Contains(second, l => l.StartsWith("session=Biology ") && l.EndsWith(" students=2"));
         }

@@ -32,13 +32,13 @@ namespace DesktopStart
             Program.Print("session", result.Success ? result.TeachingSessions[0].SessionName + " students=" + result.TeachingSessions[0].Students.Count : "none");
         }
 
-        /// <summary>Favorites — each favourite page (by its place in the list) with its favourites, as the teaching service reads them.</summary>
+        /// <summary>Favorites — each favourite page (by its place in the list) with its name and favourites, as the teaching service reads them.</summary>
         public static void Favorites(string argument)
         {
             var pages = ApplicationContainer.Instance.ResolveConcrete<ITeachingService>().GetFavoritePages().FavoritePages;
             for (int i = 0; i < pages.Count; i++)
             {
-                Program.Print("favorites." + i, string.Join(",", pages[i].Favorites.OrderBy(f => f.SequenceOrder).Select(f => f.SequenceOrder + " " + f.Label)));
+                Program.Print("favorites." + i, pages[i].PageName + ": " + string.Join(",", pages[i].Favorites.OrderBy(f => f.SequenceOrder).Select(f => f.SequenceOrder + " " + f.Label)));
             }
         }
 
