@@ -96,7 +96,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
 
         public ICourse GetCourseByCourseIdentifier(string courseIdentifier)
         {
-            return GetByUniqueProperty("CourseIdentifier", courseIdentifier);
+            return GetByUniqueProperty("CourseId", courseIdentifier);
         }
 
         public bool IsStudentInAnyCourses(IStudent student)

@@ -19,6 +19,7 @@ namespace Tests.Desktop
 
             string[] second = StartTests.Run(home, "Courses", "Session", "Favorites", "Teach:Biology", "Session");
             Assert.Contains("course.Biology=1 Ann Lee,2 Ann Ray", second);
+            Assert.Contains("course.Biology.byIdentifier=Biology", second);
             Assert.Contains(second, l => l.StartsWith("session=Anonymous - "));
             // The four pages are named apart; only the first holds the default favourites.
             Assert.Contains("favorites.0=Favorites 1: 1 Software Tutorial,2 Example Flashcards", second);

@@ -32,7 +32,7 @@ namespace DesktopStart
             });
         }
 
-        /// <summary>Courses — each course with its students as CourseServiceCore reads them.</summary>
+        /// <summary>Courses — each course with its students as CourseServiceCore reads them, and the course the repository finds by its identifier.</summary>
         public static void Courses(string argument)
         {
             ICourseService service = ApplicationContainer.Instance.ResolveConcrete<ICourseService>();
@@ -40,6 +40,8 @@ namespace DesktopStart
             {
                 var students = service.GetAllStudentsInCourse(course.Id).CourseStudents;
                 Program.Print("course." + course.Name, string.Join(",", students.Select(s => s.StickerId + " " + s.Student.FirstName + " " + s.Student.LastName).OrderBy(s => s)));
+                ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
+                    Program.Print("course." + course.Name + ".byIdentifier", ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().GetCourseByCourseIdentifier(course.CourseId).Name));
             }
         }
     }
