@@ -196,7 +196,7 @@ namespace garviNo.Flow.ViewModels
             {
                 // Only video content is reset on close. Pointing the content at about:blank
                 // unloads it so playback does not continue after the window is closed.
-                if (flowContentType != FlowContentType.VideoURL)
+                if (flowContentType != FlowContentType.YOUTUBEURL)
                     return;
 
                 ContentViewModel.QuestionExtContent =   "about:blank";

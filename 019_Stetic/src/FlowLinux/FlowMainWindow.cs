@@ -69,7 +69,10 @@ namespace FlowLinux
             AddWindow<EventWindowsLmsConnectMessage>("LMSConnectionView.html", new LMSConnectionViewModel(), msg => EventWindows.Open);
             AddWindow<EventWindowsLMSConnectionGroupMessage>("LMSConnectionGroupsView.html", new LMSConnectionGroupsViewModel(), msg => msg.Event);
             AddWindow<EventWindowsLmsUploadStudentGradesMessage>("LmsUploadStudentGradesView.html", new LmsUploadStudentGradesViewModel(), msg => msg.Event);
-            AddWindow<EventWindowsContentViewerMessage>("ContentViewerView.html", new ContentViewerViewModel(), msg => msg.Event);
+            // The content viewer is handed the question it opens for, before it shows.
+            ContentViewerViewModel contentViewer = new ContentViewerViewModel();
+            messageRouter.AddHandler<EventWindowsContentViewerMessage>(msg => { if (msg.Event == EventWindows.Open) contentViewer.SetContent(msg.quest); });
+            AddWindow<EventWindowsContentViewerMessage>("ContentViewerView.html", contentViewer, msg => msg.Event);
             // Touch mode has a main window of its own; FlowTouchMain goes to it and FlowMain back.
             AddWindow<EventWindowOpenTouchModeMessage>("MainTouchView.html", new MainTouchViewModel(),
                 msg => msg.Event == EventWindows.FlowTouchMain ? EventWindows.Open : msg.Event == EventWindows.FlowMain ? EventWindows.Close : msg.Event);
