@@ -1,64 +1,47 @@
-using System;
 using System.Linq;
-using System.Text.RegularExpressions;
-using FlowDomain;
-using garviNo.Cornerstone.Configuration;
-using garviNo.Flow;
-using garviNo.Flow.Services;
-using garviNo.Flow.ViewModels;
-using VoteLinkHandler;
 using Xunit;
 
 namespace Tests.Flow
 {
     /// <summary>
-    /// Issue 10, job 4: the tag editor makes a question's vote:// link; the link, handed to the URL
-    /// server FlowApplication starts, starts its question.
+    /// Issue 10, job 4, from the Flow start (tests/FlowStart): the tag editor makes a question's vote://
+    /// link; the link, handed to the URL server FlowApplication starts, starts its question, and the
+    /// content viewer shows the question's content (issue 23) while the clickers' votes land.
     /// </summary>
     public class ExtUrlLaunchTests
     {
         [Fact]
-        public void VoteLinkFromTheTagEditorStartsItsQuestion()
+        public void VoteLinkFromTheTagEditorStartsItsQuestionWithItsContent()
         {
-            ClassroomFlow flow = ClassroomFlow.Started;
-            using (flow.Enter())
-            {
-                ExtFlow.AskAndAnswer(flow, "EE0004", "34", "1");
-                ExtFlow.EndQuestion(flow);
-                FlowSession session = flow.Controller.currentSession;
+            string[] web = { "OptionsViewModel.OpenTagEditor", "TagEditorView.html/QuestionMCVM.OpenSetUpContentClick", "TagContentEditorView.html/clickHtml",
+                "TagContentEditorView.html/UrlAddress=:http://lessons.example/cells/intro.html", "TagContentEditorView.html/setUrlContentSource:1" };
+            string[] text = { "OptionsViewModel.OpenTagEditor", "TagEditorView.html/QuestionMCVM.OpenSetUpContentClick", "TagContentEditorView.html/clickText",
+                "\"TagContentEditorView.html/CustomizedText=:Which organelle holds the DNA of a cell?\"" };
+            string[] launch = { "TagContentEditorView.html/SaveOptions", "TagEditorView.html/Generate", "TagEditorView.html/Close", "link:" };
+            // Each question: one clicker answers, the viewer is closed, the other answers.
+            string[] votes = { "clicker:EE0001:11:1", "ContentViewerView.html/CloseWindow", "clicker:EE0002:12:2" };
+            string[] lines = StartTests.Start(new[] { "OnSpinnakerReady", "clicker:EE0001:11", "clicker:EE0002:12" }.Concat(web).Concat(launch).Concat(votes)
+                .Concat(new[] { "QuestionLaunchViewModel.EndQuestion", "QuestionLaunchViewModel.EndQuestion" }).Concat(text).Concat(launch).Concat(votes).ToArray());
 
-                ExtClipboardHost host = new ExtClipboardHost();
-                IPlatformHost previous = null;
-                try { previous = ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>(); } catch (Exception) { }
-                ApplicationContainer.Instance.RegisterInstanceAsSingleton<IPlatformHost>(host);
-                string link;
-                try
-                {
-                    TagEditorViewModel editor = new TagEditorViewModel();
-                    editor.Generate();
-                    link = host.Copied.getData().Values.OfType<string>().Select(text => Regex.Match(text, "vote://[^\"]+").Value).First(found => found.Length > 0);
-                }
-                finally
-                {
-                    if (previous != null) ApplicationContainer.Instance.RegisterInstanceAsSingleton<IPlatformHost>(previous);
-                }
+            // Steps: 12 the first link, 13-15 its votes and the viewer's close, 16-17 its end; 25 the second link, 26-28.
+            Assert.Contains("3 participants=EE0001:11,EE0002:12", lines);
+            Assert.Contains("12 session=Voting", lines);
+            Assert.Contains("12 questions=1:Tag", lines);
+            Assert.Contains("12 open=ContentViewerView.html", lines);
+            Assert.Contains("12 viewer=0||6|http://lessons.example/cells/intro.html", lines);
+            Assert.Contains("12 viewerpage=0||6|http://lessons.example/cells/intro.html", lines);
+            Assert.Contains("14 open=", lines);
+            Assert.Contains("15 session=Voting", lines);
+            Assert.Contains("15 question=1 EE0001=A,EE0002=B", lines);
+            Assert.Contains("17 session=Ready", lines);
 
-                HttpLiteURLServer server = FlowApplication.StartUrlServer();
-                try
-                {
-                    Assert.Equal(server.portNumber, VoteLink.FlowPort());
-                    int asked = session.Questions.Count;
-                    VoteLink.Send(link, VoteLink.FlowPort());
-                    Assert.True(ClassroomFlow.WaitFor(() => session.Questions.Count == asked + 1 && session.Status == FlowSessionStatus.Voting, 15));
-                    Assert.Equal(FlowQuestionSource.Tag, flow.Controller.currentQuestion.QuestionSource);
-                    Assert.True(ClassroomFlow.WaitFor(() => flow.DeviceManager.FeedVote("EE0004", "34", "2"), 15));
-                    ExtFlow.EndQuestion(flow);
-                }
-                finally
-                {
-                    server.stopListening();
-                }
-            }
+            Assert.Contains("25 questions=1:Tag,2:Tag", lines);
+            Assert.Contains("25 open=ContentViewerView.html", lines);
+            Assert.Contains("25 viewer=1|Which organelle holds the DNA of a cell?|0|", lines);
+            Assert.Contains("25 viewerpage=1|Which organelle holds the DNA of a cell?|0|", lines);
+            Assert.Contains("27 open=", lines);
+            Assert.Contains("28 session=Voting", lines);
+            Assert.Contains("28 question=2 EE0001=A,EE0002=B", lines);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Tests.Flow
             Assert.Contains("5 open=LicenseInfoView.html,SettingsView.html,UsersManagementView.html", lines);
         }
 
-        private static string[] Start(params string[] commands)
+        internal static string[] Start(params string[] commands)
         {
             // As scripts/start-flow.sh starts Flow: with the UDisks stand-in on a private system bus.
             string bus = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "scripts", "udisks-bus.sh");

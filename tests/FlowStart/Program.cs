@@ -11,26 +11,32 @@ using garviNo.Cornerstone.Configuration;
 using garviNo.Flow;
 using garviNo.Flow.Services;
 using garviNo.Flow.ViewModels;
+using DeviceManagerStandIn;
+using VoteLinkHandler;
 
 namespace FlowStart
 {
     /// <summary>
     /// Starts Flow as its MainClass does (GTK, FlowMainWindow) and runs the main loop until the main
     /// view has loaded in the web view. Then it plays the page: each argument is a view-model command
-    /// the page sends ("Path.Method" or "Path.Method:argument"), as the page's title message; a command
-    /// "View.html/Path.Method" goes to the open window of that view. Other arguments play the user and
-    /// the devices: "file:PATH" answers the next file dialog with PATH, "vpad:ID" joins a vPad through the
-    /// relay, "vpad:ID:ANSWER" answers the last question the vPad was sent, "wait:SECONDS" runs the main
-    /// loop (while clickers are fed to the Device Manager stand-in). After the start and after each
-    /// command it prints what the program shows, as "step name=value" lines.
+    /// the page sends ("Path.Method" or "Path.Method:argument"), as the page's title message, or a value
+    /// the page sets ("Path=:value"); a command "View.html/Path.Method" goes to the open window of that
+    /// view. Other arguments play the user and the devices: "file:PATH" answers the next file dialog with
+    /// PATH, "vpad:ID" joins a vPad through the relay, "vpad:ID:ANSWER" answers the last question the vPad
+    /// was sent, "clicker:SERIAL:PAD" joins a clicker through the Device Manager stand-in (started before
+    /// Flow, on its port), "clicker:SERIAL:PAD:ANSWER" answers the open question, "link:" opens the
+    /// vote:// link on the clipboard with the link handler, "wait:SECONDS" runs the main loop. After the
+    /// start and after each command it prints what the program shows, as "step name=value" lines.
     /// </summary>
     internal static class Program
     {
         private static int messages;
         private static readonly Dictionary<string, Tests.Flow.ClassroomVPad> vpads = new Dictionary<string, Tests.Flow.ClassroomVPad>();
+        private static readonly DeviceManagerServer clickers = new DeviceManagerServer();
 
         private static int Main(string[] args)
         {
+            clickers.Start();
             Application.Init();
             FlowMainWindow win = new FlowMainWindow();
             win.Show();
@@ -42,13 +48,14 @@ namespace FlowStart
                 string[] command = args[i].Split(new[] { ':' }, 2);
                 string[] target = command[0].Split(new[] { '/' }, 2);
                 FlowWindow window = target.Length == 1 ? win : Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == target[0]);
-                if (command[0] == "file" || command[0] == "vpad" || command[0] == "wait")
+                if (command[0] == "file" || command[0] == "vpad" || command[0] == "clicker" || command[0] == "link" || command[0] == "wait")
                 {
                     Play(command[0], command[1]);
                     Report(i + 1, win);
                     continue;
                 }
-                JObject message = new JObject { ["call"] = target.Last(), ["args"] = new JArray(command.Skip(1).ToArray()) };
+                JObject message = target.Last().EndsWith("=") ? new JObject { ["set"] = target.Last().TrimEnd('='), ["value"] = command[1] }
+                    : new JObject { ["call"] = target.Last(), ["args"] = new JArray(command.Skip(1).ToArray()) };
                 messages++;
                 window.WebView.RaisePageTitle("spinnaker:" + messages + ":" + message.ToString(Formatting.None));
                 RunLoop(() => false, 1);
@@ -95,6 +102,11 @@ namespace FlowStart
             Print(step, "stats", string.Join(",", (stats.QuestionStatisticsViewModel.AnswerDistributionStats ?? new KeyValuePair<string, double>[0]).Select(s => s.Key + "=" + s.Value)));
             ResponseGridViewModel grid = (ResponseGridViewModel)Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == "ResponseGridView.html").ViewModel;
             Print(step, "grid", string.Join(",", grid.Participants.Select(p => p.StudentId + "=" + p.Status)));
+            FlowWindow viewer = Window.ListToplevels().OfType<FlowWindow>().First(w => w.View == "ContentViewerView.html");
+            ContentViewModel content = ((ContentViewerViewModel)viewer.ViewModel).ContentViewModel;
+            Print(step, "viewer", content.QuestionContentType + "|" + content.QuestionContent + "|" + content.QuestionExtContentType + "|" + content.QuestionExtContent);
+            JToken shown = PageModel(viewer)?.SelectToken("ContentViewModel");
+            Print(step, "viewerpage", shown == null ? "" : shown["QuestionContentType"] + "|" + shown["QuestionContent"] + "|" + shown["QuestionExtContentType"] + "|" + shown["QuestionExtContent"]);
             Print(step, "vpads", string.Join(",", vpads.Select(v => v.Key + ":" + string.Join("+", v.Value.Received.ToArray().Select(m => m.messageType)))));
         }
 
@@ -133,6 +145,21 @@ namespace FlowStart
                 string questionId = System.Xml.Linq.XDocument.Parse(pad.Last("QDEF").messageContent).Root.Element("InternalId").Value;
                 pad.Send("CANS:r1:" + questionId, words[1]);
                 RunLoop(() => false, 3);
+            }
+            else if (what == "clicker")
+            {
+                string[] clicker = argument.Split(':');
+                if (clicker.Length == 2) clickers.FeedJoin(clicker[0], clicker[1]);
+                else clickers.FeedVote(clicker[0], clicker[1], clicker[2]);
+                RunLoop(() => false, 4);
+            }
+            else if (what == "link")
+            {
+                // The teacher opens the pasted link; the system hands it to the link handler.
+                string link = Clipboard.Get(Gdk.Atom.Intern("CLIPBOARD", false)).WaitForText();
+                Console.WriteLine("link " + link);
+                System.Threading.Tasks.Task.Run(() => VoteLink.Send(link, VoteLink.FlowPort()));
+                RunLoop(() => false, 5);
             }
             else
             {
