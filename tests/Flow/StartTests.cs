@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using DeviceManagerStandIn;
 using Xunit;
 
 namespace Tests.Flow
@@ -36,7 +37,41 @@ namespace Tests.Flow
             Assert.Contains("5 open=LicenseInfoView.html,SettingsView.html,UsersManagementView.html", lines);
         }
 
+        [Fact]
+        public void AssistedRegistrationOpensItsWindowAndPairsEachPressWithTheStudentShown()
+        {
+            string roster = Path.Combine(Path.GetTempPath(), "flow-start-" + Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllLines(roster, new[] { "51;Kai;Orr", "52;Lia;Pym", "53;Max;Ray" });
+            using (DeviceManagerServer clickers = new DeviceManagerServer())
+            {
+                clickers.Start();
+                // Two clickers join once the roster is loaded; each key press comes while a student is shown.
+                string[] lines = Start(step =>
+                {
+                    if (step == 4) { clickers.FeedJoin("A00001", "11"); clickers.FeedJoin("A00002", "12"); }
+                    if (step == 6) clickers.FeedVote("A00001", "11", "1");
+                    if (step == 8) clickers.FeedVote("A00002", "12", "2");
+                }, "OnSpinnakerReady", "OpenUsersManagement", "file:" + roster, "UsersManagementView.html/LoadFromCSV", "wait:6",
+                    "UsersManagementView.html/StartAssistedRegistry", "wait:4", "AssistedRegistryView.html/GoToNextStudent", "wait:4",
+                    "AssistedRegistryView.html/CloseAssistedRegistry");
+
+                Assert.Contains("5 participants=A00001:11,A00002:12", lines);
+                Assert.Contains("6 session=AssistedRegistration", lines);
+                Assert.Contains("6 open=AssistedRegistryView.html,UsersManagementView.html", lines);
+                Assert.Contains("7 participants=A00001:51,A00002:12", lines);
+                Assert.Contains("9 participants=A00001:51,A00002:52", lines);
+                Assert.Contains("10 session=Ready", lines);
+                Assert.Contains("10 open=UsersManagementView.html", lines);
+            }
+        }
+
         private static string[] Start(params string[] commands)
+        {
+            return Start(null, commands);
+        }
+
+        /// <summary>Starts FlowStart with the commands; afterStep plays the devices once a step's report has begun.</summary>
+        private static string[] Start(Action<int> afterStep, params string[] commands)
         {
             // As scripts/start-flow.sh starts Flow: with the UDisks stand-in on a private system bus.
             string bus = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "scripts", "udisks-bus.sh");
@@ -51,14 +86,22 @@ namespace Tests.Flow
             using (Process process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
-                var output = process.StandardOutput.ReadToEndAsync();
+                var output = new System.Text.StringBuilder();
+                process.OutputDataReceived += (o, e) =>
+                {
+                    lock (output) output.AppendLine(e.Data);
+                    string[] words = (e.Data ?? "").Split(' ');
+                    if (afterStep != null && words.Length > 1 && words[1].StartsWith("window=")) afterStep(int.Parse(words[0]));
+                };
+                process.BeginOutputReadLine();
                 if (!process.WaitForExit(120000))
                 {
                     process.Kill();
                     Assert.Fail("FlowStart did not end");
                 }
-                string[] lines = output.Result.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
-                Assert.True(lines.Any(l => l.StartsWith(commands.Length + " ")), output.Result + error.Result);
+                process.WaitForExit();
+                string[] lines = output.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+                Assert.True(lines.Any(l => l.StartsWith(commands.Length + " ")), output + error.Result);
                 return lines;
             }
         }

@@ -64,7 +64,9 @@ namespace FlowLinux
             AddWindow<EventWindowsHelpMessage>("HelpView.html", new HelpViewModel(), msg => msg.Event);
             AddWindow<EventWindowsTagEditorMessage>("TagEditorView.html", new TagEditorViewModel(), msg => msg.Event);
             AddWindow<EventWindowsHomeworkMessage>("HomeworkView.html", new LogginHomeWorkViewModel(), msg => msg.Event);
-            AddWindow<EventWindowsAssistedRegistryMessage>("AssistedRegistryView.html", new AssistedRegistryViewModel(), msg => msg.Event);
+            // The session controller opens assisted registration with AssistedRegistryChange and ends it with HomeButtonClicked.
+            AddWindow<EventWindowsAssistedRegistryMessage>("AssistedRegistryView.html", new AssistedRegistryViewModel(),
+                msg => msg.Event == EventWindows.AssistedRegistryChange ? EventWindows.Open : msg.Event == EventWindows.HomeButtonClicked ? EventWindows.Close : msg.Event);
             AddWindow<EventWindowsPartialScreenshotMessage>("PartialScreenshotView.html", new PartialScreenshotViewModel(), msg => msg.Event);
             AddWindow<EventWindowsLmsConnectMessage>("LMSConnectionView.html", new LMSConnectionViewModel(), msg => EventWindows.Open);
             AddWindow<EventWindowsLMSConnectionGroupMessage>("LMSConnectionGroupsView.html", new LMSConnectionGroupsViewModel(), msg => msg.Event);
