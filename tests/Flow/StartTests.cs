@@ -65,6 +65,29 @@ namespace Tests.Flow
             }
         }
 
+        [Fact]
+        public void PartialScreenshotOpensItsWindowAndACropStartsTheQuestion()
+        {
+            using (DeviceManagerServer clickers = new DeviceManagerServer())
+            {
+                clickers.Start();
+                // A clicker joins, so a question can start; the teacher cancels the first screenshot and crops the second.
+                string[] lines = Start(step => { if (step == 1) clickers.FeedJoin("A00001", "11"); }, "OnSpinnakerReady", "wait:4",
+                    "SetMCQuestion", "ImpromptuStartQuestionPartialScreen", "PartialScreenshotView.html/OnViewReady", "PartialScreenshotView.html/DoCropCancel",
+                    "ImpromptuStartQuestionPartialScreen", "PartialScreenshotView.html/DoCropOperation:10,10,50,40,200,150");
+
+                Assert.Contains("4 window=False Flow", lines);
+                Assert.Contains("4 open=PartialScreenshotView.html", lines);
+                Assert.Contains("6 window=True Flow", lines);
+                Assert.Contains("6 open=", lines);
+                Assert.Contains("6 questions=", lines);
+                Assert.Contains("7 open=PartialScreenshotView.html", lines);
+                Assert.Contains("8 window=True Flow", lines);
+                Assert.Contains("8 session=Voting", lines);
+                Assert.Contains("8 questions=1:impromptu", lines);
+            }
+        }
+
         private static string[] Start(params string[] commands)
         {
             return Start(null, commands);

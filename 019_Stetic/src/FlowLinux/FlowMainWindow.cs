@@ -67,7 +67,13 @@ namespace FlowLinux
             // The session controller opens assisted registration with AssistedRegistryChange and ends it with HomeButtonClicked.
             AddWindow<EventWindowsAssistedRegistryMessage>("AssistedRegistryView.html", new AssistedRegistryViewModel(),
                 msg => msg.Event == EventWindows.AssistedRegistryChange ? EventWindows.Open : msg.Event == EventWindows.HomeButtonClicked ? EventWindows.Close : msg.Event);
-            AddWindow<EventWindowsPartialScreenshotMessage>("PartialScreenshotView.html", new PartialScreenshotViewModel(), msg => msg.Event);
+            FlowWindow screenshot = AddWindow<EventWindowsPartialScreenshotMessage>("PartialScreenshotView.html", new PartialScreenshotViewModel(), msg => msg.Event);
+            // A partial screenshot request hands the capture and its callbacks to the view model and opens its window.
+            messageRouter.AddHandler<PartialScreenshotRequestedMessage>(msg => InvokeOnUISafeThread(() =>
+            {
+                ((PartialScreenshotViewModel)screenshot.ViewModel).setActionData(msg.captureFilename, msg.successCallback, msg.cancelCallback);
+                screenshot.HandleEvent(EventWindows.Open);
+            }));
             AddWindow<EventWindowsLmsConnectMessage>("LMSConnectionView.html", new LMSConnectionViewModel(), msg => EventWindows.Open);
             AddWindow<EventWindowsLMSConnectionGroupMessage>("LMSConnectionGroupsView.html", new LMSConnectionGroupsViewModel(), msg => msg.Event);
             AddWindow<EventWindowsLmsUploadStudentGradesMessage>("LmsUploadStudentGradesView.html", new LmsUploadStudentGradesViewModel(), msg => msg.Event);
