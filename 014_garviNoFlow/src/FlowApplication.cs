@@ -184,6 +184,8 @@ namespace garviNo.Flow
             FlowBaseConfig.temp_http_folder = FlowBaseConfig.temp_folder + "http_server";
             Directory.CreateDirectory(FlowBaseConfig.temp_http_folder);
             BaseImageUtils.TempImagePath = FlowBaseConfig.temp_folder;
+            // The constructed-response gallery, as the TestBuilder's: the Gallery folder beside this assembly.
+            BaseImageUtils.GalleryPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar + "Gallery" + Path.DirectorySeparatorChar;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using AlraNiaRelay;
 using DeviceManagerStandIn;
 using Xunit;
 
@@ -85,6 +86,35 @@ namespace Tests.Flow
                 Assert.Contains("8 window=True Flow", lines);
                 Assert.Contains("8 session=Voting", lines);
                 Assert.Contains("8 questions=1:impromptu", lines);
+            }
+        }
+
+        [Fact]
+        public void ConstructedResponseReachesTwoVPadsAndTheirDrawingsAreExported()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "flow-start-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            // The teacher saves over a file of that name; Flow writes it with the HTML extension.
+            File.WriteAllText(Path.Combine(folder, "drawn"), string.Empty);
+            using (RelayServer relay = new RelayServer(8080, Path.Combine(folder, "relay")))
+            {
+                relay.Start();
+                // Two vPads join and draw; the results page draws each answer the export asks for.
+                string[] lines = Start("OnSpinnakerReady", "vpad:P1", "vpad:P2", "wait:3", "SetCOQuestion", "CrQuestionViewModel.StartQuestion", "wait:5",
+                    "vpad:P1:<shapes><shape/></shapes>", "vpad:P2:<shapes><shape/><shape/></shapes>", "QuestionLaunchViewModel.EndQuestion",
+                    "PopUpViewModel.ClickAcceptButton", "OpenSessionManagement", "file:" + Path.Combine(folder, "drawn"),
+                    "SessionResultsView.html/ExportResultsToHTML", "SessionResultsView.html/BackgroundImageLoadedExport",
+                    "SessionResultsView.html/ResponseImageGenerated:data:image/png;base64,UDE=",
+                    "SessionResultsView.html/ResponseImageGenerated:data:image/png;base64,UDI=", "wait:2");
+
+                Assert.Contains("6 session=Voting", lines);
+                // Both vPads got the question and the confirmation of their answer.
+                Assert.Contains(lines, l => l.StartsWith("9 vpads=P1:") && l.Split(',').Length == 2 && l.Split(',').All(pad => pad.Contains("+QDEF") && pad.Contains("+ACF")));
+                Assert.Contains("9 question=1 P1=<shapes><shape/></shapes>,P2=<shapes><shape/><shape/></shapes>", lines);
+                Assert.Contains("12 session=Ready", lines);
+                string html = File.ReadAllText(Path.Combine(folder, "drawn.html"));
+                Assert.Contains("<tr><td>User anon name P1</td><td><img src=\"data:image/png;base64,UDE=\"/>", html);
+                Assert.Contains("<tr><td>User anon name P2</td><td><img src=\"data:image/png;base64,UDI=\"/>", html);
             }
         }
 

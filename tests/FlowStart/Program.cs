@@ -20,7 +20,7 @@ namespace FlowStart
     /// the page sends ("Path.Method" or "Path.Method:argument"), as the page's title message; a command
     /// "View.html/Path.Method" goes to the open window of that view. Other arguments play the user and
     /// the devices: "file:PATH" answers the next file dialog with PATH, "vpad:ID" joins a vPad through the
-    /// relay, "vpad:ID:ANSWER" answers the last question the vPad was sent, "wait:SECONDS" runs the main
+    /// relay (with ID as its student id), "vpad:ID:ANSWER" answers the last question the vPad was sent, "wait:SECONDS" runs the main
     /// loop (while clickers are fed to the Device Manager stand-in). After the start and after each
     /// command it prints what the program shows, as "step name=value" lines.
     /// </summary>
@@ -123,7 +123,7 @@ namespace FlowStart
             {
                 var pad = new Tests.Flow.ClassroomVPad(FlowBaseConfig.Vpad_RelayUrl, session.vPadManager.getRemoteSessionId(), session.vPadManager.getSessionId(), argument);
                 vpads[argument] = pad;
-                pad.Send("JOIN2", "V02");
+                pad.Send("JOIN2", argument);
                 RunLoop(() => false, 3);
             }
             else if (what == "vpad")
