@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using AlraNiaRelay;
 using Xunit;
 
 namespace Tests.Flow
@@ -75,6 +76,73 @@ namespace Tests.Flow
             Assert.Contains("15 open=QuestionStatisticsView.html,ResponseGridView.html", lines);
             Assert.Contains("16 window=False Flow", lines);
             Assert.Contains("16 open=ExtendMinimiceView.html,QuestionStatisticsView.html,ResponseGridView.html", lines);
+        }
+
+        [Fact]
+        public void AssistedRegistrationOpensItsWindowAndPairsEachPressWithTheStudentShown()
+        {
+            string roster = Path.Combine(Path.GetTempPath(), "flow-start-" + Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllLines(roster, new[] { "51;Kai;Orr", "52;Lia;Pym", "53;Max;Ray" });
+            // Two clickers join once the roster is loaded; each key press comes while a student is shown.
+            string[] lines = Start("OnSpinnakerReady", "OpenUsersManagement", "file:" + roster, "UsersManagementView.html/LoadFromCSV",
+                "clicker:A00001:11", "clicker:A00002:12", "UsersManagementView.html/StartAssistedRegistry", "clicker:A00001:11:1",
+                "AssistedRegistryView.html/GoToNextStudent", "clicker:A00002:12:2", "AssistedRegistryView.html/CloseAssistedRegistry");
+
+            Assert.Contains("6 participants=A00001:11,A00002:12", lines);
+            Assert.Contains("7 session=AssistedRegistration", lines);
+            Assert.Contains("7 open=AssistedRegistryView.html,UsersManagementView.html", lines);
+            Assert.Contains("8 participants=A00001:51,A00002:12", lines);
+            Assert.Contains("10 participants=A00001:51,A00002:52", lines);
+            Assert.Contains("11 session=Ready", lines);
+            Assert.Contains("11 open=UsersManagementView.html", lines);
+        }
+
+        [Fact]
+        public void PartialScreenshotOpensItsWindowAndACropStartsTheQuestion()
+        {
+            // A clicker joins, so a question can start; the teacher cancels the first screenshot and crops the second.
+            string[] lines = Start("OnSpinnakerReady", "clicker:A00001:11", "SetMCQuestion", "ImpromptuStartQuestionPartialScreen",
+                "PartialScreenshotView.html/OnViewReady", "PartialScreenshotView.html/DoCropCancel", "ImpromptuStartQuestionPartialScreen",
+                "PartialScreenshotView.html/DoCropOperation:10,10,50,40,200,150");
+
+            Assert.Contains("4 window=False Flow", lines);
+            Assert.Contains("4 open=PartialScreenshotView.html", lines);
+            Assert.Contains("6 window=True Flow", lines);
+            Assert.Contains("6 open=", lines);
+            Assert.Contains("6 questions=", lines);
+            Assert.Contains("7 open=PartialScreenshotView.html", lines);
+            Assert.Contains("8 window=True Flow", lines);
+            Assert.Contains("8 session=Voting", lines);
+            Assert.Contains("8 questions=1:impromptu", lines);
+        }
+
+        [Fact]
+        public void ConstructedResponseReachesTwoVPadsAndTheirDrawingsAreExported()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "flow-start-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            // The teacher saves over a file of that name; Flow writes it with the HTML extension.
+            File.WriteAllText(Path.Combine(folder, "drawn"), string.Empty);
+            using (RelayServer relay = new RelayServer(8080, Path.Combine(folder, "relay")))
+            {
+                relay.Start();
+                // Two vPads join and draw; the results page draws each answer the export asks for.
+                string[] lines = Start("OnSpinnakerReady", "vpad:P1", "vpad:P2", "wait:3", "SetCOQuestion", "CrQuestionViewModel.StartQuestion", "wait:5",
+                    "vpad:P1:<shapes><shape/></shapes>", "vpad:P2:<shapes><shape/><shape/></shapes>", "QuestionLaunchViewModel.EndQuestion",
+                    "PopUpViewModel.ClickAcceptButton", "OpenSessionManagement", "file:" + Path.Combine(folder, "drawn"),
+                    "SessionResultsView.html/ExportResultsToHTML", "SessionResultsView.html/BackgroundImageLoadedExport",
+                    "SessionResultsView.html/ResponseImageGenerated:data:image/png;base64,UDE=",
+                    "SessionResultsView.html/ResponseImageGenerated:data:image/png;base64,UDI=", "wait:2");
+
+                Assert.Contains("6 session=Voting", lines);
+                // Both vPads got the question and the confirmation of their answer.
+                Assert.Contains(lines, l => l.StartsWith("9 vpads=P1:") && l.Split(',').Length == 2 && l.Split(',').All(pad => pad.Contains("+QDEF") && pad.Contains("+ACF")));
+                Assert.Contains("9 question=1 P1=<shapes><shape/></shapes>,P2=<shapes><shape/><shape/></shapes>", lines);
+                Assert.Contains("12 session=Ready", lines);
+                string html = File.ReadAllText(Path.Combine(folder, "drawn.html"));
+                Assert.Contains("<tr><td>User anon name P1</td><td><img src=\"data:image/png;base64,UDE=\"/>", html);
+                Assert.Contains("<tr><td>User anon name P2</td><td><img src=\"data:image/png;base64,UDI=\"/>", html);
+            }
         }
 
         internal static string[] Start(params string[] commands)

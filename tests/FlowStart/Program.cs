@@ -22,11 +22,12 @@ namespace FlowStart
     /// the page sends ("Path.Method" or "Path.Method:argument"), as the page's title message, or a value
     /// the page sets ("Path=:value"); a command "View.html/Path.Method" goes to the open window of that
     /// view. Other arguments play the user and the devices: "file:PATH" answers the next file dialog with
-    /// PATH, "vpad:ID" joins a vPad through the relay, "vpad:ID:ANSWER" answers the last question the vPad
-    /// was sent, "clicker:SERIAL:PAD" joins a clicker through the Device Manager stand-in (started before
+    /// PATH, "vpad:ID" joins a vPad through the relay (with ID as its student id), "vpad:ID:ANSWER" answers the
+    /// last question the vPad was sent, "clicker:SERIAL:PAD" joins a clicker through the Device Manager stand-in (started before
     /// Flow, on its port), "clicker:SERIAL:PAD:ANSWER" answers the open question, "link:" opens the
     /// vote:// link on the clipboard with the link handler, "wait:SECONDS" runs the main loop,
-    /// "close:View.html" closes that view's window. After the start and after each command it prints what the program shows, as "step name=value" lines.
+    /// "close:View.html" closes that view's window. After the start and after each command it prints what
+    /// the program shows, as "step name=value" lines.
     /// </summary>
     internal static class Program
     {
@@ -137,7 +138,7 @@ namespace FlowStart
             {
                 var pad = new Tests.Flow.ClassroomVPad(FlowBaseConfig.Vpad_RelayUrl, session.vPadManager.getRemoteSessionId(), session.vPadManager.getSessionId(), argument);
                 vpads[argument] = pad;
-                pad.Send("JOIN2", "V02");
+                pad.Send("JOIN2", argument);
                 RunLoop(() => false, 3);
             }
             else if (what == "vpad")
