@@ -3,18 +3,20 @@ using Xunit;
 namespace Tests.Desktop
 {
     /// <summary>
-    /// The started Desktop program's presenter manager (tests/DesktopStart, scenario PresenterDevice): page
-    /// messages from a played presenter device move the zone page it tracks (lesson 15, question 18; a monitor page is no zone page),
-    /// and the presenter it gives for the device follows the device's lock-all button.
+    /// The started Desktop program's presenter device server (tests/DesktopStart, scenario PresenterDevice): a played
+    /// presenter device with the mobile access password is answered connected, starts the class from its teach settings
+    /// page and becomes the presenter; its page messages move the zone page the presenter manager tracks (lesson 15,
+    /// question 18; a monitor page is no zone page), its lock-all button locks the students, and a second teacher
+    /// device is told a teacher is already connected.
     /// </summary>
     public class PresenterTests
     {
         [Fact]
-        public void PresenterDevicePagesAndButtonsReachThePresentersOfTheStartedProgram()
+        public void PresenterDeviceConnectsToTheStartedProgramAndDrivesItsPresenters()
         {
             string[] lines = StartTests.Run(StartTests.NewHome(), "PresenterDevice");
 
-            Assert.Equal(new[] { "presenter.page=15", "presenter.locks=All", "presenter.page=18" },
+            Assert.Equal(new[] { "presenter.connected=True", "presenter.presenter=True", "presenter.page=15", "presenter.locks=True,True,True,True", "presenter.page=18", "presenter.second=True False" },
                 System.Array.FindAll(lines, l => l.StartsWith("presenter.")));
         }
     }

@@ -4,8 +4,8 @@ namespace Tests.Desktop
 {
     /// <summary>
     /// The started Desktop program's screen (tests/DesktopStart, scenario Screen; under Xvfb the Xvfb display) with a
-    /// red window over its top left quarter: the screenshot manager stores a screenshot of it in a class, and a device
-    /// played over 127.0.0.1 that asks the video stream controller for the feed receives a 1024x768 frame of it.
+    /// red window over its top left quarter: the screenshot manager stores a screenshot of it in a class, and a presenter
+    /// device played over 127.0.0.1, connected to the program, that asks for the video feed receives a 1024x768 frame of it.
     /// </summary>
     public class ScreenTests
     {

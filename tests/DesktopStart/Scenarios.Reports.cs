@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
 using DeviceManagerStandIn;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Services.ServiceModel;
+using garviNo.Desktop.DeviceManagement;
 using garviNo.Desktop.SRS;
 using garviNo.Device;
 using garviNo.Device.DeviceMessages;
@@ -22,7 +22,7 @@ namespace DesktopStart
     internal static partial class Scenarios
     {
         /// <summary>
-        /// SrsReports — a played presenter device is connected to the results zone presenter; a class of pads 3, 4, 5
+        /// SrsReports — a played presenter device connects to the program, the results zone shows in a view; a class of pads 3, 4, 5
         /// starts and their clickers join as their students through the Device Manager stand-in; two multiple-choice questions are asked
         /// and ended, B marked correct on the first (pads answer B B A), C on the second (C A D); the device then shows
         /// each report page. Prints per report what the results zone shows: item summary (question:number correct,
@@ -33,12 +33,10 @@ namespace DesktopStart
         {
             DeviceManagerServer dm = DeviceManager;
             IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
-            DeviceMessenger desktopSide;
-            Socket device = PlayPresenterDevice(32, out desktopSide);
+            DeviceMessenger device = PlayPresenterDevice();
+            // The results zone's view, where the device's report pages are shown: its page sizes come from the view.
             ResultsView view = new ResultsView();
-            ResultsZonePresenterBase results = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>().CreateResultsZonePresenter(view, desktopSide);
-            results.Reconnect(view, desktopSide);   // as for a device connecting again: the page sizes come from the view
-            results.Activate();
+            ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>().CreateResultsZonePresenter(view, ApplicationContainer.Instance.ResolveConcrete<PresenterDeviceManager>().Teacher);
 
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
             StartClass("Physics", 3, 4, 5);
@@ -83,16 +81,14 @@ namespace DesktopStart
             Program.Print("reports.students", string.Join(",", Enumerable.Range(0, 10).Select(i => students.StudentPerformanceItems[i]).Where(i => i != null)
                 .OrderBy(i => i.SessionStudent.PadId).Select(i => i.SessionStudent.PadId + ":" + i.Answer + ":" + (i.Status == AnswerStatus.CheckMark ? "check" : i.Status == AnswerStatus.IncorrectMark ? "cross" : "ajar"))));
 
-            results.Deactivate();
-            device.Close();
-            desktopSide.Disconnect();
+            device.Disconnect();
         }
 
         /// <summary>The presenter device shows the page; returns the report state the results zone then shows.</summary>
-        private static T Show<T>(Socket device, ResultsView view, PageId page) where T : ResultsZoneState
+        private static T Show<T>(DeviceMessenger device, ResultsView view, PageId page) where T : ResultsZoneState
         {
             int seen = view.Count;
-            device.Send(DeviceMessenger.BuildPacket(new PageActiveDeviceMessage { PageId = page }));
+            device.SendMessage(new PageActiveDeviceMessage { PageId = page });
             WaitUntil(() => view.Since(seen).OfType<T>().Any(), "the " + page + " page is shown");
             return view.Since(seen).OfType<T>().Last();
         }

@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.Net;
-using System.Net.Sockets;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
@@ -17,9 +15,8 @@ namespace DesktopStart
     {
         /// <summary>
         /// Screen — a red window covers the top left quarter of the screen (the Xvfb display); in a class the
-        /// screenshot manager takes a screenshot; then a played device connects over 127.0.0.1, is registered
-        /// with the video stream controller as its connection would be, and asks for the video feed; the frame
-        /// it receives is decoded as the device decodes it. Prints each picture's size and whether it is red
+        /// screenshot manager takes a screenshot; then a played presenter device connects to the program over
+        /// 127.0.0.1 and asks for the video feed; the frame it receives is decoded as the device decodes it. Prints each picture's size and whether it is red
         /// inside the window's place and outside it.
         /// </summary>
         public static void Screen(string argument)
@@ -49,10 +46,11 @@ namespace DesktopStart
             }
 
             Bitmap frame = null;
+            DeviceMessenger device = PlayPresenterDevice();
             IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
             router.AddHandler<VideoFrameDeviceMessage>(m =>
             {
-                if (m.DeviceId == 42 && frame == null)
+                if (m.DeviceId == device.DeviceId && frame == null)
                 {
                     byte[] raw = new byte[m.UncompressedBufferLength];
                     new LZF().Decompress(m.Buffer, m.BufferLength, raw, raw.Length);
@@ -61,15 +59,6 @@ namespace DesktopStart
                     frame = decoded;
                 }
             });
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            socket.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
-            DeviceMessenger desktopSide = new DeviceMessenger();
-            desktopSide.ConnectClient(41, listener.AcceptSocket());
-            DeviceMessenger device = new DeviceMessenger();
-            device.ConnectClient(42, socket);
-            ApplicationContainer.Instance.ResolveConcrete<IRemoteVideoStreamController>().RegisterDevice(desktopSide);
 
             device.SendMessage(new ControlVideoFeedDeviceMessage { OpenFeed = true });
             deadline = DateTime.UtcNow.AddSeconds(20);
@@ -81,8 +70,6 @@ namespace DesktopStart
             device.SendMessage(new ControlVideoFeedDeviceMessage { OpenFeed = false });
             Program.RunLoop(0.5);
             device.Disconnect();
-            desktopSide.Disconnect();
-            listener.Stop();
             red.Destroy();
         }
 

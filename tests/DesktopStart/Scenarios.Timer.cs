@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using System.Net.Sockets;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Desktop.SRS;
 using garviNo.Device;
 using garviNo.Device.DeviceMessages;
-using Lightwave.Core.Presenters;
 using SteamPunkMessaging;
 using static garviNo.Device.ControlMap;
 
@@ -16,7 +14,7 @@ namespace DesktopStart
     internal static partial class Scenarios
     {
         /// <summary>
-        /// QuestionTimer — a class starts; a played presenter device drives the registered question zone and status
+        /// QuestionTimer — a class starts; a played presenter device connected to the program drives its question zone and status
         /// bar presenters: it switches the question timer on and takes it down five steps of 15 s, starts a verbal
         /// question, lets it count down to its next sync, pauses the question, resumes it and takes the rest off so the
         /// time runs out. Prints the timer the session holds and the timer updates the main window's page receives
@@ -24,17 +22,13 @@ namespace DesktopStart
         /// </summary>
         public static void QuestionTimer(string argument)
         {
-            IPresenterManager presenters = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>();
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
             RiaHost.RiaMessageReceiver pages = (RiaHost.RiaMessageReceiver)ApplicationContainer.Instance.ResolveConcrete<IMessageReceiver>();
             StartClass("History", 5);
 
-            DeviceMessenger desktopSide;
-            Socket device = PlayPresenterDevice(32, out desktopSide);
-            presenters.CreateStatusBarPresenter(null, desktopSide).Activate();
-            presenters.CreateQuestionZonePresenter(null, desktopSide).Activate();
-            device.Send(DeviceMessenger.BuildPacket(new PageActiveDeviceMessage { PageId = PageId.QuestionZone }));
-            Action<QuestionButtonId> click = button => device.Send(DeviceMessenger.BuildPacket(new ButtonClickDeviceMessage { PageId = PageId.QuestionZone, ButtonId = (ushort)button }));
+            DeviceMessenger device = PlayPresenterDevice();
+            device.SendMessage(new PageActiveDeviceMessage { PageId = PageId.QuestionZone });
+            Action<QuestionButtonId> click = button => device.SendMessage(new ButtonClickDeviceMessage { PageId = PageId.QuestionZone, ButtonId = (ushort)button });
             Func<string> shown = () => string.Join(",", pages.Received("Main").OfType<TimerUpdateMessage>()
                 .Select(m => (m.IsTimerRunning ? "run " : "stop ") + m.MinutesRemaining + ":" + m.SecondsRemaining.ToString("00")));
 
@@ -65,8 +59,7 @@ namespace DesktopStart
             Program.RunLoop(0.5);
             Program.Print("timer.resumed", string.Join(",", shown().Split(',').Skip(before)));
             Program.Print("timer.ended", controller.State + " " + controller.TimerEnabled + " " + controller.CountDownTimer);
-            device.Close();
-            desktopSide.Disconnect();
+            device.Disconnect();
         }
     }
 }

@@ -5,7 +5,8 @@ using FluentNHibernate.Mapping;
 namespace garviNo.Cornerstone.Domain.Repositories.Mappings
 {
     /// <summary>
-    /// Only the hashed password is stored; Password and ConfirmPassword are entry fields.
+    /// Only the hashed password is stored; Password and ConfirmPassword are entry fields. Enabled
+    /// loads into its field: its setter checks the other fields, which are not loaded yet.
     /// </summary>
     public class MobileSettingsMap : ClassMap<MobileSettings>
     {
@@ -20,7 +21,7 @@ namespace garviNo.Cornerstone.Domain.Repositories.Mappings
             Map(x => x.UrlUsedForSessionCode);
             Map(x => x.RequireSessionCode);
             Map(x => x.SessionCode);
-            Map(x => x.Enabled);
+            Map(x => x.Enabled).Access.CamelCaseField();
             Map(x => x.UseConstructedResponse);
             Map(x => x.ComputerName);
             Map(x => x.HashedPassword);

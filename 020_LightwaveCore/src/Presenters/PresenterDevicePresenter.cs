@@ -44,6 +44,11 @@ namespace Lightwave.Core.Presenters
                 if (!isPresenter.HasValue || isPresenter.Value != value)
                 {
                     isPresenter = value;
+                    // A device connected without a view only keeps the role.
+                    if (View == null)
+                    {
+                        return;
+                    }
                     View.IsPresenter = isPresenter.Value;
                     if (isPresenter.HasValue && isPresenter.Value)
                     {
@@ -75,7 +80,7 @@ namespace Lightwave.Core.Presenters
         {
             // Only presenter name updates are handled. All other connection events are ignored
             // here.
-            if (studentDevConnectionMsg.ConnectionEventType == StudentDeviceConnectionEventType.PresenterNameUpdate)
+            if (studentDevConnectionMsg.ConnectionEventType == StudentDeviceConnectionEventType.PresenterNameUpdate && View != null)
             {
                 View.HandlePresenterChanged();
             }

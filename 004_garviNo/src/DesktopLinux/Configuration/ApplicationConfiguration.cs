@@ -121,6 +121,7 @@ namespace garviNo.Desktop.Configuration
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(WebSelfHost));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IDesktopStudentDataModel), typeof(DesktopStudentDataModel));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(ISoftDeviceManager), typeof(SoftDeviceManager));
+            ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(PresenterDeviceManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IConstructedResponseSharedDisplay), typeof(ConstructedResponseSharedDisplay));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IScreenshotManager), typeof(ScreenshotManager));
             ApplicationContainer.Instance.RegisterTypeAsSingleton(typeof(IRemoteVideoStreamController), typeof(RemoteVideoStreamController));

@@ -89,17 +89,18 @@ namespace garviNo.Desktop
                 responseGridReport.MaxItemsPerPage = 40;
             }
 
-            if (studentPerformanceReport != null)
+            // A device connected without a view keeps the reports' own page sizes.
+            if (studentPerformanceReport != null && view != null)
             {
                 studentPerformanceReport.MaxItemsPerPage = view.StudentPerformanceReportMaxItemsPerPage;
             }
             
-            if (performanceSummaryReport != null)
+            if (performanceSummaryReport != null && view != null)
             {
                 performanceSummaryReport.MaxItemsPerPage = view.PerformanceSummaryReportMaxItemsPerPage;
             }
 
-            if (itemSummaryReport != null)
+            if (itemSummaryReport != null && view != null)
             {
                 itemSummaryReport.MaxItemsPerPage = view.ItemSummaryReportMaxItemsPerPage;
             }

@@ -249,7 +249,10 @@ namespace garviNo.Desktop
                 }
             }
 
-            View.SetLogicalClassInfo(className, classTime, classPeriod);
+            if (View != null)
+            {
+                View.SetLogicalClassInfo(className, classTime, classPeriod);
+            }
         }
 
         private void SendTrialEndedMessage()
