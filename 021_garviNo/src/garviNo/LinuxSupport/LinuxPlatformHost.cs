@@ -42,6 +42,9 @@ namespace garviNo.LinuxSupport
 
         private Bitmap capturedScreen = null;
 
+        /// <summary>The thread that made the host, the one running the GTK main loop.</summary>
+        private readonly Thread mainThread = Thread.CurrentThread;
+
         public LinuxPlatformHost ()
         {
             ApplicationContainer.Instance.ResolveConcrete<IVideoFeed>().Source = this;
@@ -313,13 +316,33 @@ namespace garviNo.LinuxSupport
         /// <param name="work">The task to accomplish on the main thread</param>
         public void InvokeOnMainThread (System.Action work)
         {
-            // Called from within the main loop's work, the work runs now, so it is done on return.
-            if (GLib.MainContext.Depth > 0)
+            // On the main thread, or within the main loop's work, the work runs now, so it is done on return.
+            if (Thread.CurrentThread == mainThread || GLib.MainContext.Depth > 0)
             {
                 work ();
                 return;
             }
 
+            // From another thread the work is queued on the main loop, and this thread waits until it has run.
+            using (ManualResetEvent done = new ManualResetEvent (false))
+            {
+                InvokeAsyncOnMainThread (() =>
+                {
+                    try
+                    {
+                        work ();
+                    }
+                    finally
+                    {
+                        done.Set ();
+                    }
+                });
+                done.WaitOne ();
+            }
+        }
+
+        public void InvokeAsyncOnMainThread (System.Action work)
+        {
             try
             {
                 // Work is queued, not run, so exceptions thrown inside work are not caught by this
@@ -329,16 +352,7 @@ namespace garviNo.LinuxSupport
             catch (Exception e)
             {
                 log.Warn ("Error while invoking on main thread", e);
-                return;
             }
-            finally
-            { 
-            }
-        }
-
-        public void InvokeAsyncOnMainThread (System.Action work)
-        {
-            InvokeOnMainThread (work);
         }
 
         public void BeginDrag(string data)
