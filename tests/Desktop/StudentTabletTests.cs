@@ -5,8 +5,8 @@ namespace Tests.Desktop
     /// <summary>
     /// Student tablets, through the started Desktop (tests/DesktopStart, scenario StudentTablet): a tablet
     /// whose sticker no student of the class has is refused; a tablet played over 127.0.0.1 joins with its
-    /// student's sticker, confirms its identity, receives the pushed question and its screenshot, answers,
-    /// and the answer is stored for the student and sent back.
+    /// student's sticker, confirms its identity, receives the true/false question a presenter device connected to the program starts
+    /// and the screenshot the question zone takes of it, answers, and the answer is stored for the student and sent back.
     /// </summary>
     public class StudentTabletTests
     {
@@ -19,7 +19,7 @@ namespace Tests.Desktop
             Assert.Contains("tablet.connected=True", lines);
             Assert.Contains("tablet.student=Ada Byron Connected Validated", lines);
             Assert.Contains("tablet.classroom=Algebra", lines);
-            Assert.Contains("tablet.question=Is 7 prime? TrueFalse 2", lines);
+            Assert.Contains("tablet.question=? 1 TrueFalse 2", lines);
             Assert.Contains("tablet.screenshot=VerbalSession question.jpg", lines);
             Assert.Contains("tablet.answered=True True", lines);
             Assert.Contains("tablet.stored=S-17 True", lines);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
-using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Net;
 using garviNo.Cornerstone.Configuration;
@@ -11,13 +9,11 @@ using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Messaging;
 using garviNo.Cornerstone.Services.ServiceModel;
-using garviNo.Cornerstone.Utility;
 using garviNo.Desktop.SRS;
 using garviNo.Device;
 using garviNo.Device.DeviceMessages;
 using PufferFish.Core.DataModel.Entities;
 using PufferFish.Domain;
-using SteamPunkMessaging;
 
 namespace DesktopStart
 {
@@ -25,8 +21,8 @@ namespace DesktopStart
     {
         /// <summary>
         /// A class of one student starts; a student tablet, played with the device messenger over 127.0.0.1,
-        /// joins with the student's sticker, confirms its identity, receives the question the teacher pushes
-        /// (and its screenshot) and answers it. Prints what the tablet received and what the session stored.
+        /// joins with the student's sticker, confirms its identity, receives the question the teacher starts on
+        /// a presenter device connected to the program (and its screenshot) and answers it. Prints what the tablet received and what the session stored.
         /// </summary>
         public static void StudentTablet(string argument)
         {
@@ -75,22 +71,12 @@ namespace DesktopStart
             ClassroomEntity classroom = Next<ClassroomEntity>(received);
             Program.Print("tablet.classroom", classroom.ClassName);
 
-            // The teacher pushes a question with its screenshot, as the question zone does.
-            TeachingSessionQuestion pushed = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.TrueFalse, Description = "Is 7 prime?" } };
-            Question.CreateTrueFalseResponseChoices(pushed.Question);
-            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, s =>
-            {
-                pushed.Screenshot = ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().Create();
-                pushed.Screenshot.FullImageId = Guid.NewGuid();
-                ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().Save(pushed.Screenshot);
-            });
-            string imageRefs = Path.Combine(ApplicationContainer.Instance.ResolveConcrete<IPlatformPathManager>().DefaultDataPath, "ImageRefs");
-            Directory.CreateDirectory(imageRefs);
-            using (Bitmap screen = new Bitmap(800, 600))
-            {
-                screen.Save(Path.Combine(imageRefs, pushed.Screenshot.FullImageId.ToString("N") + ".png"));
-            }
-            router.HandleMessage(new StartVerbalQuestionMessage(pushed, Lightwave.Core.QuestionMode.Verbal));
+            // The teacher starts a true/false question on the presenter device's question zone, which takes its screenshot. The
+            // device connects after the stranger: in this one process the stranger's answer reaches its messenger too.
+            DeviceMessenger presenter = PlayPresenterDevice();
+            presenter.SendMessage(new PageActiveDeviceMessage { PageId = ControlMap.PageId.QuestionZone });
+            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionTypeQZ, ButtonId = (ushort)ControlMap.QuestionTypeButtonId.TrueFalse });
+            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
             TestEntity test = Next<TestEntity>(received);
             QuestionEntity question = test.Questions.Single();
             Program.Print("tablet.question", question.QuestionDescription + " " + question.QuestionType + " " + question.NumChoices);
@@ -103,6 +89,7 @@ namespace DesktopStart
             ITeachingSessionResponse stored = controller.CurrentTeachingSessionQuestion.StudentResponses.Single();
             Program.Print("tablet.stored", stored.TeachingSessionStudent.Student.StudentId + " " + stored.DisplayValue);
             tablet.Disconnect();
+            presenter.Disconnect();
         }
 
         /// <summary>The first entity of type T the tablet receives in a data update (within 10 s), the GTK loop running meanwhile.</summary>

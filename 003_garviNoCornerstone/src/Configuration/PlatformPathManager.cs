@@ -50,9 +50,12 @@ namespace garviNo.Cornerstone.Configuration
 			return Path.Combine(ResourcesPath, filename);
 		}
 
+		/// <summary>
+		/// Named by the id without hyphens, as the student data model finds the screenshots.
+		/// </summary>
 		public virtual string GetUniqueDataFilename(string dataSubdirectory, Guid id, string extension)
 		{
-			return Path.Combine(GetDataPath(dataSubdirectory), id.ToString() + extension);
+			return Path.Combine(GetDataPath(dataSubdirectory), id.ToString("N") + extension);
 		}
 
 		/// <summary>
