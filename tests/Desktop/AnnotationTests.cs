@@ -4,7 +4,8 @@ namespace Tests.Desktop
 {
     /// <summary>
     /// The started Desktop's annotation manager on its overlay window (tests/DesktopStart, scenario Annotate): a pen
-    /// stroke from the pointer is drawn by the drawing thread in the pen's colour, and undo takes it away.
+    /// stroke of a presenter device connected to the program is drawn by the drawing thread in the pen's colour, and
+    /// the device's undo takes it away.
     /// </summary>
     public class AnnotationTests
     {

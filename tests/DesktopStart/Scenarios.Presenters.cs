@@ -32,9 +32,7 @@ namespace DesktopStart
             IMultiUserSession session = ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>();
             DeviceMessenger device = PlayPresenterDevice();
             Program.Print("presenter.connected", device.IsConnected);
-            device.SendMessage(new ButtonClickDeviceMessage { PageId = PageId.TeachSettings, ButtonId = (ushort)TeachClassButtonId.LogicalClassButton });
-            device.SendMessage(new ButtonClickDeviceMessage { PageId = PageId.TeachSettings, ButtonId = (ushort)TeachClassButtonId.StartClass });
-            WaitUntil(() => session.Presenter != null, "the device becomes the presenter");
+            StartClassFromDevice(device);
             Program.Print("presenter.presenter", session.Presenter.DeviceMessenger == ApplicationContainer.Instance.ResolveConcrete<PresenterDeviceManager>().Teacher);
 
             device.SendMessage(new PageActiveDeviceMessage { PageId = PageId.Lesson });
@@ -56,6 +54,14 @@ namespace DesktopStart
             WaitUntil(() => told, "the second device is told a teacher is connected");
             Program.Print("presenter.second", told + " " + second.IsConnected);
             device.Disconnect();
+        }
+
+        /// <summary>The device picks the anonymous class and starts it on its teach settings page, which makes it the presenter.</summary>
+        private static void StartClassFromDevice(DeviceMessenger device)
+        {
+            device.SendMessage(new ButtonClickDeviceMessage { PageId = PageId.TeachSettings, ButtonId = (ushort)TeachClassButtonId.LogicalClassButton });
+            device.SendMessage(new ButtonClickDeviceMessage { PageId = PageId.TeachSettings, ButtonId = (ushort)TeachClassButtonId.StartClass });
+            WaitUntil(() => ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>().Presenter != null, "the device becomes the presenter");
         }
 
         /// <summary>

@@ -565,6 +565,17 @@ namespace garviNo.Desktop
                 case LessonButtonId.LessonPreviousScreenshot:
                     this.PreviousScreenshot();
                     break;
+                default:
+                    // A tool button picks the tool it stands for.
+                    foreach (AnnotationToolBase tool in Tools.Values)
+                    {
+                        if (tool.ButtonId == buttonId)
+                        {
+                            this.SetAnnotationTool(tool.ToolType);
+                            break;
+                        }
+                    }
+                    break;
             }
         }
 
