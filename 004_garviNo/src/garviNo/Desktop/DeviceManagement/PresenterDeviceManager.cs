@@ -77,6 +77,7 @@ namespace garviNo.Desktop.DeviceManagement
                 DeviceMessenger device = new DeviceMessenger();
                 device.ConnectClient((uint)Interlocked.Increment(ref lastDeviceId), socket);
                 HardwareDeviceManager hardware = ApplicationContainer.Instance.ResolveConcrete<IHardwareDeviceManager>() as HardwareDeviceManager;
+                // The Desktop keeps no device version it requires: IsCompatibleVersion keeps its default, true.
                 ConnectedDeviceMessage connected = new ConnectedDeviceMessage
                 {
                     SRSReceiverFound = hardware != null && hardware.IsConnected,
