@@ -19,9 +19,13 @@ namespace Tests.Desktop
 
             string[] second = StartTests.Run(home, "Courses", "Session", "Favorites", "Teach:Biology", "Session");
             Assert.Contains("course.Biology=1 Ann Lee,2 Ann Ray", second);
+            Assert.Contains("course.Biology.byIdentifier=Biology", second);
             Assert.Contains(second, l => l.StartsWith("session=Anonymous - "));
-            Assert.Contains("favorites.0=1 Software Tutorial,2 Example Flashcards", second);
-            Assert.Contains("favorites.1=0 garviNo \"CS\" Web,1 Software Tutorial,2 Example Flashcards,3 garviNo \"CS\" Web", second);
+            // The four pages are named apart; only the first holds the default favourites.
+            Assert.Contains("favorites.0=Favorites 1: 1 Software Tutorial,2 Example Flashcards", second);
+            Assert.Contains("favorites.1=Favorites 2: 0 garviNo \"CS\" Web", second);
+            Assert.Contains("favorites.2=Favorites 3: ", second);
+            Assert.Contains("favorites.3=Favorites 4: ", second);
             // The course's class takes its students into the session.
             Assert.Contains(second, l => l.StartsWith("session=Biology ") && l.EndsWith(" students=2"));
         }
@@ -39,7 +43,16 @@ namespace Tests.Desktop
         {
             string[] lines = StartTests.Run(StartTests.NewHome(), "Tag:Sky");
             Assert.Contains("tags=1", lines);
-            Assert.Contains("tag=TrueFalse Sky at 100,50", lines);
+            Assert.Contains("tag=MultipleChoice Sky A,B,C*,D,E at 100,50", lines);
+        }
+
+        [Fact]
+        public void AdminAndTagFilesInTheTempFolderAndTheClassManagementRequestReachTheirPages()
+        {
+            string[] lines = StartTests.Run(StartTests.NewHome(), "WindowLauncher");
+            Assert.Contains("launcher.admin=ShowAdminWindowMessage left=False", lines);
+            Assert.Contains("launcher.tag=visible=True left=False", lines);
+            Assert.Contains("launcher.classes=ShowAdminWindowMessage,LaunchAdminClassManagementMessage", lines);
         }
     }
 }

@@ -21,8 +21,9 @@ namespace DesktopStart
     {
         /// <summary>
         /// A class of one student starts; a student tablet, played with the device messenger over 127.0.0.1,
-        /// joins with the student's sticker, confirms its identity, receives the question the teacher starts on
-        /// a presenter device connected to the program (and its screenshot) and answers it. Prints what the tablet received and what the session stored.
+        /// joins with the student's sticker, confirms its identity, receives the multiple-choice question the teacher
+        /// starts on a presenter device connected to the program (and its screenshot) and answers it. Prints what the
+        /// tablet received and what the session stored.
         /// </summary>
         public static void StudentTablet(string argument)
         {
@@ -71,11 +72,12 @@ namespace DesktopStart
             ClassroomEntity classroom = Next<ClassroomEntity>(received);
             Program.Print("tablet.classroom", classroom.ClassName);
 
-            // The teacher starts a true/false question on the presenter device's question zone, which takes its screenshot. The
-            // device connects after the stranger: in this one process the stranger's answer reaches its messenger too.
+            // The teacher starts a multiple-choice question of five choices on the presenter device's question zone, which
+            // takes its screenshot. The device connects after the stranger: in this one process the stranger's answer
+            // reaches its messenger too.
             DeviceMessenger presenter = PlayPresenterDevice();
             presenter.SendMessage(new PageActiveDeviceMessage { PageId = ControlMap.PageId.QuestionZone });
-            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionTypeQZ, ButtonId = (ushort)ControlMap.QuestionTypeButtonId.TrueFalse });
+            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionTypeQZ, ButtonId = (ushort)ControlMap.QuestionTypeButtonId.MC5 });
             presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
             TestEntity test = Next<TestEntity>(received);
             QuestionEntity question = test.Questions.Single();

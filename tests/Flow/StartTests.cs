@@ -36,7 +36,48 @@ namespace Tests.Flow
             Assert.Contains("5 open=LicenseInfoView.html,SettingsView.html,UsersManagementView.html", lines);
         }
 
-        private static string[] Start(params string[] commands)
+        [Fact]
+        public void MinimizeGivesWayToThePadOfTheRunningQuestion()
+        {
+            // Flow saves its settings in the user's data folder: this start keeps them in one of its own,
+            // so the automatic minimize it turns on reaches no other start.
+            string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "flow-pad-" + Guid.NewGuid().ToString("N")));
+            string[] lines;
+            try
+            {
+                // Three clickers join; two answer once the question runs.
+                lines = Start("OnSpinnakerReady", "clicker:C1:1", "clicker:C2:2", "clicker:C3:3", "OptionsViewModel.OpenSettingsPanel",
+                    "SettingsView.html/MinimizeUI=:true", "SettingsView.html/saveOptions", "SetTrueFalseQuestion", "ImpromptuStartQuestionFullScreen",
+                    "wait:3", "clicker:C1:1:1", "clicker:C2:2:2", "ExtendMinimiceView.html/ResponseGrid", "ExtendMinimiceView.html/QuestionStatistics",
+                    "close:ExtendMinimiceView.html", "Minimize");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            }
+
+            // With automatic minimize on, the started question minimizes the main window to the pad.
+            Assert.Contains("9 session=Voting", lines);
+            Assert.Contains("9 window=False Flow", lines);
+            Assert.Contains("9 open=ExtendMinimiceView.html", lines);
+            // Two of three answered: the pad shows the running time and 66 %; its commands open the
+            // response grid and the statistics of the question.
+            string running = lines.Single(l => l.StartsWith("12 pad="));
+            Assert.Matches(@"^12 pad=00:01:\d\d 66%$", running);
+            Assert.NotEqual(lines.Single(l => l.StartsWith("9 pad=")).Substring(6, 8), running.Substring(7, 8));
+            Assert.Contains("13 open=ExtendMinimiceView.html,ResponseGridView.html", lines);
+            Assert.Contains("13 grid=1=OneResponse,2=OneResponse,3=Pending", lines);
+            Assert.Contains("14 open=ExtendMinimiceView.html,QuestionStatisticsView.html,ResponseGridView.html", lines);
+            Assert.Contains("14 stats=True=1,False=1", lines);
+            // Closing the pad restores the main window; the main view's Minimize gives way to the pad again.
+            Assert.Contains("15 window=True Flow", lines);
+            Assert.Contains("15 open=QuestionStatisticsView.html,ResponseGridView.html", lines);
+            Assert.Contains("16 window=False Flow", lines);
+            Assert.Contains("16 open=ExtendMinimiceView.html,QuestionStatisticsView.html,ResponseGridView.html", lines);
+        }
+
+        internal static string[] Start(params string[] commands)
         {
             // As scripts/start-flow.sh starts Flow: with the UDisks stand-in on a private system bus.
             string bus = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "scripts", "udisks-bus.sh");

@@ -69,10 +69,23 @@ namespace FlowLinux
             AddWindow<EventWindowsLmsConnectMessage>("LMSConnectionView.html", new LMSConnectionViewModel(), msg => EventWindows.Open);
             AddWindow<EventWindowsLMSConnectionGroupMessage>("LMSConnectionGroupsView.html", new LMSConnectionGroupsViewModel(), msg => msg.Event);
             AddWindow<EventWindowsLmsUploadStudentGradesMessage>("LmsUploadStudentGradesView.html", new LmsUploadStudentGradesViewModel(), msg => msg.Event);
-            AddWindow<EventWindowsContentViewerMessage>("ContentViewerView.html", new ContentViewerViewModel(), msg => msg.Event);
+            // The content viewer is handed the question it opens for, before it shows.
+            ContentViewerViewModel contentViewer = new ContentViewerViewModel();
+            messageRouter.AddHandler<EventWindowsContentViewerMessage>(msg => { if (msg.Event == EventWindows.Open) contentViewer.SetContent(msg.quest); });
+            AddWindow<EventWindowsContentViewerMessage>("ContentViewerView.html", contentViewer, msg => msg.Event);
             // Touch mode has a main window of its own; FlowTouchMain goes to it and FlowMain back.
             AddWindow<EventWindowOpenTouchModeMessage>("MainTouchView.html", new MainTouchViewModel(),
                 msg => msg.Event == EventWindows.FlowTouchMain ? EventWindows.Open : msg.Event == EventWindows.FlowMain ? EventWindows.Close : msg.Event);
+            // The minimized pad stands for the main window: minimizing hides the main window and
+            // shows the pad, restoring (or closing the pad) hides the pad and shows the main window.
+            FlowWindow pad = AddWindow<MinimiceMainMessage>("ExtendMinimiceView.html", new ExtendMinimiceViewModel(), msg => EventWindows.Open);
+            messageRouter.AddHandler<MinimiceMainMessage>(msg => HandleEvent(EventWindows.Hide));
+            messageRouter.AddHandler<DesMinimiceMainMessage>(msg =>
+            {
+                pad.HandleEvent(EventWindows.Close);
+                HandleEvent(EventWindows.Open);
+            });
+            pad.DeleteEvent += (o, args) => messageRouter.HandleMessage(new DesMinimiceMainMessage());
 
             // The question editors get a new view model for each question they open; a finished
             // edit (Question) or Close hides them.
