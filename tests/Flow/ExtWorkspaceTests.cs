@@ -1,6 +1,7 @@
 using FlowDomain;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Flow;
+using garviNo.Flow.Messages;
 using garviNo.Flow.Services;
 using garviNo.Flow.ViewModels;
 using Xunit;
@@ -25,11 +26,11 @@ namespace Tests.Flow
                 ExtFlow.AskAndAnswer(flow, "EE0005", "35", "1");
                 ExtFlow.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
-                // Registered as FlowApplication registers it; the page that shows a running question is open.
+                // Registered as FlowApplication registers it; the main view turns on the page that shows a running question.
                 WorkspaceController workspace = new WorkspaceController();
                 ApplicationContainer.Instance.RegisterInstanceAsSingleton<WorkspaceController>(workspace);
-                QuestionLaunchViewModel launchPage = new QuestionLaunchViewModel();
-                launchPage.EnableHandlers();
+                MainViewModel main = new MainViewModel();
+                QuestionLaunchViewModel launchPage = main.QuestionLaunchViewModel;
                 try
                 {
                     using (WorkspacePeer.WorkspacePeer peer = new WorkspacePeer.WorkspacePeer(WorkspacePeer.WorkspacePeer.FlowPort()))
@@ -44,6 +45,7 @@ namespace Tests.Flow
                         Assert.True(ClassroomFlow.WaitFor(() => session.Questions.Count == asked + 1 && session.Status == FlowSessionStatus.Voting, 15));
                         Assert.Equal(FlowQuestionSource.WORKSPACE, flow.Controller.currentQuestion.QuestionSource);
                         Assert.Equal(2, flow.Controller.currentQuestion.getQuestionDefinition().Answers.Count);
+                        Assert.True(ClassroomFlow.WaitFor(() => main.QuestionLaunchingPage && launchPage.Visible, 15));
 
                         // Closing pauses the running question and asks the teacher, who accepts.
                         peer.Send("PRS_CLOSE_SESSION");
@@ -57,6 +59,7 @@ namespace Tests.Flow
                 }
                 finally
                 {
+                    flow.Router.RemoveHandler<QuestionSendAllDevicesMessage>(main.HandleQuestionSendAllDevicesMessage);
                     launchPage.DisableHandlers();
                     workspace.stopListening();
                     ExtFlow.EndQuestion(flow);

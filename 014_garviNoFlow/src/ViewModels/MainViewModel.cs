@@ -1283,9 +1283,9 @@ namespace garviNo.Flow.ViewModels
         {
             // Only these question sources switch to the launching page and turn on
             // QuestionLaunchViewModel's handlers. Any other source just closes the popup.
-            if (msg.source != FlowQuestionSource.Survey && msg.source != FlowQuestionSource.Survey &&
-                msg.source != FlowQuestionSource.Survey && msg.source != FlowQuestionSource.impromptu &&
-                msg.source != FlowQuestionSource.Survey && msg.source != FlowQuestionSource.Test)
+            if (msg.source != FlowQuestionSource.Tag && msg.source != FlowQuestionSource.Survey &&
+                msg.source != FlowQuestionSource.WORKSPACE && msg.source != FlowQuestionSource.impromptu &&
+                msg.source != FlowQuestionSource.QuestionBank && msg.source != FlowQuestionSource.Test)
             {
                 PopUpViewModel.Show = false;
                 ShowAlert = false;
