@@ -76,6 +76,7 @@ namespace AlraNia
                     sb += line;
                     line = sr.ReadLine();
                 } while (line != null);
+                sr.Close();
 
             }
             catch (Exception ex)

@@ -66,6 +66,16 @@ namespace Tests.Flow
                     Assert.Equal(session.GetUserTotalGrade(john), double.Parse((string)grade.Element("ugrade"), System.Globalization.CultureInfo.InvariantCulture), 2);
                     Assert.Equal(upload.BackToMenu, upload.PopUpViewModel.ClickAcceptButtonCallback);
                     connect.DisconnectFromLMS();
+
+                    // Blackboard: a sign-in refused (unknown user) leaves the LMS's connections free for the retry.
+                    connect.setLmsServer("1");
+                    connect.UserName = "nobody";
+                    connect.ConnectToLMS();
+                    Assert.True(ClassroomFlow.WaitFor(() => connect.LoginError, 15));
+                    connect.UserName = "ann";
+                    connect.ConnectToLMS();
+                    Assert.True(ClassroomFlow.WaitFor(() => FlowBaseConfig.Conect && flow.Controller.LmsClient is garviNo.Flow.Services.LMSClientBlackBoard, 15));
+                    connect.DisconnectFromLMS();
                 }
             }
         }

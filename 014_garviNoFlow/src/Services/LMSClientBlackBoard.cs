@@ -151,6 +151,7 @@ namespace garviNo.Flow.Services
                 sResponse = sResponse.Trim();
                 if (sResponse.IndexOf("response-error") > -1)
                 {
+                    webResponse.Close();
                     _isConnected = false;
                     return false;
                 }
