@@ -77,6 +77,34 @@ namespace Tests.Flow
             Assert.Contains("16 open=ExtendMinimiceView.html,QuestionStatisticsView.html,ResponseGridView.html", lines);
         }
 
+        [Fact]
+        public void BlackboardSignInRefusedOnceSucceedsOnTheRetryAndClosesItsWindow()
+        {
+            // A signed-in LMS is saved in Flow's settings: this start keeps them in a data folder of its own.
+            string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "flow-lms-" + Guid.NewGuid().ToString("N")));
+            string[] lines;
+            using (LmsServer.LmsHttpServer lms = new LmsServer.LmsHttpServer(new LmsServer.LmsData(System.Xml.Linq.XElement.Parse("<lms><teacher username='ann' password='secret'/></lms>"), null), 0))
+            {
+                lms.Start();
+                try
+                {
+                    lines = Start("OnSpinnakerReady", "OpenUsersManagement", "UsersManagementView.html/ConnectToLMS", "LMSConnectionView.html/setLmsServer:1",
+                        "LMSConnectionView.html/ServerURL=:" + lms.BaseUrl, "LMSConnectionView.html/UserName=:nobody", "LMSConnectionView.html/Password=:secret",
+                        "LMSConnectionView.html/ConnectToLMS", "wait:5", "LMSConnectionView.html/UserName=:ann", "LMSConnectionView.html/ConnectToLMS", "wait:5");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+                }
+            }
+
+            // The unknown user is refused and the connection window stays for the retry; the retry signs in,
+            // the window closes and the course choice opens.
+            Assert.Contains("9 open=LMSConnectionView.html,UsersManagementView.html", lines);
+            Assert.Contains("12 open=LMSConnectionGroupsView.html,UsersManagementView.html", lines);
+        }
+
         internal static string[] Start(params string[] commands)
         {
             // As scripts/start-flow.sh starts Flow: with the UDisks stand-in on a private system bus.

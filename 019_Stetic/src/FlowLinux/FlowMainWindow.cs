@@ -66,7 +66,9 @@ namespace FlowLinux
             AddWindow<EventWindowsHomeworkMessage>("HomeworkView.html", new LogginHomeWorkViewModel(), msg => msg.Event);
             AddWindow<EventWindowsAssistedRegistryMessage>("AssistedRegistryView.html", new AssistedRegistryViewModel(), msg => msg.Event);
             AddWindow<EventWindowsPartialScreenshotMessage>("PartialScreenshotView.html", new PartialScreenshotViewModel(), msg => msg.Event);
-            AddWindow<EventWindowsLmsConnectMessage>("LMSConnectionView.html", new LMSConnectionViewModel(), msg => EventWindows.Open);
+            // The LMS connection view model closes its window with LMSConnection (after sign-in too).
+            AddWindow<EventWindowsLmsConnectMessage>("LMSConnectionView.html", new LMSConnectionViewModel(),
+                msg => msg.Event == EventWindows.LMSConnection ? EventWindows.Close : msg.Event);
             AddWindow<EventWindowsLMSConnectionGroupMessage>("LMSConnectionGroupsView.html", new LMSConnectionGroupsViewModel(), msg => msg.Event);
             AddWindow<EventWindowsLmsUploadStudentGradesMessage>("LmsUploadStudentGradesView.html", new LmsUploadStudentGradesViewModel(), msg => msg.Event);
             // The content viewer is handed the question it opens for, before it shows.
