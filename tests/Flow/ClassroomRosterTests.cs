@@ -45,6 +45,19 @@ namespace Tests.Flow
                 Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert && session.RosterStudents.Count == 3, 15));
                 Assert.Equal(new[] { "Cid", "Dee", "Eve" }, session.RosterStudents.Cast<FlowStudent>().Select(s => s.FirstName));
 
+                // A blank line (or one with no separator) is the failing line: the file is refused, the roster stays.
+                string bad = Path.Combine(folder, "bad.csv");
+                File.WriteAllLines(bad, new[] { "71;Tam;Roe", "", "72;Uma;Sol", "malformedline" });
+                string failing = null;
+                System.Action<garviNo.Flow.Messages.ShowInstructionsPopupToImportRosterMessage> refused = m => failing = m.LineFail;
+                flow.Router.AddHandler(refused);
+                flow.FileDialog.Answer(bad);
+                users.RemoveStudentsRosterForLoadNewCSV();
+                Assert.True(ClassroomFlow.WaitFor(() => failing != null, 15));
+                flow.Router.RemoveHandler(refused);
+                Assert.Equal("", failing);
+                Assert.True(ClassroomFlow.WaitFor(() => session.RosterStudents.Cast<FlowStudent>().Select(s => s.FirstName).SequenceEqual(new[] { "Cid", "Dee", "Eve" }), 15));
+
                 string exported = Path.Combine(folder, "export.xlsx");
                 users.RefreshViewModel();
                 flow.FileDialog.Answer(exported);

@@ -347,9 +347,6 @@ namespace garviNo.Flow.Services
                 // Encoding.Default is the system ANSI code page, not UTF-8. The export writes with
                 // the same encoding, so the two stay compatible.
                 var allTextLines = File.ReadAllLines(filepath, Encoding.Default);
-                // words is declared outside the loop. A line with none of the three separators
-                // reuses the previous line's split fields.
-                var words = new[] { string.Empty };
                 if (!allTextLines.Any()) //file is empty
                 {
                     _messageRouter.HandleMessage(new ShowInstructionsPopupToImportRosterMessage()
@@ -370,6 +367,9 @@ namespace garviNo.Flow.Services
                     if (line == "STUDENT_ID;FIRST_NAME;LAST_NAME;DEVICE_ID") //CSV Header
                         continue;
 
+                    // Each line is split on its own. A line with none of the three separators
+                    // stays one field and is refused below as the failing line.
+                    var words = new[] { line };
                     // Separator priority is ';' then ',' then '.'. For example, "123,Ann,Lee" has
                     // no ';', so it splits on ',' into 3 fields.
                     if (line.Contains(';'))
@@ -381,11 +381,12 @@ namespace garviNo.Flow.Services
 
                     // A new FlowStudent is created for every line, and the header line gets one
                     // too, so the internal ID counter may advance before the skip.
-                    newFlowStudent = SetStudentInfoFromCSV(newFlowStudent, words);
+                    if (words.Length > 1)
+                        newFlowStudent = SetStudentInfoFromCSV(newFlowStudent, words);
                     if (!string.IsNullOrEmpty(newFlowStudent.DeviceId))
                         _sessionNeedsRestart = true;
 
-                    if (newFlowStudent.InternalId > 0)
+                    if (words.Length > 1 && newFlowStudent.InternalId > 0)
                         currentSession.AddRosterStudent(newFlowStudent);
                     else
                     {
