@@ -117,9 +117,9 @@ namespace garviNo.FlowUtils.Services
 			
 			if (fc.Run() == (int)ResponseType.Ok) {
 				response.FilePath = fc.Filename;
-				if(dialogConfig.IsSave){
-					// The extension is always added, even when the chosen name already ends with
-					// it, giving for example a.png.png.
+				if(dialogConfig.IsSave && !response.FilePath.EndsWith("." + suffix)){
+					// The extension is added only when the chosen name does not already end with
+					// it, so a.png stays a.png.
 					response.FilePath = response.FilePath + "." + suffix;
 				}
 				response.ClosedOrCancelled = false;

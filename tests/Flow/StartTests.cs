@@ -105,6 +105,16 @@ namespace Tests.Flow
             Assert.Contains("12 open=LMSConnectionGroupsView.html,UsersManagementView.html", lines);
         }
 
+        [Fact]
+        public void SessionSavedAsAnFlsNameKeepsThatName()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "flow-save-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Start("OnSpinnakerReady", "OpenSessionManagement", "file:" + Path.Combine(folder, "s1.fls"), "SessionResultsView.html/SaveSession", "wait:5");
+
+            Assert.Equal(new[] { "s1.fls" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+        }
+
         internal static string[] Start(params string[] commands)
         {
             // As scripts/start-flow.sh starts Flow: with the UDisks stand-in on a private system bus.

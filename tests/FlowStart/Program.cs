@@ -126,7 +126,16 @@ namespace FlowStart
                     if (dialog == null) return true;
                     if (dialog.Filename != argument)
                     {
-                        dialog.SetFilename(argument);
+                        // A save dialog takes a file not there yet as its folder and the name typed.
+                        if (dialog.Action == FileChooserAction.Save)
+                        {
+                            dialog.SetCurrentFolder(System.IO.Path.GetDirectoryName(argument));
+                            dialog.CurrentName = System.IO.Path.GetFileName(argument);
+                        }
+                        else
+                        {
+                            dialog.SetFilename(argument);
+                        }
                         return true;
                     }
                     dialog.Respond(ResponseType.Ok);
