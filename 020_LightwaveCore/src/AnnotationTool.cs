@@ -39,10 +39,13 @@ namespace Lightwave.Core
         /// Eraser tool
         /// </summary>
         Eraser = 6,
+        /// <summary>
+        /// Marker tool: a tool of its own, not the pen; the annotation replay skips its commands
+        /// </summary>
+        Marker = 7,
         // Names used by the desktop annotation code.
         SelectTool = Pointer,
         Marqee = Pointer,
-        Marker = Pen,
         MarkerTool = Pen,
         Sketch = Pen,
         HorizontalPen = Pen,

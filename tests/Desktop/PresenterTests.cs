@@ -5,9 +5,11 @@ namespace Tests.Desktop
     /// <summary>
     /// The started Desktop program's presenter device server (tests/DesktopStart, scenario PresenterDevice): a played
     /// presenter device with the mobile access password is answered connected, starts the class from its teach settings
-    /// page and becomes the presenter; its page messages move the zone page the presenter manager tracks (lesson 15,
-    /// question 18; a monitor page is no zone page), its lock-all button locks the students, and a second teacher
-    /// device is told a teacher is already connected.
+    /// page, gets the classroom and becomes the presenter; its page messages move the zone page the presenter manager
+    /// tracks (lesson 15, question 18; a monitor page is no zone page), its lock-all button locks the students; a
+    /// constructed-response session it starts reaches two joined tablets, their drawings come back (the device is told),
+    /// and the shared display composes both, black strokes on the left and right halves; a second teacher device is
+    /// told a teacher is already connected.
     /// </summary>
     public class PresenterTests
     {
@@ -16,7 +18,8 @@ namespace Tests.Desktop
         {
             string[] lines = StartTests.Run(StartTests.NewHome(), "PresenterDevice");
 
-            Assert.Equal(new[] { "presenter.connected=True", "presenter.presenter=True", "presenter.page=15", "presenter.locks=True,True,True,True", "presenter.page=18", "presenter.second=True False" },
+            Assert.Equal(new[] { "presenter.connected=True", "presenter.classroom=Anonymous Class", "presenter.presenter=True", "presenter.page=15", "presenter.locks=True,True,True,True", "presenter.page=18",
+                "presenter.session=True", "presenter.drawn=True", "presenter.shared=FF000000 FF000000", "presenter.second=True False" },
                 System.Array.FindAll(lines, l => l.StartsWith("presenter.")));
         }
     }

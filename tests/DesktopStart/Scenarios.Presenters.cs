@@ -1,11 +1,23 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Threading.Tasks;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
+using garviNo.Cornerstone.Messaging;
+using garviNo.Cornerstone.Services.ServiceModel;
+using garviNo.Cornerstone.Utility;
+using PufferFish.Core.DataModel.Entities;
+using PufferFish.Domain;
+using garviNo.Desktop;
 using garviNo.Desktop.DeviceManagement;
 using garviNo.Device;
 using garviNo.Device.DeviceMessages;
@@ -22,17 +34,22 @@ namespace DesktopStart
         /// <summary>
         /// PresenterDevice — a played presenter device connects to the program with the mobile access password; it picks
         /// the anonymous class and starts it on its teach settings page, shows a monitor page, presses lock-all and shows
-        /// the question zone; a second teacher device then connects. Prints whether the device was answered connected and
-        /// became the presenter, the zone page the presenter manager tracks, the students' lock state and whether the
-        /// second device was told a teacher is already connected.
+        /// the question zone; two guest tablets join, the device starts a constructed-response session, both tablets draw and
+        /// the device shares them; a second teacher device then connects. Prints whether the device was answered connected,
+        /// got the classroom and became the presenter, the zone page the presenter manager tracks, the students' lock state,
+        /// whether both tablets got the session and the device their drawings, the shared display's pixels at the strokes,
+        /// and whether the second device was told a teacher is already connected.
         /// </summary>
         public static void PresenterDevice(string argument)
         {
             IPresenterManager presenters = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>();
             IMultiUserSession session = ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>();
+            BlockingCollection<IMessage> received = new BlockingCollection<IMessage>();
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<DataUpdateDeviceMessage>(received.Add);
             DeviceMessenger device = PlayPresenterDevice();
             Program.Print("presenter.connected", device.IsConnected);
             StartClassFromDevice(device);
+            Program.Print("presenter.classroom", Next<ClassroomEntity>(received).ClassName);
             Program.Print("presenter.presenter", session.Presenter.DeviceMessenger == ApplicationContainer.Instance.ResolveConcrete<PresenterDeviceManager>().Teacher);
 
             device.SendMessage(new PageActiveDeviceMessage { PageId = PageId.Lesson });
@@ -46,6 +63,59 @@ namespace DesktopStart
             WaitUntil(() => presenters.LastZonePage == (int)PageId.QuestionZone, "the question zone is shown");
             Program.Print("presenter.page", presenters.LastZonePage);
 
+            // Two guest tablets join; the device starts a constructed-response session on a white gallery picture, each tablet
+            // draws a black stroke across its middle and sends it back, and the device shares the two on the left and right halves.
+            DeviceMessenger[] tablets = new DeviceMessenger[2];
+            Guid[] ids = new Guid[2];
+            ulong[] students = new ulong[2];
+            for (int i = 0; i < 2; i++)
+            {
+                tablets[i] = new DeviceMessenger { HostEndpoint = new IPEndPoint(IPAddress.Loopback, (int)StarfishWellKnownPorts.SoftMobiLearnerServer) };
+                tablets[i].ConnectStudentToHost(StudentEntity.CreateBytePacketFromStudentEntity(new StudentEntity { ApplicationId = "SMLA", Guest = true, StudentName = "Tab" + i, UniqueDeviceID = Guid.NewGuid() }), (c, r) => { });
+                StudentEntity joined;
+                do
+                {
+                    joined = Next<StudentEntity>(received);
+                }
+                while (joined.StudentName != "Tab" + i + " (Guest)");
+                ids[i] = joined.StudentDatabaseID.Value;
+                students[i] = joined.InstanceId;
+                tablets[i].SendMessage(new StudentConfirmedIdentityMessage { StudentDatabaseID = ids[i] });
+            }
+            Program.RunLoop(1);
+            while (received.TryTake(out _))
+            {
+            }
+            using (Bitmap white = new Bitmap(1024, 768))
+            using (MemoryStream png = new MemoryStream())
+            {
+                Graphics.FromImage(white).Clear(Color.White);
+                white.Save(png, ImageFormat.Png);
+                device.SendMessage(new StartConstructedResponseDeviceMessage { TemplateType = ConstructedResponseBackgroundTemplateType.Gallery, DataID = Guid.NewGuid(), Name = "white.png", DataBuffer = png.ToArray() });
+            }
+            Program.Print("presenter.session", students.All(Updates(received, 2, true).Contains));
+            for (int i = 0; i < 2; i++)
+            {
+                tablets[i].SendMessage(new MobileApplicationAnnotationDataDeviceMessage { StudentDatabaseID = ids[i], AnnotationCommands = new List<IAnnotationMetaCommand>
+                {
+                    new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 200, PosY = 384, IsLeftButtonDown = true, Order = 1 },
+                    new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 800, PosY = 384, IsLeftButtonDown = true, Order = 2 },
+                    new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 800, PosY = 384, Order = 3 },
+                } });
+            }
+            // The device is told of each drawing that comes back.
+            Program.Print("presenter.drawn", students.All(Updates(received, 2, false).Contains));
+            device.SendMessage(new ShareStudentContentDeviceMessage { SharedStudents = new List<ShareStudentContentDeviceMessage.ShareStudentContentInfo>
+            {
+                new ShareStudentContentDeviceMessage.ShareStudentContentInfo { StudentDatabaseId = ids[0], Region = SharedRegion.Left },
+                new ShareStudentContentDeviceMessage.ShareStudentContentInfo { StudentDatabaseId = ids[1], Region = SharedRegion.Right },
+            } });
+            // The shared display's surface at the middles of the strokes on either half.
+            Bitmap shared = (Bitmap)typeof(ConstructedResponseSharedDisplay).GetField("compositeSurface", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ApplicationContainer.Instance.ResolveConcrete<IConstructedResponseSharedDisplay>());
+            WaitUntil(() => shared.GetPixel(shared.Width * 3 / 4, shared.Height / 2).A == 255, "the shared display shows both students");
+            Program.Print("presenter.shared", string.Join(" ", new[] { shared.GetPixel(shared.Width / 4, shared.Height / 2), shared.GetPixel(shared.Width * 3 / 4, shared.Height / 2) }.Select(c => c.ToArgb().ToString("X8"))));
+            Array.ForEach(tablets, t => t.Disconnect());
+
             // Last: in this one process the answer to the second device reaches the first device's messenger too.
             DeviceMessenger second = new DeviceMessenger { HostEndpoint = device.HostEndpoint };
             bool told = false;
@@ -54,6 +124,21 @@ namespace DesktopStart
             WaitUntil(() => told, "the second device is told a teacher is connected");
             Program.Print("presenter.second", told + " " + second.IsConnected);
             device.Disconnect();
+        }
+
+        /// <summary>The students of the first count data updates (with the constructed-response session, or without) the devices receive.</summary>
+        private static List<ulong> Updates(BlockingCollection<IMessage> received, int count, bool withSession)
+        {
+            List<ulong> students = new List<ulong>();
+            while (students.Count < count)
+            {
+                DataUpdateDeviceMessage update = Next<DataUpdateDeviceMessage>(received);
+                if (update.DeltaEntityList.OfType<ConstructedResponseSessionEntity>().Any() == withSession)
+                {
+                    students.AddRange(update.DeltaEntityList.OfType<StudentEntity>().Select(e => e.InstanceId));
+                }
+            }
+            return students;
         }
 
         /// <summary>The device picks the anonymous class and starts it on its teach settings page, which makes it the presenter.</summary>

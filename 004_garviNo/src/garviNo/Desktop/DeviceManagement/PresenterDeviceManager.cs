@@ -13,6 +13,7 @@ namespace garviNo.Desktop.DeviceManagement
     using garviNo.Cornerstone.Messaging;
     using garviNo.Cornerstone.Utility;
     using garviNo.Desktop.SRS;
+    using garviNo.Desktop.StudentApplication;
     using garviNo.Device;
     using garviNo.Device.DeviceMessages;
     using Lightwave.Core;
@@ -23,8 +24,8 @@ namespace garviNo.Desktop.DeviceManagement
     /// its 256-byte hello ("LWVT", version major and minor, the password padded with zeros) and is
     /// answered with a Connected message: connected when no other teacher device is connected and
     /// the password matches the mobile access password of the mobile settings (its stored hash). A
-    /// connected device gets the presenters of its pages, is a potential presenter and may take
-    /// the video feed; all of that is undone when it disconnects.
+    /// connected device gets the presenters of its pages, is a potential presenter, may take the
+    /// video feed and is the teacher of the students' model; all of that is undone when it disconnects.
     /// </summary>
     public class PresenterDeviceManager
     {
@@ -104,6 +105,8 @@ namespace garviNo.Desktop.DeviceManagement
                 AddPresenters(device);
                 device.OnCommunicationError += (messenger, error) => RemovePresenters(messenger);
                 device.SendMessage(connected);
+                // Registered with the students' model once told it is connected: a late teacher is sent the class at once.
+                ApplicationContainer.Instance.ResolveConcrete<IDesktopStudentDataModel>().RegisterTeacher(device);
                 log.Info("Presenter device connected: " + device.DeviceId);
             }
             catch (Exception ex)
@@ -161,6 +164,7 @@ namespace garviNo.Desktop.DeviceManagement
             ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>().RemovePotentialPresenter(presenter);
             presenters.RemovePresenter(presenter);
             ApplicationContainer.Instance.ResolveConcrete<IRemoteVideoStreamController>().RemoveDevice(device);
+            ApplicationContainer.Instance.ResolveConcrete<IDesktopStudentDataModel>().UnRegisterTeacher(device);
             // The teach class presenter is made anew for each device; the others are kept for the next one.
             pages[0].Dispose();
             foreach (PresenterBase page in pages)

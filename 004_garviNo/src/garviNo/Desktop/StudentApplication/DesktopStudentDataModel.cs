@@ -185,6 +185,7 @@ namespace garviNo.Desktop.StudentApplication
             // add handlers for constructed response sessions
             messageRouter.AddHandler<StartConstructedResponseDeviceMessage>(StartConstructedResponseSession);
             messageRouter.AddHandler<EndConstructedResponseDeviceMessage>(HandleEndConstructedResponseDeviceMessage);
+            messageRouter.AddHandler<MobileApplicationAnnotationDataDeviceMessage>(m => HandleIncommingAnnotationData(m.StudentDatabaseID, m.AnnotationCommands));
 
             // add handler for ExamView state changes
             messageRouter.AddHandler<ExamViewStateMessage>(HandleExamViewStateChanged);
