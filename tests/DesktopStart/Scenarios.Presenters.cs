@@ -35,10 +35,11 @@ namespace DesktopStart
         /// PresenterDevice — a played presenter device connects to the program with the mobile access password; it picks
         /// the anonymous class and starts it on its teach settings page, shows a monitor page, presses lock-all and shows
         /// the question zone; two guest tablets join, the device starts a constructed-response session, both tablets draw and
-        /// the device shares them; a second teacher device then connects. Prints whether the device was answered connected,
+        /// the device shares them; it shows the ExamView tab; a second teacher device then connects. Prints whether the device was answered connected,
         /// got the classroom and became the presenter, the zone page the presenter manager tracks, the students' lock state,
         /// whether both tablets got the session and the device their drawings, the shared display's pixels at the strokes,
-        /// and whether the second device was told a teacher is already connected.
+        /// whether the ExamView reader's window is shown when the device shows the ExamView tab with the reader holding a
+        /// file, and whether the second device was told a teacher is already connected.
         /// </summary>
         public static void PresenterDevice(string argument)
         {
@@ -116,6 +117,15 @@ namespace DesktopStart
             Program.Print("presenter.shared", string.Join(" ", new[] { shared.GetPixel(shared.Width / 4, shared.Height / 2), shared.GetPixel(shared.Width * 3 / 4, shared.Height / 2) }.Select(c => c.ToArgb().ToString("X8"))));
             Array.ForEach(tablets, t => t.Disconnect());
 
+            // The ExamView reader holds a file and its window (a rich UI page) is there; the device shows the question zone's
+            // ExamView tab.
+            ApplicationContainer.Instance.ResolveConcrete<IExamViewReaderManager>().OpenFile("unit3.bnk");
+            ReaderWindow reader = new ReaderWindow();
+            ApplicationContainer.Instance.ResolveConcrete<RIAWindowManagerBase>().RegisterWindow(RIAWindow.ExamViewReader, reader);
+            device.SendMessage(new ButtonClickDeviceMessage { PageId = PageId.QuestionZone, ButtonId = (ushort)QuestionButtonId.ExamViewTab });
+            WaitUntil(() => reader.Shown, "the reader window is shown");
+            Program.Print("presenter.reader", reader.Shown);
+
             // Last: in this one process the answer to the second device reaches the first device's messenger too.
             DeviceMessenger second = new DeviceMessenger { HostEndpoint = device.HostEndpoint };
             bool told = false;
@@ -139,6 +149,21 @@ namespace DesktopStart
                 }
             }
             return students;
+        }
+
+        /// <summary>The ExamView reader's window, a rich UI page: it only notes that it is shown.</summary>
+        private class ReaderWindow : IWindow
+        {
+            public bool Shown { get; private set; }
+
+            public void ShowWindow() { Shown = true; }
+            public void HideWindow() { Shown = false; }
+            public void SetTitle(string title) { }
+            public void SetUrl(string url, Action navigationCompleteHandler) { }
+            public void ShowIndeterminateProgress(bool show, string text) { }
+            public void ExecuteJavascript(string script) { }
+            public void Refresh() { }
+            public void Display(Bitmap bitmapToDisplay, Rectangle dirtyRect) { }
         }
 
         /// <summary>The device picks the anonymous class and starts it on its teach settings page, which makes it the presenter.</summary>
