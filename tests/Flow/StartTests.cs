@@ -40,23 +40,11 @@ namespace Tests.Flow
         [Fact]
         public void MinimizeGivesWayToThePadOfTheRunningQuestion()
         {
-            // Flow saves its settings in the user's data folder: this start keeps them in one of its own,
-            // so the automatic minimize it turns on reaches no other start.
-            string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "flow-pad-" + Guid.NewGuid().ToString("N")));
-            string[] lines;
-            try
-            {
-                // Three clickers join; two answer once the question runs.
-                lines = Start("OnSpinnakerReady", "clicker:C1:1", "clicker:C2:2", "clicker:C3:3", "OptionsViewModel.OpenSettingsPanel",
-                    "SettingsView.html/MinimizeUI=:true", "SettingsView.html/saveOptions", "SetTrueFalseQuestion", "ImpromptuStartQuestionFullScreen",
-                    "wait:3", "clicker:C1:1:1", "clicker:C2:2:2", "ExtendMinimiceView.html/ResponseGrid", "ExtendMinimiceView.html/QuestionStatistics",
-                    "close:ExtendMinimiceView.html", "Minimize");
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-            }
+            // Three clickers join; two answer once the question runs.
+            string[] lines = Start("OnSpinnakerReady", "clicker:C1:1", "clicker:C2:2", "clicker:C3:3", "OptionsViewModel.OpenSettingsPanel",
+                "SettingsView.html/MinimizeUI=:true", "SettingsView.html/saveOptions", "SetTrueFalseQuestion", "ImpromptuStartQuestionFullScreen",
+                "wait:3", "clicker:C1:1:1", "clicker:C2:2:2", "ExtendMinimiceView.html/ResponseGrid", "ExtendMinimiceView.html/QuestionStatistics",
+                "close:ExtendMinimiceView.html", "Minimize");
 
             // With automatic minimize on, the started question minimizes the main window to the pad.
             Assert.Contains("9 session=Voting", lines);
@@ -148,23 +136,13 @@ namespace Tests.Flow
         [Fact]
         public void BlackboardSignInRefusedOnceSucceedsOnTheRetryAndClosesItsWindow()
         {
-            // A signed-in LMS is saved in Flow's settings: this start keeps them in a data folder of its own.
-            string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "flow-lms-" + Guid.NewGuid().ToString("N")));
             string[] lines;
             using (LmsServer.LmsHttpServer lms = new LmsServer.LmsHttpServer(new LmsServer.LmsData(System.Xml.Linq.XElement.Parse("<lms><teacher username='ann' password='secret'/></lms>"), null), 0))
             {
                 lms.Start();
-                try
-                {
-                    lines = Start("OnSpinnakerReady", "OpenUsersManagement", "UsersManagementView.html/ConnectToLMS", "LMSConnectionView.html/setLmsServer:1",
-                        "LMSConnectionView.html/ServerURL=:" + lms.BaseUrl, "LMSConnectionView.html/UserName=:nobody", "LMSConnectionView.html/Password=:secret",
-                        "LMSConnectionView.html/ConnectToLMS", "wait:5", "LMSConnectionView.html/UserName=:ann", "LMSConnectionView.html/ConnectToLMS", "wait:5");
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-                }
+                lines = Start("OnSpinnakerReady", "OpenUsersManagement", "UsersManagementView.html/ConnectToLMS", "LMSConnectionView.html/setLmsServer:1",
+                    "LMSConnectionView.html/ServerURL=:" + lms.BaseUrl, "LMSConnectionView.html/UserName=:nobody", "LMSConnectionView.html/Password=:secret",
+                    "LMSConnectionView.html/ConnectToLMS", "wait:5", "LMSConnectionView.html/UserName=:ann", "LMSConnectionView.html/ConnectToLMS", "wait:5");
             }
 
             // The unknown user is refused and the connection window stays for the retry; the retry signs in,
@@ -195,6 +173,8 @@ namespace Tests.Flow
                 RedirectStandardError = true,
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // Flow saves its settings in the user's data folder: each start keeps them in one of its own.
+            start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(Path.GetTempPath(), "flow-data-" + Guid.NewGuid().ToString("N"));
             using (Process process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
