@@ -7,8 +7,9 @@ namespace Tests.Desktop
     /// presenter device with the mobile access password is answered connected, starts the class from its teach settings
     /// page, gets the classroom and becomes the presenter; its page messages move the zone page the presenter manager
     /// tracks (lesson 15, question 18; a monitor page is no zone page), its lock-all button locks the students; a
-    /// constructed-response session it starts reaches two joined tablets, their drawings come back (the device is told),
-    /// and the shared display composes both, black strokes on the left and right halves; its ExamView tab, with the
+    /// constructed-response session it starts on a gallery picture, then on the BlankScreen and Graph templates, reaches two
+    /// joined tablets, their drawings come back (the device is told), and the shared display composes both, black strokes
+    /// on the left and right halves over the white background; its ExamView tab, with the
     /// ExamView reader holding a file, shows the reader's window through the rich UI window manager; a second teacher
     /// device is told a teacher is already connected.
     /// </summary>
@@ -20,7 +21,8 @@ namespace Tests.Desktop
             string[] lines = StartTests.Run(StartTests.NewHome(), "PresenterDevice");
 
             Assert.Equal(new[] { "presenter.connected=True", "presenter.classroom=Anonymous Class", "presenter.presenter=True", "presenter.page=15", "presenter.locks=True,True,True,True", "presenter.page=18",
-                "presenter.session=True", "presenter.drawn=True", "presenter.shared=FF000000 FF000000", "presenter.reader=True", "presenter.second=True False" },
+                "presenter.session=True", "presenter.drawn=True", "presenter.shared=FF000000 FF000000 FFFFFFFF", "presenter.session=True", "presenter.drawn=True", "presenter.shared=FF000000 FF000000 FFFFFFFF",
+                "presenter.session=True", "presenter.drawn=True", "presenter.shared=FF000000 FF000000 FFFFFFFF", "presenter.reader=True", "presenter.second=True False" },
                 System.Array.FindAll(lines, l => l.StartsWith("presenter.")));
         }
     }

@@ -64,8 +64,10 @@ namespace DesktopStart
             WaitUntil(() => presenters.LastZonePage == (int)PageId.QuestionZone, "the question zone is shown");
             Program.Print("presenter.page", presenters.LastZonePage);
 
-            // Two guest tablets join; the device starts a constructed-response session on a white gallery picture, each tablet
-            // draws a black stroke across its middle and sends it back, and the device shares the two on the left and right halves.
+            // Two guest tablets join; the device starts a constructed-response session on a white gallery picture, then one on each
+            // of the BlankScreen and Graph templates (white placeholder backgrounds); each time each tablet draws a black stroke
+            // across its middle (then lower, a new row each time: under libgdiplus, clearing the right half also clears the upper
+            // left quarter) and sends it back, and the device shares the two on the left and right halves, then stops sharing.
             DeviceMessenger[] tablets = new DeviceMessenger[2];
             Guid[] ids = new Guid[2];
             ulong[] students = new ulong[2];
@@ -83,38 +85,44 @@ namespace DesktopStart
                 students[i] = joined.InstanceId;
                 tablets[i].SendMessage(new StudentConfirmedIdentityMessage { StudentDatabaseID = ids[i] });
             }
-            Program.RunLoop(1);
-            while (received.TryTake(out _))
-            {
-            }
-            using (Bitmap white = new Bitmap(1024, 768))
-            using (MemoryStream png = new MemoryStream())
-            {
-                Graphics.FromImage(white).Clear(Color.White);
-                white.Save(png, ImageFormat.Png);
-                device.SendMessage(new StartConstructedResponseDeviceMessage { TemplateType = ConstructedResponseBackgroundTemplateType.Gallery, DataID = Guid.NewGuid(), Name = "white.png", DataBuffer = png.ToArray() });
-            }
-            Program.Print("presenter.session", students.All(Updates(received, 2, true).Contains));
-            for (int i = 0; i < 2; i++)
-            {
-                tablets[i].SendMessage(new MobileApplicationAnnotationDataDeviceMessage { StudentDatabaseID = ids[i], AnnotationCommands = new List<IAnnotationMetaCommand>
-                {
-                    new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 200, PosY = 384, IsLeftButtonDown = true, Order = 1 },
-                    new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 800, PosY = 384, IsLeftButtonDown = true, Order = 2 },
-                    new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 800, PosY = 384, Order = 3 },
-                } });
-            }
-            // The device is told of each drawing that comes back.
-            Program.Print("presenter.drawn", students.All(Updates(received, 2, false).Contains));
-            device.SendMessage(new ShareStudentContentDeviceMessage { SharedStudents = new List<ShareStudentContentDeviceMessage.ShareStudentContentInfo>
-            {
-                new ShareStudentContentDeviceMessage.ShareStudentContentInfo { StudentDatabaseId = ids[0], Region = SharedRegion.Left },
-                new ShareStudentContentDeviceMessage.ShareStudentContentInfo { StudentDatabaseId = ids[1], Region = SharedRegion.Right },
-            } });
-            // The shared display's surface at the middles of the strokes on either half.
             Bitmap shared = (Bitmap)typeof(ConstructedResponseSharedDisplay).GetField("compositeSurface", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ApplicationContainer.Instance.ResolveConcrete<IConstructedResponseSharedDisplay>());
-            WaitUntil(() => shared.GetPixel(shared.Width * 3 / 4, shared.Height / 2).A == 255, "the shared display shows both students");
-            Program.Print("presenter.shared", string.Join(" ", new[] { shared.GetPixel(shared.Width / 4, shared.Height / 2), shared.GetPixel(shared.Width * 3 / 4, shared.Height / 2) }.Select(c => c.ToArgb().ToString("X8"))));
+            ConstructedResponseBackgroundTemplateType[] templates = { ConstructedResponseBackgroundTemplateType.Gallery, ConstructedResponseBackgroundTemplateType.BlankScreen, ConstructedResponseBackgroundTemplateType.Graph };
+            for (int t = 0; t < templates.Length; t++)
+            {
+                int row = 384 + 96 * t, y = shared.Height / 4 + row * shared.Height / 1536;
+                Program.RunLoop(1);
+                while (received.TryTake(out _))
+                {
+                }
+                using (Bitmap white = new Bitmap(1024, 768))
+                using (MemoryStream png = new MemoryStream())
+                {
+                    Graphics.FromImage(white).Clear(Color.White);
+                    white.Save(png, ImageFormat.Png);
+                    device.SendMessage(new StartConstructedResponseDeviceMessage { TemplateType = templates[t], DataID = Guid.NewGuid(), Name = "white.png", DataBuffer = t == 0 ? png.ToArray() : null });
+                }
+                Program.Print("presenter.session", students.All(Updates(received, 2, true).Contains));
+                for (int i = 0; i < 2; i++)
+                {
+                    tablets[i].SendMessage(new MobileApplicationAnnotationDataDeviceMessage { StudentDatabaseID = ids[i], AnnotationCommands = new List<IAnnotationMetaCommand>
+                    {
+                        new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 200, PosY = row, IsLeftButtonDown = true, Order = 1 },
+                        new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 800, PosY = row, IsLeftButtonDown = true, Order = 2 },
+                        new AnnotationMetaCommand { AnnotationToolId = (short)AnnotationTool.Pen, Color = (short)ToolColor.Black, Width = (short)Sizes.Large, PosX = 800, PosY = row, Order = 3 },
+                    } });
+                }
+                // The device is told of each drawing that comes back.
+                Program.Print("presenter.drawn", students.All(Updates(received, 2, false).Contains));
+                device.SendMessage(new ShareStudentContentDeviceMessage { SharedStudents = new List<ShareStudentContentDeviceMessage.ShareStudentContentInfo>
+                {
+                    new ShareStudentContentDeviceMessage.ShareStudentContentInfo { StudentDatabaseId = ids[0], Region = SharedRegion.Left },
+                    new ShareStudentContentDeviceMessage.ShareStudentContentInfo { StudentDatabaseId = ids[1], Region = SharedRegion.Right },
+                } });
+                // The shared display's surface at the middles of the strokes on either half, and left of the left stroke (the background).
+                WaitUntil(() => shared.GetPixel(shared.Width / 4, y).ToArgb() == Color.Black.ToArgb() && shared.GetPixel(shared.Width * 3 / 4, y).ToArgb() == Color.Black.ToArgb(), "the shared display shows both students");
+                Program.Print("presenter.shared", string.Join(" ", new[] { shared.GetPixel(shared.Width / 4, y), shared.GetPixel(shared.Width * 3 / 4, y), shared.GetPixel(shared.Width / 40, y) }.Select(c => c.ToArgb().ToString("X8"))));
+                device.SendMessage(new ShareStudentContentDeviceMessage());
+            }
             Array.ForEach(tablets, t => t.Disconnect());
 
             // The ExamView reader holds a file and its window (a rich UI page) is there; the device shows the question zone's
