@@ -105,22 +105,22 @@ namespace garviNo.Cornerstone.Utility
                 }
             }
 
-            // old Mac code
-            if (Platform.isMac)
+            // old Mac code; Linux opens the same way with xdg-open
+            if (Platform.isMac || Platform.isLinux)
             {
-                // Double quotes are escaped so the path reaches "open" as one quoted argument.
+                // Double quotes are escaped so the path reaches the opener as one quoted argument.
                 // args is appended unescaped.
                 string escapedPath = path.Replace("\"", "\\\"");
+                string opener = Platform.isMac ? "open" : "xdg-open";
                 if (args == null)
                 {
-                    startInfo = new ProcessStartInfo("open", "\"" + escapedPath + "\"");
+                    startInfo = new ProcessStartInfo(opener, "\"" + escapedPath + "\"");
                 }
                 else
                 {
-                    startInfo = new ProcessStartInfo("open", "\"" + escapedPath + "\" " + args);
+                    startInfo = new ProcessStartInfo(opener, "\"" + escapedPath + "\" " + args);
                 }
-                // The "open" command runs directly, without shell execution. On a platform that is
-                // neither Windows nor Mac, nothing is launched.
+                // The opener runs directly, without shell execution.
                 startInfo.UseShellExecute = false;
                 Process.Start(startInfo);
             }

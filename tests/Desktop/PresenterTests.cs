@@ -23,5 +23,34 @@ namespace Tests.Desktop
                 "presenter.session=True", "presenter.drawn=True", "presenter.shared=FF000000 FF000000", "presenter.reader=True", "presenter.second=True False" },
                 System.Array.FindAll(lines, l => l.StartsWith("presenter.")));
         }
+
+        /// <summary>
+        /// Scenario PresenterPages: the device's select-class, favourites, notes and end-class pages. The test makes the
+        /// ExamView file and plays the desktop's opener, an xdg-open first on the program's PATH that records its argument.
+        /// </summary>
+        [Fact]
+        public void PresenterDevicePagesSelectTheClassOpenFavouritesPostANoteAndEndTheClass()
+        {
+            string folder = StartTests.NewHome();
+            string opener = System.IO.Path.Combine(folder, "xdg-open");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "unit4.bnk"), "ExamView bank");
+            System.IO.File.WriteAllText(opener, "#!/bin/sh\nprintf '%s' \"$1\" > '" + folder + "/opened'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + opener).WaitForExit();
+            string path = System.Environment.GetEnvironmentVariable("PATH");
+            System.Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            string[] lines;
+            try
+            {
+                lines = StartTests.Run(StartTests.NewHome(), "PresenterPages:" + folder);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("PATH", path);
+            }
+
+            Assert.Equal(new[] { "pages.course=Anonymous", "pages.opened=http://www.vendor.example/", "pages.reader=unit4.bnk", "pages.note=True 255,204,242,204",
+                "pages.ended=EndClass", "pages.second=StartClass" }, System.Array.FindAll(lines, l => l.StartsWith("pages.")));
+            Assert.DoesNotContain(lines, l => l.Contains(" ERROR "));
+        }
     }
 }

@@ -74,6 +74,9 @@ namespace garviNo.Desktop
             {
                 log.Warn("Cannot get number of courses in current term: " + numberOfCourses.Message);
             }
+            // A presenter of the device has no desktop view to show the page in.
+            if (View == null)
+                return;
             courses = GetClassesToShow(0);
             View.ShowSelectClassesPage(courses, 1, totalNumberOfPages());
         }
@@ -183,6 +186,8 @@ namespace garviNo.Desktop
         /// </summary>
         public override void PageUp()
         {
+            if (View == null)
+                return;
             if (pageIndex > 0)
                 pageIndex--;
             else
@@ -197,6 +202,8 @@ namespace garviNo.Desktop
         /// </summary>
         public override void PageDown()
         {
+            if (View == null)
+                return;
             if (pageIndex < totalNumberOfPages() - 1)
                 pageIndex++;
             else

@@ -138,6 +138,10 @@ namespace garviNo.Desktop.DeviceManagement
                 presenters.CreateQuestionZonePresenter(null, device),
                 presenters.CreateResultsZonePresenter(null, device),
                 presenters.CreateStatusBarPresenter(null, device),
+                presenters.CreateSelectClassPresenter(null, device),
+                presenters.CreateNotesPresenter(null, device),
+                presenters.CreateFavoritesPresenter(null, device),
+                presenters.CreateEndClassPresenter(null, device),
             };
             foreach (PresenterBase page in pages)
             {
@@ -165,8 +169,10 @@ namespace garviNo.Desktop.DeviceManagement
             presenters.RemovePresenter(presenter);
             ApplicationContainer.Instance.ResolveConcrete<IRemoteVideoStreamController>().RemoveDevice(device);
             ApplicationContainer.Instance.ResolveConcrete<IDesktopStudentDataModel>().UnRegisterTeacher(device);
-            // The teach class presenter is made anew for each device; the others are kept for the next one.
+            // The teach class, select class and notes presenters are made anew for each device; the others are kept for the next one.
             pages[0].Dispose();
+            pages[6].Dispose();
+            pages[7].Dispose();
             foreach (PresenterBase page in pages)
             {
                 page.Deactivate();
