@@ -6,8 +6,10 @@ namespace Tests.Desktop
     /// Student tablets, through the started Desktop (tests/DesktopStart, scenario StudentTablet): a tablet
     /// whose sticker no student of the class has is refused; a tablet played over 127.0.0.1 joins with its
     /// student's sticker, confirms its identity, receives the multiple-choice question (with its choices) a presenter
-    /// device connected to the program starts and the screenshot the question zone takes of it, answers, and the answer
-    /// is stored for the student and sent back.
+    /// device connected to the program starts and the screenshot the question zone takes of it, answers B, and the answer
+    /// is stored for the student and sent back; the device stops it and starts a second question, which the second
+    /// student answers C on a clicker through the Device Manager stand-in. Both answers and both questions' screenshots are
+    /// in the database, read back in a new session, and no error is logged.
     /// </summary>
     public class StudentTabletTests
     {
@@ -22,8 +24,10 @@ namespace Tests.Desktop
             Assert.Contains("tablet.classroom=Algebra", lines);
             Assert.Contains("tablet.question=? 1 MultipleChoice 5", lines);
             Assert.Contains("tablet.screenshot=VerbalSession question.jpg", lines);
-            Assert.Contains("tablet.answered=True A", lines);
-            Assert.Contains("tablet.stored=S-17 A", lines);
+            Assert.Contains("tablet.answered=True B", lines);
+            Assert.Contains("tablet.stored=S-17 B", lines);
+            Assert.Contains("tablet.saved=1 shot:7 B;2 shot:8 C", lines);
+            Assert.DoesNotContain(lines, l => l.Contains(" ERROR "));
         }
     }
 }

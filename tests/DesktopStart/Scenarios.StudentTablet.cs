@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using DeviceManagerStandIn;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Domain.Repositories;
@@ -20,13 +21,15 @@ namespace DesktopStart
     internal static partial class Scenarios
     {
         /// <summary>
-        /// A class of one student starts; a student tablet, played with the device messenger over 127.0.0.1,
+        /// A class of two students starts; the first student's tablet, played with the device messenger over 127.0.0.1,
         /// joins with the student's sticker, confirms its identity, receives the multiple-choice question the teacher
-        /// starts on a presenter device connected to the program (and its screenshot) and answers it. Prints what the
-        /// tablet received and what the session stored.
+        /// starts on a presenter device connected to the program (and its screenshot) and answers it; the device stops it
+        /// and starts a second one, which the second student answers on a clicker through the Device Manager stand-in.
+        /// Prints what the tablet received, what the session stored and what the database holds, read back in a new session.
         /// </summary>
         public static void StudentTablet(string argument)
         {
+            DeviceManagerServer dm = DeviceManager;
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
             Guid courseId = Guid.Empty;
             Guid screenshotId = Guid.Empty;
@@ -41,6 +44,12 @@ namespace DesktopStart
                 course.Name = "Algebra";
                 course.Period = "1";
                 course.AddStudent(student, 7);
+                IStudent second = ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().Create();
+                second.StudentId = "S-18";
+                second.FirstName = "Alan";
+                second.LastName = "Kay";
+                ApplicationContainer.Instance.ResolveConcrete<IStudentRepository>().Save(second);
+                course.AddStudent(second, 8);
                 ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().Save(course);
                 courseId = course.Id;
             });
@@ -85,11 +94,28 @@ namespace DesktopStart
             BulkDataDeviceMessage screenshot = Next<BulkDataDeviceMessage>(received);
             Program.Print("tablet.screenshot", screenshot.ContentOwner + " " + screenshot.Name);
 
-            tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "A" });
+            tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 1, Answer = "B" });
             QuestionEntity answered = Next<QuestionEntity>(received);
             Program.Print("tablet.answered", answered.Answered + " " + answered.Answer);
             ITeachingSessionResponse stored = controller.CurrentTeachingSessionQuestion.StudentResponses.Single();
             Program.Print("tablet.stored", stored.TeachingSessionStudent.Student.StudentId + " " + stored.DisplayValue);
+
+            // The device stops the question, readies the next one and starts it; the second student answers C on the clicker of pad 8.
+            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
+            WaitUntil(() => controller.State == SrsSessionState.EndQuestion, "the device stops the question");
+            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.Next });
+            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
+            WaitUntil(() => dm.IsVotingOpen && dm.CurrentQuestion == 2, "the device starts the second question");
+            dm.FeedVote("AB4708", "8", "C");
+            WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 1, "the clicker's answer is stored");
+            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
+            WaitUntil(() => controller.State == SrsSessionState.EndQuestion, "the device stops the second question");
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, s =>
+            {
+                ITeachingSession saved = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(controller.CurrentTeachingSession.Id);
+                Program.Print("tablet.saved", string.Join(";", saved.Questions.OrderBy(q => q.Question.Order).Select(q => q.Question.Order + (q.Screenshot != null ? " shot:" : ":")
+                    + string.Join(",", q.StudentResponses.Select(r => r.TeachingSessionStudent.PadId + " " + r.DisplayValue)))));
+            });
             tablet.Disconnect();
             presenter.Disconnect();
         }

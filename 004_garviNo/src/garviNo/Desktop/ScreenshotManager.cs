@@ -341,14 +341,13 @@ namespace garviNo.Desktop
                                                                              screenshot.TeachingSession = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(srsSessionController.CurrentTeachingSession.Id);
                                                                              screenshot.ScreenshotType = lessonScreenshotType;
                                                                              ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>().Save(screenshot);
-                                                                             // The in-memory question and the instance loaded in
-                                                                             // this session both get the screenshot, so the link
-                                                                             // is persisted and the caller's object reflects it
-                                                                             // as well.
+                                                                             // The caller's question gets the screenshot and is
+                                                                             // stored through this session, so it keeps the row's
+                                                                             // new version for its later saves (the responses).
                                                                              if (sessionQuestion != null)
                                                                              {
                                                                                  sessionQuestion.Screenshot = screenshot;
-                                                                                 ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionQuestionRepository>().GetById(sessionQuestion.Id).Screenshot = screenshot;
+                                                                                 session.Reassociate(sessionQuestion);
                                                                              }
                                                                              // The cached current-screenshot fields are set
                                                                              // directly here, because the CurrentScreenshotId
