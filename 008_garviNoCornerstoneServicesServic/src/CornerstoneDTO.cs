@@ -6,8 +6,10 @@ namespace garviNo.Cornerstone.Services.ServiceModel
     /// <summary>
     /// Base of the service DTOs. A new instance has an empty Id, which RestoreEntity treats as
     /// "create a new entity", and both timestamps start at the same local time.
+    /// A course sent by protobuf (ClassesDeviceMessage, to the teacher device) carries these members too.
     /// </summary>
     [DataContract(Namespace = "http://schemas.garvino.com/cornerstone/servicemodel")]
+    [ProtoBuf.ProtoInclude(100, typeof(CourseDTO))]
     public class CornerstoneDTO : IDTO
     {
         /// <summary>

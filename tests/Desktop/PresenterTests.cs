@@ -27,8 +27,9 @@ namespace Tests.Desktop
         }
 
         /// <summary>
-        /// Scenario PresenterPages: the device's select-class, favourites, notes and end-class pages. The test makes the
-        /// ExamView file and plays the desktop's opener, an xdg-open first on the program's PATH that records its argument.
+        /// Scenario PresenterPages: the device's select-class, teach-settings, favourites, notes, lesson and end-class pages,
+        /// and what the device receives on them. The test makes the ExamView file and plays the desktop's opener, an
+        /// xdg-open first on the program's PATH that records its argument.
         /// </summary>
         [Fact]
         public void PresenterDevicePagesSelectTheClassOpenFavouritesPostANoteAndEndTheClass()
@@ -50,7 +51,10 @@ namespace Tests.Desktop
                 System.Environment.SetEnvironmentVariable("PATH", path);
             }
 
-            Assert.Equal(new[] { "pages.course=Anonymous", "pages.opened=http://www.vendor.example/", "pages.reader=unit4.bnk", "pages.note=True 255,204,242,204",
+            Assert.Equal(new[] { "pages.classes=Biology,Physics ids=True", "pages.class=True Biology 09:00 Period 2", "pages.language=enUS", "pages.course=Biology",
+                "pages.favorites=1/2 garviNo \"CS\" Web,Software Tutorial,Example Flashcards", "pages.favorites=2/2 unit4.bnk",
+                "pages.favorites=0/2 garviNo \"CS\" Web,Software Tutorial,Example Flashcards,unit4.bnk", "pages.opened=http://www.vendor.example/",
+                "pages.reader=unit4.bnk", "pages.note=True 255,204,242,204", "pages.lesson=curtain=False", "pages.lesson=curtain=True",
                 "pages.ended=EndClass", "pages.second=StartClass" }, System.Array.FindAll(lines, l => l.StartsWith("pages.")));
             Assert.DoesNotContain(lines, l => l.Contains(" ERROR "));
         }

@@ -266,6 +266,7 @@ namespace garviNo.Device.DeviceMessages
     /// <summary>
     /// The course list travels through the protobuf path; the binary packet is empty.
     /// </summary>
+    [ProtoContract]
     public class ClassesDeviceMessage : DeviceMessageBase, IProtoBufSerialization
     {
         public ClassesDeviceMessage()
@@ -273,6 +274,7 @@ namespace garviNo.Device.DeviceMessages
 
         public override DeviceMessageId MessageId { get { return DeviceMessageId.Classes; } }
 
+        [ProtoMember(1)]
         public CourseListServiceResult Courses { get; set; }
 
         public override void ReadPacket(BinaryReader reader)

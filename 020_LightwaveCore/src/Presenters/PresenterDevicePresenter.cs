@@ -44,11 +44,6 @@ namespace Lightwave.Core.Presenters
                 if (!isPresenter.HasValue || isPresenter.Value != value)
                 {
                     isPresenter = value;
-                    // A device connected without a view only keeps the role.
-                    if (View == null)
-                    {
-                        return;
-                    }
                     View.IsPresenter = isPresenter.Value;
                     if (isPresenter.HasValue && isPresenter.Value)
                     {
@@ -80,7 +75,7 @@ namespace Lightwave.Core.Presenters
         {
             // Only presenter name updates are handled. All other connection events are ignored
             // here.
-            if (studentDevConnectionMsg.ConnectionEventType == StudentDeviceConnectionEventType.PresenterNameUpdate && View != null)
+            if (studentDevConnectionMsg.ConnectionEventType == StudentDeviceConnectionEventType.PresenterNameUpdate)
             {
                 View.HandlePresenterChanged();
             }

@@ -74,9 +74,6 @@ namespace garviNo.Desktop
             {
                 log.Warn("Cannot get number of courses in current term: " + numberOfCourses.Message);
             }
-            // A presenter of the device has no desktop view to show the page in.
-            if (View == null)
-                return;
             courses = GetClassesToShow(0);
             View.ShowSelectClassesPage(courses, 1, totalNumberOfPages());
         }
@@ -186,8 +183,6 @@ namespace garviNo.Desktop
         /// </summary>
         public override void PageUp()
         {
-            if (View == null)
-                return;
             if (pageIndex > 0)
                 pageIndex--;
             else
@@ -202,8 +197,6 @@ namespace garviNo.Desktop
         /// </summary>
         public override void PageDown()
         {
-            if (View == null)
-                return;
             if (pageIndex < totalNumberOfPages() - 1)
                 pageIndex++;
             else

@@ -249,10 +249,7 @@ namespace garviNo.Desktop
                 }
             }
 
-            if (View != null)
-            {
-                View.SetLogicalClassInfo(className, classTime, classPeriod);
-            }
+            View.SetLogicalClassInfo(className, classTime, classPeriod);
         }
 
         private void SendTrialEndedMessage()

@@ -132,23 +132,34 @@ namespace garviNo.Desktop.DeviceManagement
             IPresenterManager presenters = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>();
             pages = new PresenterBase[]
             {
-                presenters.CreateTeachClassPresenter(null, device),
-                presenters.CreateLessonZonePresenter(null, device),
+                presenters.CreateTeachClassPresenter(new DeviceTeachClassView(device), device),
+                presenters.CreateLessonZonePresenter(new DeviceLessonZoneView(device), device),
                 presenters.CreateMultiUserControlPresenter(null, device),
                 presenters.CreateQuestionZonePresenter(null, device),
                 presenters.CreateResultsZonePresenter(null, device),
                 presenters.CreateStatusBarPresenter(null, device),
-                presenters.CreateSelectClassPresenter(null, device),
+                presenters.CreateSelectClassPresenter(new DeviceSelectClassView(device), device),
                 presenters.CreateNotesPresenter(null, device),
-                presenters.CreateFavoritesPresenter(null, device),
+                presenters.CreateFavoritesPresenter(new DeviceFavoritesView(device), device),
                 presenters.CreateEndClassPresenter(null, device),
             };
             foreach (PresenterBase page in pages)
             {
                 page.Activate();
             }
-            ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>().AddPotentialPresenter(presenters.CreatePresenterDevicePresenter(null, device));
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<RequestClassesDeviceMessage>(HandleRequestClassesMessage);
+            ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>().AddPotentialPresenter(presenters.CreatePresenterDevicePresenter(new DevicePresenterView(device), device));
             ApplicationContainer.Instance.ResolveConcrete<IRemoteVideoStreamController>().RegisterDevice(device);
+        }
+
+        /// <summary>The device asks for its classes: its select-class presenter loads the first page.</summary>
+        private void HandleRequestClassesMessage(RequestClassesDeviceMessage request)
+        {
+            IDeviceTransceiver device = teacher;
+            if (device != null && request.DeviceId == device.DeviceId)
+            {
+                ((SelectClassPresenterBase)pages[6]).Init();
+            }
         }
 
         private void RemovePresenters(DeviceMessenger device)
@@ -165,6 +176,7 @@ namespace garviNo.Desktop.DeviceManagement
             IPresenterManager presenters = ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>();
             PresenterDevicePresenter presenter = presenters.GetPresenterDevicePresenter(device);
             ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new PresenterDeviceDisconnectingMessage { DeviceId = device.DeviceId });
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().RemoveHandler<RequestClassesDeviceMessage>(HandleRequestClassesMessage);
             ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>().RemovePotentialPresenter(presenter);
             presenters.RemovePresenter(presenter);
             ApplicationContainer.Instance.ResolveConcrete<IRemoteVideoStreamController>().RemoveDevice(device);
