@@ -722,7 +722,8 @@ namespace garviNo.Device {
             using(MemoryStream ms = new MemoryStream(payload)) {
                 using(BinaryReader reader = new BinaryReader(ms)) {
                     if (messageId != 0) {
-                        if (payloadLength == 0) {
+                        // A protobuf message whose members all hold their defaults (a report without rows) is empty.
+                        if (payloadLength == 0 && !(messages.ContainsKey(messageId) && messages[messageId] is IProtoBufSerialization)) {
                             log.Error("Zero length payload received!");
                         }
 

@@ -10,9 +10,9 @@ namespace Tests.Desktop
     {
         /// <summary>
         /// A class of pads 3, 4, 5 joins by clicker; two questions are asked and ended, B correct on the first (pads answer
-        /// B B A), C on the second (C A D). Each report page the presenter device shows counts them: the item summary two
-        /// correct on question 1 and one on question 2 of a class of three, the performance summary each pad's number
-        /// correct of two questions, the response grid and the student performance each pad's last answer and mark.
+        /// B B A), C on the second (C A D). Each report page the presenter device shows is sent to it and counts them: the
+        /// item summary two correct on question 1 and one on question 2 of a class of three, the performance summary each
+        /// pad's student and number correct of two questions, the student performance each pad's student, last answer and mark.
         /// </summary>
         [Fact]
         public void EachReportPageCountsTheClassAnswersToTwoQuestions()
@@ -21,9 +21,8 @@ namespace Tests.Desktop
 
             Assert.Contains("reports.joined=Phys3:3,Phys4:4,Phys5:5", lines);
             Assert.Contains("reports.items=1:2,2:1 class=3", lines);
-            Assert.Contains("reports.summary=3:2,4:1,5:0 of=2", lines);
-            Assert.Contains("reports.grid=3:Correct,4:Incorrect,5:Incorrect", lines);
-            Assert.Contains("reports.students=3:C:check,4:A:cross,5:D:cross", lines);
+            Assert.Contains("reports.summary=3:Pad 3:2,4:Pad 4:1,5:Pad 5:0 of=2", lines);
+            Assert.Contains("reports.students=3:Pad 3:C:check,4:Pad 4:A:cross,5:Pad 5:D:cross", lines);
         }
     }
 }

@@ -12,8 +12,8 @@ namespace Tests.Desktop
         /// <summary>
         /// A class starts; a student tablet (sticker 7) and two clickers of the Device Manager stand-in join; a
         /// verbal question is asked and B marked correct; the tablet answers A, the clickers B: the votes are stored for
-        /// their students, each clicker scores one correct, and the results zone's answer distribution counts them,
-        /// also on the projected screen when the presenter asks.
+        /// their students, each clicker scores one correct, and the answer distribution a presenter device is sent counts
+        /// them, also on the projected screen when the presenter asks.
         /// </summary>
         [Fact]
         public void VerbalQuestionVotesFromATabletAndClickersAreStoredAndCountedInTheReport()

@@ -7,7 +7,9 @@ namespace Tests.Desktop
     /// whose sticker no student of the class has is refused; a tablet played over 127.0.0.1 joins with its
     /// student's sticker, confirms its identity, receives the multiple-choice question (with its choices) a presenter
     /// device connected to the program starts and the screenshot the question zone takes of it, answers, and the answer
-    /// is stored for the student and sent back.
+    /// is stored for the student and sent back. The device's status bar, on connecting and when asked, counts the joined
+    /// student; its question zone counts the vote; its report pages (answer distribution, student performance,
+    /// performance summary, item summary) show the answer in their rows.
     /// </summary>
     public class StudentTabletTests
     {
@@ -24,6 +26,9 @@ namespace Tests.Desktop
             Assert.Contains("tablet.screenshot=VerbalSession question.jpg", lines);
             Assert.Contains("tablet.answered=True A", lines);
             Assert.Contains("tablet.stored=S-17 A", lines);
+            Assert.Contains("tablet.statusbar=1,1", lines);
+            Assert.Contains("tablet.zone=Ready 0,CollectingAnswers 0,CollectingAnswers 1", lines);
+            Assert.Contains("tablet.reports=A:1 7:Ada Byron:A 7:Ada Byron:0 1:0", lines);
         }
     }
 }

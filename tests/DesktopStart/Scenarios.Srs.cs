@@ -17,8 +17,6 @@ using garviNo.Desktop.SRS;
 using garviNo.Device;
 using garviNo.Device.DeviceMessages;
 using Lightwave.Core;
-using Lightwave.Core.Presenters;
-using Lightwave.Core.Views;
 using PufferFish.Core.DataModel.Entities;
 using SteamPunkMessaging;
 
@@ -31,13 +29,13 @@ namespace DesktopStart
         /// manager connects to it; a class of one student (sticker 7) starts; the student's tablet joins and confirms
         /// its identity, two clickers join through the Device Manager; the teacher asks a multiple-choice question and
         /// marks B correct; the tablet answers A, the clickers B; prints the responses stored, the answer distribution
-        /// the results zone shows, each pad's number correct as announced, and the distribution on the projected screen.
+        /// a played presenter device is sent, each pad's number correct as announced, and the distribution on the projected screen.
         /// </summary>
         public static void SrsVerbal(string argument)
         {
             DeviceManagerServer dm = DeviceManager;
-            ResultsView view = new ResultsView();
-            ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>().CreateResultsZonePresenter(view, null);
+            ConcurrentQueue<IMessage> shown = DeviceShows();
+            DeviceMessenger device = PlayPresenterDevice();
 
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
             StartClass("Biology", 7);
@@ -70,9 +68,9 @@ namespace DesktopStart
             WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 3, "three responses are stored");
             Program.Print("srs.stored", string.Join(",", controller.CurrentTeachingSessionQuestion.StudentResponses
                 .OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.TeachingSessionStudent.PadId + ":" + r.DisplayValue)));
-            Func<AnswerDistributionState> shown = () => view.Since(0).OfType<AnswerDistributionState>().LastOrDefault();
-            WaitUntil(() => shown() != null && shown().Data != null && shown().Data.Sum(d => d.TotalResponses) == 3, "the results zone shows three answers");
-            Program.Print("srs.report", string.Join(",", shown().Data.OrderBy(d => d.Answer).Select(d => d.Answer + ":" + d.TotalResponses)));
+            Func<AnswerDistributionReportDeviceMessage> report = () => shown.OfType<AnswerDistributionReportDeviceMessage>().LastOrDefault();
+            WaitUntil(() => report() != null && report().Data.Sum(d => d.TotalResponses) == 3, "the device's results zone shows three answers");
+            Program.Print("srs.report", string.Join(",", report().Data.OrderBy(d => d.Answer).Select(d => d.Answer + ":" + d.TotalResponses)));
             WaitUntil(() => scores.Select(a => a.PadId).Distinct().Count() == 3, "every vote's score is announced");
             Program.Print("srs.scores", string.Join(",", scores.GroupBy(a => a.PadId).OrderBy(g => g.Key).Select(g => g.Key + ":" + g.Last().TotalCorrect)));
 
@@ -82,6 +80,7 @@ namespace DesktopStart
             WaitUntil(() => pages.Received("Main").OfType<garviNo.Desktop.Messages.AnswerDistributionReportMessage>().Any(), "the distribution reaches the projected screen");
             Program.Print("srs.projected", string.Join(",", pages.Received("Main").OfType<garviNo.Desktop.Messages.AnswerDistributionReportMessage>().Last().ReportData.Select(d => d.Answer + ":" + d.TotalResponses)));
             tablet.Disconnect();
+            device.Disconnect();
         }
 
         /// <summary>

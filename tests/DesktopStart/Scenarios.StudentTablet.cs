@@ -23,7 +23,8 @@ namespace DesktopStart
         /// A class of one student starts; a student tablet, played with the device messenger over 127.0.0.1,
         /// joins with the student's sticker, confirms its identity, receives the multiple-choice question the teacher
         /// starts on a presenter device connected to the program (and its screenshot) and answers it. Prints what the
-        /// tablet received and what the session stored.
+        /// tablet received and what the session stored, and what the device is sent: its status bar's joined count (on
+        /// connecting, when it asks), its question zone's states and votes, and the rows of its report pages.
         /// </summary>
         public static void StudentTablet(string argument)
         {
@@ -75,7 +76,12 @@ namespace DesktopStart
             // The teacher starts a multiple-choice question of five choices on the presenter device's question zone, which
             // takes its screenshot. The device connects after the stranger: in this one process the stranger's answer
             // reaches its messenger too.
+            ConcurrentQueue<IMessage> sent = DeviceShows();
             DeviceMessenger presenter = PlayPresenterDevice();
+            // The device's status bar, sent on connecting and when the device asks for it, counts the joined student.
+            presenter.SendMessage(new RequestStatusBarUpdateDeviceMessage());
+            WaitUntil(() => sent.OfType<StatusBarViewStateDeviceMessage>().Count() >= 2, "the device's status bar is sent twice");
+            Program.Print("tablet.statusbar", string.Join(",", sent.OfType<StatusBarViewStateDeviceMessage>().Take(2).Select(m => m.ClickerCount)));
             presenter.SendMessage(new PageActiveDeviceMessage { PageId = ControlMap.PageId.QuestionZone });
             presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionTypeQZ, ButtonId = (ushort)ControlMap.QuestionTypeButtonId.MC5 });
             presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
@@ -90,6 +96,13 @@ namespace DesktopStart
             Program.Print("tablet.answered", answered.Answered + " " + answered.Answer);
             ITeachingSessionResponse stored = controller.CurrentTeachingSessionQuestion.StudentResponses.Single();
             Program.Print("tablet.stored", stored.TeachingSessionStudent.Student.StudentId + " " + stored.DisplayValue);
+            // The device's question zone counts the vote; each of its report pages shows the answer in its rows.
+            WaitUntil(() => sent.OfType<QuestionZoneViewStateDeviceMessage>().Any(m => m.TotalUniqueVotes == 1), "the device's question zone counts the vote");
+            Program.Print("tablet.zone", string.Join(",", sent.OfType<QuestionZoneViewStateDeviceMessage>().Select(m => (Lightwave.Core.QuestionState)m.QuestionState + " " + m.TotalUniqueVotes).Distinct()));
+            Program.Print("tablet.reports", string.Join(",", Show<AnswerDistributionReportDeviceMessage>(presenter, sent, ControlMap.PageId.ResultAnswerDistribution).Data.Select(d => d.Answer + ":" + d.TotalResponses))
+                + " " + string.Join(",", Show<StudentPerformanceReportDeviceMessage>(presenter, sent, ControlMap.PageId.ResultStudentPerformance).Data.Select(d => d.PadId + ":" + d.FullName + ":" + d.Answer))
+                + " " + string.Join(",", Show<PerformanceSummaryReportDeviceMessage>(presenter, sent, ControlMap.PageId.ResultPerformanceSummary).Data.Select(d => d.PadId + ":" + d.FullName + ":" + d.TotalCorrect))
+                + " " + string.Join(",", Show<ItemSummaryReportDeviceMessage>(presenter, sent, ControlMap.PageId.ResultItemSummary).Data.Select(d => d.QuestionNumber + ":" + d.TotalCorrect)));
             tablet.Disconnect();
             presenter.Disconnect();
         }

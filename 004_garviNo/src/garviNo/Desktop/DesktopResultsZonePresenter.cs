@@ -89,18 +89,17 @@ namespace garviNo.Desktop
                 responseGridReport.MaxItemsPerPage = 40;
             }
 
-            // A device connected without a view keeps the reports' own page sizes.
-            if (studentPerformanceReport != null && view != null)
+            if (studentPerformanceReport != null)
             {
                 studentPerformanceReport.MaxItemsPerPage = view.StudentPerformanceReportMaxItemsPerPage;
             }
             
-            if (performanceSummaryReport != null && view != null)
+            if (performanceSummaryReport != null)
             {
                 performanceSummaryReport.MaxItemsPerPage = view.PerformanceSummaryReportMaxItemsPerPage;
             }
 
-            if (itemSummaryReport != null && view != null)
+            if (itemSummaryReport != null)
             {
                 itemSummaryReport.MaxItemsPerPage = view.ItemSummaryReportMaxItemsPerPage;
             }
@@ -454,9 +453,11 @@ namespace garviNo.Desktop
                 // SetResultsZoneState per report for each message.
                 foreach (SrsReport report in reportMap.Values)
                 {
+                    // The reports take the joins and votes also while no device is connected to show them.
+                    ResultsZoneState state = report.UpdateResult(msg);
                     if (View != null)
                     {
-                        View.SetResultsZoneState(report.UpdateResult(msg));
+                        View.SetResultsZoneState(state);
                     }
                 }
                 SendAnswerDistributionToProjectedScreen();

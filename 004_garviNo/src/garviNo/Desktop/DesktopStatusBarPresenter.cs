@@ -72,6 +72,8 @@ namespace garviNo.Desktop
             doStatusUpdate = true;
             // Forces the next UpdateView to send even if nothing else changed.
             statusViewState.HasChanged = true;
+            // Joins while no device was connected were not counted.
+            statusViewState.ClickerCount = sessionController.NumberOfJoinedStudents;
             int joinCode;
 
             // Only the first join code is shown, and only when it parses as an integer; otherwise

@@ -45,6 +45,8 @@ namespace garviNo.Desktop.DeviceManagement
 
         public void Init()
         {
+            // The status bar, question zone and results presenters follow the class from the start, so a device that connects later gets the joins before it.
+            ApplicationContainer.Instance.ResolveConcrete<IPresenterManager>();
             listener = new TcpListener(IPAddress.Any, (int)StarfishWellKnownPorts.LightwaveServer);
             listener.Start();
             new Thread(AcceptDevices) { IsBackground = true, Name = "PresenterDeviceManager Accept" }.Start();
@@ -135,9 +137,9 @@ namespace garviNo.Desktop.DeviceManagement
                 presenters.CreateTeachClassPresenter(null, device),
                 presenters.CreateLessonZonePresenter(null, device),
                 presenters.CreateMultiUserControlPresenter(null, device),
-                presenters.CreateQuestionZonePresenter(null, device),
-                presenters.CreateResultsZonePresenter(null, device),
-                presenters.CreateStatusBarPresenter(null, device),
+                presenters.CreateQuestionZonePresenter(new DeviceQuestionZoneView(device), device),
+                presenters.CreateResultsZonePresenter(new DeviceResultsZoneView(device), device),
+                presenters.CreateStatusBarPresenter(new DeviceStatusBarView(device), device),
                 presenters.CreateSelectClassPresenter(null, device),
                 presenters.CreateNotesPresenter(null, device),
                 presenters.CreateFavoritesPresenter(null, device),

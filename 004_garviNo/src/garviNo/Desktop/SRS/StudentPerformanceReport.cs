@@ -60,7 +60,7 @@ namespace garviNo.Desktop.SRS
         }
 
         /// <summary>
-        /// !!!Never sent down to device from desk top. Add for completness.
+        /// Sent down to the presenter device as its student performance report.
         /// </summary>
         /// <returns>Shallow clone of the results zone state.</returns>
         protected override ResultsZoneState CreateResultsZoneState()
