@@ -7,9 +7,11 @@ namespace Tests.Desktop
     /// whose sticker no student of the class has is refused; a tablet played over 127.0.0.1 joins with its
     /// student's sticker, confirms its identity, receives the multiple-choice question (with its choices) a presenter
     /// device connected to the program starts and the screenshot the question zone takes of it, answers B, and the answer
-    /// is stored for the student and sent back; the device stops it and starts a second question, which the second
-    /// student answers C on a clicker through the Device Manager stand-in. Both answers and both questions' screenshots are
-    /// in the database, read back in a new session, and no error is logged.
+    /// is stored for the student and sent back. The device's status bar, on connecting and when asked, counts the joined
+    /// student; its question zone counts the vote; its report pages (answer distribution, student performance,
+    /// performance summary, item summary) show the answer in their rows. The device stops it and starts a second question,
+    /// which the second student answers C on a clicker through the Device Manager stand-in. Both answers and both
+    /// questions' screenshots are in the database, read back in a new session, and no error is logged.
     /// </summary>
     public class StudentTabletTests
     {
@@ -26,6 +28,9 @@ namespace Tests.Desktop
             Assert.Contains("tablet.screenshot=VerbalSession question.jpg", lines);
             Assert.Contains("tablet.answered=True B", lines);
             Assert.Contains("tablet.stored=S-17 B", lines);
+            Assert.Contains("tablet.statusbar=1,1", lines);
+            Assert.Contains("tablet.zone=Ready 0,CollectingAnswers 0,CollectingAnswers 1", lines);
+            Assert.Contains("tablet.reports=B:1 7:Ada Byron:B 7:Ada Byron:0 1:0", lines);
             Assert.Contains("tablet.saved=1 shot:7 B;2 shot:8 C", lines);
             Assert.DoesNotContain(lines, l => l.Contains(" ERROR "));
         }
