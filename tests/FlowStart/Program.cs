@@ -67,6 +67,14 @@ namespace FlowStart
             return 0;
         }
 
+        private static int Confirmations(Tests.Flow.ClassroomVPad pad)
+        {
+            lock (pad.Received)
+            {
+                return pad.Received.Count(m => m.messageType == "ACF");
+            }
+        }
+
         /// <summary>Runs the GTK main loop until done, or for at most the given seconds.</summary>
         private static void RunLoop(Func<bool> done, double seconds)
         {
@@ -155,8 +163,10 @@ namespace FlowStart
                 // The vPad answers the question it was sent last, by the question id in its definition.
                 var pad = vpads[words[0]];
                 string questionId = System.Xml.Linq.XDocument.Parse(pad.Last("QDEF").messageContent).Root.Element("InternalId").Value;
+                int confirmed = Confirmations(pad);
                 pad.Send("CANS:r1:" + questionId, words[1]);
-                RunLoop(() => false, 3);
+                // Flow and the vPad each poll the relay every two seconds: the confirmation may take two rounds.
+                RunLoop(() => Confirmations(pad) > confirmed, 6);
             }
             else if (what == "close")
             {
