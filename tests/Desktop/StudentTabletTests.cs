@@ -9,9 +9,10 @@ namespace Tests.Desktop
     /// device connected to the program starts and the screenshot the question zone takes of it, answers B, and the answer
     /// is stored for the student and sent back. The device's status bar, on connecting and when asked, counts the joined
     /// student; its question zone counts the vote; its report pages (answer distribution, student performance,
-    /// performance summary, item summary) show the answer in their rows. The device stops it and starts a second question,
-    /// which the second student answers C on a clicker through the Device Manager stand-in. Both answers and both
-    /// questions' screenshots are in the database, read back in a new session, and no error is logged.
+    /// performance summary, item summary) show the answer in their rows. The device stops it, marks B correct on its answer
+    /// page and starts a second question, which the tablet and the second student, on a clicker through the Device Manager
+    /// stand-in, answer C. The key, the answers, both questions' screenshots and the student's one correct answer are in
+    /// the database, read back in a new session, and no error is logged.
     /// </summary>
     public class StudentTabletTests
     {
@@ -31,7 +32,7 @@ namespace Tests.Desktop
             Assert.Contains("tablet.statusbar=1,1", lines);
             Assert.Contains("tablet.zone=Ready 0,CollectingAnswers 0,CollectingAnswers 1", lines);
             Assert.Contains("tablet.reports=B:1 7:Ada Byron:B 7:Ada Byron:0 1:0", lines);
-            Assert.Contains("tablet.saved=1 shot:7 B;2 shot:8 C", lines);
+            Assert.Contains("tablet.saved=1 key B shot:7 B;2 key B shot:7 C,8 C correct:7 1,8 0", lines);
             Assert.DoesNotContain(lines, l => l.Contains(" ERROR "));
         }
     }

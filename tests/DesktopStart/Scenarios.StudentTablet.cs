@@ -23,8 +23,9 @@ namespace DesktopStart
         /// <summary>
         /// A class of two students starts; the first student's tablet, played with the device messenger over 127.0.0.1,
         /// joins with the student's sticker, confirms its identity, receives the multiple-choice question the teacher
-        /// starts on a presenter device connected to the program (and its screenshot) and answers it; the device stops it
-        /// and starts a second one, which the second student answers on a clicker through the Device Manager stand-in.
+        /// starts on a presenter device connected to the program (and its screenshot) and answers it; the device stops it,
+        /// marks its answer correct and starts a second one, which the tablet and the second student, on a clicker through
+        /// the Device Manager stand-in, answer.
         /// Prints what the tablet received, what the session stored, what the device is sent (its status bar's joined count
         /// on connecting and when it asks, its question zone's states and votes, the rows of its report pages) and what the
         /// database holds, read back in a new session.
@@ -114,21 +115,28 @@ namespace DesktopStart
                 + " " + string.Join(",", Show<PerformanceSummaryReportDeviceMessage>(presenter, sent, ControlMap.PageId.ResultPerformanceSummary).Data.Select(d => d.PadId + ":" + d.FullName + ":" + d.TotalCorrect))
                 + " " + string.Join(",", Show<ItemSummaryReportDeviceMessage>(presenter, sent, ControlMap.PageId.ResultItemSummary).Data.Select(d => d.QuestionNumber + ":" + d.TotalCorrect)));
 
-            // The device stops the question, readies the next one and starts it; the second student answers C on the clicker of pad 8.
+            // The device stops the question and, on its answer page, marks B correct, then shows its question zone again.
             presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
             WaitUntil(() => controller.State == SrsSessionState.EndQuestion, "the device stops the question");
+            presenter.SendMessage(new PageActiveDeviceMessage { PageId = ControlMap.PageId.AnswerFormatQZ });
+            presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.AnswerFormatQZ, ButtonId = (ushort)ControlMap.MultipleChoiceAnswerButtonId.B });
+            presenter.SendMessage(new PageActiveDeviceMessage { PageId = ControlMap.PageId.QuestionZone });
+            WaitUntil(() => controller.CurrentTeachingSessionQuestion.Question.HasCorrectAnswer, "the device marks B correct");
+            // It readies the next question and starts it; the tablet answers C, and so does the second student on the clicker of pad 8.
             presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.Next });
             presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
             WaitUntil(() => dm.IsVotingOpen && dm.CurrentQuestion == 2, "the device starts the second question");
+            tablet.SendMessage(new SoftVoteMessage { QuestionNumber = 2, Answer = "C" });
             dm.FeedVote("AB4708", "8", "C");
-            WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 1, "the clicker's answer is stored");
+            WaitUntil(() => controller.CurrentTeachingSessionQuestion.StudentResponses.Count == 2, "both answers are stored");
             presenter.SendMessage(new ButtonClickDeviceMessage { PageId = ControlMap.PageId.QuestionZone, ButtonId = (ushort)ControlMap.QuestionButtonId.StartStop });
             WaitUntil(() => controller.State == SrsSessionState.EndQuestion, "the device stops the second question");
             ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, s =>
             {
                 ITeachingSession saved = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().GetById(controller.CurrentTeachingSession.Id);
-                Program.Print("tablet.saved", string.Join(";", saved.Questions.OrderBy(q => q.Question.Order).Select(q => q.Question.Order + (q.Screenshot != null ? " shot:" : ":")
-                    + string.Join(",", q.StudentResponses.Select(r => r.TeachingSessionStudent.PadId + " " + r.DisplayValue)))));
+                Program.Print("tablet.saved", string.Join(";", saved.Questions.OrderBy(q => q.Question.Order).Select(q => q.Question.Order + " key " + q.Question.AnswerString + (q.Screenshot != null ? " shot:" : ":")
+                    + string.Join(",", q.StudentResponses.OrderBy(r => r.TeachingSessionStudent.PadId).Select(r => r.TeachingSessionStudent.PadId + " " + r.DisplayValue))))
+                    + " correct:" + string.Join(",", saved.Students.OrderBy(t => t.PadId).Select(t => t.PadId + " " + t.NumberCorrect)));
             });
             tablet.Disconnect();
             presenter.Disconnect();

@@ -69,12 +69,6 @@ namespace garviNo.Desktop.SRS
                 }
 
                 newSessionQuestion = UpdateSessionQuestionCorrectAnswer(sessionQuestion, answer, marginOfErrorValue, gradeFormat);
-                // The students score against the question with its new answer.
-                if (newSessionQuestion != null)
-                {
-                    TeachingSession.RemoveQuestion(sessionQuestion);
-                    TeachingSession.AddQuestion(newSessionQuestion);
-                }
 
                 if (SessionQuestions.Count > 0)
                 {
@@ -168,17 +162,23 @@ namespace garviNo.Desktop.SRS
             try
             {
                 ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, 
-                    delegate
+                    delegate (IPersistenceSession session)
                     {
                         IQuestion q = ApplicationContainer.Instance.ResolveConcrete<IQuestionRepository>().GetById(old.Question.Id) ?? old.Question;
 
                         Question.SetCorrectAnswer(q, answer, marginOfError, gradeFormat);
 
-                        sessionQuestion = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionQuestionRepository>().GetById(old.Id);
+                        // The controller's own question and students take the answer and are stored
+                        // through this session, so they keep their rows' new versions for the later
+                        // answers.
+                        sessionQuestion = old;
+                        session.Reassociate(sessionQuestion);
+                        sessionQuestion.Question = q;
                         sessionQuestion.IsOmitted = !sessionQuestion.Question.HasCorrectAnswer;
                         
                         foreach (ITeachingSessionResponse response in sessionQuestion.StudentResponses)
                         {
+                            session.Reassociate(response.TeachingSessionStudent);
                             response.TeachingSessionStudent.CalcAggregates();
                         }
                         sessionQuestion.IsPercentageCurrent = false;
