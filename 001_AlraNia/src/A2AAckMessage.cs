@@ -4,8 +4,8 @@ using System.Text;
 namespace AlraNia
 {
     /// <summary>
-    /// Acknowledgement for a delivered message; serialize writes the tag rsok, while the xml
-    /// constructor reads the tag ib and treats it as true only when its content is exactly "rsok".
+    /// Acknowledgement for a delivered message; serialize writes the tag rsok, and the xml
+    /// constructor reads the tag rsok and treats it as true only when its content is exactly "true".
     /// </summary>
     public class A2AAckMessage: A2ABaseMessage
     {
@@ -26,7 +26,7 @@ namespace AlraNia
             {
                 id = getPropertyValue(xml, "alrania", "id");
                 messageId = GetValue(xml, "mid");
-                rsOk = GetValue(xml, "ib").CompareTo("rsok") == 0;
+                rsOk = GetValue(xml, "rsok").CompareTo("true") == 0;
             }
             else
             {
