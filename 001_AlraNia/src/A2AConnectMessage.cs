@@ -50,9 +50,9 @@ namespace AlraNia
             xmlItems = "<alrania id=\""+id+"\" type=\"connect\">";
             xmlItems += "<srid><![CDATA[" + serviceId + "]]></srid>";
             xmlItems += "<ssid><![CDATA[" + sessionId + "]]></ssid>";
-            // The ut element is closed with a different tag name; GetValue finds the closing tag
-            // of ut by prefix search for "</ut", which "</utd" still matches.
-            xmlItems += "<ut><![CDATA[" + userInfo.userType + "]]></utd>";
+            // The ut element is closed with its own tag name; GetValue finds the closing tag
+            // of ut by prefix search for "</ut".
+            xmlItems += "<ut><![CDATA[" + userInfo.userType + "]]></ut>";
             xmlItems += "<uid><![CDATA[" + userInfo.userId + "]]></uid>";
             xmlItems += "<ucm><![CDATA[" + userInfo.userCommonName + "]]></ucm>";
             xmlItems += "</alrania>";

@@ -7,7 +7,7 @@ namespace AlraNiaRelay
 {
     /// <summary>
     /// The frames are read as the clients write them: a value is the text between "&lt;tag&gt;" and the next
-    /// closing tag starting with "&lt;/tag" (a client closes its user type with "&lt;/utd&gt;"), with a CDATA
+    /// closing tag starting with "&lt;/tag", with a CDATA
     /// wrapper removed.
     /// </summary>
     public static class RelayXml
