@@ -54,10 +54,11 @@ namespace AlraNia
         {
             this.serviceId = serviceId;
 
-            // The remote session is always created; local parts exist only when
-            // enableLocalServices is set, so localUsers, remoteUsers, server and local stay null
+            // The remote session and remote user table are always created; local parts exist only
+            // when enableLocalServices is set, so localUsers, server and local stay null
             // otherwise.
             this.remote = new A2ASession(serviceId);
+            this.remoteUsers = new Hashtable();
             this.remote.MessageReceived += new A2ASession.MessageReceivedEventHandler(event_remoteMessageArrived);
             this.remote.UserEvent += new A2ASession.UserEventEventHandler(event_remoteUserEvent);
             
@@ -76,10 +77,8 @@ namespace AlraNia
                 // the port because the client binds it first without exclusive access.
                 System.Threading.Thread.Sleep(1000);
 
-                // Both user tables exist only with local services, yet the remote user handler and
-                // postMessage use remoteUsers regardless.
+                // The local user table exists only with local services.
                 this.localUsers = new Hashtable();
-                this.remoteUsers = new Hashtable();
                 
                 this.local = new A2ALocalTCPClient("localhost", LOCAL_PORT);
                 
@@ -256,13 +255,13 @@ namespace AlraNia
 
         /// <summary>
         /// Every remote user event, including repeats, re-sends the local session id to that user.
-        /// This dereferences server, so it needs local services enabled.
+        /// The local session id is sent only when local services are enabled.
         /// </summary>
         public void event_remoteUserEvent(A2AUserInfo uinfo)
         {
             log.Debug("A2AHost REMOTE--> " + uinfo.userCommonName + ": " + uinfo.userStatus);
 
-            if (this.remote != null)
+            if (this.remote != null && this.server != null)
             {
                 this.remote.postMessage(uinfo.userId, "LOCALENDPOINT", this.server.getSimpleSessionId()); //This sends the local enpoint to the new user so they can also use it for their LOCAL module
             }
