@@ -178,7 +178,7 @@ namespace AlraNia
         /// </summary>
         public void event_postMessageReceived(string client, A2APostMessage message)
         {
-			if (!users.ContainsKey(message.token))
+			if (message.token == null || !users.ContainsKey(message.token))
             {
                 #region Search for token
                 foreach (DictionaryEntry dictEntry in users)
@@ -190,7 +190,7 @@ namespace AlraNia
                     }
                 }
                 #endregion Search
-                if (!users.ContainsKey(message.token))
+                if (message.token == null || !users.ContainsKey(message.token))
                 {
                     return;
                 }
