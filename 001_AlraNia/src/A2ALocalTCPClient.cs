@@ -238,7 +238,7 @@ namespace AlraNia
         }
 
         /// <summary>
-        /// Splits received text into frames at "#" or "|" marks and dispatches each one by its type
+        /// Splits received text into frames, each from a "#" mark to its closing "|" mark, and dispatches each one by its type
         /// attribute. Any text after the last mark is kept in buffer and joined to the front of the
         /// next chunk.
         /// </summary>
@@ -249,14 +249,20 @@ namespace AlraNia
             if (char_end > 0)
                 str = str.Substring(0, char_end);
 
-            // The "|" mark is used only when the text has no "#" at all.
-            a_posi = str.IndexOf("#"); if (a_posi < 0) a_posi = str.IndexOf("|");
+            // Text held from the previous chunk is joined to the front before frames are sought.
+            str = buffer + str;
+            buffer = String.Empty;
+            a_posi = str.IndexOf("#");
             int myoldposi = 0;
             while (a_posi > -1) {
-                // Each segment includes the mark that ends it. For "#<x>|", the first pass yields
-                // "#" and the second yields "<x>|".
-                string s = buffer + str.Substring(myoldposi, a_posi - myoldposi + 1);
-                myoldposi = a_posi + 1;
+                // A frame runs from "#" to a "|" followed by the newline SendMessage adds, or to a
+                // "|" closing the chunk, whose newline ReceiveMessage drops. For "#<x>|", the
+                // segment is "<x>|".
+                int end_posi = str.IndexOf("|\n", a_posi + 1);
+                if (end_posi < 0 && str.EndsWith("|")) end_posi = str.Length - 1;
+                if (end_posi < 0) break;
+                string s = str.Substring(a_posi + 1, end_posi - a_posi);
+                myoldposi = end_posi + 1;
                 
                 // Types are matched by substring in this order, so "connect" is tested before
                 // "connectResponse". A connectResponse frame would therefore match
@@ -278,18 +284,11 @@ namespace AlraNia
                 } else if (Datain != null)
                     Datain(theIP, s);
 
-                buffer = String.Empty;
-                // The next search starts two places past the previous mark, so a mark sitting
-                // right after the previous one is skipped.
-                if (str.Length > myoldposi + 1)
-                {
-                    a_posi = str.IndexOf("#", myoldposi + 1); if (a_posi < 0) a_posi = str.IndexOf("|", myoldposi + 1);
-                }
-                else
-                    a_posi = -1;
+                // The next frame starts at the first "#" after the end of this one.
+                a_posi = str.IndexOf("#", myoldposi);
             }
             if (str.Length > myoldposi)
-                buffer += str.Substring(myoldposi);
+                buffer = str.Substring(myoldposi);
 
 
         }

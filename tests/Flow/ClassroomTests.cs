@@ -145,5 +145,23 @@ namespace Tests.Flow
                 Assert.Equal(FlowSessionStatus.Ready, session.Status);
             }
         }
+
+        [Fact]
+        public void TwoLocalVPadFramesReadTogetherAreReadWholeWithTheirMarks()
+        {
+            // Nothing listens on port 1, so the link stays unconnected and only reads what it is given.
+            AlraNia.A2ALocalTCPClient link = new AlraNia.A2ALocalTCPClient("127.0.0.1", 1);
+            var read = new System.Collections.Generic.List<string>();
+            link.MessageReceived += m => read.Add(m.messageContent);
+            string frames = string.Empty;
+            foreach (string text in new[] { "C# | F#", "V02" })
+            {
+                var frame = new AlraNia.A2ACheckResponseMessage { rsOk = true, items = new System.Collections.Generic.List<AlraNia.A2AMessageInfo> { new AlraNia.A2AMessageInfo { messageType = "ANSWER", messageContent = text } } };
+                frames += "#" + frame.serialize() + "|\n";
+            }
+            // One read of both frames, whose last newline the read drops.
+            link.ProcessMessage(frames.TrimEnd('\n'), "127.0.0.1:1");
+            Assert.Equal(new[] { "C# | F#", "V02" }, read);
+        }
     }
 }
