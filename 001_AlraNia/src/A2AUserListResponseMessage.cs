@@ -41,9 +41,8 @@ namespace AlraNia
         {
             string res = string.Empty;
             res += "<alrania id=\"" + id + "\" type=\"checkResponse\">";
-            // bool.ToString writes "True"/"False", which the case-sensitive parse above reads back
-            // as false.
-            res += "<rsok>" + rsOk + "</rsok>";
+            // Written as lowercase "true"/"false" to match the case-sensitive parse above.
+            res += "<rsok>" + (rsOk ? "true" : "false") + "</rsok>";
             res += "<msg><![CDATA[" + message + "]]></msg>";
             res += "<users><![CDATA[" + SerializeUsers(users) + "]]></users>";
             res += "</alrania>";
