@@ -33,11 +33,11 @@ namespace SteamPunkMessaging
         /// <summary>
         /// The setters are private, so only the constructors set these values.
         /// </summary>
-        private bool UseStickerMode { get; set; }
+        public bool UseStickerMode { get; private set; }
 
-        private bool AutoAssignStickerIds { get; set; }
+        public bool AutoAssignStickerIds { get; private set; }
 
-        private int AutoAssignStart { get; set; }
+        public int AutoAssignStart { get; private set; }
 
         #endregion
     }
