@@ -269,6 +269,11 @@ namespace garviNo.Cornerstone.InfrastructureUtility
 				using (FileStream stream = file.OpenRead())
 				{
 					settings = serializer.Deserialize(stream) as InfrastructureSettings;
+					if (settings != null)
+					{
+						settings.WebServerAddresses = settings.WebServerAddresses;
+						settings.ServiceServerAddresses = settings.ServiceServerAddresses;
+					}
 				}
 			}
 			catch (Exception ex)
