@@ -198,7 +198,7 @@ namespace garviNo.Cornerstone.InfrastructureUtility
 
 			// The placeholders are always replaced below. For example, host "db", instance "x" and
 			// port 1500 give "Data Source=db\\x,1500;...".
-			connectionString = "Data Source=" + hostName + "_@INSTANCENAME@__@TCPPORT@_;Initial Catalog=" + databaseName + ";User Id=" + username + ";Password=" + password;
+			connectionString = "Data Source=" + hostName + "_@INSTANCENAME@__@TCPPORT@_;Initial Catalog=" + QuoteValue(databaseName) + ";User Id=" + QuoteValue(username) + ";Password=" + QuoteValue(password);
 
 			// just remove the instance name structure if no instance name was specified
 			if (String.IsNullOrEmpty(instanceName))
@@ -222,6 +222,19 @@ namespace garviNo.Cornerstone.InfrastructureUtility
 			}
 
 			return connectionString;
+		}
+
+		/// <summary>
+		/// Wraps a connection string value in double quotes when it holds characters that would
+		/// otherwise end the value or change how it is read.
+		/// </summary>
+		private static string QuoteValue(string value)
+		{
+			if (value.Contains(";") || value.Contains("'") || value.Contains("\"") || value.Trim() != value)
+			{
+				return "\"" + value.Replace("\"", "\"\"") + "\"";
+			}
+			return value;
 		}
 
 		/// <summary>
