@@ -87,7 +87,7 @@ namespace garviNo.Cornerstone.Services.ServiceModel
                         }
 
                         // If neither loop picks a course, null is passed to StoreEntity.
-                        result.Courses.Add(ApplicationContainer.Instance.ResolveConcrete<ICourseTranslator>().StoreEntity(bestClassToReturn));
+                        result.Courses.Add(translator.StoreEntity(bestClassToReturn));
                     }
                 });
 
