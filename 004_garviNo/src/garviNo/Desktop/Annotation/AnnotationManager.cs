@@ -1101,7 +1101,7 @@ namespace garviNo.Desktop.Annotation
 			var multiUserSession = ApplicationContainer.Instance.ResolveConcrete<IMultiUserSession>();
 			// Only the presenter may switch a device to Pointer. Device id 0 counts as local and
 			// is allowed.
-			if (tool == AnnotationTool.Pointer && deviceId != 0 && multiUserSession.Presenter != null && multiUserSession.Presenter.DeviceMessenger.DeviceId != deviceId)
+			if (tool == AnnotationTool.Pointer && deviceId != 0 && multiUserSession.Presenter != null && (multiUserSession.Presenter.DeviceMessenger == null || multiUserSession.Presenter.DeviceMessenger.DeviceId != deviceId))
 				log.Warn("Ignoring request by non-presenter to select the pointer tool");
 			else if (activeAnnotationWindow != null)
 			{
@@ -3107,9 +3107,11 @@ namespace garviNo.Desktop.Annotation
 										if (preMultiUserBackgroundImage != null)
 										{
 											// Switching to a mode without a fixed background puts
-											// the pre-session background back. The same object
-											// stays referenced by preMultiUserBackgroundImage.
-											backgroundImage = preMultiUserBackgroundImage;
+											// a copy of the pre-session background back, so
+											// preMultiUserBackgroundImage stays a separate object.
+											if (backgroundImage != null)
+												backgroundImage.Dispose();
+											backgroundImage = (Bitmap)preMultiUserBackgroundImage.Clone();
 										}
 										else
 										{
@@ -3599,9 +3601,9 @@ namespace garviNo.Desktop.Annotation
 					List<StudentAnnotationDevicePresenter> deviceList;
 					// Fewer than four devices: a list of four null slots is seeded so each device
 					// lands at a fixed index. Dual-board devices go to index 2 (primary) or 3
-					// (secondary), and others go in order of appearance. Each insert shifts later
-					// entries, so the list grows beyond four and null entries still use up a
-					// palette index.
+					// (secondary), and others fill the first free slot in order of appearance.
+					// The list stays at four entries, and null entries still use up a palette
+					// index.
 					if (multiUserSession.GetStudentDevicesInRegion(region).Count() < 4)
 					{
 						var presenters = new List<StudentAnnotationDevicePresenter>();
@@ -3616,11 +3618,11 @@ namespace garviNo.Desktop.Annotation
 							if (isDualBoardPriorityDevice(multiUserSession.GetStudentDevicesInRegion(region).ElementAt(i)))
 							{
 								//Dual-board devices get their palette inserted at the end because they are not assigned a tab with express visualizer
-								deviceList.Insert(multiUserSession.GetStudentDevicesInRegion(region).ElementAt(i).MultiUserPriority == MultiUserPriority.DualBoardPriority ? 2 : 3, multiUserSession.GetStudentDevicesInRegion(region).ElementAt(i));
+								deviceList[multiUserSession.GetStudentDevicesInRegion(region).ElementAt(i).MultiUserPriority == MultiUserPriority.DualBoardPriority ? 2 : 3] = multiUserSession.GetStudentDevicesInRegion(region).ElementAt(i);
 							}
 							else
 							{
-								deviceList.Insert(i, multiUserSession.GetStudentDevicesInRegion(region).ElementAt(i));
+								deviceList[deviceList.IndexOf(null)] = multiUserSession.GetStudentDevicesInRegion(region).ElementAt(i);
 							}
 						}
 					}
