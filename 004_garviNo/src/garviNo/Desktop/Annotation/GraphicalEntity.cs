@@ -499,6 +499,10 @@ namespace garviNo.Desktop.Annotation
                     {
                         drawingCanvas.LoadAnnotations(metas, originalMetasResolution.Width, originalMetasResolution.Height);
                     }
+                    if (compositeImage != null)
+                    {
+                        compositeImage.Dispose();
+                    }
                     compositeImage = drawingCanvas.CreateFinalImage();
                     compositeImageRect = new Rectangle(0, 0, compositeImage.Width, compositeImage.Height);
                     isCompositeImageDirty = false;
