@@ -74,13 +74,19 @@ namespace garviNo.Desktop
             {
                 int newImageWidth = image.Width;
                 int newImageHeight = image.Height;
-                // Only the width is limited; newMaxHeight is never read, so tall images keep their
-                // height. For example, 2000x1000 with max width 500 becomes 500x250.
+                // The width is limited first, then the height, each keeping the aspect ratio.
+                // For example, 2000x1000 with max width 500 becomes 500x250.
                 if (newImageWidth > newMaxWidth)
                 {
                     newImageWidth = newMaxWidth;
                     float ratio = (float) image.Height / (float) image.Width;
                     newImageHeight = (int)(ratio * newMaxWidth);
+                }
+                if (newImageHeight > newMaxHeight)
+                {
+                    newImageHeight = newMaxHeight;
+                    float ratio = (float) image.Width / (float) image.Height;
+                    newImageWidth = (int)(ratio * newMaxHeight);
                 }
                 // A 24bpp surface has no alpha channel, so transparent areas will not stay
                 // transparent in the PNG.
