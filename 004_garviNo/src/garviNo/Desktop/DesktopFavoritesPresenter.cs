@@ -158,7 +158,7 @@ namespace garviNo.Desktop
                 }
             }
 
-            for (int i = 0; i < requestedPage; i++)
+            for (int i = 0; i < Math.Min(requestedPage, favoritePages.FavoritePages.Count); i++)
             {
                 if (favoritePages.FavoritePages.ElementAt(i).Favorites.Count > 0)
                 {
@@ -175,7 +175,7 @@ namespace garviNo.Desktop
             // decremented pageNumber lands one page before the one it names; a request of 1 gives
             // -1 and goes straight to the wrap-around scan.
             --requestedPage;
-            for (int i = requestedPage; i > -1; --i)
+            for (int i = Math.Min(requestedPage, favoritePages.FavoritePages.Count - 1); i > -1; --i)
             {
                 if (favoritePages.FavoritePages.ElementAt(i).Favorites.Count > 0)
                 {
