@@ -387,6 +387,9 @@ namespace garviNo.Desktop
             IMessageRouter messageRouter = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
             messageRouter.RemoveHandler<ShuttingdownMessage>(HandleShuttingdownMessage);
 
+            ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>().AnnotationStatusChanged -= HandleAnnotationStatusChanged;
+            ApplicationContainer.Instance.ResolveConcrete<IScreenshotManager>().ScreenshotManagerStatusChanged -= HandleScreenshotManagerStatusChanged;
+
             base.Dispose();
         }
 
