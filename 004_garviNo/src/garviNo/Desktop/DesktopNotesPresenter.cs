@@ -40,10 +40,10 @@ namespace garviNo.Desktop
         private const int MAX_NOTES = 20;
 
         /// <summary>
-        /// This map and lastMeta are static, so they are shared by every presenter instance.
+        /// This map is static, so it is shared by every presenter instance.
         /// </summary>
         private static IDictionary<uint, List<NotesDrawing>> notesDrawingMap = new Dictionary<uint, List<NotesDrawing>>();
-        private static AnnotationMetaCommand lastMeta;
+        private AnnotationMetaCommand lastMeta;
 
         /// <summary>
         /// Index into notes. It stays -1 until NewNote runs, and every method that reads
@@ -145,10 +145,10 @@ namespace garviNo.Desktop
                 return;
             }
 
-            // A color whose bits 0xFFE0 are all set is treated as a raw flagged color rather than
-            // a ToolColorMap key. For example, 0xFFE3 has those bits set and ends up as color 3
+            // A color that is not a ToolColorMap key and whose bits 0xFFE0 are all set is treated
+            // as a raw flagged color. For example, 0xFFE3 has those bits set and ends up as color 3
             // once the mask is removed below.
-            bool isOmegaColor = (data.PenColor & 0xFFE0) == 0xFFE0;
+            bool isOmegaColor = !ToolColorMap.ContainsKey(data.PenColor) && (data.PenColor & 0xFFE0) == 0xFFE0;
 
             // The device is sending us spurious colors which are explicitly not defined in ToolColorMap, force a reset
             if (!isOmegaColor && !ToolColorMap.ContainsKey(data.PenColor)) {
@@ -356,12 +356,14 @@ namespace garviNo.Desktop
         }
         
         /// <summary>
-        /// The notes are cleared but current is left unchanged, so NewNote has to run before
-        /// anything reads notes[current] again.
+        /// The note entities are closed and the notes are cleared; current goes back to -1, so the
+        /// device's next notes request starts a fresh note. The Reset button starts it at once.
         /// </summary>
         public override void Reset() {
             log.Debug("[Reset] Resetting");
+            HandleEndClassButtonMessage();
             notes.Clear();
+            current = -1;
         }
 
         // The device's notes page has no clear, undo or redo buttons; as in DesktopLessonZonePresenter
@@ -424,6 +426,7 @@ namespace garviNo.Desktop
                     case NotesButtonId.Reset:
                         log.Debug("[HandleMessage] Handling message for reset notes");
                         Reset();
+                        NewNote();
                         break;
                 }
             } else if (buttonMsg.PageId == PageId.QuizBuilderQuiz && buttonMsg.ButtonId == QuizBuilderQuizButtonId.End_Class) {
