@@ -128,8 +128,8 @@ namespace garviNo.Desktop
         #region Methods
 
         /// <summary>
-        /// Maps a slot button to the matching entry of the page on display, slot 0 to 4. A page
-        /// with fewer courses than the slot number throws on the index.
+        /// Maps a slot button to the matching entry of the page on display, slot 0 to 4. A press
+        /// on a slot with no course on the page is ignored.
         /// </summary>
         private void HandleSelectedClass(int buttonId)
         {
@@ -150,18 +150,23 @@ namespace garviNo.Desktop
                 switch (buttonId)
                 {
                     case ControlId.Select0:
+                        if (courses.Courses == null || courses.Courses.Count() <= 0) return;
                         currentUserSelectedCourse = courses.Courses[0];
                         break;
                     case ControlId.Select1:
+                        if (courses.Courses == null || courses.Courses.Count() <= 1) return;
                         currentUserSelectedCourse = courses.Courses[1];
                         break;
                     case ControlId.Select2:
+                        if (courses.Courses == null || courses.Courses.Count() <= 2) return;
                         currentUserSelectedCourse = courses.Courses[2];
                         break;
                     case ControlId.Select3:
+                        if (courses.Courses == null || courses.Courses.Count() <= 3) return;
                         currentUserSelectedCourse = courses.Courses[3];
                         break;
                     case ControlId.Select4:
+                        if (courses.Courses == null || courses.Courses.Count() <= 4) return;
                         currentUserSelectedCourse = courses.Courses[4];
                         break;
                 }
