@@ -238,10 +238,9 @@ namespace garviNo.Desktop
                 else if (course.Recurrences != null)   // This case is just a fallback. On a desktop display, show whatever time we are given.
                 {
                     // Only the first recurrence is looked at, and an empty collection leaves the
-                    // time blank. This branch does not check StartTime for empty, so an empty
-                    // value reaches TimeSpan.Parse and throws.
+                    // time blank. An empty or null StartTime also leaves the time blank.
                     IEnumerator recurrenceIterator = course.Recurrences.GetEnumerator();
-                    if (recurrenceIterator.MoveNext())
+                    if (recurrenceIterator.MoveNext() && !string.IsNullOrEmpty(((CourseRecurrenceDTO) recurrenceIterator.Current).StartTime))
                     {
                         TimeSpan timeSpan = TimeSpan.Parse(((CourseRecurrenceDTO) recurrenceIterator.Current).StartTime);
                         classTime = string.Format("{0:t}", new DateTime(timeSpan.Ticks));
