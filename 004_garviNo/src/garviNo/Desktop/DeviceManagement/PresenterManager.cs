@@ -93,10 +93,10 @@ namespace garviNo.Desktop.DeviceManagement
         /// <returns></returns>
         public StudentAnnotationDevicePresenter CreateStudentAnnotationDevicePresenter(IStudentAnnotationDeviceView view, IDeviceTransceiver deviceMessenger)
         {
-            // A new presenter is returned on every call and is not added to
-            // studentAnnotationDevicePresenters, so GetStudentAnnotationDevicePresenter does not
-            // find it.
-            return new DesktopStudentAnnotationDevicePresenter(view, deviceMessenger);
+            // A new presenter is created on every call and stored in
+            // studentAnnotationDevicePresenters, replacing any earlier one for the same device.
+            studentAnnotationDevicePresenters[deviceMessenger] = new DesktopStudentAnnotationDevicePresenter(view, deviceMessenger);
+            return studentAnnotationDevicePresenters[deviceMessenger];
         }
 
         public TeachClassPresenterBase CreateTeachClassPresenter(ITeachClassView view, IDeviceTransceiver deviceMessenger)
