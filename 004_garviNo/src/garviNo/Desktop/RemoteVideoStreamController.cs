@@ -234,9 +234,13 @@ namespace garviNo.Desktop
 
                         QuadtreeBlock.pixelComponentDifferenceThreshold = threshold;
 
-                        // Devices that are not ready still get encoded and sent here; the
-                        // readiness check above only decides whether any device gets a frame.
+                        // Devices that are not ready are skipped here; the readiness check
+                        // above only decides whether any device gets a frame.
                         DeviceVideoState state = deviceVideoState[device];
+                        if (!state.IsReadyForFrame())
+                        {
+                            continue;
+                        }
 
 
                         if (state.remoteVideoQualityLevel != remoteVideoQuality)
