@@ -133,7 +133,7 @@ namespace garviNo.Desktop.SRS
                 }
                 else
                 {
-                    AggregateReportToMaxLimit(report, rawData, limit);
+                    AggregateReportToMaxLimit(report, SortByTotalResponsesThenByAnswer(rawData, SortOrder.Descending), limit);
                 }
             }
 
