@@ -184,10 +184,9 @@ namespace garviNo.Desktop.SRS
                             else
                             {
                                 log.Error("Error reading extracted values from question.");
-                                // One question without extracted values ends the whole conversion;
-                                // this returns from the delegate, not just the loop, so only the
-                                // questions before it are returned.
-                                return;
+                                // A question without extracted values is skipped; the remaining
+                                // questions are still converted.
+                                continue;
                             }
 
                             // Order increases even for questions later turned into LongAnswer, so

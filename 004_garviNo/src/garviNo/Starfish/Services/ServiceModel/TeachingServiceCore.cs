@@ -944,10 +944,9 @@ namespace garviNo.Starfish.Services.ServiceModel
                             else
                             {
                                 log.Error("Error reading extracted values from question.");
-                                // A question without extracted values stops the whole loop. The
-                                // questions converted before it are still returned, and the rest
-                                // of the file is skipped.
-                                break;
+                                // A question without extracted values is skipped; the remaining
+                                // questions are still converted.
+                                continue;
                             }
                             question.Order = questionNumber++;
 
