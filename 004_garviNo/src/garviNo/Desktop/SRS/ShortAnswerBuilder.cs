@@ -92,7 +92,7 @@ namespace garviNo.Desktop.SRS
                 else if (button == (UInt16)Buttons.QwertyPage.Z) { qwertyChar = (!isShiftBtnPressed ? 'z' : 'Z'); }
                 else if (button == (UInt16)Buttons.QwertyPage.Period) { qwertyChar = '.'; }
                 else if (button == (UInt16)Buttons.QwertyPage.Slash) { qwertyChar = '/'; }
-                else if (button == (UInt16)Buttons.QwertyPage.Caret) { qwertyChar = '`'; }
+                else if (button == (UInt16)Buttons.QwertyPage.Caret) { qwertyChar = '^'; }
                 else if (button == (UInt16)Buttons.QwertyPage.Space) { qwertyChar = ' '; }
             }
             else if (msg.PageId == PageId.ExtendedQwerty)
