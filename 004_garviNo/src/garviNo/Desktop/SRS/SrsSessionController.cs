@@ -406,7 +406,7 @@ namespace garviNo.Desktop.SRS
                 router.HandleMessage(msg);
 
 
-                State = SrsSessionState.EndClass;
+                State = teachingSessionDataStrategy == null ? SrsSessionState.EndClass : SrsSessionState.StartClass;
 
                 if (teachingSessionDataStrategy == null)
                 {
@@ -430,10 +430,11 @@ namespace garviNo.Desktop.SRS
                 // StartTeachingSession sets this flag when it is called while a test is in
                 // progress. The deferred class start is then carried out here, after the state has
                 // returned to EndClass.
-                if (teachingSessionStartedWhileSMARunning)
+                if (teachingSessionStartedWhileSMARunning && teachingSessionDataStrategy == null)
                 {
                     StartTeachingSession();
                 }
+                teachingSessionStartedWhileSMARunning = false;
 
                 ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new EndSelfPacedTestCompleteMessage());
             }
