@@ -149,13 +149,13 @@ namespace garviNo.Desktop.SRS
             }
             else if (SortOption == SortOptions.Status)
             {
-                // Status sorts descending and then by last name. Name sorting below uses status
-                // ascending first, so students are grouped by status before name.
+                // Status sorts descending and then by last name. Name sorting below orders by
+                // last name only.
                 sortedList = studentPerformanceMap.Values.OrderByDescending(x => x.Status).ThenBy(x => x.SessionStudent.LastName).ToList();
             }
             else if (SortOption == SortOptions.Name)
             {
-                sortedList = studentPerformanceMap.Values.OrderBy(x => x.Status).ThenBy(x => x.SessionStudent.LastName).ToList();
+                sortedList = studentPerformanceMap.Values.OrderBy(x => x.SessionStudent.LastName).ToList();
             }
         }
     }
