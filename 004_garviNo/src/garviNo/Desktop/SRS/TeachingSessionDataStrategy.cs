@@ -188,6 +188,7 @@ namespace garviNo.Desktop.SRS
             catch (Exception x)
             {
                 log.Error("Failed to update session question correct answer", x);
+                sessionQuestion = old;
             }
             return sessionQuestion;
         }
