@@ -403,6 +403,7 @@ namespace garviNo.Desktop
                                 {
                                     //Show the fresh new screenshot
                                     CurrentScreenshotId = screenshot.Id;
+                                    ShowCurrentScreenshot();
                                 }
                                 else
                                 {
