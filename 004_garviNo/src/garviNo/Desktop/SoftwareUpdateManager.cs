@@ -273,7 +273,10 @@ namespace garviNo.Desktop
             {
                 log.Error("Error while checking for software updates", e);
             }
-            UpdateCheckResult = versionCheckResult;
+            if (versionCheckResult != null)
+            {
+                UpdateCheckResult = versionCheckResult;
+            }
 
         }
 
@@ -558,12 +561,12 @@ namespace garviNo.Desktop
 
                 string hostFilename = Path.Combine(currentLoc + "/../../../", "Insight 360 Director.app");
                                
-                stagedSoftwareDownloadFilename = stagedSoftwareDownloadFilename.Replace(" ", "\\ ");
+                string fileToDeploy = (updateType == UpdateType.Software ? stagedSoftwareDownloadFilename : stagedStandardsDownloadFilename).Replace(" ", "\\ ");
                 
-                log.Debug("Launching with deployerFilename = [" + deployerFilename + "] hostFilename = [" + hostFilename + "] zipFilename = [" + stagedSoftwareDownloadFilename + "]");
+                log.Debug("Launching with deployerFilename = [" + deployerFilename + "] hostFilename = [" + hostFilename + "] zipFilename = [" + fileToDeploy + "]");
                 
                 success = ApplicationContainer.Instance.ResolveConcrete<IPlatformHost>().LaunchElevatedProcess(deployerFilename,
-                          new string[] { "-zipFilename", "\"" + stagedSoftwareDownloadFilename + "\"",
+                          new string[] { "-zipFilename", "\"" + fileToDeploy + "\"",
 										 "-destinationPath", "\"" + destinationPath + "\"",
 										 "-hostFilename", "\"" + hostFilename + "\"" });
             }
