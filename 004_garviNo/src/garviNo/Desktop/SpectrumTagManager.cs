@@ -162,6 +162,10 @@ namespace garviNo.Desktop
                         // The ref is passed so the fields below are filled on the same TagInfo
                         // that is stored in the array.
                         IQuestion question = ExtractQuestionPayload(ref info);
+                        if (question == null)
+                        {
+                            continue;
+                        }
                         info.ShortDescription = question.Description;
                         if (question.Standard != null)
                         {
