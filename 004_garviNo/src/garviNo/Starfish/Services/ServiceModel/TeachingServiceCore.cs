@@ -48,7 +48,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                             var favorite = ApplicationContainer.Instance.ResolveConcrete<IFavoriteRepository>().GetById(favoriteId);
 
                             // The old page id is captured here because it is needed after this
-                            // transaction ends, and it is only assigned when a move takes place.
+                            // transaction ends. When no move takes place, the favorite's current page is used.
                             oldPageId = favorite.FavoritePage.Id;
                             favorite.FavoritePage = newPage;
                             // The favorite takes the first free slot index on the new page. IsFull
@@ -58,6 +58,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                         }
                         else
                         {
+                            oldPageId = ApplicationContainer.Instance.ResolveConcrete<IFavoriteRepository>().GetById(favoriteId).FavoritePage.Id;
                             log.Warn("Unable to move favorite to page. '" + newPage.PageName + "' is full.");
                         }
                     });
@@ -581,7 +582,10 @@ namespace garviNo.Starfish.Services.ServiceModel
                                 tsq.Save(sessionQuestion);
                                 sessionQuestions.Add(sessionQuestion);
                             }
-                            ts.OmitQuestionsWithoutAnswers();
+                            if (ts != null)
+                            {
+                                ts.OmitQuestionsWithoutAnswers();
+                            }
                             // Questions come back sorted by their Order value, not in the order
                             // the answer key enumerates them.
                             sessionQuestions = sessionQuestions.OrderBy(x => x.Question.Order).ToList();
@@ -641,7 +645,10 @@ namespace garviNo.Starfish.Services.ServiceModel
                         }
                         // Questions with no correct answer are set aside here, after all questions
                         // have been added to the session.
-                        ts.OmitQuestionsWithoutAnswers();
+                        if (ts != null)
+                        {
+                            ts.OmitQuestionsWithoutAnswers();
+                        }
                     });
 
                 // Sorting happens after the transaction, so the caller gets the questions in
