@@ -29,9 +29,9 @@ namespace garviNo.Cornerstone.DeviceManagerClient
         }
 
         /// <summary>
-        /// Sends one request and returns the parsed reply. The inner loop retries every second
-        /// until the upload returns, so a service that is down blocks the caller indefinitely while
-        /// holding the lock. Returns null only when the reply cannot be parsed, which the callers
+        /// Sends one request and returns the parsed reply. A failed upload is logged and the
+        /// request abandoned, so a service that is down does not block the caller. Returns null
+        /// when the upload fails or the reply cannot be parsed, which the callers
         /// then meet as a null reference inside their own try blocks.
         /// </summary>
         public virtual XmlDocument SendDmMessage(string payload)
@@ -54,7 +54,7 @@ namespace garviNo.Cornerstone.DeviceManagerClient
                         log.Debug("Sending DM request [" + payload + "]");
                     }
 
-                    // Keep trying if call throws
+                    // Stop trying if call throws
                     while (response == null)
                     {
                         try
@@ -65,8 +65,8 @@ namespace garviNo.Cornerstone.DeviceManagerClient
                         }
                         catch (Exception ex)
                         {
-                            log.Warn("Web error while communicating with DeviceManager - will try again", ex);
-                            Thread.Sleep(1000);
+                            log.Warn("Web error while communicating with DeviceManager - request abandoned", ex);
+                            return null;
                         }
                     }
 
@@ -191,6 +191,7 @@ namespace garviNo.Cornerstone.DeviceManagerClient
                         // two-second join may resume and run alongside the new one.
                         isConnected = false;
                         dmInputThread.Join(2 * 1000);
+                        isConnected = true;
                     }
 
                     dmInputThread = new Thread(() =>

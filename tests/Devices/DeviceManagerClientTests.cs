@@ -87,5 +87,17 @@ namespace Tests.Devices
                 container.RegisterInstanceAsSingleton(sharedRouter);
             }
         }
+
+        /// <summary>
+        /// With no Device Manager running, connecting fails and returns instead of waiting for one.
+        /// </summary>
+        [Fact]
+        public void ClientWithoutADeviceManagerFailsToConnect()
+        {
+            DeviceTestContainer.Ensure();
+            var connecting = System.Threading.Tasks.Task.Run(() => new DeviceManagerClient().Connect());
+            Assert.True(connecting.Wait(15000));
+            Assert.False(connecting.Result);
+        }
     }
 }

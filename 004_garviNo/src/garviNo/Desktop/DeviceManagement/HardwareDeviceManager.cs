@@ -9,8 +9,8 @@ namespace garviNo.Desktop.DeviceManagement
     /// <summary>
     /// Reaches the clicker receivers through the Device Manager process: on start it connects the
     /// Device Manager client, whose own thread then passes joins and votes on to the session. The
-    /// client keeps asking until a Device Manager answers, so connecting runs on its own thread and
-    /// the program runs on without hardware devices meanwhile.
+    /// client gives up on a request that finds no Device Manager, so connecting is tried again every
+    /// second on its own thread, and the program runs on without hardware devices meanwhile.
     /// </summary>
     public class HardwareDeviceManager : IHardwareDeviceManager
     {
@@ -33,7 +33,13 @@ namespace garviNo.Desktop.DeviceManagement
         public void Start()
         {
             IsShuttingDown = false;
-            Thread connectThread = new Thread(Connect) { IsBackground = true, Name = "HardwareDeviceManager Connect" };
+            Thread connectThread = new Thread(() =>
+            {
+                for (Connect(); !IsShuttingDown && !isConnected; Connect())
+                {
+                    Thread.Sleep(1000);
+                }
+            }) { IsBackground = true, Name = "HardwareDeviceManager Connect" };
             connectThread.Start();
         }
 
