@@ -70,5 +70,48 @@ namespace Tests.Devices
                 Directory.Delete(dir, true);
             }
         }
+
+        /// <summary>
+        /// A device reuses one message for the packets of a transfer, and the network hands each packet over in
+        /// pieces: the second packet is still read whole, with its owner after the data.
+        /// </summary>
+        [Fact]
+        public void ReusedMessageReadsAPacketThatArrivesInPieces()
+        {
+            DeviceTestContainer.Ensure();
+            var random = new Random(5);
+            var msg = new BulkDataDeviceMessage();
+            foreach (int piece in new[] { int.MaxValue, 1000 })
+            {
+                var data = new byte[3000];
+                random.NextBytes(data);
+                byte[] packet = DeviceMessenger.BuildPacket(new BulkDataDeviceMessage { DataID = Guid.NewGuid(), Name = "q1.zip", DataLength = data.Length,
+                    PacketNumber = 1, TotalPackets = 1, DataBuffer = data, ContentOwner = BulkDataDeviceMessage.ContentBelongsTo.VerbalSession });
+                using (var reader = new BinaryReader(new Pieces(new MemoryStream(packet, 5, packet.Length - 5), piece)))
+                {
+                    msg.ReadPacket(reader);
+                }
+                Assert.Equal(data, msg.DataBuffer);
+                Assert.Equal(BulkDataDeviceMessage.ContentBelongsTo.VerbalSession, msg.ContentOwner);
+            }
+        }
+
+        /// <summary>A stream that hands over at most the given number of bytes a read, as a network stream may.</summary>
+        private sealed class Pieces : Stream
+        {
+            private readonly Stream inner;
+            private readonly int most;
+            public Pieces(Stream inner, int most) { this.inner = inner; this.most = most; }
+            public override int Read(byte[] buffer, int offset, int count) { return inner.Read(buffer, offset, Math.Min(count, most)); }
+            public override bool CanRead { get { return true; } }
+            public override bool CanSeek { get { return false; } }
+            public override bool CanWrite { get { return false; } }
+            public override long Length { get { throw new NotSupportedException(); } }
+            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+            public override void Flush() { }
+            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+            public override void SetLength(long value) { throw new NotSupportedException(); }
+            public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
+        }
     }
 }

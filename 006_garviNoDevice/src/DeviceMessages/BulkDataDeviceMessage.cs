@@ -110,9 +110,18 @@ namespace garviNo.Device.DeviceMessages
 				else
 				{
 					// When the buffer is reused, bytes past DataLength are left over from earlier
-					// data, so use DataLength and not DataBuffer.Length. This single Read can
-					// return fewer bytes than asked for.
-					reader.Read(this.DataBuffer, 0, this.DataLength);
+					// data, so use DataLength and not DataBuffer.Length. Reads repeat until
+					// DataLength bytes have arrived or the stream ends.
+					int offset = 0;
+					while (offset < this.DataLength)
+					{
+						int read = reader.Read(this.DataBuffer, offset, this.DataLength - offset);
+						if (read <= 0)
+						{
+							break;
+						}
+						offset += read;
+					}
 				}
 			}
 
