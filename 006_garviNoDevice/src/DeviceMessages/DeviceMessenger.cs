@@ -806,7 +806,14 @@ namespace garviNo.Device.DeviceMessages {
             } else {
                 // Bytes past BufferLength in a reused buffer keep stale content, so consumers must
                 // honor BufferLength rather than Buffer.Length.
-                reader.Read(this.Buffer, 0, this.BufferLength);
+                int offset = 0;
+                while (offset < this.BufferLength) {
+                    int read = reader.Read(this.Buffer, offset, this.BufferLength - offset);
+                    if (read <= 0) {
+                        throw new EndOfStreamException();
+                    }
+                    offset += read;
+                }
             }
             this.UncompressedBufferLength = reader.ReadInt32();
             this.MinX = reader.ReadUInt16();
