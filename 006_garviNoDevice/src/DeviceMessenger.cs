@@ -310,8 +310,8 @@ namespace garviNo.Device {
 
 
         public void ConnectTeacherToHost(string password, byte clientVersionMajor, byte clientVersionMinor) {
-            if (string.IsNullOrEmpty(password) || password.Length > 249) {
-                throw new ArgumentException("Password cannot be blank, null, or longer than 249 characters");
+            if (string.IsNullOrEmpty(password) || Encoding.UTF8.GetByteCount(password) > 249) {
+                throw new ArgumentException("Password cannot be blank, null, or longer than 249 bytes when UTF-8 encoded");
             }
 
             Disconnect();
