@@ -205,9 +205,9 @@ namespace garviNo.Cornerstone.Domain.Entities
 
             foreach (ICourseStudent courseStudent in this.Students)
             {
-                // Matching here is by reference, unlike IsStudentInCourse which matches by Id, so
-                // a separately loaded copy of the same student is not removed.
-                if (courseStudent.Student == student)
+                // Matching here is by Id, like IsStudentInCourse, so a separately loaded copy of
+                // the same student is removed too.
+                if (student != null && courseStudent.Student.Id == student.Id)
                 {
                     studentToRemove = courseStudent;
                     break;
