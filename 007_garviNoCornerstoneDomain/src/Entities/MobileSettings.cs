@@ -76,6 +76,8 @@ namespace garviNo.Cornerstone.Domain.Entities {
                 Validate();
                 if(!Enabled) {
                     HashedPassword = null;
+                } else {
+                    SetHashedPassword();
                 }
             }
         }
