@@ -215,7 +215,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
 			}
 
 			//Add the GUID
-			byte[] id = Guid.NewGuid().ToByteArray();
+			byte[] id = this.Id.ToByteArray();
 			for(int i = 0; i < 16; i++) {
 				bytes[i + 2] = id[i];
 			}
