@@ -112,6 +112,7 @@ namespace garviNo.Cornerstone.Domain.Entities
         /// </summary>
         public virtual void FireAllPropertiesOnResponseAndTeachingSession()
         {
+            isPercentageCurrent = false;
             HandlePropertyChanged("PercentCorrect");
             if (TeachingSession != null && TeachingSession.IsEnded)
             {
@@ -216,6 +217,7 @@ namespace garviNo.Cornerstone.Domain.Entities
             // still finds the entry.
             StudentResponses.Remove(responseToRemove);
             responseToRemove.TeachingSessionQuestion = null;
+            isPercentageCurrent = false;
             if (teachingSession != null)
                 teachingSession.AreAggregatesCurrent = false;
         }
@@ -331,7 +333,7 @@ namespace garviNo.Cornerstone.Domain.Entities
                         Answers.Remove(answerToRemove);
                 }
                 // A new answer not yet stored is added; AddAnswer ignores a null response.
-                if (!newAnswerFound)
+                if (!newAnswerFound && newAnswer != null)
                     AddAnswer(newAnswer);
             }
         }
@@ -389,7 +391,8 @@ namespace garviNo.Cornerstone.Domain.Entities
                         percentCorrect = (double) totalCorrect/totalResponded;
                     }
                 }
-                // Cached until a response is added or IsPercentageCurrent is reset to false.
+                // Cached until a response is added or removed, the grading mode changes, or
+                // IsPercentageCurrent is reset to false.
                 IsPercentageCurrent = true;
             }
         }
