@@ -230,6 +230,10 @@ namespace garviNo.Cornerstone.Domain.Entities
 				}
 			}
 
+			HandlePropertyChanged("NumberCorrect");
+			HandlePropertyChanged("NumberIncorrect");
+			HandlePropertyChanged("NumberUnresponded");
+
 			if (numUsed > 0)
 			{
 				// A fraction, not a percentage: 3 correct of 4 used questions gives 0.75.
