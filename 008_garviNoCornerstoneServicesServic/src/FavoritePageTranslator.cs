@@ -40,8 +40,10 @@ namespace garviNo.Cornerstone.Services.ServiceModel {
                     // A favorite that fails to restore and comes back null is skipped instead of
                     // being added.
                     IFavorite favorite = ApplicationContainer.Instance.ResolveConcrete<IFavoriteTranslator>().RestoreEntity(favoriteDTO);
-                    if(favorite != null)
+                    if(favorite != null) {
                         entity.AddFavorite(favorite);
+                        favoriteDTO.Id = favorite.Id;
+                    }
                 }
             }
             // This runs after the page's favorites have just been rebuilt from the DTO, so each
