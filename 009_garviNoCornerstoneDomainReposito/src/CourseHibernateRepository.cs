@@ -65,7 +65,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         {
             // The good news is that the query we have to use should ensure we
             // don't send back any unpublished courses.
-            var courses = CreateCriteria().List<Course>();
+            var courses = CreateCriteria().SetResultTransformer(new DistinctRootEntityResultTransformer()).List<Course>();
             // Membership is tested in memory after loading every course the criteria returns, so
             // cost grows with the total number of courses.
             foreach (Course course in courses)
@@ -111,7 +111,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
         {
             // Loads every course and yields those the student is not in; with no courses it yields
             // nothing.
-            var courses = CreateCriteria().List<Course>();
+            var courses = CreateCriteria().SetResultTransformer(new DistinctRootEntityResultTransformer()).List<Course>();
             foreach (Course course in courses)
             {
                 if (!course.IsStudentInCourse(student))
