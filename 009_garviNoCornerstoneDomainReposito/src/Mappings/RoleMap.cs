@@ -16,7 +16,7 @@ namespace garviNo.Cornerstone.Domain.Repositories.Mappings
             Map(x => x.CreatedTime);
             Map(x => x.Name);
             HasManyToMany<Privilege>(x => x.Privileges)
-                .Cascade.All()
+                .Cascade.SaveUpdate()
                 .Table("RolePrivileges")
                 .ParentKeyColumn("RoleId")
                 .ChildKeyColumn("PrivilegeId");
