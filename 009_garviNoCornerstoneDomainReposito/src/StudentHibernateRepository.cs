@@ -58,6 +58,7 @@ namespace garviNo.Cornerstone.Domain.Repositories
                 ICriteria criteria = CreateCriteria();
 
                 DecorateCriteria(criteria);
+                criteria.SetResultTransformer(new NHibernate.Transform.DistinctRootEntityResultTransformer());
 
                 IList<Student> students = criteria.List<Student>();
                 
