@@ -34,12 +34,30 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 				// the first Disconnect on that thread closes it for all callers on the thread.
 				if (!connections.ContainsKey(Thread.CurrentThread))
 				{
-					connections[Thread.CurrentThread] = new SqliteConnection(ApplicationContainer.Instance.ResolveConcrete<IInfrastructureSettings>().DatabaseConnectionString);
-					// If Open throws, the unopened connection stays in the map, so later calls on
-					// this thread reuse it instead of retrying.
-					connections[Thread.CurrentThread].Open();
+					SqliteConnection connection = new SqliteConnection(ApplicationContainer.Instance.ResolveConcrete<IInfrastructureSettings>().DatabaseConnectionString);
+					// If Open throws, nothing is added to the map, so later calls on this thread
+					// retry.
+					try
+					{
+						connection.Open();
+					}
+					catch
+					{
+						connection.Dispose();
+						throw;
+					}
+					connections[Thread.CurrentThread] = connection;
 				}
 			}
+		}
+
+		/// <summary>
+		/// This thread's connection, read under the map's lock.
+		/// </summary>
+		SqliteConnection CurrentConnection()
+		{
+			lock (connections)
+				return connections[Thread.CurrentThread];
 		}
 
 		public bool IsDatabaseAvailable()
@@ -132,7 +150,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 			{
 				// Relies on Connect having just added this thread's entry; if Connect threw, the
 				// lookup is skipped because the exception escapes before the try.
-				SqliteConnection conn = connections[Thread.CurrentThread];
+				SqliteConnection conn = CurrentConnection();
 				using (SqliteTransaction trans = conn.BeginTransaction())
 				{
 					using (SqliteCommand command = new SqliteCommand(sqlCommand, conn, trans))
@@ -173,7 +191,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 						Connect();
 						try
 						{
-							SqliteConnection conn = connections[Thread.CurrentThread];
+							SqliteConnection conn = CurrentConnection();
 							using (SqliteTransaction trans = conn.BeginTransaction())
 							{
 								using (SqliteCommand command = new SqliteCommand(cmdText, conn, trans))
@@ -226,7 +244,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 					// This will throw an exception if not found
 					try
 					{
-						using (SqliteCommand command = new SqliteCommand("Select DatabaseVersion from ServerSettings", connections[Thread.CurrentThread]))
+						using (SqliteCommand command = new SqliteCommand("Select DatabaseVersion from ServerSettings", CurrentConnection()))
 						{
 							if (command.ExecuteScalar() != System.DBNull.Value)
 								databaseVersion = command.ExecuteScalar().ToString();
@@ -252,7 +270,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 			try
 			{
 				Connect();
-				using (SqliteCommand command = new SqliteCommand("Select ID from CornerstoneRole where Name='Administrator'", connections[Thread.CurrentThread]))
+				using (SqliteCommand command = new SqliteCommand("Select ID from CornerstoneRole where Name='Administrator'", CurrentConnection()))
 				{
 					// Guids are stored as text. A missing Administrator row yields null, and reading
 					// it throws; that exception, like a missing table, means "not created".
@@ -357,7 +375,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 			Connect();
 			try
 			{
-				SqliteConnection conn = connections[Thread.CurrentThread];
+				SqliteConnection conn = CurrentConnection();
 				using (SqliteTransaction trans = conn.BeginTransaction())
 				{
 					using (SqliteCommand command = new SqliteCommand(commandText, conn, trans))
