@@ -74,6 +74,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
         /// <param name="scriptParameters"></param>
         public void ExecuteScript(string filename, string scriptParameters)
         {
+            var scriptFailed = false;
             try
             {
                 if (filename != null && DataFilePath != null)
@@ -123,12 +124,14 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
             catch (Exception exception)
             {
                 log.Error("Failed to execute script", exception);
+                scriptFailed = true;
+                throw;
             }
             finally
             {
-                // This runs in finally, so the stored version is updated after the post-generation
-                // script even if that script failed or was not found.
-                if (filename == "PostGenSchemaCommands.sql")
+                // The stored version is updated unless the post-generation script failed; a
+                // script that is not found leaves nothing to apply.
+                if (!scriptFailed && filename == "PostGenSchemaCommands.sql")
                 {
                     UpdateDatabaseVersion();
                 }
