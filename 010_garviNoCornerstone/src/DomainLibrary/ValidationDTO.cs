@@ -16,6 +16,7 @@ namespace garviNo.Cornerstone.DomainLibrary
             set;
         }
 
+        [DataMember( IsRequired = false )]
         public string ErrorMessage
         {
             get;
