@@ -38,6 +38,20 @@ namespace Tests.Cornerstone
         }
 
         [Fact]
+        public void MemoryRepositoryFiltersAndSortsPastANullValue()
+        {
+            MemoryRepository<Pupil> repository = new MemoryRepository<Pupil>();
+            repository.Save(new Pupil { Name = null, Grade = 7 });
+            repository.Save(new Pupil { Name = "Bo", Grade = 8 });
+            repository.Save(new Pupil { Name = "Ada", Grade = 9 });
+
+            List<IDataFilter> filters = new List<IDataFilter> { new DataFilter { FieldName = "Name", Operator = Operator.Equal, Operand1 = "Bo" } };
+            Assert.Equal(new[] { 8 }, repository.GetFiltered(filters, new List<ISortOrder>()).Select(p => p.Grade));
+            List<ISortOrder> sorts = new List<ISortOrder> { new SortOrder { SortPropertyName = "Name", IsAscending = true } };
+            Assert.Equal(new[] { 7, 9, 8 }, repository.GetFiltered(new List<IDataFilter>(), sorts).Select(p => p.Grade));
+        }
+
+        [Fact]
         public void MemorySessionTracksItsTransaction()
         {
             IPersistenceSession session = new MemoryPersistenceSessionFactory().CreateSession();

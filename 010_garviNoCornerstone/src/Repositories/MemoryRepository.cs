@@ -214,7 +214,7 @@ namespace garviNo.Cornerstone.Repositories
                     }
                     else if( filter.Operator == Operator.Equal )
                     {
-                        if( filter.TmpValue1 == null )
+                        if( filter.TmpValue1 == null && val != null )
                         {
                             filter.TmpValue1 = Convert.ChangeType(filter.Operand1, val.GetType());
                         }
@@ -267,7 +267,7 @@ namespace garviNo.Cornerstone.Repositories
                         {
                             filter.TmpValue1 = new List<string>(filter.Operand1.ToString().Split(','));
                         }
-                        if( !((List<string>)filter.TmpValue1).Contains(val.ToString()) )
+                        if( val == null || !((List<string>)filter.TmpValue1).Contains(val.ToString()) )
                         {
                             passedFilters = false;
                         }
@@ -405,7 +405,7 @@ namespace garviNo.Cornerstone.Repositories
                 {
                     object xval = GetPropertyValue(x, sortOrder.SortPropertyName);
                     object yval = GetPropertyValue(y, sortOrder.SortPropertyName);
-                    comp = ((IComparable)xval).CompareTo(yval);
+                    comp = xval == null ? (yval == null ? 0 : -1) : ((IComparable)xval).CompareTo(yval);
                     if (!sortOrder.IsAscending)
                         comp = -comp;
                     if (comp != 0)
