@@ -243,7 +243,7 @@ namespace garviNo.ExamViewContent
                     BankHeaderInfo.NumQuestions = reader.ReadInt32();                        // 4
                     BankHeaderInfo.NumNarratives = reader.ReadInt32();                       //4
                     BankHeaderInfo.NumMatchingGroups = reader.ReadInt32();                   // 4
-                    BankHeaderInfo.LockedForEditing = reader.ReadUInt32() > 1;               // 4
+                    BankHeaderInfo.LockedForEditing = reader.ReadUInt32() > 0;               // 4
                     BankHeaderInfo.TypeOrder = new int[GRAPH_EQ_FUNCR];
                     for (uint i = 0; i < GRAPH_EQ_FUNCR; i++)
                     {
@@ -468,7 +468,7 @@ namespace garviNo.ExamViewContent
                                     }
                                     // Maps the state's name from the header to this question's
                                     // standard for that state.
-                                    objRecord.objStateInfo = new Dictionary<string, string>();
+                                    objRecord.objStateInfo = objRecord.objStateInfo ?? new Dictionary<string, string>();
                                     objRecord.objStateInfo[BankHeaderInfo.StateNames[i]] = objRecord.QuestionInfo.StateStandard[i];
                                 }
                             }
@@ -1266,7 +1266,7 @@ namespace garviNo.ExamViewContent
                 blockpos = (int)wpMemoryStream.Position;
 
                 // objectData is unsigned, so an offset of 4 or less skips the payload entirely.
-                if (wppack.objectList[i].objectData - 4 > 0)
+                if (wppack.objectList[i].objectData > 4)
                 {
                     wpMemoryStream.Seek((long)wppack.objectList[i].objectData - 4, SeekOrigin.Begin);
                     wpMemoryStream.Read(bytes, 0, 4);
