@@ -794,7 +794,7 @@ namespace garviNo.ExamViewContent
 					answerSpace = reader.ReadInt16();
 					flag = reader.ReadChar();
 					reader.ReadBytes(10);
-					current += 47;
+					current += 57;
 
 					int difOffset = 0;
 					if( (stringOffset - 8) > 0)
@@ -882,7 +882,7 @@ namespace garviNo.ExamViewContent
 					reader.BaseStream.Seek(current, SeekOrigin.Begin);
 					narrativeID = reader.ReadInt32();
 					bankID = reader.ReadInt32();
-					name = new string(reader.ReadChars(26));
+					string narrativeName = new string(reader.ReadChars(26));
 					reader.ReadBytes(2); //one of the strings is on a 4 byte boundry
 					wpNarrativeOffset = reader.ReadInt32();
 					current += 40;
@@ -1580,7 +1580,7 @@ namespace garviNo.ExamViewContent
 						++index;
 						break;
 					case EQ_CODE_SHAPE:
-						theStart = textOffset;
+						int shapeStart = textOffset;
 						++textOffset;
 						msEq.Seek(textOffset, SeekOrigin.Begin);
 						buffer = new byte[4];
@@ -1588,7 +1588,7 @@ namespace garviNo.ExamViewContent
 						int shapeID = BitConverter.ToInt32(buffer, 0);
 						textOffset += 4;
 						++index;
-						textOffset += textOffset - theStart;
+						index += textOffset - shapeStart - 1;
 						break;
 					case EQ_CODE_STYLECHANGE:
 						++index;
@@ -1669,7 +1669,7 @@ namespace garviNo.ExamViewContent
 			int begin = 0; // Begin after reading the main equation data.
 			int theStart = (int)ms.Position; //position at eq Text
 			int endIt;
-			int newIndex = theStart;
+			int newIndex = 0;
 			EquationText = new byte[Math.Min(dataSize, ms.Length)];
 			ms.Read(EquationText, 0, EquationText.Length);
 			endIt = ParseEquationText(ms, EquationText, begin, theStart);
