@@ -1629,7 +1629,7 @@ namespace garviNo.ExamViewContent
                     reader.BaseStream.Seek(baseAddress, SeekOrigin.Begin);
                     narrativeID = reader.ReadInt32();
                     bankID = reader.ReadInt32();
-                    name = new string(reader.ReadChars(26));
+                    string narrativeName = new string(reader.ReadChars(26));
                     reader.ReadBytes(2);
                     wpNarrativeOffset = reader.ReadInt32();
                     baseAddress = baseAddress + 40;
@@ -2021,7 +2021,7 @@ namespace garviNo.ExamViewContent
                 throw new InvalidDataException("Object count exceeds the formatted content block size.");
             }
             WPObjectRecord[] objBuff = new WPObjectRecord[rec.numObjects];
-            ms.Seek(objectBufferStart - 4, SeekOrigin.Begin);
+            ms.Seek((rec.wideChars ? cellBufferStart16 : objectBufferStart) - 4, SeekOrigin.Begin);
             string[] evFieldRecords = new String[rec.numObjects];
             for (Int32 i = 0; i < rec.numObjects; i++)
             {
@@ -2430,7 +2430,7 @@ namespace garviNo.ExamViewContent
                         index++;
                         continue;
                     case EQ_CODE_SHAPE:
-                        lastOffset = textOffset;
+                        Int32 shapeStart = textOffset;
                         textOffset++;
                         msEq.Seek(textOffset, SeekOrigin.Begin);
                         data = new byte[4];
@@ -2438,7 +2438,7 @@ namespace garviNo.ExamViewContent
                         Int32 shapeType = BitConverter.ToInt32(data, 0);
                         textOffset += sizeof(Int32);
                         index++;
-                        textOffset += textOffset - lastOffset;
+                        index += textOffset - shapeStart - 1;
                         continue;
                     case EQ_CODE_CARRIAGE_RETURN:
                         index++;
@@ -2646,6 +2646,7 @@ namespace garviNo.ExamViewContent
                         //We need to jump back, otherwise the structure will be wrong
                         ms.Seek(eqSize, SeekOrigin.Begin);
                         ms.Seek(dest[i].info.picture.pictureSize, SeekOrigin.Current);//Jump to the structure size
+                        offsetEqGraph = ms.Position;
                         break;
                     case GRAPH_EQ_FUNCX:
                     case GRAPH_EQ_FUNCY:
