@@ -1550,7 +1550,7 @@ namespace garviNo.ExamViewContent
 					bankID = reader.ReadInt32();
 
 					//name
-					name = new string(reader.ReadChars(26));
+					string narrativeName = new string(reader.ReadChars(26));
 					reader.ReadBytes(2);
 					wpNarrativeOffset = reader.ReadInt32();
 
@@ -1673,6 +1673,10 @@ namespace garviNo.ExamViewContent
 			sectionOffset = styleSheetOffset + packHeader.numStyleSheets * 60;
 			tableStyleOffset = sectionOffset + packHeader.numSections * 144;
 			cellOffset = tableStyleOffset + packHeader.numTables * 20;
+			if (packHeader.wideChars)
+			{
+				objectOffset = cellOffset + packHeader.numCells * 52;
+			}
 			
 			memStream.Seek((Int64)(textOffset - 4), SeekOrigin.Begin);
 			byte[] buf = new byte[1000];
@@ -2031,9 +2035,7 @@ namespace garviNo.ExamViewContent
 							int embel = System.BitConverter.ToInt32(bytes, 0);	// UNUSED
 
 							textOffset += 4;
-							index++;
-
-							(textOffset) = (textOffset) + (textOffset - mem1);
+							index += textOffset - mem1;
 						}
 						break;
 
@@ -2410,6 +2412,7 @@ namespace garviNo.ExamViewContent
 
 						mStream.Seek(memloc, SeekOrigin.Begin);	// start of pDIB
 						mStream.Seek(gInfo[i].info.picture.pictureSize, SeekOrigin.Current);
+						graphLoc = mStream.Position;
 						break;
 
 					case GRAPH_EQ_FUNCX:
