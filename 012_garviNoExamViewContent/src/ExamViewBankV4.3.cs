@@ -403,7 +403,7 @@ namespace garviNo.ExamViewContent
 
                     narrativeID = reader.ReadInt32();
                     bankID = reader.ReadInt32();
-                    name = new string(reader.ReadChars(26));
+                    string narrativeName = new string(reader.ReadChars(26));
                     reader.ReadBytes(2);   // pad
                     wpNarrativeOffset = reader.ReadInt32();
                     groupID = (ulong)reader.ReadInt32();
