@@ -109,7 +109,7 @@ namespace garviNo.ExamViewContent
                 throw new InvalidDataException("Object count exceeds the document block.");
             }
             WPObjectRecord[] wpObjects = new WPObjectRecord[packed.numObjects];
-            convertedBytes.Seek(objectOffset - 4, System.IO.SeekOrigin.Begin);
+            convertedBytes.Seek((packed.wideChars ? utf16ObjectOffset : objectOffset) - 4, System.IO.SeekOrigin.Begin);
             String[] AsciiTextBlockData = new String[packed.numObjects];
 
 
@@ -659,7 +659,7 @@ namespace garviNo.ExamViewContent
                     case 11:
                         {
                             /* Read the 32-bit value that follows the code */
-                            oldTextOffset = textOffset;
+                            int itemStart = textOffset;
                             textOffset++;
                             msEq.Seek(textOffset, System.IO.SeekOrigin.Begin);
                             intBytes = new Byte[4];
@@ -667,7 +667,7 @@ namespace garviNo.ExamViewContent
                             int itemValue = BitConverter.ToInt32(intBytes, 0);
                             textOffset += 4;
                             index++;
-                            textOffset += textOffset - oldTextOffset;
+                            index += textOffset - itemStart - 1;
                             break;
                         }
                     case 9:
@@ -735,7 +735,7 @@ namespace garviNo.ExamViewContent
                 return null;
             }
             int i = 0;
-            while (map[i].name != null)
+            while (!String.IsNullOrEmpty(map[i].name))
             {
                 if (map[i].id == id)
                 {
