@@ -119,10 +119,10 @@ namespace garviNo.ExamViewContent {
 			//	So we just walk through that, parsing out each as an equation as we go.
 			//	Each equation record takes at least 1060 bytes, so the count cannot exceed what the block holds.
 			int remainingBytes = GraphBlock.Length - equationOffset;
-			// Rounds up so a trailing partial record still counts. Example: a 3500-byte block
+			// Counts only whole records. Example: a 3500-byte block
 			// leaves 3172 bytes after offset 328; 3172 / 1060 = 2 with 1052 left over, so at most
-			// 3 equations are read.
-			int maxEquations = remainingBytes > 0 ? remainingBytes / 1060 + (remainingBytes % 1060 > 0 ? 1 : 0) : 0;
+			// 2 equations are read.
+			int maxEquations = remainingBytes > 0 ? remainingBytes / 1060 : 0;
 			// The stored count is forced into the range 0 to maxEquations. A negative count
 			// becomes 0, so no array is sized from it and the loop body never runs. A count larger
 			// than the block can hold is cut down.
