@@ -515,9 +515,10 @@ namespace garviNo.ExamViewContent
                     if (varOffset - 16 > 0)
                     {
                         reader.BaseStream.Seek(varOffset - 16, SeekOrigin.Begin);
-                        if (totalSize > 0)
+                        int quesvararraySize = reader.ReadInt32();
+                        if (totalSize > 0 && quesvararraySize > 4)
                         {
-                            newQuestion.AllVariables = ParseVariables(reader, totalSize, newQuestion.NumVariables);
+                            newQuestion.AllVariables = ParseVariables(reader, quesvararraySize - 4, newQuestion.NumVariables);
                         }
                         
                     }
@@ -617,7 +618,7 @@ namespace garviNo.ExamViewContent
                     _matchingGroups.VarGroupRecord.NumVariables = reader.ReadInt32();
                     _matchingGroups.VarGroupRecord.Flags = reader.ReadInt32();
                     varOffset = reader.ReadInt32();
-                    position += 45;
+                    position += 44;
                     if (varOffset - 16 > 0)
                     {
                         reader.BaseStream.Seek(varOffset - 16, SeekOrigin.Begin);
