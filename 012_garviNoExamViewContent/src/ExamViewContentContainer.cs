@@ -70,7 +70,7 @@ namespace garviNo.ExamViewContent
         {
             int i = 0;
             string newStr = "";
-            if (!String.IsNullOrEmpty(str) && str.IndexOf("\0") > 0)
+            if (!String.IsNullOrEmpty(str) && str.IndexOf('\0') > 0)
             {
                 // The loop condition reads str[i] before checking the length, which is safe only
                 // because an interior null is known to exist.
