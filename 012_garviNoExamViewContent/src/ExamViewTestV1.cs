@@ -2042,6 +2042,7 @@ namespace garviNo.ExamViewContent
             catch (Exception ex)
 		    {
 		        Console.WriteLine("Error reading tst " + ex.ToString());
+		        throw;
 		    }
 		}
 
@@ -3366,15 +3367,14 @@ namespace garviNo.ExamViewContent
 
                     case 11:
                         {
-                            startOffset = textOffset;
+                            int shapeStart = textOffset;
                             textOffset++;
                             msEq.Seek((long)textOffset, SeekOrigin.Begin);
                             byte[] bytes = new byte[4];
                             msEq.Read(bytes, 0, 4);
                             int shapeValue = BitConverter.ToInt32(bytes, 0);
                             textOffset += 4;
-                            index++;
-                            textOffset += textOffset - startOffset;
+                            index += textOffset - shapeStart;
                             break;
                         }
 
@@ -3561,7 +3561,7 @@ namespace garviNo.ExamViewContent
             equationPackedHeaderRecord.baseline = BitConverter.ToInt16(bytes, 0);
             int index = 0;
             int textOffset = (int)msEq.Position;
-            int prefOffset = textOffset;
+            int prefOffset = 0;
             eqText = new byte[BoundedLength(eqTextLength, msEq)];
             msEq.Read(eqText, 0, eqText.Length);
             textOffset = this.ParseEquationText(msEq, eqText, index, textOffset);
