@@ -1208,8 +1208,8 @@ namespace garviNo.ExamViewContent
 		/// <summary>
 		/// Parses the whole file in one pass: fixed test header, per-question records, narratives,
 		/// matching groups, then instruction, header and footer blocks. Any exception, including a
-		/// failed CheckBlockSize, is caught below and only written to the console, so fields read
-		/// before the failure keep their values and later ones keep their defaults.
+		/// failed CheckBlockSize, is caught below, written to the console and rethrown to the
+		/// caller.
 		/// </summary>
 		internal override void Load(BinaryReader reader)
 		{
@@ -1666,6 +1666,7 @@ namespace garviNo.ExamViewContent
 			catch (Exception e)
 			{
 				Console.Out.WriteLine("Error reading tst " + e.ToString()); 
+				throw;
 			}
 		}
 
@@ -2408,7 +2409,7 @@ namespace garviNo.ExamViewContent
 					break;
 					case EQ_CODE_SHAPE: // 11
 					{
-						beginOffset = textOffset;
+						int shapeStart = textOffset;
 						textOffset++;
 						msEq.Seek(textOffset, SeekOrigin.Begin);
 
@@ -2417,8 +2418,7 @@ namespace garviNo.ExamViewContent
 						int shapeID = BitConverter.ToInt32(eqInfo, 0);
 
 						textOffset += 4;
-						index++;
-						textOffset += textOffset - beginOffset;
+						index += textOffset - shapeStart;
 					} // End EQ_CODE_SHAPE
 
 					break;
@@ -2843,9 +2843,9 @@ namespace garviNo.ExamViewContent
 						graphEquation[i].info.picture.pDIB.biClrImportant = BitConverter.ToUInt32(temp, 0);
 
 						msGraph.Seek(position, SeekOrigin.Begin);
-						// Skips the picture's pixel data; reading the next equation still re-seeks
-						// to nextPos.
+						// Skips the picture's pixel data; the next equation is read from there.
 						msGraph.Seek(graphEquation[i].info.picture.pictureSize, SeekOrigin.Current);
+						nextPos = msGraph.Position;
 						break;
 
 					case GRAPH_EQ_FUNCX:
