@@ -1495,6 +1495,7 @@ namespace garviNo.ExamViewContent
 			}
 			catch (System.Exception e) {
 				Console.Out.WriteLine("Error reading tst " + e.ToString());
+				throw;
 			}
 		}
 
@@ -2268,7 +2269,7 @@ namespace garviNo.ExamViewContent
 						if (subType != EQ_TEMPLATE_MATRIX)
 						{
 							string template	= _LookupNameFromID(_gTemplateName, subType);
-							string subTypeName  = _LookupNameFromID(templateNames, subTypeOptions);
+							string subTypeName  = templateNames != null ? _LookupNameFromID(templateNames, subTypeOptions) : null;
 						}
 
 
@@ -2299,7 +2300,7 @@ namespace garviNo.ExamViewContent
 						break;
 
 					case EQ_CODE_SHAPE:
-						pileOffset = textOffset;
+						Int32 shapeStart = textOffset;
 						textOffset++;
 
 						msEq.Seek(textOffset, SeekOrigin.Begin);
@@ -2311,7 +2312,7 @@ namespace garviNo.ExamViewContent
 
 						textOffset += 4;
 						index++;
-						textOffset += (Int32)(textOffset - pileOffset);
+						index += (Int32)(textOffset - shapeStart) - 1;
 						break;
 
 					case EQ_CODE_END_OF_SLOT:
@@ -2380,7 +2381,7 @@ namespace garviNo.ExamViewContent
 
 		private string _LookupNameFromID(EqMapRecord[] map, Int32 id)
 		{
-			for (int i = 0; map[i].name != null;i++)
+			for (int i = 0; !string.IsNullOrEmpty(map[i].name);i++)
 			{
 				if (map[i].id == id)
 				{
@@ -2653,6 +2654,7 @@ namespace garviNo.ExamViewContent
 						screenBuffer.Seek(curEquation, SeekOrigin.Begin);
 
 						screenBuffer.Seek(graphEqRec[k].info.picture.pictureSize, SeekOrigin.Current);
+						startOffset = screenBuffer.Position;
 						break;
 
 					case GRAPH_EQ_FUNCX:
