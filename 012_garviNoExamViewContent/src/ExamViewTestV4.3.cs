@@ -22,8 +22,7 @@ namespace garviNo.ExamViewContent
         /// and matching group, and finally the instruction, header and footer blocks. Each record
         /// table is walked through pos, while the record's payloads are reached by seeking to
         /// stored offsets, so the reader jumps back to pos before every record. Any exception stops
-        /// the load and is only written to the console, which leaves the fields set so far in
-        /// place.
+        /// the load, is written to the console and is then rethrown to the caller.
         /// </summary>
         internal override void Load(BinaryReader reader)
         {
@@ -575,9 +574,10 @@ namespace garviNo.ExamViewContent
             }
             catch (Exception e)
             {
-                // All read errors end up here, so a truncated or malformed file gives a partly
-                // loaded object rather than an exception to the caller.
+                // All read errors end up here; they are written to the console and rethrown so a
+                // truncated or malformed file reaches the caller as an exception.
                 Console.Out.WriteLine("Error reading tst " + e.ToString());
+                throw;
             }
         }
     }
