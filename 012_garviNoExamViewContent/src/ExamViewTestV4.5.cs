@@ -534,7 +534,7 @@ namespace garviNo.ExamViewContent
                 {
                     // Styles
                     case (byte)11:
-                        startOffset = textOffset;
+                        int styleStart = textOffset;
                         textOffset += 1;
                         msEq.Seek(textOffset, SeekOrigin.Begin);
                         holding = new byte[4];
@@ -543,7 +543,7 @@ namespace garviNo.ExamViewContent
 
                         textOffset += 4;
                         index += 1;
-                        textOffset += (textOffset - startOffset);
+                        index += (textOffset - styleStart - 1);
                         break;
 
                     // Text
@@ -763,7 +763,7 @@ namespace garviNo.ExamViewContent
                 return null;
             }
 
-            for (int i = 0; map[i].name != null; i++)
+            for (int i = 0; !string.IsNullOrEmpty(map[i].name); i++)
             {
                 if (map[i].id == id)
                 {
