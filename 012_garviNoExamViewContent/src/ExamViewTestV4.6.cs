@@ -122,11 +122,11 @@ namespace garviNo.ExamViewContent
             long offset = equationsBlockPtr;
             int equationCount = wpgraph[0].numEquations;
             int recordSpace = GraphBlock.Length - equationsBlockPtr;
-            // Every item record takes 1060 bytes, and a trailing partial record still counts. For
+            // Every item record takes 1060 bytes, and only whole records count. For
             // example, a 2448-byte block leaves 2120 bytes, which allows 2 records; a 2449-byte
-            // block allows 3. This limit caps the item count stored in the header, so a large or
+            // block also allows 2. This limit caps the item count stored in the header, so a large or
             // corrupt count cannot allocate a huge array.
-            int maxEquations = recordSpace > 0 ? (recordSpace - 1) / 1060 + 1 : 0;
+            int maxEquations = recordSpace > 0 ? recordSpace / 1060 : 0;
             // A negative count from the header becomes zero, which gives an empty array and no
             // loop passes.
             if (equationCount < 0)
@@ -172,8 +172,8 @@ namespace garviNo.ExamViewContent
                 equations[k].drawEquation = BitConverter.ToUInt16(b, 0);
                 ms.Read(b, 0, 2);
                 equations[k].drawArrows = BitConverter.ToUInt16(b, 0);
-                // The offset moves forward before the type-specific reads. The seeks in the
-                // picture case therefore leave the next record's start unchanged.
+                // The offset moves forward before the type-specific reads. The picture case moves
+                // it further, past the bitmap data that follows its record.
                 offset += 1060;
 
                 // The type code picks which member of info is filled. Types 19 and any unlisted
@@ -241,10 +241,11 @@ namespace garviNo.ExamViewContent
                         b = new byte[4];
                         ms.Read(b, 0, 4);
                         equations[k].info.picture.pDIB.biClrImportant = BitConverter.ToUInt32(b, 0);
-                        // This skips pictureSize bytes past the bitmap header's start. The loop's
-                        // own seek then decides where the next record is read.
+                        // This skips pictureSize bytes past the bitmap header's start. The next
+                        // record is read from there.
                         ms.Seek(fileOffset, SeekOrigin.Begin);
                         ms.Seek(equations[k].info.picture.pictureSize, SeekOrigin.Current);
+                        offset = ms.Position;
                         break;
                     // Types 0, 1 and 14 share one layout: a single expression string of
                     // EQ_CODE_MIDDLEUPPERHORZBRACE bytes.
