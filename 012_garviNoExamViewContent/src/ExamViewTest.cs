@@ -218,8 +218,8 @@ namespace garviNo.ExamViewContent
                 TestHeaderInfo.NumQuestions = reader.ReadInt32();
                 TestHeaderInfo.NumNarratives = reader.ReadInt32();
                 TestHeaderInfo.NumMatchingGroups = reader.ReadInt32();
-                // Only values above 1 count as locked, so 0 and 1 both load as unlocked.
-                TestHeaderInfo.LockedForEditing = reader.ReadUInt32() > 1;
+                // Any stored value above 0 counts as locked.
+                TestHeaderInfo.LockedForEditing = reader.ReadUInt32() > 0;
                 TestHeaderInfo.TypeOrder = new int[14];
                 for (int i = 0; i < 14; i++)
                 {

@@ -157,11 +157,11 @@ namespace garviNo.ExamViewContent
 
         /// <summary>
         /// Reads the whole test in one fixed order. Header fields come first, then 340-byte
-        /// question records, 320-byte narrative records and 45-byte matching-group records, then
+        /// question records, 320-byte narrative records and 44-byte matching-group records, then
         /// the instruction, header and footer blocks. Each record's payload is reached by seeking
         /// to its stored offset, so the running record position is kept separately and the reader
-        /// seeks back to it before every record. Any exception is written to the console and ends
-        /// loading, which leaves whatever was already added in the lists.
+        /// seeks back to it before every record. Any exception is written to the console, ends
+        /// loading and is rethrown to the caller.
         /// </summary>
         internal override void Load(BinaryReader reader)
         {
@@ -291,8 +291,8 @@ namespace garviNo.ExamViewContent
                 TestHeaderInfo.NumQuestions = reader.ReadInt32();
                 TestHeaderInfo.NumNarratives = reader.ReadInt32();
                 TestHeaderInfo.NumMatchingGroups = reader.ReadInt32();
-                // Only a stored value above 1 counts as locked, so a stored 1 reads as not locked.
-                TestHeaderInfo.LockedForEditing = reader.ReadUInt32() > 1;
+                // Any stored value above 0 counts as locked.
+                TestHeaderInfo.LockedForEditing = reader.ReadUInt32() > 0;
                         
                 TestHeaderInfo.TypeOrder = new Int32[GRAPH_EQ_FUNCR];
                 for (int i = 0; i < GRAPH_EQ_FUNCR; i++)
@@ -701,14 +701,15 @@ namespace garviNo.ExamViewContent
 
                     // Variables must be parsed before the question and answer text, because
                     // ReadWPData resolves variable, equation and graph objects against
-                    // AllVariables. Here totalSize comes from the record, and no size prefix is
-                    // read at the offset.
+                    // AllVariables. As for narratives and groups, a size word that counts its own
+                    // 4 bytes is read at the offset.
                     if (varOffset - 16 > 0)
                     {
                         reader.BaseStream.Seek(varOffset - 16, System.IO.SeekOrigin.Begin);
-                        if (totalSize > 0)
+                        Int32 evsize = reader.ReadInt32();
+                        if (totalSize > 0 && evsize > 4)
                         {
-                            QuestionObj.AllVariables = ParseVariables(reader, totalSize, QuestionObj.NumVariables);
+                            QuestionObj.AllVariables = ParseVariables(reader, evsize - 4, QuestionObj.NumVariables);
                         }
                     }
 
@@ -784,7 +785,7 @@ namespace garviNo.ExamViewContent
                     if (varOffset - 16 > 0)
                     {
                         reader.BaseStream.Seek(varOffset - 16, System.IO.SeekOrigin.Begin);
-                        // Unlike questions, narratives and groups read a size word at the variable
+                        // As for questions, narratives and groups read a size word at the variable
                         // offset. That size includes its own 4 bytes, hence the -4. A size of 4 or
                         // less means there are no variables.
                         Int32 evsize = reader.ReadInt32();
@@ -832,8 +833,8 @@ namespace garviNo.ExamViewContent
                     totalSize = (int)reader.ReadInt32();
                     MatchingGroupsObj.VarGroupRecord.Flags = (int)reader.ReadInt32();
                     varOffset = (int)reader.ReadInt32();
-                    // Each matching-group record is 45 bytes.
-                    CurrentQuestionHeadPosition = CurrentQuestionHeadPosition + 45;
+                    // Each matching-group record is 44 bytes.
+                    CurrentQuestionHeadPosition = CurrentQuestionHeadPosition + 44;
                     if (varOffset - 16 > 0)
                     {
                         reader.BaseStream.Seek(varOffset - 16, System.IO.SeekOrigin.Begin);
@@ -962,9 +963,10 @@ namespace garviNo.ExamViewContent
             }
             catch (Exception innerExObj)
             {
-                // Swallows every failure, including CheckCount's InvalidDataException. The caller
-                // gets no error, only a partly filled test.
+                // Every failure, including CheckCount's InvalidDataException, is written to the
+                // console and rethrown to the caller.
                 System.Console.Out.WriteLine("Error reading tst " + innerExObj.ToString());
+                throw;
             }
         }
 
