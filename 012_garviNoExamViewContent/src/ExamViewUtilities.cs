@@ -224,7 +224,7 @@ namespace garviNo.ExamViewContent
 				string Rationale = string.Empty;
 				int firstIndex = wpTextString.IndexOf(Convert.ToChar(17).ToString());
 				Rationale = wpTextString.Substring(0, lastIndex);
-				string feedbackText = wpTextString.Substring(firstIndex);
+				string feedbackText = firstIndex >= 0 ? wpTextString.Substring(firstIndex) : string.Empty;
 				List<Feedback> feedBackData = GetFeedBack(feedbackText);
 				Result.Add(DictionaryKeys.Rationale.ToString(), Rationale);
 				Result.Add(DictionaryKeys.Feedback.ToString(), feedBackData);					
