@@ -247,6 +247,7 @@ namespace garviNo.ExamViewContent
             int nCount = 0;
             int errCount = 0;
             int nTryCount = 200;
+            int nPrevErrCount = 0;
             bool showLeadingZeroes, showPlusSign;
             string tempVal = string.Empty;
             bool bConditionMet = false;
@@ -340,6 +341,7 @@ namespace garviNo.ExamViewContent
                         // Passes are repeated while any variable failed to evaluate. This lets a
                         // definition that depends on a variable not yet computed succeed on a
                         // later pass.
+                        nPrevErrCount = int.MaxValue;
                         while (nCount > 0)
                         {
                             //initiate counting the number of errors
@@ -439,8 +441,14 @@ namespace garviNo.ExamViewContent
                             } // end for nCount to all variables
 
                             // The pass count becomes the error count. Zero ends the while loop,
-                            // and any failure triggers another full pass.
+                            // and any failure triggers another full pass while the count keeps falling.
                             nCount = errCount;
+                            if (errCount > 0 && errCount >= nPrevErrCount)
+                            {
+                                bConditionMet = false;
+                                break;
+                            }
+                            nPrevErrCount = errCount;
 
                         } //end while nCount
 

@@ -154,6 +154,17 @@ namespace Tests.ExamView
         }
 
         [Fact]
+        public void AVariableOfAnUnknownNameStopsTheRecalculation()
+        {
+            var question = ShortAnswerWithVariables();
+            question.Variables = new[] { new F.Variable { Name = "a", Definition = "half(4)", VarType = (int)VariableType.VARTYPE_NORMAL } };
+            var test = ExamViewFile.Load(F.Save(F.TestV6("Unknown", question), ".tst"));
+
+            var recalc = System.Threading.Tasks.Task.Run(() => Assert.Throws<System.FormatException>(() => ExamViewFile.RecalculateVariables(0, test)));
+            Assert.True(recalc.Wait(30000));
+        }
+
+        [Fact]
         public void AnEquationRendersToANonEmptyBitmap()
         {
             // Equation block: DataSize, the 40-byte header, then the packed text: a style
