@@ -712,9 +712,9 @@ namespace garviNo.ExamViewContent
 
                 text[position + maxLength] = Convert.ToByte('\0'); ;
                 string str1 = string.Empty;
-                // The search string starts at index 0, not at position, so matches can come from
+                // The search string starts at position, so matches cannot come from
                 // earlier text.
-                for (int m = 0; m < position + maxLength; m++)
+                for (int m = position; m < position + maxLength; m++)
                 {
                     str1 = str1 + Convert.ToChar(text[m]);
                 }
@@ -725,7 +725,7 @@ namespace garviNo.ExamViewContent
 
                     if (TXT != null)
                     {
-                        tmpPos = TXT.IndexOf(text[0].ToString());
+                        tmpPos = position + str1.Length - TXT.Length;
                         // Using <= lets a later function name win a tie at the same position,
                         // which changes the reported name length.
                         if (nextFunctionPosition < 0 || tmpPos <= nextFunctionPosition)
