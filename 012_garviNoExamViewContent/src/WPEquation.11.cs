@@ -278,6 +278,8 @@ namespace garviNo.ExamViewContent
                 leftChar = (int)Behavior.VARIABLE;
             else
                 leftChar = IEQGetCharacterBehavior(objEquation, theSlot, position, 0, ref leftWasFunction, ref leftWasItalic);
+            if (leftChar < 0)
+                return 0;
             idxLeft = position - 1;
             // Steps left past embellishments and anything that classifies as -1, until it finds a
             // character with a class or runs past the slot start. If nothing is found, the result
