@@ -387,7 +387,7 @@ namespace garviNo.ExamViewContent
                         objTemplate = objEquation.templateList[objPile.parentTemplateIndex];
 
                         slotId = IEQFindSlot(objEquation, objTemplate.codePosition);
-                        SetRecalcFlags(objEquation, slotId, slotId, slotId);
+                        SetRecalcFlags(objEquation, slotId, slotId, slotId + 1);
                     }
                 }
 
