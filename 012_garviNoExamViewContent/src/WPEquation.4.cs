@@ -262,6 +262,7 @@ namespace garviNo.ExamViewContent
 
                 for (i = position; i < n; i++)
                 {
+                    ch = objEqRecord.equationText[i];
                     /* Implement character overhang */
                     if ((info.overhang > 0) && (i > position))
                     {
@@ -328,7 +329,8 @@ namespace garviNo.ExamViewContent
             // The new template takes the first unused slot, index numTemplates. It counts only
             // once numTemplates is incremented after insertion.
             atomicBomb2 = objEquation.numTemplates;
-            template = objEquation.templateList[atomicBomb2];
+            template = new EquationTemplateRecord();
+            objEquation.templateList[atomicBomb2] = template;
 
             /* Save off the existing values for selection positions and merging */
             beginSelect = objEquation.beginSelect;
@@ -1013,7 +1015,7 @@ namespace garviNo.ExamViewContent
             template = objEquation.templateList[whichTemplate];
             templateType = HIWORD(template.templateType);
             fontSize = (short)template.templateData;
-            offset = (short)template.templateData;
+            offset = (short)HIWORD(template.templateData);
 
             string fontText = ((char)arrowString[0]).ToString() + ((char)arrowString[1]).ToString() + ((char)arrowString[2]).ToString();
 
@@ -1421,10 +1423,10 @@ namespace garviNo.ExamViewContent
                     kern = IEQCharWidth(objEqRecord, ch, null, null, 2);
                     kern -= info.overhang;
 
-                    // ch is incremented instead of re-read from equationText. After the first
-                    // character the measured code is the previous code plus one, not the next
+                    // ch is re-read from equationText, so the next measured code is the next
                     // stored byte.
-                    ch++;
+                    if (i + 1 < position + length)
+                        ch = objEqRecord.equationText[i + 1];
 
                     // Hit test for one character. x inside the character's span picks the nearer
                     // edge: the position before it if x is in the left half, after it otherwise.
@@ -1587,9 +1589,9 @@ namespace garviNo.ExamViewContent
                     kern = IEQCharWidth(objEqRecord, ch, null, null, seekPos);
                     kern -= info.overhang;
 
-                    // As in IEQLocateXInText, ch advances by increment rather than by reading the
-                    // next stored byte.
-                    ch++;
+                    // As in IEQLocateXInText, ch advances by reading the next stored byte.
+                    if (ypos + 1 < i)
+                        ch = objEqRecord.equationText[position + 1];
 
                     if (x <= (width + spaceWidth + kern))
                     {
