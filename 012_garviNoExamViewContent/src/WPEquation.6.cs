@@ -292,7 +292,7 @@ namespace garviNo.ExamViewContent
 
             foreach (byte bi in chars)
             {
-                symbol += bi;
+                symbol += (char)bi;
             }
             // Locates the rendering space of all string
             this.IEQGetMetrics(objEquation, 4, symbol, ref top, ref bottom, ref xReal, rect, info, this.glf);
@@ -357,7 +357,7 @@ namespace garviNo.ExamViewContent
                 // xEnd centres the middle glyph (width text_x[2]) on the template midpoint xPos2.
                 xEnd = xPos2 - ((text_x[2] - padding) / 2);
                 // Draws the symbol at the middle of the template
-                this.IEQDrawChar(objEquation, xEnd, yPos, chars[0]);
+                this.IEQDrawChar(objEquation, xEnd, yPos, chars[2]);
                 xEnd = xEnd + padding;
                 last = false;
                 // Draws the filler symbol till it meets the middle of the template
@@ -372,7 +372,7 @@ namespace garviNo.ExamViewContent
                         xPos = xEnd - text_x[3];
                         last = true;
                     }
-                    this.IEQDrawChar(objEquation, xPos, yPos, chars[0]);
+                    this.IEQDrawChar(objEquation, xPos, yPos, chars[3]);
                     xPos = xPos + text_x[3] - padding;
                 }
 
@@ -383,7 +383,7 @@ namespace garviNo.ExamViewContent
                 // The right glyph ends one unit inside the template's right edge.
                 xEnd = x + template.width - text_x[1] - 1;
                 // Draws the right symbol
-                this.IEQDrawChar(objEquation, xEnd, yPos, chars[0]);
+                this.IEQDrawChar(objEquation, xEnd, yPos, chars[1]);
                 xEnd = xEnd + padding;
 
                 last = false;
@@ -1294,6 +1294,13 @@ namespace garviNo.ExamViewContent
                     System.Array.Copy(objEqRecord.equationText, position, tempBuffer, 0, objEqRecord.equationText.Length - position);
                     rightLength = objEqRecord.textLength - position;
                     moveLength = varLength - 1;
+                    byte[] varBytes = new byte[varLength];
+                    char[] varChars = variableText.ToCharArray();
+                    for (i = 0; i < varLength; i++)
+                    {
+                        // Convert.ToByte throws OverflowException for any character above 255.
+                        varBytes[i] = Convert.ToByte(varChars[i]);
+                    }
                     objEqRecord.textLength += moveLength;
                     // Adjust all variables position to the right of the new position;
                     for (i = 0; i < objEqRecord.numVariables; i++)
@@ -1323,13 +1330,6 @@ namespace garviNo.ExamViewContent
                         objTemplate = objEqRecord.templateList[i];
                         if (objTemplate.codePosition > position)
                             objTemplate.codePosition += moveLength;
-                    }
-                    byte[] varBytes = new byte[varLength];
-                    char[] varChars = variableText.ToCharArray();
-                    for (i = 0; i < varLength; i++)
-                    {
-                        // Convert.ToByte throws OverflowException for any character above 255.
-                        varBytes[i] = Convert.ToByte(varChars[i]);
                     }
                     System.Array.Copy(varBytes, 0, objEqRecord.equationText, position, varLength);
                     System.Array.Copy(tempBuffer, 1, objEqRecord.equationText, position + varLength, tempBuffer.Length - (position + varLength));
