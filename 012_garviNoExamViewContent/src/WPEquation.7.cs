@@ -53,7 +53,7 @@ namespace garviNo.ExamViewContent
             string sCharArray = string.Empty;
             foreach (byte by in charArray)
             {
-                sCharArray = sCharArray + by;
+                sCharArray = sCharArray + (char)by;
             }
 
             IEQGetMetrics(objEquation, (int)EquationRecord.MetricsCode.FENCE, sCharArray, ref btmInnerBottom, ref topInnerBottom, ref unusedFlags, arrayCharsRect, logicalFontInfo, glf);
