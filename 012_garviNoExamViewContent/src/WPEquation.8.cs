@@ -189,6 +189,11 @@ namespace garviNo.ExamViewContent
                     lpStyle.overrideDataIndex = overrideStyle;
                     lpStyle.size = size;
                     objEquation.style[0] = lpStyle;
+                    // A second run starts at endSelect so characters after the selection keep
+                    // the default attributes.
+                    objEquation.style[1] = new EquationStyleRecord();
+                    objEquation.style[1].beginPosition = endSelect;
+                    objEquation.numStyles = 2;
                 }
                 else
                 {
