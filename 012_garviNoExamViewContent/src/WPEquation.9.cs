@@ -749,7 +749,7 @@ namespace garviNo.ExamViewContent
                         embellish = false;
                     }
                 }
-                else
+                if (embellish)
                 {
                     alreadyThere = false;
                     for (templateIndex = 1; templateIndex <= deletingNumChars; templateIndex++)
