@@ -168,7 +168,7 @@ namespace garviNo.ExamViewContent
                         {
                             // Holds the index of the last labelled slice among the slices kept.
                             // Its text height sets the row height for the whole legend.
-                            nLabelStart = nLabelCount;
+                            nLabelStart = nLoadCount;
                             nLabelCount++;
                         }
 
