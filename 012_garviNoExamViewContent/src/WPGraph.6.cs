@@ -114,7 +114,7 @@ namespace garviNo.ExamViewContent
 			if (objPointTheta.pointStyle != 0) // If not user set to no point style appearance.
 			{
 				// Style 1 draws a filled circle in the graph colour; any other non-zero style
-				// draws the outline with a white brush assigned to the pen.
+				// draws a hollow outline in the graph colour.
 				if (objPointTheta.pointStyle == 1)//darken circle.
 				{
 					drawPen = new SolidBrush(objColor);
@@ -124,16 +124,17 @@ namespace garviNo.ExamViewContent
 					drawPen = new SolidBrush(Color.White);
 				}
 				objPen = new Pen(objColor, nThickness);
-				// Assigning the brush replaces the pen's colour, so for hollow styles the outline
-				// is also drawn white.
-				objPen.Brush = drawPen;
+				// The brush is only assigned for the filled style, so hollow outlines keep the
+				// graph colour.
+				if (objPointTheta.pointStyle == 1)
+					objPen.Brush = drawPen;
 				// Rectangle bounding shape
 				Rectangle myRect = new Rectangle();
 				myRect.X = nXCenter - nRadius;
 				myRect.Y = nYCenter - nRadius;
-				// The box starts radius pixels up and left of the centre but is only radius wide
-				// and high, so the circle lies up and left of the centre rather than around it.
-				myRect.Height = myRect.Width = nRadius;
+				// The box starts radius pixels up and left of the centre and is twice the radius
+				// wide and high, so the circle lies around the centre.
+				myRect.Height = myRect.Width = 2 * nRadius;
 				objGraphics.DrawEllipse(objPen, myRect);
 				if (objPointTheta.pointStyle == 1)//darken circle.
 				{
@@ -240,13 +241,13 @@ namespace garviNo.ExamViewContent
 
 			objPoint = objGraphEQ.info.segment.point[0];
 
-			// Abs turns a negative pixel coordinate, such as a point left of or above the canvas,
-			// into its positive mirror image.
-			pt1X = System.Math.Abs(UNITSTOXPIXELS(GetGraphValue(objPoint.x), xOriginInPixels));
-			pt1Y = System.Math.Abs(UNITSTOYPIXELS(GetGraphValue(objPoint.y), yOriginInPixels));
+			// A pixel coordinate may be negative, such as for a point left of or above the
+			// canvas.
+			pt1X = UNITSTOXPIXELS(GetGraphValue(objPoint.x), xOriginInPixels);
+			pt1Y = UNITSTOYPIXELS(GetGraphValue(objPoint.y), yOriginInPixels);
 			objPoint = objGraphEQ.info.segment.point[1];
-			pt2X = System.Math.Abs(UNITSTOXPIXELS(GetGraphValue(objPoint.x), xOriginInPixels));
-			pt2Y = System.Math.Abs(UNITSTOYPIXELS(GetGraphValue(objPoint.y), yOriginInPixels));
+			pt2X = UNITSTOXPIXELS(GetGraphValue(objPoint.x), xOriginInPixels);
+			pt2Y = UNITSTOYPIXELS(GetGraphValue(objPoint.y), yOriginInPixels);
 			penThickness = (int) eUtils.TwipsToDev(15, DevConvert);	
 			pen = CreateGraphPen(objGraphEQ.pattern, penThickness, objGraphEQ.color, DevConvert, false);
 			objGraphics.DrawLine(pen, pt1X, pt1Y, pt2X, pt2Y);
@@ -381,9 +382,9 @@ namespace garviNo.ExamViewContent
 					{
 						cRC = objclipRect;
 						// The shading bounds are shadeMin and shadeMax times the standard
-						// deviation, with the mean not added, so they are offsets from x = 0; for
-						// sigma 2, shadeMin -1 gives x = -2.
-						sPolyString = String.Format("{0} * {1}", objGraphEQ.info.normal.shadeMin, objGraphEQ.info.normal.standardDeviation); 
+						// deviation, added to the mean; for mean 1 and sigma 2, shadeMin -1
+						// gives x = -1.
+						sPolyString = String.Format("({2}) + {0} * {1}", objGraphEQ.info.normal.shadeMin, objGraphEQ.info.normal.standardDeviation, objGraphEQ.info.normal.mean); 
 
 						yVal = GetGraphValue(sPolyString);
 						left = UNITSTOXPIXELS(yVal, xOriginInPixels);
@@ -394,7 +395,7 @@ namespace garviNo.ExamViewContent
 							cRC.left = left;
 						}
 
-						sPolyString = String.Format("{0} * {1}", objGraphEQ.info.normal.shadeMax, objGraphEQ.info.normal.standardDeviation);
+						sPolyString = String.Format("({2}) + {0} * {1}", objGraphEQ.info.normal.shadeMax, objGraphEQ.info.normal.standardDeviation, objGraphEQ.info.normal.mean);
 						yVal = GetGraphValue(sPolyString);
 						rightPaddingen = UNITSTOXPIXELS(yVal, xOriginInPixels);
 						if (rightPaddingen < cRC.right)
