@@ -859,7 +859,7 @@ namespace garviNo.ExamViewContent
 			{
 				case GRAPH_BACKGROUND_DOTTED:
 					objGraphPen = CreateGraphPen(GRAPH_PATTERN_SOLID, 1, GD.backgroundColor, DevConvert, false);
-					objGraphBrush = new HatchBrush(HatchStyle.DottedGrid, objExamViewUtilities.ColorIndexToRGB(GD.backgroundColor));
+					objGraphBrush = new HatchBrush(HatchStyle.DottedGrid, objExamViewUtilities.ColorIndexToRGB(GD.backgroundColor), objExamViewUtilities.ColorIndexToRGB(GD.backgroundColor));
 					// A small hatched square is filled at every grid crossing. Rows run from
 					// maxYGridPixel, the top, down to minYGridPixel, because screen y grows
 					// downward. If a tick spacing is below 1 pixel, the step is 0 and the loop
