@@ -25,9 +25,9 @@ namespace garviNo.ExamViewHTMLConversion {
 
         public string NetTrekkerUrl {
             get {
-                // EscapeUriString escapes spaces but leaves reserved characters such as & and # as
-                // they are.
-                return Uri.EscapeUriString(String.Format(NetTrekkerUrlFormatString, Keyword));
+                // EscapeDataString escapes spaces and reserved characters such as & and # in the
+                // keyword.
+                return String.Format(NetTrekkerUrlFormatString, Uri.EscapeDataString(Keyword ?? String.Empty));
             }
         }
     }
