@@ -722,7 +722,7 @@ namespace garviNo.ExamViewHTMLConverter
 
                 //Make sure the significand isn't too long
                 int decimalLoc = significand.IndexOf(".");
-                if ((significand.Length - decimalLoc) > strScienValueDigits)
+                if (decimalLoc >= 0 && (significand.Length - decimalLoc) > strScienValueDigits)
                 {
                     significand = significand.Substring(0, decimalLoc + strScienValueDigits);
                 }
