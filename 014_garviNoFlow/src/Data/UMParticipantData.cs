@@ -98,8 +98,7 @@ namespace garviNo.Flow.Data
         public void updateDefaultData(FlowParticipant fp)
         {
             // Fills the row from the participant's default identity, so no cast is needed. Status
-            // is not set here, so SetIcon reads the previous Status; on a new row that is null and
-            // a vPad shows as disconnected.
+            // is set before SetIcon, because the icon depends on it.
             InternalId = fp.InternalId;
             StudentId = fp.DefaultId;
             FirstName = fp.DefaultFirstName;
@@ -108,6 +107,7 @@ namespace garviNo.Flow.Data
             IsVisible = fp.IsVisible;
             IsAnonymous = fp.IsAnonymous;
             IsMatched = fp.IsMatched;
+            Status = fp.FlowParticipantStatus.ToString();
             SetIcon(fp.FlowDevice.DeviceInfo.Type);
         }
 
