@@ -163,5 +163,57 @@ namespace Tests.Flow
             link.ProcessMessage(frames.TrimEnd('\n'), "127.0.0.1:1");
             Assert.Equal(new[] { "C# | F#", "V02" }, read);
         }
+
+        [Fact]
+        public void ShuffledTestWithOneModelTakesEachVoteForTheQuestionTheClickerWasShown()
+        {
+            ClassroomFlow flow = ClassroomFlow.Started;
+            using (flow.Enter())
+            {
+                ExtFlow.AskAndAnswer(flow, "5AF701", "62", "1");
+                ExtFlow.EndQuestion(flow);
+                FlowSession session = flow.Controller.currentSession;
+
+                // Two questions, shuffled by their one model: the clickers get the second first.
+                FlowTestDefinition written = new FlowTestDefinition { TestId = "shuffled-" + Guid.NewGuid().ToString("N"), Title = "Shuffled", Time = TimeSpan.FromMinutes(5), ShuffleQuestions = true };
+                for (int q = 1; q <= 2; q++)
+                {
+                    FlowQuestionDefinition definition = new FlowQuestionDefinition { Stem = "Q" + q, QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleChoice, MaxTime = TimeSpan.FromMinutes(1), Value = 1 };
+                    for (int a = 1; a <= 4; a++)
+                    {
+                        definition.Answers.Add(new FlowAnswer { InternalId = a.ToString(), Answer = a.ToString(), DisplayValue = a.ToString(), IsCorrect = a == q, PercentValue = a == q ? 100 : 0 });
+                    }
+                    written.QuestionDefinitions.Add(definition);
+                }
+                FlowTestModel model = new FlowTestModel { TestName = "1" };
+                model.QuestionOrder.AddRange(new[] { 1, 0 });
+                written.TestModels.Add(model);
+                FlowTestDefinitionDTO dto = new FlowTestDefinitionTranslator().StoreEntity(written);
+                string file = Path.Combine(ExtFlow.Folder("shuffled"), "shuffled.fll");
+                File.WriteAllBytes(file, dto.ToXMLMemoryStream(dto).ToArray());
+
+                TestViewModel test = new TestViewModel();
+                flow.FileDialog.Answer(file);
+                new OptionsViewModel().LoadTest();
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestLoaded && test.Questions != null && test.Questions.Count() == 2, 15), "test not loaded: " + session.Status);
+                int before = session.Questions.Count;
+                test.ClickStartButton();
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestVoting && flow.DeviceManager.IsVotingOpen && flow.DeviceManager.TestQuestions != null && flow.DeviceManager.TestQuestions.Count == 2, 15), "test not started: " + session.Status);
+                FlowQuestion[] asked = session.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).Skip(before).ToArray();
+
+                // The clicker answers its first question (Q2) with 2 and its second (Q1) with 1.
+                Assert.True(flow.DeviceManager.FeedVote("5AF701", "62", "2", 1));
+                Assert.True(flow.DeviceManager.FeedVote("5AF701", "62", "1", 2));
+                FlowParticipant clicker = session.GetParticipantByDeviceId("5AF701");
+                Assert.True(ClassroomFlow.WaitFor(() => asked.All(q => q.GetResponseByStudent(clicker) != null), 15), "responses: " + string.Join(",", asked.Select(q => q.StudentResponses.Count)));
+                Assert.Equal(new[] { "1", "2" }, asked.Select(q => q.GetResponseByStudent(clicker).Response));
+
+                test.ClickEndVotingButton();
+                test.PopUpViewModel.ClickAcceptButton();
+                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestLoaded, 15), "test not ended: " + session.Status);
+                test.BackToMain();
+                Assert.Equal(FlowSessionStatus.Ready, session.Status);
+            }
+        }
     }
 }

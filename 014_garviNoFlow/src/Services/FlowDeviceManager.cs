@@ -1106,6 +1106,7 @@ namespace garviNo.Flow.Services
                 }
                 // For a single question, _internalIDs holds exactly one id, so qNum 1 maps to it.
                 this._internalIDs.Add(question.getQuestionDefinition().InternalId);
+                this.TestModels = new List<FlowTestModel>();
                 lock (this.questionIds)
                 {
                     this.questionIds.Add(question.Id);
@@ -1346,6 +1347,7 @@ namespace garviNo.Flow.Services
                 var found = false;
                 if (primary_devices != null && (channels != null && (channels.Count == primary_devices.Count)))
                 {
+                    this.ChannelsAndDevices = new List<KeyValuePair<String, String>>();
                     for (var j = 0; j < primary_devices.Count; j++)
                     {
                         var deviceName = primary_devices[j].Value;
@@ -1356,8 +1358,8 @@ namespace garviNo.Flow.Services
                         {
                             deviceName = deviceName + ", " + secondary_devices[j].Value;
                         }
-                        // ChannelsAndDevices is only reset in SendStartSessionToDm, so repeated
-                        // broadcasts keep appending to it. Once it has more than one entry,
+                        // ChannelsAndDevices is rebuilt on every broadcast, so it holds only the
+                        // channels of this reply. Once it has more than one entry,
                         // multipleReceiversDetected is set.
                         this.ChannelsAndDevices.Add(new KeyValuePair<string, string>(channels[j].Value, deviceName));
                         if (string.IsNullOrEmpty(deviceName))
@@ -1518,7 +1520,11 @@ namespace garviNo.Flow.Services
                             // but a qNum of 0 is read as index 0 so it does not go to -1.
                             var qNumber = int.Parse(currentNode.Attributes["qNum"].Value);
                             // Indexes in internalIDs list start at 0, so reduce 1 when calculating index
-                            internalId =  this._internalIDs[qNumber == 0 ? qNumber : qNumber - 1];
+                            var qIndex = qNumber == 0 ? qNumber : qNumber - 1;
+                            if (qIndex < this._internalIDs.Count)
+                            {
+                                internalId = this._internalIDs[qIndex];
+                            }
                         }else if(sessionStatus == FlowSessionStatus.Voting || sessionStatus == FlowSessionStatus.TestVoting || sessionStatus == FlowSessionStatus.TestQuestionVoting){
 			                // With more than one test model, each student may have received a
 			                // shuffled version. The version attribute (1-based) picks the model,
@@ -1533,7 +1539,8 @@ namespace garviNo.Flow.Services
 				                internalId = this._internalIDs[model.QuestionOrder.ElementAt(int.Parse(currentNode.Attributes["qNum"].Value)-1)];
 			    	        }else{
 				                // Indexes in internalIDs list start at 0, so reduce 1 when calculating index
-				                internalId = this._internalIDs[int.Parse(currentNode.Attributes["qNum"].Value)-1];
+				                var qIndex = int.Parse(currentNode.Attributes["qNum"].Value)-1;
+				                internalId = this._internalIDs[this.TestModels.Count == 1 ? this.TestModels[0].QuestionOrder.ElementAt(qIndex) : qIndex];
 			                }
                         }
                         this.messageRouter.HandleMessage(new ResponseReceivedMessage()
