@@ -111,10 +111,10 @@ namespace garviNo.Flow.Services
                     FlowBaseConfig.SelectedHomeWorkServerUrl = URLUtils.UrlHomeworkConnetions["#pub"];
                 }
                 // The request body is built by plain text replacement of placeholders in the
-                // configured template. The ID and password are inserted as they are.
+                // configured template. The ID and password are XML-escaped before insertion.
                 string XmlStringFinal = FlowBaseConfig.HomeworkDownloadRequestXml;
-                XmlStringFinal = XmlStringFinal.Replace("homeworkIdValue", HomeworkId);
-                XmlStringFinal = XmlStringFinal.Replace("passwordValue", HWPassword);
+                XmlStringFinal = XmlStringFinal.Replace("homeworkIdValue", System.Security.SecurityElement.Escape(HomeworkId));
+                XmlStringFinal = XmlStringFinal.Replace("passwordValue", System.Security.SecurityElement.Escape(HWPassword));
 
                 var bodyParams = new NameValueCollection();
                 bodyParams.Add("GetHomeworkDefinition", XmlStringFinal);
@@ -225,8 +225,8 @@ namespace garviNo.Flow.Services
                 }
 
                 string XmlStringFinal = FlowBaseConfig.HomeworkDownloadRequestXml;
-                XmlStringFinal = XmlStringFinal.Replace("homeworkIdValue", HomeworkId);
-                XmlStringFinal = XmlStringFinal.Replace("passwordValue", HWPassword);
+                XmlStringFinal = XmlStringFinal.Replace("homeworkIdValue", System.Security.SecurityElement.Escape(HomeworkId));
+                XmlStringFinal = XmlStringFinal.Replace("passwordValue", System.Security.SecurityElement.Escape(HWPassword));
                 var bodyParams = new NameValueCollection();
                 bodyParams.Add("GetHomeworkSession", XmlStringFinal);
 
