@@ -171,6 +171,11 @@ namespace garviNo.Flow.Services
            }
             catch (Exception e)
             {
+                LogMgr.log(this.GetType().ToString(), e.Message);
+                if (_client == null)
+                {
+                    _client = new TcpClient();
+                }
             }
         }
        
@@ -230,7 +235,7 @@ namespace garviNo.Flow.Services
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
 
@@ -297,6 +302,13 @@ namespace garviNo.Flow.Services
                 if (tmpMessage.IndexOf("EDM006[") > -1)
                 {
                     processEM006(theIP, tmpMessage);
+                }
+
+                if (buffer.IndexOf("|") > -1)
+                {
+                    string rest = buffer;
+                    buffer = string.Empty;
+                    ProcessMessage(rest, theIP);
                 }
             }
             else
