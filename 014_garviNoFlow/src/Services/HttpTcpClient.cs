@@ -223,6 +223,7 @@ namespace garviNo.Flow.Services
             catch (Exception ed_Net_TCPClient)
             {
                 LogMgr.log(this.GetType().ToString(), "Excepción en EDTCPOCLient.ReceiveMessage " + ed_Net_TCPClient.ToString());
+                this.disconnect();
 
 
 
@@ -270,6 +271,7 @@ namespace garviNo.Flow.Services
 
             if (datainEvent != null) datainEvent(theIP, buffer);
                 buffer = string.Empty;
+                ProcessMessage(str.Substring(ptr + 1), theIP);
 
 
             }
