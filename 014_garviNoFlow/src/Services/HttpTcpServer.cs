@@ -23,7 +23,7 @@ namespace garviNo.Flow.Services
             listener = new TcpListener(IPAddress.Any, listenPort);
             listener.Start();
 
-            while (true)
+            while (listener != null)
             {
                 try
                 {
