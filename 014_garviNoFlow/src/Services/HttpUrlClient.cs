@@ -209,6 +209,7 @@ namespace garviNo.Flow.Services
             catch (Exception ed_Net_TCPClient)
             {
                 LogMgr.log(this.GetType().ToString(), "Excepción en EDURLOCLient.ReceiveMessage " + ed_Net_TCPClient.ToString());
+                this.disconnect();
 
 
 
@@ -257,6 +258,10 @@ namespace garviNo.Flow.Services
 
             if (datainEvent != null) datainEvent(theIP, buffer);
                 buffer = string.Empty;
+                if (str.Length > ptr + 1)
+                {
+                    ProcessMessage(str.Substring(ptr + 1), theIP);
+                }
 
 
             }
