@@ -22,7 +22,7 @@ namespace garviNo.Flow.Services
             listener.Start();
 
              
-            while (true)
+            while (listener != null)
             {
                 try
                 {
