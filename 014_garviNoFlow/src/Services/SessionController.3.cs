@@ -755,6 +755,7 @@ namespace garviNo.Flow.Services
 
         public void ImportFromPPT_LoadTestCallback_Ko(FlowErrorCodes errorCode)
         {
+            _messageRouter.HandleMessage(new OpenClosePopPupSpinnerLoadingTestMessage { Open = false });
             _messageRouter.HandleMessage(new MainShowGenericErrorMessage(errorCode));
         }
 
@@ -788,6 +789,7 @@ namespace garviNo.Flow.Services
         /// <param name="errorCode">Error from FlowErrorCodes</param>
         public void LoadTestFileCallback_ko(FlowErrorCodes errorCode)
         {
+            _messageRouter.HandleMessage(new OpenClosePopPupSpinnerLoadingTestMessage { Open = false });
             _messageRouter.HandleMessage(new MainShowGenericErrorMessage(errorCode));
         }
 
