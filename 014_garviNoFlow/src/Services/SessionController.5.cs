@@ -280,9 +280,9 @@ namespace garviNo.Flow.Services
                     {
                         foreach (FlowStudent student in currentSession.RosterStudents)
                         {
-                            // Unlike the other matching passes, this one does not check whether
-                            // the student is already matched, so one student can be claimed by
-                            // several participants.
+                            // Students already matched are skipped so one student is not claimed
+                            // by several participants.
+                            if (student.IsMatched != null) continue;
                             if (participant.FlowDevice.DeviceId != student.DeviceId) continue;
                             participant.getStudent().LmsUserId = student.LmsUserId;
                             participant.getStudent().LmsCourseMembershipId = student.LmsCourseMembershipId;
