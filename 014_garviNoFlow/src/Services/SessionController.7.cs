@@ -215,8 +215,9 @@ namespace garviNo.Flow.Services
             if (workQuestion == null)
                 return;
             FlowParticipant workParticipant = currentSession.GetParticipantByDeviceId(msg.DeviceId);
-            // Unlike the response handler, the participant is not null-checked here, so an unknown
-            // device id fails at this point.
+            // As in the response handler, a comment from an unknown device id is ignored.
+            if (workParticipant == null)
+                return;
             if (!workParticipant.IsVisible)
                 return;
             FlowResponse response = getUserResponse(workQuestion, workParticipant);
@@ -233,13 +234,14 @@ namespace garviNo.Flow.Services
                             //Add the partial answers
                             currentSession.currentTestStats.addStudentAnswer(msg.InternalId, msg.DeviceId);
 
-                            if (workQuestion.StudentResponses.Count == currentSession.GetNumberOfParticipants())
-                                currentSession.currentTestStats.addFinishedQuestion();
                         }
 
                         response.Comment = msg.Comment;
                         response.TimeToResponse = elapsedTime;
                         workQuestion.AddStudentResponse(response);
+
+                        if (currentSession.currentTestStats != null && workQuestion.StudentResponses.Count == currentSession.GetNumberOfParticipants())
+                            currentSession.currentTestStats.addFinishedQuestion();
 
                         _messageRouter.HandleScheduledMessage(new QuestionStatisticsUpdatedMessage(workQuestion), TIMER_INTERVAL + this.NumParticipants * 2);
                     }
@@ -408,16 +410,17 @@ namespace garviNo.Flow.Services
                             //Add the partial answers
                             currentSession.currentTestStats.addStudentAnswer(msg.InternalId, msg.DeviceId);
 
-                            // The finished-question count is bumped when the number of responses
-                            // equals the number of participants. The count is read before this
-                            // response is added.
-                            if (q.StudentResponses.Count == currentSession.GetNumberOfParticipants())
-                                currentSession.currentTestStats.addFinishedQuestion();
                         }
                     }
                     response.Comment = msg.Response;
                     response.TimeToResponse = elapsedTime;
                     q.AddStudentResponse(response);
+
+                    // The finished-question count is bumped when the number of responses
+                    // equals the number of participants. The count is read after this
+                    // response is added.
+                    if (dtxInsert && currentSession.currentTestStats != null && q.StudentResponses.Count == currentSession.GetNumberOfParticipants())
+                        currentSession.currentTestStats.addFinishedQuestion();
                 }
             }
             else if (q.getQuestionDefinition().QuestionType == QuestionType.Essay)
