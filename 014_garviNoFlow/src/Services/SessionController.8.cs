@@ -575,9 +575,11 @@ namespace garviNo.Flow.Services
         {
             var messageRouter = ApplicationContainer.Instance.ResolveConcrete<INotificationCenter>();
             var icon = messageRouter.RISE_HAND_ICON;
-            // GetParticipantByDeviceId is dereferenced before the student null check, so an
-            // unknown device id throws here.
-            var student = (FlowStudent) this.currentSession.GetParticipantByDeviceId(deviveId).getStudent();
+            // An unknown device id is ignored, as is a participant with no student.
+            var participant = this.currentSession.GetParticipantByDeviceId(deviveId);
+            if (participant == null)
+                return;
+            var student = (FlowStudent) participant.getStudent();
 
             if (student == null)
                 return;
