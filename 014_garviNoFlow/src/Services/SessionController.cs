@@ -139,6 +139,8 @@ namespace garviNo.Flow.Services {
 
         Action _callbackSelfRegistration;
 
+        CultureInfo _previousUICulture;
+
         public SessionController() {
             _sessionId = "1";
             // The session name includes the entry assembly version, so it changes with each
@@ -261,14 +263,15 @@ namespace garviNo.Flow.Services {
         private void HandleChangeLanguageMessage(ChangeLanguageMessage msg) {
             // The culture is set only on the thread handling this message. Threads started later,
             // such as the save thread, copy the culture of whichever thread starts them.
+            _previousUICulture = Thread.CurrentThread.CurrentUICulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo(msg.lenguage);
             Thread.CurrentThread.CurrentUICulture = new CultureInfo(msg.lenguage);
 
             if (currentSession.Participants.Any())
                 UpdateParticipantsDefaultNames();
 
-            // Every roster student is renamed, not only anonymous ones, so any real first names on
-            // the roster are overwritten with the anonymous default.
+            // Only roster students still carrying the anonymous default name are renamed, so real
+            // first names on the roster are kept.
             if (currentSession.RosterStudents.Any())
                 UpdateStudentsDefaultNames();
         }
@@ -287,7 +290,8 @@ namespace garviNo.Flow.Services {
 
         private void UpdateStudentsDefaultNames() {
             foreach (FlowStudent Student in currentSession.RosterStudents) {
-                Student.FirstName = _rm.GetString("sc_user_anon_name") + " " + Student.StudentId;
+                if (Student.FirstName == _rm.GetString("sc_user_anon_name", _previousUICulture) + " " + Student.StudentId)
+                    Student.FirstName = _rm.GetString("sc_user_anon_name") + " " + Student.StudentId;
             }
 
             _messageRouter.HandleMessage(new ParticipantsUpdatedMessage());
