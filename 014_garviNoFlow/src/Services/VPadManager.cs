@@ -935,7 +935,7 @@ namespace garviNo.Flow.Services
             }
             else
             {
-                SendConditionalMessage(user.FlowDevice.DeviceInfo.Type.ToString().Replace("VPAD-",string.Empty), "SMAINITEX", builderLocal.ToString(), builderRemote.ToString());
+                SendConditionalMessage(user.FlowDevice.DeviceId, "SMAINITEX", builderLocal.ToString(), builderRemote.ToString());
             }
         }
 
