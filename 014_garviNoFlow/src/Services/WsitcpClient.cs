@@ -43,7 +43,10 @@ namespace garviNo.Flow.Services
                 // Clients are keyed by their remote endpoint string. A duplicate key throws, and
                 // the empty catch then skips the rest of the setup, so no read is started for that
                 // client.
-                AllClients.Add(ClientIp, this);
+                lock (AllClients.SyncRoot)
+                {
+                    AllClients.Add(ClientIp, this);
+                }
                 WhoConnected = ClientIp;
                 if (whocon != null) whocon(WhoConnected);
 
@@ -70,7 +73,10 @@ namespace garviNo.Flow.Services
             {
 
 			_client.Close();
-			AllClients.Remove(ClientIp);
+			lock (AllClients.SyncRoot)
+			{
+				AllClients.Remove(ClientIp);
+			}
 			WhoDisconnected = ClientIp;
 			ClientIp = null;
 			if (whodiscon != null) whodiscon(WhoDisconnected);

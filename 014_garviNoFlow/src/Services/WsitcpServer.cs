@@ -81,12 +81,17 @@ namespace garviNo.Flow.Services
 		/// <param name="msg"></param>
 		public static void BroadcastMessage(string msg)
 		{
-		    // Sends to every connected client. An exception, such as the table changing during the
-		    // loop, ends the broadcast silently, and any remaining clients are skipped.
+		    // Sends to every connected client, from a copy of the table taken under its lock. An
+		    // exception ends the broadcast silently, and any remaining clients are skipped.
 		    try
 		    {
                 var allClients = WsitcpClient.AllClients;
-                foreach (WsitcpClient wsClient in allClients.Values)
+                System.Collections.ArrayList clients;
+                lock (allClients.SyncRoot)
+                {
+                    clients = new System.Collections.ArrayList(allClients.Values);
+                }
+                foreach (WsitcpClient wsClient in clients)
 		        {
                     wsClient.SendMessage(msg);
 		        }
