@@ -315,11 +315,12 @@ namespace garviNo.Flow.ViewModels
         }
 
         /// <summary>
-        /// Only the six handlers added before the roster load are removed here, so the registration
-        /// handler stays registered.
+        /// All seven handlers added in InitViewModel are removed here, the registration handler
+        /// included.
         /// </summary>
         public void DisableHandlers()
         {
+            messageRouter.RemoveHandler<ParticipantRegistrationMessage>(this.HandleParticipantRegistrationMessage);
             messageRouter.RemoveHandler<AssistedRegistryNextStudentMessage>(this.HandleAssistedRegistryNextStudentMessage);
             messageRouter.RemoveHandler<ParticipantsUpdatedMessage>(this.HandleParticipantsUpdatedMessage);
             messageRouter.RemoveHandler<ParticipantMatchedMessage>(this.HandleParticipantMatchedMessage);
@@ -336,10 +337,10 @@ namespace garviNo.Flow.ViewModels
         /* selected first student */
         private void SelectFirstStudent()
         {
-            // Passes _studentIndex to SetCurrentStudent before it is reset to 0. This is 0 only
-            // when the index was already 0.
+            // Passes 0 to SetCurrentStudent so the controller's current student matches the
+            // reset index.
             _currentStudentNumber = "1";
-            ApplicationContainer.Instance.ResolveConcrete<SessionController>().SetCurrentStudent(_studentIndex);
+            ApplicationContainer.Instance.ResolveConcrete<SessionController>().SetCurrentStudent(0);
             ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentStudentIndex = 0;
             _currentStudent = _students[0];
             _studentIndex = 0;
