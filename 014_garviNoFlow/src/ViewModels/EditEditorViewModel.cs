@@ -359,6 +359,7 @@ namespace garviNo.Flow.ViewModels
             _OldflowQuestionDefinition.AllowPartialCredit = _flowQuestionDefinition.AllowPartialCredit;
             _OldflowQuestionDefinition.Value = _flowQuestionDefinition.Value;
             _OldflowQuestionDefinition.ErrorMargin = _flowQuestionDefinition.ErrorMargin;
+            _OldflowQuestionDefinition.QuestionType = _flowQuestionDefinition.QuestionType;
         }
         /// <summary>
         /// Nothing happens and no message is sent when validation fails or the advanced-mode
@@ -389,6 +390,7 @@ namespace garviNo.Flow.ViewModels
             if (_OldflowQuestionDefinition != null)
             {
                 _flowQuestionDefinition.Answers = new List<FlowDomain.FlowAnswer>();
+                _flowQuestionDefinition.QuestionType = _OldflowQuestionDefinition.QuestionType;
                 foreach (FlowDomain.FlowAnswer fa in _OldflowQuestionDefinition.Answers)
                     _flowQuestionDefinition.Answers.Add(
                         new FlowDomain.FlowAnswer
@@ -426,6 +428,7 @@ namespace garviNo.Flow.ViewModels
             {
                 _flowQuestionDefinition.Answers = new List<FlowDomain.FlowAnswer>();
                 _flowQuestion.getQuestionDefinition().Answers = new List<FlowDomain.FlowAnswer>();
+                _flowQuestionDefinition.QuestionType = _OldflowQuestionDefinition.QuestionType;
                 foreach (FlowDomain.FlowAnswer fa in _OldflowQuestionDefinition.Answers)
                     _flowQuestion.getQuestionDefinition().Answers.Add(
                         new FlowDomain.FlowAnswer
@@ -550,14 +553,17 @@ namespace garviNo.Flow.ViewModels
             double currentAns = 0;
             double error = _flowQuestion.getQuestionDefinition().ErrorMargin;
 
+            foreach (FlowAnswerStat tA in _flowQuestion.AnswerStats)
+                tA.choiceIsRight = false;
+
             foreach (FlowAnswer fA in _flowQuestion.getQuestionDefinition().Answers)
             {
                 double.TryParse(fA.Answer, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out answer);
 
-                // Every answer rewrites every choice, so with several answers only the last
-                // answer's range decides the result.
+                // A choice that an earlier answer's range already accepted stays right.
                 foreach (FlowAnswerStat tA in _flowQuestion.AnswerStats)
                 {
+                    if (tA.choiceIsRight) continue;
                     double.TryParse(tA.choice, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out currentAns);
                     if (answer >= 0 && error >= 0)
                     {
@@ -595,8 +601,8 @@ namespace garviNo.Flow.ViewModels
         #region Advanced Mode
         /// <summary>
         /// In MC, at most one answer may carry 100 percent. In MA, the correct answers' percentages
-        /// must total exactly 100. This uses exact double equality, so fractions such as 33.3 +
-        /// 33.3 + 33.4 can miss the total. Other types always pass.
+        /// must total exactly 100. The sum is taken in decimal, so fractions such as 33.3 +
+        /// 33.3 + 33.4 reach the total. Other types always pass.
         /// </summary>
         public bool ReviewAMValues()
         {
@@ -606,7 +612,7 @@ namespace garviNo.Flow.ViewModels
                 return _flowQuestionDefinition.Answers.Count(ans => ans.PercentValue == 100) <= 1;
             else if (_flowQuestionDefinition.QuestionType == QuestionType.MultipleSelect)
             {
-                PercentSum = _flowQuestionDefinition.Answers.Where(ans => ans.IsCorrect).Aggregate(PercentSum, (current, ans) => current + ans.PercentValue);
+                PercentSum = (double)_flowQuestionDefinition.Answers.Where(ans => ans.IsCorrect).Aggregate((decimal)PercentSum, (current, ans) => current + (decimal)ans.PercentValue);
 
                 return PercentSum == 100;
             }
