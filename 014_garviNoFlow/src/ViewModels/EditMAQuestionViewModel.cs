@@ -258,17 +258,15 @@ namespace garviNo.Flow.ViewModels
                 ResetQDefAnswers();
                 _numberOfChoices = _questionDefinition.Answers.Count;
             }
-            else
-            {
-                _advancedMode = _questionDefinition.AdvancedMode;
-                RaisePropertyChanged("AdvancedMode");
 
-                _partialCredit = _questionDefinition.AllowPartialCredit;
-                RaisePropertyChanged("PartialCredit");
+            _advancedMode = _questionDefinition.AdvancedMode;
+            RaisePropertyChanged("AdvancedMode");
 
-                _useLetters = _questionDefinition.UseLetters;
-                RaisePropertyChanged("UseLetters");
-            }
+            _partialCredit = _questionDefinition.AllowPartialCredit;
+            RaisePropertyChanged("PartialCredit");
+
+            _useLetters = _questionDefinition.UseLetters;
+            RaisePropertyChanged("UseLetters");
             
             RaisePropertyChanged("NumberOfChoices");
 
