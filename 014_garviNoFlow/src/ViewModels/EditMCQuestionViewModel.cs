@@ -494,6 +494,7 @@ namespace garviNo.Flow.ViewModels
         private void _updateMCCorrectAnswerNotAM()
         {
             int noCorrectAnswers = 0;
+            _mcCorrectAnswer = rm.GetString("tag_qprops_answer_none");
             foreach (EditMAMCAnswerViewModel answer in _mcMaAnswersViewModel.Answers)
             {
                 if (answer.Enabled == false)
