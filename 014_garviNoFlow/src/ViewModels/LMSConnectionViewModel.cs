@@ -397,6 +397,11 @@ namespace garviNo.Flow.ViewModels
                 // URL validity is only recorded to choose the error text. The login is attempted
                 // with the URL either way.
                 bool urlError = !URLUtils.IsValidUrl(ServerURL);
+                if (LmsClient == null)
+                {
+                    Parent.UpdateUILMSLogginMessage(false, LmsClient, urlError);
+                    return;
+                }
                 LmsClient.setLMSBaseUrl(ServerURL);
                 bool conectionStatus = LmsClient.login(UserName, Password);
                 StatsManager.trackEvent("LMS", "Connect", LmsClient.getServerType().ToString());
