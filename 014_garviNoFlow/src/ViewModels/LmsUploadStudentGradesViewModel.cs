@@ -356,7 +356,14 @@ namespace garviNo.Flow.ViewModels
             { 
                 // Disconnect must run before LmsClient is nulled, since it is called on that
                 // instance.
-                ApplicationContainer.Instance.ResolveConcrete<SessionController>().LmsClient.disconnect();
+                try
+                {
+                    ApplicationContainer.Instance.ResolveConcrete<SessionController>().LmsClient.disconnect();
+                }
+                catch (Exception ex)
+                {
+                    LogMgr.log(GetType().ToString(), "***** disconnect failed: " + ex.Message + " **** ");
+                }
                 ApplicationContainer.Instance.ResolveConcrete<SessionController>().LmsClient = null;
                 ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.currentLmsCourse = null;
                 FlowBaseConfig.Conect = false;
