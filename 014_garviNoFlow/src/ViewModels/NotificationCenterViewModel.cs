@@ -59,11 +59,12 @@ namespace garviNo.Flow.ViewModels
                             break;
                         }
                     }
+                    var index = 1;
                     foreach (var notification in notifications)
                     {
-                        // Every remaining item gets the same id, the count plus one; with two
-                        // left, both become "3".
-                        notification.NotifyId = (notifications.Count + 1).ToString();
+                        // The remaining items are numbered in order from one; with two left,
+                        // they become "1" and "2".
+                        notification.NotifyId = (index++).ToString();
                     }
 
                     RaisePropertyChanged("Notifications");
