@@ -163,7 +163,8 @@ namespace garviNo.Flow.ViewModels
                 var args = Arguments.ToArray();
                 // A resource text with fewer placeholders than arguments ignores the extra ones;
                 // one with more makes Format throw.
-                message = String.Format(rm.GetString(MessageNoLocale), args);
+                string format = rm.GetString(MessageNoLocale);
+                message = format != null ? String.Format(format, args) : null;
             }
             else
             {
