@@ -181,9 +181,9 @@ namespace garviNo.Flow.ViewModels
                     ApplicationContainer.Instance.ResolveConcrete<SessionController>().QuestionEndMessage(msg.question,false);
                     IsPausedTouch = false;
                 }
-                // This check also runs after an AutoFinish end with missing answers, so it can
-                // still open the confirmation dialog.
-                if ((questiontime.TotalSeconds == 0 && session.Participants.Count != msg.question.GetResponsesOfParticipants()))
+                // This check runs only when the question was not ended above, so it opens the
+                // confirmation dialog for a question that is still running.
+                else if ((questiontime.TotalSeconds == 0 && session.Participants.Count != msg.question.GetResponsesOfParticipants()))
                 {
                     IsPausedTouch = true;
                     AskForConfirmation();
