@@ -276,6 +276,7 @@ namespace garviNo.Flow.ViewModels
             IsPausedTouch = false;
             TimeQuestionTouch = counttime;
             ApplicationContainer.Instance.ResolveConcrete<SessionController>().prepareCurrentQuestion = null;
+            prepareQuestionAlready = false;
             messageRouter.HandleMessage(new RestartCountDownQuestionMessage());
         }
 

@@ -266,6 +266,7 @@ namespace garviNo.Flow.ViewModels
             // Cancelling the confirmation drops any question prepared from PPT, so a later
             // EndQuestion returns to the home page instead of waiting for it.
             ApplicationContainer.Instance.ResolveConcrete<SessionController>().prepareCurrentQuestion = null;
+            prepareQuestionAlready = false;
             FlowViewModel.messageRouter.HandleMessage(new RestartCountDownQuestionMessage());
         }
 
