@@ -121,6 +121,7 @@ namespace garviNo.Flow.ViewModels
             if (partVM == null)
                 return;
 
+            FlowViewModel.messageRouter.HandleMessage(new ParticipantAuditEndMessage { DeviceId = partVM.DeviceId });
             CRViewManagerViewModel.RemoveViewer(partVM.DeviceId);
             partVM.ParticipantSelected = false;
 
