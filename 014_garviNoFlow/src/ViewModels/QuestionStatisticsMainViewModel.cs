@@ -827,7 +827,7 @@ namespace garviNo.Flow.ViewModels
 
         public void Minimize()
         {
-            messageRouter.HandleMessage(new EventWindowsUsersManagementMessage { Event = EventWindows.Close });
+            messageRouter.HandleMessage(new EventWindowsQuestionStatisticsMessage { Event = EventWindows.Close });
         }
 
         public override void HandleChangeLanguageMessage(ChangeLanguageMessage msg)
