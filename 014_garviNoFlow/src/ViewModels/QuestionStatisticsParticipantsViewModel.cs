@@ -337,6 +337,7 @@ namespace garviNo.Flow.ViewModels
             // The list is replaced, not cleared, so a list handed out earlier by GetParticipants
             // keeps its old rows.
             _participants = new List<QuestionStatisticsParticipantData>();
+            SetQuestion(_currentQuestion);
 
             if (_currentQuestion == null)
             {
