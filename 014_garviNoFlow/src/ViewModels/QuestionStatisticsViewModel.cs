@@ -1973,6 +1973,10 @@ namespace garviNo.Flow.ViewModels
 
 
                 _answerChartSelectedView = JsonConvert.DeserializeObject<AnswerChartSelected>(answerChartSelected);
+                if (_answerChartSelectedView == null)
+                {
+                    return;
+                }
                 // A value not yet in the string is added, which selects it; a value already there
                 // is removed, which unselects it.
                 if (_answerChartSelectedView != null && !_histogramCharSelected.Contains(_answerChartSelectedView.category.@in[0]))
@@ -2211,13 +2215,16 @@ namespace garviNo.Flow.ViewModels
             var iso = LocalizationUtils.fromAmbiguougToDisambiguated[FlowBaseConfig.IsoLenguage];
             Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(iso);
             Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(iso);
-            // For a question other than the current one the stored statistics are replaced but
-            // nothing is redrawn.
+            // For a question other than the current one the statistics are stored only when no
+            // question is displayed, and nothing is redrawn.
             if (_currentQuestion != q)
             {
-                _currentStats = q.getQuestionStatistics(ShowRightAnswer);
+                if (_currentQuestion == null)
+                {
+                    _currentStats = q.getQuestionStatistics(ShowRightAnswer);
+                }
             }
-            else
+            else if (_currentQuestion != null)
             {
                 _currentStats = _currentQuestion.getQuestionStatistics(ShowRightAnswer);
                 // Animation plays only once a vote has been received.
