@@ -99,7 +99,8 @@ namespace garviNo.Flow.ViewModels
                     throw new ArgumentException(rm.GetString("qvm_error_numbers"));
                 }
 
-                this.launchQuestion = true;
+                int choices;
+                this.launchQuestion = Int32.TryParse(this.numChoices, out choices) && choices >= 2 && choices <= 10;
 
                 // Stores the number in normalised form, for example "1.50" becomes "1.5" in a
                 // culture that uses a dot.
@@ -2417,7 +2418,7 @@ namespace garviNo.Flow.ViewModels
         /// <summary>
         /// Revalidates the advanced-mode percentages and sets BEnable and launchQuestion. For
         /// multiple answer, only positive percentages are summed and the sum must fall between
-        /// 99.95 and 100 inclusive; three options of 33.33 give 99.99, which passes, while 40 + 40
+        /// 99.95 and 100.05 inclusive; three options of 33.33 give 99.99, which passes, while 40 + 40
         /// = 80 fails and shows the count message. Negative values never lower the sum.
         /// </summary>
         public void AdvancedModePercentValueComprobation()
@@ -2507,7 +2508,7 @@ namespace garviNo.Flow.ViewModels
                         suma = suma + val;
                         val = 0;
                     }
-                    if (suma <= 100 && suma >= 99.95)
+                    if (suma <= 100.05 && suma >= 99.95)
                     {
                         this.BEnable = false;
                         launchQuestion = true;
