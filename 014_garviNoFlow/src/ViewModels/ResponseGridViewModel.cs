@@ -44,8 +44,8 @@ namespace garviNo.Flow.ViewModels
         private bool _pinEnable;
 
         /// <summary>
-        /// Replaced wholesale by LoadParticipants, so the lock guards whichever list instance is
-        /// current when the lock is taken.
+        /// Cleared and refilled in place by LoadParticipants, so the lock always guards the same
+        /// list instance.
         /// </summary>
         private List<ResponseGridParticipantViewModel> _participants;
 
@@ -239,7 +239,7 @@ namespace garviNo.Flow.ViewModels
 
         public void DisableHandlers()
         {
-            messageRouter.AddHandler<QuestionStatisticsUpdatedMessage>(HandleQuestionStatisticsUpdatedMessage);
+            messageRouter.RemoveHandler<QuestionStatisticsUpdatedMessage>(HandleQuestionStatisticsUpdatedMessage);
             Visible = false;
         }
 
@@ -257,7 +257,7 @@ namespace garviNo.Flow.ViewModels
                 var question = (FlowQuestion)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetLastQuestion();
                 // Copied to an array so the loop does not enumerate the session's live collection.
                 var participants = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Participants.ToArray();
-                _participants = new List<ResponseGridParticipantViewModel>();
+                _participants.Clear();
                 foreach (FlowParticipant p in participants)
                 {
                     var participant = new ResponseGridParticipantViewModel(p);
