@@ -138,11 +138,14 @@ namespace garviNo.Flow.ViewModels
                     throw new ArgumentException(rm.GetString("sr_part_error_val"));
                 }
                 // A valid value is normalised, e.g. "  2.50 " becomes "2.5", and written to the
-                // field directly.
-                _valueTeacher = tempVal.ToString();
-                // The SetProperty call targets the local parameter, so any change notice for this
-                // property comes from its comparison with the parameter, not the field.
-                SetProperty(ref value, _valueTeacher);
+                // field.
+                string normalised = tempVal.ToString();
+                // A changed score notifies through the field; otherwise the comparison with the
+                // parameter still notifies when the typed text differs from its normalised form.
+                if (_valueTeacher != normalised)
+                    SetProperty(ref _valueTeacher, normalised);
+                else
+                    SetProperty(ref value, _valueTeacher);
             }
         }
 
