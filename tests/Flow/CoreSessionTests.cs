@@ -111,6 +111,33 @@ namespace Tests.Flow
             }
         }
 
+        [Fact]
+        public void QuestionMovedToTheLastNumberInSessionResultsComesLast()
+        {
+            ClassroomFlow flow = ClassroomFlow.Started;
+            using (flow.Enter())
+            {
+                ExtFlow.AskAndAnswer(flow, "5E5503", "13", "1");
+                ExtFlow.AskAndAnswer(flow, "5E5503", "13", "2");
+                ExtFlow.EndQuestion(flow);
+                try
+                {
+                    // The results page moves a question by its new 1-based number.
+                    SessionResultsQuestionsViewModel results = new SessionResultsQuestionsViewModel(ResultsMode.Session);
+                    results.UpdateQuestions(ResultsMode.Session);
+                    SessionResultsQuestionViewModel first = results.Questions.First();
+                    int last = results.Questions.Count();
+                    results.ChangeQuestionOrder(first.InternalId + "&" + last);
+                    Assert.Same(first, results.Questions.Last());
+                    Assert.Equal(last, first.QuestionNumber);
+                }
+                finally
+                {
+                    Assert.True(flow.ClearParticipants(), "devices not available again");
+                }
+            }
+        }
+
         private static string[] Responses(FlowQuestion question)
         {
             return question.StudentResponses.Cast<FlowResponse>()

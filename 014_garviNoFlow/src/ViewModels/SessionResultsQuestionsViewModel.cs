@@ -498,9 +498,9 @@ namespace garviNo.Flow.ViewModels
                     return;
                 }
                 _questions.Remove(questionToChangeOrder);
-                // newQuestionNumber is used directly as a list index, so it must lie between 0 and
-                // the count after removal.
-                _questions.Insert(newQuestionNumber, questionToChangeOrder);
+                // newQuestionNumber is 1-based, so it must lie between 1 and the count after
+                // removal plus one.
+                _questions.Insert(newQuestionNumber - 1, questionToChangeOrder);
             }
 
             // Numbers are rewritten as 1..n in list order. For example, moving the third of three
