@@ -664,8 +664,8 @@ namespace garviNo.Flow.ViewModels
             else
             {
                 _isRosterGradeSorted = true;
-                // Scores compare as text; masked rows hold "---".
-                _participants.Sort(delegate(QuestionStatisticsParticipantData question1, QuestionStatisticsParticipantData question2) { return string.CompareOrdinal(question1.ValueStats, question2.ValueStats); });
+                // Scores compare as numbers; masked rows hold "---" and compare as text.
+                _participants.Sort(delegate(QuestionStatisticsParticipantData question1, QuestionStatisticsParticipantData question2) { double grade1, grade2; return double.TryParse(question1.ValueStats, out grade1) && double.TryParse(question2.ValueStats, out grade2) ? grade1.CompareTo(grade2) : string.CompareOrdinal(question1.ValueStats, question2.ValueStats); });
             }
 
             updateUIParticpantList();

@@ -425,6 +425,8 @@ namespace garviNo.Flow.ViewModels
             NotaText = UserTotalGrade.ToString();
 
             participantsQuestions = new List<SessionResultsParticipantQuestionsAndResponses>();
+            _isRosterNumberSorted = _isRosterTitleSorted = _isRosterQuestionTypeSorted = _isRosterResponseSorted = false;
+            _isRosterValorSorted = _isRosterTimeSorted = _isRosterStudentResponseSorted = _isRosterGradeSorted = false;
 
              System.Collections.Generic.ISet<ITeachingSessionQuestion> newListOfTeachingSessionQuestion = ((TeachingSession)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession).Questions;
             
@@ -752,10 +754,10 @@ namespace garviNo.Flow.ViewModels
             else
             {
                 _isRosterGradeSorted = true;
-                // The grade is compared as the string ValueStats, which holds the teacher value
+                // The grade is compared as the number in ValueStats, which holds the teacher value
                 // when the teacher has edited the response.
                 participantsQuestions.Sort((question1, question2) =>
-                    string.CompareOrdinal(question1.ValueStats, question2.ValueStats));
+                    double.Parse(question1.ValueStats).CompareTo(double.Parse(question2.ValueStats)));
             }
             RaisePropertyChanged("ParticipantsQuestions");
         }

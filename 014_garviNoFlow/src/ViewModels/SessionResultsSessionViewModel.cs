@@ -90,13 +90,15 @@ namespace garviNo.Flow.ViewModels
 
 		/// <summary>
 		/// Rebuilds the rows from scratch on each call, so earlier sorting is lost and the sort
-		/// flags can no longer match the row order.
+		/// flags are cleared.
 		/// </summary>
 		public void UpdateParticipants()
 		{
 			// A new list replaces the old one, so an enumeration already running keeps its earlier
 			// copy.
 			_participants = new List<SessionResultsSessionParticipantViewModel>();
+			IsParticipantsIdSorted = IsParticipantsFirstNameSorted = IsParticipantsLastNameSorted = false;
+			IsParticipantsDeviceIdSorted = IsParticipantsGradeSorted = IsParticipantsTotalGradeSorted = false;
             var participants = ApplicationContainer.Instance.ResolveConcrete<SessionController> ().currentSession.Participants;
             // Locks the session's participant collection while reading it, so the read does not
             // overlap other code that locks the same collection.
@@ -263,9 +265,9 @@ namespace garviNo.Flow.ViewModels
 			else
 			{
 				IsParticipantsGradeSorted = true;
-				// Grades compare as strings, so "10" sorts before "9"; the same applies to the
+				// Grades compare as numbers; the same applies to the
 				// total grade.
-				_participants.Sort(delegate (SessionResultsSessionParticipantViewModel p1, SessionResultsSessionParticipantViewModel p2) { return string.Compare(p1.Grade, p2.Grade); });
+				_participants.Sort(delegate (SessionResultsSessionParticipantViewModel p1, SessionResultsSessionParticipantViewModel p2) { return double.Parse(p1.Grade).CompareTo(double.Parse(p2.Grade)); });
 			}
 			updateUIParticpantList();
 		}
@@ -284,7 +286,7 @@ namespace garviNo.Flow.ViewModels
 			else
 			{
 				IsParticipantsTotalGradeSorted = true;
-				_participants.Sort(delegate (SessionResultsSessionParticipantViewModel p1, SessionResultsSessionParticipantViewModel p2) { return string.Compare(p1.TotalGrade, p2.TotalGrade); });
+				_participants.Sort(delegate (SessionResultsSessionParticipantViewModel p1, SessionResultsSessionParticipantViewModel p2) { return double.Parse(p1.TotalGrade).CompareTo(double.Parse(p2.TotalGrade)); });
 			}
 			updateUIParticpantList();
 		}
