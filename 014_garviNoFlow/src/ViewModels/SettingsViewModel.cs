@@ -893,7 +893,7 @@ namespace garviNo.Flow.ViewModels
             FlowBaseConfig.ShowResultsOnFinish = ShowResultsOnFinish;
             FlowBaseConfig.EnableLargeHallCpsSupport = EnableLargeHallCpsSupport;
             FlowBaseConfig.Auto_Save_Enabled = this.AutoSaveEnabled;
-            FlowBaseConfig.Auto_Save_Folder = this.AutoSaveFolder;
+            FlowBaseConfig.Auto_Save_Folder = path ?? this.AutoSaveFolder;
             // The view works in whole seconds and configuration in milliseconds. For example, 7
             // becomes 7000.
             FlowBaseConfig.AssistedRegistryAutoAdvanceTime = AssistedRegisterValues * 1000;
