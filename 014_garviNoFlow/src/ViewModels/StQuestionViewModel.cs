@@ -55,7 +55,7 @@ namespace garviNo.Flow.ViewModels
         public string Penalty 
         { 
             get { return _Penaly; }
-            set { _Penaly = value; this.SetProperty(ref _Penaly, value); }
+            set { this.SetProperty(ref _Penaly, value); }
         }
 
         string maxTimeSelectedSpinner;
