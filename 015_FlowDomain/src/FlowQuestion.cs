@@ -1244,6 +1244,10 @@ namespace FlowDomain
                     percentvalue = Double.Parse(getHttpParam(req, "pv" + idx.ToString()));
                     isCorrect = Boolean.Parse(getHttpParam(req, "ic" + idx.ToString()));
                     displayV = getHttpParam(req, "dv" + idx.ToString());
+                    if (this.getQuestionDefinition().QuestionType == QuestionType.ShortAnswer)
+                    {
+                        displayV = DecodeShortTextAnswers(displayV);
+                    }
 
                     // Multiple-answer questions get zero-based internal ids; all other types get
                     // one-based ids. For example, the third answer gets "2" in a multiple-answer

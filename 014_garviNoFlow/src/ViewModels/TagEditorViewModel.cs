@@ -575,14 +575,16 @@ namespace garviNo.Flow.ViewModels
             
             qdefURL += "&ac=" + _flowQuestionDefinition.Answers.Count.ToString();
             int counter = 1;
+            bool shortAnswer = ((Question)_flowQuestionDefinition).QuestionType == QuestionType.ShortAnswer;
             foreach (FlowAnswer anw in _flowQuestionDefinition.Answers)
             {
-                // Answer texts and display values are appended without escaping. Booleans go
-                // through bool.ToString, which gives "True" or "False".
-                qdefURL += "&an" + counter.ToString() + "=" + ((TeachingSessionQuestionAnswer)anw).Answer
+                // Short answer texts and display values are escaped like the other text values, as
+                // the launch side unescapes them; the other types' answers are option keys. Booleans
+                // go through bool.ToString, which gives "True" or "False".
+                qdefURL += "&an" + counter.ToString() + "=" + (shortAnswer ? Uri.EscapeDataString(string.Empty + ((TeachingSessionQuestionAnswer)anw).Answer) : ((TeachingSessionQuestionAnswer)anw).Answer)
                     + "&pv" + counter.ToString() + "=" + anw.PercentValue
                     + "&ic" + counter.ToString() + "=" + ((TeachingSessionQuestionAnswer)anw).IsCorrect
-                    + "&dv" + counter.ToString() + "=" + ((TeachingSessionQuestionAnswer)anw).DisplayValue;
+                    + "&dv" + counter.ToString() + "=" + (shortAnswer ? Uri.EscapeDataString(string.Empty + ((TeachingSessionQuestionAnswer)anw).DisplayValue) : ((TeachingSessionQuestionAnswer)anw).DisplayValue);
                 counter++;
             }
             // The points and penalty use the invariant culture, so a value like 1.5 is never
@@ -903,9 +905,17 @@ namespace garviNo.Flow.ViewModels
             // Characters that Windows rejects in file names are removed, along with both quote
             // marks. If the name is made up only of such characters, the file ends up named just
             // ".flow".
-            string patron = @"[\\\/:\*\?""'<>|]";
+            string patron = @"[\\\/:\*\?""'<>|\x00-\x1F]";
             Regex rgx = new Regex(patron);
             name = rgx.Replace(name, string.Empty);
+
+            // The name is shortened so the full path stays within the Windows path limit of 260
+            // characters and the file name within 255 bytes, the Linux limit.
+            int maxNameLength = Math.Min(255, 259 - (folderPath.Length + "\\1000\\".Length)) - ".flow".Length;
+            while (maxNameLength > 0 && Encoding.UTF8.GetByteCount(name) > maxNameLength)
+            {
+                name = name.Substring(0, Math.Min(name.Length - 1, maxNameLength));
+            }
 
             // Each export is written to temp\flow\N\name.flow, using the first numbered folder N
             // that does not already hold a file of that name.
