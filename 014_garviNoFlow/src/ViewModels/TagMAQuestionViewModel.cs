@@ -414,11 +414,11 @@ namespace garviNo.Flow.ViewModels
             }
 
             // This mirrors setAdvancedMode. Turning partial credit on switches advanced mode off,
-            // rebuilds the answer list with reset answers and writes the change to the definition.
+            // rebuilds the answer list keeping its answers and writes the change to the definition.
             if (_advancedMode && _partialCredit)
             {
                 _advancedMode = false;
-                updateAnswerListVM(true);
+                updateAnswerListVM(false);
                 _updateQdefAdvancedMode();
                 RaisePropertyChanged("RenderPenalties");
                 RaisePropertyChanged("AdvancedMode");
