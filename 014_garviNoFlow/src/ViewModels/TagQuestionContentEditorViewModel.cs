@@ -133,9 +133,13 @@ namespace garviNo.Flow.ViewModels
             set
             {
                 // Stores the index, then re-validates the URL for the new mode and syncs the CSS
-                // class and the three selected flags. For the text index on an image question, or
-                // with no definition loaded, the flags are left unchanged while the field already
-                // holds the new index.
+                // class and the three selected flags. The text index on an image question, or
+                // with no definition loaded, is refused and the current index is kept.
+                if (value == CONTENTYPE_RADIO_TEXT && ((_flowQuestionDefinition == null) || (_flowQuestionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Visual)))
+                {
+                    this.RaisePropertyChanged("ContentTypeRadioSelector");
+                    return;
+                }
                 SetProperty(ref _contentTypeRadioSelector, value);
                 _validateUrl();
                 enableCorrectDiv();
