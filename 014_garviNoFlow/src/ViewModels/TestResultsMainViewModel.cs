@@ -245,7 +245,7 @@ namespace garviNo.Flow.ViewModels
         private void InitTestResults(ResultsMode mode)
         {
             // Staring a new test implies we are back to test view
-            _currentSection = Section.Test;
+            ChangeSection(Section.Test);
             SessionResultsQuestionsViewModel.InitViewModel(mode);
             SessionResultsParticipantsViewModel.InitViewModel();
             UpdateStatistics(true);
@@ -870,7 +870,7 @@ namespace garviNo.Flow.ViewModels
             // match.
             string response = r.Response.Replace("  ", String.Empty);
             string shapes = "<shapes>";
-            if (response.Length < shapes.Length)
+            if (response.Length <= shapes.Length)
             {
                 return;
             }
