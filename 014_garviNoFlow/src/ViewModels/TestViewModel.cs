@@ -575,7 +575,7 @@ namespace garviNo.Flow.ViewModels
         {
             // The typed value is read as seconds and passed through takeTime, so the stored time
             // is the stepped-down value, not the raw input.
-            SelectedQuestion.QuestionTime = EnumerationUtils.takeTime(Convert.ToDouble(selectedQuestionTime)).ToString();
+            SetMaxTimeStr(new TimeSpan(0, 0, (int)EnumerationUtils.takeTime(Convert.ToDouble(selectedQuestionTime))));
             RaisePropertyChanged("SelectedQuestion");
         }
 
@@ -1589,10 +1589,11 @@ namespace garviNo.Flow.ViewModels
 
         public void CheckSelected()
         {
-            int numSelected = Questions.Count(q => q.QuestionSelected);
-            // This also counts disabled questions, unlike UpdateAllSelected. Setting the property
-            // reapplies the value to all enabled questions.
-            AllQuestionsSelected = numSelected == Questions.Count();
+            int numSelected = Questions.Count(q => q.QuestionSelected && !q.QuestionDisabled);
+            // Only enabled questions are counted, as in UpdateAllSelected. The field is set
+            // directly so the setter does not overwrite every question's selection.
+            _allQuestionsSelected = numSelected == Questions.Count(q => !q.QuestionDisabled);
+            RaisePropertyChanged("AllQuestionsSelected");
         }
 
         #endregion
