@@ -118,6 +118,7 @@ namespace garviNo.Flow.ViewModels
             set
             {
                 int? tempIsMatched = _isMatched;
+                _isMatched = value;
                 SetProperty(ref tempIsMatched, value);
             }
         }
