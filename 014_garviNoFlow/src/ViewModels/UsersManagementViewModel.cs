@@ -437,8 +437,8 @@ namespace garviNo.Flow.ViewModels
                 Channel = rm.GetString("mainvm_dm_no_channel");
             
             // After the branch above Channel is either the joined list or the localized no-channel
-            // text. So this is false unless that localized string is itself empty.
-            IfNoDevice = string.IsNullOrEmpty(Channel);
+            // text. So this is tested on the message itself, not on Channel.
+            IfNoDevice = msg.ChannelsAndDevices == null || msg.ChannelsAndDevices.Count == 0;
             // Kept so ChangeStringsLocalization knows whether Channel holds a real channel list or
             // only the localized placeholder, which must be re-translated.
             _actualChannel = Channel;
