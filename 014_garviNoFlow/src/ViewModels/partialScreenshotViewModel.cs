@@ -115,12 +115,11 @@ namespace garviNo.Flow.ViewModels
 			    // up with the pixels; currentFileName then points to the resized file.
 			    currentFileName = BaseImageUtils.ResizeImage(currentFileName, (int) naturalWidth, (int) naturalHeight);
 
-			    var image = Image.FromFile(currentFileName) as Bitmap;
-
 				// The output is exactly as large as the selection; a width or height of zero or
 				// less throws and ends in a cancel.
 				var croppedImage = new Bitmap(width, height);
 
+			    using (var image = Image.FromFile(currentFileName) as Bitmap)
 				using (var g = Graphics.FromImage(croppedImage))
 				{
 					// Copies the selected region to (0,0) without scaling; for example
