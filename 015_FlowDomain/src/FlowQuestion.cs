@@ -677,8 +677,8 @@ namespace FlowDomain
 
         /// <summary>
         /// "0" is expanded back to "10", and every stat whose choice appears as a substring is
-        /// counted. Without letters, zeros are stripped from the stat's choice, so "10" is tested
-        /// as "1". The response "130" becomes "1310", and that matches stats 1, 3 and 10. The right
+        /// counted. Without letters, each option is compared as one character, with "10" tested
+        /// as "0". The response "130" becomes "1310", and that matches stats 1, 3 and 10. The right
         /// flag of each matched stat is overwritten with this response's flag.
         /// </summary>
         void doIncreaseAnswerHistogramStats(List<FlowAnswerStat> stats, string choice, bool isRight)
@@ -700,7 +700,7 @@ namespace FlowDomain
                 }
                 else 
                 {
-                    if (choice.Contains(stats[i].choice.Replace("0", string.Empty)))
+                    if (choice.Replace("10", "0").Contains(stats[i].choice == "10" ? "0" : stats[i].choice))
                     {
                         stats[i].choiceCount = stats[i].choiceCount + 1;
                         stats[i].choiceIsRight = isRight;
@@ -731,7 +731,7 @@ namespace FlowDomain
                 }
                 else 
                 {
-                    if (choice.Contains(stats[i].choice.Replace("0", string.Empty)))
+                    if (choice.Replace("10", "0").Contains(stats[i].choice == "10" ? "0" : stats[i].choice))
                     {
                         stats[i].choiceCount = stats[i].choiceCount - 1;
                         stats[i].choiceIsRight = isRight;
@@ -1241,7 +1241,7 @@ namespace FlowDomain
                     {
                         s = DecodeShortTextAnswers(s);
                     }
-                    percentvalue = Double.Parse(getHttpParam(req, "pv" + idx.ToString()));
+                    percentvalue = Double.Parse(getHttpParam(req, "pv" + idx.ToString()).Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     isCorrect = Boolean.Parse(getHttpParam(req, "ic" + idx.ToString()));
                     displayV = getHttpParam(req, "dv" + idx.ToString());
                     if (this.getQuestionDefinition().QuestionType == QuestionType.ShortAnswer)
@@ -1535,8 +1535,8 @@ namespace FlowDomain
                 case QuestionType.MultipleSelect:
                     // With partial credit, each correct option is worth 100 divided by the length
                     // of the right-answer string. For example, "AC" gives 50 to each of A and C. A
-                    // right answer containing "10" adds two characters to that length.
-                    double AnswerStatsLength = tvalue.Length;
+                    // "10" in a right answer for numbered options counts as one character.
+                    double AnswerStatsLength = getQuestionDefinition().UseLetters ? tvalue.Length : tvalue.Replace("10", "0").Length;
                     if (getQuestionDefinition().UseLetters)
                     {
                         for (int i = 0; (i < answerCount); i++)
@@ -1568,10 +1568,9 @@ namespace FlowDomain
                             numericAnswer = new FlowAnswer();
                             numericAnswer.Answer = i.ToString();
                             numericAnswer.DisplayValue = i.ToString();
-                            // Options are matched by substring. With ten options, a right answer
-                            // of "10" also marks option "1" and option "0"-free digits it contains
-                            // as correct, for example "10" contains "1".
-                            numericAnswer.IsCorrect = tvalue.Contains(i.ToString());
+                            // Options are matched by substring. A "10" in the right answer marks
+                            // only option 10, so option "1" is not taken from inside it.
+                            numericAnswer.IsCorrect = i == 10 ? tvalue.Contains("10") : tvalue.Replace("10", string.Empty).Contains(i.ToString());
                             FlowAnswer numericAnswer2 = numericAnswer;
                             numericAnswer.InternalId = (i - 1).ToString();
                             if (getQuestionDefinition().AllowPartialCredit)
@@ -1664,7 +1663,7 @@ namespace FlowDomain
                     FlowAnswer answ = new FlowAnswer();
 
                     s = getHttpParam(req, "an" + idx.ToString());
-                    percentvalue = Double.Parse(getHttpParam(req, "pv" + idx.ToString()));
+                    percentvalue = Double.Parse(getHttpParam(req, "pv" + idx.ToString()).Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     isCorrect = Boolean.Parse(getHttpParam(req, "ic" + idx.ToString()));
                     displayV = getHttpParam(req, "dv" + idx.ToString());
                     string answerID = this.getQuestionDefinition().QuestionType == QuestionType.MultipleChoice ? idx.ToString() : (idx - 1).ToString();
