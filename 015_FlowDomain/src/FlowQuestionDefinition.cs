@@ -415,8 +415,9 @@ namespace FlowDomain
             if (youTubeUrl.Contains("/embed/") && youTubeUrl.Contains("www.youtube"))
             {
                 // "/embed/" has 7 characters, so cutOut points at the first character of the ID.
-                // Substring throws ArgumentOutOfRangeException if fewer than 11 characters follow.
+                // No ID is returned if fewer than 11 characters follow.
                 int cutOut = youTubeUrl.IndexOf("/embed/") + 7;
+                if (youTubeUrl.Length - cutOut < 11) return String.Empty;
                 string substring = youTubeUrl.Substring(cutOut, 11);
                 ID = substring;
                 return ID;

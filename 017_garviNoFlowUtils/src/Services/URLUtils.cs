@@ -37,9 +37,10 @@ namespace garviNo.FlowUtils.Services {
                 return string.Empty;
             }
             if (youTubeUrl.Contains("/embed/") && youTubeUrl.Contains("www.youtube")){
-                // 7 is the length of "/embed/". Fewer than 11 characters after it makes Substring
-                // throw.
+                // 7 is the length of "/embed/". No ID is returned if fewer than 11 characters
+                // follow.
                 int key = youTubeUrl.IndexOf("/embed/") + 7;
+                if (youTubeUrl.Length - key < 11) return string.Empty;
                 string YoutubeIDFromUrl = youTubeUrl.Substring(key, 11);
                 YoutubeID = YoutubeIDFromUrl;
             }else{
