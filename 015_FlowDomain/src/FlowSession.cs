@@ -163,7 +163,7 @@ namespace FlowDomain
             {
                 // The ToUpper on both sides makes the match ignore case, so "ab12" and "AB12" are
                 // the same student.
-                if (p.Student.StudentId.ToUpper() == participant.Student.StudentId.ToUpper()) idFlowParticipant = p.InternalId;
+                if (p.Student.StudentId != null && p.Student.StudentId.ToUpper() == participant.Student.StudentId.ToUpper()) idFlowParticipant = p.InternalId;
             }
             return idFlowParticipant;
         }
@@ -323,8 +323,8 @@ namespace FlowDomain
         public bool RemoveParticipantAndResults(int internalId)
         {
             bool removedParticipant = false;
-            // This placeholder stands in when no participant has the id. The later steps then run
-            // against it, and the method returns false unless some responses are removed.
+            // This placeholder stands in when no participant has the id. Only the roster and list
+            // steps then run against it, and the method returns false.
             FlowParticipant participantToRemove = new FlowParticipant();
             foreach (FlowParticipant p in Participants.Cast<FlowParticipant>().Where(p => p.InternalId == internalId))
             {
@@ -347,11 +347,14 @@ namespace FlowDomain
                 }
             }
 
-            Participants.Remove(participantToRemove);
+            lock (Participants)
+            {
+                Participants.Remove(participantToRemove);
+            }
             participantDictionaryIsDirty = true;
-            // The result is true if either the participant was found or at least one of its
-            // responses was removed.
-            if (RemoveResponsesFromParticipant(participantToRemove))
+            // The result is true only if the participant was found; its responses are then
+            // removed.
+            if (removedParticipant && RemoveResponsesFromParticipant(participantToRemove))
             {
                 removedParticipant = true;
             }
@@ -379,7 +382,10 @@ namespace FlowDomain
                 }
             }
 
-            Participants.Remove(participantToRemove);
+            lock (Participants)
+            {
+                Participants.Remove(participantToRemove);
+            }
             participantDictionaryIsDirty = true;
             return removedParticipant;
 
@@ -557,9 +563,11 @@ namespace FlowDomain
                     auxStu = new FlowStudent();
                     auxStu.FirstName = user.FirstName;
                     auxStu.LastName = user.LastName;
-                    // Convert.ToInt32 throws FormatException for a non-numeric student id and
-                    // gives 0 for a null one. For example, "1042" becomes InternalId 1042.
-                    auxStu.InternalId = Convert.ToInt32(user.StudentId);
+                    // A non-numeric or null student id gives 0. For example, "1042" becomes
+                    // InternalId 1042.
+                    int parsedId;
+                    int.TryParse(user.StudentId, out parsedId);
+                    auxStu.InternalId = parsedId;
                     auxStu.StudentId = user.StudentId;
                     auxStu.LmsUserId = user.Id;
                     auxStu.DeviceId = user.RemoteId;

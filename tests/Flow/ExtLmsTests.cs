@@ -79,5 +79,15 @@ namespace Tests.Flow
                 }
             }
         }
+
+        [Fact]
+        public void RosterWithLetteredStudentIdIsMerged()
+        {
+            FlowSession session = new FlowSession();
+            session.MergeLMSUsers(new System.Collections.Generic.List<LMSUser> {
+                new LMSUser { Id = "u2", FirstName = "Ann", LastName = "Lee", StudentId = "S1002" },
+                new LMSUser { Id = "u3", FirstName = "Bob", LastName = "Ray", StudentId = "1003" } });
+            Assert.Equal(new[] { "S1002", "1003" }, session.RosterStudents.Cast<FlowStudent>().Select(s => s.StudentId));
+        }
     }
 }
