@@ -69,8 +69,9 @@ namespace garviNo.FlowUtils
 			
 			if(PlatformConfigurationAssembly != null)
 			{
+				supportAssembly = PlatformConfigurationAssembly;
 			} 
-			else
+			
 			{
 				// Only the first type found that implements IPlatformConfiguration is registered;
 				// the break stops the scan.
