@@ -72,6 +72,7 @@ namespace garviNo.FlowUtils.Services
 				GetLogger().Debug("Image path: " + tempFileName);
 				GetLogger().Debug("GetResizedImage: preparing low quality image");
 				tempFileName += ".jpg";
+				img.Dispose();
 			
 				GenerateLowQualityTempImage(imagePath, tempFileName, width, height);
 				
@@ -87,7 +88,8 @@ namespace garviNo.FlowUtils.Services
 			bool continueProcess = false;
 			
 			try {
-				Bitmap dest = new Bitmap(width, height);
+				using (Bitmap dest = new Bitmap(width, height))
+				{
 				
 				// A DPI of 0 or above 96 is recorded as 96. Pixel size is unaffected because
 				// DrawImage targets dest.Width and dest.Height.
@@ -117,6 +119,7 @@ namespace garviNo.FlowUtils.Services
 				
 				dest.Save(tempFileName);
 				continueProcess = true;
+				}
 			} catch (Exception e) {
 				GetLogger().Debug("Error redimensionando la imagen:" + e.Message);
 			}
@@ -126,7 +129,8 @@ namespace garviNo.FlowUtils.Services
 			if (!continueProcess)
 			{
 				try {
-					Bitmap dest = new Bitmap(width, height);
+					using (Bitmap dest = new Bitmap(width, height))
+					{
 					dest.SetResolution(72.0f, 72.0f);
 					
 					using (Graphics graphics = Graphics.FromImage(dest))
@@ -136,10 +140,12 @@ namespace garviNo.FlowUtils.Services
 						graphics.DrawImage(img, 0, 0, dest.Width, dest.Height);
 					}
 					dest.Save(tempFileName);
+					}
 				} catch (Exception e) {
 					GetLogger().Debug("Error redimensionando la imagen (baja calidad de interpolación):" + e.Message);
 				}
 			}
+			img.Dispose();
 			return tempFileName;
 		}
 		
@@ -210,8 +216,11 @@ namespace garviNo.FlowUtils.Services
 		/// </summary>
 		public static String ResizeImageToBase64(String srcFile, int pictureQuality, bool compressed = false)
 		{
-			Image scaledImage = Image.FromFile(GetResizedImage(srcFile, pictureQuality, false));
-			String base64Image = ImageToBase64(scaledImage, compressed);
+			String base64Image;
+			using (Image scaledImage = Image.FromFile(GetResizedImage(srcFile, pictureQuality, false)))
+			{
+				base64Image = ImageToBase64(scaledImage, compressed);
+			}
 			
 			GetLogger().Debug("*** IMAGEN SIZE: " + base64Image.Length);
 			
@@ -229,7 +238,8 @@ namespace garviNo.FlowUtils.Services
 			try
 			{
 				String filename;
-				Image scaledImage = Image.FromFile(tempImageFile);
+				using (Image scaledImage = Image.FromFile(tempImageFile))
+				{
 				
 				if (!highQuality)
 				{
@@ -238,6 +248,7 @@ namespace garviNo.FlowUtils.Services
 				else
 				{
 					filename = ImageToTempPngFile(scaledImage, baseFolder);
+				}
 				}
 				
 				return returnFullPath ? filename : Path.GetFileName(filename);
@@ -326,13 +337,17 @@ namespace garviNo.FlowUtils.Services
 			
 			try
 			{
-				System.Net.WebClient wc = new System.Net.WebClient();
-				Stream stream = wc.OpenRead(urlImage);
+				using (System.Net.WebClient wc = new System.Net.WebClient())
+				using (Stream stream = wc.OpenRead(urlImage))
+				{
 				
 				if (stream != null)
 				{
-					var image = Image.FromStream(stream);
-					tempFile = ImageToTempPngFile(image, path);
+					using (var image = Image.FromStream(stream))
+					{
+						tempFile = ImageToTempPngFile(image, path);
+					}
+				}
 				}
 			}
 			catch(Exception ex)
@@ -539,8 +554,9 @@ namespace garviNo.FlowUtils.Services
 		public static string ResizeImage(string src, int width, int height)
 		{
 			string tempFileName = TempImagePath + Path.GetRandomFileName();
-			Image img = Image.FromFile(src);
-			Bitmap destImg = new Bitmap(width, height);
+			using (Image img = Image.FromFile(src))
+			using (Bitmap destImg = new Bitmap(width, height))
+			{
 
 			using (Graphics graphics = Graphics.FromImage(destImg))
 			{
@@ -551,6 +567,7 @@ namespace garviNo.FlowUtils.Services
 			}
 
 			destImg.Save(tempFileName);
+			}
 
 			return tempFileName;
 		}
