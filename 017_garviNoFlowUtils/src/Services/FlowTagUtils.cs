@@ -22,15 +22,15 @@ namespace garviNo.FlowUtils.Services
         public static Dictionary<int, string> InverseTagImages = new Dictionary<int, string>()
         {
             { 1,"img/tag1.png" },
-            { 2,"img/tag2.png" },
-            { 3,"img/tag3.png" },
-            { 4,"img/tag4.png" },
-            { 5,"img/tag5.png" },
-            { 6,"img/tag6.png" },
-            { 7,"img/tag7.png" },
-            { 8,"img/tag8.png" },
+            { 2,"img/tag4.png" },
+            { 3,"img/tag7.png" },
+            { 4,"img/tag6.png" },
+            { 5,"img/tag10.png" },
+            { 6,"img/tag2.png" },
+            { 7,"img/tag3.png" },
+            { 8,"img/tag5.png" },
             { 9,"img/tag9.png" },
-            { 10,"img/tag10.png" }
+            { 10,"img/tag8.png" }
         };
 
         public static string EncodeUrlForQuestion(string url)
