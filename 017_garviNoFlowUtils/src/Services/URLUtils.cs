@@ -172,7 +172,7 @@ namespace garviNo.FlowUtils.Services {
                         }
 
                     //Get Active Service, should only be two: USB_SERIAL_COMMPORT_DRIVER and FTSER2K
-                    var ActiveService = Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + startKeyPath + @"\Control", "ActiveService", null).ToString();
+                    var ActiveService = Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + startKeyPath + @"\Control", "ActiveService", null);
                     FlowDomain.FlowDevice device = new FlowDomain.FlowDevice();
                     device.name = friendlyNameChecking;
                     device.address = DevicePortName.ToString();
@@ -197,13 +197,13 @@ namespace garviNo.FlowUtils.Services {
         // a 404 error
         public static bool IsValidURLUsingRegEx(string url) {
             bool valid;
-            Regex rx = new Regex(@"^http(s)?://([\w-]+.)+[\w-]+(/[\w- ./?%&=])?$",
+            Regex rx = new Regex(@"^http(s)?://([\w-]+\.)*[\w-]+(:\d+)?(/.*)?$",
                 RegexOptions.IgnoreCase);
             // A null url throws here.
             Match match = rx.Match(url);
             valid = match.Success;
             Regex urlRegex = new Regex(@"^[(http|https)://]*([\w+?\.\w+])+([a-zA-Z0-9\~\!\@\#\$\%\^\&\*\(\)_\-\=\+\\\/\?\.\:\;\'\,]*)?$");
-            valid = urlRegex.IsMatch(url);
+            valid = valid && urlRegex.IsMatch(url);
             return valid;
         }
 
@@ -282,16 +282,39 @@ namespace garviNo.FlowUtils.Services {
             if (string.IsNullOrEmpty(msg)) {
                 msg = string.Empty;
             }
-            while ((i * sizeLimit) < msg.Length) {//mas o menos cuanto pesa cada parte
-                int startIndex = i * sizeLimit;
+            int startIndex = 0;
+            while (startIndex < msg.Length) {//mas o menos cuanto pesa cada parte
                 int length = sizeLimit;
                 if ((length + startIndex) > msg.Length) {
-                    length = msg.Length - (i * sizeLimit);
+                    length = msg.Length - startIndex;
+                } else {
+                    length = AdjustChunkLength(msg, startIndex, length);
                 }
                 temp += Uri.UnescapeDataString(msg.Substring(startIndex, length)).Replace("%20", "+").Replace("%27", "'");
+                startIndex += length;
                 i++;
             }
             return temp;
+        }
+
+        // Moves a chunk end so it does not split a percent escape or a multi-byte UTF-8 sequence.
+        private static int AdjustChunkLength(string msg, int startIndex, int length) {
+            int end = startIndex + length;
+            if (end >= msg.Length) {
+                return length;
+            }
+            if (msg[end - 1] == '%') {
+                end -= 1;
+            } else if (msg[end - 2] == '%') {
+                end -= 2;
+            }
+            int steps = 0;
+            while (steps < 3 && end - 3 > startIndex && end + 1 < msg.Length && msg[end] == '%'
+                   && "89ABab".IndexOf(msg[end + 1]) >= 0 && msg[end - 3] == '%') {
+                end -= 3;
+                steps++;
+            }
+            return end - startIndex;
         }
     }
 }
