@@ -398,7 +398,7 @@ namespace garviNo.Cornerstone.Hibernate
                     List<object> operandList = new List<object>();
                     foreach (string str in filter.OperandStringList)
                     {
-                        operandList.Add(Convert.ChangeType(str, propInfo.PropertyType));
+                        operandList.Add(Convert.ChangeType(str, propInfo.PropertyType, CultureInfo.InvariantCulture));
                     }
 
                     opList = operandList;
@@ -535,7 +535,11 @@ namespace garviNo.Cornerstone.Hibernate
                 throw new NotImplementedException();
             }
 
-            criteria.Add(restriction);
+            if (restriction != null)
+            {
+                criteria.Add(restriction);
+            }
+
             return restriction;
         }
 
