@@ -65,6 +65,8 @@ namespace garviNo.Cornerstone.Hibernate
                     // Breaks into an attached debugger, skipped on MacOSX.
                     if (Environment.OSVersion.Platform != PlatformID.MacOSX && Debugger.IsAttached)
                         Debugger.Break();
+                    sessionFactory = null;
+                    throw;
                 }
             }
             log.Debug("Reconfigured");
