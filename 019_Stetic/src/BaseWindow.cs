@@ -58,9 +58,9 @@ public abstract class BaseWindow : Window
         // The size is read on every click so the resize corner follows the current window size.
         GetSize(out _windowWidth, out _windowHeight);
 
-        // Only single presses pass here, so the TwoButtonPress branch in the drag handler is never
+        // Single and double presses pass here, so the TwoButtonPress branch in the drag handler is
         // reached from this path.
-        if (args.Event.Type == Gdk.EventType.ButtonPress)
+        if (args.Event.Type == Gdk.EventType.ButtonPress || args.Event.Type == Gdk.EventType.TwoButtonPress)
         {
             // Drag zone: the top 40 pixels, except the first 80 pixels on the left.
             if (args.Event.Y < 40 && args.Event.X > 80)
