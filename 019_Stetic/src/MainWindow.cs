@@ -75,6 +75,7 @@ public class MainWindow : BaseWindow, IPrintUtils
         // A separate, never-shown web view is used for printing so the main screen's page is not
         // replaced.
         _printWebView = new WebView();
+        _printWebView.LoadFinished += (o, args) => _printWebView.MainFrame.Print();
 
         // The logger is resolved after Start, once the container has been configured.
         log = ApplicationContainer.Instance.ResolveConcrete<ILogManager>().GetLogger(typeof(MainWindow));
@@ -99,14 +100,13 @@ public class MainWindow : BaseWindow, IPrintUtils
     }
 
     /// <summary>
-    /// Opens the file in the hidden print web view and starts printing on the GTK thread.
+    /// Opens the file in the hidden print web view on the GTK thread; printing starts when the load finishes.
     /// </summary>
     public void PrintFile(string filePath)
     {
         InvokeOnUISafeThread(() =>
         {
             _printWebView.Open($"file://{filePath}");
-            _printWebView.MainFrame.Print();
         });
     }
 
