@@ -54,7 +54,7 @@ namespace Lightwave.Core
             {
                 // Long label with a late symbol: keep 8 characters, add "…" and the symbol, then
                 // break after 6, e.g. "12345678…(+/-)" becomes "123456\n78…(+/-)".
-                answer = string.Format("{0}{1}{2}", answer.Substring(0, 8), HORIZONTAL_ELLIPSIS, MOE_SYMBOL);
+                answer = string.Format("{0}{1}{2}", answer.Substring(0, System.Math.Min(8, moeIdx)), HORIZONTAL_ELLIPSIS, MOE_SYMBOL);
                 answer = answer.Insert(MAX_CH_PER_LINE, "\n");
             }
             else if (answer.Length > MAX_CH_PER_LINE)
