@@ -992,11 +992,11 @@ namespace Lightwave.Core
             {
                 if (isWithShift)
                 {
-                    representingKey = CrossPlatformKeyCode.UpperUAcute;
+                    representingKey = CrossPlatformKeyCode.UpperOAcute;
                 }
                 else
                 {
-                    representingKey = CrossPlatformKeyCode.LowerUAcute;
+                    representingKey = CrossPlatformKeyCode.LowerOAcute;
                 }
             }
             else if (buttonId == 24)   
