@@ -67,6 +67,12 @@ namespace garviNo.LinuxSupport
         private static IAnnotationManager annotationManager;
         private static SystemCursorMessage outboundSystemCursorMessage = new SystemCursorMessage();
         private static PointerInputMessage pointerInputMessage = new PointerInputMessage();
+        private static readonly RegisterPointerDeviceHandler registerPointerDeviceHandler = HandleRegisterPointerDevice;
+        private static readonly HotZoneChecker hotZoneChecker = CheckHotZone;
+        private static readonly AnnotationCursorsShower annotationCursorsShower = ShowAnnotationCursors;
+        private static readonly MouseTapHandler mouseTapHandler = HandleMouseTapEvent;
+        private static readonly HotKeyHandler hotKeyHandler = HandleHotKey;
+        private static readonly ResolutionChangedHandler resolutionChangedHandler = HandleResolutionChanged;
         
         #endregion
 
@@ -89,12 +95,12 @@ namespace garviNo.LinuxSupport
             {
                 // Registration happens only when native input is enabled; otherwise none of the
                 // static handlers below are ever called from native code.
-                RegisterRegisterPointerDeviceHandler(HandleRegisterPointerDevice);
-                RegisterHotZoneChecker(CheckHotZone);
-                RegisterShowAnnotationCursors(ShowAnnotationCursors);
-                RegisterMouseTapHandler(HandleMouseTapEvent);
-                RegisterManagedHotKeyHandler(HandleHotKey);
-                RegisterResolutionChangedHandler(HandleResolutionChanged);
+                RegisterRegisterPointerDeviceHandler(registerPointerDeviceHandler);
+                RegisterHotZoneChecker(hotZoneChecker);
+                RegisterShowAnnotationCursors(annotationCursorsShower);
+                RegisterMouseTapHandler(mouseTapHandler);
+                RegisterManagedHotKeyHandler(hotKeyHandler);
+                RegisterResolutionChangedHandler(resolutionChangedHandler);
                 
                 var messageRouter = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
                 // Lets other components toggle whether cursor positions are copied into the
@@ -198,11 +204,11 @@ namespace garviNo.LinuxSupport
 
                 if (isLeftDown)
                 {
-                    if (isInHotZone)
+                    if (isInHotZone || isCapturedInHotZone)
                     {
                         // A press inside the hot zone is captured and never reaches the annotation
-                        // manager as a mouse down or move.
-                        isCapturedInHotZone = true;
+                        // manager as a mouse down or move; a drag from outside is not captured.
+                        isCapturedInHotZone = isCapturedInHotZone || !wasLeftDown;
                     }
                     else
                     {
@@ -219,11 +225,12 @@ namespace garviNo.LinuxSupport
                 {
                     // Releasing always ends hot-zone capture, whether or not the pointer is still
                     // inside the zone.
+                    bool wasCapturedInHotZone = isCapturedInHotZone;
                     isCapturedInHotZone = false;
                     
                     // Mouse up is sent only on the down-to-up transition, so repeated up samples
                     // produce moves only.
-                    if (wasLeftDown)
+                    if (wasLeftDown && !wasCapturedInHotZone)
                     {
                         annotationManager.HandleMouseUp(0, x, y);
                     }
