@@ -414,6 +414,11 @@ namespace garviNo.PluginFramework
                 }
 
                 // options is null for any context other than ImportRoster or ImportTest.
+                if (options == null) {
+                    log.Error("No options for many of many change in context [" +
+                        manyOfManyChangedMsg.Context + "]");
+                    return;
+                }
                 options.SetManyOfManySelection(manyOfManyChangedMsg.PropertyName,
                         manyOfManyChangedMsg.ItemKey,
                             manyOfManyChangedMsg.IsSelected);
@@ -472,16 +477,18 @@ namespace garviNo.PluginFramework
                     if (optionsMsg.Action == PluginOptionsMessage.
                             PluginOptionsAction.Get) {
                         // Get fills the fields first, then lets the plugin refresh choices for
-                        // each list-type field. The container is cast to PluginOptions, so this
-                        // expects an import context.
+                        // each list-type field. Choices are refreshed only when the container is
+                        // a PluginOptions, as in the import contexts.
                         SendPluginOptions(plugin, optionsMsg, optionsContainer);
+                        PluginOptions fieldOptions = optionsContainer as PluginOptions;
                         foreach (PluginDataField field in optionsMsg.Fields) {
-                            if (field.UIType == UIType.OneOfMany ||
-                                    field.UIType == UIType.ManyOfMany)
+                            if (fieldOptions != null &&
+                                    (field.UIType == UIType.OneOfMany ||
+                                    field.UIType == UIType.ManyOfMany))
                             {
                                 plugin.HandleFieldChoicesChanged(
                                     field.PropertyName, optionsMsg.Context,
-                                        (PluginOptions)optionsContainer,
+                                        fieldOptions,
                                             field.UIType);
                             }
                         }
@@ -646,6 +653,7 @@ namespace garviNo.PluginFramework
                                             .Add(ex.InnerException.Message);
                                 }
                             } catch (Exception ex) {
+                                valuesSet = false;
                                 log.Error("Error setting plugin settings" +
                                     " value on field [" + propInfo.Name +
                                         "] to Value [" + fieldData.Value + 
