@@ -80,10 +80,11 @@ namespace PufferFish.Core.DataModel.Entities
 
             AnswerEntity copiedAnswerEntity;
 
-            // Only the InstanceId is copied; AnswerID is not carried into the copy.
+            // The InstanceId and AnswerID are carried into the copy.
             lock (answer.syncMutex)
             {
                 copiedAnswerEntity = new AnswerEntity(answer.InstanceId);
+                copiedAnswerEntity.answerID = answer.answerID;
             }
 
             return copiedAnswerEntity;
@@ -100,8 +101,7 @@ namespace PufferFish.Core.DataModel.Entities
                 InitializeDelta();
             }
 
-            // Because Copy drops AnswerID, the returned delta carries only the InstanceId even
-            // after AnswerID has changed.
+            // The returned delta carries the InstanceId and any changed AnswerID.
             AnswerEntity deltaCopy = AnswerEntity.Copy(deltaEntity);
             // Resetting here means each change is handed out at most once.
             deltaEntity = null;
