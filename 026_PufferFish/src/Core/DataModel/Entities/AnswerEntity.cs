@@ -96,16 +96,19 @@ namespace PufferFish.Core.DataModel.Entities
         /// <returns>MobileEntityBase</returns>
         public override MobileEntityBase GetDeltaEntity()
         {
-            if (deltaEntity == null)
+            lock (syncMutex)
             {
-                InitializeDelta();
-            }
+                if (deltaEntity == null)
+                {
+                    InitializeDelta();
+                }
 
-            // The returned delta carries the InstanceId and any changed AnswerID.
-            AnswerEntity deltaCopy = AnswerEntity.Copy(deltaEntity);
-            // Resetting here means each change is handed out at most once.
-            deltaEntity = null;
-            return deltaCopy;
+                // The returned delta carries the InstanceId and any changed AnswerID.
+                AnswerEntity deltaCopy = AnswerEntity.Copy(deltaEntity);
+                // Resetting here means each change is handed out at most once.
+                deltaEntity = null;
+                return deltaCopy;
+            }
         }
 
         /// <summary>

@@ -906,20 +906,22 @@ namespace PufferFish.Core.DataModel.Entities
         /// <summary>
         /// Returns the accumulated changes and resets tracking, so each change is reported once.
         /// When nothing has changed, an empty delta is returned carrying only InstanceId. This
-        /// method takes no lock of its own, so only the Copy step is synchronised with setters.
+        /// method holds the entity's lock throughout, so setters cannot interleave with it.
         /// </summary>
         public override MobileEntityBase GetDeltaEntity()
         {
-            if (deltaEntity == null)
+            lock (syncMutex)
             {
-                InitializeDelta();
-            }
+                if (deltaEntity == null)
+                {
+                    InitializeDelta();
+                }
 
-            ClassroomEntity returnEntity = Copy(deltaEntity);
-            // Clearing the delta starts the next batch. A setter that runs between the Copy and
-            // this line could have its change discarded.
-            deltaEntity = null;
-            return returnEntity;
+                ClassroomEntity returnEntity = Copy(deltaEntity);
+                // Clearing the delta starts the next batch.
+                deltaEntity = null;
+                return returnEntity;
+            }
         }
 
         public override MobileEntityType GetEntityType()

@@ -443,11 +443,13 @@ namespace PufferFish.Core.DataModel.Entities {
 		/// Returns a copy of the changes gathered so far and then clears them.
 		/// </summary>
 		public override MobileEntityBase GetDeltaEntity() {
-			if (deltaEntity == null)
-				InitializeDelta();
-			QuestionEntity copy = Copy(deltaEntity);
-			deltaEntity = null;
-			return copy;
+			lock (syncMutex) {
+				if (deltaEntity == null)
+					InitializeDelta();
+				QuestionEntity copy = Copy(deltaEntity);
+				deltaEntity = null;
+				return copy;
+			}
 		}
 
 		#endregion
