@@ -647,16 +647,19 @@ namespace PufferFish.Core.DataModel.Entities
         /// </summary>
         public override MobileEntityBase GetDeltaEntity()
         {
-            if (deltaEntity == null)
+            lock (syncMutex)
             {
-                InitializeDelta();
-            }
+                if (deltaEntity == null)
+                {
+                    InitializeDelta();
+                }
 
-            // The delta is copied before it is reset, so the caller's object is detached from
-            // later changes.
-            var delta = Copy(deltaEntity);
-            deltaEntity = null;
-            return delta;
+                // The delta is copied before it is reset, so the caller's object is detached from
+                // later changes.
+                var delta = Copy(deltaEntity);
+                deltaEntity = null;
+                return delta;
+            }
         }
 
         public override MobileEntityType GetEntityType()
