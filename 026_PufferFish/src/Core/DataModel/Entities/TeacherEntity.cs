@@ -120,14 +120,17 @@ namespace PufferFish.Core.DataModel.Entities
         /// </summary>
         public override MobileEntityBase GetDeltaEntity()
         {
-            if (deltaEntity == null)
+            lock (syncMutex)
             {
-                InitializeDelta();
-            }
+                if (deltaEntity == null)
+                {
+                    InitializeDelta();
+                }
 
-            var delta = Copy(deltaEntity);
-            deltaEntity = null;
-            return delta;
+                var delta = Copy(deltaEntity);
+                deltaEntity = null;
+                return delta;
+            }
         }
 
         public override MobileEntityType GetEntityType()
