@@ -95,30 +95,11 @@ namespace Tests.Flow
                 ExtFlow.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
 
-                // A test of two four-choice questions, in a file as Flow writes one.
+                // A test of two four-choice questions, loaded and started as the test window does.
                 FlowTestDefinition written = new FlowTestDefinition { TestId = "bank-" + Guid.NewGuid().ToString("N"), Title = "Bank", Time = TimeSpan.FromMinutes(5) };
-                for (int q = 1; q <= 2; q++)
-                {
-                    FlowQuestionDefinition definition = new FlowQuestionDefinition { Stem = "Q" + q, QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleChoice, MaxTime = TimeSpan.FromMinutes(1), Value = 1 };
-                    for (int a = 1; a <= 4; a++)
-                    {
-                        definition.Answers.Add(new FlowAnswer { InternalId = a.ToString(), Answer = a.ToString(), DisplayValue = a.ToString(), IsCorrect = a == q, PercentValue = a == q ? 100 : 0 });
-                    }
-                    written.QuestionDefinitions.Add(definition);
-                }
-                FlowTestDefinitionDTO dto = new FlowTestDefinitionTranslator().StoreEntity(written);
-                string file = Path.Combine(ExtFlow.Folder("bank"), "bank.fll");
-                File.WriteAllBytes(file, dto.ToXMLMemoryStream(dto).ToArray());
-
-                // Loaded from the options menu and started from the test window.
-                TestViewModel test = new TestViewModel();
-                flow.FileDialog.Answer(file);
-                new OptionsViewModel().LoadTest();
-                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestLoaded && test.Questions != null && test.Questions.Count() == 2, 15), "test not loaded: " + session.Status);
-                int before = session.Questions.Count;
-                test.ClickStartButton();
-                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestVoting && flow.DeviceManager.IsVotingOpen && flow.DeviceManager.TestQuestions != null && flow.DeviceManager.TestQuestions.Count == 2, 15), "test not started: " + session.Status);
-                FlowQuestion[] asked = session.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).Skip(before).ToArray();
+                int before;
+                FlowQuestion[] asked;
+                TestViewModel test = StartTwoQuestionTest(flow, session, written, out before, out asked);
                 Assert.Equal(new[] { "Q1", "Q2" }, asked.Select(q => q.getQuestionDefinition().Stem));
                 Assert.All(asked, q => Assert.Equal(FlowQuestionSource.Test, q.QuestionSource));
 
@@ -176,30 +157,12 @@ namespace Tests.Flow
 
                 // Two questions, shuffled by their one model: the clickers get the second first.
                 FlowTestDefinition written = new FlowTestDefinition { TestId = "shuffled-" + Guid.NewGuid().ToString("N"), Title = "Shuffled", Time = TimeSpan.FromMinutes(5), ShuffleQuestions = true };
-                for (int q = 1; q <= 2; q++)
-                {
-                    FlowQuestionDefinition definition = new FlowQuestionDefinition { Stem = "Q" + q, QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleChoice, MaxTime = TimeSpan.FromMinutes(1), Value = 1 };
-                    for (int a = 1; a <= 4; a++)
-                    {
-                        definition.Answers.Add(new FlowAnswer { InternalId = a.ToString(), Answer = a.ToString(), DisplayValue = a.ToString(), IsCorrect = a == q, PercentValue = a == q ? 100 : 0 });
-                    }
-                    written.QuestionDefinitions.Add(definition);
-                }
                 FlowTestModel model = new FlowTestModel { TestName = "1" };
                 model.QuestionOrder.AddRange(new[] { 1, 0 });
                 written.TestModels.Add(model);
-                FlowTestDefinitionDTO dto = new FlowTestDefinitionTranslator().StoreEntity(written);
-                string file = Path.Combine(ExtFlow.Folder("shuffled"), "shuffled.fll");
-                File.WriteAllBytes(file, dto.ToXMLMemoryStream(dto).ToArray());
-
-                TestViewModel test = new TestViewModel();
-                flow.FileDialog.Answer(file);
-                new OptionsViewModel().LoadTest();
-                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestLoaded && test.Questions != null && test.Questions.Count() == 2, 15), "test not loaded: " + session.Status);
-                int before = session.Questions.Count;
-                test.ClickStartButton();
-                Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestVoting && flow.DeviceManager.IsVotingOpen && flow.DeviceManager.TestQuestions != null && flow.DeviceManager.TestQuestions.Count == 2, 15), "test not started: " + session.Status);
-                FlowQuestion[] asked = session.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).Skip(before).ToArray();
+                int before;
+                FlowQuestion[] asked;
+                TestViewModel test = StartTwoQuestionTest(flow, session, written, out before, out asked);
 
                 // The clicker answers its first question (Q2) with 2 and its second (Q1) with 1.
                 Assert.True(flow.DeviceManager.FeedVote("5AF701", "62", "2", 1));
@@ -214,6 +177,38 @@ namespace Tests.Flow
                 test.BackToMain();
                 Assert.Equal(FlowSessionStatus.Ready, session.Status);
             }
+        }
+
+        /// <summary>
+        /// Adds two four-choice questions to the test (Qn's right answer is n), writes it to a file as
+        /// Flow writes one, loads it from the options menu and starts it from the test window. Gives
+        /// the session's question count before the test and the questions the test asked.
+        /// </summary>
+        private static TestViewModel StartTwoQuestionTest(ClassroomFlow flow, FlowSession session, FlowTestDefinition written, out int before, out FlowQuestion[] asked)
+        {
+            for (int q = 1; q <= 2; q++)
+            {
+                FlowQuestionDefinition definition = new FlowQuestionDefinition { Stem = "Q" + q, QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleChoice, MaxTime = TimeSpan.FromMinutes(1), Value = 1 };
+                for (int a = 1; a <= 4; a++)
+                {
+                    definition.Answers.Add(new FlowAnswer { InternalId = a.ToString(), Answer = a.ToString(), DisplayValue = a.ToString(), IsCorrect = a == q, PercentValue = a == q ? 100 : 0 });
+                }
+                written.QuestionDefinitions.Add(definition);
+            }
+            FlowTestDefinitionDTO dto = new FlowTestDefinitionTranslator().StoreEntity(written);
+            string name = written.Title.ToLower();
+            string file = Path.Combine(ExtFlow.Folder(name), name + ".fll");
+            File.WriteAllBytes(file, dto.ToXMLMemoryStream(dto).ToArray());
+            TestViewModel test = new TestViewModel();
+            flow.FileDialog.Answer(file);
+            new OptionsViewModel().LoadTest();
+            Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestLoaded && test.Questions != null && test.Questions.Count() == 2, 15), "test not loaded: " + session.Status);
+            int count = session.Questions.Count;
+            test.ClickStartButton();
+            Assert.True(ClassroomFlow.WaitFor(() => session.Status == FlowSessionStatus.TestVoting && flow.DeviceManager.IsVotingOpen && flow.DeviceManager.TestQuestions != null && flow.DeviceManager.TestQuestions.Count == 2, 15), "test not started: " + session.Status);
+            asked = session.Questions.Cast<FlowQuestion>().OrderBy(q => q.QuestionNumber).Skip(count).ToArray();
+            before = count;
+            return test;
         }
     }
 }
