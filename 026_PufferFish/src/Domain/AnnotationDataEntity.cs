@@ -119,7 +119,10 @@ namespace PufferFish.Domain
                         this.annotationMetaCommands.Add(meta);
                         // Added items are recorded in the delta even when CollectDeltas is false,
                         // unlike the property setter.
-                        this.deltaEntity.AnnotationMetaCommands.Add(meta);
+                        if (!ReferenceEquals(this.deltaEntity.annotationMetaCommands, this.annotationMetaCommands))
+                        {
+                            this.deltaEntity.AnnotationMetaCommands.Add(meta);
+                        }
                     }
                     this.OnPropertyChanged("AnnotationMetaCommands");
                 }
@@ -186,17 +189,19 @@ namespace PufferFish.Domain
         /// <returns>MobileEntityBase</returns>
         public override MobileEntityBase GetDeltaEntity()
         {
-            // With no recorded changes this still returns an entity that has only the InstanceId.
-            if (deltaEntity == null)
+            lock (syncMutex)
             {
-                InitializeDelta();
+                // With no recorded changes this still returns an entity that has only the InstanceId.
+                if (deltaEntity == null)
+                {
+                    InitializeDelta();
+                }
+                // The delta is copied, then discarded, so changes made after this call start a fresh
+                // delta. These steps run under syncMutex, so setters cannot interleave with them.
+                AnnotationDataEntity deltaCopy = AnnotationDataEntity.Copy(deltaEntity);
+                deltaEntity = null;
+                return deltaCopy;
             }
-            // The delta is copied, then discarded, so changes made after this call start a fresh
-            // delta. These steps run outside syncMutex, so a concurrent setter may write into a
-            // delta that is about to be dropped.
-            AnnotationDataEntity deltaCopy = AnnotationDataEntity.Copy(deltaEntity);
-            deltaEntity = null;
-            return deltaCopy;
         }
 
         /// <summary>
