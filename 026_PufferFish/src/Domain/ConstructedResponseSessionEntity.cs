@@ -319,17 +319,20 @@ namespace PufferFish.Domain
         /// <returns>MobileEntityBase</returns>
         public override MobileEntityBase GetDeltaEntity()
         {
-            // Returns a delta with only the InstanceId when nothing changed since the last call.
-            if (deltaEntity == null)
+            lock (syncMutex)
             {
-                InitializeDelta();
-            }
+                // Returns a delta with only the InstanceId when nothing changed since the last call.
+                if (deltaEntity == null)
+                {
+                    InitializeDelta();
+                }
 
-            // Copy, then reset: the caller gets a snapshot, and later changes build a fresh delta.
-            // This runs without syncMutex, unlike the setters.
-            ConstructedResponseSessionEntity deltaCopy = ConstructedResponseSessionEntity.Copy(deltaEntity);
-            deltaEntity = null;
-            return deltaCopy;
+                // Copy, then reset: the caller gets a snapshot, and later changes build a fresh delta.
+                // This runs under syncMutex, like the setters.
+                ConstructedResponseSessionEntity deltaCopy = ConstructedResponseSessionEntity.Copy(deltaEntity);
+                deltaEntity = null;
+                return deltaCopy;
+            }
         }
 
         /// <summary>
