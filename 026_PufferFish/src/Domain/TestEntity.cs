@@ -363,15 +363,20 @@ namespace PufferFish.Domain
         /// <summary>
         /// Returns a copy of the changes gathered so far and then clears them, so every change is
         /// handed out only once. When nothing has changed, it returns a copy with every field null.
-        /// This path runs outside syncMutex, so a setter running at the same moment may record its
-        /// change on the delta being discarded.
+        /// This path runs under syncMutex, so a setter running at the same moment records its
+        /// change either in this copy or on the next delta.
         /// </summary>
         public override MobileEntityBase GetDeltaEntity() {
-            if (deltaEntity == null)
-                InitializeDelta();
-            TestEntity copy = Copy(deltaEntity);
-            deltaEntity = null;
-            return copy;
+            lock (syncMutex) {
+                if (deltaEntity == null)
+                    InitializeDelta();
+                TestEntity copy = Copy(deltaEntity);
+                // Copy turns an empty list into null, so an emptied question list is kept here.
+                if (deltaEntity.Questions != null && copy.Questions == null)
+                    copy.Questions = new List<QuestionEntity>();
+                deltaEntity = null;
+                return copy;
+            }
         }
 
         #endregion
