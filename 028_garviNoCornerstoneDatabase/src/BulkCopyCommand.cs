@@ -50,6 +50,7 @@ namespace garviNo.Cornerstone.Database
                         // An exception from the copy or the commit rolls back every row copied in
                         // this call.
                         transaction.Rollback();
+                        throw;
                     }
                 }
                 dbConnection.Close();
