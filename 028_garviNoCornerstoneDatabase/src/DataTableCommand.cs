@@ -93,8 +93,14 @@ namespace garviNo.Cornerstone.Database
 		/// </summary>
 		public int MaxRecords
 		{
-			get;
-            set;
+			get
+            {
+                return this.Request.MaxRecords;
+            }
+            set
+            {
+                this.Request.MaxRecords = value;
+            }
 		}
 
         /// <summary>
