@@ -28,8 +28,8 @@ namespace garviNo.Cornerstone.Database
 
         /// <summary>
         /// Commit happens only if work returns without throwing. A failing commit also lands in the
-        /// catch and triggers a rollback. Exceptions are logged and not rethrown, so the caller
-        /// returns normally either way.
+        /// catch and triggers a rollback. Exceptions are logged and then rethrown to the
+        /// caller.
         /// </summary>
         public void DoTransactedWork(SessionWorkHandler work)
         {
@@ -67,6 +67,7 @@ namespace garviNo.Cornerstone.Database
                     {
                         log.Warn("Failed to rollback transaction", trans);
                     }
+                    throw;
                 }
                 finally
                 {
@@ -76,7 +77,7 @@ namespace garviNo.Cornerstone.Database
         }
 
         /// <summary>
-        /// This method begins no transaction. Errors from work are logged and swallowed, as in
+        /// This method begins no transaction. Errors from work are logged and rethrown, as in
         /// DoTransactedWork.
         /// </summary>
         public void DoSessionWork(SessionWorkHandler work)
@@ -95,6 +96,7 @@ namespace garviNo.Cornerstone.Database
                 catch (Exception ex)
                 {
                     log.Warn("Error executing database session", ex);
+                    throw;
                 }
                 finally
                 {

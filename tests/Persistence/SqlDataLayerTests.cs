@@ -104,11 +104,11 @@ namespace Tests.Persistence
         {
             WriteScores();
 
-            ApplicationContainer.Instance.ResolveConcrete<ISqlSessionManager>().DoTransactedWork(session =>
+            Assert.Throws<InvalidOperationException>(() => ApplicationContainer.Instance.ResolveConcrete<ISqlSessionManager>().DoTransactedWork(session =>
             {
                 Run(session, "DELETE FROM Score");
                 throw new InvalidOperationException("work fails after the delete");
-            });
+            }));
 
             var command = new DataTableCommand("SELECT Name FROM Score");
             command.Execute();
