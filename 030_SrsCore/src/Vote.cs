@@ -72,12 +72,12 @@ namespace Srs.Core
         }
 
         /// <summary>
-        /// Gets the Hashcode of the base object
+        /// Gets the Hashcode from the DeviceId, or from the PadId when there is no DeviceId
         /// </summary>
         /// <returns>integer based on hashcode</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return !string.IsNullOrEmpty(DeviceId) ? DeviceId.GetHashCode() : PadId.GetHashCode();
         }
 
         /// <summary>
