@@ -116,7 +116,7 @@ namespace garviNo.TagDetection
 
                 // All 16 MD5 bytes are summed into a uint, so the sum is at most 16*255 = 4080 and
                 // its upper two bytes are always zero.
-                byte[] checksum = md5.ComputeHash(checksumData);
+                byte[] checksum; lock (md5) { checksum = md5.ComputeHash(checksumData); }
                 uint sumResult = 0;
                 foreach (byte b in checksum)
                 {
@@ -683,6 +683,7 @@ namespace garviNo.TagDetection
                         }
 
                         List<byte> payload = new List<byte>(numPayloadBytes);
+                        this.tagEndPoint = GetScreenPoint(pPixel);
 
                         for (int i = 0; i < numPayloadBytes; ++i)
                         {
@@ -728,7 +729,7 @@ namespace garviNo.TagDetection
                             checksumData[i + 1] = toReturn.Payload[i];
                         }
 
-                        byte[] checksum = md5.ComputeHash(checksumData);
+                        byte[] checksum; lock (md5) { checksum = md5.ComputeHash(checksumData); }
                         uint sumResult = 0;
                         foreach (byte b in checksum)
                         {

@@ -43,7 +43,7 @@ namespace garviNo.TagDetection
 
         /// <summary>
         /// One shared hash instance is used by CreateTag and by every scan, so concurrent calls on
-        /// any instances share it.
+        /// any instances share it; each use takes a lock on it.
         /// </summary>
         private static MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
         /// <summary>
@@ -151,7 +151,7 @@ namespace garviNo.TagDetection
                 dataArrayWithPreambleBytes[i + 4] += dataValues[i];
             }
 
-            byte[] md5Bytes = md5.ComputeHash(dataArrayWithPreambleBytes);
+            byte[] md5Bytes; lock (md5) { md5Bytes = md5.ComputeHash(dataArrayWithPreambleBytes); }
             int md5CheckSum = 0;
 
             foreach (byte md5Byte in md5Bytes)
@@ -802,7 +802,7 @@ namespace garviNo.TagDetection
             }
 
             // validate
-            byte[] md5Bytes = md5.ComputeHash(dataArrayWithPreambleBytes);
+            byte[] md5Bytes; lock (md5) { md5Bytes = md5.ComputeHash(dataArrayWithPreambleBytes); }
             int md5CheckSum = 0;
             foreach (byte md5Byte in md5Bytes)
             {
