@@ -178,7 +178,8 @@ namespace garviNo.TagDetection
             //We see this running on a Mac Book.
             //Solution: Shell out to the OS:
             //eg:  "screencapture -mx ~/Desktops/screenshot2.png"
-            string tempFileName = Path.GetTempFileName() + ".png";
+            string baseTempFileName = Path.GetTempFileName();
+            string tempFileName = baseTempFileName + ".png";
 
             // -m limits the capture to the main display and -x turns off the sound. The screen
             // argument is not used here. The call blocks until the process exits.
@@ -186,9 +187,21 @@ namespace garviNo.TagDetection
             p.WaitForExit();
 
             //then use the .net framework to read off the image file.
-            Image img = Image.FromFile(tempFileName);
+            Bitmap toReturn;
+            try
+            {
+                using (Image img = Image.FromFile(tempFileName))
+                {
+                    toReturn = new Bitmap(img);
+                }
+            }
+            finally
+            {
+                File.Delete(tempFileName);
+                File.Delete(baseTempFileName);
+            }
 
-            return (Bitmap)img;
+            return toReturn;
 
         }
     }
