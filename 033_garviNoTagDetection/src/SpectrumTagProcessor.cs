@@ -557,7 +557,7 @@ namespace garviNo.TagDetection
                             }
                         }
 
-                        if (findFirstOnly)
+                        if (findFirstOnly && tagInfos.Count > 0)
                         {
                             return tagInfos;
                         }
@@ -728,6 +728,7 @@ namespace garviNo.TagDetection
             }
 
             checkSumPayloadPerceived += maxTagWidthInBlocksFromTag;
+            int blockSpanBytes = (scanOffset - scanOffsetBackup) / 2;
 
             // Get remaining number of blocks for payload count
             remainingBlocksOnScanLine = 7;
@@ -815,8 +816,8 @@ namespace garviNo.TagDetection
             }
 
             // The run length in span steps is padded by 10%, which gives a rough tag width for the
-            // blacklist.
-            numPixelsRead = (int)((scanOffset - scanOffsetBackup) * 1.1f / this.spanOffsetIncrement);
+            // blacklist. A tag over several lines uses its stored width in blocks times the block size.
+            numPixelsRead = (int)((scanlineCount > 0 ? blockSpanBytes * maxTagWidthInBlocksFromTag : scanOffset - scanOffsetBackup) * 1.1f / this.spanOffsetIncrement);
 
             return data;
         }

@@ -42,6 +42,24 @@ namespace Tests.ExamView
         }
 
         [Fact]
+        public void TwoWrappedSpectrumTagsOneAboveTheOtherAreBothFound()
+        {
+            var processor = new SpectrumTagProcessor { MaximumTagWidthInPixels = 48 };
+            using (Bitmap upper = processor.CreateTag(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, Color.White))
+            using (Bitmap lower = processor.CreateTag(new byte[] { 11, 12, 13, 14, 15, 16, 17, 18, 19, 20 }, Color.White))
+            using (var screen = new Bitmap(300, 200))
+            {
+                using (var g = Graphics.FromImage(screen))
+                {
+                    g.Clear(Color.White);
+                    g.DrawImage(upper, 30, 20, upper.Width, upper.Height);
+                    g.DrawImage(lower, 30, 120, lower.Width, lower.Height);
+                }
+                Assert.Equal(2, processor.FindTags(screen, false).Length);
+            }
+        }
+
+        [Fact]
         public void CueTagIsFoundAgainWithItsPayload()
         {
             var processor = new CueTagProcessor();
