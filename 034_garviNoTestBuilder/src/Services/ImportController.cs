@@ -115,6 +115,8 @@ namespace garviNo.TestBuilder.Services
         /// </summary>
         public void LoadTest_LoadTestCallback_Ko(FlowErrorCodes errorCode)
         {
+            //send message to close popup
+            messageRouter.HandleMessage(new HidePopupMessage());
             switch (errorCode)
             {
                 case FlowErrorCodes.FILE_NOT_FOUND:
@@ -141,6 +143,8 @@ namespace garviNo.TestBuilder.Services
 
         public void LoadFromPPT_LoadTestCallback_Ko(FlowErrorCodes errorCode)
         {
+            //send message to close popup
+            messageRouter.HandleMessage(new HidePopupMessage());
             //show message
             messageRouter.HandleMessage(new ShowGenericErrorMessage(errorCode));
         }
