@@ -26,7 +26,7 @@ namespace garviNo.TestBuilder.ViewModels
         /// </summary>
         public Boolean IsValidated = true;
         /// <summary>
-        /// Numeric form of AMPercentValue, updated only through the setter.
+        /// Numeric form of AMPercentValue, updated through the setter and resetValues.
         /// </summary>
         public double doublePercentValue;
         private String _aMPercentValue = "0";
@@ -140,14 +140,15 @@ namespace garviNo.TestBuilder.ViewModels
         }
 
         /// <summary>
-        /// Writes the fields directly and bypasses validation; doublePercentValue keeps its
-        /// previous number.
+        /// Writes the fields directly and bypasses validation; doublePercentValue is reset
+        /// to 0.
         /// </summary>
         public void resetValues(Boolean isEnabled)
         {
             _isCorrect = false;
             _enabled = isEnabled;
             _aMPercentValue = "0";
+            doublePercentValue = 0;
             this.RaisePropertyChanged(() => this.IsCorrect);
             this.RaisePropertyChanged(() => this.Enabled);
             this.RaisePropertyChanged(() => this.AMPercentValue);
