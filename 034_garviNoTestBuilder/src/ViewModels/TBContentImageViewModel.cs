@@ -223,7 +223,15 @@ namespace garviNo.TestBuilder.ViewModels
             _parent.ShowLoadingMaskHandler();
             Task.Factory.StartNew(() => 
             {
-                resizeImage();
+                try
+                {
+                    resizeImage();
+                }
+                catch (Exception ex)
+                {
+                    log.Debug("LoadPreview resize failed: " + ex);
+                    _parent.HidePopupHandler();
+                }
             });
         }
 
@@ -237,7 +245,15 @@ namespace garviNo.TestBuilder.ViewModels
                 _parent.ShowLoadingMaskHandler();
                 Task.Factory.StartNew(() => 
                 {
-                    resizeImage(true);
+                    try
+                    {
+                        resizeImage(true);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Debug("SelectImage resize failed: " + ex);
+                        _parent.HidePopupHandler();
+                    }
                 });
                 
             }
