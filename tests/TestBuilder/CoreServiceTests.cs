@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -203,6 +204,29 @@ namespace Tests.TestBuilder
             WaitFor(() => !homework.UploadInProgress);
 
             Assert.Equal("Cannot connect to the homework server.", homework.Status);
+        }
+
+        [Fact]
+        public void DefaultDeadlineIsTakenBackInAFinnishCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            // Finnish writes times as 10.00.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("fi-FI");
+            try
+            {
+                tb.NewTest();
+                tb.MainPage.Call("PublishHomeworkClick");
+                TBHomeworkViewModel homework = tb.Main.HomeworkVM;
+                // The page's date box starts with the default deadline and sends it back unchanged;
+                // the call fails if the program cannot read its own deadline.
+                string deadline = homework.GetDateLimit;
+                tb.MainPage.Call("HomeworkVM.SetDatePicker", deadline);
+                Assert.Equal(deadline, homework.DateLimit);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -428,7 +428,7 @@ namespace garviNo.TestBuilder.ViewModels
             {
                 // The default deadline is one month from now, formatted the same way SetDatePicker
                 // parses it.
-                return DateTime.Now.AddMonths(1).ToString("yyyy-MM-dd HH:mm");
+                return DateTime.Now.AddMonths(1).ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
             }
         }
 
