@@ -588,7 +588,7 @@ namespace garviNo.TestBuilder.ViewModels
 
         /// <summary>
         /// Rebuilds the whole list from the controller. Elements are matched to the preview by
-        /// InternalId, and the previewed element object itself is not replaced.
+        /// InternalId, and the matching new element becomes the previewed element.
         /// </summary>
         public void UpdateQuestions()
         {
@@ -608,6 +608,7 @@ namespace garviNo.TestBuilder.ViewModels
                 if (item.InternalId.CompareTo(_previewedQuestionViewModel.InternalId) == 0)
                 {
                     elemVM.IsPreviewed = true;
+                    _previewedQuestionViewModel = elemVM;
                 }
             }
 
