@@ -310,7 +310,7 @@ namespace garviNo.TestBuilder.ViewModels
 			PopupViewModel.MessageType = (int)message.MessageType;
 			switch (message.MessageType)
 			{
-				// Only MESSAGE sets a cancel callback; other types keep any callback left from an
+				// MESSAGE and CONFIRM set a cancel callback; other types keep any callback left from an
 				// earlier popup.
 				case (TBPopupViewModel.PopupMessageTypes.MESSAGE):
 					// Set data
@@ -329,6 +329,7 @@ namespace garviNo.TestBuilder.ViewModels
 				case (TBPopupViewModel.PopupMessageTypes.CONFIRM):
 					// Set data
 					PopupViewModel.ClickAcceptButtonCallback = message.OkCallback;
+					PopupViewModel.ClickCancelButtonCallback = message.KoCallback;
 					PopupViewModel.HeaderText = message.Title;
 					PopupViewModel.ContentMessage = message.Message;
 
