@@ -304,7 +304,7 @@ namespace garviNo.TestBuilder.ViewModels
             {
                 foreach (TBPrintTestModelViewModel tm in _testModels)
                 {
-                    if (tm.Selected)
+                    if (tm.Selected && _testDefinition.TestModels != null)
                     {
                         foreach (FlowTestModel ftm in _testDefinition.TestModels)
                         {
