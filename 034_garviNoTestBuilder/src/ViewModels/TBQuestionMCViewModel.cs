@@ -433,6 +433,8 @@ namespace garviNo.TestBuilder.ViewModels
         private void _updateMCCorrectAnswerNotAM()
         {
             var correctAnswerCount = 0;
+            // The selection shows "none" unless an enabled answer is at 100 below.
+            _mcCorrectAnswer = rm.GetString("main_qprops_answer_none");
             foreach (var v in _mcMaAnswersViewModel.Answers)
             {
                 if (!v.Enabled)
