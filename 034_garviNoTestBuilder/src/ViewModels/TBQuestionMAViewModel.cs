@@ -75,7 +75,7 @@ namespace garviNo.TestBuilder.ViewModels
             get { return _penalty + "%"; }
             set
             {
-                SetProperty(ref _penalty, value);
+                SetProperty(ref _penalty, value != null ? value.TrimEnd('%') : value);
                 _updateQdefPenalty();
             }
         }

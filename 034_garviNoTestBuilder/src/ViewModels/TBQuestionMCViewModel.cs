@@ -43,7 +43,7 @@ namespace garviNo.TestBuilder.ViewModels
 
             set
             {
-                SetProperty(ref _penalty, value);
+                SetProperty(ref _penalty, value != null ? value.TrimEnd('%') : value);
                 _updateQdefPenalty();
             }
         }

@@ -141,14 +141,14 @@ namespace garviNo.TestBuilder.ViewModels
         private string _penalty = "0";
         public string Penalty
         {
-            // The getter appends "%", so reading Penalty and writing the result back would store
-            // text that ends in "%", and the parse in _updateQdefPenalty would then throw.
+            // The getter appends "%"; the setter strips a trailing "%" from a written-back display
+            // value before _updateQdefPenalty parses it.
             get { return this._penalty + "%"; }
             set
             {
                 // The new text is stored before it is parsed, so text that does not parse stays in
                 // _penalty while the definition keeps its old penalty.
-                SetProperty(ref _penalty, value);
+                SetProperty(ref _penalty, value != null ? value.TrimEnd('%') : value);
                 _updateQdefPenalty();
             }
         }
@@ -429,7 +429,7 @@ namespace garviNo.TestBuilder.ViewModels
             get { return this._penalty + "%"; }
             set
             {
-                SetProperty(ref _penalty, value);
+                SetProperty(ref _penalty, value != null ? value.TrimEnd('%') : value);
                 _updateQdefPenalty();
             }
         }

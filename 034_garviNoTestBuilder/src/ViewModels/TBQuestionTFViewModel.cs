@@ -34,8 +34,8 @@ namespace garviNo.TestBuilder.ViewModels
         /// </summary>
         private string                          _tFCorrectAnswer        = "True";
         /// <summary>
-        /// Stored without the percent sign; the Penalty getter appends it, so a caller writing back
-        /// the displayed value passes "10%" into double.Parse.
+        /// Stored without the percent sign; the Penalty getter appends it, and the setter strips a
+        /// trailing percent sign from a written-back display value.
         /// </summary>
         private string                          _penalty                = "0";
         public IEnumerable<KeyValuePair<string, int>> _questionPenalties = EnumerationUtils.QuestionPenalties;
@@ -80,7 +80,7 @@ namespace garviNo.TestBuilder.ViewModels
             {
                 // The field is set before the model is updated because _updateQdefPenalty parses
                 // _penalty, not the incoming value.
-                SetProperty(ref _penalty, value);
+                SetProperty(ref _penalty, value != null ? value.TrimEnd('%') : value);
                 _updateQdefPenalty();
             }
         }
