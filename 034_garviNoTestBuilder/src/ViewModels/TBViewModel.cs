@@ -3,6 +3,7 @@ using garviNo.Cornerstone.Messaging;
 using garviNo.FlowUtils.messages;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Utility;
+using System;
 using System.Reflection;
 using Spinnaker.Core;
 
@@ -22,9 +23,14 @@ namespace garviNo.TestBuilder.ViewModels
         public static ResourceManager rm = new ResourceManager("garviNo.TestBuilder.Locale.lstrings", Assembly.Load("TestBuilderBase"));
         public TBViewModel()
         {
-            // Registered in the constructor and never removed here, so the router keeps a
-            // reference to every instance.
-            messageRouter.AddHandler<ChangeLanguageMessage>(HandleChangeLanguageMessage);
+            // Registered in the constructor through a weak reference, so the router does not
+            // keep instances alive.
+            var weakSelf = new WeakReference<TBViewModel>(this);
+            messageRouter.AddHandler<ChangeLanguageMessage>(msg =>
+            {
+                if (weakSelf.TryGetTarget(out var vm))
+                    vm.HandleChangeLanguageMessage(msg);
+            });
             // Virtual call from a constructor: derived overrides run before their own field
             // initializers and constructor bodies, so silentChange must skip model-dependent work.
             ChangeStringsLocalization(true);
