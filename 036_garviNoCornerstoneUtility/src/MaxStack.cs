@@ -15,6 +15,8 @@ namespace garviNo.Cornerstone.Utility
         /// </summary>
         int maxSize;
         List<T> items;
+        // Items shared from the stack this one was cloned from; that stack disposes them.
+        List<object> borrowed = new List<object>();
 
         /// <summary>
         /// Create a new instance of a MaxStack
@@ -50,6 +52,7 @@ namespace garviNo.Cornerstone.Utility
                 else
                 {
                     newStack.items.Add(item);
+                    newStack.borrowed.Add(item);
                 }
             }
 
@@ -57,7 +60,7 @@ namespace garviNo.Cornerstone.Utility
         }
 
         /// <summary>
-        /// Clear all items from the stack. Calls Dispose() on them ifthey are IDisposable.
+        /// Clear all items from the stack. Calls Dispose() on them if they are IDisposable and not shared from a cloned stack.
         /// </summary>
         public void Clear()
         {
@@ -66,12 +69,18 @@ namespace garviNo.Cornerstone.Utility
             foreach (T item in items)
             {
                 IDisposable disposableItem = item as IDisposable;
-                if (disposableItem != null )
+                if (disposableItem != null && !IsBorrowed( item ) )
                 {
                     disposableItem.Dispose();
                 }
             }
             items.Clear();
+            borrowed.Clear();
+        }
+
+        private bool IsBorrowed( T item )
+        {
+            return borrowed.Exists( b => ReferenceEquals( b, item ) );
         }
 
         /// <summary>
@@ -86,7 +95,7 @@ namespace garviNo.Cornerstone.Utility
             {
                 T item = items[ items.Count - 1 ];
                 IDisposable disposableItem = item as IDisposable;
-                if (disposableItem != null)
+                if (disposableItem != null && !IsBorrowed( item ))
                 {
                     disposableItem.Dispose();
                 }
