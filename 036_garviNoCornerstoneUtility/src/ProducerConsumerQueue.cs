@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 
 namespace garviNo.Cornerstone.Utility {
     /// <summary>
@@ -27,8 +28,7 @@ namespace garviNo.Cornerstone.Utility {
             // No space check: maxItems writes without a dequeue bring writePos back to readPos,
             // which Dequeue reads as empty.
             items[writePos] = item;
-            if ((writePos = ++writePos) == maxItems)
-                writePos = 0;
+            Volatile.Write(ref writePos, writePos + 1 == maxItems ? 0 : writePos + 1);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace garviNo.Cornerstone.Utility {
         /// </summary>
         public IEnumerable<T> Dequeue() {
             // Snapshot, so items enqueued during this iteration wait for the next call.
-            var instantWritePos = writePos;
+            var instantWritePos = Volatile.Read(ref writePos);
 
             while(readPos != instantWritePos) {
                 yield return items[readPos]; // Go round this loop with each item in the queue (fast!)
