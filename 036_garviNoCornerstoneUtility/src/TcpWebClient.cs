@@ -42,10 +42,9 @@ namespace garviNo.Cornerstone.Utility
             using (Socket s = Connect())
             {
                 // The payload gets a trailing CRLF before its length is taken, so Content-Length
-                // covers it. The length counts characters, not bytes, and matches only for ASCII
-                // payloads.
+                // covers it. The length counts the UTF-8 bytes of the payload.
                 payload += "\r\n";
-                string textTosend = headers.Replace("@Payload", payload).Replace("@ContentLength", payload.Length.ToString());
+                string textTosend = headers.Replace("@Payload", payload).Replace("@ContentLength", Encoding.UTF8.GetByteCount(payload).ToString());
 
                 byte[] bytesTosend = Encoding.UTF8.GetBytes(textTosend);
 

@@ -161,8 +161,8 @@ namespace DeviceManagerStandIn
         }
 
         /// <summary>
-        /// Reads the headers, then the body. The clients count Content-Length in characters, so the body is
-        /// read until it decodes to at least that many characters.
+        /// Reads the headers, then the body. The clients count Content-Length in UTF-8 bytes, so the body is
+        /// read until at least that many bytes follow the headers.
         /// </summary>
         private static string ReadRequestBody(NetworkStream stream)
         {
@@ -191,10 +191,9 @@ namespace DeviceManagerStandIn
                 }
                 if (headerEnd >= 0)
                 {
-                    string body = Encoding.UTF8.GetString(data, headerEnd + 4, data.Length - headerEnd - 4);
-                    if (body.Length >= contentLength)
+                    if (data.Length - headerEnd - 4 >= contentLength)
                     {
-                        return body;
+                        return Encoding.UTF8.GetString(data, headerEnd + 4, data.Length - headerEnd - 4);
                     }
                 }
                 int n = stream.Read(chunk, 0, chunk.Length);
