@@ -44,7 +44,7 @@ namespace garviNo.Cornerstone.Utility
                 
                 // The purge runs only from Add, at most once per PurgeFrequencySeconds; with 300
                 // that is 300000 ms of TickCount.
-                if (Environment.TickCount - previousPurgeFrequencyTime > PurgeFrequencySeconds * 1000)
+                if (unchecked(Environment.TickCount - (int)previousPurgeFrequencyTime) > PurgeFrequencySeconds * 1000)
                 {
                     Purge();
                     previousPurgeFrequencyTime = Environment.TickCount;
@@ -155,7 +155,20 @@ namespace garviNo.Cornerstone.Utility
         }
         public void Clear()
         {
-            innerCache.Clear();
+            if (cacheLock.IsWriteLockHeld)
+            {
+                innerCache.Clear();
+                return;
+            }
+            cacheLock.EnterWriteLock();
+            try
+            {
+                innerCache.Clear();
+            }
+            finally
+            {
+                cacheLock.ExitWriteLock();
+            }
         }
 
         /// <summary>
