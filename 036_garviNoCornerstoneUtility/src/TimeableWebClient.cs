@@ -20,13 +20,14 @@ namespace garviNo.Cornerstone.Utility
         #region Methods
 
         /// <summary>
-        /// Applies Timeout to every request. The default of 0 makes each request time out
-        /// immediately.
+        /// Applies Timeout to every request. The default of 0 keeps the request's own
+        /// timeout.
         /// </summary>
         protected override WebRequest GetWebRequest(Uri uri)
         {
             WebRequest w = base.GetWebRequest(uri);
-            w.Timeout = Timeout;
+            if (Timeout != 0)
+                w.Timeout = Timeout;
             return w;
         }
 
