@@ -251,8 +251,10 @@ namespace garviNo.Cornerstone.Utility
         public bool IsValidUploadFileType(string ext)
         {
             bool valid = false;
-            List<string> invalidExtentions = new List<string> { ".exe", ".dll", ".bat" };
-            // Only these three extensions are rejected, compared case-insensitively. The value
+            List<string> invalidExtentions = new List<string> { ".exe", ".dll", ".bat",
+                ".cmd", ".com", ".scr", ".pif", ".msi", ".msp", ".cpl", ".hta", ".jar",
+                ".vbs", ".vbe", ".jse", ".wsf", ".wsh", ".ps1", ".psm1", ".sh" };
+            // Only the extensions in this list are rejected, compared case-insensitively. The value
             // must include the dot, so "exe" passes.
             valid = !invalidExtentions.Contains(ext, StringComparer.OrdinalIgnoreCase);
             return valid;
