@@ -43,7 +43,7 @@ namespace garviNo.TagDetection
 
         /// <summary>
         /// One shared hash instance is used by CreateTag and by every scan, so concurrent calls on
-        /// any instances share it.
+        /// any instances share it; each use takes a lock on it.
         /// </summary>
         private static MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
         /// <summary>
@@ -151,7 +151,7 @@ namespace garviNo.TagDetection
                 dataArrayWithPreambleBytes[i + 4] += dataValues[i];
             }
 
-            byte[] md5Bytes = md5.ComputeHash(dataArrayWithPreambleBytes);
+            byte[] md5Bytes; lock (md5) { md5Bytes = md5.ComputeHash(dataArrayWithPreambleBytes); }
             int md5CheckSum = 0;
 
             foreach (byte md5Byte in md5Bytes)
@@ -557,7 +557,7 @@ namespace garviNo.TagDetection
                             }
                         }
 
-                        if (findFirstOnly)
+                        if (findFirstOnly && tagInfos.Count > 0)
                         {
                             return tagInfos;
                         }
@@ -728,6 +728,7 @@ namespace garviNo.TagDetection
             }
 
             checkSumPayloadPerceived += maxTagWidthInBlocksFromTag;
+            int blockSpanBytes = (scanOffset - scanOffsetBackup) / 2;
 
             // Get remaining number of blocks for payload count
             remainingBlocksOnScanLine = 7;
@@ -802,7 +803,7 @@ namespace garviNo.TagDetection
             }
 
             // validate
-            byte[] md5Bytes = md5.ComputeHash(dataArrayWithPreambleBytes);
+            byte[] md5Bytes; lock (md5) { md5Bytes = md5.ComputeHash(dataArrayWithPreambleBytes); }
             int md5CheckSum = 0;
             foreach (byte md5Byte in md5Bytes)
             {
@@ -815,8 +816,8 @@ namespace garviNo.TagDetection
             }
 
             // The run length in span steps is padded by 10%, which gives a rough tag width for the
-            // blacklist.
-            numPixelsRead = (int)((scanOffset - scanOffsetBackup) * 1.1f / this.spanOffsetIncrement);
+            // blacklist. A tag over several lines uses its stored width in blocks times the block size.
+            numPixelsRead = (int)((scanlineCount > 0 ? blockSpanBytes * maxTagWidthInBlocksFromTag : scanOffset - scanOffsetBackup) * 1.1f / this.spanOffsetIncrement);
 
             return data;
         }

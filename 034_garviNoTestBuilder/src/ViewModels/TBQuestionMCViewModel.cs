@@ -43,7 +43,7 @@ namespace garviNo.TestBuilder.ViewModels
 
             set
             {
-                SetProperty(ref _penalty, value);
+                SetProperty(ref _penalty, value != null ? value.TrimEnd('%') : value);
                 _updateQdefPenalty();
             }
         }
@@ -433,6 +433,8 @@ namespace garviNo.TestBuilder.ViewModels
         private void _updateMCCorrectAnswerNotAM()
         {
             var correctAnswerCount = 0;
+            // The selection shows "none" unless an enabled answer is at 100 below.
+            _mcCorrectAnswer = rm.GetString("main_qprops_answer_none");
             foreach (var v in _mcMaAnswersViewModel.Answers)
             {
                 if (!v.Enabled)
