@@ -229,7 +229,7 @@ namespace garviNo.TestBuilder.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    log.Debug("LoadPreview resize failed: " + ex);
+                    log.Error("LoadPreview resize failed: " + ex);
                     _parent.HidePopupHandler();
                 }
             });
@@ -251,7 +251,7 @@ namespace garviNo.TestBuilder.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        log.Debug("SelectImage resize failed: " + ex);
+                        log.Error("SelectImage resize failed: " + ex);
                         _parent.HidePopupHandler();
                     }
                 });
