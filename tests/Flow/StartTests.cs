@@ -47,14 +47,14 @@ namespace Tests.Flow
                 "close:ExtendMinimiceView.html", "Minimize");
 
             // With automatic minimize on, the started question minimizes the main window to the pad.
-            Assert.Contains("9 session=Voting", lines);
-            Assert.Contains("9 window=False Flow", lines);
-            Assert.Contains("9 open=ExtendMinimiceView.html", lines);
+            Assert.Contains("10 session=Voting", lines);
+            Assert.Contains("10 window=False Flow", lines);
+            Assert.Contains("10 open=ExtendMinimiceView.html", lines);
             // Two of three answered: the pad shows the running time and 66 %; its commands open the
             // response grid and the statistics of the question.
             string running = lines.Single(l => l.StartsWith("12 pad="));
             Assert.Matches(@"^12 pad=00:01:\d\d 66%$", running);
-            Assert.NotEqual(lines.Single(l => l.StartsWith("9 pad=")).Substring(6, 8), running.Substring(7, 8));
+            Assert.NotEqual(lines.Single(l => l.StartsWith("10 pad=")).Substring(7, 8), running.Substring(7, 8));
             Assert.Contains("13 open=ExtendMinimiceView.html,ResponseGridView.html", lines);
             Assert.Contains("13 grid=1=OneResponse,2=OneResponse,3=Pending", lines);
             Assert.Contains("14 open=ExtendMinimiceView.html,QuestionStatisticsView.html,ResponseGridView.html", lines);
