@@ -126,7 +126,7 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
                 UsersManagementViewModel users = new UsersManagementViewModel();
                 string csv = Path.Combine(Path.GetTempPath(), "flow-assisted-" + System.Guid.NewGuid().ToString("N") + ".csv");

@@ -23,7 +23,7 @@ namespace Tests.Flow
                 var vpads = flow.Controller.vPadManager;
                 Assert.True(vpads.isConnected);
                 // The shared classroom may have ended questions before; none is open now.
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.EndQuestion(flow);
 
                 ClassroomVPad pad = new ClassroomVPad(flow.Relay.ConnectUrl, vpads.getRemoteSessionId(), vpads.getSessionId(), "pad-1");
                 pad.Send("JOIN2", "V02");
@@ -64,7 +64,7 @@ namespace Tests.Flow
                 // The results go back to the vPad as its report.
                 flow.Router.HandleMessage(new SendingResponsesToVpadMessage { cSendAverage = true });
                 Assert.True(ClassroomFlow.WaitFor(() => pad.Last("RPT") != null, 15));
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.EndQuestion(flow);
 
                 // Each question's screen image is uploaded to the relay; with the two connections to
                 // a host the program has, the questions after it still reach the vPad.
@@ -76,7 +76,7 @@ namespace Tests.Flow
                     question.QuestionValue = "1";
                     question.StartQuestion();
                     Assert.True(ClassroomFlow.WaitFor(() => pad.Received.ToArray().Count(m => m.messageType == "QDEF") == asks, 15), "question " + asks + " has not reached the vPad");
-                    ExtFlow.EndQuestion(flow);
+                    QuestionSteps.EndQuestion(flow);
                 }
                 // The statistics set the thread's culture to Flow's language.
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
@@ -91,8 +91,8 @@ namespace Tests.Flow
             using (flow.Enter())
             {
                 // A question asked before the test, answered by the clicker.
-                ExtFlow.AskAndAnswer(flow, "7E5701", "61", "1");
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.AskAndAnswer(flow, "7E5701", "61", "1");
+                QuestionSteps.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
 
                 // A test of two four-choice questions, loaded and started as the test window does.
@@ -151,8 +151,8 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
-                ExtFlow.AskAndAnswer(flow, "5AF701", "62", "1");
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.AskAndAnswer(flow, "5AF701", "62", "1");
+                QuestionSteps.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
 
                 // Two questions, shuffled by their one model: the clickers get the second first.
@@ -197,7 +197,7 @@ namespace Tests.Flow
             }
             FlowTestDefinitionDTO dto = new FlowTestDefinitionTranslator().StoreEntity(written);
             string name = written.Title.ToLower();
-            string file = Path.Combine(ExtFlow.Folder(name), name + ".fll");
+            string file = Path.Combine(QuestionSteps.Folder(name), name + ".fll");
             File.WriteAllBytes(file, dto.ToXMLMemoryStream(dto).ToArray());
             TestViewModel test = new TestViewModel();
             flow.FileDialog.Answer(file);

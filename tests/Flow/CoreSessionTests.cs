@@ -19,7 +19,7 @@ namespace Tests.Flow
             using (flow.Enter())
             {
                 // The shared classroom may have a question open from an earlier test; none is open now.
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.EndQuestion(flow);
                 string folder = Path.Combine(Path.GetTempPath(), "flow-session-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 bool anonymous = FlowBaseConfig.AllowAnonUsers;
@@ -83,7 +83,7 @@ namespace Tests.Flow
             using (flow.Enter())
             {
                 // The shared classroom may have a question open from an earlier test; none is open now.
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.EndQuestion(flow);
                 string folder = Path.Combine(Path.GetTempPath(), "flow-autosave-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 FlowBaseConfig.Auto_Save_Folder = folder;
@@ -117,9 +117,9 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
-                ExtFlow.AskAndAnswer(flow, "5E5503", "13", "1");
-                ExtFlow.AskAndAnswer(flow, "5E5503", "13", "2");
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.AskAndAnswer(flow, "5E5503", "13", "1");
+                QuestionSteps.AskAndAnswer(flow, "5E5503", "13", "2");
+                QuestionSteps.EndQuestion(flow);
                 try
                 {
                     // The results page moves a question by its new 1-based number.

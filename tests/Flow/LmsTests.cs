@@ -9,10 +9,10 @@ using Xunit;
 namespace Tests.Flow
 {
     /// <summary>
-    /// Issue 10, job 2: the teacher signs in to the LMS (its stand-in on 127.0.0.1), imports a
+    /// The teacher signs in to the LMS (its stand-in on 127.0.0.1), imports a
     /// course roster, and uploads the session's grades, through the LMS view models and clients.
     /// </summary>
-    public class ExtLmsTests
+    public class LmsTests
     {
         private const string Roster =
             "<lms><teacher username='ann' password='secret'/>" +
@@ -26,7 +26,7 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
                 using (LmsHttpServer lms = new LmsHttpServer(new LmsData(XElement.Parse(Roster), null), 0))
                 {
@@ -47,13 +47,13 @@ namespace Tests.Flow
 
                     // The student's clicker joins and the teacher matches it to the student, as in the
                     // users window; the student answers.
-                    ExtFlow.AskAndAnswer(flow, "EE0002", "32", "1");
+                    QuestionSteps.AskAndAnswer(flow, "EE0002", "32", "1");
                     FlowParticipant john = session.GetParticipantByDeviceId("EE0002");
                     bool matched = false;
                     flow.Controller.MatchParticipant(john.InternalId, 1001, (student, participant) => matched = true);
                     Assert.True(ClassroomFlow.WaitFor(() => matched, 10));
                     Assert.Equal("u1", john.getStudent().LmsUserId);
-                    ExtFlow.EndQuestion(flow);
+                    QuestionSteps.EndQuestion(flow);
 
                     // The upload the window's save button starts (the other participants of this shared
                     // classroom are not on the roster, so the window itself would refuse).

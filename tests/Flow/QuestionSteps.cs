@@ -10,10 +10,10 @@ using Xunit;
 namespace Tests.Flow
 {
     /// <summary>
-    /// Steps the issue-10 tests share on the classroom Flow: a clicker question asked and answered
+    /// Steps the Flow tests share on the classroom Flow: a clicker question asked and answered
     /// as the teacher and the clickers do it, and the question ended as the launch page ends it.
     /// </summary>
-    public static class ExtFlow
+    public static class QuestionSteps
     {
         /// <summary>
         /// A folder of its own under the temp folder.

@@ -9,11 +9,11 @@ using Xunit;
 namespace Tests.Flow
 {
     /// <summary>
-    /// Issue 10, job 5: the presentation program (its stand-in peer) talks to the Workspace link
+    /// The presentation program (its stand-in peer) talks to the Workspace link
     /// FlowApplication registers: it asks whether the session runs, launches a question, and closes
     /// the session, which stops the running question once the teacher accepts.
     /// </summary>
-    public class ExtWorkspaceTests
+    public class WorkspaceTests
     {
         private const string Launch = "launch?src=WORKSPACE&qt=0&ac=2&an1=A&pv1=100&ic1=true&dv1=A&an2=B&pv2=0&ic2=false&dv2=B";
 
@@ -23,8 +23,8 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
-                ExtFlow.AskAndAnswer(flow, "EE0005", "35", "1");
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.AskAndAnswer(flow, "EE0005", "35", "1");
+                QuestionSteps.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
                 // Registered as FlowApplication registers it; the main view turns on the page that shows a running question.
                 WorkspaceController workspace = new WorkspaceController();
@@ -62,7 +62,7 @@ namespace Tests.Flow
                     flow.Router.RemoveHandler<QuestionSendAllDevicesMessage>(main.HandleQuestionSendAllDevicesMessage);
                     launchPage.DisableHandlers();
                     workspace.stopListening();
-                    ExtFlow.EndQuestion(flow);
+                    QuestionSteps.EndQuestion(flow);
                 }
             }
         }

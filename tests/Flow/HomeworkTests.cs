@@ -12,18 +12,18 @@ using Xunit;
 namespace Tests.Flow
 {
     /// <summary>
-    /// Issue 10, job 3: a homework the TestBuilder published (started in its own process,
+    /// A homework the TestBuilder published (started in its own process,
     /// tests/TestBuilderStart), handed in by its students, is downloaded into Flow's session through
     /// the homework window's view model and HomeWorkService, keeping no more students than the
     /// licence's homework downloads.
     /// </summary>
-    public class ExtHomeworkTests
+    public class HomeworkTests
     {
         [Fact]
         public void PublishedHomeworkIsDownloadedIntoTheSessionWithinTheLicenceCap()
         {
             ClassroomFlow flow = ClassroomFlow.Started;
-            string data = ExtFlow.Folder("homework");
+            string data = QuestionSteps.Folder("homework");
             using (HomeworkHttpServer server = new HomeworkHttpServer(data, new System.Uri(URLUtils.UrlHomeworkConnetions["#local"]).Port))
             {
                 server.Start();
@@ -36,7 +36,7 @@ namespace Tests.Flow
 
                 using (flow.Enter())
                 {
-                    ExtFlow.EndQuestion(flow);
+                    QuestionSteps.EndQuestion(flow);
                     FlowSession classroom = flow.Controller.currentSession;
                     bool anonymous = FlowBaseConfig.AllowAnonUsers;
                     Assert.True(flow.ClearParticipants(), "devices not available again");

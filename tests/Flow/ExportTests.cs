@@ -15,10 +15,10 @@ using Xunit;
 namespace Tests.Flow
 {
     /// <summary>
-    /// Issue 10, job 1: the session results window exports the session to HTML and Excel and saves
+    /// The session results window exports the session to HTML and Excel and saves
     /// its questions as a test, through SessionController and ExportManager.
     /// </summary>
-    public class ExtExportTests
+    public class ExportTests
     {
         [Fact]
         public void SessionResultsExportToHtmlExcelAndATest()
@@ -26,11 +26,11 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
-                FlowQuestion asked = ExtFlow.AskAndAnswer(flow, "EE0001", "31", "3");
-                ExtFlow.EndQuestion(flow);
+                FlowQuestion asked = QuestionSteps.AskAndAnswer(flow, "EE0001", "31", "3");
+                QuestionSteps.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
                 string answer = asked.GetResponseByStudent(session.GetParticipantByDeviceId("EE0001")).Response;
-                string folder = ExtFlow.Folder("export");
+                string folder = QuestionSteps.Folder("export");
                 CoreFileDialog dialog = flow.FileDialog;
                 SessionResultsMainViewModel results = new SessionResultsMainViewModel();
 
@@ -73,7 +73,7 @@ namespace Tests.Flow
             ClassroomFlow flow = ClassroomFlow.Started;
             using (flow.Enter())
             {
-                ExtFlow.EndQuestion(flow);
+                QuestionSteps.EndQuestion(flow);
                 FlowSession session = flow.Controller.currentSession;
                 // A vPad joins as VPadManager reports it; a drawing question is asked and the vPad's
                 // drawn answer comes in as VPadManager hands it on.
@@ -93,7 +93,7 @@ namespace Tests.Flow
                 {
                     flow.Router.HandleMessage(new ResponseReceivedMessage { DeviceId = "cr-pad", Response = "<shapes><shape type='line'/></shapes>", InternalId = drawing.getQuestionDefinition().InternalId });
                     Assert.True(ClassroomFlow.WaitFor(() => drawing.StudentResponses.Count == 1, 15), "no drawn answer " + drawing.getQuestionDefinition().QuestionType);
-                    ExtFlow.EndQuestion(flow);
+                    QuestionSteps.EndQuestion(flow);
                     string picture;
                     using (Bitmap bitmap = new Bitmap(6, 4))
                     using (MemoryStream png = new MemoryStream())
@@ -101,7 +101,7 @@ namespace Tests.Flow
                         bitmap.Save(png, ImageFormat.Png);
                         picture = Convert.ToBase64String(png.ToArray());
                     }
-                    string folder = ExtFlow.Folder("drawn");
+                    string folder = QuestionSteps.Folder("drawn");
 
                     // The results page's side: it loads the background, then draws the answer.
                     Action<SessionResultsMainViewModel> page = results =>

@@ -4,11 +4,11 @@ using Xunit;
 namespace Tests.Flow
 {
     /// <summary>
-    /// Issue 10, job 4, from the Flow start (tests/FlowStart): the tag editor makes a question's vote://
+    /// From the Flow start (tests/FlowStart): the tag editor makes a question's vote://
     /// link; the link, handed to the URL server FlowApplication starts, starts its question, and the
-    /// content viewer shows the question's content (issue 23) while the clickers' votes land.
+    /// content viewer shows the question's content while the clickers' votes land.
     /// </summary>
-    public class ExtUrlLaunchTests
+    public class UrlLaunchTests
     {
         [Fact]
         public void VoteLinkFromTheTagEditorStartsItsQuestionWithItsContent()
