@@ -940,7 +940,7 @@ namespace garviNo.ExamViewHTMLConverter
             //Reset all of the various styles
             foreach (ExamViewQuestion currQuestion in content.Questions)
             {
-                ExamViewNarrative narrative = null; //Bug 22174: WP for Narrative copies WP for Question's styles
+                ExamViewNarrative narrative = null; //WP for Narrative copies WP for Question's styles
                 foreach (ExamViewNarrative n in content.Narratives)
                 {
                     if (n.NarrativeId == currQuestion.NarrativeId && n.BankId == currQuestion.narrativeBankID)
@@ -962,7 +962,7 @@ namespace garviNo.ExamViewHTMLConverter
 
                 try
                 {
-                    ExamViewNarrative narrative = null; //Bug 22174: WP for Narrative copies WP for Question's styles
+                    ExamViewNarrative narrative = null; //WP for Narrative copies WP for Question's styles
                     foreach (ExamViewNarrative n in content.Narratives)
                     {
                         if (n.NarrativeId == question.NarrativeId && n.BankId == question.narrativeBankID)

@@ -605,7 +605,7 @@ namespace garviNo.Flow.Services
                 }
                 #endregion
 
-                #region Flow-582
+                #region Matched participant
 
                 if (_connectionSuccesfull && p.IsMatched != null && p.IsMatched != 0)
                 {

@@ -218,7 +218,6 @@ namespace garviNo.Flow.ViewModels
                 active = (index != 0 || !otherValues) && active;
                 //value
                 string value = useLetters ? EnumerationUtils.InverseQuestionPossibleAnswers[int.Parse(answer.Key)] : answer.Key;
-                //Fix bug #1198 
                 if (value.CompareTo("none") == 0 || value.CompareTo("-1") == 0)
                 {
                     value = rm.GetString("tag_qprops_answer_none");

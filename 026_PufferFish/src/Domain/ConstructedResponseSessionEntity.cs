@@ -27,7 +27,6 @@ namespace PufferFish.Domain
         //Collections
         private List<IAnnotationMetaCommand> annotationMetaCommands = null;
 
-        //Bug #56510: Student Constructed Response - Content is not uploading to CR window.
         private string contentURL = null;
         private bool? constructedResponseStarted = null;
         private bool? areStudentsLocked = null;
@@ -365,7 +364,6 @@ namespace PufferFish.Domain
         {
             get; set;
         }
-        //Bug #56572: CR - Data load error message and quit viewing CR session content back to the app viewer.
         public string FileName
         {
             get; set;
