@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using garviNo.Cornerstone.Utility;
 using garviNo.Cornerstone.Configuration;
 using FlowDomain;
-using FlowDomai;
 using Newtonsoft.Json;
 
 namespace garviNo.Flow.Services

@@ -7,7 +7,6 @@ using System.Text;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Flow.Services;
 using garviNo.FlowUtils.Services;
-using FlowDomai;
 using FlowDomain;
 
 namespace garviNo.Flow.Services

@@ -7,7 +7,6 @@ using System.Net;
 using System.Text;
 using AlraNia;
 using FlowDomain;
-using FlowDomai;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.FlowUtils.Services;

@@ -8,7 +8,6 @@ using garviNo.FlowUtils;
 using garviNo.FlowUtils.messages;
 using garviNo.FlowUtils.Services;
 using FlowDomain;
-using FlowDomai;
 using System;
 using System.Collections.Generic;
 using System.Linq;
