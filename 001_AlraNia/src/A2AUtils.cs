@@ -235,7 +235,7 @@ namespace AlraNia
             var encoding = new UTF8Encoding();
             String contentType = "multipart/form-data; boundary=" + boundary;
             Byte[] boundarybytes = encoding.GetBytes(vbCrLf + "--" + boundary + vbCrLf);
-            Byte[] ecoundaryToEnd = encoding.GetBytes(vbCrLf + "--" + boundary + "--" + vbCrLf);
+            Byte[] lastboundarybytes = encoding.GetBytes(vbCrLf + "--" + boundary + "--" + vbCrLf);
 
             if (!String.IsNullOrEmpty(serverToRequest))
             {
@@ -253,7 +253,7 @@ namespace AlraNia
                     Stream rs = new MemoryStream();
                     if (nvc != null && nvc.Count > 0)
                     {
-                        addNVCToStream(ref rs, nvc, boundarybytes, ecoundaryToEnd, true);
+                        addNVCToStream(ref rs, nvc, boundarybytes, lastboundarybytes, true);
                     }
                     else
                     {
@@ -319,7 +319,7 @@ namespace AlraNia
             var encoding = new UTF8Encoding();
             String contentType = "multipart/form-data; boundary=" + boundary;
             Byte[] boundarybytes = encoding.GetBytes(vbCrLf + "--" + boundary + vbCrLf);
-            Byte[] ecoundaryToEnd = encoding.GetBytes(vbCrLf + "--" + boundary + "--" + vbCrLf);
+            Byte[] lastboundarybytes = encoding.GetBytes(vbCrLf + "--" + boundary + "--" + vbCrLf);
 
             if (!String.IsNullOrEmpty(serverToRequest))
             {
@@ -348,15 +348,15 @@ namespace AlraNia
                             {
                                 // Files are added without their own closing boundary; one closing
                                 // boundary is written after the loop.
-                                addFileToStream(ref rs, fileItem.filePath, fileItem.fileName, fileItem.fileParamName, fileItem.fileContentType, boundarybytes, ecoundaryToEnd, false);
+                                addFileToStream(ref rs, fileItem.filePath, fileItem.fileName, fileItem.fileParamName, fileItem.fileContentType, boundarybytes, lastboundarybytes, false);
                             }
                         }
                         //add the end
-                        rs.Write(ecoundaryToEnd, 0, ecoundaryToEnd.Length);
+                        rs.Write(lastboundarybytes, 0, lastboundarybytes.Length);
                     }
                     else
                     {
-                        rs.Write(ecoundaryToEnd, 0, ecoundaryToEnd.Length);
+                        rs.Write(lastboundarybytes, 0, lastboundarybytes.Length);
                     }
                     Byte[] bStream = getStreamBytes(ref rs);
                     wr.ContentLength = bStream.Length;

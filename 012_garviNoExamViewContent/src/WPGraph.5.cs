@@ -146,7 +146,7 @@ namespace garviNo.ExamViewContent
 
 					tickLen = tickHeight * 2;
 
-					System.Drawing.Point schelli;
+					System.Drawing.Point schell1;
 					System.Drawing.Point schell2;
 					System.Drawing.Point schell3;
 					System.Drawing.Point schell4;
@@ -158,19 +158,19 @@ namespace garviNo.ExamViewContent
 					// point's own y.
 					if (bIsLeft)
 					{
-						schelli = new Point(xLoc + tickHeight, yAxisInPixels - tickLen);
+						schell1 = new Point(xLoc + tickHeight, yAxisInPixels - tickLen);
 						schell2 = new Point(xLoc - stopY, yAxisInPixels - tickHeight);
 						schell3 = new Point(xLoc - stopY, yAxisInPixels + tickHeight);
-						schell4 = new Point(schelli.X, yAxisInPixels + tickLen);
+						schell4 = new Point(schell1.X, yAxisInPixels + tickLen);
 					}
 					else
 					{
-						schelli = new Point(xLoc - tickHeight, yAxisInPixels - tickLen);
+						schell1 = new Point(xLoc - tickHeight, yAxisInPixels - tickLen);
 						schell2 = new Point(xLoc + stopY, yAxisInPixels - tickHeight);
 						schell3 = new Point(xLoc + stopY, yAxisInPixels + tickHeight);
-						schell4 = new Point(schelli.X, yAxisInPixels + tickLen);
+						schell4 = new Point(schell1.X, yAxisInPixels + tickLen);
 					}
-					schell = new Point[]{schelli, schell2, schell3, schell4};
+					schell = new Point[]{schell1, schell2, schell3, schell4};
 
 					objGraphics.DrawBezier(pen, schell[0], schell[1], schell[2], schell[3]);
 

@@ -369,10 +369,10 @@ namespace garviNo.Flow.Services
                 _messageRouter.HandleMessage(new HideAndShowMainFormMessage { show = false, comesFromPartialScreenshot = usePartialScreenshot });
 
                 // The main form is hidden first so it does not appear in the captured frame.
-                IVideoFeedSource veedionFeed = ApplicationContainer.Instance.ResolveConcrete<IVideoFeedSource>();
+                IVideoFeedSource videoFeed = ApplicationContainer.Instance.ResolveConcrete<IVideoFeedSource>();
                 Log.Debug("ContinueStartImpromptuQuestion -> CaptureVideoFrame (thread=" + Thread.CurrentThread.ManagedThreadId + ")");
 
-                Bitmap capture = veedionFeed.CaptureVideoFrame();
+                Bitmap capture = videoFeed.CaptureVideoFrame();
 
                 string tempFile = string.Format("{0}{1}.png", FlowBaseConfig.temp_folder, Path.GetRandomFileName());
                 // Random names are drawn again until no file with that name exists in the temp
@@ -438,9 +438,9 @@ namespace garviNo.Flow.Services
             {
                 _messageRouter.HandleMessage(new HideAndShowMainFormMessage { show = false });
                 Bitmap capture = null;
-                IVideoFeedSource veedionFeed = ApplicationContainer.Instance.ResolveConcrete<IVideoFeedSource>();
+                IVideoFeedSource videoFeed = ApplicationContainer.Instance.ResolveConcrete<IVideoFeedSource>();
                 Log.Debug("CompleteTagQuestion -> CaptureVideoFrame (thread=" + Thread.CurrentThread.ManagedThreadId + ")");
-                capture = veedionFeed.CaptureVideoFrame();
+                capture = videoFeed.CaptureVideoFrame();
                 // Same unique temp-name loop as in the impromptu capture.
                 string tempFile = FlowBaseConfig.temp_folder + Path.GetRandomFileName() + ".png";
 

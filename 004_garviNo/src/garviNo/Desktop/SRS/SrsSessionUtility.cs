@@ -39,9 +39,9 @@ namespace garviNo.Desktop.SRS
             // A stateless NHibernate session is enough here because the preferences are only read.
             ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, delegate(IPersistenceSession session)
             {
-                IPreferencesRepository reposipreferenceConfigitory = ApplicationContainer.Instance.ResolveConcrete<IPreferencesRepository>();
+                IPreferencesRepository preferencesRepository = ApplicationContainer.Instance.ResolveConcrete<IPreferencesRepository>();
                 // Only the first preferences row is used; null comes back when the table is empty.
-                foreach (IPreferences pref in reposipreferenceConfigitory.GetAll())
+                foreach (IPreferences pref in preferencesRepository.GetAll())
                 {
                     preferences = pref;
                     break;
