@@ -1271,7 +1271,7 @@ namespace garviNo.Flow.ViewModels
                     QuestionSelected = true,
                     QuestionDisabled = false,
                     QuestionTypeEnum = q.QuestionType,
-                    QuestionTypeIcon = EnumerationUtils.QuestionTypeIcons[getQuestionTypeCorntestonToFlow(q.QuestionType)]
+                    QuestionTypeIcon = EnumerationUtils.QuestionTypeIcons[getQuestionTypeCornerstoneToFlow(q.QuestionType)]
                 };
                 question.QuestionTypeTraslator = q.QuestionTypeDescription();
 
@@ -1296,7 +1296,7 @@ namespace garviNo.Flow.ViewModels
             RaisePropertyChanged("Questions");
         }
 
-        private int getQuestionTypeCorntestonToFlow(DomainQuestionType type)
+        private int getQuestionTypeCornerstoneToFlow(DomainQuestionType type)
         {
             int result = 0;
             var questionString = EnumerationUtils.domainToQuestionTypes[type.ToString()];
