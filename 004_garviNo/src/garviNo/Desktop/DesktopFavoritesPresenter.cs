@@ -314,8 +314,8 @@ namespace garviNo.Desktop
                                     var windowManager = ApplicationContainer.Instance.ResolveConcrete<RIAWindowManagerBase>();
                                     windowManager.HideWindow(RIAWindow.ExamViewReader);
 
-                                    var srserrm = ApplicationContainer.Instance.ResolveConcrete<IExamViewReaderManager>();
-                                    srserrm.Close();
+                                    var examViewReaderManager = ApplicationContainer.Instance.ResolveConcrete<IExamViewReaderManager>();
+                                    examViewReaderManager.Close();
 
                                     var ssc = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
                                     if (ssc.IsQuestionStarted)
@@ -323,7 +323,7 @@ namespace garviNo.Desktop
                                         ssc.EndQuestion();
                                     }
 
-                                    srserrm.OpenFile(favorite.FilePath);
+                                    examViewReaderManager.OpenFile(favorite.FilePath);
 
                                     ReturnToDesktopView();
 

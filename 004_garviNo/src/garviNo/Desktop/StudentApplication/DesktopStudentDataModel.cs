@@ -261,14 +261,14 @@ namespace garviNo.Desktop.StudentApplication
             ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, session =>
 			{
 				ITeachingSession entity = this.GetCurrentTeachingSession();
-                SrsSessionState steateState = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>().State;
+                SrsSessionState sessionState = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>().State;
 
                 if (entity != null)
 				{
 					// The classroom entity is built only once a class has actually been started,
 					// either by this model or by the session controller. Before that the method
 					// returns null and leaves ActiveClass unchanged.
-					if (this.startClassCalledFirstTime || steateState == SrsSessionState.StartClass)
+					if (this.startClassCalledFirstTime || sessionState == SrsSessionState.StartClass)
 					{
 						classroom = mobileDataFactory.GetClassroomEntity(ClassroomKey);
 						classroom.Teacher = mobileDataFactory.GetTeacherEntity(TeacherKey);
