@@ -1,4 +1,4 @@
-using Eee = garviNo.Cornerstone.DomainLibrary;
+using DomainLibrary = garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.Configuration;
@@ -148,8 +148,8 @@ namespace garviNo.Cornerstone.Domain.Entities
         /// This runs during schema generation so that one default preferences row exists, using the
         /// Order attribute to set where it falls among the other generation steps.
         /// </summary>
-        [Eee.SchemaGenerationMethod(Order = 27)]
-        public static void CreatePreferences(Eee.IPersistenceSession session)
+        [DomainLibrary.SchemaGenerationMethod(Order = 27)]
+        public static void CreatePreferences(DomainLibrary.IPersistenceSession session)
         {
             IPreferences newPreference = ApplicationContainer.Instance.ResolveConcrete<IPreferencesRepository>().Create();
             newPreference.StartingStickerId = 1;
