@@ -79,13 +79,13 @@ namespace garviNo.Desktop
                 if (newImageWidth > newMaxWidth)
                 {
                     newImageWidth = newMaxWidth;
-                    float ratio = (float) image.Height / (float) image.Width;
+                    float ratio = image.Height / (float) image.Width;
                     newImageHeight = (int)(ratio * newMaxWidth);
                 }
                 if (newImageHeight > newMaxHeight)
                 {
                     newImageHeight = newMaxHeight;
-                    float ratio = (float) image.Width / (float) image.Height;
+                    float ratio = image.Width / (float) image.Height;
                     newImageWidth = (int)(ratio * newMaxHeight);
                 }
                 // A 24bpp surface has no alpha channel, so transparent areas will not stay

@@ -289,7 +289,7 @@ namespace garviNo.Desktop
                         nd.Entity.MoveTo(300, 300);
                     }
                 }
-                ((IDrawingCanvas)ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>()).Update(nd.Entity.GlobalBounds,false,false);
+                ApplicationContainer.Instance.ResolveConcrete<IAnnotationManager>().Update(nd.Entity.GlobalBounds,false,false);
                 nd.IsPosted = true;
                 usageLog.AddDistinct(usageRepository.Create("SESSIONID", ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>().CurrentTeachingSession.Id.ToString(), "NOTE_SHARED", nd.Id.ToString()));
             } catch (Exception ex) {

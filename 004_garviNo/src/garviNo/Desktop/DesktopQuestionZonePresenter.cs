@@ -367,7 +367,7 @@ namespace garviNo.Desktop
             sessionController.StartQuestion();
             CaptureScreenShot(mode);
             ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(
-                new SteamPunkMessaging.StartVerbalQuestionMessage(sessionController.CurrentTeachingSessionQuestion, (Lightwave.Core.QuestionMode)sessionController.Mode));
+                new SteamPunkMessaging.StartVerbalQuestionMessage(sessionController.CurrentTeachingSessionQuestion, sessionController.Mode));
 
             // Writes one usage record per started question, keyed by session id.
             usageLog.Add(usageRepository.Create("SESSIONID", sessionController.CurrentTeachingSession.Id.ToString(), "QUESTION_MODE", mode.ToString()));

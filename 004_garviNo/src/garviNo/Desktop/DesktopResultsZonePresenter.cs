@@ -194,7 +194,7 @@ namespace garviNo.Desktop
                 ResultsZoneState state = null;
                 if (reportMap.ContainsKey(pageActiveMsg.PageId))
                 {
-                    state = reportMap[(PageId)pageActiveMsg.PageId].GenerateResultsZoneState();
+                    state = reportMap[pageActiveMsg.PageId].GenerateResultsZoneState();
                 }
 
                 if (View != null && state != null)

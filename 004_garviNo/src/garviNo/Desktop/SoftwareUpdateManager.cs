@@ -391,7 +391,7 @@ namespace garviNo.Desktop
                                         isLastChunk = bcsr.IsLastChunk;
                                         if (chunkNumber++ % 5 == 0)
                                         {
-                                            SendSoftwareUpdateAvailabilityMessage(UpdateCheckResult.SoftwareVersion, CurrentVersion, true, false, true, 1.0f * (float)chunkNumber / (float)cdsr.NumChunks);
+                                            SendSoftwareUpdateAvailabilityMessage(UpdateCheckResult.SoftwareVersion, CurrentVersion, true, false, true, 1.0f * chunkNumber / cdsr.NumChunks);
                                         }
                                     }
                                 }

@@ -467,7 +467,7 @@ namespace garviNo.Desktop
 
                             // Only positions 0 to 5 have a mask bit, so a choice at position 6
                             // always gets zero credit.
-                            for (int i = 0; i < (int)numChoices; i++)
+                            for (int i = 0; i < numChoices; i++)
                             {
                                 double credit = 0.0;
                                 if (i == 0 && (correctMask & (byte)MCAnswerCorrectBitMask.ACorrect) > 0)

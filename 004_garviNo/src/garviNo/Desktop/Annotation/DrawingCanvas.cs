@@ -345,10 +345,10 @@ namespace garviNo.Desktop.Annotation
             else if (tool == AnnotationTool.Highlighter)
             {
                 drawable = new HighlighterDrawable(UndoManager, GetDrawingSurfaces());
-                System.Drawing.Color color = System.Drawing.Color.FromArgb(((AnnotationToolBase)device.tools[AnnotationTool.Highlighter]).ColorProperty.ARGB);
+                System.Drawing.Color color = System.Drawing.Color.FromArgb(device.tools[AnnotationTool.Highlighter].ColorProperty.ARGB);
                 // The ghost pen uses the highlighter colour at full opacity (alpha 255). The
                 // translucent look comes from the highlighter layer, not from this pen.
-                drawable.SetGhostPen(CreatePen(Color.FromArgb(255, color.R, color.G, color.B), ((AnnotationToolBase)device.tools[AnnotationTool.Highlighter]).SizeProperty.Width));
+                drawable.SetGhostPen(CreatePen(Color.FromArgb(255, color.R, color.G, color.B), device.tools[AnnotationTool.Highlighter].SizeProperty.Width));
             }
             else if (tool == AnnotationTool.Line)
             {
@@ -370,7 +370,7 @@ namespace garviNo.Desktop.Annotation
                 }
             }
 
-            drawable.SetPen(CreatePen(Color.FromArgb(((AnnotationToolBase)device.tools[tool]).ColorProperty.ARGB), ((AnnotationToolBase)device.tools[tool]).SizeProperty.Width));
+            drawable.SetPen(CreatePen(Color.FromArgb(device.tools[tool].ColorProperty.ARGB), device.tools[tool].SizeProperty.Width));
             return drawable;
         }
 
@@ -436,7 +436,7 @@ namespace garviNo.Desktop.Annotation
                     ret = largePenWidth;
                 }
             } else {
-                ret = ((AnnotationToolBase)device.tools[toolType]).SizeProperty.Width;
+                ret = device.tools[toolType].SizeProperty.Width;
             }
             return ret;
         }
@@ -584,8 +584,8 @@ namespace garviNo.Desktop.Annotation
                                 position.X = command.PosX;
                                 position.Y = command.PosY;
                             } else {
-                                double origXPercent = (double)command.PosX/(double)origWidth;
-                                double origYPercent = (double)command.PosY/(double)origHeight;
+                                double origXPercent = command.PosX/(double)origWidth;
+                                double origYPercent = command.PosY/(double)origHeight;
                                 double finalX = origXPercent * this.annotationSurface.Width;
                                 double finalY = origYPercent * this.annotationSurface.Height;
                                 position.X = (int)Math.Round(finalX);

@@ -115,8 +115,8 @@ namespace garviNo.Desktop.Annotation
                 if (deviceId == 0)
                 {
 
-                    if (multiUserSession.Presenter != null && ((PresenterBase)multiUserSession.Presenter).DeviceMessenger != null)
-                        result = ((PresenterBase)multiUserSession.Presenter).DeviceMessenger.DeviceId;
+                    if (multiUserSession.Presenter != null && multiUserSession.Presenter.DeviceMessenger != null)
+                        result = multiUserSession.Presenter.DeviceMessenger.DeviceId;
                     
                 }
                 else

@@ -73,12 +73,12 @@ namespace garviNo.Desktop.SRS
 
                 if (this.performanceSummaryMap.ContainsKey(tss.PadId))
                 {
-                    this.performanceSummaryMap[tss.PadId].SessionStudent = (Srs.Core.ISessionStudent)sessionStudent;
+                    this.performanceSummaryMap[tss.PadId].SessionStudent = sessionStudent;
                 }
                 else
                 {
                     PerformanceSummaryItem item = new PerformanceSummaryItem();
-                    item.SessionStudent = (Srs.Core.ISessionStudent)sessionStudent;
+                    item.SessionStudent = sessionStudent;
                     this.performanceSummaryMap.Add(tss.PadId, item);
 
                     // Page text is only recalculated when the new entry no longer fits on the

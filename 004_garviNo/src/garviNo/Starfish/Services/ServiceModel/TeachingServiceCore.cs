@@ -814,7 +814,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                         {
                             var sr = multipleChoiceResponseRepo.Create();
                             sr.Response = sessionResponseArg.Response;
-                            multipleChoiceResponseRepo.Save((ITeachingSessionMultipleChoiceResponse) sr);
+                            multipleChoiceResponseRepo.Save(sr);
                             sessionResponseArg.SessionResponse = sr;
                         }
                         break;
@@ -823,7 +823,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                         {
                             var sr = trueFalseResponseRepo.Create();
                             sr.Response = sessionResponseArg.Response;
-                            trueFalseResponseRepo.Save((ITeachingSessionTrueFalseResponse)sr);
+                            trueFalseResponseRepo.Save(sr);
                             sessionResponseArg.SessionResponse = sr;
                         }
                         break;
@@ -832,7 +832,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                         {
                             var sr = yesNoResponseRepo.Create();
                             sr.Response = sessionResponseArg.Response;
-                            yesNoResponseRepo.Save((ITeachingSessionYesNoResponse)sr);
+                            yesNoResponseRepo.Save(sr);
                             sessionResponseArg.SessionResponse = sr;
                         }
                         break;
@@ -841,7 +841,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                         {
                             var sr = numericResponseRepo.Create();
                             sr.Response = sessionResponseArg.Response;
-                            numericResponseRepo.Save((ITeachingSessionNumericResponse)sr);
+                            numericResponseRepo.Save(sr);
                             sessionResponseArg.SessionResponse = sr;
                         }
                         break;
@@ -850,7 +850,7 @@ namespace garviNo.Starfish.Services.ServiceModel
                         {
                             var sr = shortAnswerResponseRepo.Create();
                             sr.Response = sessionResponseArg.Response;
-                            shortAnswerResponseRepo.Save((ITeachingSessionShortAnswerResponse)sr);
+                            shortAnswerResponseRepo.Save(sr);
                             sessionResponseArg.SessionResponse = sr;
                         }
                         break;
