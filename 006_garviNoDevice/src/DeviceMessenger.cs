@@ -707,7 +707,7 @@ namespace garviNo.Device {
                 var chunk = Math.Min(length - offset, receiveBufferSize);
 
                 if (inboundPayload.Length < offset + chunk) {
-                    var grown = new byte[(int)Math.Min((long)length, Math.Max((long)offset + chunk, (long)inboundPayload.Length * 2))];
+                    var grown = new byte[(int)Math.Min(length, Math.Max((long)offset + chunk, (long)inboundPayload.Length * 2))];
                     Array.Copy(inboundPayload, grown, offset);
                     inboundPayload = grown;
                 }

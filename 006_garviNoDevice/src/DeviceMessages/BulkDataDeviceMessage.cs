@@ -312,7 +312,7 @@ namespace garviNo.Device.DeviceMessages
 			BulkDataDeviceMessage msg = new BulkDataDeviceMessage { ContentOwner = contentOwner, Name = name, DataID = DataId };
 			// For example, 250 KB of data gives ceil(256000 / 102400) = 3 packets. An empty stream
 			// gives 0 packets and the loop never runs.
-			msg.TotalPackets = (int)Math.Ceiling((double)bytesTotal / (double)packetSize);
+			msg.TotalPackets = (int)Math.Ceiling(bytesTotal / (double)packetSize);
 
 			log.Debug(string.Format("Sending stream with total length of [{0}] bytes [{1} packets] to {2} devices",
 				bytesTotal, msg.TotalPackets, deviceCount));

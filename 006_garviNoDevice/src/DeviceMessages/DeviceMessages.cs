@@ -434,7 +434,7 @@ namespace garviNo.Device.DeviceMessages
         {
             this.MinutesRemaining = reader.ReadInt32();
             this.SecondsRemaining = reader.ReadInt32();
-            this.IsTimerRunning = reader.ReadByte() == (byte)1;
+            this.IsTimerRunning = reader.ReadByte() == 1;
         }
 
         public override void WritePacket(BinaryWriter writer)
