@@ -395,7 +395,7 @@ namespace garviNo.Cornerstone.Domain.Entities {
 				// Each choice with positive credit gets an equal share, e.g. three correct choices
 				// get 1/3 each. Because shares stay positive, later calls still count these
 				// choices as correct and rebalance them.
-				c.CreditValue = (double) 1 / (double) ( responseChoices.Count );
+				c.CreditValue = 1 / (double) ( responseChoices.Count );
 			}
 		}
 
