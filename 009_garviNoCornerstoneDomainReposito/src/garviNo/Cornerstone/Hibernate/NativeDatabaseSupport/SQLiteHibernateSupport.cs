@@ -109,7 +109,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 		{
 			string commandText = "UPDATE " + tableName + " SET " + columnName + " = @newValue WHERE " + columnName + " = @origValue";
 			ExecuteSQLCommand(commandText, "Failed to replace " + columnName + " in " + tableName,
-				new SqliteParameter("@newValue", (object)newValue), new SqliteParameter("@origValue", (object)origValue));
+				new SqliteParameter("@newValue", newValue), new SqliteParameter("@origValue", origValue));
 		}
 
 		/// <summary>
@@ -340,7 +340,7 @@ namespace garviNo.Cornerstone.Hibernate.NativeDatabaseSupport
 			string errorText = "Failed to update the database version";
 			// Writes the running application's version into every ServerSettings row; if the table
 			// has no rows, nothing is stamped.
-			ExecuteSQLCommand(commandText, errorText, new SqliteParameter("@version", (object)versionInformation.ApplicationVersion));
+			ExecuteSQLCommand(commandText, errorText, new SqliteParameter("@version", versionInformation.ApplicationVersion));
 		}
 
 		/// <summary>
