@@ -21,8 +21,8 @@ namespace garviNo.Cornerstone.DomainLibrary
 		{
 			// Both dependencies are resolved from the container in the constructor, so the
 			// container must be configured before any subclass is created.
-			translator = (IEntityTranslator<E, D>)ApplicationContainer.Instance.ResolveConcrete<T>();
-			repository = (IRepository<E>)ApplicationContainer.Instance.ResolveConcrete<R>();
+			translator = ApplicationContainer.Instance.ResolveConcrete<T>();
+			repository = ApplicationContainer.Instance.ResolveConcrete<R>();
 		}
 
 		public IEntityTranslator<E, D> Translator

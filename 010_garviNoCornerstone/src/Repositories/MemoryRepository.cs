@@ -427,7 +427,7 @@ namespace garviNo.Cornerstone.Repositories
 
         public virtual void ChangeEntityId(Guid origId, Guid newId)
         {
-            IEntity ent = (IEntity)GetById(origId);
+            IEntity ent = GetById(origId);
             if( ent != null )
             {
                 RemoveEntity(ent);
