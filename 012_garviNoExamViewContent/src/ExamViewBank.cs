@@ -1037,13 +1037,13 @@ namespace garviNo.ExamViewContent
                             {
                                 if (UTF32Byte[index] != 0 && UTF32Byte[index] != 240)
                                 {
-                                    if (WPEquation.SymbolCharTable.ContainsKey((int)UTF32Byte[index]))
+                                    if (WPEquation.SymbolCharTable.ContainsKey(UTF32Byte[index]))
                                     {
-                                        ForSymbol += Char.ConvertFromUtf32(WPEquation.SymbolCharTable[(int)UTF32Byte[index]]);
+                                        ForSymbol += Char.ConvertFromUtf32(WPEquation.SymbolCharTable[UTF32Byte[index]]);
                                     }
                                     else
                                     {
-                                        ForSymbol += Char.ConvertFromUtf32((int)UTF32Byte[index]);
+                                        ForSymbol += Char.ConvertFromUtf32(UTF32Byte[index]);
                                     }
                                 }
                             }
@@ -1059,13 +1059,13 @@ namespace garviNo.ExamViewContent
                             {
                                 if (utfby[i] != 0 && utfby[i] != 240)
                                 {
-                                    if (WPEquation.SymbolCharTable.ContainsKey((int)utfby[i]))
+                                    if (WPEquation.SymbolCharTable.ContainsKey(utfby[i]))
                                     {
-                                        temp += Char.ConvertFromUtf32(WPEquation.SymbolCharTable[(int)utfby[i]]);
+                                        temp += Char.ConvertFromUtf32(WPEquation.SymbolCharTable[utfby[i]]);
                                     }
                                     else
                                     {
-                                        temp += Char.ConvertFromUtf32((int)utfby[i]);
+                                        temp += Char.ConvertFromUtf32(utfby[i]);
                                     }
                                 }
                             }

@@ -677,7 +677,7 @@ namespace garviNo.ExamViewContent
 					this.stateNames[index] = string.Empty + BitConverter.ToString(reader.ReadBytes(4));
 				this.show = new bool[6];
 				for (int index = 0; index < 6; ++index)
-					this.show[index] = (int)reader.ReadInt16() > 0;
+					this.show[index] = reader.ReadInt16() > 0;
 				this.prefFlags = (char)reader.ReadByte();
 				gFont[] gFontArray = new gFont[5];
 				for (int index = 0; index < 5; ++index)
@@ -692,14 +692,14 @@ namespace garviNo.ExamViewContent
 					gFontArray[index].pointSize = reader.ReadUInt16();
 					gFontArray[index].textColor = reader.ReadUInt32();
 				}
-				this.answerStyle = (int)reader.ReadInt16();
-				this.numberStyle = (int)reader.ReadInt16();
-				this.numQuestions = (int)reader.ReadInt16();
-				this.numNarratives = (int)reader.ReadInt16();
-				this.numMatchingGroups = (int)reader.ReadInt16();
+				this.answerStyle = reader.ReadInt16();
+				this.numberStyle = reader.ReadInt16();
+				this.numQuestions = reader.ReadInt16();
+				this.numNarratives = reader.ReadInt16();
+				this.numMatchingGroups = reader.ReadInt16();
 				this.typeOrder = new int[12];
 				for (int index = 0; index < 12; ++index)
-					this.typeOrder[index] = (int)reader.ReadInt16();
+					this.typeOrder[index] = reader.ReadInt16();
 
 				InitEquationTemplates();
 
@@ -866,13 +866,13 @@ namespace garviNo.ExamViewContent
 					// NOW READ THE WORD PROCESSOR BLOCK THAT IS THE QUESTION AND THE ANSWER
 					if( (questionOffset -8) > 0)
 					{
-						reader.BaseStream.Seek((long)(questionOffset - 8), SeekOrigin.Begin);
+						reader.BaseStream.Seek(questionOffset - 8, SeekOrigin.Begin);
 						ReadWPData(reader);
 					}
 
 					if( (answerOffset - 8) > 0)
 					{
-						reader.BaseStream.Seek((long)(answerOffset - 8), SeekOrigin.Begin);
+						reader.BaseStream.Seek(answerOffset - 8, SeekOrigin.Begin);
 						ReadWPData(reader);
 					}
 				}
@@ -886,7 +886,7 @@ namespace garviNo.ExamViewContent
 					reader.ReadBytes(2); //one of the strings is on a 4 byte boundry
 					wpNarrativeOffset = reader.ReadInt32();
 					current += 40;
-					reader.BaseStream.Seek((long)(wpNarrativeOffset - 8), SeekOrigin.Begin);
+					reader.BaseStream.Seek(wpNarrativeOffset - 8, SeekOrigin.Begin);
 					ReadWPData(reader);
 				}
 		
@@ -899,7 +899,7 @@ namespace garviNo.ExamViewContent
 					numColumns = reader.ReadInt16();
 					choicesOffset = reader.ReadInt32();
 					current += 16; // the two 16 bit values are on the 4 byte boundries
-					reader.BaseStream.Seek((long)(choicesOffset - 8), SeekOrigin.Begin);
+					reader.BaseStream.Seek(choicesOffset - 8, SeekOrigin.Begin);
 					ReadWPData(reader);
 				}
 			}
@@ -931,7 +931,7 @@ namespace garviNo.ExamViewContent
 			byte[] buffer = new byte[4];
 
 			//read structure record from narrative - WPPackedRecord record
-			long dataSize = (int)reader.ReadInt32();
+			long dataSize = reader.ReadInt32();
 			long available = reader.BaseStream.Length - reader.BaseStream.Position;
 			byte[] block = reader.ReadBytes((int)Math.Min(dataSize - 4, available));
 			MemoryStream ms = new MemoryStream(block);

@@ -2180,7 +2180,7 @@ namespace garviNo.ExamViewContent
             data = new byte[4];
             ms.Read(data, 0, 4);
             pict.pDIB.biClrImportant = BitConverter.ToUInt32(data, 0);
-            ms.Read(data, 0, (Int32)3);
+            ms.Read(data, 0, 3);
             if (pict.pDIB.biSizeImage > (UInt64)Math.Max(0, ms.Length - ms.Position))
             {
                 throw new InvalidDataException("Picture image size exceeds the picture block size.");
@@ -2208,7 +2208,7 @@ namespace garviNo.ExamViewContent
             Int32 textOffset = 32;
             ms.Seek(textOffset, SeekOrigin.Begin);
             tempBuf = new byte[dataSizeStringBytes];
-            ms.Read(tempBuf, 0, (Int32)dataSizeStringBytes);
+            ms.Read(tempBuf, 0, dataSizeStringBytes);
             String result = ConvertByteArrayToString(tempBuf);
 
             Int32 eqTotalSize = dataSizeEquationBytes - 244;
@@ -2596,16 +2596,16 @@ namespace garviNo.ExamViewContent
                         ms.Read(buff, 0, sizeof(UInt32));
                         dest[i].info.picture.pictureSize = BitConverter.ToUInt32(buff, 0);
                         buff = new byte[EQ_EMBELL_FROWN];
-                        ms.Read(buff, 0, (Int32)EQ_EMBELL_FROWN);
+                        ms.Read(buff, 0, EQ_EMBELL_FROWN);
                         dest[i].info.picture.pictureName = ConvertByteArrayToString(buff);
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.picture.xOffset = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.picture.yOffset = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.picture.width = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.picture.height = ConvertByteArrayToString(buff);
                         ms.Seek(eqSize, SeekOrigin.Begin);//We need to jump back, otherwise the second string will be wrong
                         ms.Seek(1060, SeekOrigin.Current);//Now Seek inside the equation block by 1060
@@ -2652,7 +2652,7 @@ namespace garviNo.ExamViewContent
                     case GRAPH_EQ_FUNCY:
                     case GRAPH_EQ_FUNCR:
                         buff = new byte[EQ_CODE_MIDDLEUPPERHORZBRACE];
-                        ms.Read(buff, 0, (Int32)EQ_CODE_MIDDLEUPPERHORZBRACE);
+                        ms.Read(buff, 0, EQ_CODE_MIDDLEUPPERHORZBRACE);
                         dest[i].info.function.f = ConvertByteArrayToString(buff);
                         break;
                     case GRAPH_EQ_PARABOLA:
@@ -2660,11 +2660,11 @@ namespace garviNo.ExamViewContent
                         ms.Read(buff, 0, sizeof(Int32));
                         dest[i].info.parabola.type = BitConverter.ToInt32(buff, 0);
                         buff = new byte[32];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.parabola.a = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.parabola.h = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.parabola.k = ConvertByteArrayToString(buff);
                         break;
                     case GRAPH_EQ_CIRCLE:
@@ -2672,11 +2672,11 @@ namespace garviNo.ExamViewContent
                         ms.Read(buff, 0, sizeof(Int32));
                         dest[i].info.circle.type = BitConverter.ToInt32(buff, 0);
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.circle.r = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.circle.h = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.circle.k = ConvertByteArrayToString(buff);
                         break;
                     case GRAPH_EQ_ELLIPSE:
@@ -2684,13 +2684,13 @@ namespace garviNo.ExamViewContent
                         ms.Read(buff, 0, sizeof(Int32));
                         dest[i].info.ellipse.type = BitConverter.ToInt32(buff, 0);
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.ellipse.a = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.ellipse.b = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.ellipse.h = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.ellipse.k = ConvertByteArrayToString(buff);
                         break;
                     case GRAPH_EQ_HYPERBOLA:
@@ -2698,23 +2698,23 @@ namespace garviNo.ExamViewContent
                         ms.Read(buff, 0, sizeof(Int32));
                         dest[i].info.hyperbola.type = BitConverter.ToInt32(buff, 0);
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.hyperbola.a = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.hyperbola.b = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.hyperbola.h = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.hyperbola.k = ConvertByteArrayToString(buff);
                         break;
                     case GRAPH_EQ_POINT:
                     case GRAPH_EQ_LINEPOINT:
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.point.x = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.point.y = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.point.labelText = ConvertByteArrayToString(buff);
                         buff = new byte[sizeof(Int32)];
                         ms.Read(buff, 0, sizeof(Int32));
@@ -2749,11 +2749,11 @@ namespace garviNo.ExamViewContent
                         for (Int32 j = 0; j < 2; j++)
                         {
                             buff = new byte[16];
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.segment.point[j].x = ConvertByteArrayToString(buff);
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.segment.point[j].y = ConvertByteArrayToString(buff);
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.segment.point[j].labelText = ConvertByteArrayToString(buff);
                             buff = new byte[sizeof(Int32)];
                             ms.Read(buff, 0, sizeof(Int32));
@@ -2788,21 +2788,21 @@ namespace garviNo.ExamViewContent
                         ms.Read(buff, 0, sizeof(Int32));
                         dest[i].info.polynomial.type = BitConverter.ToInt32(buff, 0);
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.polynomial.scaleFactor = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.polynomial.verticalShift = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.polynomial.slopeAtZero = ConvertByteArrayToString(buff);
                         dest[i].info.polynomial.point = new WPGraphEqPointRecordW[2];
                         for (Int32 j = 0; j < 2; j++)
                         {
                             buff = new byte[16];
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.polynomial.point[j].x = ConvertByteArrayToString(buff);
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.polynomial.point[j].y = ConvertByteArrayToString(buff);
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.polynomial.point[j].labelText = ConvertByteArrayToString(buff);
                             buff = new byte[sizeof(Int32)];
                             ms.Read(buff, 0, sizeof(Int32));
@@ -2834,23 +2834,23 @@ namespace garviNo.ExamViewContent
                         break;
                     case GRAPH_EQ_PARAMETRIC:
                         buff = new byte[EQ_CODE_MIDDLEUPPERHORZBRACE];
-                        ms.Read(buff, 0, (Int32)EQ_CODE_MIDDLEUPPERHORZBRACE);
+                        ms.Read(buff, 0, EQ_CODE_MIDDLEUPPERHORZBRACE);
                         dest[i].info.parametric.f = ConvertByteArrayToString(buff);
                         buff = new byte[EQ_CODE_MIDDLEUPPERHORZBRACE];
-                        ms.Read(buff, 0, (Int32)EQ_CODE_MIDDLEUPPERHORZBRACE);
+                        ms.Read(buff, 0, EQ_CODE_MIDDLEUPPERHORZBRACE);
                         dest[i].info.parametric.g = ConvertByteArrayToString(buff);
                         break;
                     case GRAPH_EQ_NORMALCURVE:
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.normal.mean = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.normal.standardDeviation = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.normal.shadeMin = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.normal.shadeMax = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.normal.scale = ConvertByteArrayToString(buff);
                         buff = new byte[sizeof(Int32)];
                         ms.Read(buff, 0, sizeof(Int32));
@@ -2858,23 +2858,23 @@ namespace garviNo.ExamViewContent
                         break;
                     case GRAPH_EQ_SHAPE:
                         buff = new byte[EQ_EMBELL_FROWN];
-                        ms.Read(buff, 0, (Int32)EQ_EMBELL_FROWN);
+                        ms.Read(buff, 0, EQ_EMBELL_FROWN);
                         dest[i].info.shape.shapeName = ConvertByteArrayToString(buff);
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.shape.xOffset = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.shape.yOffset = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.shape.width = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.shape.height = ConvertByteArrayToString(buff);
                         break;
                     case GRAPH_EQ_TEXT:
                         buff = new byte[sizeof(UInt16)];
                         ms.Read(buff, 0, sizeof(UInt16));
                         buff = new byte[EQ_EMBELL_FROWN];
-                        ms.Read(buff, 0, (Int32)EQ_EMBELL_FROWN);
+                        ms.Read(buff, 0, EQ_EMBELL_FROWN);
                         dest[i].info.text.text = ConvertByteArrayToString(buff);
                         buff = new byte[sizeof(UInt16)];
                         ms.Read(buff, 0, sizeof(UInt16));
@@ -2897,28 +2897,28 @@ namespace garviNo.ExamViewContent
                         dest[i].info.text.fontInfo.textColor = BitConverter.ToUInt32(buff, 0);
                         ms.Read(buff, 0, sizeof(UInt16));
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.text.centerX = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.text.centerY = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.text.rotation = ConvertByteArrayToString(buff);
                         break;
                     case GRAPH_EQ_PIECHART:
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.piechart.xOffset = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.piechart.yOffset = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.piechart.width = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.piechart.height = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.piechart.startAngle = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.piechart.pieHeight = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.piechart.gap = ConvertByteArrayToString(buff);
                         buff = new byte[sizeof(Int32)];
                         ms.Read(buff, 0, sizeof(Int32));
@@ -2946,11 +2946,11 @@ namespace garviNo.ExamViewContent
                         for (Int32 j = 0; j < 12; j++)
                         {
                             buff = new byte[16];
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.piechart.slice[j].degree = ConvertByteArrayToString(buff);
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.piechart.slice[j].label = ConvertByteArrayToString(buff);
-                            ms.Read(buff, 0, (Int32)16);
+                            ms.Read(buff, 0, 16);
                             dest[i].info.piechart.slice[j].explodeDistance = ConvertByteArrayToString(buff);
                             buff = new byte[sizeof(Int32)];
                             ms.Read(buff, 0, sizeof(Int32));
@@ -2974,11 +2974,11 @@ namespace garviNo.ExamViewContent
                         break;
                     case GRAPH_EQ_POINTTHETA:
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.pointTheta.r = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.pointTheta.theta = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.pointTheta.labelText = ConvertByteArrayToString(buff);
                         buff = new byte[sizeof(Int32)];
                         ms.Read(buff, 0, sizeof(Int32));
@@ -3012,11 +3012,11 @@ namespace garviNo.ExamViewContent
                         ms.Read(buff, 0, sizeof(Int32));
                         dest[i].info.ray.type = BitConverter.ToInt32(buff, 0);
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.ray.endPoint.x = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.ray.endPoint.y = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.ray.endPoint.labelText = ConvertByteArrayToString(buff);
                         buff = new byte[sizeof(Int32)];
                         ms.Read(buff, 0, sizeof(Int32));
@@ -3047,15 +3047,15 @@ namespace garviNo.ExamViewContent
                         break;
                     case GRAPH_EQ_BOXWHISKER:
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.boxWhisker.lowerExtreme = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.boxWhisker.lowerQuartile = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.boxWhisker.median = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.boxWhisker.upperQuartile = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.boxWhisker.upperExtreme = ConvertByteArrayToString(buff);
                         buff = new byte[sizeof(Int32)];
                         ms.Read(buff, 0, sizeof(Int32));
@@ -3063,11 +3063,11 @@ namespace garviNo.ExamViewContent
                         break;
                     case GRAPH_EQ_VECTOR:
                         buff = new byte[16];
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.vector.startValue = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.vector.endValue = ConvertByteArrayToString(buff);
-                        ms.Read(buff, 0, (Int32)16);
+                        ms.Read(buff, 0, 16);
                         dest[i].info.vector.labelText = ConvertByteArrayToString(buff);
                         ms.Read(buff, 0, sizeof(UInt16));
                         dest[i].info.vector.fontInfo.dataMask = BitConverter.ToUInt16(buff, 0);
@@ -3105,7 +3105,7 @@ namespace garviNo.ExamViewContent
                 ms.Read(buff, 0, 2);
                 rec.justification = BitConverter.ToInt16(buff, 0);
                 buff = new byte[EQ_CODE_RIGHTPAREN];
-                ms.Read(buff, 0, (Int32)EQ_CODE_RIGHTPAREN);
+                ms.Read(buff, 0, EQ_CODE_RIGHTPAREN);
                 rec.fieldName = GetString(ConvertByteArrayToString(buff));
                 ms.Read(buff, 0, 1);
             }

@@ -1349,7 +1349,7 @@ namespace garviNo.ExamViewContent
 								tag.groupID = reader.ReadInt32();
 								tag.groupBankID = reader.ReadInt32();
 								tag.answer = reader.ReadInt32();
-								position += (long)12;
+								position += 12;
 								reader.ReadBytes(4);
 								position += 4;
 							}
@@ -1572,7 +1572,7 @@ namespace garviNo.ExamViewContent
 					numColumns = reader.ReadInt32();
 					choicesOffset = reader.ReadInt32();
 
-					position += (long)20;
+					position += 20;
 
 					reader.BaseStream.Seek(choicesOffset - 16, SeekOrigin.Begin);
 					ReadWPData(reader);
@@ -1648,7 +1648,7 @@ namespace garviNo.ExamViewContent
 			memStream.Read(temp, 0, 4);
 			packHeader.contentFlags = System.BitConverter.ToInt32(temp, 0);
 
-			const Int64 headerSize = (Int64)(15L * 4L);
+			const Int64 headerSize = 15L * 4L;
 
 			Int64 textOffset = headerSize;
 			Int64 rulerOffset = textOffset + (packHeader.textLength + 1) * 1;
@@ -1678,7 +1678,7 @@ namespace garviNo.ExamViewContent
 				objectOffset = cellOffset + packHeader.numCells * 52;
 			}
 			
-			memStream.Seek((Int64)(textOffset - 4), SeekOrigin.Begin);
+			memStream.Seek(textOffset - 4, SeekOrigin.Begin);
 			byte[] buf = new byte[1000];
 			memStream.Read(buf, 0, 1000);
 			string tempString1 = ConvertByteArrayToString(buf);
@@ -1691,7 +1691,7 @@ namespace garviNo.ExamViewContent
 			}
 			WPObjectRecord[] objectData = new WPObjectRecord[packHeader.numObjects];
 
-			memStream.Seek((Int64)(objectOffset - 4), SeekOrigin.Begin);
+			memStream.Seek(objectOffset - 4, SeekOrigin.Begin);
 			string[] mathMLEquation = new string[packHeader.numObjects];
 			for (int i = 0; i < packHeader.numObjects; ++i)
 			{
@@ -1973,7 +1973,7 @@ namespace garviNo.ExamViewContent
 			string[] styleName = new string[9];
 			for (int m = 0; m < 9; m++)
 			{
-				int ix = (int)prefs.defaultStyleData[m].nameOffset;
+				int ix = prefs.defaultStyleData[m].nameOffset;
 				styleName[m] = GetString(prefs.fontName.Substring(ix));
 			}
 
@@ -1991,12 +1991,12 @@ namespace garviNo.ExamViewContent
 
 			while (!done)
 			{
-				if (EquationText[index] == (byte)EQ_CODE_END_OF_SLOT
-					|| EquationText[index] == (byte)EQ_CODE_TEMPLATE
-					|| EquationText[index] == (byte)EQ_CODE_VARIABLE
-					|| EquationText[index] == (byte)EQ_CODE_SHAPE
-					|| EquationText[index] == (byte)EQ_CODE_STYLECHANGE
-					|| EquationText[index] == (byte)EQ_CODE_CARRIAGE_RETURN)
+				if (EquationText[index] == EQ_CODE_END_OF_SLOT
+					|| EquationText[index] == EQ_CODE_TEMPLATE
+					|| EquationText[index] == EQ_CODE_VARIABLE
+					|| EquationText[index] == EQ_CODE_SHAPE
+					|| EquationText[index] == EQ_CODE_STYLECHANGE
+					|| EquationText[index] == EQ_CODE_CARRIAGE_RETURN)
 				{
 					if (count > 0) count = 0;
 				}

@@ -104,7 +104,7 @@ namespace garviNo.ExamViewContent
             String wpData = ConvertByteArrayToString(text);
 
             /* Get the objects */
-            if (packed.numObjects < 0 || (Int64)packed.numObjects * 72 > blob.Length)
+            if (packed.numObjects < 0 || packed.numObjects * 72 > blob.Length)
             {
                 throw new InvalidDataException("Object count exceeds the document block.");
             }

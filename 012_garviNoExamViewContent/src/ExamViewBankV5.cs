@@ -1083,7 +1083,7 @@ namespace garviNo.ExamViewContent
                 {
                     stream.Seek((long)(wpData.objectList[i].objectData - 4), SeekOrigin.Begin);
                     stream.Read(buffer, 0, 4);
-                    long maxsize = (long)BitConverter.ToInt32(buffer, 0);
+                    long maxsize = BitConverter.ToInt32(buffer, 0);
                     CheckLength(stream, maxsize);
                     oConvert.oldBlock = new byte[maxsize];
                     stream.Read(oConvert.oldBlock, 0, (int)maxsize);
@@ -1121,7 +1121,7 @@ namespace garviNo.ExamViewContent
                             break;
                     }
                 }
-                stream.Seek((long)pos, SeekOrigin.Begin);
+                stream.Seek(pos, SeekOrigin.Begin);
             }
             ExamViewUtilities.AddingObjectPlaceHolders(objtype,wpData);
             return wpData;
@@ -1404,7 +1404,7 @@ namespace garviNo.ExamViewContent
                 stream.Read(buffer, 0, 2);
                 buffer = new byte[4];
                 stream.Read(buffer, 0, 4);
-                oGraph.axis[i].fontInfo.TextFace = (uint)BitConverter.ToUInt32(buffer, 0);
+                oGraph.axis[i].fontInfo.TextFace = BitConverter.ToUInt32(buffer, 0);
                 stream.Read(buffer, 0, 4);
                 oGraph.axis[i].fontInfo.TextMask = BitConverter.ToUInt32(buffer, 0);
                 stream.Read(buffer, 0, 2);
@@ -1429,14 +1429,14 @@ namespace garviNo.ExamViewContent
 
             //file position for reading WPGraphEquationRecord_260
             stream.Seek(WP_GRAPH_EQUATIONRECORD_PACKED_SIZE, SeekOrigin.Begin);
-            long Ipos = (long)WP_GRAPH_EQUATIONRECORD_PACKED_SIZE;
+            long Ipos = WP_GRAPH_EQUATIONRECORD_PACKED_SIZE;
             CheckLength(stream, oGraph.numEquations);
             oGraph.wpEq = new WPGraphEquationRecordW[oGraph.numEquations];
             for (int j = 0; j < oGraph.numEquations; j++)
             {
                 oGraph.wpEq[j] = new WPGraphEquationRecordW();
 
-                stream.Seek((long)(Ipos), SeekOrigin.Begin);
+                stream.Seek(Ipos, SeekOrigin.Begin);
                 i = (int)stream.Position;
 
                 buffer = new byte[81];
@@ -1479,7 +1479,7 @@ namespace garviNo.ExamViewContent
                         stream.Read(buffer, 0, 4);
                         stream.Read(buffer, 0, 4);
                         oGraph.wpEq[j].info.picture = new WPGraphEqPictureRecordW();
-                        oGraph.wpEq[j].info.picture.pictureSize = (uint)BitConverter.ToUInt32(buffer, 0);
+                        oGraph.wpEq[j].info.picture.pictureSize = BitConverter.ToUInt32(buffer, 0);
                         buffer = new byte[31];
                         stream.Read(buffer, 0, 31);
                         oGraph.wpEq[j].info.picture.pictureName = GetString(ConvertByteArrayToString(buffer));
@@ -2236,7 +2236,7 @@ namespace garviNo.ExamViewContent
 
             buffer = new byte[2];
             stream.Read(buffer, 0, 2);
-            _evField.FieldID = (short)BitConverter.ToInt16(buffer, 0);
+            _evField.FieldID = BitConverter.ToInt16(buffer, 0);
             stream.Read(buffer, 0, 2);
             _evField.Justification = BitConverter.ToInt16(buffer, 0);
             buffer = new byte[41];

@@ -20,7 +20,7 @@ namespace garviNo.ExamViewContent
                 byte[] entireContents = File.ReadAllBytes(filename);
                 ExamViewLoader loader = new ExamViewLoader();
                 using (FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
-                using (BinaryReader reader = new BinaryReader((Stream)fileStream))
+                using (BinaryReader reader = new BinaryReader(fileStream))
                 {
                     examViewContainer = loader.Load(reader, entireContents);
                     examViewContainer.FilePath = filename;

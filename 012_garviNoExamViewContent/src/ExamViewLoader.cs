@@ -107,7 +107,7 @@ namespace garviNo.ExamViewContent
                 // content, independent of where the file reader stopped.
                 using (MemoryStream memStream = new MemoryStream(substring))
                 {
-                    reader = new BinaryReader((Stream)memStream, Encoding.UTF8);
+                    reader = new BinaryReader(memStream, Encoding.UTF8);
                     examViewFile.Load(reader);
                 }
             }
@@ -123,7 +123,7 @@ namespace garviNo.ExamViewContent
 
                 using (MemoryStream memStream = new MemoryStream(decompressedBytes))
                 {
-                    reader = new BinaryReader((Stream)memStream);
+                    reader = new BinaryReader(memStream);
                     examViewFile.Load(reader);
                 }
             }

@@ -775,33 +775,33 @@ namespace garviNo.ExamViewContent
             // READ THE WORD PROCESSOR HEADER
             wppack.WPblockSize = Length;
             WPStream.Read(Block, 0, 4);
-            wppack.DataVersion = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.DataVersion = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.TextLength = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.TextLength = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumRulers = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumRulers = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumRulerData = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumRulerData = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumStyles = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumStyles = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumStyleData = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumStyleData = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumFontNames = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumFontNames = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumStyleSheets = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumStyleSheets = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumSections = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumSections = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumTables = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumTables = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumCells = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumCells = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.NumObjects = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.NumObjects = BitConverter.ToInt32(Block, 0);
             WPStream.Read(Block, 0, 4);
-            wppack.WideChars = (Int32)BitConverter.ToInt32(Block, 0) > 0;
+            wppack.WideChars = BitConverter.ToInt32(Block, 0) > 0;
             WPStream.Read(Block, 0, 4);
-            wppack.ContentFlags = (Int32)BitConverter.ToInt32(Block, 0);
+            wppack.ContentFlags = BitConverter.ToInt32(Block, 0);
 
             // EVERY COUNT MUST FIT INSIDE THE WORD PROCESSOR BLOCK
             CheckRecordCount(wppack.TextLength, 2, WPBlock.Length);
@@ -894,11 +894,11 @@ namespace garviNo.ExamViewContent
             {
                 wppack.rulerList[i] = new RulerRecord();
                 WPStream.Read(Block, 0, 4);
-                wppack.rulerList[i].beginPos = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.rulerList[i].beginPos = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.rulerList[i].dataIndex = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.rulerList[i].dataIndex = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerList[i].styleSheetID = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.rulerList[i].styleSheetID = BitConverter.ToUInt16(Block, 0);
                 // Drops the 2 pad bytes so the next ruler starts on its 12-byte boundary.
                 WPStream.Read(Block, 0, 2);
             }
@@ -910,49 +910,49 @@ namespace garviNo.ExamViewContent
             {
                 wppack.rulerDataList[i] = new RulerDataRecord();
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].left = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].left = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].right = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].right = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].first = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].first = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].just = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].just = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 4);
                 wppack.rulerDataList[i].rulerFlags = BitConverter.ToUInt32(Block, 0);
 
                 wppack.rulerDataList[i].border = new BorderRecord();
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].border.left = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.rulerDataList[i].border.left = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].border.top = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.rulerDataList[i].border.top = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].border.right = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.rulerDataList[i].border.right = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].border.bottom = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.rulerDataList[i].border.bottom = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].border.middle = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.rulerDataList[i].border.middle = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].border.gap = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.rulerDataList[i].border.gap = BitConverter.ToUInt16(Block, 0);
 
                 wppack.rulerDataList[i].shading = new ShadingRecord();
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].shading.patternType = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].shading.patternType = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 1);
                 wppack.rulerDataList[i].shading.foreColor = Block[0];
                 WPStream.Read(Block, 0, 1);
                 wppack.rulerDataList[i].shading.backColor = Block[0];
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].spaceBefore = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].spaceBefore = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].spaceAfter = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].spaceAfter = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].spaceType = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].spaceType = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].spaceValue = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].spaceValue = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].defaultTab = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].defaultTab = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.rulerDataList[i].numTabs = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.rulerDataList[i].numTabs = BitConverter.ToInt16(Block, 0);
                 // All 32 tab slots are always stored, whatever numTabs says, so all 32 are read to
                 // keep the record at 168 bytes.
                 wppack.rulerDataList[i].tab = new TabRecord[32];
@@ -960,7 +960,7 @@ namespace garviNo.ExamViewContent
                 {
                     wppack.rulerDataList[i].tab[j] = new TabRecord();
                     WPStream.Read(Block, 0, 2);
-                    wppack.rulerDataList[i].tab[j].position = (Int16)BitConverter.ToInt16(Block, 0);
+                    wppack.rulerDataList[i].tab[j].position = BitConverter.ToInt16(Block, 0);
                     WPStream.Read(Block, 0, 1);
                     wppack.rulerDataList[i].tab[j].verb = (char)Block[0];
                     WPStream.Read(Block, 0, 1);
@@ -977,11 +977,11 @@ namespace garviNo.ExamViewContent
             {
                 wppack.styleList[i] = new StyleRecord();
                 WPStream.Read(Block, 0, 4);
-                wppack.styleList[i].beginPos = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.styleList[i].beginPos = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.styleList[i].dataIndex = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.styleList[i].dataIndex = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.styleList[i].styleSheetIndex = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.styleList[i].styleSheetIndex = BitConverter.ToUInt16(Block, 0);
                 // Drops the 2 pad bytes that end each 12-byte style record.
                 WPStream.Read(Block, 0, 2);
                 // -1 marks the style as not yet tied to a table cell. Cell ownership is assigned
@@ -996,16 +996,16 @@ namespace garviNo.ExamViewContent
             {
                 wppack.styleDataList[i] = new StyleDataRecord();
                 WPStream.Read(Block, 0, 2);
-                wppack.styleDataList[i].pointSize = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.styleDataList[i].pointSize = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
                 // Pad after pointSize. Block keeps these bytes but they are overwritten by the
                 // next read.
                 WPStream.Read(Block, 0, 4);
                 wppack.styleDataList[i].face = (Textface)BitConverter.ToUInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.styleDataList[i].fontNameIndex = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.styleDataList[i].fontNameIndex = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.styleDataList[i].lfWeight = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.styleDataList[i].lfWeight = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 1);
                 wppack.styleDataList[i].lfPitchAndFamily = (char)Block[0];
                 WPStream.Read(Block, 0, 1);
@@ -1015,7 +1015,7 @@ namespace garviNo.ExamViewContent
                 WPStream.Read(Block, 0, 1);
                 wppack.styleDataList[i].lfQuality = (char)Block[0];
                 WPStream.Read(Block, 0, 4);
-                wppack.styleDataList[i].textColor = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.styleDataList[i].textColor = BitConverter.ToInt32(Block, 0);
             }
 
             // READ THE FONT NAMES
@@ -1116,50 +1116,50 @@ namespace garviNo.ExamViewContent
             {
                 wppack.sectionList[i] = new SectionRecord();
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].beginPos = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].beginPos = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].paperRect.left = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].paperRect.left = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].paperRect.top = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].paperRect.top = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].paperRect.right = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].paperRect.right = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].paperRect.bottom = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].paperRect.bottom = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].flags = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].flags = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].topMargin = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].topMargin = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].bottomMargin = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].bottomMargin = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].orientation = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].orientation = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].sectionTop = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].sectionTop = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
                 // Stored as 4-byte ints. Any positive value counts as true.
-                wppack.sectionList[i].equalColumnWidth = (Int32)BitConverter.ToInt32(Block, 0) > 0;
+                wppack.sectionList[i].equalColumnWidth = BitConverter.ToInt32(Block, 0) > 0;
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].lineBetween = (Int32)BitConverter.ToInt32(Block, 0) > 0;
+                wppack.sectionList[i].lineBetween = BitConverter.ToInt32(Block, 0) > 0;
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].columnGap = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].columnGap = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].verticalGap = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].verticalGap = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].numColumns = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].numColumns = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.sectionList[i].sectionType = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.sectionList[i].sectionType = BitConverter.ToInt32(Block, 0);
                 wppack.sectionList[i].columnLeft = new Int32[10];
                 for (int j = 0; j < 10; j++)
                 {
                     WPStream.Read(Block, 0, 4);
-                    wppack.sectionList[i].columnLeft[j] = (Int32)BitConverter.ToInt32(Block, 0);
+                    wppack.sectionList[i].columnLeft[j] = BitConverter.ToInt32(Block, 0);
                 }
 
                 wppack.sectionList[i].columnRight = new Int32[10];
                 for (int j = 0; j < 10; j++)
                 {
                     WPStream.Read(Block, 0, 4);
-                    wppack.sectionList[i].columnRight[j] = (Int32)BitConverter.ToInt32(Block, 0);
+                    wppack.sectionList[i].columnRight[j] = BitConverter.ToInt32(Block, 0);
                 }
             }
             Block = new byte[4];
@@ -1171,15 +1171,15 @@ namespace garviNo.ExamViewContent
             {
                 wppack.tableList[i] = new TableRecord();
                 WPStream.Read(Block, 0, 4);
-                wppack.tableList[i].beginPos = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.tableList[i].beginPos = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
                 wppack.tableList[i].flags = (TableFlags)BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.tableList[i].startCell = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.tableList[i].startCell = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.tableList[i].endCell = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.tableList[i].endCell = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.tableList[i].styleID = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.tableList[i].styleID = BitConverter.ToInt16(Block, 0);
                 // Drops the 2 pad bytes after styleID that complete the 20-byte table record.
                 WPStream.Read(Block, 0, 2);
             }
@@ -1192,54 +1192,54 @@ namespace garviNo.ExamViewContent
             {
                 wppack.cellList[i] = new CellRecord();
                 WPStream.Read(Block, 0, 4);
-                wppack.cellList[i].beginPos = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.cellList[i].beginPos = BitConverter.ToInt32(Block, 0);
                 wppack.cellList[i].border = new BorderRecord();
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].border.left = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.cellList[i].border.left = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].border.top = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.cellList[i].border.top = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].border.right = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.cellList[i].border.right = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].border.bottom = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.cellList[i].border.bottom = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].border.middle = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.cellList[i].border.middle = BitConverter.ToUInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].border.gap = (UInt16)BitConverter.ToUInt16(Block, 0);
+                wppack.cellList[i].border.gap = BitConverter.ToUInt16(Block, 0);
                 wppack.cellList[i].shading = new ShadingRecord();
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].shading.patternType = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].shading.patternType = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 1);
                 wppack.cellList[i].shading.foreColor = Block[0];
                 WPStream.Read(Block, 0, 1);
                 wppack.cellList[i].shading.backColor = Block[0];
                 WPStream.Read(Block, 0, 4);
-                wppack.cellList[i].flags = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.cellList[i].flags = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.cellList[i].vPosition = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.cellList[i].vPosition = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].xOffset = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].xOffset = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].just = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].just = BitConverter.ToInt16(Block, 0);
                 // The same just value is kept as both a short and a VerticalAlignment, so that
                 // enum's numbering has to match the stored codes.
                 wppack.cellList[i].vAlignment = (VerticalAlignment)wppack.cellList[i].just;
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].cellHeight = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].cellHeight = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].hPosition = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].hPosition = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].cellWidth = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].cellWidth = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].topGap = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].topGap = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].horizGap = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].horizGap = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].fixedHeight = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].fixedHeight = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 2);
-                wppack.cellList[i].textHeight = (Int16)BitConverter.ToInt16(Block, 0);
+                wppack.cellList[i].textHeight = BitConverter.ToInt16(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.cellList[i].isSelected = (Int32)BitConverter.ToInt32(Block, 0) > 0;
+                wppack.cellList[i].isSelected = BitConverter.ToInt32(Block, 0) > 0;
                 // Drops the final 2 pad bytes of the 52-byte cell record.
                 WPStream.Read(Block, 0, 2);
 
@@ -1257,43 +1257,43 @@ namespace garviNo.ExamViewContent
                 // -1 marks the object as not inside any table cell until it is placed later.
                 wppack.objectList[i].CellIndex = -1;
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].beginPos = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].beginPos = BitConverter.ToInt32(Block, 0);
                 wppack.objectList[i].frameRect = new RECT();
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].frameRect.left = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].frameRect.left = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].frameRect.top = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].frameRect.top = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].frameRect.right = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].frameRect.right = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].frameRect.bottom = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].frameRect.bottom = BitConverter.ToInt32(Block, 0);
                 wppack.objectList[i].margins = new RECT();
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].margins.left = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].margins.left = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].margins.top = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].margins.top = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].margins.right = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].margins.right = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].margins.bottom = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].margins.bottom = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].flags = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].flags = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
                 wppack.objectList[i].objType = (ObjectType)BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].baseLine = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].baseLine = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].minWidth = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].minWidth = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].minHeight = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].minHeight = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].maxWidth = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].maxWidth = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].maxHeight = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].maxHeight = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].ObjectProc = (Int32)BitConverter.ToInt32(Block, 0);
+                wppack.objectList[i].ObjectProc = BitConverter.ToInt32(Block, 0);
                 WPStream.Read(Block, 0, 4);
-                wppack.objectList[i].objectData = (UInt32)BitConverter.ToUInt32(Block, 0);
+                wppack.objectList[i].objectData = BitConverter.ToUInt32(Block, 0);
 
                 // The object table is read sequentially, but each object's data lives elsewhere in
                 // the block. The position is saved here and restored at the bottom of the loop so
@@ -1304,7 +1304,7 @@ namespace garviNo.ExamViewContent
                     // READ THE PICTURE/BITMAP OBJECT
                     WPStream.Seek((long)wppack.objectList[i].objectData - 4, SeekOrigin.Begin);
                     WPStream.Read(Block, 0, 4);
-                    long oldSize = (Int32)BitConverter.ToInt32(Block, 0);
+                    long oldSize = BitConverter.ToInt32(Block, 0);
                     // The object block's own size prefix must fit in what is left of the word
                     // processor block. Otherwise the array allocated on the next line could be far
                     // larger than the file.
@@ -1376,16 +1376,16 @@ namespace garviNo.ExamViewContent
             long nameLength = 0;
             BlockChar = new byte[2];
             EVPictureStream.Read(BlockChar, 0, 2);
-            evPicture.formatType = (Int16)BitConverter.ToInt16(BlockChar, 0);
+            evPicture.formatType = BitConverter.ToInt16(BlockChar, 0);
             BlockChar = new byte[2];
             EVPictureStream.Read(BlockChar, 0, 2);
-            evPicture.formatFlags = (Int16)BitConverter.ToInt16(BlockChar, 0);
+            evPicture.formatFlags = BitConverter.ToInt16(BlockChar, 0);
             BlockChar = new byte[4];
             EVPictureStream.Read(BlockChar, 0, 4);
-            evPicture.idealWidth = (Int32)BitConverter.ToInt32(BlockChar, 0);
+            evPicture.idealWidth = BitConverter.ToInt32(BlockChar, 0);
             BlockChar = new byte[4];
             EVPictureStream.Read(BlockChar, 0, 4);
-            evPicture.idealHeight = (Int32)BitConverter.ToInt32(BlockChar, 0);
+            evPicture.idealHeight = BitConverter.ToInt32(BlockChar, 0);
 
             // Flag bit 1 means a length-prefixed wide name follows the header. Its 4-byte count
             // and 2 bytes per character are added to dataOffset. For example, a 5-character name
@@ -1393,7 +1393,7 @@ namespace garviNo.ExamViewContent
             if ((evPicture.formatFlags & 1) > 0)
             {
                 EVPictureStream.Read(BlockChar, 0, 4);
-                nameLength = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                nameLength = BitConverter.ToInt32(BlockChar, 0);
                 // nameLength counts wide characters, so it is checked at 2 bytes each against what
                 // is left of the block.
                 CheckRecordCount(nameLength, 2, EVPictureStream.Length - EVPictureStream.Position);
@@ -1412,37 +1412,37 @@ namespace garviNo.ExamViewContent
                 evPicture.pDIB = new PDIB();
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biSize = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+                evPicture.pDIB.biSize = BitConverter.ToUInt32(BlockChar, 0);
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biWidth = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                evPicture.pDIB.biWidth = BitConverter.ToInt32(BlockChar, 0);
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biHeight = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                evPicture.pDIB.biHeight = BitConverter.ToInt32(BlockChar, 0);
                 BlockChar = new byte[2];
                 EVPictureStream.Read(BlockChar, 0, 2);
-                evPicture.pDIB.biPlanes = (UInt16)BitConverter.ToUInt16(BlockChar, 0);
+                evPicture.pDIB.biPlanes = BitConverter.ToUInt16(BlockChar, 0);
                 BlockChar = new byte[2];
                 EVPictureStream.Read(BlockChar, 0, 2);
-                evPicture.pDIB.biBitCount = (UInt16)BitConverter.ToUInt16(BlockChar, 0);
+                evPicture.pDIB.biBitCount = BitConverter.ToUInt16(BlockChar, 0);
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biCompression = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+                evPicture.pDIB.biCompression = BitConverter.ToUInt32(BlockChar, 0);
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biSizeImage = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+                evPicture.pDIB.biSizeImage = BitConverter.ToUInt32(BlockChar, 0);
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biXPelsPerMeter = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                evPicture.pDIB.biXPelsPerMeter = BitConverter.ToInt32(BlockChar, 0);
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biYPelsPerMeter = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                evPicture.pDIB.biYPelsPerMeter = BitConverter.ToInt32(BlockChar, 0);
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biClrUsed = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+                evPicture.pDIB.biClrUsed = BitConverter.ToUInt32(BlockChar, 0);
                 BlockChar = new byte[4];
                 EVPictureStream.Read(BlockChar, 0, 4);
-                evPicture.pDIB.biClrImportant = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+                evPicture.pDIB.biClrImportant = BitConverter.ToUInt32(BlockChar, 0);
 
                 // The 40 header bytes are already consumed, so this request is 40 bytes longer
                 // than what is left. MemoryStream.Read returns only what remains and leaves the
@@ -1495,7 +1495,7 @@ namespace garviNo.ExamViewContent
                 WPEquationStream.Read(BlockChar, 0, 4);
                 // Equation block layout: [4 DataSize][DataSize header][42 condition][4
                 // AlternateSize][AlternateSize alt text][4][4 prefs size][prefs...].
-                Int32 DataSize = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                Int32 DataSize = BitConverter.ToInt32(BlockChar, 0);
                 evEQRecord.DataSize = DataSize;
                 // The condition is always a fixed 42-byte wide string right after the header data,
                 // so the > 0 test below always passes.
@@ -1511,7 +1511,7 @@ namespace garviNo.ExamViewContent
 
                 WPEquationStream.Seek(DataSize + ConditionSize + 4, SeekOrigin.Begin);
                 WPEquationStream.Read(BlockChar, 0, 4);
-                Int32 AlternateSize = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                Int32 AlternateSize = BitConverter.ToInt32(BlockChar, 0);
                 if (AlternateSize > 0)
                 {
                     // An alt text length that runs past the block is rejected before the buffer is
@@ -1533,10 +1533,10 @@ namespace garviNo.ExamViewContent
 
                 WPEquationStream.Seek(tempHeaderSize, SeekOrigin.Begin);
                 WPEquationStream.Read(BlockChar, 0, 4);
-                Int32 dataSize = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                Int32 dataSize = BitConverter.ToInt32(BlockChar, 0);
                 Int32 FixedSize = 244;
                 Int32 prefsSize = dataSize - FixedSize;
-                Int32 HeaderSize = (Int32)(244 + (eqSize / 2));
+                Int32 HeaderSize = 244 + (eqSize / 2);
                 // The header is unpacked from offset 4, just past DataSize, and the position it
                 // stops at is kept for drawing.
                 WPEquationStream.Seek(4, SeekOrigin.Begin);
@@ -2315,15 +2315,15 @@ namespace garviNo.ExamViewContent
             evHyperlink.UrlText = this.ReadWCharString(BlockChar);
             BlockChar = new byte[4];
             evHyperlinkStream.Read(BlockChar, 0, 4);
-            evHyperlink.Displaycolor = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+            evHyperlink.Displaycolor = BitConverter.ToUInt32(BlockChar, 0);
             evHyperlinkStream.Read(BlockChar, 0, 4);
-            evHyperlink.AddStyles = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+            evHyperlink.AddStyles = BitConverter.ToUInt32(BlockChar, 0);
             evHyperlinkStream.Read(BlockChar, 0, 4);
-            evHyperlink.DeleteStyles = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+            evHyperlink.DeleteStyles = BitConverter.ToUInt32(BlockChar, 0);
             evHyperlinkStream.Read(BlockChar, 0, 4);
-            evHyperlink.NewWindow = (Int32)BitConverter.ToInt32(BlockChar, 0);
+            evHyperlink.NewWindow = BitConverter.ToInt32(BlockChar, 0);
             evHyperlinkStream.Read(BlockChar, 0, 4);
-            evHyperlink.Reserved = (UInt32)BitConverter.ToUInt32(BlockChar, 0);
+            evHyperlink.Reserved = BitConverter.ToUInt32(BlockChar, 0);
 
             return evHyperlink;
         }
@@ -2338,9 +2338,9 @@ namespace garviNo.ExamViewContent
 
             BlockChar = new byte[2];
             evFieldStream.Read(BlockChar, 0, 2);
-            evField.FieldID = (Int16)BitConverter.ToInt16(BlockChar, 0);
+            evField.FieldID = BitConverter.ToInt16(BlockChar, 0);
             evFieldStream.Read(BlockChar, 0, 2);
-            evField.Justification = (Int16)BitConverter.ToInt16(BlockChar, 0);
+            evField.Justification = BitConverter.ToInt16(BlockChar, 0);
             // Field record: id 2, justification 2, then an 82-byte wide name.
             BlockChar = new byte[82];
             evFieldStream.Read(BlockChar, 0, 82);
@@ -2372,21 +2372,21 @@ namespace garviNo.ExamViewContent
                 EVViaribale[var].definition = "";
                 BlockChar = new byte[4];
                 evVariableStream.Read(BlockChar, 0, 4);
-                EVViaribale[var].nameLength = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                EVViaribale[var].nameLength = BitConverter.ToInt32(BlockChar, 0);
                 evVariableStream.Read(BlockChar, 0, 4);
-                EVViaribale[var].defLength = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                EVViaribale[var].defLength = BitConverter.ToInt32(BlockChar, 0);
                 evVariableStream.Read(BlockChar, 0, 4);
-                EVViaribale[var].stringLength = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                EVViaribale[var].stringLength = BitConverter.ToInt32(BlockChar, 0);
                 evVariableStream.Read(BlockChar, 0, 4);
-                EVViaribale[var].varType = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                EVViaribale[var].varType = BitConverter.ToInt32(BlockChar, 0);
                 evVariableStream.Read(BlockChar, 0, 4);
-                EVViaribale[var].algType = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                EVViaribale[var].algType = BitConverter.ToInt32(BlockChar, 0);
                 evVariableStream.Read(BlockChar, 0, 4);
-                EVViaribale[var].format = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                EVViaribale[var].format = BitConverter.ToInt32(BlockChar, 0);
                 evVariableStream.Read(BlockChar, 0, 4);
-                EVViaribale[var].numDecimalPlaces = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                EVViaribale[var].numDecimalPlaces = BitConverter.ToInt32(BlockChar, 0);
                 evVariableStream.Read(BlockChar, 0, 4);
-                EVViaribale[var].flags = (Int32)BitConverter.ToInt32(BlockChar, 0);
+                EVViaribale[var].flags = BitConverter.ToInt32(BlockChar, 0);
                 BlockChar = new byte[8];
                 evVariableStream.Read(BlockChar, 0, 8);
                 EVViaribale[var].value = (double)BitConverter.ToDouble(BlockChar, 0);
@@ -2396,7 +2396,7 @@ namespace garviNo.ExamViewContent
                     CheckRecordCount(EVViaribale[var].nameLength, 2, evVariableStream.Length - evVariableStream.Position);
                     BlockChar = new byte[EVViaribale[var].nameLength * 2];
                     evVariableStream.Read(BlockChar, 0, EVViaribale[var].nameLength * 2);
-                    EVViaribale[var].name = this.ReadWCharString(BlockChar, (int)EVViaribale[var].nameLength);
+                    EVViaribale[var].name = this.ReadWCharString(BlockChar, EVViaribale[var].nameLength);
                 }
                 else
                 {
@@ -2412,7 +2412,7 @@ namespace garviNo.ExamViewContent
                     CheckRecordCount(EVViaribale[var].defLength, 2, evVariableStream.Length - evVariableStream.Position);
                     BlockChar = new byte[EVViaribale[var].defLength * 2];
                     evVariableStream.Read(BlockChar, 0, EVViaribale[var].defLength * 2);
-                    EVViaribale[var].definition = this.ReadWCharString(BlockChar, (int)EVViaribale[var].defLength);
+                    EVViaribale[var].definition = this.ReadWCharString(BlockChar, EVViaribale[var].defLength);
                     // The definition's terminator is stored only when there is a definition.
                     evVariableStream.Read(BlockChar, 0, 2);
                 }
@@ -2430,7 +2430,7 @@ namespace garviNo.ExamViewContent
                             BlockChar[i] = 0;
                         }
                     }
-                    EVViaribale[var].stringValue = this.ReadWCharString(BlockChar, (int)EVViaribale[var].stringLength);
+                    EVViaribale[var].stringValue = this.ReadWCharString(BlockChar, EVViaribale[var].stringLength);
                 }
                 // The string value's terminator is always skipped, so the next variable starts on
                 // its 40-byte header.

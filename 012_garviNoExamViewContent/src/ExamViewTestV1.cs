@@ -2049,7 +2049,7 @@ namespace garviNo.ExamViewContent
         public void ReadWPData(BinaryReader reader)
         {
             byte[] bytes = new byte[4];
-            long blockLength = (long)reader.ReadInt32();
+            long blockLength = reader.ReadInt32();
             long position = reader.BaseStream.Position;
             byte[] buffer = reader.ReadBytes(BoundedLength(blockLength - 4L, reader.BaseStream));
             MemoryStream memoryStream = new MemoryStream(buffer);
@@ -2057,27 +2057,27 @@ namespace garviNo.ExamViewContent
             ExamViewTestV1.WPPackedRecord wpPackedRecord;
             wpPackedRecord.WPblockSize = blockLength;
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.textLength = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.textLength = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numRulers = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numRulers = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numRulerData = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numRulerData = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numStyles = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numStyles = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numStyleData = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numStyleData = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numFontNames = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numFontNames = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numStyleSheets = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numStyleSheets = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numSections = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numSections = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numTables = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numTables = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numCells = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numCells = BitConverter.ToInt32(bytes, 0);
             memoryStream.Read(bytes, 0, 4);
-            wpPackedRecord.numObjects = (long)BitConverter.ToInt32(bytes, 0);
+            wpPackedRecord.numObjects = BitConverter.ToInt32(bytes, 0);
             bytes = new byte[2];
             memoryStream.Read(bytes, 0, 2);
             wpPackedRecord.wideChars = BitConverter.ToInt16(bytes, 0);
@@ -2114,7 +2114,7 @@ namespace garviNo.ExamViewContent
             {
                 bytes = new byte[4];
                 memoryStream.Read(bytes, 0, 4);
-                objects[i].beginPos = (long)BitConverter.ToInt32(bytes, 0);
+                objects[i].beginPos = BitConverter.ToInt32(bytes, 0);
                 bytes = new byte[2];
                 memoryStream.Read(bytes, 0, 2);
                 objects[i].frameRect.left = BitConverter.ToInt16(bytes, 0);
@@ -2134,7 +2134,7 @@ namespace garviNo.ExamViewContent
                 objects[i].margins.bottom = BitConverter.ToInt16(bytes, 0);
                 bytes = new byte[4];
                 memoryStream.Read(bytes, 0, 4);
-                objects[i].flags = (long)BitConverter.ToInt32(bytes, 0);
+                objects[i].flags = BitConverter.ToInt32(bytes, 0);
                 bytes = new byte[2];
                 memoryStream.Read(bytes, 0, 2);
                 objects[i].objType = BitConverter.ToInt16(bytes, 0);
@@ -2150,15 +2150,15 @@ namespace garviNo.ExamViewContent
                 objects[i].maxHeight = BitConverter.ToInt16(bytes, 0);
                 bytes = new byte[4];
                 memoryStream.Read(bytes, 0, 4);
-                objects[i].ObjectProc = (long)BitConverter.ToInt32(bytes, 0);
+                objects[i].ObjectProc = BitConverter.ToInt32(bytes, 0);
                 memoryStream.Read(bytes, 0, 4);
                 objects[i].objectData = BitConverter.ToUInt32(bytes, 0);
                 returnPosition = (int)memoryStream.Position;
 
                 if (objects[i].objectData > 4ul)
                 {
-                    memoryStream.Seek((long)((ulong)objects[i].objectData - 4uL), SeekOrigin.Begin);
-                    long objectSize = (long)((ulong)wpPackedRecord.WPblockSize - (ulong)objects[i].objectData);
+                    memoryStream.Seek((long)(objects[i].objectData - 4uL), SeekOrigin.Begin);
+                    long objectSize = (long)((ulong)wpPackedRecord.WPblockSize - objects[i].objectData);
                     ExamViewTestV1.WPOBJCONVERT wpobjconvert;
                     wpobjconvert.oldBlock = new byte[BoundedLength(objectSize, memoryStream)];
                     memoryStream.Read(wpobjconvert.oldBlock, 0, wpobjconvert.oldBlock.Length);
@@ -2177,7 +2177,7 @@ namespace garviNo.ExamViewContent
                             break;
                     }
 
-                    memoryStream.Seek((long)returnPosition, SeekOrigin.Begin);
+                    memoryStream.Seek(returnPosition, SeekOrigin.Begin);
                 }
             }
         }
@@ -3189,7 +3189,7 @@ namespace garviNo.ExamViewContent
             byte[] bytes = new byte[4];
             memoryStream.Read(bytes, 0, 4);
             ExamViewTestV1.WPPictureRecord wPPictureRecord = default(ExamViewTestV1.WPPictureRecord);
-            wPPictureRecord.dataSize = (long)BitConverter.ToInt32(bytes, 0);
+            wPPictureRecord.dataSize = BitConverter.ToInt32(bytes, 0);
 
             if (wPPictureRecord.dataSize <= 0L)
             {
@@ -3201,7 +3201,7 @@ namespace garviNo.ExamViewContent
             wPPictureRecord.bitmapHeader.bfType = BitConverter.ToInt16(bytes, 0);
             bytes = new byte[4];
             memoryStream.Read(bytes, 0, 4);
-            wPPictureRecord.bitmapHeader.bfSize = (long)BitConverter.ToInt32(bytes, 0);
+            wPPictureRecord.bitmapHeader.bfSize = BitConverter.ToInt32(bytes, 0);
             bytes = new byte[2];
             memoryStream.Read(bytes, 0, 2);
             wPPictureRecord.bitmapHeader.bfReserved1 = BitConverter.ToInt16(bytes, 0);
@@ -3210,7 +3210,7 @@ namespace garviNo.ExamViewContent
             wPPictureRecord.bitmapHeader.bfReserved2 = BitConverter.ToInt16(bytes, 0);
             bytes = new byte[4];
             memoryStream.Read(bytes, 0, 4);
-            wPPictureRecord.bitmapHeader.bfOffBits = (long)BitConverter.ToInt32(bytes, 0);
+            wPPictureRecord.bitmapHeader.bfOffBits = BitConverter.ToInt32(bytes, 0);
 
             if (wPPictureRecord.bitmapHeader.bfType == 19778)
             {
@@ -3226,10 +3226,10 @@ namespace garviNo.ExamViewContent
                 wPPictureRecord.pDIB.biSize = BitConverter.ToUInt32(bytes, 0);
                 bytes = new byte[4];
                 memoryStream.Read(bytes, 0, 4);
-                wPPictureRecord.pDIB.biWidth = (long)BitConverter.ToInt32(bytes, 0);
+                wPPictureRecord.pDIB.biWidth = BitConverter.ToInt32(bytes, 0);
                 bytes = new byte[4];
                 memoryStream.Read(bytes, 0, 4);
-                wPPictureRecord.pDIB.biHeight = (long)BitConverter.ToInt32(bytes, 0);
+                wPPictureRecord.pDIB.biHeight = BitConverter.ToInt32(bytes, 0);
                 bytes = new byte[2];
                 memoryStream.Read(bytes, 0, 2);
                 wPPictureRecord.pDIB.biPlanes = BitConverter.ToUInt16(bytes, 0);
@@ -3244,10 +3244,10 @@ namespace garviNo.ExamViewContent
                 wPPictureRecord.pDIB.biSizeImage = BitConverter.ToUInt32(bytes, 0);
                 bytes = new byte[4];
                 memoryStream.Read(bytes, 0, 4);
-                wPPictureRecord.pDIB.biXPelsPerMeter = (long)BitConverter.ToInt32(bytes, 0);
+                wPPictureRecord.pDIB.biXPelsPerMeter = BitConverter.ToInt32(bytes, 0);
                 bytes = new byte[4];
                 memoryStream.Read(bytes, 0, 4);
-                wPPictureRecord.pDIB.biYPelsPerMeter = (long)BitConverter.ToInt32(bytes, 0);
+                wPPictureRecord.pDIB.biYPelsPerMeter = BitConverter.ToInt32(bytes, 0);
                 bytes = new byte[4];
                 memoryStream.Read(bytes, 0, 4);
                 wPPictureRecord.pDIB.biClrUsed = BitConverter.ToUInt32(bytes, 0);
@@ -3338,14 +3338,14 @@ namespace garviNo.ExamViewContent
                             index++;
                             textOffset++;
                             int styleRecordSize = 12;
-                            msEq.Seek((long)textOffset, SeekOrigin.Begin);
+                            msEq.Seek(textOffset, SeekOrigin.Begin);
                             byte[] bytes = new byte[2];
                             msEq.Read(bytes, 0, 2);
-                            int masterDataIndex = (int)BitConverter.ToInt16(bytes, 0);
+                            int masterDataIndex = BitConverter.ToInt16(bytes, 0);
                             msEq.Read(bytes, 0, 2);
-                            int overrideDataIndex = (int)BitConverter.ToInt16(bytes, 0);
+                            int overrideDataIndex = BitConverter.ToInt16(bytes, 0);
                             msEq.Read(bytes, 0, 2);
-                            int size = (int)BitConverter.ToInt16(bytes, 0);
+                            int size = BitConverter.ToInt16(bytes, 0);
                             index += styleRecordSize;
                             textOffset += styleRecordSize;
                             break;
@@ -3354,7 +3354,7 @@ namespace garviNo.ExamViewContent
                     case 10:
                         {
                             textOffset++;
-                            msEq.Seek((long)textOffset, SeekOrigin.Begin);
+                            msEq.Seek(textOffset, SeekOrigin.Begin);
                             byte[] bytes = new byte[256];
                             msEq.Read(bytes, 0, 256);
                             string variableName = this.GetString(ConvertByteArrayToString(bytes));
@@ -3369,7 +3369,7 @@ namespace garviNo.ExamViewContent
                         {
                             int shapeStart = textOffset;
                             textOffset++;
-                            msEq.Seek((long)textOffset, SeekOrigin.Begin);
+                            msEq.Seek(textOffset, SeekOrigin.Begin);
                             byte[] bytes = new byte[4];
                             msEq.Read(bytes, 0, 4);
                             int shapeValue = BitConverter.ToInt32(bytes, 0);
@@ -3401,7 +3401,7 @@ namespace garviNo.ExamViewContent
                                         int templateStart = textOffset;
                                         textOffset++;
                                         index++;
-                                        msEq.Seek((long)textOffset, SeekOrigin.Begin);
+                                        msEq.Seek(textOffset, SeekOrigin.Begin);
                                         byte[] bytes = new byte[2];
                                         msEq.Read(bytes, 0, 2);
                                         short defaultSize = BitConverter.ToInt16(bytes, 0);
@@ -3476,7 +3476,7 @@ namespace garviNo.ExamViewContent
                                                     for (short position = 0; position < 26; position += 1)
                                                     {
                                                         msEq.Read(bytes, 0, 2);
-                                                        linePosition[(int)position] = BitConverter.ToInt16(bytes, 0);
+                                                        linePosition[position] = BitConverter.ToInt16(bytes, 0);
                                                     }
 
                                                     break;
@@ -3487,8 +3487,8 @@ namespace garviNo.ExamViewContent
                                                 break;
                                         }
 
-                                        textOffset += (int)(extraInfoSize + 16);
-                                        index += (int)(extraInfoSize + 16);
+                                        textOffset += extraInfoSize + 16;
+                                        index += extraInfoSize + 16;
 
                                         if (templateKind != 8)
                                         {
@@ -3496,7 +3496,7 @@ namespace garviNo.ExamViewContent
                                             string subTypeName = this._LookupNameFromID(map, subType);
                                         }
 
-                                        for (int pile = 1; pile <= (int)numPiles; pile++)
+                                        for (int pile = 1; pile <= numPiles; pile++)
                                         {
                                             int pileLength = ParseEquationPile(msEq, EquationText, index, textOffset, pile);
                                             textOffset += pileLength;
@@ -3567,7 +3567,7 @@ namespace garviNo.ExamViewContent
             textOffset = this.ParseEquationText(msEq, eqText, index, textOffset);
             prefOffset += textOffset;
             prefOffset += 4 + dataSize + reservedSize + 4 + 18 + 4;
-            msEq.Seek((long)prefOffset, SeekOrigin.Begin);
+            msEq.Seek(prefOffset, SeekOrigin.Begin);
             bytes = new byte[4];
             msEq.Read(bytes, 0, 4);
             ExamViewTestV1.EqPackedPrefRecord eqPackedPrefRecord = default(ExamViewTestV1.EqPackedPrefRecord);
@@ -3613,7 +3613,7 @@ namespace garviNo.ExamViewContent
 
             for (int l = 0; l < 9; l++)
             {
-                styleFontNames[l] = this.GetString(eqPackedPrefRecord.fontName.Substring((int)eqPackedPrefRecord.defaultStyleData[l].nameOffset));
+                styleFontNames[l] = this.GetString(eqPackedPrefRecord.fontName.Substring(eqPackedPrefRecord.defaultStyleData[l].nameOffset));
             }
         }
     }

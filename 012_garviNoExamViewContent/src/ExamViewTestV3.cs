@@ -1620,7 +1620,7 @@ namespace garviNo.ExamViewContent
 						// payload follow.
 						CheckBlockSize((long)blkSize - 4, reader.BaseStream.Length - reader.BaseStream.Position);
 						seekPos += blkSize;
-						byte[] stringBlock = reader.ReadBytes((int)(blkSize - 4));
+						byte[] stringBlock = reader.ReadBytes(blkSize - 4);
 						stringBlock = Encrypt(stringBlock);
 						if (blkSize >= 60)
 						{
@@ -1637,7 +1637,7 @@ namespace garviNo.ExamViewContent
 						blkSize = reader.ReadInt32();
 						CheckBlockSize((long)blkSize - 4, reader.BaseStream.Length - reader.BaseStream.Position);
 						seekPos += blkSize;
-						byte[] stringBlock = reader.ReadBytes((int)(blkSize - 4));
+						byte[] stringBlock = reader.ReadBytes(blkSize - 4);
 						stringBlock = Encrypt(stringBlock);
 						if (blkSize >= 60)
 						{
@@ -1654,7 +1654,7 @@ namespace garviNo.ExamViewContent
 						blkSize = reader.ReadInt32();
 						CheckBlockSize((long)blkSize - 4, reader.BaseStream.Length - reader.BaseStream.Position);
 						seekPos += blkSize;
-						byte[] stringBlock = reader.ReadBytes((int)(blkSize - 4));
+						byte[] stringBlock = reader.ReadBytes(blkSize - 4);
 						stringBlock = Encrypt(stringBlock);
 						if (blkSize >= 60)
 						{

@@ -1106,7 +1106,7 @@ namespace garviNo.ExamViewContent
 					hasFooter[i] = (reader.ReadInt32() > 0? true : false);
 				}
 
-				testVersion = (int) reader.ReadInt32();
+				testVersion = reader.ReadInt32();
 				int projectVersion = reader.ReadInt16();
 
 				maxQuestionID		= reader.ReadUInt32();
@@ -1160,9 +1160,9 @@ namespace garviNo.ExamViewContent
 				answerStyle = reader.ReadInt32();
 				numberStyle = reader.ReadInt32();
 
-				numQuestions				= (int) reader.ReadInt32();
-				numNarratives				= (int) reader.ReadInt32();	
-				numMatchingGroups			= (int) reader.ReadInt32();
+				numQuestions				= reader.ReadInt32();
+				numNarratives				= reader.ReadInt32();	
+				numMatchingGroups			= reader.ReadInt32();
 
 				typeOrder					= new int[12];
 				for (i=0;i<12;i++) {
@@ -1873,7 +1873,7 @@ namespace garviNo.ExamViewContent
 				if (objectRecord[m].objectData > 4) {
 					packedStream.Seek((long)(objectRecord[m].objectData - 4), SeekOrigin.Begin);
 					packedStream.Read(intArray, 0, 4);
-					Int64 size = (Int32)BitConverter.ToInt32(intArray, 0);
+					Int64 size = BitConverter.ToInt32(intArray, 0);
 					size = BoundedLength(size, packedStream.Length - packedStream.Position);
 					odata.oldBlock = new byte[size];
 					packedStream.Read(odata.oldBlock, 0, (Int32)size);
@@ -1903,7 +1903,7 @@ namespace garviNo.ExamViewContent
 							break;
 					}
 				}
-				packedStream.Seek((long)offset, SeekOrigin.Begin);
+				packedStream.Seek(offset, SeekOrigin.Begin);
 			}
 		}
 
@@ -2312,7 +2312,7 @@ namespace garviNo.ExamViewContent
 
 						textOffset += 4;
 						index++;
-						index += (Int32)(textOffset - shapeStart) - 1;
+						index += textOffset - shapeStart - 1;
 						break;
 
 					case EQ_CODE_END_OF_SLOT:
@@ -2368,7 +2368,7 @@ namespace garviNo.ExamViewContent
 			textOffset += 4;
 			index += 4;
 
-			textOffset += (Int32)ParseEquationText(msEq, EquationText, index, textOffset);
+			textOffset += ParseEquationText(msEq, EquationText, index, textOffset);
 			return textOffset - pileOffset;
 		}
 

@@ -300,7 +300,7 @@ namespace garviNo.ExamViewContent
                             this.difficultyString = string.Empty;
                             if (this.difficultyOffset > 0)
                             {
-                                len = (UInt16)Convert.ToUInt16(this.stringData[count]);
+                                len = Convert.ToUInt16(this.stringData[count]);
                                 count += 2;
                                 // When a NUL ends a field early, count stops on that NUL, and the
                                 // next field's length is read from there.
@@ -311,7 +311,7 @@ namespace garviNo.ExamViewContent
                             this.refString = string.Empty;
                             if (this.referenceOffset > 0)
                             {
-                                len = (UInt16)Convert.ToUInt16(this.stringData[count]);
+                                len = Convert.ToUInt16(this.stringData[count]);
                                 count += 2;
                                 for (; len > 0 && count < sLength && stringData[count] != '\0'; ++count, len--)
                                     this.refString += stringData[count].ToString();
@@ -320,7 +320,7 @@ namespace garviNo.ExamViewContent
                             this.textObjectiveString = string.Empty;
                             if (this.textObjectiveOffset > 0)
                             {
-                                len = (UInt16)Convert.ToUInt16(this.stringData[count]);
+                                len = Convert.ToUInt16(this.stringData[count]);
                                 count += 2;
                                 for (; len > 0 && count < sLength && stringData[count] != '\0'; ++count, len--)
                                     this.textObjectiveString += stringData[count].ToString();
@@ -332,7 +332,7 @@ namespace garviNo.ExamViewContent
                                 this.stateObjectiveString[z] = string.Empty;
                                 if (this.stateObjectiveOffset[z] > 0)
                                 {
-                                    len = (UInt16)Convert.ToUInt16(this.stringData[count]);
+                                    len = Convert.ToUInt16(this.stringData[count]);
                                     count += 2;
                                     for (; len > 0 && count < sLength && stringData[count] != '\0'; ++count, len--)
                                         this.stateObjectiveString[z] += stringData[count].ToString();
@@ -342,7 +342,7 @@ namespace garviNo.ExamViewContent
                             this.topicString = string.Empty;
                             if (this.topicOffset > 0)
                             {
-                                len = (UInt16)Convert.ToUInt16(this.stringData[count]);
+                                len = Convert.ToUInt16(this.stringData[count]);
                                 count += 2;
                                 for (; len > 0 && count < sLength && stringData[count] != '\0'; ++count, len--)
                                     this.topicString += stringData[count].ToString();
@@ -360,7 +360,7 @@ namespace garviNo.ExamViewContent
                             this.miscString = string.Empty;
                             if (this.miscOffset > 0)
                             {
-                                len = (UInt16)Convert.ToUInt16(this.stringData[count]);
+                                len = Convert.ToUInt16(this.stringData[count]);
                                 count += 2;
                                 for (; len > 0 && count < sLength && stringData[count] != '\0'; ++count, len--)
                                     this.miscString += stringData[count].ToString();
@@ -369,7 +369,7 @@ namespace garviNo.ExamViewContent
                             this.notesString = string.Empty;
                             if (this.notesOffset > 0)
                             {
-                                len = (UInt16)Convert.ToUInt16(this.stringData[count]);
+                                len = Convert.ToUInt16(this.stringData[count]);
                                 count += 2;
                                 for (; len > 0 && count < sLength && stringData[count] != '\0'; ++count, len--)
                                     this.notesString += stringData[count].ToString();
@@ -378,7 +378,7 @@ namespace garviNo.ExamViewContent
                             this.linkString = string.Empty;
                             if (this.linkOffset > 0)
                             {
-                                len = (UInt16)Convert.ToUInt16(this.stringData[count]);
+                                len = Convert.ToUInt16(this.stringData[count]);
                                 count += 2;
                                 for (; len > 0 && count < sLength && stringData[count] != '\0'; ++count, len--)
                                     this.linkString += stringData[count].ToString();

@@ -533,7 +533,7 @@ namespace garviNo.ExamViewContent
                 switch (EquationText[index])
                 {
                     // Styles
-                    case (byte)11:
+                    case 11:
                         int styleStart = textOffset;
                         textOffset += 1;
                         msEq.Seek(textOffset, SeekOrigin.Begin);
@@ -547,7 +547,7 @@ namespace garviNo.ExamViewContent
                         break;
 
                     // Text
-                    case (byte)10:
+                    case 10:
                         textOffset += 1;
                         msEq.Seek(textOffset, SeekOrigin.Begin);
 
@@ -566,18 +566,18 @@ namespace garviNo.ExamViewContent
                         break;
 
                     // End of text
-                    case (byte)0:
+                    case 0:
                         textOffset++;
                         keepGoing = true;
                         break;
 
                     // Line break
-                    case (byte)13:
+                    case 13:
                         index++;
                         textOffset++;
                         break;
 
-                    case (byte)9:
+                    case 9:
                         // Template equation
                         index++;
                         textOffset++;
@@ -603,7 +603,7 @@ namespace garviNo.ExamViewContent
                         break;
 
                     // Template
-                    case (byte)1:
+                    case 1:
                         int tmpPileOff1 = textOffset;
                         textOffset += 1;
                         index += 1;

@@ -210,7 +210,7 @@ namespace garviNo.ExamViewContent
                 TestHeaderInfo.MaxQuestionId = reader.ReadUInt32();
                 TestHeaderInfo.MaxNarrativeId = reader.ReadUInt32();
                 TestHeaderInfo.MaxGroupId = reader.ReadUInt32();
-                UInt32 TestDummyDat2 = (uint)reader.ReadUInt32();
+                UInt32 TestDummyDat2 = reader.ReadUInt32();
 
                 // 51 state entries, each a 2-byte code plus 2 bytes of padding. Index i here
                 // matches stateStandardOffset[i] and QuestionInfo.StateStandard[i].
@@ -252,16 +252,16 @@ namespace garviNo.ExamViewContent
                 for (int i = 0; i < 7; i++)
                 {
                     TestHeaderInfo.Font[i] = new globalFontInfo();
-                    TestHeaderInfo.Font[i].DataMask = (ushort)reader.ReadUInt16();
+                    TestHeaderInfo.Font[i].DataMask = reader.ReadUInt16();
                     TestHeaderInfo.Font[i].FontName = examViewUtilitiesObj.GetDefaultString(reader.ReadBytes(33));
                     TestHeaderInfo.Font[i].PitchAndFamily = reader.ReadByte();
                     TestHeaderInfo.Font[i].CharSet = reader.ReadByte();
                     TestHeaderInfo.Font[i].OutPrecision = reader.ReadByte();
-                    TestHeaderInfo.Font[i].TextFace = (UInt32)reader.ReadUInt32();
+                    TestHeaderInfo.Font[i].TextFace = reader.ReadUInt32();
                     char[] TestFontStyleDummy = reader.ReadChars(2);
-                    TestHeaderInfo.Font[i].TextMask = (UInt32)reader.ReadUInt32();
-                    TestHeaderInfo.Font[i].PointSize = (ushort)reader.ReadUInt16();
-                    TestHeaderInfo.Font[i].TextColor = (UInt32)reader.ReadUInt32();
+                    TestHeaderInfo.Font[i].TextMask = reader.ReadUInt32();
+                    TestHeaderInfo.Font[i].PointSize = reader.ReadUInt16();
+                    TestHeaderInfo.Font[i].TextColor = reader.ReadUInt32();
                     char[] TestFontColorDummy = reader.ReadChars(2);
                 }
 
@@ -318,7 +318,7 @@ namespace garviNo.ExamViewContent
                 {
                     TestHeaderInfo.BankDetails[i] = new BankDetails();
                     TestHeaderInfo.BankDetails[i].BankName = examViewUtilitiesObj.GetDefaultString(reader.ReadBytes(180));
-                    TestHeaderInfo.BankDetails[i].BankId = (int)reader.ReadInt32();
+                    TestHeaderInfo.BankDetails[i].BankId = reader.ReadInt32();
                     TestHeaderInfo.BankDetails[i].Language = new string[2];
                     for (int j = 0; j < 2; j++)
                     {
@@ -347,13 +347,13 @@ namespace garviNo.ExamViewContent
                     reader.BaseStream.Seek(CurrentQuestionHeadPosition, SeekOrigin.Begin);
                     ExamViewQuestion QuestionObj = new ExamViewQuestion();
                     Questions.Add(QuestionObj);
-                    QuestionObj.QuestionId = (int)reader.ReadInt32();
-                    QuestionObj.BankId = (int)reader.ReadInt32();
+                    QuestionObj.QuestionId = reader.ReadInt32();
+                    QuestionObj.BankId = reader.ReadInt32();
                     QuestionObj.Type = (QuestionType)reader.ReadInt32();
-                    QuestionObj.NarrativeId = (int)reader.ReadInt32();
-                    QuestionObj.narrativeBankID = (int)reader.ReadInt32();
-                    questionOffset = (int)reader.ReadInt32();
-                    WpAnswerOffset = (int)reader.ReadInt32();
+                    QuestionObj.NarrativeId = reader.ReadInt32();
+                    QuestionObj.narrativeBankID = reader.ReadInt32();
+                    questionOffset = reader.ReadInt32();
+                    WpAnswerOffset = reader.ReadInt32();
                     QuestionObj.QuestionType = new QuestionTypes();
 
                     // Every branch consumes exactly 24 bytes, counting the padding reads: TF 4+20,
@@ -365,86 +365,86 @@ namespace garviNo.ExamViewContent
                         case TF_TYPE:
                             {
                                 QuestionObj.QuestionType.tf = new TrueFalseTag();
-                                QuestionObj.QuestionType.tf.Answer = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.tf.Answer = reader.ReadInt32();
                                 char[] TestDummyData3 = reader.ReadChars(20);
                             }
                             break;
                         case MTF_TYPE:
                             {
                                 QuestionObj.QuestionType.mtf = new ModifiedTrueFalseTag();
-                                QuestionObj.QuestionType.mtf.AnswerHeight = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.mtf.Answer = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.mtf.AnswerHeight = reader.ReadInt32();
+                                QuestionObj.QuestionType.mtf.Answer = reader.ReadInt32();
                                 char[] TestDummyData6 = reader.ReadChars(16);
                             }
                             break;
                         case MC_TYPE:
                             {
                                 QuestionObj.QuestionType.mc = new MultipleChoiceTag();
-                                QuestionObj.QuestionType.mc.Answer = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.mc.Scramble = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.mc.Choices = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.mc.Columns = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.mc.Answer = reader.ReadInt32();
+                                QuestionObj.QuestionType.mc.Scramble = reader.ReadInt32();
+                                QuestionObj.QuestionType.mc.Choices = reader.ReadInt32();
+                                QuestionObj.QuestionType.mc.Columns = reader.ReadInt32();
                                 char[] TestDummyData7 = reader.ReadChars(8);
                             }
                             break;
                         case MR_TYPE:
                             {
                                 QuestionObj.QuestionType.mr = new MultipleResponseTag();
-                                QuestionObj.QuestionType.mr.Answers = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.mr.Scramble = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.mr.Choices = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.mr.Columns = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.mr.Answers = reader.ReadInt32();
+                                QuestionObj.QuestionType.mr.Scramble = reader.ReadInt32();
+                                QuestionObj.QuestionType.mr.Choices = reader.ReadInt32();
+                                QuestionObj.QuestionType.mr.Columns = reader.ReadInt32();
                                 char[] TestDummyData8 = reader.ReadChars(8);
                             }
                             break;
                         case BI_TYPE:
                             {
                                 QuestionObj.QuestionType.bi = new BimodalTag();
-                                QuestionObj.QuestionType.bi.Answer = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.bi.Scramble = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.bi.Choices = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.bi.Columns = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.bi.DisplayMode = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.bi.AnswerHeight = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.bi.Answer = reader.ReadInt32();
+                                QuestionObj.QuestionType.bi.Scramble = reader.ReadInt32();
+                                QuestionObj.QuestionType.bi.Choices = reader.ReadInt32();
+                                QuestionObj.QuestionType.bi.Columns = reader.ReadInt32();
+                                QuestionObj.QuestionType.bi.DisplayMode = reader.ReadInt32();
+                                QuestionObj.QuestionType.bi.AnswerHeight = reader.ReadInt32();
                             }
                             break;
                         case YN_TYPE:
                             {
                                 QuestionObj.QuestionType.yn = new YesNoTag();
-                                QuestionObj.QuestionType.yn.Answer = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.yn.Answer = reader.ReadInt32();
                                 char[] TestDummyData9 = reader.ReadChars(20);
                             }
                             break;
                         case NR_TYPE:
                             {
                                 QuestionObj.QuestionType.nr = new NumericResponseTag();
-                                QuestionObj.QuestionType.nr.AnswerHeight = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.nr.GridType = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.nr.NumAnswerBoxes = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.nr.NumDecimalPlaces = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.nr.AnswerHeight = reader.ReadInt32();
+                                QuestionObj.QuestionType.nr.GridType = reader.ReadInt32();
+                                QuestionObj.QuestionType.nr.NumAnswerBoxes = reader.ReadInt32();
+                                QuestionObj.QuestionType.nr.NumDecimalPlaces = reader.ReadInt32();
                                 char[] TestDummyData10 = reader.ReadChars(8);
                             }
                             break;
                         case CO_TYPE:
                             {
                                 QuestionObj.QuestionType.co = new CompletionTag();
-                                QuestionObj.QuestionType.co.AnswerHeight = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.co.AnswerHeight = reader.ReadInt32();
                                 char[] TestDummyData11 = reader.ReadChars(20);
                             }
                             break;
                         case MA_TYPE:
                             {
                                 QuestionObj.QuestionType.ma = new MatchingTag();
-                                QuestionObj.QuestionType.ma.GroupId = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.ma.GroupBankId = (int)reader.ReadInt32();
-                                QuestionObj.QuestionType.ma.Answer = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.ma.GroupId = reader.ReadInt32();
+                                QuestionObj.QuestionType.ma.GroupBankId = reader.ReadInt32();
+                                QuestionObj.QuestionType.ma.Answer = reader.ReadInt32();
                                 char[] TestDummyData18 = reader.ReadChars(12);
                             }
                             break;
                         default:
                             {
                                 QuestionObj.QuestionType.sa = new ShortAnswerTag();
-                                QuestionObj.QuestionType.sa.AnswerHeight = (int)reader.ReadInt32();
+                                QuestionObj.QuestionType.sa.AnswerHeight = reader.ReadInt32();
                                 char[] TestDummyData34 = reader.ReadChars(20);
                             }
                             break;
@@ -454,39 +454,39 @@ namespace garviNo.ExamViewContent
                     // stored value becomes a very large ulong after the cast.
                     QuestionObj.VarGroupId = (ulong)reader.ReadInt32();
                     QuestionObj.CreateTime = (ulong)reader.ReadInt32();
-                    QuestionObj.NumVariables = (int)reader.ReadInt32();
-                    totalSize = (int)reader.ReadInt32();
-                    QuestionObj.Flags = (int)reader.ReadInt32();
-                    varOffset = (int)reader.ReadInt32();
-                    stringOffset = (int)reader.ReadInt32();
-                    difficultyOffset = (int)reader.ReadInt32();
+                    QuestionObj.NumVariables = reader.ReadInt32();
+                    totalSize = reader.ReadInt32();
+                    QuestionObj.Flags = reader.ReadInt32();
+                    varOffset = reader.ReadInt32();
+                    stringOffset = reader.ReadInt32();
+                    difficultyOffset = reader.ReadInt32();
 
-                    referenceOffset = (int)reader.ReadInt32();
-                    learningObjectiveOffset = (int)reader.ReadInt32();
-                    nationalStandardOffset = (int)reader.ReadInt32();
+                    referenceOffset = reader.ReadInt32();
+                    learningObjectiveOffset = reader.ReadInt32();
+                    nationalStandardOffset = reader.ReadInt32();
 
                     // One offset per state, in the same order as TestHeaderInfo.StateNames.
                     stateStandardOffset = new int[51];
 
                     for (int i = 0; i < 51; i++)
                     {
-                        stateStandardOffset[i] = (int)reader.ReadInt32();
+                        stateStandardOffset[i] = reader.ReadInt32();
                     }
 
-                    localStandardOffset = (int)reader.ReadInt32();
-                    topicOffset = (int)reader.ReadInt32();
-                    keywordsOffset = (int)reader.ReadInt32();
-                    miscOffset = (int)reader.ReadInt32();
-                    notesOffset = (int)reader.ReadInt32();
-                    copyrightOffset = (int)reader.ReadInt32();
-                    linkOffset = (int)reader.ReadInt32();
-                    QuestionObj.AnswerSpace = (int)reader.ReadInt32();
+                    localStandardOffset = reader.ReadInt32();
+                    topicOffset = reader.ReadInt32();
+                    keywordsOffset = reader.ReadInt32();
+                    miscOffset = reader.ReadInt32();
+                    notesOffset = reader.ReadInt32();
+                    copyrightOffset = reader.ReadInt32();
+                    linkOffset = reader.ReadInt32();
+                    QuestionObj.AnswerSpace = reader.ReadInt32();
                     QuestionObj.QuestionInfo = new QuestionInformation();
-                    QuestionObj.QuestionInfo.Points = (int)reader.ReadInt32();
-                    QuestionObj.ExcludeFromTest = (byte)reader.ReadByte();
-                    QuestionObj.UsedOnStateTest = (byte)reader.ReadByte();
-                    QuestionObj.MrPartialCredit = (byte)reader.ReadByte();
-                    QuestionObj.FixedWidth = (byte)reader.ReadByte();
+                    QuestionObj.QuestionInfo.Points = reader.ReadInt32();
+                    QuestionObj.ExcludeFromTest = reader.ReadByte();
+                    QuestionObj.UsedOnStateTest = reader.ReadByte();
+                    QuestionObj.MrPartialCredit = reader.ReadByte();
+                    QuestionObj.FixedWidth = reader.ReadByte();
                     // Each question record is a fixed 340 bytes. The next record is found by this
                     // step and not by the reader's position, which the payload seeks below will
                     // move.
@@ -763,21 +763,21 @@ namespace garviNo.ExamViewContent
                     reader.BaseStream.Seek(CurrentQuestionHeadPosition, SeekOrigin.Begin);
                     ExamViewNarrative NarrativeObj = new ExamViewNarrative();
                     List<Table> lsttables = new List<Table>();
-                    NarrativeObj.NarrativeId = (int)reader.ReadInt32();
-                    NarrativeObj.BankId = (int)reader.ReadInt32();
-                    NarrativeObj.Name = (string)examViewUtilitiesObj.GetDefaultString(reader.ReadBytes(26));
-                    NarrativeObj.Reference = (string)examViewUtilitiesObj.GetDefaultString(reader.ReadBytes(251));
+                    NarrativeObj.NarrativeId = reader.ReadInt32();
+                    NarrativeObj.BankId = reader.ReadInt32();
+                    NarrativeObj.Name = examViewUtilitiesObj.GetDefaultString(reader.ReadBytes(26));
+                    NarrativeObj.Reference = examViewUtilitiesObj.GetDefaultString(reader.ReadBytes(251));
                     char[] TestNarrDummyData = reader.ReadChars(2);
-                    NarrativeObj.ShowOnlyOnce = (byte)reader.ReadByte();
-                    NarrativeObj.fixedWidth = (byte)reader.ReadByte();
+                    NarrativeObj.ShowOnlyOnce = reader.ReadByte();
+                    NarrativeObj.fixedWidth = reader.ReadByte();
                     char[] TestArrDummyData = reader.ReadChars(3);
                     wpNarrativeOffset = reader.ReadInt32();
                     NarrativeObj.VarGroupRecord = new VariableFileGroupRecord();
                     NarrativeObj.VarGroupRecord.GroupID = (ulong)reader.ReadInt32();
                     NarrativeObj.VarGroupRecord.CreateTime = (ulong)reader.ReadInt32();
-                    NarrativeObj.VarGroupRecord.NumVariables = (int)reader.ReadInt32();
-                    totalSize = (int)reader.ReadInt32();
-                    NarrativeObj.VarGroupRecord.Flags = (int)reader.ReadInt32();
+                    NarrativeObj.VarGroupRecord.NumVariables = reader.ReadInt32();
+                    totalSize = reader.ReadInt32();
+                    NarrativeObj.VarGroupRecord.Flags = reader.ReadInt32();
                     varOffset = reader.ReadInt32();
                     // The step is taken before the payload seeks, so the next iteration can return
                     // here whatever those seeks did.
@@ -823,16 +823,16 @@ namespace garviNo.ExamViewContent
                     List<Table> lsttables = new List<Table>();
                     MatchingGroupsObj.GroupID = (UInt64)reader.ReadInt32();
                     MatchingGroupsObj.BankId = (UInt32)reader.ReadInt32();
-                    MatchingGroupsObj.NumChoices = (Int32)reader.ReadInt32();
-                    MatchingGroupsObj.NumColumns = (Int32)reader.ReadInt32();
+                    MatchingGroupsObj.NumChoices = reader.ReadInt32();
+                    MatchingGroupsObj.NumColumns = reader.ReadInt32();
                     choicesOffset = reader.ReadInt32();
                     MatchingGroupsObj.VarGroupRecord = new VariableFileGroupRecord();
                     MatchingGroupsObj.VarGroupRecord.GroupID = (ulong)reader.ReadInt32();
                     MatchingGroupsObj.VarGroupRecord.CreateTime = (ulong)reader.ReadInt32();
-                    MatchingGroupsObj.VarGroupRecord.NumVariables = (int)reader.ReadInt32();
-                    totalSize = (int)reader.ReadInt32();
-                    MatchingGroupsObj.VarGroupRecord.Flags = (int)reader.ReadInt32();
-                    varOffset = (int)reader.ReadInt32();
+                    MatchingGroupsObj.VarGroupRecord.NumVariables = reader.ReadInt32();
+                    totalSize = reader.ReadInt32();
+                    MatchingGroupsObj.VarGroupRecord.Flags = reader.ReadInt32();
+                    varOffset = reader.ReadInt32();
                     // Each matching-group record is 44 bytes.
                     CurrentQuestionHeadPosition = CurrentQuestionHeadPosition + 44;
                     if (varOffset - 16 > 0)
@@ -889,7 +889,7 @@ namespace garviNo.ExamViewContent
                     {
                         // The stored size includes its own 4-byte prefix. That is why the position
                         // advances by the full size while only size - 4 bytes are read.
-                        ReadDataSize = (int)reader.ReadInt32();
+                        ReadDataSize = reader.ReadInt32();
                         CurrentQuestionHeadPosition += ReadDataSize;
                         byte[] EvData = ReadBytesWithin(reader, ReadDataSize - 4);
 
@@ -916,7 +916,7 @@ namespace garviNo.ExamViewContent
                     reader.BaseStream.Seek(CurrentQuestionHeadPosition, SeekOrigin.Begin);
                     if (TestHeaderInfo.HasHeader[index])
                     {
-                        ReadDataSize = (int)reader.ReadInt32();
+                        ReadDataSize = reader.ReadInt32();
                         CurrentQuestionHeadPosition += ReadDataSize;
                         byte[] EvData = ReadBytesWithin(reader, ReadDataSize - 4);
 
@@ -938,9 +938,9 @@ namespace garviNo.ExamViewContent
                     reader.BaseStream.Seek(CurrentQuestionHeadPosition, SeekOrigin.Begin);
                     if (TestHeaderInfo.HasFooter[index])
                     {
-                        ReadDataSize = (int)reader.ReadInt32();
+                        ReadDataSize = reader.ReadInt32();
                         CurrentQuestionHeadPosition += ReadDataSize;
-                        byte[] EvData = (byte[])ReadBytesWithin(reader, ReadDataSize - 4);
+                        byte[] EvData = ReadBytesWithin(reader, ReadDataSize - 4);
 
                         EvData = Encrypt(EvData);
 
@@ -1092,14 +1092,14 @@ namespace garviNo.ExamViewContent
             {
                 objWordProcessData.rulerList[index] = new RulerRecord();
 
-                inputStream.Read(Data4, 0, (int)4);
+                inputStream.Read(Data4, 0, 4);
                 objWordProcessData.rulerList[index].beginPos = BitConverter.ToInt32(Data4, 0);
 
-                inputStream.Read(Data4, 0, (int)4);
+                inputStream.Read(Data4, 0, 4);
                 objWordProcessData.rulerList[index].dataIndex = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.rulerList[index].styleSheetID = (ushort)BitConverter.ToUInt16(Data4, 0);
+                objWordProcessData.rulerList[index].styleSheetID = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
             }
@@ -1132,22 +1132,22 @@ namespace garviNo.ExamViewContent
                 objWordProcessData.rulerDataList[rlcnt].border = new BorderRecord();
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.rulerDataList[rlcnt].border.left = (ushort)BitConverter.ToUInt16(Data4, 0);
+                objWordProcessData.rulerDataList[rlcnt].border.left = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.rulerDataList[rlcnt].border.top = (ushort)BitConverter.ToUInt16(Data4, 0);
+                objWordProcessData.rulerDataList[rlcnt].border.top = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.rulerDataList[rlcnt].border.right = (ushort)BitConverter.ToUInt16(Data4, 0);
+                objWordProcessData.rulerDataList[rlcnt].border.right = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.rulerDataList[rlcnt].border.bottom = (ushort)BitConverter.ToUInt16(Data4, 0);
+                objWordProcessData.rulerDataList[rlcnt].border.bottom = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.rulerDataList[rlcnt].border.middle = (ushort)BitConverter.ToUInt16(Data4, 0);
+                objWordProcessData.rulerDataList[rlcnt].border.middle = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.rulerDataList[rlcnt].border.gap = (ushort)BitConverter.ToUInt16(Data4, 0);
+                objWordProcessData.rulerDataList[rlcnt].border.gap = BitConverter.ToUInt16(Data4, 0);
 
                 objWordProcessData.rulerDataList[rlcnt].shading = new ShadingRecord();
 
@@ -1155,10 +1155,10 @@ namespace garviNo.ExamViewContent
                 objWordProcessData.rulerDataList[rlcnt].shading.patternType = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 1);
-                objWordProcessData.rulerDataList[rlcnt].shading.foreColor = (byte)Data4[0];
+                objWordProcessData.rulerDataList[rlcnt].shading.foreColor = Data4[0];
 
                 inputStream.Read(Data4, 0, 1);
-                objWordProcessData.rulerDataList[rlcnt].shading.backColor = (byte)Data4[0];
+                objWordProcessData.rulerDataList[rlcnt].shading.backColor = Data4[0];
 
                 inputStream.Read(Data4, 0, 2);
                 objWordProcessData.rulerDataList[rlcnt].spaceBefore = BitConverter.ToInt16(Data4, 0);
@@ -1209,15 +1209,15 @@ namespace garviNo.ExamViewContent
             for (int rlcnt = 0; rlcnt < objWordProcessData.NumStyles; rlcnt++)
             {
                 objWordProcessData.styleList[rlcnt] = new StyleRecord();
-                inputStream.Read(Data4, 0, (int)4);
+                inputStream.Read(Data4, 0, 4);
                 objWordProcessData.styleList[rlcnt].beginPos = BitConverter.ToInt32(Data4, 0);
 
-                inputStream.Read(Data4, 0, (int)4);
+                inputStream.Read(Data4, 0, 4);
                 objWordProcessData.styleList[rlcnt].dataIndex = BitConverter.ToInt32(Data4, 0);
 
-                inputStream.Read(Data4, 0, (int)2);
-                objWordProcessData.styleList[rlcnt].styleSheetIndex = (ushort)BitConverter.ToUInt16(Data4, 0);
-                inputStream.Read(Data4, 0, (int)2);
+                inputStream.Read(Data4, 0, 2);
+                objWordProcessData.styleList[rlcnt].styleSheetIndex = BitConverter.ToUInt16(Data4, 0);
+                inputStream.Read(Data4, 0, 2);
                 objWordProcessData.styleList[rlcnt].CellIndex = -1;
             }
             #endregion
@@ -1231,33 +1231,33 @@ namespace garviNo.ExamViewContent
             for (int rlcnt = 0; rlcnt < objWordProcessData.NumStyleData; rlcnt++)
             {
                 objWordProcessData.styleDataList[rlcnt] = new StyleDataRecord();
-                inputStream.Read(Data4, 0, (int)2);
+                inputStream.Read(Data4, 0, 2);
                 objWordProcessData.styleDataList[rlcnt].pointSize = BitConverter.ToInt16(Data4, 0);
-                inputStream.Read(Data4, 0, (int)2);
+                inputStream.Read(Data4, 0, 2);
 
-                inputStream.Read(Data4, 0, (int)4);
+                inputStream.Read(Data4, 0, 4);
 
                 objWordProcessData.styleDataList[rlcnt].face = (Textface)BitConverter.ToUInt32(Data4, 0);
 
-                inputStream.Read(Data4, 0, (int)4);
-                objWordProcessData.styleDataList[rlcnt].fontNameIndex = (int)BitConverter.ToInt32(Data4, 0);
+                inputStream.Read(Data4, 0, 4);
+                objWordProcessData.styleDataList[rlcnt].fontNameIndex = BitConverter.ToInt32(Data4, 0);
 
-                inputStream.Read(Data4, 0, (int)4);
+                inputStream.Read(Data4, 0, 4);
                 objWordProcessData.styleDataList[rlcnt].lfWeight = BitConverter.ToInt32(Data4, 0);
 
-                inputStream.Read(Data4, 0, (int)1);
+                inputStream.Read(Data4, 0, 1);
                 objWordProcessData.styleDataList[rlcnt].lfPitchAndFamily = (char)Data4[0];
 
-                inputStream.Read(Data4, 0, (int)1);
+                inputStream.Read(Data4, 0, 1);
                 objWordProcessData.styleDataList[rlcnt].lfCharSet = (char)Data4[0];
 
-                inputStream.Read(Data4, 0, (int)1);
+                inputStream.Read(Data4, 0, 1);
                 objWordProcessData.styleDataList[rlcnt].lfOutPrecision = (char)Data4[0];
 
-                inputStream.Read(Data4, 0, (int)1);
+                inputStream.Read(Data4, 0, 1);
                 objWordProcessData.styleDataList[rlcnt].lfQuality = (char)Data4[0];
 
-                inputStream.Read(Data4, 0, (int)4);
+                inputStream.Read(Data4, 0, 4);
                 objWordProcessData.styleDataList[rlcnt].textColor = BitConverter.ToInt32(Data4, 0);
             }
             #endregion
@@ -1362,7 +1362,7 @@ namespace garviNo.ExamViewContent
             {
                 objWordProcessData.tableList[index] = new TableRecord();
                 inputStream.Read(Data4, 0, sizeof(Int32));
-                objWordProcessData.tableList[index].beginPos = (int)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.tableList[index].beginPos = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, sizeof(Int32));
                 objWordProcessData.tableList[index].flags = ((TableFlags)BitConverter.ToInt32(Data4, 0));
@@ -1393,27 +1393,27 @@ namespace garviNo.ExamViewContent
             {
                 objWordProcessData.cellList[index] = new CellRecord();
                 inputStream.Read(Data4, 0, sizeof(Int32));
-                objWordProcessData.cellList[index].beginPos = (int)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.cellList[index].beginPos = BitConverter.ToInt32(Data4, 0);
 
                 objWordProcessData.cellList[index].border = new BorderRecord();
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].border.left = ((ushort)BitConverter.ToUInt16(Data4, 0));
+                objWordProcessData.cellList[index].border.left = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].border.top = ((ushort)BitConverter.ToUInt16(Data4, 0));
+                objWordProcessData.cellList[index].border.top = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].border.right = ((ushort)BitConverter.ToUInt16(Data4, 0));
+                objWordProcessData.cellList[index].border.right = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].border.bottom = ((ushort)BitConverter.ToUInt16(Data4, 0));
+                objWordProcessData.cellList[index].border.bottom = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].border.middle = ((ushort)BitConverter.ToUInt16(Data4, 0));
+                objWordProcessData.cellList[index].border.middle = BitConverter.ToUInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].border.gap = ((ushort)BitConverter.ToUInt16(Data4, 0));
+                objWordProcessData.cellList[index].border.gap = BitConverter.ToUInt16(Data4, 0);
 
 
                 objWordProcessData.cellList[index].shading = new ShadingRecord();
@@ -1422,48 +1422,48 @@ namespace garviNo.ExamViewContent
                 objWordProcessData.cellList[index].shading.patternType = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 1);
-                objWordProcessData.cellList[index].shading.foreColor = (byte)Data4[0];
+                objWordProcessData.cellList[index].shading.foreColor = Data4[0];
 
                 inputStream.Read(Data4, 0, 1);
-                objWordProcessData.cellList[index].shading.backColor = (byte)Data4[0];
+                objWordProcessData.cellList[index].shading.backColor = Data4[0];
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.cellList[index].flags = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.cellList[index].flags = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.cellList[index].vPosition = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.cellList[index].vPosition = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].xOffset = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].xOffset = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].just = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].just = BitConverter.ToInt16(Data4, 0);
                 // The same stored justification value fills both just and vAlignment.
                 objWordProcessData.cellList[index].vAlignment = (VerticalAlignment)objWordProcessData.cellList[index].just;
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].cellHeight = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].cellHeight = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].hPosition = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].hPosition = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].cellWidth = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].cellWidth = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].topGap = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].topGap = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].horizGap = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].horizGap = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].fixedHeight = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].fixedHeight = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 2);
-                objWordProcessData.cellList[index].textHeight = (Int16)BitConverter.ToInt16(Data4, 0);
+                objWordProcessData.cellList[index].textHeight = BitConverter.ToInt16(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.cellList[index].isSelected = (Int32)BitConverter.ToInt32(Data4, 0) > 0;
+                objWordProcessData.cellList[index].isSelected = BitConverter.ToInt32(Data4, 0) > 0;
 
                 inputStream.Read(Data4, 0, 2);
 
@@ -1489,12 +1489,12 @@ namespace garviNo.ExamViewContent
                 objWordProcessData.objectList[index].CellIndex = -1;
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].beginPos = (int)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].beginPos = BitConverter.ToInt32(Data4, 0);
 
                 objWordProcessData.objectList[index].frameRect = new RECT();
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].frameRect.left = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].frameRect.left = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
                 objWordProcessData.objectList[index].frameRect.top = BitConverter.ToInt32(Data4, 0);
@@ -1520,28 +1520,28 @@ namespace garviNo.ExamViewContent
                 objWordProcessData.objectList[index].margins.bottom = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].flags = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].flags = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
                 objWordProcessData.objectList[index].objType = (ObjectType)BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].baseLine = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].baseLine = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].minWidth = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].minWidth = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].minHeight = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].minHeight = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].maxWidth = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].maxWidth = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].maxHeight = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].maxHeight = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, 4);
-                objWordProcessData.objectList[index].ObjectProc = (Int32)BitConverter.ToInt32(Data4, 0);
+                objWordProcessData.objectList[index].ObjectProc = BitConverter.ToInt32(Data4, 0);
 
                 inputStream.Read(Data4, 0, sizeof(uint));
                 objWordProcessData.objectList[index].objectData = BitConverter.ToUInt32(Data4, 0);
@@ -1560,7 +1560,7 @@ namespace garviNo.ExamViewContent
                     // The data begins with its own byte count. The count is checked against the
                     // whole buffer, not against the bytes left after the offset, so the read can
                     // return fewer bytes and leave the tail zeroed.
-                    long newArraySize = (long)BitConverter.ToInt32(Data4, 0);
+                    long newArraySize = BitConverter.ToInt32(Data4, 0);
                     CheckCount(newArraySize, 1, inputStream.Length);
                     WPOBJCONVERT Objconv = new WPOBJCONVERT();
                     Objconv.oldBlock = new byte[newArraySize];
@@ -1775,7 +1775,7 @@ namespace garviNo.ExamViewContent
                 Data4 = new byte[sizeof(Int32)];
                 inputBlock.Read(Data4, 0, sizeof(Int32));
                 Int32 DataSize = BitConverter.ToInt32(Data4, 0);
-                objEvEqRecord.DataSize = (Int32)DataSize;
+                objEvEqRecord.DataSize = DataSize;
 
                 int ConditionLength = 21;
 
@@ -1800,22 +1800,22 @@ namespace garviNo.ExamViewContent
                 {
                     CheckCount(altTextLength, 1, EqBlock.Length);
                     Data4 = new byte[altTextLength];
-                    inputBlock.Read(Data4, 0, (int)altTextLength);
+                    inputBlock.Read(Data4, 0, altTextLength);
                     objEvEquation.altText = ConvertByteArrayToString(Data4);
                 }
 
-                int forwardSeekLength = sizeof(Int32) + (int)DataSize + ConditionLength + sizeof(Int32) + sizeof(Int32);
+                int forwardSeekLength = sizeof(Int32) + DataSize + ConditionLength + sizeof(Int32) + sizeof(Int32);
 
                 if (altTextLength > 0)
                 {
-                    forwardSeekLength = forwardSeekLength + (int)altTextLength;
+                    forwardSeekLength = forwardSeekLength + altTextLength;
                 }
 
                 inputBlock.Seek(forwardSeekLength, SeekOrigin.Begin);
 
                 Data4 = new byte[sizeof(Int32)];
                 inputBlock.Read(Data4, 0, sizeof(Int32));
-                int EvSize = (int)BitConverter.ToInt32(Data4, 0);
+                int EvSize = BitConverter.ToInt32(Data4, 0);
                 int PicCompSize = 244;
 
                 int tempSize = EvSize - PicCompSize;
@@ -1829,7 +1829,7 @@ namespace garviNo.ExamViewContent
 
                 // The same position as forwardSeekLength. If the size read there is zero or less,
                 // the defaults are used and nothing is read.
-                inputBlock.Seek((int)DataSize + ConditionLength + altTextLength + sizeof(Int32) + sizeof(Int32) + sizeof(Int32), SeekOrigin.Begin);
+                inputBlock.Seek(DataSize + ConditionLength + altTextLength + sizeof(Int32) + sizeof(Int32) + sizeof(Int32), SeekOrigin.Begin);
 
                 if (EvSize > 0)
                 {
@@ -1938,7 +1938,7 @@ namespace garviNo.ExamViewContent
                 inputBlock.Read(Data4, 0, 2);
 
                 objEvGraph.axis[temp].fontInfo = new globalFontInfo();
-                objEvGraph.axis[temp].fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                objEvGraph.axis[temp].fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                 Data4 = new byte[33];
                 inputBlock.Read(Data4, 0, 33);
@@ -2279,7 +2279,7 @@ namespace garviNo.ExamViewContent
                             inputBlock.Read(Data4, 0, sizeof(short));
 
                             objEvGraph.wpEq[eqCount].info.point.fontInfo = new globalFontInfo();
-                            objEvGraph.wpEq[eqCount].info.point.fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                            objEvGraph.wpEq[eqCount].info.point.fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                             Data4 = new byte[33];
                             inputBlock.Read(Data4, 0, 33);
@@ -2345,7 +2345,7 @@ namespace garviNo.ExamViewContent
                                 inputBlock.Read(Data4, 0, sizeof(short));
 
                                 objEvGraph.wpEq[eqCount].info.segment.point[temp].fontInfo = new globalFontInfo();
-                                objEvGraph.wpEq[eqCount].info.segment.point[temp].fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                                objEvGraph.wpEq[eqCount].info.segment.point[temp].fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                                 Data4 = new byte[33];
                                 inputBlock.Read(Data4, 0, 33);
@@ -2427,7 +2427,7 @@ namespace garviNo.ExamViewContent
 
                                 Data4 = new byte[sizeof(ushort)];
                                 inputBlock.Read(Data4, 0, sizeof(ushort));
-                                objEvGraph.wpEq[eqCount].info.text.fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                                objEvGraph.wpEq[eqCount].info.text.fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                                 objEvGraph.wpEq[eqCount].info.polynomial.point[temp].fontInfo = new globalFontInfo();
                                 Data4 = new byte[33];
@@ -2539,7 +2539,7 @@ namespace garviNo.ExamViewContent
                             Data4 = new byte[sizeof(short)];
                             inputBlock.Read(Data4, 0, sizeof(short));
                             objEvGraph.wpEq[eqCount].info.text.fontInfo = new globalFontInfo();
-                            objEvGraph.wpEq[eqCount].info.text.fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                            objEvGraph.wpEq[eqCount].info.text.fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                             Data4 = new byte[33];
                             inputBlock.Read(Data4, 0, 33);
@@ -2610,7 +2610,7 @@ namespace garviNo.ExamViewContent
                             Data4 = new byte[sizeof(short)];
                             inputBlock.Read(Data4, 0, sizeof(short));
                             objEvGraph.wpEq[eqCount].info.piechart.fontInfo = new globalFontInfo();
-                            objEvGraph.wpEq[eqCount].info.piechart.fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                            objEvGraph.wpEq[eqCount].info.piechart.fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                             Data4 = new byte[33];
                             inputBlock.Read(Data4, 0, 33);
@@ -2715,7 +2715,7 @@ namespace garviNo.ExamViewContent
                             objEvGraph.wpEq[eqCount].info.pointTheta.fontInfo = new globalFontInfo();
 
                             inputBlock.Read(Data4, 0, sizeof(short));
-                            objEvGraph.wpEq[eqCount].info.pointTheta.fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                            objEvGraph.wpEq[eqCount].info.pointTheta.fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                             Data4 = new byte[33];
                             inputBlock.Read(Data4, 0, 33);
@@ -2781,7 +2781,7 @@ namespace garviNo.ExamViewContent
                             inputBlock.Read(Data4, 0, sizeof(ushort));
 
                             objEvGraph.wpEq[eqCount].info.ray.endPoint.fontInfo = new globalFontInfo();
-                            objEvGraph.wpEq[eqCount].info.ray.endPoint.fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                            objEvGraph.wpEq[eqCount].info.ray.endPoint.fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                             Data4 = new byte[33];
                             inputBlock.Read(Data4, 0, 33);
@@ -2865,7 +2865,7 @@ namespace garviNo.ExamViewContent
                             inputBlock.Read(Data4, 0, sizeof(short));
 
                             objEvGraph.wpEq[eqCount].info.vector.fontInfo = new globalFontInfo();
-                            objEvGraph.wpEq[eqCount].info.vector.fontInfo.DataMask = (UInt16)BitConverter.ToUInt16(Data4, 0);
+                            objEvGraph.wpEq[eqCount].info.vector.fontInfo.DataMask = BitConverter.ToUInt16(Data4, 0);
 
                             Data4 = new byte[33];
                             inputBlock.Read(Data4, 0, 33);
@@ -2954,7 +2954,7 @@ namespace garviNo.ExamViewContent
 
             Data4 = new byte[sizeof(ushort)];
             inputBlock.Read(Data4, 0, sizeof(ushort));
-            objEvField.FieldID = (short)BitConverter.ToInt16(Data4, 0);
+            objEvField.FieldID = BitConverter.ToInt16(Data4, 0);
 
             inputBlock.Read(Data4, 0, sizeof(ushort));
             objEvField.Justification = BitConverter.ToInt16(Data4, 0);
@@ -2994,28 +2994,28 @@ namespace garviNo.ExamViewContent
 
                 Data4 = new byte[sizeof(Int32)];
                 inputBlock.Read(Data4, 0, 4);
-                objEvVariable[i].nameLength = (Int32)BitConverter.ToInt32(Data4, 0);
+                objEvVariable[i].nameLength = BitConverter.ToInt32(Data4, 0);
 
                 inputBlock.Read(Data4, 0, 4);
-                objEvVariable[i].defLength = (Int32)BitConverter.ToInt32(Data4, 0);
+                objEvVariable[i].defLength = BitConverter.ToInt32(Data4, 0);
 
                 inputBlock.Read(Data4, 0, 4);
-                objEvVariable[i].stringLength = (Int32)BitConverter.ToInt32(Data4, 0);
+                objEvVariable[i].stringLength = BitConverter.ToInt32(Data4, 0);
 
                 inputBlock.Read(Data4, 0, 4);
-                objEvVariable[i].varType = (Int32)BitConverter.ToInt32(Data4, 0);
+                objEvVariable[i].varType = BitConverter.ToInt32(Data4, 0);
 
                 inputBlock.Read(Data4, 0, 4);
-                objEvVariable[i].algType = (Int32)BitConverter.ToInt32(Data4, 0);
+                objEvVariable[i].algType = BitConverter.ToInt32(Data4, 0);
 
                 inputBlock.Read(Data4, 0, 4);
-                objEvVariable[i].format = (Int32)BitConverter.ToInt32(Data4, 0);
+                objEvVariable[i].format = BitConverter.ToInt32(Data4, 0);
 
                 inputBlock.Read(Data4, 0, 4);
-                objEvVariable[i].numDecimalPlaces = (Int32)BitConverter.ToInt32(Data4, 0);
+                objEvVariable[i].numDecimalPlaces = BitConverter.ToInt32(Data4, 0);
 
                 inputBlock.Read(Data4, 0, 4);
-                objEvVariable[i].flags = (Int32)BitConverter.ToInt32(Data4, 0);
+                objEvVariable[i].flags = BitConverter.ToInt32(Data4, 0);
 
                 Data4 = new byte[sizeof(double)];
                 inputBlock.Read(Data4, 0, 8);
@@ -3027,7 +3027,7 @@ namespace garviNo.ExamViewContent
                 {
                     CheckCount(objEvVariable[i].nameLength, 1, streambytes.Length);
                     Data4 = new byte[objEvVariable[i].nameLength];
-                    inputBlock.Read(Data4, 0, (int)objEvVariable[i].nameLength);
+                    inputBlock.Read(Data4, 0, objEvVariable[i].nameLength);
                     objEvVariable[i].name = ConvertByteArrayToString(Data4);
                 }
                 else
@@ -3043,14 +3043,14 @@ namespace garviNo.ExamViewContent
                 // length gives an empty string but still consumes the terminator byte.
                 CheckCount(objEvVariable[i].defLength, 1, streambytes.Length);
                 Data4 = new byte[objEvVariable[i].defLength];
-                inputBlock.Read(Data4, 0, (int)objEvVariable[i].defLength);
+                inputBlock.Read(Data4, 0, objEvVariable[i].defLength);
                 objEvVariable[i].definition = ConvertByteArrayToString(Data4);
 
                 inputBlock.Read(Data4, 0, 1);     // Dummy offset
 
                 CheckCount(objEvVariable[i].stringLength, 1, streambytes.Length);
                 Data4 = new byte[objEvVariable[i].stringLength];
-                inputBlock.Read(Data4, 0, (int)objEvVariable[i].stringLength);
+                inputBlock.Read(Data4, 0, objEvVariable[i].stringLength);
 
                 // Each byte becomes the character with the same code, 0 to 255, without going
                 // through a code page. This differs from the conversion used for the name and

@@ -283,7 +283,7 @@ namespace garviNo.ExamViewContent
 				strQuestionText = WPTextString.Trim();
 			}
 			IEnumerable<ExamViewQuestion> matchingQuestions = Questions.Where(p => p.Type == QuestionType.Matching && p.QuestionType.ma.GroupId == GroupID);
-			List<CorrectAnswer> correctAnswersCollection = matchingQuestions.Select(p => new CorrectAnswer() { Answer = ((char)((int)'a' + p.QuestionType.ma.Answer)).ToString(), Question = p.QuestionWPData.WPTextString.Trim() }).ToList();
+			List<CorrectAnswer> correctAnswersCollection = matchingQuestions.Select(p => new CorrectAnswer() { Answer = ((char)('a' + p.QuestionType.ma.Answer)).ToString(), Question = p.QuestionWPData.WPTextString.Trim() }).ToList();
 			Result.Add(DictionaryKeys.QuestionText.ToString(), strQuestionText);
 			Result.Add(DictionaryKeys.CorrectAnswers.ToString(), correctAnswersCollection);
 			Result.Add(DictionaryKeys.AnswerChoices.ToString(), answerChoices);

@@ -464,7 +464,7 @@ namespace garviNo.ExamViewContent
                     string strText = string.Empty;
                     char c = (char)text;
                     strText = c.ToString();
-                    int cToInt = (int)c;
+                    int cToInt = c;
 
                     //in Mono env, If the case doesn't match to FSC NWTMaths
                     if (MonoPlatform)
@@ -475,7 +475,7 @@ namespace garviNo.ExamViewContent
                         if (gfont.Name.CompareTo("FSC Symbol") == 0)
                         {
                             //Easiest thing would be to convert the int to a Unicode character:
-                            strText = char.ConvertFromUtf32(FSCSymbolCode[(int)text]);
+                            strText = char.ConvertFromUtf32(FSCSymbolCode[text]);
                         }
                         //To sync up the Unicode character for those char that are sharing the unicode with FSC Symbol
                         if (gfont.Name.CompareTo("Symbol") == 0 && SymbolCharTable.ContainsKey(cToInt))
@@ -548,7 +548,7 @@ namespace garviNo.ExamViewContent
                     return;
                 }
 
-                switch ((SubscriptType)objSlotSubscriptType)
+                switch (objSlotSubscriptType)
                 {
                     #region 'EQ_SUB_RIGHT,EQ_SUPER_SUB_RIGHT,EQ_LARGE_SUB
                     case SubscriptType.EQ_SUB_RIGHT:

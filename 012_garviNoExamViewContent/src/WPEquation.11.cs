@@ -61,7 +61,7 @@ namespace garviNo.ExamViewContent
             // A composite stands for a run of variable text, so it is classified by the character
             // that touches the gap: the last one when it is the left neighbour, the first one
             // otherwise.
-            if ((theChar == (byte)EQ_CODE_VARIABLE))
+            if ((theChar == EQ_CODE_VARIABLE))
             {
                 fromVariable = IEQGetVariableText(objEquation, position, ref variableText);
                 int nCharCount = variableText.Length;
@@ -80,7 +80,7 @@ namespace garviNo.ExamViewContent
 
             switch (theChar)
             {
-                case (byte)EQ_CODE_TEMPLATE:
+                case EQ_CODE_TEMPLATE:
                     // A negative index means no template was found at this position, and the
                     // result stays ORDINARY.
                     int nTemplateIndex = IEQFindTemplate(objEquation, position);
@@ -94,7 +94,7 @@ namespace garviNo.ExamViewContent
                         retVal = (int)TemplateProc(objEquation, nTemplateIndex, (int)EQTEMPLATEPROCCODE.EQREQUEST_FIRST_POSITION_FOR_FIRST_SLOT, byThisEOI, 0, _templateType);
                     }
                     break;
-                case (byte)EQ_CODE_VARIABLE:
+                case EQ_CODE_VARIABLE:
                     // Do nothing
                     break;
                 // Punctuation of this kind spaces like a function when seen as the left neighbour
@@ -336,7 +336,7 @@ namespace garviNo.ExamViewContent
                 // A template that comes right after a fraction code, with the fraction's
                 // embellishment reporting dimensions, is pulled left by the embellishment
                 // rectangle's right edge. The usual spacing table is skipped in that case.
-                if ((objEquation.equationText[position] == (byte)EQ_CODE_TEMPLATE) && (idxLeft < position - 1) && (objEquation.equationText[idxLeft + 1] == (byte)TemplateType.FractionTemplate))
+                if ((objEquation.equationText[position] == EQ_CODE_TEMPLATE) && (idxLeft < position - 1) && (objEquation.equationText[idxLeft + 1] == (byte)TemplateType.FractionTemplate))
                 {
                     nTemplateIndex = IEQFindTemplate(objEquation, position);
                     if (nTemplateIndex >= 0)

@@ -373,7 +373,7 @@ namespace garviNo.ExamViewContent
 					long availableBytes = Math.Max(0L, msEq.Length - msEq.Position);
 					// The read length is clamped to the bytes left in the stream, and a negative
 					// DataSize is treated as 0.
-					int dataSize = (int)Math.Min((long)Math.Max(eqrecord.DataSize, 0), availableBytes);
+					int dataSize = (int)Math.Min(Math.Max(eqrecord.DataSize, 0), availableBytes);
 					tempReadBytes = new byte[dataSize];
 					msEq.Read(tempReadBytes, 0, dataSize);
 					IEQUnpackEquation(eqrecord, tempReadBytes, 0, false, false);
@@ -609,11 +609,11 @@ namespace garviNo.ExamViewContent
 						activePosition = sizeof(int) * 3;
 						byte[] intValue = new byte[4];
 						Array.Copy(EquationText, packedOffset, intValue, 0, 4);
-						curPackedStyle.masterDataIndex = (int)BitConverter.ToInt32(intValue, 0);
+						curPackedStyle.masterDataIndex = BitConverter.ToInt32(intValue, 0);
 						Array.Copy(EquationText, packedOffset + 4, intValue, 0, 4);
-						curPackedStyle.overrideDataIndex = (int)BitConverter.ToInt32(intValue, 0);
+						curPackedStyle.overrideDataIndex = BitConverter.ToInt32(intValue, 0);
 						Array.Copy(EquationText, packedOffset + 8, intValue, 0, 4);
-						curPackedStyle.size = (int)BitConverter.ToInt32(intValue, 0);
+						curPackedStyle.size = BitConverter.ToInt32(intValue, 0);
 						theStyle.masterDataIndex = curPackedStyle.masterDataIndex;
 						theStyle.overrideDataIndex = curPackedStyle.overrideDataIndex;
 						theStyle.size = curPackedStyle.size;
@@ -715,7 +715,7 @@ namespace garviNo.ExamViewContent
 			byte[] equationText;
 
 			equationText = objEquation.equationText;
-			while (position < equationText.Length && equationText[position] != (byte)0 && equationText[position] != (byte)13)
+			while (position < equationText.Length && equationText[position] != 0 && equationText[position] != 13)
 			{
 				position++;
 			}
@@ -777,7 +777,7 @@ namespace garviNo.ExamViewContent
             {
                 // If the LOGFONT cannot be turned into a font, the face name is used with a
                 // regular style and world units, so bold and italic are lost in this fallback.
-                gfont = new Font(lf.lfFaceSize, (float)size, FontStyle.Regular, GraphicsUnit.World);
+                gfont = new Font(lf.lfFaceSize, size, FontStyle.Regular, GraphicsUnit.World);
             }
             
 		    glf = lf;
@@ -898,8 +898,8 @@ namespace garviNo.ExamViewContent
 		/// </summary>
 		private int MulDiv(int nNum, int nNumerator, int nDenominator)
 		{           
-            float returnVal = (float)(nNum * nNumerator);
-            returnVal = returnVal / (float)nDenominator;
+            float returnVal = nNum * nNumerator;
+            returnVal = returnVal / nDenominator;
             return Convert.ToInt32(returnVal);
 		}
 		

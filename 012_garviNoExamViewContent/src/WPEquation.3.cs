@@ -77,7 +77,7 @@ namespace garviNo.ExamViewContent
             byte[] temp = new byte[additionalPiles];
             for (int len = 0; len < additionalPiles; len++)
             {
-                temp[len] = (byte)0;
+                temp[len] = 0;
             }
             
             Array.Copy(temp, 0, objEquation.equationText, copyPosition, additionalPiles);
@@ -733,7 +733,7 @@ namespace garviNo.ExamViewContent
                 
                 byte ch = objEquation.equationText[cnt];
 
-                if (ch == (byte)EQ_CODE_TEMPLATE)
+                if (ch == EQ_CODE_TEMPLATE)
                 {
                     templateIndex = IEQFindTemplate(objEquation, cnt);
                     if (templateIndex >= 0)
@@ -941,7 +941,7 @@ namespace garviNo.ExamViewContent
                 if (objStyle.beginPosition == position)
                 {
                     byte ch = objEquation.equationText[position - 1];
-                    if (ch != (byte)EQ_CODE_END_OF_SLOT && ch != (byte)EQ_CODE_TEMPLATE)
+                    if (ch != EQ_CODE_END_OF_SLOT && ch != EQ_CODE_TEMPLATE)
                     {
                         styleIndex--;
                     }
@@ -1188,7 +1188,7 @@ namespace garviNo.ExamViewContent
             for (int i = begin; i < end; i++)
             {
                 ch = objEquation.equationText[i];
-                if (ch == (byte)EQ_CODE_END_OF_SLOT)
+                if (ch == EQ_CODE_END_OF_SLOT)
                 {
                     if (markEnd)
                     {
@@ -1196,7 +1196,7 @@ namespace garviNo.ExamViewContent
                     }
                     break;
                 }
-                else if (ch == (byte)EQ_CODE_END_OF_SLOT)
+                else if (ch == EQ_CODE_END_OF_SLOT)
                 {
                     // We're removing an equation terminator
                     // so we need to remove a slot record.
@@ -1208,7 +1208,7 @@ namespace garviNo.ExamViewContent
             // Wind out some template records that may have gotten removed.
             for (int i = begin; i < end; i++)
             {
-                if (objEquation.equationText[i] == (byte)EQ_CODE_TEMPLATE)
+                if (objEquation.equationText[i] == EQ_CODE_TEMPLATE)
                 {
                     IEQRemoveTemplate(objEquation, i);
                 }

@@ -321,7 +321,7 @@ namespace garviNo.ExamViewContent
 
             IEQSetFont(objEqRecord, -6, size, font, true);
 
-            theChar = (byte)EQ_CODE_MINUS;
+            theChar = EQ_CODE_MINUS;
             // Measuring the minus sign gives the math axis; integralLocation is the midpoint of
             // its height and baseline, and the integral glyph is centred on it.
             IEQGetMetrics(objEqRecord, 1, theChar.ToString(), ref height, ref baseline, ref leftOff, null, font, glf);
@@ -655,7 +655,7 @@ namespace garviNo.ExamViewContent
 
             IEQSetFont(objEqRecord, -6, size, font, true);
 
-            theChar = (byte)EQ_CODE_MINUS;
+            theChar = EQ_CODE_MINUS;
             IEQGetMetrics(objEqRecord, 1, theChar.ToString(), ref fontHeight, ref fontAscent, ref leftOff, null, font, glf);
             integralLocation = (fontHeight + fontAscent) / 2;
             switch (elType)
@@ -708,7 +708,7 @@ namespace garviNo.ExamViewContent
                 rect.bottom = rect.top + heightDiff;
                 rect.right = rect.right + (spacingPoints / 2);
                 crcPen = CreatePen(DashStyle.Solid, curveMargin, Color.Black);
-                objGraphics.DrawEllipse(crcPen, (float)rect.left, (float)rect.top, (float)(rect.right - rect.left), (float)(rect.bottom - rect.top));
+                objGraphics.DrawEllipse(crcPen, rect.left, rect.top, rect.right - rect.left, rect.bottom - rect.top);
             }
         }
         #endregion

@@ -304,7 +304,7 @@ namespace garviNo.ExamViewContent
             if (templateType == 30)
             {
                 padding = this.IEQGetSpacingPoints(objEquation, 11);
-                pen = new Pen(new SolidBrush(Color.FromArgb(0, 0, 0)), (float)1);
+                pen = new Pen(new SolidBrush(Color.FromArgb(0, 0, 0)), 1);
 
                 if (pen != null)
                 {
@@ -503,7 +503,7 @@ namespace garviNo.ExamViewContent
             this.IEQSetFont(objEqRecord, -6, fontSize,
                 objFontInfo, true);
             // "-"
-            chSummation = (byte)EQ_CODE_MINUS;
+            chSummation = EQ_CODE_MINUS;
             // get the height of this character
             this.IEQGetMetrics(objEqRecord, 1, chSummation.ToString(),
                 ref cA, ref cB, ref xReal, null, objFontInfo, this.glf);

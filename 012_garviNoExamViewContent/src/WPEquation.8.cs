@@ -719,7 +719,7 @@ namespace garviNo.ExamViewContent
             // ascent plus descent, rounded up. With an ascent of 9 and a descent of 4, num is (9 +
             // 4 + 1) / 2 = 7.
             IEQSetFont(objEquation, -6, lpSlot.defaultSize, fontInfo, true);
-            ch = (byte)EQ_CODE_MINUS;
+            ch = EQ_CODE_MINUS;
             this.IEQGetMetrics(objEquation, 0x01, ch.ToString(), ref upperSpace, ref lowerSpace,
            ref middle, null, fontInfo, glf);
 
@@ -1080,13 +1080,13 @@ namespace garviNo.ExamViewContent
                     bottom = HIWORD(lpTemplate.templateData);
                     lpPile = objEquation.pile[lpTemplate.beginPileIndex];
                     middle = x + lpTemplate.width - 1;
-                    right = (int)(middle - lpPile.width - horizOffset - spaceWidth - rightPileX);
+                    right = middle - lpPile.width - horizOffset - spaceWidth - rightPileX;
                     top = y + bottom;
                     IEQDrawLine(objEquation, right, top, middle, top, barHeight, barHeight);
 
                     // Pen is IDisposable and is disposed after the arc is drawn. SolidBrush is
                     // also IDisposable but is never disposed here.
-                    r = new Rectangle((int)(right - horizOffset + barHeight), top, (int)(horizOffset - barHeight), verticalOffset - barHeight);
+                    r = new Rectangle(right - horizOffset + barHeight, top, horizOffset - barHeight, verticalOffset - barHeight);
 
                     Pen p = new Pen(new SolidBrush(System.Drawing.Color.FromArgb(0, 0, 0)), barHeight);
 
@@ -1097,29 +1097,29 @@ namespace garviNo.ExamViewContent
                         if (gfont.SizeInPoints <= 15.0f)
                         {
                             this.objGraphics.DrawArc(p,
-                                   (float)r.Left, (float)r.Top,
-                                   (float)r.Right - (float)r.Left + 5.0f, (float)r.Bottom - (float)r.Top - 5.0f,
+                                   r.Left, r.Top,
+                                   r.Right - (float)r.Left + 5.0f, r.Bottom - (float)r.Top - 5.0f,
                             270.0f, 180.0f);
                         }
                         else if (gfont.SizeInPoints <= 25.0f)
                         {
                             this.objGraphics.DrawArc(p,
-                                 (float)r.Left, (float)r.Top,
-                                 (float)r.Right - (float)r.Left + 12.0f, (float)r.Bottom - (float)r.Top - 10.0f,
+                                 r.Left, r.Top,
+                                 r.Right - (float)r.Left + 12.0f, r.Bottom - (float)r.Top - 10.0f,
                                  270.0f, 180.0f);
                         }
                         else if (gfont.SizeInPoints <= 35.0f)
                         {
                             this.objGraphics.DrawArc(p,
-                                 (float)r.Left, (float)r.Top,
-                                 (float)r.Right - (float)r.Left + 20.0f, (float)r.Bottom - (float)r.Top - 20.0f,
+                                 r.Left, r.Top,
+                                 r.Right - (float)r.Left + 20.0f, r.Bottom - (float)r.Top - 20.0f,
                                  270.0f, 180.0f);
                         }
                         else if (gfont.SizeInPoints > 35.0f)
                         {
                             this.objGraphics.DrawArc(p,
-                                 (float)r.Left, (float)r.Top,
-                                 (float)r.Right - (float)r.Left + 25.0f, (float)r.Bottom - (float)r.Top - 25.0f,
+                                 r.Left, r.Top,
+                                 r.Right - (float)r.Left + 25.0f, r.Bottom - (float)r.Top - 25.0f,
                                  270.0f, 180.0f);
                         }
                         p.Dispose();

@@ -197,7 +197,7 @@ namespace garviNo.ExamViewContent
                     yPile = objEquation.pile[thisTemplate.beginPileIndex];
                     yPile.x = 1;
                     yX = yPile.x + yPile.width + 1;
-                    thisTemplate.width = (int)Math.Max(xX, yX);
+                    thisTemplate.width = Math.Max(xX, yX);
                     if (subscriptType == 5)
                     {
                         // Layout 5 right-aligns both scripts against the widest one; for widths 8
@@ -234,7 +234,7 @@ namespace garviNo.ExamViewContent
                     xX = xPile.width + 2;
                     yPile = objEquation.pile[thisTemplate.beginPileIndex];
                     yX = yPile.width + 2;
-                    thisTemplate.width = (int)Math.Max(xX, yX);
+                    thisTemplate.width = Math.Max(xX, yX);
                     xPile.x = (thisTemplate.width - xPile.width) / 2;
                     yPile.x = (thisTemplate.width - yPile.width) / 2;
                     yPile.y = xPile.y + xPile.height + pileBase;
@@ -258,7 +258,7 @@ namespace garviNo.ExamViewContent
                     }
                     thisTemplate.height = xPile.y + xPile.height + 2;
                     xX = xPile.width + 2;
-                    thisTemplate.width = (int)Math.Max(xX, yX);
+                    thisTemplate.width = Math.Max(xX, yX);
                     yPile.x = (thisTemplate.width - yPile.width) / 2;
                     xPile.x = (thisTemplate.width - xPile.width) / 2;
                     parentSlot.eSubscriptType = SubscriptType.EQ_UNDER;
@@ -274,7 +274,7 @@ namespace garviNo.ExamViewContent
                     thisTemplate.baseline = yPile.y + yPile.baseline;
                     xPile = objEquation.pile[thisTemplate.beginPileIndex + 1];
                     xLineAscent = xPile.width + 2;
-                    thisTemplate.width = (int)Math.Max(xX, Math.Max(yX, xLineAscent));
+                    thisTemplate.width = Math.Max(xX, Math.Max(yX, xLineAscent));
                     midPile.x = (thisTemplate.width - midPile.width) / 2;
                     yPile.x = (thisTemplate.width - yPile.width) / 2;
                     xPile.x = (thisTemplate.width - xPile.width) / 2;
@@ -367,7 +367,7 @@ namespace garviNo.ExamViewContent
                     yX = midPile.width;
                     // Width spans the operator plus the wider of the two limits, which share the
                     // same left edge.
-                    thisTemplate.width = xPile.x + (int)(Math.Max(xX, yX) + 1);
+                    thisTemplate.width = xPile.x + Math.Max(xX, yX) + 1;
                     parentSlot.eSubscriptType = SubscriptType.EQ_LARGE_SUPER_SUB;
                     break;
             }
@@ -1202,7 +1202,7 @@ namespace garviNo.ExamViewContent
                         runLength = 0;
                         // This reads one code past i, so the text must hold at least one more code
                         // after the last position of the run.
-                        nextChar = (byte)text[i + 1];
+                        nextChar = text[i + 1];
                         if (nextChar == 1)
                         {
                             bTemplateDraw = true;
@@ -1225,13 +1225,13 @@ namespace garviNo.ExamViewContent
                                 // is just "a" and "b" is drawn with its accent.
                                 if (runLength < remaining - 1)
                                 {
-                                    selfChar = (byte)text[i + runLength + 1];
+                                    selfChar = text[i + runLength + 1];
                                     if (selfChar == 3)
                                     {
                                         break;
                                     }
                                 }
-                                selfChar = (byte)text[i + runLength];
+                                selfChar = text[i + runLength];
                                 // Template (1), variable (10), shape (11) and alignment (2) codes
                                 // end a plain text run; any other code keeps extending it.
                                 switch (selfChar)

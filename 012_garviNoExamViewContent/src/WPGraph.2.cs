@@ -614,7 +614,7 @@ namespace garviNo.ExamViewContent
 									if (gif.TextFace == 4)
 										gif.TextFace = 0;
                                     objExamViewUtilities.FontInfoToFontDetails(gif, DevConvert, ref lf);
-                                    Font objFont = new Font(lf.fontName, (float)gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
+                                    Font objFont = new Font(lf.fontName, gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
                                     SizeF tickLabelStringSize = objGraphics.MeasureString(strTickNum, objFont);
                                     int tickLabelStringWidth = (int)Math.Ceiling((double)tickLabelStringSize.Width);
                                     // A label whose right half would cross the right margin is not
@@ -663,7 +663,7 @@ namespace garviNo.ExamViewContent
 										if (gif.TextFace == 4)
 											gif.TextFace = 0;
                                         objExamViewUtilities.FontInfoToFontDetails(gif, DevConvert, ref lf);
-                                        Font objFont = new Font(lf.fontName, (float)gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
+                                        Font objFont = new Font(lf.fontName, gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
                                         SizeF newSize = objGraphics.MeasureString(strTickNum, objFont);
                                         int tickLabelStringWidth = (int)Math.Ceiling((double)newSize.Width);
                                         if (j + (tickLabelStringWidth/2) < (objGraphRect.right - rightMargin))
@@ -707,7 +707,7 @@ namespace garviNo.ExamViewContent
                     lf = new ExamViewUtilities.FontDetails();
 					globalFontInfo gif = objGraph.axis[0].fontInfo;
                     objExamViewUtilities.FontInfoToFontDetails(gif, DevConvert, ref lf);
-                    Font objFont = new Font(lf.fontName, (float)gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
+                    Font objFont = new Font(lf.fontName, gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
                     Point tickLabelLocation = new Point(labelx, labely);
                     StringFormat newStringFormat = new StringFormat();
                     newStringFormat.Alignment = StringAlignment.Far;
@@ -743,7 +743,7 @@ namespace garviNo.ExamViewContent
 								if (gif.TextFace == 4)
 									gif.TextFace = 0;
                                 objExamViewUtilities.FontInfoToFontDetails(gif, DevConvert, ref lf);
-                                Font objFont = new Font(lf.fontName, (float)gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
+                                Font objFont = new Font(lf.fontName, gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
                                 SizeF tickLabelStringSize = objGraphics.MeasureString(strTickNum, objFont);
                                 // Labels sit left of the axis, right-aligned by measured width and
                                 // centred vertically on the tick.
@@ -781,7 +781,7 @@ namespace garviNo.ExamViewContent
 								if (gif.TextFace == 4)
 									gif.TextFace = 0;
                                 objExamViewUtilities.FontInfoToFontDetails(gif, DevConvert, ref lf);
-                                Font objFont = new Font(lf.fontName, (float)gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
+                                Font objFont = new Font(lf.fontName, gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
                                 SizeF newSize = objGraphics.MeasureString(strTickNum, objFont);
                                 Point newPoint = new Point(xAxisInPixels - (tickHeight + (int)Math.Ceiling((double)newSize.Width)), j - (int)Math.Ceiling((double)(newSize.Height/2)));
 								objGraphics.DrawString(strTickNum, objFont, 
@@ -809,7 +809,7 @@ namespace garviNo.ExamViewContent
                         lf = default(ExamViewUtilities.FontDetails);
 						globalFontInfo gif = objGraph.axis[1].fontInfo;
                         objExamViewUtilities.FontInfoToFontDetails(gif, DevConvert, ref lf);
-                        Font objFont = new Font(lf.fontName, (float)gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
+                        Font objFont = new Font(lf.fontName, gif.PointSize, lf.fontStyle, GraphicsUnit.Point, lf.CharSet);
 
                         Color c = objExamViewUtilities.ColorIndexToRGB(axisY.axisColor + 1);
                         Point newPoint = new Point(labelx, labely);
@@ -910,7 +910,7 @@ namespace garviNo.ExamViewContent
                         objGraphics.ExcludeClip(objRegion);
                         // Shade 6 means solid fill; any other value uses a hatch brush with a
                         // transparent background.
-                        objGraphics.FillRegion(((objGraphEq.shade != 6 ) ? (Brush)(p) : (Brush)s), objGraphics.Clip);
+                        objGraphics.FillRegion(((objGraphEq.shade != 6 ) ? p : s), objGraphics.Clip);
                         // The clip is reset to the graph rectangle so the outline drawn next is
                         // not cut by the excluded ellipse.
                         objGraphics.Clip = objRect;
@@ -920,7 +920,7 @@ namespace garviNo.ExamViewContent
                         // Other relations shade the inside, intersected with the graph rectangle;
                         // this clip stays in place for the outline.
                         objGraphics.IntersectClip(objRect);
-                        objGraphics.FillEllipse(((objGraphEq.shade != 6) ? (Brush)(p) : (Brush)(s)), rect);
+                        objGraphics.FillEllipse(((objGraphEq.shade != 6) ? p : s), rect);
                     }
                     path.Dispose();
                 }

@@ -978,9 +978,9 @@ namespace garviNo.ExamViewContent
 			// is built.
 			System.Drawing.Point[] tmpPoints = new System.Drawing.Point[numPoints + 3];
 			objPointsTmp = new System.Drawing.Point[numPoints];
-			System.Array.Copy((System.Array) objPoints, (System.Array) objPointsTmp, numPoints); //take the polygon points passed in subroutine
-			System.Array.Copy((System.Array) objPointsTmp, (System.Array) tmpPoints, numPoints); //put into temp array
-			System.Array.Clear((System.Array) objPointsTmp, 0, numPoints); //restore emptied polygon points structure
+			System.Array.Copy(objPoints, objPointsTmp, numPoints); //take the polygon points passed in subroutine
+			System.Array.Copy(objPointsTmp, tmpPoints, numPoints); //put into temp array
+			System.Array.Clear(objPointsTmp, 0, numPoints); //restore emptied polygon points structure
 			
 			indexLength = 0;
 			startIndex = -1;
@@ -1030,7 +1030,7 @@ namespace garviNo.ExamViewContent
 						// point.
 						indexLength = indexLength + 3;
 						System.Drawing.Point[] newPointsArray = new System.Drawing.Point[indexLength];
-						System.Array.Copy((System.Array)tmpPoints, startIndex, (System.Array)newPointsArray, 0, indexLength);
+						System.Array.Copy(tmpPoints, startIndex, newPointsArray, 0, indexLength);
 						System.Drawing.Drawing2D.GraphicsPath objGraphicsPath = new System.Drawing.Drawing2D.GraphicsPath();
 						objGraphicsPath.AddPolygon(newPointsArray);
 						objTmpGraphRgn = new System.Drawing.Region(objGraphicsPath);

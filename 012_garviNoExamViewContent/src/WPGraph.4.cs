@@ -10,8 +10,8 @@ namespace garviNo.ExamViewContent
         {
             try
             {
-                WPGraphEquationRecordW objGraphEQ = (WPGraphEquationRecordW)new WPGraphEquationRecordW();   // a snippet from the native wpgraph document
-                WPGraphEqPointRecordW objPoint = (WPGraphEqPointRecordW)new WPGraphEqPointRecordW();        // a snippet from the native wpgraph document
+                WPGraphEquationRecordW objGraphEQ = new WPGraphEquationRecordW();   // a snippet from the native wpgraph document
+                WPGraphEqPointRecordW objPoint = new WPGraphEqPointRecordW();        // a snippet from the native wpgraph document
                 Pen objPen;
                 string labelString;
                 int[] nPointX = new int[2];
@@ -36,7 +36,7 @@ namespace garviNo.ExamViewContent
                 DrawGraphPoint(objPoint, objGraphEQ.color, ref nPointX[1], ref nPointY[1], true, false);
 
                 nPenWidth = (int)objUtils.TwipsToDev(15, DevConvert);
-                nPenStyle = (int)objGraphEQ.pattern;
+                nPenStyle = objGraphEQ.pattern;
                 objPen = CreateGraphPen(nPenStyle, nPenWidth, objGraphEQ.color, DevConvert, false);
 
                 // A vector whose two ends land on the same pixel column is not drawn, and neither
@@ -69,7 +69,7 @@ namespace garviNo.ExamViewContent
                         globalFontInfo theFontInfo = objGraphEQ.info.vector.fontInfo;
 
                         objUtils.FontInfoToFontDetails(theFontInfo, DevConvert, ref objfd);
-                        Font theFont = new Font(objfd.fontName, (float)theFontInfo.PointSize, objfd.fontStyle, GraphicsUnit.Point, objfd.CharSet);
+                        Font theFont = new Font(objfd.fontName, theFontInfo.PointSize, objfd.fontStyle, GraphicsUnit.Point, objfd.CharSet);
                         int textColor = Convert.ToInt32(objGraphEQ.info.vector.fontInfo.TextColor);
                         Color theColor = CreateBGRColor(textColor);
                         // The label is centred over the middle of the vector and sits just above
@@ -420,14 +420,14 @@ namespace garviNo.ExamViewContent
 
                                 jj2 = 0;
 
-                                for (ii2 = dTheta; ii2 <= (int)nLineHeight; ii2++)
+                                for (ii2 = dTheta; ii2 <= nLineHeight; ii2++)
                                 {
                                     lpPoints[jj2].X = piePoint[ii2].X + xOffset;
                                     lpPoints[jj2].Y = piePoint[ii2].Y + yOffset;
                                     jj2++;
                                 }
 
-                                for (ii2 = nLineHeight; ii2 >= (int)dTheta; ii2--)
+                                for (ii2 = nLineHeight; ii2 >= dTheta; ii2--)
                                 {
                                     lpPoints[jj2].X = piePoint[ii2].X + xOffset;
                                     lpPoints[jj2].Y = piePoint[ii2].Y + nSliceHeight + yOffset;
@@ -495,7 +495,7 @@ namespace garviNo.ExamViewContent
                     ExamViewUtilities.FontDetails objfd = default(ExamViewUtilities.FontDetails);
                     globalFontInfo theFontInfo = objPie.fontInfo;
                     objUtils.FontInfoToFontDetails(theFontInfo, DevConvert, ref objfd);
-                    Font theFont = new Font(objfd.fontName, (float)theFontInfo.PointSize, objfd.fontStyle, GraphicsUnit.Point, objfd.CharSet);
+                    Font theFont = new Font(objfd.fontName, theFontInfo.PointSize, objfd.fontStyle, GraphicsUnit.Point, objfd.CharSet);
 
                     labelString = GetGraphString(objPie.slice[nLabelStart].label);
 
@@ -567,7 +567,7 @@ namespace garviNo.ExamViewContent
             ExamViewUtilities objUtils = new ExamViewUtilities();
 
             penWidth = (int)objUtils.TwipsToDev(15, devConvert);
-            nPenStyle = (int)theEquation.pattern;
+            nPenStyle = theEquation.pattern;
             thePen = CreateGraphPen(nPenStyle, penWidth, theEquation.color, devConvert, false);
 
             try
@@ -884,8 +884,8 @@ namespace garviNo.ExamViewContent
 
             bool ret = false;
 
-            int firstX = (int)lppt[0].X;
-            int firstY = (int)lppt[0].Y;
+            int firstX = lppt[0].X;
+            int firstY = lppt[0].Y;
 
             if (isFuncX)
             {
@@ -902,7 +902,7 @@ namespace garviNo.ExamViewContent
                 if (!ret && (lppt[numValues - 1].X != firstX))
                 {
                     ret = true;
-                    slope = ((double)(lppt[numValues - 1].Y - firstY)) / ((double)(lppt[numValues - 1].X - firstX));
+                    slope = (lppt[numValues - 1].Y - firstY) / ((double)(lppt[numValues - 1].X - firstX));
                     // The last two points are not tested against the chord, because the loop stops
                     // at numValues - 2.
                     for (ii = 1; ii < numValues - 2; ii++)
@@ -931,7 +931,7 @@ namespace garviNo.ExamViewContent
                 if (!ret && (lppt[numValues - 1].Y != firstY))
                 {
                     ret = true;
-                    slope = ((double)(lppt[numValues - 1].X - firstX)) / ((double)(lppt[numValues - 1].Y - firstY));
+                    slope = (lppt[numValues - 1].X - firstX) / ((double)(lppt[numValues - 1].Y - firstY));
                     for (ii = 1; ii < numValues - 2; ii++)
                     {
                         curvePoint = slope * (lppt[ii].Y - firstY) + firstX;
@@ -984,7 +984,7 @@ namespace garviNo.ExamViewContent
                     break;
             }
 
-            m = (double)b / (double)a;
+            m = b / (double)a;
 
             dtAngle = angle * 3.1415927 / 180;
             dtAngle = Math.Atan(m * Math.Tan(dtAngle));

@@ -236,7 +236,7 @@ namespace garviNo.ExamViewContent
 				ExamViewUtilities.FontDetails fontD;
 				fontD = new ExamViewUtilities.FontDetails();
 				c1.FontInfoToFontDetails(sFont, DevConvert, ref fontD);
-				System.Drawing.Font ourWin32Font = new System.Drawing.Font(fontD.fontName,(float)sFont.PointSize,fontD.fontStyle,GraphicsUnit.Point, fontD.CharSet);
+				System.Drawing.Font ourWin32Font = new System.Drawing.Font(fontD.fontName,sFont.PointSize,fontD.fontStyle,GraphicsUnit.Point, fontD.CharSet);
 				System.Drawing.SizeF strSize = objGraphics.MeasureString(tmpLabel, ourWin32Font);
 				int txtHeight = (int)Math.Ceiling(strSize.Height);
 				System.Drawing.StringFormat format = new System.Drawing.StringFormat();
@@ -299,7 +299,7 @@ namespace garviNo.ExamViewContent
 				// The label colour comes from the record's own fontInfo. The local copy may have
 				// had its size and font changed for pi labels, but its colour is the same.
 				brush = new System.Drawing.SolidBrush(CreateBGRColor((int)objGraphEQPoint.fontInfo.TextColor));
-				objGraphics.DrawString(tmpLabel, ourWin32Font, brush, new PointF((float)xLoc, (float)yLoc), format);
+				objGraphics.DrawString(tmpLabel, ourWin32Font, brush, new PointF(xLoc, yLoc), format);
 
 				ourWin32Font.Dispose();
 				format.Dispose();
@@ -805,7 +805,7 @@ namespace garviNo.ExamViewContent
 			fontD = new ExamViewUtilities.FontDetails();
 			ExamViewUtilities ConvUtils = new ExamViewUtilities();
 			ConvUtils.FontInfoToFontDetails(theEquation.info.text.fontInfo, DevConvert, ref fontD);
-			System.Drawing.Font hFont = new System.Drawing.Font(fontD.fontName,(float)theEquation.info.text.fontInfo.PointSize,fontD.fontStyle,GraphicsUnit.Point, fontD.CharSet);
+			System.Drawing.Font hFont = new System.Drawing.Font(fontD.fontName,theEquation.info.text.fontInfo.PointSize,fontD.fontStyle,GraphicsUnit.Point, fontD.CharSet);
 			
 			// Get the rest of the infromation we need to rotate and draw.
 			ulong iColor = theEquation.info.text.fontInfo.TextColor;

@@ -510,7 +510,7 @@ namespace garviNo.ExamViewContent
 							for (j = 0; j < numEquations; j++)
 							{
 								l = numEquations - j-1;
-								mat[i, j] = Math.Pow(pointsTableX[i], (double)l); 
+								mat[i, j] = Math.Pow(pointsTableX[i], l); 
 							}
 							mat[i, numEquations] = pointsTableY[i]; 
 						}
@@ -525,7 +525,7 @@ namespace garviNo.ExamViewContent
 							for (j=0; j<numEquations; j++)
 							{
 								l = (numEquations - j-1);
-								mat[i,j] = Math.Pow(pointsTableX[i], (double)l); 
+								mat[i,j] = Math.Pow(pointsTableX[i], l); 
 							}
 						}
 						// The extra equation fixes the leading coefficient at 1 so the system with
@@ -546,8 +546,8 @@ namespace garviNo.ExamViewContent
 								// is times l+1, so the given points act as points where the slope
 								// is y.
 								l = (numEquations - j-2);
-								factor = (double)(numEquations - j-1);
-								mat[i,j] = Math.Pow(pointsTableX[i], (double)l); 
+								factor = numEquations - j-1;
+								mat[i,j] = Math.Pow(pointsTableX[i], l); 
 								mat[i,j] *= factor; 
 							}
 						}
@@ -567,8 +567,8 @@ namespace garviNo.ExamViewContent
 							{
 								l = (numEquations - j-3);
 								// Rows hold the second derivative, factor (l+2)(l+1).
-								factor = (double)(((numEquations - j-1) * (numEquations - j-2)));
-								mat[i,j] = Math.Pow(pointsTableX[i], (double)l);
+								factor = ((numEquations - j-1) * (numEquations - j-2));
+								mat[i,j] = Math.Pow(pointsTableX[i], l);
 								mat[i,j] *= factor;
 							}
 						}
@@ -1013,7 +1013,7 @@ namespace garviNo.ExamViewContent
 			{
 				// The int is read as ARGB and rebuilt with R and B swapped and full alpha.
 				objColor = Color.FromArgb(faceColor);
-				objColor = Color.FromArgb((int)objColor.B, (int)objColor.G, (int)objColor.R);
+				objColor = Color.FromArgb(objColor.B, objColor.G, objColor.R);
 			}
 			catch(Exception ex)
 			{

@@ -94,7 +94,7 @@ namespace garviNo.ExamViewContent
                         numPoints = 4;
                         thePoints[0].X = (int)theRect.left;
                         thePoints[0].Y = (int)theRect.bottom;
-                        thePoints[1].X = (int)theRect.left + (int)dx;
+                        thePoints[1].X = (int)theRect.left + dx;
                         thePoints[1].Y = (int)theRect.top;
                         thePoints[2].X = (int)theRect.right;
                         thePoints[2].Y = (int)theRect.bottom;
@@ -163,10 +163,10 @@ namespace garviNo.ExamViewContent
                         thePoints[0].X = (int)theRect.left;
                         thePoints[0].Y = (int)theRect.bottom;
                         thePoints[1].X = (int)theRect.left;
-                        thePoints[1].Y = (int)theRect.bottom - (int)tick;
-                        thePoints[2].X = (int)theRect.left + (int)tick;
-                        thePoints[2].Y = (int)theRect.bottom - (int)tick;
-                        thePoints[3].X = (int)theRect.left + (int)tick;
+                        thePoints[1].Y = (int)theRect.bottom - tick;
+                        thePoints[2].X = (int)theRect.left + tick;
+                        thePoints[2].Y = (int)theRect.bottom - tick;
+                        thePoints[3].X = (int)theRect.left + tick;
                         thePoints[3].Y = (int)theRect.bottom;
                         thePoints[4].X = (int)theRect.left;
                         thePoints[4].Y = (int)theRect.bottom;
@@ -226,10 +226,10 @@ namespace garviNo.ExamViewContent
                         thePoints[0].X = (int)theRect.right;
                         thePoints[0].Y = (int)theRect.bottom;
                         thePoints[1].X = (int)theRect.right;
-                        thePoints[1].Y = (int)theRect.bottom - (int)tick;
-                        thePoints[2].X = (int)theRect.right - (int)tick;
-                        thePoints[2].Y = (int)theRect.bottom - (int)tick;
-                        thePoints[3].X = (int)theRect.right - (int)tick;
+                        thePoints[1].Y = (int)theRect.bottom - tick;
+                        thePoints[2].X = (int)theRect.right - tick;
+                        thePoints[2].Y = (int)theRect.bottom - tick;
+                        thePoints[3].X = (int)theRect.right - tick;
                         thePoints[3].Y = (int)theRect.bottom;
                         thePoints[4].X = (int)theRect.right;
                         thePoints[4].Y = (int)theRect.bottom;
@@ -289,10 +289,10 @@ namespace garviNo.ExamViewContent
                         thePoints[0].X = (int)theRect.right;
                         thePoints[0].Y = (int)theRect.top;
                         thePoints[1].X = (int)theRect.right;
-                        thePoints[1].Y = (int)theRect.top + (int)tick;
-                        thePoints[2].X = (int)theRect.right - (int)tick;
-                        thePoints[2].Y = (int)theRect.top + (int)tick;
-                        thePoints[3].X = (int)theRect.right - (int)tick;
+                        thePoints[1].Y = (int)theRect.top + tick;
+                        thePoints[2].X = (int)theRect.right - tick;
+                        thePoints[2].Y = (int)theRect.top + tick;
+                        thePoints[3].X = (int)theRect.right - tick;
                         thePoints[3].Y = (int)theRect.top;
                         thePoints[4].X = (int)theRect.right;
                         thePoints[4].Y = (int)theRect.top;
@@ -352,10 +352,10 @@ namespace garviNo.ExamViewContent
                         thePoints[0].X = (int)theRect.left;
                         thePoints[0].Y = (int)theRect.top;
                         thePoints[1].X = (int)theRect.left;
-                        thePoints[1].Y = (int)theRect.top + (int)tick;
-                        thePoints[2].X = (int)theRect.left + (int)tick;
-                        thePoints[2].Y = (int)theRect.top + (int)tick;
-                        thePoints[3].X = (int)theRect.left + (int)tick;
+                        thePoints[1].Y = (int)theRect.top + tick;
+                        thePoints[2].X = (int)theRect.left + tick;
+                        thePoints[2].Y = (int)theRect.top + tick;
+                        thePoints[3].X = (int)theRect.left + tick;
                         thePoints[3].Y = (int)theRect.top;
                         thePoints[4].X = (int)theRect.left;
                         thePoints[4].Y = (int)theRect.top;
@@ -392,8 +392,8 @@ namespace garviNo.ExamViewContent
                                 centerY = Convert.ToInt32(theRect.top + theRect.bottom) / 2;
                                 theRect.left = centerX - tick;
                                 theRect.top = centerY - tick;
-                                theRect.right = (int)centerX + (int)tick;
-                                theRect.bottom = (int)centerY + (int)tick;
+                                theRect.right = centerX + tick;
+                                theRect.bottom = centerY + tick;
                             }
                             numPoints = 5;
                             thePoints[0].X = (int)theRect.left;
@@ -520,16 +520,16 @@ namespace garviNo.ExamViewContent
                         centerX = (int)(centerX - 1.5 * tick / 2);
                         centerY = (int)(centerY + tick * 0.866 / 2);
                         numPoints = 5;
-                        thePoints[0].X = (int)centerX;
-                        thePoints[0].Y = (int)centerY;
+                        thePoints[0].X = centerX;
+                        thePoints[0].Y = centerY;
                         thePoints[1].X = (int)(centerX + tick * 0.5);
                         thePoints[1].Y = (int)(centerY - 0.866 * tick);
                         thePoints[2].X = (int)(centerX + tick * 1.5);
                         thePoints[2].Y = (int)(centerY - 0.866 * tick);
                         thePoints[3].X = centerX + tick;
                         thePoints[3].Y = centerY;
-                        thePoints[4].X = (int)centerX;
-                        thePoints[4].Y = (int)centerY;
+                        thePoints[4].X = centerX;
+                        thePoints[4].Y = centerY;
                         {
                             Point[] theShape = new Point[numPoints];
                             Array.Copy(thePoints, theShape, numPoints);
@@ -587,12 +587,12 @@ namespace garviNo.ExamViewContent
                         // The cut depth dy is 0.707 of a third of the width. If that does not fit
                         // the height, dy becomes two thirds of the height and dx is set again from
                         // the full width.
-                        dx = (int)(dx / 3);
+                        dx = dx / 3;
                         dy = (int)(dx * 0.707);
                         if (dy >= (theRect.bottom - theRect.top))
                         {
                             dy = (int)(2 * (theRect.bottom - theRect.top)) / 3;
-                            dx = (int)(theRect.right - theRect.left) - (int)dx;
+                            dx = (int)(theRect.right - theRect.left) - dx;
                         }
                         // A zero or negative dx draws nothing at all, neither fill nor edges.
                         if (dx > 0)
@@ -603,14 +603,14 @@ namespace garviNo.ExamViewContent
                                 thePoints[0].X = (int)theRect.left;
                                 thePoints[0].Y = (int)theRect.bottom;
                                 thePoints[1].X = (int)theRect.left;
-                                thePoints[1].Y = (int)theRect.top + (int)dy;
-                                thePoints[2].X = (int)theRect.left + (int)dy;
+                                thePoints[1].Y = (int)theRect.top + dy;
+                                thePoints[2].X = (int)theRect.left + dy;
                                 thePoints[2].Y = (int)theRect.top;
                                 thePoints[3].X = (int)theRect.right;
                                 thePoints[3].Y = (int)theRect.top;
                                 thePoints[4].X = (int)theRect.right;
-                                thePoints[4].Y = (int)theRect.bottom - (int)dy;
-                                thePoints[5].X = (int)theRect.right - (int)dy;
+                                thePoints[4].Y = (int)theRect.bottom - dy;
+                                thePoints[5].X = (int)theRect.right - dy;
                                 thePoints[5].Y = (int)theRect.bottom;
                                 thePoints[6].X = (int)theRect.left;
                                 thePoints[6].Y = (int)theRect.bottom;
@@ -628,42 +628,42 @@ namespace garviNo.ExamViewContent
                             }
                             // The three edges that meet at the hidden back corner use the
                             // hidden-edge pen. They are drawn before the visible edges.
-                            exv.DrawLine(objGraphics, new Point((int)theRect.left, (int)theRect.bottom), new Point((int)theRect.left + (int)dy, (int)theRect.bottom - (int)dy), thePen2);
-                            exv.DrawLine(objGraphics, new Point((int)theRect.left + (int)dy, (int)theRect.bottom - (int)dy), new Point((int)theRect.left + (int)dy, (int)theRect.top), thePen2);
-                            exv.DrawLine(objGraphics, new Point((int)theRect.left + (int)dy, (int)theRect.bottom - (int)dy), new Point((int)theRect.right, (int)theRect.bottom - (int)dy), thePen2);
+                            exv.DrawLine(objGraphics, new Point((int)theRect.left, (int)theRect.bottom), new Point((int)theRect.left + dy, (int)theRect.bottom - dy), thePen2);
+                            exv.DrawLine(objGraphics, new Point((int)theRect.left + dy, (int)theRect.bottom - dy), new Point((int)theRect.left + dy, (int)theRect.top), thePen2);
+                            exv.DrawLine(objGraphics, new Point((int)theRect.left + dy, (int)theRect.bottom - dy), new Point((int)theRect.right, (int)theRect.bottom - dy), thePen2);
                             tickPoint = new Point((int)theRect.left, (int)theRect.bottom);
 
-                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.left, (int)theRect.top + (int)dy));
-                            tickPoint = new Point((int)theRect.left, (int)theRect.top + (int)dy);
+                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.left, (int)theRect.top + dy));
+                            tickPoint = new Point((int)theRect.left, (int)theRect.top + dy);
 
-                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.left + (int)dy, (int)theRect.top));
-                            tickPoint = new Point((int)theRect.left + (int)dy, (int)theRect.top);
-
-                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right, (int)theRect.top));
-                            tickPoint = new Point((int)theRect.right, (int)theRect.top);
-
-                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right, (int)theRect.bottom - (int)dy));
-                            tickPoint = new Point((int)theRect.right, (int)theRect.bottom - (int)dy);
-
-                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right - (int)dy, (int)theRect.bottom));
-                            tickPoint = new Point((int)theRect.right - (int)dy, (int)theRect.bottom);
-
-                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right - (int)dy, (int)theRect.top + (int)dy));
-                            tickPoint = new Point((int)theRect.right - (int)dy, (int)theRect.top + (int)dy);
+                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.left + dy, (int)theRect.top));
+                            tickPoint = new Point((int)theRect.left + dy, (int)theRect.top);
 
                             objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right, (int)theRect.top));
                             tickPoint = new Point((int)theRect.right, (int)theRect.top);
 
+                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right, (int)theRect.bottom - dy));
+                            tickPoint = new Point((int)theRect.right, (int)theRect.bottom - dy);
+
+                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right - dy, (int)theRect.bottom));
+                            tickPoint = new Point((int)theRect.right - dy, (int)theRect.bottom);
+
+                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right - dy, (int)theRect.top + dy));
+                            tickPoint = new Point((int)theRect.right - dy, (int)theRect.top + dy);
+
                             objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right, (int)theRect.top));
-                            objGraphics.DrawLine(thePen1, new Point((int)theRect.left, (int)theRect.top + (int)dy), new Point((int)theRect.right - (int)dy, (int)theRect.top + (int)dy));
-                            objGraphics.DrawLine(thePen1, new Point((int)theRect.left, (int)theRect.bottom), new Point((int)theRect.right - (int)dy, (int)theRect.bottom));
+                            tickPoint = new Point((int)theRect.right, (int)theRect.top);
+
+                            objGraphics.DrawLine(thePen1, tickPoint, new Point((int)theRect.right, (int)theRect.top));
+                            objGraphics.DrawLine(thePen1, new Point((int)theRect.left, (int)theRect.top + dy), new Point((int)theRect.right - dy, (int)theRect.top + dy));
+                            objGraphics.DrawLine(thePen1, new Point((int)theRect.left, (int)theRect.bottom), new Point((int)theRect.right - dy, (int)theRect.bottom));
                         }
                         break;
                     case GRAPH_SHAPE_PENTAGON:
                         // The pentagon radius is limited by half the height and by width / 1.902.
                         // 1.902 is twice 0.951, the half-width of a unit pentagon. The constants
                         // 0.951, 0.309, 0.588 and 0.809 are sin and cos of 72 and 36 degrees.
-                        tick = (int)Math.Min((double)(dy / 2), dx / 1.902);
+                        tick = (int)Math.Min(dy / 2, dx / 1.902);
                         centerX = Convert.ToInt32(theRect.left + theRect.right) / 2;
                         centerY = Convert.ToInt32(theRect.bottom + theRect.top) / 2;
                         // Six points are used so that the last repeats the first and DrawLines
@@ -671,8 +671,8 @@ namespace garviNo.ExamViewContent
                         numPoints = 6;
                         thePoints[0].X = (int)(centerX + tick * 0.951);
                         thePoints[0].Y = (int)(centerY - tick * 0.309);
-                        thePoints[1].X = (int)centerX;
-                        thePoints[1].Y = (int)centerY - (int)tick;
+                        thePoints[1].X = centerX;
+                        thePoints[1].Y = centerY - tick;
                         thePoints[2].X = (int)(centerX - tick * 0.951);
                         thePoints[2].Y = (int)(centerY - tick * 0.309);
                         thePoints[3].X = (int)(centerX - tick * 0.588);
@@ -704,23 +704,23 @@ namespace garviNo.ExamViewContent
                         // A hexagon with a flat top of radius r is 2r wide and about 1.732r tall,
                         // so the radius is limited by dx / 2 and by dy / 1.732. For example, dx =
                         // 100 and dy = 60 give r = 34.
-                        tick = (int)Math.Min((double)(dx / 2), dy / 1.732);
+                        tick = (int)Math.Min(dx / 2, dy / 1.732);
                         centerX = Convert.ToInt32(theRect.left + theRect.right) / 2;
                         centerY = Convert.ToInt32(theRect.bottom + theRect.top) / 2;
                         numPoints = 7;
-                        thePoints[0].X = centerX + (int)tick;
+                        thePoints[0].X = centerX + tick;
                         thePoints[0].Y = centerY;
                         thePoints[1].X = (int)(centerX + tick * 0.5);
                         thePoints[1].Y = (int)(centerY - tick * 0.866);
                         thePoints[2].X = (int)(centerX - tick * 0.5);
                         thePoints[2].Y = (int)(centerY - tick * 0.866);
-                        thePoints[3].X = centerX - (int)tick;
+                        thePoints[3].X = centerX - tick;
                         thePoints[3].Y = centerY;
                         thePoints[4].X = (int)(centerX - tick * 0.5);
                         thePoints[4].Y = (int)(centerY + tick * 0.866);
                         thePoints[5].X = (int)(centerX + tick * 0.5);
                         thePoints[5].Y = (int)(centerY + tick * 0.866);
-                        thePoints[6].X = centerX + (int)tick;
+                        thePoints[6].X = centerX + tick;
                         thePoints[6].Y = centerY;
 
                         Point[] hexaShape = new Point[numPoints];
@@ -836,15 +836,15 @@ namespace garviNo.ExamViewContent
                             tick = Math.Min(dx / 4, dy / 6);
                             if (theEquation.shade != -1)
                             {
-                                System.Drawing.Rectangle box2 = DrawModRectangle((int)theRect.left, (int)theRect.top + (int)tick, (int)theRect.right, (int)theRect.bottom - (int)tick);
+                                System.Drawing.Rectangle box2 = DrawModRectangle((int)theRect.left, (int)theRect.top + tick, (int)theRect.right, (int)theRect.bottom - tick);
                                 theRegion = new Region(box2);
                                 if (theRegion != null)
                                 {
-                                    System.Drawing.Rectangle onBox2 = DrawModRectangle((int)theRect.left, (int)theRect.top, (int)theRect.right, (int)theRect.top + (int)tick * 2);
+                                    System.Drawing.Rectangle onBox2 = DrawModRectangle((int)theRect.left, (int)theRect.top, (int)theRect.right, (int)theRect.top + tick * 2);
                                     clipRegion = new Region(onBox2);
                                     if (clipRegion != null)
                                     {
-                                        System.Drawing.Rectangle offBox2 = DrawModRectangle((int)theRect.left, (int)theRect.bottom - (int)tick * 2, (int)theRect.right, (int)theRect.bottom);
+                                        System.Drawing.Rectangle offBox2 = DrawModRectangle((int)theRect.left, (int)theRect.bottom - tick * 2, (int)theRect.right, (int)theRect.bottom);
                                         topShape = new Region(offBox2);
                                         if (topShape != null)
                                         {
@@ -867,16 +867,16 @@ namespace garviNo.ExamViewContent
                                 }
                             }
 
-                            System.Drawing.Rectangle bottomCircle = DrawModRectangle((int)theRect.left, (int)theRect.bottom - (int)tick * 2, (int)theRect.right, (int)theRect.bottom);
+                            System.Drawing.Rectangle bottomCircle = DrawModRectangle((int)theRect.left, (int)theRect.bottom - tick * 2, (int)theRect.right, (int)theRect.bottom);
                             inAngle = Angle(theRect.right, theRect.bottom - tick, theRect.left, theRect.bottom - tick);
                             // The back half of the bottom ellipse uses the hidden-edge pen. The
                             // front half is drawn at the end with the visible pen.
                             objGraphics.DrawArc(thePen2, bottomCircle, (float)(-inAngle), (float)(inAngle));
 
-                            objGraphics.DrawLine(thePen1, new Point((int)theRect.left, (int)theRect.top + (int)tick), new Point((int)theRect.left, (int)theRect.bottom - (int)tick));
-                            objGraphics.DrawLine(thePen1, new Point((int)theRect.right, (int)theRect.top + (int)tick), new Point((int)theRect.right, (int)theRect.bottom - (int)tick));
+                            objGraphics.DrawLine(thePen1, new Point((int)theRect.left, (int)theRect.top + tick), new Point((int)theRect.left, (int)theRect.bottom - tick));
+                            objGraphics.DrawLine(thePen1, new Point((int)theRect.right, (int)theRect.top + tick), new Point((int)theRect.right, (int)theRect.bottom - tick));
 
-                            System.Drawing.Rectangle topCircle = DrawModRectangle((int)theRect.left, (int)theRect.top, (int)theRect.right, (int)theRect.top + (int)tick * 2);
+                            System.Drawing.Rectangle topCircle = DrawModRectangle((int)theRect.left, (int)theRect.top, (int)theRect.right, (int)theRect.top + tick * 2);
                             objGraphics.DrawEllipse(thePen1, topCircle);
 
                             objGraphics.DrawArc(thePen1, bottomCircle, (float)(inAngle), (float)(-inAngle));
@@ -945,7 +945,7 @@ namespace garviNo.ExamViewContent
                                 Brush fillBrush = FillGraphShade(theEquation);
                                 objGraphics.FillEllipse(fillBrush, onBox2);
                             }
-                            System.Drawing.Rectangle sideCircle = DrawModRectangle((int)theRect.left, (int)theRect.top + (int)dy / 2 - (int)tick, (int)theRect.right, (int)theRect.top + (int)dy / 2 + (int)tick);
+                            System.Drawing.Rectangle sideCircle = DrawModRectangle((int)theRect.left, (int)theRect.top + dy / 2 - tick, (int)theRect.right, (int)theRect.top + dy / 2 + tick);
                             inAngle = Angle(theRect.right, theRect.top + dy / 2, theRect.left, theRect.top + dy / 2);
                             objGraphics.DrawArc(thePen2, sideCircle, (float)(-inAngle), (float)(inAngle));
 
@@ -964,17 +964,17 @@ namespace garviNo.ExamViewContent
                             {
                                 // This rectangle region is replaced straight away by the triangle
                                 // region below. Only the triangle and the base ellipse are filled.
-                                System.Drawing.Rectangle onBox2 = DrawModRectangle((int)theRect.left, (int)theRect.top + (int)tick, (int)theRect.right, (int)theRect.bottom - (int)tick);
+                                System.Drawing.Rectangle onBox2 = DrawModRectangle((int)theRect.left, (int)theRect.top + tick, (int)theRect.right, (int)theRect.bottom - tick);
                                 theRegion = new Region(onBox2);
                                 numPoints = 4;
                                 thePoints[0].X = (int)theRect.left;
-                                thePoints[0].Y = (int)theRect.bottom - (int)tick;
+                                thePoints[0].Y = (int)theRect.bottom - tick;
                                 thePoints[1].X = (int)theRect.right;
-                                thePoints[1].Y = (int)theRect.bottom - (int)tick;
+                                thePoints[1].Y = (int)theRect.bottom - tick;
                                 thePoints[2].X = (int)theRect.left + dx / 2;
                                 thePoints[2].Y = (int)theRect.top;
                                 thePoints[3].X = (int)theRect.left;
-                                thePoints[3].Y = (int)theRect.bottom - (int)tick;
+                                thePoints[3].Y = (int)theRect.bottom - tick;
 
                                 Point[] bottomShapePoints = new Point[numPoints];
                                 Array.Copy(thePoints, bottomShapePoints, numPoints);
@@ -984,7 +984,7 @@ namespace garviNo.ExamViewContent
                                 theRegion = new Region(path);
                                 if (theRegion != null)
                                 {
-                                    System.Drawing.Rectangle offBox2 = DrawModRectangle((int)theRect.left, (int)theRect.bottom - (int)tick * 2, (int)theRect.right, (int)theRect.bottom);
+                                    System.Drawing.Rectangle offBox2 = DrawModRectangle((int)theRect.left, (int)theRect.bottom - tick * 2, (int)theRect.right, (int)theRect.bottom);
                                     clipRegion = new Region(offBox2);
                                     if (clipRegion != null)
                                     {
@@ -998,15 +998,15 @@ namespace garviNo.ExamViewContent
                                 }
                             }
                             inAngle = Angle(theRect.right, theRect.bottom - tick, theRect.left, theRect.bottom - tick);
-                            System.Drawing.Rectangle bottomCircle = DrawModRectangle((int)theRect.left, (int)theRect.bottom - (int)tick * 2, (int)theRect.right, (int)theRect.bottom);
+                            System.Drawing.Rectangle bottomCircle = DrawModRectangle((int)theRect.left, (int)theRect.bottom - tick * 2, (int)theRect.right, (int)theRect.bottom);
                             // The back half of the base uses the hidden-edge pen. The two slant
                             // sides and the front half of the base use the visible pen.
                             objGraphics.DrawArc(thePen2, bottomCircle, (float)(-inAngle), (float)(inAngle));
 
                             Point[] thePoints2 = new Point[3];
-                            thePoints2[0] = new Point((int)theRect.left, (int)theRect.bottom - (int)tick);
+                            thePoints2[0] = new Point((int)theRect.left, (int)theRect.bottom - tick);
                             thePoints2[1] = new Point((int)theRect.left + dx / 2, (int)theRect.top);
-                            thePoints2[2] = new Point((int)theRect.right, (int)theRect.bottom - (int)tick);
+                            thePoints2[2] = new Point((int)theRect.right, (int)theRect.bottom - tick);
                             objGraphics.DrawLines(thePen1, thePoints2);
 
                             objGraphics.DrawArc(thePen1, bottomCircle, (float)(inAngle), (float)(-inAngle));

@@ -608,8 +608,8 @@ namespace garviNo.ExamViewContent
 						maxYGridPixel -= (int)(yPixelsPerTick);
 						maxYGridUnit += yUnitsPerTick;
 					}
-					objgridRect.bottom = (long)(minYGridPixel);
-					objgridRect.top = (long)(maxYGridPixel);
+					objgridRect.bottom = minYGridPixel;
+					objgridRect.top = maxYGridPixel;
 				}
 				offLeft = false;
 				offRight = false;
@@ -824,8 +824,8 @@ namespace garviNo.ExamViewContent
 					maxXGridPixel += (int)(xPixelsPerTick);
 					maxXGridUnit += xUnitsPerTick;
 				}
-				objgridRect.left = (long)(minXGridPixel);
-				objgridRect.right = (long)(maxXGridPixel);
+				objgridRect.left = minXGridPixel;
+				objgridRect.right = maxXGridPixel;
 				/* We can now draw the graph */
 				objExamViewUtilities.Dispose();
 			}
