@@ -572,13 +572,13 @@ namespace garviNo.ExamViewHTMLConverter
             Color c1 = Color.FromArgb(int.Parse(color1.Replace("#", ""), NumberStyles.HexNumber));
             Color c2 = Color.FromArgb(int.Parse(color2.Replace("#", ""), NumberStyles.HexNumber));
 
-            double r1 = (double)c1.R;
-            double g1 = (double)c1.G;
-            double b1 = (double)c1.B;
+            double r1 = c1.R;
+            double g1 = c1.G;
+            double b1 = c1.B;
 
-            double r2 = (double)c2.R;
-            double g2 = (double)c2.G;
-            double b2 = (double)c2.B;
+            double r2 = c2.R;
+            double g2 = c2.G;
+            double b2 = c2.B;
 
             double deltaR = r1 - r2;
             double deltaG = g1 - g2;
