@@ -115,9 +115,9 @@ namespace garviNo.Flow.Data
         {
             // FlowDevice and its DeviceInfo must be non-null for this method to complete.
             InternalId = fp.InternalId;
-            StudentId = ((TeachingSessionStudent)fp).Student.StudentId;
-            FirstName = ((TeachingSessionStudent)fp).Student.FirstName;
-            LastName = ((TeachingSessionStudent)fp).Student.LastName;
+            StudentId = fp.Student.StudentId;
+            FirstName = fp.Student.FirstName;
+            LastName = fp.Student.LastName;
             DeviceId = fp.FlowDevice.DeviceId;
             IsVisible = fp.IsVisible;
             IsAnonymous = fp.IsAnonymous;

@@ -838,7 +838,7 @@ namespace garviNo.Flow.Services
             {
                 var i = 0;
                 var model = new FlowTestModel { TestName = "1" };
-                foreach (FlowQuestionDefinition question in (test as FlowTestDefinition).QuestionDefinitions)
+                foreach (FlowQuestionDefinition question in test.QuestionDefinitions)
                 {
                     model.QuestionOrder.Add(i++);
                 }
@@ -863,7 +863,7 @@ namespace garviNo.Flow.Services
                         // so that list must match QuestionDefinitions in length and order.
                         var internalQuestionID = this._internalIDs[index];
                         //Find question
-                        foreach (FlowQuestionDefinition question in (test as FlowTestDefinition).QuestionDefinitions)
+                        foreach (FlowQuestionDefinition question in test.QuestionDefinitions)
                         {
                             if (question.InternalId != internalQuestionID) continue;
                             var q = question.Clone();

@@ -368,15 +368,15 @@ namespace garviNo.Flow.Services
                 sbx.Append("xmlGrades=");
                 sbx.Append(this.GetEduCloudXMLGrades(courseId, description, liteSession));
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(sbx.ToString());
-                ((WebRequest)(req)).ContentLength = bytes.Length;
+                req.ContentLength = bytes.Length;
 
                 int len = bytes.Length;
 
-                ((WebRequest)(req)).ContentLength = len;
+                req.ContentLength = len;
 
                 LogMgr.log(GetType().ToString(), "UploadLMSGrades -> requestLength:" + len);
 
-                Stream rs1 = ((WebRequest)(req)).GetRequestStream();
+                Stream rs1 = req.GetRequestStream();
                 int offset = 1000; int offsetCount = 0;
                 int totalLength = bytes.Length; int writeLength = 0;
                 int totalWriteLength = 0;
@@ -419,7 +419,7 @@ namespace garviNo.Flow.Services
                 rs1.Close();
 
                 // Request
-                HttpWebResponse resp = (HttpWebResponse)((WebRequest)(req)).GetResponse();
+                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
                 resp.Cookies = req.CookieContainer.GetCookies(req.RequestUri);
                 StreamReader streamReader = new StreamReader(resp.GetResponseStream(), _encoding);
                 string jsonResp = streamReader.ReadToEnd();
@@ -567,11 +567,11 @@ namespace garviNo.Flow.Services
                 fs.Read(responseRaw, 0, responseRaw.Length);
                 fs.Close();
 
-                ((WebRequest)req).ContentLength = responseRaw.Length;
+                req.ContentLength = responseRaw.Length;
 
                 LogMgr.log(GetType().ToString(), "UploadLMSGrades -> requestLength:" + responseRaw.Length);
 
-                Stream rs1 = ((WebRequest)req).GetRequestStream();
+                Stream rs1 = req.GetRequestStream();
                 int offset = 1000; int offsetCount = 0;
                 int totalLength = responseRaw.Length; int writeLength = 0;
                 int totalWriteLength = 0;
@@ -605,7 +605,7 @@ namespace garviNo.Flow.Services
                 rs1.Close();
 
                 // Request
-                HttpWebResponse resp = (HttpWebResponse)((WebRequest)(req)).GetResponse();
+                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
                 resp.Cookies = req.CookieContainer.GetCookies(req.RequestUri);
                 StreamReader streamReader = new StreamReader(resp.GetResponseStream(), _encoding);
                 string jsonResp = streamReader.ReadToEnd();
@@ -742,11 +742,11 @@ namespace garviNo.Flow.Services
                     fs.Read(responseRaw, 0, responseRaw.Length);
                     fs.Close();
 
-                    ((WebRequest)(wr)).ContentLength = responseRaw.Length;
+                    wr.ContentLength = responseRaw.Length;
 
                     LogMgr.log(GetType().ToString(), "UploadLMSGrades -> requestLength:" + responseRaw.Length);
 
-                    Stream rs1 = ((WebRequest)(wr)).GetRequestStream();
+                    Stream rs1 = wr.GetRequestStream();
                     int offset = 10000; int offsetCount = 0;
                     int totalLength = responseRaw.Length; int writeLength = 0;
                     int totalWriteLength = 0;
@@ -787,7 +787,7 @@ namespace garviNo.Flow.Services
                     rs1.Close();
 
                     // Request
-                    HttpWebResponse resp = (HttpWebResponse)((WebRequest)(wr)).GetResponse();
+                    HttpWebResponse resp = (HttpWebResponse)wr.GetResponse();
                     resp.Cookies = wr.CookieContainer.GetCookies(wr.RequestUri);
                     StreamReader streamReader = new StreamReader(resp.GetResponseStream(), _encoding);
                     mapreportres = streamReader.ReadToEnd();
@@ -894,10 +894,10 @@ namespace garviNo.Flow.Services
                 sbx.Append(xml);
 
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(sbx.ToString());
-                ((WebRequest)(req)).ContentLength = bytes.Length;
+                req.ContentLength = bytes.Length;
 
 
-                Stream rs1 = ((WebRequest)(req)).GetRequestStream();
+                Stream rs1 = req.GetRequestStream();
                 int offset = 100; int count = 0;
                 int total = bytes.Length; int bytesToWrite = 0;
                 int totalLength = 0;
@@ -923,7 +923,7 @@ namespace garviNo.Flow.Services
 
                 // Request
 
-                HttpWebResponse resp = (HttpWebResponse)((WebRequest)(req)).GetResponse();
+                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
                 resp.Cookies = req.CookieContainer.GetCookies(req.RequestUri);
 
                 StreamReader streamReader = new StreamReader(resp.GetResponseStream(), _encoding);

@@ -40,10 +40,10 @@ namespace garviNo.Flow.Services
                 fs.Read(mStream.GetBuffer(), 0, (int)fs.Length);
 
                 //// this will execute the loadsession on a separate thread, thus freeing up the main thread so that the activation window can execute
-                System.Threading.Thread t = new Thread((ThreadStart)(() =>
+                System.Threading.Thread t = new Thread(() =>
                 {
                     doLoadSessionWork(mStream);
-                }));
+                });
                 // The worker copies the caller's culture so that parsing and resource lookups
                 // match the UI thread. The UI culture is also set from CurrentCulture.
                 t.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
@@ -105,7 +105,7 @@ namespace garviNo.Flow.Services
                 {
                     // The loaded response is rebound to the participant object held by the loaded
                     // session, found by StudentId, so both share one instance.
-                    resp.TeachingSessionStudent = (ITeachingSessionStudent)session.GetParticipantByStudentId(resp.TeachingSessionStudent.Student.StudentId);
+                    resp.TeachingSessionStudent = session.GetParticipantByStudentId(resp.TeachingSessionStudent.Student.StudentId);
                     //// set the response refering the participant correct in the particpants dictionary
                     q.AddOrUpdateResponseByStudent((FlowParticipant)resp.TeachingSessionStudent, resp.Response, resp.TimeToResponse, false, ref randomizedAnswers);
                 }
@@ -206,7 +206,7 @@ namespace garviNo.Flow.Services
                 foreach (ITeachingSessionStudent part in newparticipants.Where(part => ((FlowParticipant)part).FlowDevice.DeviceId == ((FlowParticipant)session.Participants[accum]).FlowDevice.DeviceId))
                 {
                     //// Join device id and student id
-                    ((FlowParticipant)session.Participants[accum]).FlowDevice.DeviceId += " " + ((Student)((FlowParticipant)session.Participants[accum]).getStudent()).StudentId;
+                    ((FlowParticipant)session.Participants[accum]).FlowDevice.DeviceId += " " + ((FlowParticipant)session.Participants[accum]).getStudent().StudentId;
                 }
                 // The list is only added to after the device check, so a participant is compared
                 // only with the ones kept before it.
@@ -262,7 +262,7 @@ namespace garviNo.Flow.Services
                 foreach (FlowResponse resp in q.StudentResponses)
                 {
                     //// set the response refering the participant correct in the particpants dictionary
-                    foreach (FlowParticipant part in session.Participants.Cast<FlowParticipant>().Where(newpart => ((Student)((FlowParticipant)resp.TeachingSessionStudent).getStudent()).StudentId == ((Student)newpart.getStudent()).StudentId))
+                    foreach (FlowParticipant part in session.Participants.Cast<FlowParticipant>().Where(newpart => ((FlowParticipant)resp.TeachingSessionStudent).getStudent().StudentId == newpart.getStudent().StudentId))
                     {
                         resp.TeachingSessionStudent = part;
                     }
@@ -284,7 +284,7 @@ namespace garviNo.Flow.Services
 
                 foreach (FlowResponse resp in q.StudentResponses)
                 {
-                    string studentId = ((Student)((FlowParticipant)resp.TeachingSessionStudent).getStudent()).StudentId;
+                    string studentId = ((FlowParticipant)resp.TeachingSessionStudent).getStudent().StudentId;
 
                     if (!_checkParticipant(studentId, session.Participants))
                     {
@@ -360,7 +360,7 @@ namespace garviNo.Flow.Services
         private bool _checkParticipant(string studentId, List<ITeachingSessionStudent> participants)
         {
             // The StudentId match is exact and ordinal-free via CompareTo, so letter case counts.
-            return participants.Cast<FlowParticipant>().Any(participant => ((Student)participant.getStudent()).StudentId.CompareTo(studentId) == 0);
+            return participants.Cast<FlowParticipant>().Any(participant => participant.getStudent().StudentId.CompareTo(studentId) == 0);
         }
 
         /// <summary>
@@ -466,10 +466,10 @@ namespace garviNo.Flow.Services
         public void HandleSessionLoadHomeWorkMessage(SessionLoadHomeWorkMessage msg)
         {
             //// this will execute the loadsession on a separate thread, thus freeing up the main thread so that the activation window can execute
-            Thread t = new Thread((ThreadStart)(() =>
+            Thread t = new Thread(() =>
             {
                 doLoadHomeworkWork(msg.HomeWorkSession);
-            }));
+            });
             FlowBaseConfig.SessionSaved = false;
             t.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             t.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentCulture;
@@ -529,10 +529,10 @@ namespace garviNo.Flow.Services
                 _aceptExportCallback();
             }
             //// this will execute the Export on a separate thread, thus freeing up the main thread so that the activation window can execute
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 doExportToHtmlWork(responseFile);
-            }));
+            });
             thread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             thread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             thread.Start();
@@ -581,10 +581,10 @@ namespace garviNo.Flow.Services
             }
 
             //// this will execute the Export on a separate thread, thus freeing up the main thread so that the activation window can execute
-            Thread thread = new Thread((ThreadStart)(() =>
+            Thread thread = new Thread(() =>
             {
                 doExportToExcelWork(responseFile);
-            }));
+            });
             thread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             thread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             thread.Start();
@@ -662,10 +662,10 @@ namespace garviNo.Flow.Services
             }
 
             //User Selected a Save File
-            Thread t = new Thread((ThreadStart)(() =>
+            Thread t = new Thread(() =>
             {
                 DoExportSessionAsTestWork(responseFile);
-            }));
+            });
             t.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             t.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             t.Start();

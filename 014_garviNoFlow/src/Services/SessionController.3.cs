@@ -232,7 +232,7 @@ namespace garviNo.Flow.Services
                         {
                             // A five-choice bank question with no content is given the default
                             // constructed image, so devices always have an image to show.
-                            if (((Question)question.getQuestionDefinition()).QuestionType == QuestionType.MultipleChoice &&
+                            if (question.getQuestionDefinition().QuestionType == QuestionType.MultipleChoice &&
                                string.IsNullOrEmpty(question.getQuestionDefinition().QuestionExtContent))
                             {
                                 question.getQuestionDefinition().QuestionExtContent = FlowBaseConfig.DefaultConstructedImage;
@@ -845,7 +845,7 @@ namespace garviNo.Flow.Services
                 // The new FlowQuestionDefinition created above is replaced at once by the clone.
                 qdAux = qd.Clone();
                 // prepare only one image for several questions
-                if (((Question)qd).QuestionType == QuestionType.MultipleChoice &&
+                if (qd.QuestionType == QuestionType.MultipleChoice &&
                     string.IsNullOrEmpty(qd.QuestionExtContent))
                 {
                     qdAux.QuestionExtContent = FlowBaseConfig.DefaultConstructedImage;

@@ -263,7 +263,7 @@ namespace garviNo.Flow.Services
                 {
                     foreach (FlowResponse r in question.StudentResponses)
                     {
-                        if (((Student)((FlowParticipant)r.TeachingSessionStudent).getStudent()).StudentId == ((Student)participant.getStudent()).StudentId && ((FlowParticipant)r.TeachingSessionStudent).FlowDevice.DeviceId == participant.FlowDevice.DeviceId)
+                        if (((FlowParticipant)r.TeachingSessionStudent).getStudent().StudentId == participant.getStudent().StudentId && ((FlowParticipant)r.TeachingSessionStudent).FlowDevice.DeviceId == participant.FlowDevice.DeviceId)
                         {
                             p = (FlowParticipant)r.TeachingSessionStudent;
                             p.FlowDevice = participant.FlowDevice;

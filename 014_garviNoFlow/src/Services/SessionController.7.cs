@@ -282,7 +282,7 @@ namespace garviNo.Flow.Services
 
             // An existing response is reused so its earlier Comment survives and the change checks
             // can see it. A new one is linked to the question and student before it is stored.
-            FlowResponse response = (FlowResponse)(workQuestion.GetResponseByDeviceId(workParticipant.FlowDevice.DeviceId) ?? new FlowResponse());
+            FlowResponse response = workQuestion.GetResponseByDeviceId(workParticipant.FlowDevice.DeviceId) ?? new FlowResponse();
             if (response.TeachingSessionStudent != null)
             {
                 return response;

@@ -579,7 +579,7 @@ namespace garviNo.Flow.Services
             var participant = this.currentSession.GetParticipantByDeviceId(deviveId);
             if (participant == null)
                 return;
-            var student = (FlowStudent) participant.getStudent();
+            var student = participant.getStudent();
 
             if (student == null)
                 return;

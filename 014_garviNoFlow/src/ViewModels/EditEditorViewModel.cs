@@ -176,7 +176,7 @@ namespace garviNo.Flow.ViewModels
             if (string.IsNullOrEmpty(_InternalId))
                 _flowQuestion = (FlowDomain.FlowQuestion)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetLastQuestion();
             else
-                _flowQuestion = (FlowDomain.FlowQuestion)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetQuestionById(_InternalId);
+                _flowQuestion = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetQuestionById(_InternalId);
 
             _flowQuestionDefinition = _flowQuestion.getQuestionDefinition();
 

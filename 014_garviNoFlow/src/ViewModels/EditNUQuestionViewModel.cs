@@ -240,7 +240,7 @@ namespace garviNo.Flow.ViewModels
       {
         // A single answer is expected for numeric questions; with any other count the previous
         // display value is kept.
-        _nuCorrectAnswer = (_questionDefinition.Answers[0] as TeachingSessionQuestionAnswer).Answer;
+        _nuCorrectAnswer = _questionDefinition.Answers[0].Answer;
         if (!String.IsNullOrWhiteSpace(_nuCorrectAnswer))
         {
           // The stored answer is in invariant culture, e.g. "2.5" shows as "2,5" under a
@@ -318,7 +318,7 @@ namespace garviNo.Flow.ViewModels
     private void _updateQdefCorrectAnswer()
     {
       //Decimal Localization
-      (_questionDefinition.Answers[0] as TeachingSessionQuestionAnswer).Answer = 
+      _questionDefinition.Answers[0].Answer = 
           (Double.Parse(_nuCorrectAnswer, CultureInfo.CurrentCulture)).ToString(CultureInfo.InvariantCulture);
     }
 
@@ -371,7 +371,7 @@ namespace garviNo.Flow.ViewModels
             {
           // An empty or missing answer list leaves an empty display string, which is skipped by
           // the parse below.
-          _nuCorrectAnswer = _questionDefinition.Answers != null && _questionDefinition.Answers.Count > 0 ? (_questionDefinition.Answers[0] as TeachingSessionQuestionAnswer).Answer : string.Empty;
+          _nuCorrectAnswer = _questionDefinition.Answers != null && _questionDefinition.Answers.Count > 0 ? _questionDefinition.Answers[0].Answer : string.Empty;
 
                 if (!string.IsNullOrWhiteSpace(_nuCorrectAnswer))
                 {

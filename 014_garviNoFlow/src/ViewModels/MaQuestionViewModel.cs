@@ -344,7 +344,7 @@ namespace garviNo.Flow.ViewModels
             tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
             tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
-            tempQuestion.getQuestionDefinition().Penalty = (double)penalty;
+            tempQuestion.getQuestionDefinition().Penalty = penalty;
             tempQuestion.getQuestionDefinition().UseLetters = UseLetters;
             tempQuestion.getQuestionDefinition().AdvancedMode = AdvancedMode;
             tempQuestion.getQuestionDefinition().AllowPartialCredit = AllowPartialCredit;
@@ -584,7 +584,7 @@ namespace garviNo.Flow.ViewModels
             tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
             tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
             tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
-            tempQuestion.getQuestionDefinition().Penalty = (double)penalty;
+            tempQuestion.getQuestionDefinition().Penalty = penalty;
             tempQuestion.getQuestionDefinition().UseLetters = UseLetters;
             tempQuestion.getQuestionDefinition().AdvancedMode = AdvancedMode;
             tempQuestion.getQuestionDefinition().AllowPartialCredit = AllowPartialCredit;

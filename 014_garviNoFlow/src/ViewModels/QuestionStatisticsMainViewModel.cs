@@ -481,7 +481,7 @@ namespace garviNo.Flow.ViewModels
                 _currentQuestion = (FlowQuestion)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetLastQuestion();
             }
 
-            messageRouter.HandleMessage((IMessage)new EventWindowsEditQuestionMessage
+            messageRouter.HandleMessage(new EventWindowsEditQuestionMessage
             {
                 InternalId = _currentQuestion.getQuestionDefinition().InternalId,
                 Event = EventWindows.Open,

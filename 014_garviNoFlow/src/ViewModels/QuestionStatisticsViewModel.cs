@@ -999,7 +999,7 @@ namespace garviNo.Flow.ViewModels
             this.QuestionStatisticsConstructedViewModel.CRViewManagerViewModel.CurrentQuestion = q;
             // Only the current page is loaded: CRViewersStartItem responses are skipped and at
             // most CRViewersPerPage are taken, e.g. start 30 loads responses 31 to 60.
-            foreach (FlowResponse response in ((TeachingSessionQuestion)q).StudentResponses.Skip(CRViewersStartItem).Take(CRViewersPerPage))
+            foreach (FlowResponse response in q.StudentResponses.Skip(CRViewersStartItem).Take(CRViewersPerPage))
             {
                 // A student with no response takes a place in the page count but gets no viewer,
                 // so a page can show fewer than CRViewersPerPage viewers.

@@ -1865,7 +1865,7 @@ namespace garviNo.Flow.ViewModels
                     {
                         if (defOption.QuestionType == QuestionType.MultipleChoice || defOption.QuestionType == QuestionType.MultipleSelect || defOption.QuestionType == QuestionType.TrueFalse)
                         {
-                            this.UseLettersChange((bool)defOption.UseLetters);
+                            this.UseLettersChange(defOption.UseLetters);
 
                             // The cast to bool throws if UseLetters holds no value.
                             return (bool)defOption.UseLetters;

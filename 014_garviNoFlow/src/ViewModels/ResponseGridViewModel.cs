@@ -303,7 +303,7 @@ namespace garviNo.Flow.ViewModels
 
             // For open-ended questions on devices other than Mimio the answer is read from
             // Comment; all other cases read Response.
-            if ((QuestionType)currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse && p.FlowDevice.DeviceInfo.Type != FlowDeviceType.Other)
+            if (currentQuestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse && p.FlowDevice.DeviceInfo.Type != FlowDeviceType.Other)
             {
                 //Open Ended Student Tablet  
                 if (currentResponse != null && !String.IsNullOrEmpty(currentResponse.Comment))
@@ -401,7 +401,7 @@ namespace garviNo.Flow.ViewModels
 
             responseGridMessage.Event = EventWindows.Close;
 
-            messageRouter.HandleMessage(responseGridMessage as IMessage);
+            messageRouter.HandleMessage(responseGridMessage);
         }
 
         public void Restore()
@@ -413,7 +413,7 @@ namespace garviNo.Flow.ViewModels
             response.Maximize = Maximize;
             response.Event = EventWindows.Maximice;
 
-            messageRouter.HandleMessage(response as IMessage);
+            messageRouter.HandleMessage(response);
         }
 
 
@@ -425,7 +425,7 @@ namespace garviNo.Flow.ViewModels
             response.Pin = PinEnable;
             response.Event = EventWindows.Pin;
 
-            messageRouter.HandleMessage(response as IMessage);
+            messageRouter.HandleMessage(response);
         }
 
 

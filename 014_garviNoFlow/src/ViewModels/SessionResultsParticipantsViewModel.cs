@@ -381,9 +381,9 @@ namespace garviNo.Flow.ViewModels
                     .Where(participant => participant.IsVisible)
                     .Select(participant => new SessionResultsParticipantViewModel
                     {
-                        StudentId = ((Student)participant.getStudent()).StudentId,
+                        StudentId = participant.getStudent().StudentId,
                         DeviceId = participant.FlowDevice.DeviceId,
-                        FirstName = ((Student)participant.getStudent()).FirstName,
+                        FirstName = participant.getStudent().FirstName,
                     })
                     )
                     participants.Add(p);
@@ -417,8 +417,8 @@ namespace garviNo.Flow.ViewModels
             StudentId = studentIdSeleclt;
             StudentIdText = StudentId;
             DeviceIdText = CurrentParticipant.FlowDevice.DeviceId;
-            FristNameText = ((Student)CurrentParticipant.getStudent()).FirstName;
-            LastNameText = ((Student)CurrentParticipant.getStudent()).LastName;
+            FristNameText = CurrentParticipant.getStudent().FirstName;
+            LastNameText = CurrentParticipant.getStudent().LastName;
             // The total grade comes from the session and is shown with the default double
             // formatting.
             double UserTotalGrade = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.GetUserTotalGrade(CurrentParticipant);
@@ -428,7 +428,7 @@ namespace garviNo.Flow.ViewModels
             _isRosterNumberSorted = _isRosterTitleSorted = _isRosterQuestionTypeSorted = _isRosterResponseSorted = false;
             _isRosterValorSorted = _isRosterTimeSorted = _isRosterStudentResponseSorted = _isRosterGradeSorted = false;
 
-             System.Collections.Generic.ISet<ITeachingSessionQuestion> newListOfTeachingSessionQuestion = ((TeachingSession)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession).Questions;
+             System.Collections.Generic.ISet<ITeachingSessionQuestion> newListOfTeachingSessionQuestion = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Questions;
             
             // In Test mode only the current test's questions are kept, matched by TestId; in any
             // other mode every question of the session is walked.
@@ -438,7 +438,7 @@ namespace garviNo.Flow.ViewModels
                 // session's set here; the session keeps all its questions.
                 List<FlowQuestion> newListOfTeachingTestQuestion = new List<FlowQuestion>();
                 string currentTestId = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentTest.TestId;
-                foreach (FlowQuestion testQuestion in ((TeachingSession)ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession).Questions)
+                foreach (FlowQuestion testQuestion in ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession.Questions)
                 {
                     if (testQuestion.TestId == currentTestId)
                     {
@@ -462,13 +462,13 @@ namespace garviNo.Flow.ViewModels
                         {
                             // Only responses that belong to the selected student become rows, so a
                             // student with no responses gets an empty table.
-                            if (((Student)((FlowParticipant)teachingSessionQuestionResponse.TeachingSessionStudent).getStudent()).StudentId.CompareTo(StudentId) == 0)
+                            if (((FlowParticipant)teachingSessionQuestionResponse.TeachingSessionStudent).getStudent().StudentId.CompareTo(StudentId) == 0)
                             {
                                 SessionResultsParticipantQuestionsAndResponses newParticipant = new SessionResultsParticipantQuestionsAndResponses
                                 {
                                     InternalIdQues = tsquestion.getQuestionDefinition().InternalId,
                                     Number = tsquestion.QuestionNumber,
-                                    QuestionTitle = ((Question)tsquestion.getQuestionDefinition()).Stem,
+                                    QuestionTitle = tsquestion.getQuestionDefinition().Stem,
                                     DeviceId = DeviceIdText,
                                     QuestionType = tsquestion.QuestionTypeDescription(),
                                     QuestionValue = tsquestion.getQuestionDefinition().Value,
@@ -487,14 +487,14 @@ namespace garviNo.Flow.ViewModels
                                 // Constructed-response questions may keep an empty correct answer;
                                 // every other type with no answer label shows the localized "none"
                                 // text.
-                                if ((((Question)tsquestion.getQuestionDefinition()).QuestionType != QuestionType.ConstructedResponse) && String.IsNullOrEmpty(newParticipant.QuestionCorrectResponse))
+                                if ((tsquestion.getQuestionDefinition().QuestionType != QuestionType.ConstructedResponse) && String.IsNullOrEmpty(newParticipant.QuestionCorrectResponse))
                                     newParticipant.QuestionCorrectResponse = rm.GetString("newq_none");
 
                                 // SetCorrectLabelResponse also sets Response and ShowPlayResponse
                                 // on the row itself; the returned value is the same text.
                                 newParticipant.Response = SetCorrectLabelResponse(tsquestion, teachingSessionQuestionResponse, newParticipant);
-                                newParticipant.IsConstructed = (((Question)tsquestion.getQuestionDefinition()).QuestionType == QuestionType.ConstructedResponse);
-                                newParticipant.IsNotConstructed = !(((Question)tsquestion.getQuestionDefinition()).QuestionType == QuestionType.ConstructedResponse);
+                                newParticipant.IsConstructed = (tsquestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse);
+                                newParticipant.IsNotConstructed = !(tsquestion.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse);
                                
                                
                                 // When the teacher has corrected a response, the grade column
@@ -528,22 +528,22 @@ namespace garviNo.Flow.ViewModels
 
             // A true/false response that is null falls through to the general case and returns
             // null.
-            if (((Question)quest.getQuestionDefinition()).QuestionType == QuestionType.TrueFalse && ((TeachingSessionResponse)p).Response != null)
+            if (quest.getQuestionDefinition().QuestionType == QuestionType.TrueFalse && p.Response != null)
             {
-                return FriendlyResponseInTrueFalseQuestion(((TeachingSessionResponse)p).Response);
+                return FriendlyResponseInTrueFalseQuestion(p.Response);
             }
-            else if (((Question)quest.getQuestionDefinition()).QuestionType == QuestionType.ConstructedResponse)
+            else if (quest.getQuestionDefinition().QuestionType == QuestionType.ConstructedResponse)
             {
                 // The play option shows when there is a response text, or for any device type
                 // other than EducreationStudent.
-                newParticipant.ShowPlayResponse = !String.IsNullOrEmpty(((TeachingSessionResponse)p).Response) || newParticipant.DeviceType != FlowDeviceType.vPad.ToString();
+                newParticipant.ShowPlayResponse = !String.IsNullOrEmpty(p.Response) || newParticipant.DeviceType != FlowDeviceType.vPad.ToString();
                 // Constructed responses always show "-" in the answer column, whatever the student
                 // sent.
                 string res = "-";
                 newParticipant.Response = res;
                 return res;
             }
-            string res2 = ((TeachingSessionResponse)p).Response;
+            string res2 = p.Response;
             newParticipant.Response = res2;
 
 
@@ -805,7 +805,7 @@ namespace garviNo.Flow.ViewModels
             {
                 // Survey questions are not counted toward the total, so a test made only of
                 // surveys ends up with a count of zero.
-                if (((Question)questionDefinition).QuestionType != QuestionType.Survey) numQuestionsCurrentTest++;
+                if (questionDefinition.QuestionType != QuestionType.Survey) numQuestionsCurrentTest++;
             }
             // The count is worked out once and then reused for each listed participant, whose
             // responses are looked up by device id.

@@ -238,7 +238,7 @@ namespace garviNo.Flow.ViewModels
                 tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
                 tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
                 tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
-                tempQuestion.getQuestionDefinition().Penalty = (double)this.penalty;
+                tempQuestion.getQuestionDefinition().Penalty = this.penalty;
                 tempQuestion.getQuestionDefinition().UseLetters = true;
                 tempQuestion.getQuestionDefinition().Value = dblQuestionValue;
 
@@ -307,7 +307,7 @@ namespace garviNo.Flow.ViewModels
                 tempQuestion.getQuestionDefinition().QuestionExtContentType = FlowContentType.Image;
                 tempQuestion.getQuestionDefinition().FlowScreenShotType = FlowScreenShotType.FullScreenShot;
                 tempQuestion.getQuestionDefinition().MaxTime = maxtimeTS;
-                tempQuestion.getQuestionDefinition().Penalty = (double)this.penalty;
+                tempQuestion.getQuestionDefinition().Penalty = this.penalty;
                 tempQuestion.getQuestionDefinition().UseLetters = true;
                 tempQuestion.getQuestionDefinition().Value = dblQuestionValue;
             }

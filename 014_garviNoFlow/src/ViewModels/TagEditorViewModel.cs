@@ -380,7 +380,7 @@ namespace garviNo.Flow.ViewModels
             // The link name falls back from the custom text to the stem, and then to a localized
             // "new question" label plus the internal id. This keeps both the file name and the
             // link text from being empty.
-            string name = ((Question)_flowQuestionDefinition).Stem;
+            string name = _flowQuestionDefinition.Stem;
 
             if (IncludeText && !string.IsNullOrEmpty(IncludedText))
             {
@@ -471,7 +471,7 @@ namespace garviNo.Flow.ViewModels
             _flowQuestionDefinition.QuestionContent = string.Empty;
             _flowQuestionDefinition.QuestionContentType = FlowContentType.Text;
             _flowQuestionDefinition.FlowScreenShotType = FlowScreenShotType.FullScreenShot;
-            ((Question)_flowQuestionDefinition).Stem = rm.GetString("tag_qprops_defaulttitle");
+            _flowQuestionDefinition.Stem = rm.GetString("tag_qprops_defaulttitle");
             _flowQuestionDefinition.Value = 1d;
             _flowQuestionDefinition.MaxTime = new TimeSpan(0, 0, 90);
             _flowQuestion.TagInfo.Icon = "1";
@@ -497,7 +497,7 @@ namespace garviNo.Flow.ViewModels
         /// </summary>
         public void LoadQuestionProperties(bool restetAnswers = false)
         {
-            switch (((Question)_flowQuestionDefinition).QuestionType)
+            switch (_flowQuestionDefinition.QuestionType)
             {
                 case QuestionType.TrueFalse:
                     QuestionTFVM.UpdateVMValues(_flowQuestionDefinition, restetAnswers);
@@ -569,22 +569,22 @@ namespace garviNo.Flow.ViewModels
             // alone. Each answer i (starting at 1) adds an, pv, ic and dv keys. For example, two
             // answers produce ac=2&an1=..&pv1=..&ic1=..&dv1=..&an2=...
             string qdefURL = string.Empty;
-            qdefURL += "qt=" + ((int)((Question)_flowQuestionDefinition).QuestionType).ToString();
+            qdefURL += "qt=" + ((int)_flowQuestionDefinition.QuestionType).ToString();
             
             qdefURL += "&qs=" + 3;
             
             qdefURL += "&ac=" + _flowQuestionDefinition.Answers.Count.ToString();
             int counter = 1;
-            bool shortAnswer = ((Question)_flowQuestionDefinition).QuestionType == QuestionType.ShortAnswer;
+            bool shortAnswer = _flowQuestionDefinition.QuestionType == QuestionType.ShortAnswer;
             foreach (FlowAnswer anw in _flowQuestionDefinition.Answers)
             {
                 // Short answer texts and display values are escaped like the other text values, as
                 // the launch side unescapes them; the other types' answers are option keys. Booleans
                 // go through bool.ToString, which gives "True" or "False".
-                qdefURL += "&an" + counter.ToString() + "=" + (shortAnswer ? Uri.EscapeDataString(string.Empty + ((TeachingSessionQuestionAnswer)anw).Answer) : ((TeachingSessionQuestionAnswer)anw).Answer)
+                qdefURL += "&an" + counter.ToString() + "=" + (shortAnswer ? Uri.EscapeDataString(string.Empty + anw.Answer) : anw.Answer)
                     + "&pv" + counter.ToString() + "=" + anw.PercentValue
-                    + "&ic" + counter.ToString() + "=" + ((TeachingSessionQuestionAnswer)anw).IsCorrect
-                    + "&dv" + counter.ToString() + "=" + (shortAnswer ? Uri.EscapeDataString(string.Empty + ((TeachingSessionQuestionAnswer)anw).DisplayValue) : ((TeachingSessionQuestionAnswer)anw).DisplayValue);
+                    + "&ic" + counter.ToString() + "=" + anw.IsCorrect
+                    + "&dv" + counter.ToString() + "=" + (shortAnswer ? Uri.EscapeDataString(string.Empty + anw.DisplayValue) : anw.DisplayValue);
                 counter++;
             }
             // The points and penalty use the invariant culture, so a value like 1.5 is never
@@ -594,13 +594,13 @@ namespace garviNo.Flow.ViewModels
             qdefURL += "&qp=" + _flowQuestionDefinition.Penalty.ToString(CultureInfo.InvariantCulture);
 
             qdefURL += "&qid=" + _flowQuestion.TagInfo.InternalId;
-            qdefURL += "&qrat=" + Uri.EscapeDataString(((Question)_flowQuestionDefinition).QuestionValue.ToString(CultureInfo.InvariantCulture));
+            qdefURL += "&qrat=" + Uri.EscapeDataString(_flowQuestionDefinition.QuestionValue.ToString(CultureInfo.InvariantCulture));
             qdefURL += "&ul=" + _flowQuestionDefinition.UseLetters;
             qdefURL += "&am=" + _flowQuestionDefinition.AdvancedMode;
             qdefURL += "&apc=" + _flowQuestionDefinition.AllowPartialCredit;
 
 
-            qdefURL += "&qn=" + Uri.EscapeDataString(((Question)_flowQuestionDefinition).Stem);
+            qdefURL += "&qn=" + Uri.EscapeDataString(_flowQuestionDefinition.Stem);
             // The time limit is sent as total seconds. The default of 90 seconds gives maxt=90.
             qdefURL += "&maxt=" + _flowQuestionDefinition.MaxTime.TotalSeconds;
 
@@ -751,9 +751,9 @@ namespace garviNo.Flow.ViewModels
             // answer only), the correct-answer label if requested, points, penalty % and seconds.
             // For example: "Q, Multiple choice, 4 choices, 1 points, 0% penalty, 90 seconds".
             string questionDescriptionStr = _questionTypeDescription();
-            string tooltip = ((Question)_flowQuestionDefinition).Stem + ", " + questionDescriptionStr + ", ";
-            if (((Question)_flowQuestionDefinition).QuestionType == QuestionType.MultipleSelect ||
-                ((Question)_flowQuestionDefinition).QuestionType == QuestionType.MultipleChoice)
+            string tooltip = _flowQuestionDefinition.Stem + ", " + questionDescriptionStr + ", ";
+            if (_flowQuestionDefinition.QuestionType == QuestionType.MultipleSelect ||
+                _flowQuestionDefinition.QuestionType == QuestionType.MultipleChoice)
             {
 
                 tooltip += _flowQuestion.getQuestionDefinition().Answers.Count + " " + rm.GetString("vtag_tooltip_choices") + ", ";
@@ -763,7 +763,7 @@ namespace garviNo.Flow.ViewModels
             {
                 string label ;
 
-                if (((Question)_flowQuestionDefinition).QuestionType == QuestionType.MultipleSelect)
+                if (_flowQuestionDefinition.QuestionType == QuestionType.MultipleSelect)
                 {
                     label = _flowQuestion.getQuestionDefinition().GetCorrectAnserwsLabel();
                 }
@@ -855,30 +855,30 @@ namespace garviNo.Flow.ViewModels
             switch (newQtype.Value)
             {
                 case 0:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.TrueFalse;
+                    _flowQuestionDefinition.QuestionType = QuestionType.TrueFalse;
                     
                     break;
                 case 1:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.MultipleChoice;
+                    _flowQuestionDefinition.QuestionType = QuestionType.MultipleChoice;
                    
                     break;
                 case 2:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.MultipleSelect;
+                    _flowQuestionDefinition.QuestionType = QuestionType.MultipleSelect;
                    
                     break;
                 case 3:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.ShortAnswer;
+                    _flowQuestionDefinition.QuestionType = QuestionType.ShortAnswer;
                     
                     break;
                 case 4:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.Numeric;
+                    _flowQuestionDefinition.QuestionType = QuestionType.Numeric;
                    
                     break;
                 case 5:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.Survey;
+                    _flowQuestionDefinition.QuestionType = QuestionType.Survey;
                     break;
                 case 6:
-                    ((Question)_flowQuestionDefinition).QuestionType = QuestionType.Informative;
+                    _flowQuestionDefinition.QuestionType = QuestionType.Informative;
                     break;
             }
 
@@ -1026,7 +1026,7 @@ namespace garviNo.Flow.ViewModels
         private String _questionTypeDescription()
         {
 
-            switch (((Question)_flowQuestionDefinition).QuestionType)
+            switch (_flowQuestionDefinition.QuestionType)
             {
                 case(QuestionType.MultipleSelect):
                     return rm.GetString("qdef_multiple_answer");

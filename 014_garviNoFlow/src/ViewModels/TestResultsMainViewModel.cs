@@ -370,7 +370,7 @@ namespace garviNo.Flow.ViewModels
             set 
             {
                 var s = (int)_currentSection;
-                SetProperty<int>("CurrentSection", ref s, (int)value);
+                SetProperty<int>("CurrentSection", ref s, value);
             }
         }
 

@@ -527,7 +527,7 @@ namespace garviNo.Flow.ViewModels
         public void RemoveStudent(FlowStudent student)
         {
             var f = ApplicationContainer.Instance.ResolveConcrete<SessionController>().currentSession;
-            ((TeachingSession)f).RemoveStudent((IStudent)student);
+            f.RemoveStudent(student);
             messageRouter.HandleMessage(new ParticipantsUpdatedMessage());
         }
 
@@ -1467,7 +1467,7 @@ namespace garviNo.Flow.ViewModels
             {
                 case "studentId":
                     student.StudentId = value.Trim();
-                    ((Student)sdk).StudentId = value.Trim();
+                    sdk.StudentId = value.Trim();
 
                     //checking id
                     var valid = student.WrongId;
@@ -1479,7 +1479,7 @@ namespace garviNo.Flow.ViewModels
                     // With self-registration on, an id whose length differs from the configured
                     // one makes the controller rewrite every student id. The roster is then
                     // rebuilt from the session.
-                    if ((((Student)sdk).StudentId.Length != FlowBaseConfig.StudentIdLength && FlowBaseConfig.EnableSelfRegister))
+                    if ((sdk.StudentId.Length != FlowBaseConfig.StudentIdLength && FlowBaseConfig.EnableSelfRegister))
                     {
                         ApplicationContainer.Instance.ResolveConcrete<SessionController>().FixStudentsIds();
                         UpdateStudents();
@@ -1487,11 +1487,11 @@ namespace garviNo.Flow.ViewModels
                     break;
                 case "firstName":
                     student.FirstName = value.Trim();
-                    ((Student)sdk).FirstName = value.Trim();
+                    sdk.FirstName = value.Trim();
                     break;
                 case "lastName":
                     student.LastName = value.Trim();
-                    ((Student)sdk).LastName = value.Trim();
+                    sdk.LastName = value.Trim();
                     break;
                 case "deviceId":
                     student.DeviceId = value.Trim();

@@ -113,7 +113,7 @@ namespace garviNo.Flow.ViewModels
 
 			    // The file is first resized to the natural size, so the selection coordinates line
 			    // up with the pixels; currentFileName then points to the resized file.
-			    currentFileName = BaseImageUtils.ResizeImage(currentFileName, (int) naturalWidth, (int) naturalHeight);
+			    currentFileName = BaseImageUtils.ResizeImage(currentFileName, naturalWidth, naturalHeight);
 
 				// The output is exactly as large as the selection; a width or height of zero or
 				// less throws and ends in a cancel.
