@@ -611,7 +611,7 @@ namespace FlowDomain
                         else
                             choiceCount++;
 
-                        this.updateHistogramStats(response.Response, ((TeachingSessionResponse)response).IsCorrect, decrease);
+                        this.updateHistogramStats(response.Response, response.IsCorrect, decrease);
 
                         answerStat.choiceCount = choiceCount;
                     }
@@ -1524,7 +1524,7 @@ namespace FlowDomain
                     FlowAnswer numericAnswer;
                     try
                     {
-                        numericAnswer = new FlowAnswer { Answer = Double.Parse(((string)(Unescape(tvalue))), System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture), DisplayValue = Double.Parse(((string)(Unescape(tvalue))), System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture), IsCorrect = true, PercentValue = 100, InternalId = "1" };
+                        numericAnswer = new FlowAnswer { Answer = Double.Parse(Unescape(tvalue), System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture), DisplayValue = Double.Parse(Unescape(tvalue), System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture), IsCorrect = true, PercentValue = 100, InternalId = "1" };
                     }
                     catch (Exception)
                     {
