@@ -619,7 +619,7 @@ namespace Lightwave.Core
             {
                 // The presenter's device id is excluded from regions, so a student pad that also
                 // holds the presenter role gets no board area. Zero stands for no presenter.
-                uint presenterDeviceId = (uint)(presenter != null && presenter.DeviceMessenger != null ? presenter.DeviceMessenger.DeviceId : 0);
+                uint presenterDeviceId = presenter != null && presenter.DeviceMessenger != null ? presenter.DeviceMessenger.DeviceId : 0;
 
                 lock (potentialStudentDevices)
                 {

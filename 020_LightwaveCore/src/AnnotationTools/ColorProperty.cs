@@ -25,7 +25,7 @@ namespace Lightwave.Core.AnnotationTools
         /// </summary>
         protected static int GetColor(byte a, byte r, byte g, byte b)
         {
-            return (int)((((a) << 24) | ((r) << 16) | ((g) << 8) | (b)));
+            return (((a) << 24) | ((r) << 16) | ((g) << 8) | (b));
         }
         /// <summary>
         /// IsOutline is copied directly because the base setter for CurrentColor does not derive
