@@ -807,21 +807,21 @@ namespace PufferFish.Core.DataModel.Entities
             // packet.
             if (student.Guest ?? false)
             {
-                packet.Add((byte)1);
+                packet.Add(1);
                 AddLengthPrefixedString(packet, student.StudentName);
             }
             else
             {
-                packet.Add((byte)0);
+                packet.Add(0);
             }
 
             if (!student.RequestDesktopInfo.HasValue || !student.RequestDesktopInfo.Value)
             {
-                packet.Add((byte)0);
+                packet.Add(0);
             }
             else
             {
-                packet.Add((byte)1);
+                packet.Add(1);
             }
 
             packet.AddRange((student.UniqueDeviceID ?? Guid.Empty).ToByteArray());
@@ -830,7 +830,7 @@ namespace PufferFish.Core.DataModel.Entities
             // KMaxPacketSize.
             while (packet.Count < KMaxPacketSize)
             {
-                packet.Add((byte)0);
+                packet.Add(0);
             }
 
             return packet.ToArray();
@@ -880,7 +880,7 @@ namespace PufferFish.Core.DataModel.Entities
                 // The annotation data goes through its GetDeltaEntity, which resets that object's
                 // own pending changes while producing the copy.
                 copy.AnnotationData = student.AnnotationData != null
-                    ? (AnnotationDataEntity)((MobileEntityBase)student.AnnotationData).GetDeltaEntity()
+                    ? (AnnotationDataEntity)student.AnnotationData.GetDeltaEntity()
                     : null;
                 copy.AnnotationsLocked = student.AnnotationsLocked;
                 copy.Region = student.Region;
