@@ -84,7 +84,7 @@ namespace garviNo.Cornerstone.Database.SQLite
             // The connection is never opened; it only identifies the pool tied to this connection
             // string.
             SqliteConnection cn = new SqliteConnection(connectionString);
-            ClearConnectionPool((IDbConnection)cn);
+            ClearConnectionPool(cn);
         }
         public void ClearConnectionPool(IDbConnection cn)
         {
