@@ -101,7 +101,7 @@ namespace garviNo.TagDetection
                 x = 9;
 
                 // The type byte must be 1, because ReadTag rejects any other value.
-                x = EncodeByte(g, x, y, (byte)1);
+                x = EncodeByte(g, x, y, 1);
 
                 x = EncodeByte(g, x, y, (byte)payload.Length);
 
@@ -534,7 +534,7 @@ namespace garviNo.TagDetection
                 if (manhattanDist < lowestManhattanYet)
                 {
                     lowestManhattanYet = manhattanDist;
-                    maxForOtherSpot = (int)((float)lowestManhattanYet * 1.5f);
+                    maxForOtherSpot = (int)(lowestManhattanYet * 1.5f);
                     darkestSpot = pixel;
                 }
                 else if (manhattanDist == lowestManhattanYet)
@@ -558,7 +558,7 @@ namespace garviNo.TagDetection
                     long m1 = (long)darkestSpot2 / 3;
                     long m2 = (long)darkestSpot / 3;
                     int diff = (int)(m1 - m2);
-                    double diff2 = (double)diff / 2.0;
+                    double diff2 = diff / 2.0;
                     int midpoint = (int)Math.Ceiling(diff2);
                     return darkestSpot + (midpoint*3);
                 }
