@@ -208,7 +208,7 @@ namespace garviNo.TestBuilder.Services
                 return response;
             }
 
-            response = (FlowHWServerUploadResponseDTO)FlowBaseDTO.XMLToFlowEntity<FlowHWServerUploadResponseDTO>(result);
+            response = FlowBaseDTO.XMLToFlowEntity<FlowHWServerUploadResponseDTO>(result);
             return response;
         }
 
@@ -265,7 +265,7 @@ namespace garviNo.TestBuilder.Services
                 ApplicationContainer.Instance.ResolveConcrete<ILogManager>().GetLogger(typeof(HomeworkController)).Error("Homework Failure: Status value:"+GlobalStatus);
             }
 
-            response = (FlowHWServerUploadResponseDTO)FlowBaseDTO.XMLToFlowEntity<FlowHWServerUploadResponseDTO>(result);
+            response = FlowBaseDTO.XMLToFlowEntity<FlowHWServerUploadResponseDTO>(result);
             return response;
         }
 
@@ -302,7 +302,7 @@ namespace garviNo.TestBuilder.Services
                 response.Status = result;
                 return response;
             }
-            response = (FlowHWServerUploadResponseDTO)FlowBaseDTO.XMLToFlowEntity<FlowHWServerUploadResponseDTO>(result);
+            response = FlowBaseDTO.XMLToFlowEntity<FlowHWServerUploadResponseDTO>(result);
             return response;
         }
 
@@ -321,7 +321,7 @@ namespace garviNo.TestBuilder.Services
                 return response;
             }
 
-            response = (FlowHWServerUploadResponseDTO)FlowBaseDTO.XMLToFlowEntity<FlowHWServerUploadResponseDTO>(result);
+            response = FlowBaseDTO.XMLToFlowEntity<FlowHWServerUploadResponseDTO>(result);
             return response;
         }
 

@@ -263,12 +263,12 @@ namespace garviNo.TestBuilder.Services
             {
                 // Value is formatted with the UI culture, while the penalty below uses the
                 // formatting culture.
-                _textWriter.WriteLine(rm.GetString("printreport_l_value") + ": " + questionDefinition.Value.ToString((IFormatProvider)Thread.CurrentThread.CurrentUICulture));
+                _textWriter.WriteLine(rm.GetString("printreport_l_value") + ": " + questionDefinition.Value.ToString(Thread.CurrentThread.CurrentUICulture));
             }
             if (questionDefinition.QuestionType != QuestionType.Informative && questionDefinition.QuestionType != QuestionType.ConstructedResponse)
             {
                 _textWriter.WriteLine(", ");
-                _textWriter.WriteLine(rm.GetString("printreport_l_penalty") + ": " + questionDefinition.Penalty.ToString((IFormatProvider)Thread.CurrentThread.CurrentCulture) + "%");
+                _textWriter.WriteLine(rm.GetString("printreport_l_penalty") + ": " + questionDefinition.Penalty.ToString(Thread.CurrentThread.CurrentCulture) + "%");
             }
             _textWriter.WriteLine("<br><br></div>");
 

@@ -431,7 +431,7 @@ namespace garviNo.TestBuilder.ViewModels{
 
                 
                 //Picture Choice Question
-                if (((garviNo.Cornerstone.Domain.Entities.Question)questionDefinition).QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Visual)
+                if (questionDefinition.QuestionType == garviNo.Cornerstone.Domain.Entities.QuestionType.Visual)
     	        {
         	        _externalContentType = FlowContentType.Image;
         	        EnableGallery = true;        	        
