@@ -48,7 +48,7 @@ namespace garviNo.Cornerstone.Utility
                         sb.Append("\\u2029");
                         break;
                     default:
-                        int i = (int) c;
+                        int i = c;
                         if (i < 32 || i > 127)
                         {
                             sb.AppendFormat("\\u{0:X04}", i);

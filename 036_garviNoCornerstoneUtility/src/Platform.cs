@@ -55,12 +55,12 @@ namespace garviNo.Cornerstone.Utility
 	        byte[] data = new byte[4];
             
             uint temp = number;
-            uint value = temp / ((uint)(256 * 256 * 256));
-	        temp -= value * (uint) (256 * 256 * 256);
+            uint value = temp / (256 * 256 * 256);
+	        temp -= value * (256 * 256 * 256);
 	        data[0] = (byte)value;
 	        
-	        value = temp / (uint)(256 * 256);
-	        temp -= value * (uint) (256 * 256);
+	        value = temp / (256 * 256);
+	        temp -= value * (256 * 256);
 	        data[1] = (byte)value;
 	        
 	        value = temp / 256;
@@ -78,7 +78,7 @@ namespace garviNo.Cornerstone.Utility
         /// </summary>
         public static uint ConvertToCrossPlatformUint(byte[] bytes)
         {
-            return ((uint)bytes[0]) * (uint)(256 * 256 * 256) + ((uint)bytes[1]) * (uint)(256 * 256) + ((uint)bytes[2]) * (uint)256 + (((uint)bytes[3]));
+            return bytes[0] * (uint)(256 * 256 * 256) + bytes[1] * (uint)(256 * 256) + bytes[2] * (uint)256 + bytes[3];
         }
         
         /// <summary>

@@ -98,7 +98,7 @@ namespace garviNo.Cornerstone.Utility
         public void RemoveAt(int index)
         {
             // Nothing shifts: later items keep their indexes and Count stays the same.
-            items.Remove((int)index);
+            items.Remove(index);
         }
 
         public T this[int index]
