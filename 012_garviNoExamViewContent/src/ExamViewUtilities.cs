@@ -1084,8 +1084,8 @@ namespace garviNo.ExamViewContent
         public long LTwipsToDev(long twips, long devFactor)
 		{
 			long dev = twips * devFactor;
-			long result = dev / 1440;
-            if (Convert.ToBoolean(dev % 1440))
+			long result = dev / TWIPS_PER_INCH;
+            if (Convert.ToBoolean(dev % TWIPS_PER_INCH))
                 result++;
 			return result;
 		}
@@ -1099,7 +1099,7 @@ namespace garviNo.ExamViewContent
         public long TwipsToDev(long twips, long devFactor)
         {
             double dev = twips * devFactor;
-            double result = Math.Round(dev / 1440, 0);
+            double result = Math.Round(dev / TWIPS_PER_INCH, 0);
             if (result == 0)
             {
                 result++;
