@@ -448,8 +448,7 @@ namespace garviNo.ExamViewContent
 			drawingWidth = nActualWidth + 5;
 			drawingHeight = nActualHeight + 5;
 			Rectangle cloneRectangle = new Rectangle((int)objEQRect.left, (int)objEQRect.top, drawingWidth, drawingHeight);
-            System.Drawing.Bitmap cloneBmp = objEQBMP.Clone(cloneRectangle, objEQBMP.PixelFormat);
-			return cloneBmp;
+			return objEQBMP.Clone(cloneRectangle, objEQBMP.PixelFormat);
 		}
 
 		/// <summary>

@@ -859,8 +859,7 @@ namespace garviNo.ExamViewContent
             int slotIndex = objPile.beginSlotIndex;
 
             objSlot = objEqRecord.slot[slotIndex];
-            int newPosition = this.IEQFindEndOfSlot(objEqRecord, objSlot.beginPosition);
-            return newPosition;
+            return this.IEQFindEndOfSlot(objEqRecord, objSlot.beginPosition);
         }
 
         int UnderbarRightArrow(EquationRecord objEqRecord, int whichTemplate)
@@ -876,8 +875,7 @@ namespace garviNo.ExamViewContent
             int slotIndex = objPile.beginSlotIndex;
 
             objSlot = objEqRecord.slot[slotIndex];
-            int newPosition = objSlot.beginPosition;
-            return newPosition;
+            return objSlot.beginPosition;
         }
 
         /// <summary>

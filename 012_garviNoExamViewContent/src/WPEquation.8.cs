@@ -1361,8 +1361,7 @@ namespace garviNo.ExamViewContent
             lpPile = objEquation.pile[position];
             int index = lpPile.beginSlotIndex;
             lpSlot = objEquation.slot[index];
-            int beforePosition = lpSlot.beginPosition;
-            return beforePosition;
+            return lpSlot.beginPosition;
         }
     }
 }

@@ -28,13 +28,11 @@ namespace garviNo.Cornerstone.Database.SQLite
         #region Methods
         public IDbConnection CreateDbConnection(string connectionString)
         {
-            IDbConnection cn = new SqliteConnection(connectionString);
-            return cn;
+            return new SqliteConnection(connectionString);
         }
         public IDbDataAdapter CreateDataAdapter()
         {
-            IDbDataAdapter adapter = new SqliteDataAdapter();
-            return adapter;
+            return new SqliteDataAdapter();
         }
         public DataSet FillDataSet(System.Data.IDbCommand selectCmd, out int rowsAdded)
         {

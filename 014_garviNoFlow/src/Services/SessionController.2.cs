@@ -634,8 +634,7 @@ namespace garviNo.Flow.Services
             var defaultname = "LessonDefinition_" + tempDate;
             var inserttestname = _testDefinition.Title + "_" + tempDate;
             // An empty test title falls back to the LessonDefinition_ prefix.
-            var suggestedName = string.IsNullOrEmpty(_testDefinition.Title) ? defaultname : inserttestname;
-            return suggestedName;
+            return string.IsNullOrEmpty(_testDefinition.Title) ? defaultname : inserttestname;
         }
 
         public void SaveTestFileBrowseFileCallback(string responseFile)

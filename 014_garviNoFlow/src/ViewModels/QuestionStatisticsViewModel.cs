@@ -205,8 +205,7 @@ namespace garviNo.Flow.ViewModels
         {
             get
             {
-				string _currentSectionText = this._currentSection.ToString();
-                return _currentSectionText;
+                return this._currentSection.ToString();
             }
             set
             {
