@@ -283,7 +283,7 @@ namespace garviNo.ExamViewContent
 				strQuestionText = WPTextString.Trim();
 			}
 			IEnumerable<ExamViewQuestion> matchingQuestions = Questions.Where(p => p.Type == QuestionType.Matching && p.QuestionType.ma.GroupId == GroupID);
-			List<CorrectAnswer> correctAnswersCollection = matchingQuestions.Select(p => new CorrectAnswer() { Answer = ((char)((int)'a' + p.QuestionType.ma.Answer)).ToString(), Question = p.QuestionWPData.WPTextString.Trim() }).ToList();
+			List<CorrectAnswer> correctAnswersCollection = matchingQuestions.Select(p => new CorrectAnswer() { Answer = ((char)('a' + p.QuestionType.ma.Answer)).ToString(), Question = p.QuestionWPData.WPTextString.Trim() }).ToList();
 			Result.Add(DictionaryKeys.QuestionText.ToString(), strQuestionText);
 			Result.Add(DictionaryKeys.CorrectAnswers.ToString(), correctAnswersCollection);
 			Result.Add(DictionaryKeys.AnswerChoices.ToString(), answerChoices);
@@ -1084,8 +1084,8 @@ namespace garviNo.ExamViewContent
         public long LTwipsToDev(long twips, long devFactor)
 		{
 			long dev = twips * devFactor;
-			long result = dev / 1440;
-            if (Convert.ToBoolean(dev % 1440))
+			long result = dev / TWIPS_PER_INCH;
+            if (Convert.ToBoolean(dev % TWIPS_PER_INCH))
                 result++;
 			return result;
 		}
@@ -1099,7 +1099,7 @@ namespace garviNo.ExamViewContent
         public long TwipsToDev(long twips, long devFactor)
         {
             double dev = twips * devFactor;
-            double result = Math.Round(dev / 1440, 0);
+            double result = Math.Round(dev / TWIPS_PER_INCH, 0);
             if (result == 0)
             {
                 result++;

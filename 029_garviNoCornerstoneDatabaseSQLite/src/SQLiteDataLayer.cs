@@ -28,13 +28,11 @@ namespace garviNo.Cornerstone.Database.SQLite
         #region Methods
         public IDbConnection CreateDbConnection(string connectionString)
         {
-            IDbConnection cn = new SqliteConnection(connectionString);
-            return cn;
+            return new SqliteConnection(connectionString);
         }
         public IDbDataAdapter CreateDataAdapter()
         {
-            IDbDataAdapter adapter = new SqliteDataAdapter();
-            return adapter;
+            return new SqliteDataAdapter();
         }
         public DataSet FillDataSet(System.Data.IDbCommand selectCmd, out int rowsAdded)
         {
@@ -84,7 +82,7 @@ namespace garviNo.Cornerstone.Database.SQLite
             // The connection is never opened; it only identifies the pool tied to this connection
             // string.
             SqliteConnection cn = new SqliteConnection(connectionString);
-            ClearConnectionPool((IDbConnection)cn);
+            ClearConnectionPool(cn);
         }
         public void ClearConnectionPool(IDbConnection cn)
         {
