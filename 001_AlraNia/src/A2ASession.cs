@@ -112,8 +112,8 @@ namespace AlraNia
         public bool isPingNeeded()
         {
             // Compared in ticks: 120000 ms times 10000 ticks per ms gives 1,200,000,000 ticks; the
-            // long cast keeps the product from overflowing int.
-            return (DateTime.Now - lastPing).Ticks > ((long)MAX_PING_DELAY * TimeSpan.TicksPerMillisecond);
+            // product is a long, as TicksPerMillisecond is.
+            return (DateTime.Now - lastPing).Ticks > (MAX_PING_DELAY * TimeSpan.TicksPerMillisecond);
         }
         #endregion
 

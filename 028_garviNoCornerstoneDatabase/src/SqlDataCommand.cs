@@ -52,9 +52,8 @@ namespace garviNo.Cornerstone.Database
         {
             get 
 			{
-				// Command must be set first. The cast is to the type Parameters already has, so a
-				// null Command throws rather than returning null.
-				return (this.Command.Parameters as IDataParameterCollection);
+				// Command must be set first: a null Command throws rather than returning null.
+				return this.Command.Parameters;
 			}
         }
 

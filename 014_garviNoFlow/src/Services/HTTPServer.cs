@@ -168,8 +168,8 @@ namespace garviNo.Flow.Services
                                                FileAccess.Read, FileShare.Read);
                 BinaryReader reader = new BinaryReader(fs);
                 Byte[] bytes;
-                // The whole file is read into memory, and the int cast limits files to under 2 GB.
-                bytes = reader.ReadBytes((int)Int32.Parse(fs.Length.ToString()));
+                // The whole file is read into memory, and Int32.Parse limits files to under 2 GB.
+                bytes = reader.ReadBytes(Int32.Parse(fs.Length.ToString()));
 
                 int total = int.Parse(fs.Length.ToString());
                 reader.Close();

@@ -1867,8 +1867,7 @@ namespace garviNo.Flow.ViewModels
                         {
                             this.UseLettersChange(defOption.UseLetters);
 
-                            // The cast to bool throws if UseLetters holds no value.
-                            return (bool)defOption.UseLetters;
+                            return defOption.UseLetters;
                         }
 
                     }

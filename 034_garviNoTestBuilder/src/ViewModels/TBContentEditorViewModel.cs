@@ -424,9 +424,7 @@ namespace garviNo.TestBuilder.ViewModels{
 
             if(questionDefinition != null){
                 
-                // Assumes every question definition passed in is also a Question; the cast throws
-                // otherwise.
-                _questionType = ((garviNo.Cornerstone.Domain.Entities.Question)questionDefinition).QuestionType;
+                _questionType = questionDefinition.QuestionType;
                 QuestionContent = questionDefinition.QuestionContent;
 
                 
