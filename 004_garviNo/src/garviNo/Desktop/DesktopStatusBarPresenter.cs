@@ -197,9 +197,9 @@ namespace garviNo.Desktop
                     doStatusUpdate = false;
                     ResetStatusBarViewState();
                     UpdateView();
-                    var timerUpdargeMessage = new TimerUpdateMessage {IsTimerRunning = false};
+                    var timerUpdateMessage = new TimerUpdateMessage {IsTimerRunning = false};
                     // all required updates will be generated as response to the timer update message
-                    ApplicationContainer.Instance.ResolveConcrete<garviNo.Cornerstone.Messaging.IMessageReceiver>().SendMessage(MessageTransceiver.MainDestination, timerUpdargeMessage);
+                    ApplicationContainer.Instance.ResolveConcrete<garviNo.Cornerstone.Messaging.IMessageReceiver>().SendMessage(MessageTransceiver.MainDestination, timerUpdateMessage);
                 }
             }
         }

@@ -23,8 +23,8 @@ namespace garviNo.Desktop.Annotation
         double side = System.Math.Sqrt(System.Math.Pow(System.Math.Abs(this.MousePosition.X - this.AnchorPosition.X), 2) + System.Math.Pow(System.Math.Abs(this.MousePosition.Y - this.AnchorPosition.Y), 2));
         points[0] = this.AnchorPosition;
         // Legs are side times sqrt(3)/2 and side/2, truncated: for 50 that is 43 and 25.
-        int heightOfRector = (int)(0.5 * side * System.Math.Sqrt(3));
-        int widthOfRector = (int)(0.5 * side);
+        int longLeg = (int)(0.5 * side * System.Math.Sqrt(3));
+        int shortLeg = (int)(0.5 * side);
         points[0] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y);
             
         // Down and to the right
@@ -36,32 +36,32 @@ namespace garviNo.Desktop.Annotation
             // axis.
             if (width > height)
             {
-              points[1] = new System.Drawing.Point(this.AnchorPosition.X + heightOfRector, this.AnchorPosition.Y);
-              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y + widthOfRector);
+              points[1] = new System.Drawing.Point(this.AnchorPosition.X + longLeg, this.AnchorPosition.Y);
+              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y + shortLeg);
               // Bounding box spans the anchor and both leg ends so the dirty and undo areas cover
               // the shape.
-              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X, this.AnchorPosition.Y, this.AnchorPosition.X + heightOfRector, this.AnchorPosition.Y + widthOfRector);
+              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X, this.AnchorPosition.Y, this.AnchorPosition.X + longLeg, this.AnchorPosition.Y + shortLeg);
             }
             else
             {
-              points[1] = new System.Drawing.Point(this.AnchorPosition.X + widthOfRector, this.AnchorPosition.Y);
-              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y + heightOfRector);
-              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X, this.AnchorPosition.Y, this.AnchorPosition.X + widthOfRector, this.AnchorPosition.Y + heightOfRector);
+              points[1] = new System.Drawing.Point(this.AnchorPosition.X + shortLeg, this.AnchorPosition.Y);
+              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y + longLeg);
+              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X, this.AnchorPosition.Y, this.AnchorPosition.X + shortLeg, this.AnchorPosition.Y + longLeg);
             }
           }
           else
           {
             if (width > height)
             {
-              points[1] = new System.Drawing.Point(this.AnchorPosition.X - heightOfRector, this.AnchorPosition.Y);
-              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y + widthOfRector);
-              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X - heightOfRector, this.AnchorPosition.Y, this.AnchorPosition.X, this.AnchorPosition.Y + widthOfRector);
+              points[1] = new System.Drawing.Point(this.AnchorPosition.X - longLeg, this.AnchorPosition.Y);
+              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y + shortLeg);
+              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X - longLeg, this.AnchorPosition.Y, this.AnchorPosition.X, this.AnchorPosition.Y + shortLeg);
             }
             else
             {
-              points[1] = new System.Drawing.Point(this.AnchorPosition.X - widthOfRector, this.AnchorPosition.Y);
-              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y + heightOfRector);
-              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X - widthOfRector, this.AnchorPosition.Y, this.AnchorPosition.X, this.AnchorPosition.Y + heightOfRector);
+              points[1] = new System.Drawing.Point(this.AnchorPosition.X - shortLeg, this.AnchorPosition.Y);
+              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y + longLeg);
+              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X - shortLeg, this.AnchorPosition.Y, this.AnchorPosition.X, this.AnchorPosition.Y + longLeg);
             }
           }
         }
@@ -72,33 +72,33 @@ namespace garviNo.Desktop.Annotation
           {
             if (width > height)
             {
-              points[1] = new System.Drawing.Point(this.AnchorPosition.X + heightOfRector, this.AnchorPosition.Y);
-              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y - widthOfRector);
-              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X, this.AnchorPosition.Y - widthOfRector, this.AnchorPosition.X + heightOfRector, this.AnchorPosition.Y );
+              points[1] = new System.Drawing.Point(this.AnchorPosition.X + longLeg, this.AnchorPosition.Y);
+              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y - shortLeg);
+              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X, this.AnchorPosition.Y - shortLeg, this.AnchorPosition.X + longLeg, this.AnchorPosition.Y );
             }
             else
             {
-              points[1] = new System.Drawing.Point(this.AnchorPosition.X + widthOfRector, this.AnchorPosition.Y);
-              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y - heightOfRector);
-              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X, this.AnchorPosition.Y - heightOfRector, this.AnchorPosition.X + widthOfRector, this.AnchorPosition.Y);
+              points[1] = new System.Drawing.Point(this.AnchorPosition.X + shortLeg, this.AnchorPosition.Y);
+              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y - longLeg);
+              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X, this.AnchorPosition.Y - longLeg, this.AnchorPosition.X + shortLeg, this.AnchorPosition.Y);
             }
           }
           else
           {
             if (width > height)
             {
-              points[1] = new System.Drawing.Point(this.AnchorPosition.X - heightOfRector, this.AnchorPosition.Y);
-              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y - widthOfRector);
+              points[1] = new System.Drawing.Point(this.AnchorPosition.X - longLeg, this.AnchorPosition.Y);
+              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y - shortLeg);
               // This X change is replaced by the FromLTRB on the next line.
-              this.currentRect.X = this.currentRect.X - heightOfRector;
-              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X - heightOfRector, this.AnchorPosition.Y - widthOfRector, this.AnchorPosition.X, this.AnchorPosition.Y );
+              this.currentRect.X = this.currentRect.X - longLeg;
+              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X - longLeg, this.AnchorPosition.Y - shortLeg, this.AnchorPosition.X, this.AnchorPosition.Y );
             }
             else
             {
-              points[1] = new System.Drawing.Point(this.AnchorPosition.X - widthOfRector, this.AnchorPosition.Y);
-              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y - heightOfRector);
-              this.currentRect.X = this.currentRect.X - widthOfRector;
-              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X - widthOfRector, this.AnchorPosition.Y - heightOfRector, this.AnchorPosition.X, this.AnchorPosition.Y);
+              points[1] = new System.Drawing.Point(this.AnchorPosition.X - shortLeg, this.AnchorPosition.Y);
+              points[2] = new System.Drawing.Point(this.AnchorPosition.X, this.AnchorPosition.Y - longLeg);
+              this.currentRect.X = this.currentRect.X - shortLeg;
+              this.currentRect = System.Drawing.Rectangle.FromLTRB(this.AnchorPosition.X - shortLeg, this.AnchorPosition.Y - longLeg, this.AnchorPosition.X, this.AnchorPosition.Y);
             }
           }
         }

@@ -1062,11 +1062,11 @@ namespace garviNo.Desktop.SRS
             // question; the message is sent only when there is something to report.
             if ((latestVotes != null && latestVotes.Count > 0) || (latestStudentAggregates != null && latestStudentAggregates.Count > 0))
             {
-                LatestJoinsVotesMessage lambVotesUpdate = new LatestJoinsVotesMessage();
-                lambVotesUpdate.IsSelfPaced = IsTestStarted;
-                lambVotesUpdate.Votes = latestVotes;
-                lambVotesUpdate.StudentAggregates = latestStudentAggregates;
-                ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(lambVotesUpdate);
+                LatestJoinsVotesMessage latestVotesUpdate = new LatestJoinsVotesMessage();
+                latestVotesUpdate.IsSelfPaced = IsTestStarted;
+                latestVotesUpdate.Votes = latestVotes;
+                latestVotesUpdate.StudentAggregates = latestStudentAggregates;
+                ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(latestVotesUpdate);
             }
         }
 
