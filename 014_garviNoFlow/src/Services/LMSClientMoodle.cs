@@ -1205,13 +1205,13 @@ namespace garviNo.Flow.Services
 
             Stream stream2 = response.GetResponseStream();
             StreamReader reader2 = new StreamReader(stream2);
-            string nadred = string.Empty;
-            nadred = reader2.ReadToEnd();
-            nadred = nadred.Trim();
+            string responseText = string.Empty;
+            responseText = reader2.ReadToEnd();
+            responseText = responseText.Trim();
             response.Close();
             req = null;
             response = null;
-            return nadred;
+            return responseText;
         }
 
         /// <summary>
@@ -1226,7 +1226,7 @@ namespace garviNo.Flow.Services
         /// <remarks></remarks>
         public string HttpUploadFile(string url, string file, string paramName, string fileName, string contentType, NameValueCollection nvc)
         {
-            string nadred = string.Empty;
+            string responseText = string.Empty;
             string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
             byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes(vbCr + vbLf + "--" + boundary + vbCr + vbLf);
 
@@ -1277,8 +1277,8 @@ namespace garviNo.Flow.Services
                 wresp = wr.GetResponse();
                 Stream stream2 = wresp.GetResponseStream();
                 StreamReader reader2 = new StreamReader(stream2);
-                nadred = reader2.ReadToEnd();
-                nadred = nadred.Trim();
+                responseText = reader2.ReadToEnd();
+                responseText = responseText.Trim();
             }
             catch (Exception wex)
             {
@@ -1293,7 +1293,7 @@ namespace garviNo.Flow.Services
                 wr = null;
             }
 
-            return nadred;
+            return responseText;
         }
 
         private object escapeForURI(string uri)
