@@ -310,7 +310,7 @@ namespace garviNo.ExamViewContent
             int slotIndex;
             int beginSelect;
             int endSelect;
-            int atomicBomb2;
+            int newTemplateIndex;
             bool rVal = false;
 
             _templateType = (TemplateType)templateType;
@@ -328,9 +328,9 @@ namespace garviNo.ExamViewContent
 
             // The new template takes the first unused slot, index numTemplates. It counts only
             // once numTemplates is incremented after insertion.
-            atomicBomb2 = objEquation.numTemplates;
+            newTemplateIndex = objEquation.numTemplates;
             template = new EquationTemplateRecord();
-            objEquation.templateList[atomicBomb2] = template;
+            objEquation.templateList[newTemplateIndex] = template;
 
             /* Save off the existing values for selection positions and merging */
             beginSelect = objEquation.beginSelect;
@@ -345,7 +345,7 @@ namespace garviNo.ExamViewContent
             template.templateType = MAKELONG(templateType, templateSubType); /* Template Type/SubType */
 
             /* Allow the template to setup the sub-styles and equations */
-            pileCount = (int)TemplateProc(objEquation, atomicBomb2, 8 /* EQ_TMSG_SETUP */,
+            pileCount = (int)TemplateProc(objEquation, newTemplateIndex, 8 /* EQ_TMSG_SETUP */,
                 templateData, 0, _templateType);
             // The template's setup message reports how many piles it needs. All of them must fit
             // within the 1000-entry pile table.
@@ -362,7 +362,7 @@ namespace garviNo.ExamViewContent
             }
 
             /* Call the template to see if we should insert it */
-            rVal = Convert.ToBoolean(TemplateProc(objEquation, atomicBomb2, 1 /* EQ_TMSG_QUERY_INSERT */,
+            rVal = Convert.ToBoolean(TemplateProc(objEquation, newTemplateIndex, 1 /* EQ_TMSG_QUERY_INSERT */,
                 templateData, 0, _templateType));
 
             /* If should insert is no, return */
@@ -380,7 +380,7 @@ namespace garviNo.ExamViewContent
                 /* Record where we put the template code */
                 template.codePosition = beginSelect;
 
-                IEQAddPiles(objEquation, atomicBomb2, pileCount, defaultSize, 0);
+                IEQAddPiles(objEquation, newTemplateIndex, pileCount, defaultSize, 0);
 
                 /* Get the first slot in the pile (currently, only templates with one slot allowed) */
                 pile = objEquation.pile[template.beginPileIndex];
@@ -394,7 +394,7 @@ namespace garviNo.ExamViewContent
 
                 // The init message runs last, after piles and slots exist, since templates such as
                 // arrows adjust pile and slot sizes there.
-                TemplateProc(objEquation, atomicBomb2, 5 /* EQ_TMSG_INIT */,
+                TemplateProc(objEquation, newTemplateIndex, 5 /* EQ_TMSG_INIT */,
                     templateData, 0, _templateType);
             }
 

@@ -148,10 +148,10 @@ namespace garviNo.Cornerstone.Domain.Entities {
                         delegate(IStudentImportMap studentImportMap) {
                             bool valid = true;
                             if (!ApplicationContainer.Instance.IsClient) {
-                                foreach (IStudentImportMap campaign in ApplicationContainer.Instance.ResolveConcrete<IStudentImportMapRepository>().GetByProperty("MappingName", studentImportMap.MappingName)) {
+                                foreach (IStudentImportMap importMap in ApplicationContainer.Instance.ResolveConcrete<IStudentImportMapRepository>().GetByProperty("MappingName", studentImportMap.MappingName)) {
                                     // In UserInterface mode the first duplicate found throws. Outside UserInterface
                                     // mode the loop keeps going and the result is false.
-                                    if (campaign.Id != studentImportMap.Id) {
+                                    if (importMap.Id != studentImportMap.Id) {
                                         if (Entity.CurrentDataEntryMode == DataEntryMode.UserInterface) {
                                             throw new ValidationException(DomainStrings.StudentImportMapEntityValidationRuleMappingNameUnique);
                                         } else {

@@ -399,9 +399,9 @@ namespace garviNo.Flow.ViewModels
             {
                 log.Error(ex.Message);
             }
-            double davdouble = EnumerationUtils.addTime(tsDur.TotalSeconds);
+            double totalSeconds = EnumerationUtils.addTime(tsDur.TotalSeconds);
             // The stepped seconds are truncated to whole seconds.
-            setMaxTimeStr(new TimeSpan(0, 0, (int) davdouble));
+            setMaxTimeStr(new TimeSpan(0, 0, (int) totalSeconds));
 
             RaisePropertyChanged("MaxTimeSelectedSpinner");
         }
@@ -421,9 +421,9 @@ namespace garviNo.Flow.ViewModels
             {
                 log.Error(ex.Message);
             }
-            double davdouble = EnumerationUtils.takeTime(tsDur.TotalSeconds);
+            double totalSeconds = EnumerationUtils.takeTime(tsDur.TotalSeconds);
 
-            setMaxTimeStr(new TimeSpan(0, 0, (int) davdouble));
+            setMaxTimeStr(new TimeSpan(0, 0, (int) totalSeconds));
 
             RaisePropertyChanged("MaxTimeSelectedSpinner");
         }
