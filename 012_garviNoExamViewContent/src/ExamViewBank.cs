@@ -722,15 +722,14 @@ namespace garviNo.ExamViewContent
                         if (hasChoicesWP)
                         {
                             objMatchRecord.MatchingWPData = ReadWPData(reader, objMatchRecord.AllVariables, QuestionSectionType.MatchingGroup);
+                            if (objMatchRecord.MatchingWPData.NumCells > 0)
+                            {
+                                ExamViewUtilities.UpdateHorizontalAlignment(objMatchRecord.MatchingWPData);
+                            }
+                            ExamViewUtilities objexamutil = new ExamViewUtilities();
+                            objMatchRecord.MatchingWPData.WPTextString = objexamutil.ExtractingTablesInfo(objMatchRecord.MatchingWPData.WPTextString, QuestionSectionType.MatchingGroup.ToString(), (int)objMatchRecord.MatchingWPData.NumTables, (int)objMatchRecord.MatchingWPData.NumCells, QuestionType.Other, objMatchRecord.MatchingWPData.tableList, objMatchRecord.MatchingWPData.cellList, ref htmlTableList, objMatchRecord.MatchingWPData.objectList, objMatchRecord.MatchingWPData.styleList);
+                            objMatchRecord.MatchingWPData.TablesInfo = htmlTableList;
                         }
-                        // MatchingWPData is used here whether or not hasChoicesWP was set.
-                        if (objMatchRecord.MatchingWPData.NumCells > 0)
-                        {
-                            ExamViewUtilities.UpdateHorizontalAlignment(objMatchRecord.MatchingWPData);
-                        }
-                        ExamViewUtilities objexamutil = new ExamViewUtilities();
-                        objMatchRecord.MatchingWPData.WPTextString = objexamutil.ExtractingTablesInfo(objMatchRecord.MatchingWPData.WPTextString, QuestionSectionType.MatchingGroup.ToString(), (int)objMatchRecord.MatchingWPData.NumTables, (int)objMatchRecord.MatchingWPData.NumCells, QuestionType.Other, objMatchRecord.MatchingWPData.tableList, objMatchRecord.MatchingWPData.cellList, ref htmlTableList, objMatchRecord.MatchingWPData.objectList, objMatchRecord.MatchingWPData.styleList);
-                        objMatchRecord.MatchingWPData.TablesInfo = htmlTableList;
                         using (ExamViewUtilities objutlity = new ExamViewUtilities())
                         {
                             string sExtendWPTextValue = string.Empty;

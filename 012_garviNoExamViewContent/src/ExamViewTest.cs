@@ -711,17 +711,16 @@ namespace garviNo.ExamViewContent
                     if (hasWP)
                     {
                         MatchingGroup.MatchingWPData = this.ReadWPData(reader, MatchingGroup.AllVariables, QuestionSectionType.MatchingGroup);
+                        if (MatchingGroup.MatchingWPData.NumCells > 0)
+                        {
+                            ExamViewUtilities.UpdateHorizontalAlignment(MatchingGroup.MatchingWPData);
+                        }
+
+                        ExamViewUtilities objUtilty = new ExamViewUtilities();
+                        MatchingGroup.MatchingWPData.WPTextString = objUtilty.ExtractingTablesInfo(MatchingGroup.MatchingWPData.WPTextString, QuestionSectionType.MatchingGroup.ToString(), (int)MatchingGroup.MatchingWPData.NumTables, (int)MatchingGroup.MatchingWPData.NumCells, QuestionType.Other, MatchingGroup.MatchingWPData.tableList, MatchingGroup.MatchingWPData.cellList, ref tablesCollection, MatchingGroup.MatchingWPData.objectList, MatchingGroup.MatchingWPData.styleList);
+
+                        MatchingGroup.MatchingWPData.TablesInfo = tablesCollection;
                     }
-
-                    if (MatchingGroup.MatchingWPData.NumCells > 0)
-                    {
-                        ExamViewUtilities.UpdateHorizontalAlignment(MatchingGroup.MatchingWPData);
-                    }
-
-                    ExamViewUtilities objUtilty = new ExamViewUtilities();
-                    MatchingGroup.MatchingWPData.WPTextString = objUtilty.ExtractingTablesInfo(MatchingGroup.MatchingWPData.WPTextString, QuestionSectionType.MatchingGroup.ToString(), (int)MatchingGroup.MatchingWPData.NumTables, (int)MatchingGroup.MatchingWPData.NumCells, QuestionType.Other, MatchingGroup.MatchingWPData.tableList, MatchingGroup.MatchingWPData.cellList, ref tablesCollection, MatchingGroup.MatchingWPData.objectList, MatchingGroup.MatchingWPData.styleList);
-
-                    MatchingGroup.MatchingWPData.TablesInfo = tablesCollection;
 
                     using (ExamViewUtilities objUtility = new ExamViewUtilities())
                     {

@@ -80,6 +80,20 @@ namespace Tests.ExamView
         }
 
         [Fact]
+        public void AMatchingGroupWithoutChoiceTextLoadsInATestAndABank()
+        {
+            var test = ExamViewFile.Load(F.Save(F.TestV6("Groups", 1, TrueFalse()), ".tst"));
+            var bank = ExamViewFile.Load(F.Save(F.BankV6(7, "Groups", 1, TrueFalse()), ".bnk"));
+
+            foreach (var content in new[] { test, bank })
+            {
+                Assert.Equal(1u, content.MatchingGroups.Single().GroupID);
+                Assert.Null(content.MatchingGroups[0].MatchingWPData);
+                Assert.Equal(new[] { bool.TrueString }, content.Questions[0].CorrectAnswers);
+            }
+        }
+
+        [Fact]
         public void VersionFiveTestLoadsItsQuestionsAndAnswers()
         {
             var coder = ExamViewFile.Load(F.Save(F.TestV6("coder"), ".tst"));

@@ -50,6 +50,12 @@ namespace Tests.ExamView
         /// <summary>A version 6 test: 16-byte signature and a zlib body (1968-byte header, no banks).</summary>
         public static byte[] TestV6(string name, params Question[] questions)
         {
+            return TestV6(name, 0, questions);
+        }
+
+        /// <summary>A version 6 test with matching groups (ids 1, 2, ...) that have no choice text.</summary>
+        public static byte[] TestV6(string name, int matchingGroups, params Question[] questions)
+        {
             var body = new BinaryWriter(new MemoryStream());
             Wide(body, name, 360);
             body.Write(new byte[504 - 360]);
@@ -60,27 +66,39 @@ namespace Tests.ExamView
             }
             body.Write(new byte[1800 - 912]);
             body.Write(questions.Length);            // 1800 NumQuestions
-            body.Write(new byte[1968 - 1804]);       // narratives, groups, ..., numBanks = 0
+            body.Write(0);                           // NumNarratives
+            body.Write(matchingGroups);              // NumMatchingGroups
+            body.Write(new byte[1968 - 1812]);       // ..., numBanks = 0
             foreach (var q in questions)
             {
                 WriteQuestion(body, q, states);
             }
+            WriteMatchingGroups(body, matchingGroups);
             return Signed("FSCTST", 6, body);
         }
 
         /// <summary>A version 6 bank: 4092-byte header (BankId, Name, ... NumQuestions at 3928).</summary>
         public static byte[] BankV6(int bankId, string name, params Question[] questions)
         {
+            return BankV6(bankId, name, 0, questions);
+        }
+
+        /// <summary>A version 6 bank with matching groups (ids 1, 2, ...) that have no choice text.</summary>
+        public static byte[] BankV6(int bankId, string name, int matchingGroups, params Question[] questions)
+        {
             var body = new BinaryWriter(new MemoryStream());
             body.Write(bankId);
             Wide(body, name, 360);
             body.Write(new byte[3928 - 364]);
             body.Write(questions.Length);
-            body.Write(new byte[4092 - 3932]);
+            body.Write(0);                           // NumNarratives
+            body.Write(matchingGroups);              // NumMatchingGroups
+            body.Write(new byte[4092 - 3940]);
             foreach (var q in questions)
             {
                 WriteQuestion(body, q, new string[0]);
             }
+            WriteMatchingGroups(body, matchingGroups);
             return Signed("FSCBNK", 6, body);
         }
 
@@ -191,6 +209,16 @@ namespace Tests.ExamView
             if (q.Answer != null)
             {
                 w.Write(WPBlock(q.Answer));
+            }
+        }
+
+        /// <summary>48-byte group records: id, bank, choices, columns, has-text flag 0, no variables.</summary>
+        private static void WriteMatchingGroups(BinaryWriter w, int count)
+        {
+            for (int i = 1; i <= count; i++)
+            {
+                w.Write(i);
+                w.Write(new byte[44]);
             }
         }
 
