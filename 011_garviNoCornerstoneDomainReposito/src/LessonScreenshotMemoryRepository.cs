@@ -41,12 +41,13 @@ namespace garviNo.Cornerstone.Domain.Repositories
         }
 
         /// <summary>
-        /// Gives one more than the highest Order, so if the highest is 4 the result is 5. GetLast
-        /// must find a screenshot, because a session with none gives null here.
+        /// Gives one more than the highest Order, so if the highest is 4 the result is 5. A session
+        /// with no screenshots gives 0.
         /// </summary>
         public int GetNextOrder(Guid sessionId)
         {
-            return this.GetLast(sessionId).Order + 1;
+            ILessonScreenshot last = this.GetLast(sessionId);
+            return last == null ? 0 : last.Order + 1;
         }
 
         public int GetScreenshotCount(Guid sessionId)

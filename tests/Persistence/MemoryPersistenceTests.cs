@@ -62,5 +62,19 @@ namespace Tests.Persistence
             Assert.Contains(response, ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionResponseRepository>().GetAll());
             Assert.Equal(new[] { response }, constructed.GetResponsesWithImagesForStudent(sessionStudent).ToArray());
         }
+
+        [Fact]
+        public void ScreenshotOrderStartsAtZeroAndFollowsTheLast()
+        {
+            var screenshots = ApplicationContainer.Instance.ResolveConcrete<ILessonScreenshotRepository>();
+            ITeachingSession session = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>().Create();
+            Assert.Equal(0, screenshots.GetNextOrder(session.Id));
+
+            ILessonScreenshot first = screenshots.Create();
+            first.TeachingSession = session;
+            first.Order = screenshots.GetNextOrder(session.Id);
+            screenshots.Save(first);
+            Assert.Equal(1, screenshots.GetNextOrder(session.Id));
+        }
     }
 }
