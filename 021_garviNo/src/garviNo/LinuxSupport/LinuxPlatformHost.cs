@@ -38,6 +38,9 @@ namespace garviNo.LinuxSupport
 
         private static uint targetIdCounter = 0;
 
+        /// <summary>Held for the life of the process, since native code keeps calling it.</summary>
+        private static readonly System.Action createTagHandler = HandleCreateTagRequest;
+
         private static Dictionary<string, object> clipboardContents;
 
         private Bitmap capturedScreen = null;
@@ -123,7 +126,7 @@ namespace garviNo.LinuxSupport
                 log.Debug("Registering tag handler");
                 // Registered only after service proxies are set up, since the handler resolves the
                 // tag manager from the container.
-                RegisterCreateTagHandler(HandleCreateTagRequest);
+                RegisterCreateTagHandler(createTagHandler);
                 log.Debug("Tag handler registered");
             }
         }
