@@ -28,6 +28,17 @@ namespace Tests.Domain
             Assert.False(course.CanSave(out errors));
             Assert.Contains("Please enter a Course Name", errors);
             Assert.Equal(DomainStrings.CourseEntityValidationRuleNameRequired, errors[0]);
+
+            Entity.BeginValidationMode(DataEntryMode.Off);
+            try
+            {
+                Assert.True(course.CanSave(out errors));
+            }
+            finally
+            {
+                Entity.EndValidationMode();
+            }
+            Assert.False(course.CanSave(out errors));
         }
 
         [Fact]
