@@ -20,8 +20,9 @@ namespace DesktopStart
         /// SrsReports — a played presenter device connects to the program; a class of pads 3, 4, 5 starts and their clickers
         /// join as their students through the Device Manager stand-in; two multiple-choice questions are asked and ended, B
         /// marked correct on the first (pads answer B B A), C on the second (C A D); the device then shows each report page.
-        /// Prints per report what the device receives: item summary (question:number correct, class size), performance
-        /// summary (pad:name:number correct, questions) and student performance (pad:name:answer:mark).
+        /// Prints per report what the device receives: item summary (question:number correct, class size; also before the
+        /// first answer), performance summary (pad:name:number correct, questions; its pads in the order of the total score
+        /// sort chosen before the class, then of the last name sort) and student performance (pad:name:answer:mark).
         /// </summary>
         public static void SrsReports(string argument)
         {
@@ -29,6 +30,10 @@ namespace DesktopStart
             IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
             ConcurrentQueue<IMessage> shown = DeviceShows();
             DeviceMessenger device = PlayPresenterDevice();
+            // The teacher sorts the performance summary by total score before the class starts.
+            int before = shown.Count;
+            device.SendMessage(new ButtonClickDeviceMessage { PageId = PageId.ResultPerformanceSummaryOptions, ButtonId = 10 });
+            WaitUntil(() => shown.Skip(before).OfType<PerformanceSummaryReportDeviceMessage>().Any(), "the summary is sorted by score");
 
             ISrsSessionController controller = ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>();
             StartClass("Physics", 3, 4, 5);
@@ -48,6 +53,11 @@ namespace DesktopStart
                 Question.CreateMultipleChoiceResponseChoices(asked.Question, 4, false);
                 router.HandleMessage(new StartVerbalQuestionMessage(asked, QuestionMode.Verbal));
                 WaitUntil(() => dm.IsVotingOpen && dm.CurrentQuestion == q + 1, "voting opens");
+                if (q == 0)
+                {
+                    ItemSummaryReportDeviceMessage unanswered = Show<ItemSummaryReportDeviceMessage>(device, shown, PageId.ResultItemSummary);
+                    Program.Print("reports.unanswered", string.Join(",", unanswered.Data.Select(i => i.QuestionNumber + ":" + i.TotalCorrect)) + " class=" + unanswered.ClassSize);
+                }
                 controller.UpdateSessionQuestionCorrectAnswer(correct[q], "", false);
                 int mark = shown.Count;
                 for (int pad = 3; pad <= 5; pad++)
@@ -65,6 +75,11 @@ namespace DesktopStart
             Program.Print("reports.items", string.Join(",", items.Data.Select(i => i.QuestionNumber + ":" + i.TotalCorrect)) + " class=" + items.ClassSize);
             PerformanceSummaryReportDeviceMessage summary = Show<PerformanceSummaryReportDeviceMessage>(device, shown, PageId.ResultPerformanceSummary);
             Program.Print("reports.summary", string.Join(",", summary.Data.OrderBy(i => i.PadId).Select(i => i.PadId + ":" + i.FullName + ":" + i.TotalCorrect)) + " of=" + summary.NumberOfQuestions);
+            Program.Print("reports.byscore", string.Join(",", summary.Data.Select(i => i.PadId)));
+            int seen = shown.Count;
+            device.SendMessage(new ButtonClickDeviceMessage { PageId = PageId.ResultPerformanceSummaryOptions, ButtonId = 11 });
+            WaitUntil(() => shown.Skip(seen).OfType<PerformanceSummaryReportDeviceMessage>().Any(), "the summary is sorted by name");
+            Program.Print("reports.byname", string.Join(",", shown.Skip(seen).OfType<PerformanceSummaryReportDeviceMessage>().Last().Data.Select(i => i.PadId)));
             StudentPerformanceReportDeviceMessage students = Show<StudentPerformanceReportDeviceMessage>(device, shown, PageId.ResultStudentPerformance);
             Program.Print("reports.students", string.Join(",", students.Data.OrderBy(i => i.PadId).Select(i => i.PadId + ":" + i.FullName + ":" + i.Answer + ":" + (i.IsCorrect ? "check" : i.IsIncorrect ? "cross" : "ajar"))));
 

@@ -195,22 +195,22 @@ namespace garviNo.Desktop.SRS
                     // The average is floored, not rounded; for example, 67 correct out of 100
                     // possible shows 67, and 99.9% shows 99.
                     retVal.ClassAverageText = string.Format(DomainStrings.DesktopClassAverageText, Math.Floor(totalCorrect / (float)maxPossibleScore * 100d));
+                }
 
-                    QuestionSummaryItem item;
-                    // Every page slot is set, so slots past the end of the list are cleared to
-                    // null instead of showing items from the previous page.
-                    for (var i = 0; i < this.MaxItemsPerPage; i++)
+                QuestionSummaryItem item;
+                // Every page slot is set, so slots past the end of the list are cleared to
+                // null instead of showing items from the previous page.
+                for (var i = 0; i < this.MaxItemsPerPage; i++)
+                {
+                    var idx = this.visibleIndex + i;
+                    if (idx >= 0 && idx < filteredList.Count)
                     {
-                        var idx = this.visibleIndex + i;
-                        if (idx >= 0 && idx < filteredList.Count)
-                        {
-                            item = filteredList[idx];
-                            retVal.QuestionSummaryItems[i] = item;
-                        }
-                        else
-                        {
-                            retVal.QuestionSummaryItems[i] = null;
-                        }
+                        item = filteredList[idx];
+                        retVal.QuestionSummaryItems[i] = item;
+                    }
+                    else
+                    {
+                        retVal.QuestionSummaryItems[i] = null;
                     }
                 }
             }

@@ -152,11 +152,13 @@ namespace garviNo.Desktop.SRS
             }
             else if (this.SortOption == SortOptions.NameUp)
             {
-                // Despite the option names, both name sorts order by score first, and last name
-                // only breaks ties.
-                this.sortedList = (from x in this.performanceSummaryMap.Values orderby x.TotalCorrect, x.SessionStudent.LastName select x).ToList();
+                this.sortedList = (from x in this.performanceSummaryMap.Values orderby x.SessionStudent.LastName select x).ToList();
             }
             else if (this.SortOption == SortOptions.NameDown)
+            {
+                this.sortedList = (from x in this.performanceSummaryMap.Values orderby x.SessionStudent.LastName descending select x).ToList();
+            }
+            else if (this.SortOption == SortOptions.HighestScore)
             {
                 this.sortedList = (from x in this.performanceSummaryMap.Values orderby x.TotalCorrect descending, x.SessionStudent.LastName select x).ToList();
             }
