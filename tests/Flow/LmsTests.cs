@@ -65,6 +65,7 @@ namespace Tests.Flow
                     XElement grade = grades.Elements("grade").Single(g => (string)g.Element("userid") == "u1");
                     Assert.Equal(session.GetUserTotalGrade(john), double.Parse((string)grade.Element("ugrade"), System.Globalization.CultureInfo.InvariantCulture), 2);
                     Assert.Equal(upload.BackToMenu, upload.PopUpViewModel.ClickAcceptButtonCallback);
+                    AssertDeviceUpdateCounted(flow.Controller.LmsClient, lms, john);
                     connect.DisconnectFromLMS();
 
                     // Blackboard: a sign-in refused (unknown user) leaves the LMS's connections free for the retry.
@@ -75,8 +76,26 @@ namespace Tests.Flow
                     connect.UserName = "ann";
                     connect.ConnectToLMS();
                     Assert.True(ClassroomFlow.WaitFor(() => FlowBaseConfig.Conect && flow.Controller.LmsClient is garviNo.Flow.Services.LMSClientBlackBoard, 15));
+                    AssertDeviceUpdateCounted(flow.Controller.LmsClient, lms, john);
                     connect.DisconnectFromLMS();
                 }
+            }
+        }
+
+        /// <summary>
+        /// A device update the LMS takes counts its devices; one it refuses (its sign-in lost when it
+        /// restarted) counts as failed, not as done.
+        /// </summary>
+        private static void AssertDeviceUpdateCounted(garviNo.Flow.Services.ILMSClient client, LmsHttpServer lms, FlowParticipant student)
+        {
+            var students = new System.Collections.Generic.List<FlowParticipant> { student };
+            Assert.Equal(1, client.updateParticipantDevice("7", students));
+            using (LmsHttpServer restarted = new LmsHttpServer(lms.Data, 0))
+            {
+                restarted.Start();
+                client.setLMSBaseUrl(restarted.BaseUrl);
+                Assert.Equal(-1, client.updateParticipantDevice("7", students));
+                client.setLMSBaseUrl(lms.BaseUrl);
             }
         }
 

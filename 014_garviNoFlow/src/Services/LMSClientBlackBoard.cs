@@ -640,7 +640,7 @@ namespace garviNo.Flow.Services
                 string line = respRead.ReadToEnd();
                 line = line.Trim();
                 AlraNia.LogMgr.log(GetType().ToString(), "Update devices (" + DateTime.Now + "): " + webResponse.StatusCode + line);
-                int lRet = 0;
+                int lRet = -1;
                 if (!string.IsNullOrEmpty(line) & line.ToLower().IndexOf("rs-ok") > 0)
                     lRet = 0;
                 if (!string.IsNullOrEmpty(line) & line.ToLower().IndexOf("200") > 0)

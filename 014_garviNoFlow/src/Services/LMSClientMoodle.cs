@@ -930,7 +930,7 @@ namespace garviNo.Flow.Services
                 jsonResp = jsonResp.Trim();
                 LogMgr.log(GetType().ToString(), "Update devices (" + DateTime.Now + "): " + resp.StatusCode + jsonResp);
 
-                int success = 0;
+                int success = -1;
                 if (jsonResp.ToLower().IndexOf("rs-ok") > 0 | jsonResp.ToLower().IndexOf("200") > 0)
                 {
                     success = 0;
