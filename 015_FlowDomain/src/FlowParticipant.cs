@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Domain.Entities;
@@ -120,7 +121,7 @@ namespace FlowDomain
         }
 
 
-        public void addUsers(String xmlData)
+        public void addUsers(String xmlData, List<FlowParticipant> users)
         {
             XmlDocument doc = new XmlDocument();
             // No resolver, so external entities and DTDs in the input are not fetched.
@@ -137,9 +138,8 @@ namespace FlowDomain
             // null and throws.
             for (int ax = 0; ax <= name.Count - 1; ax++)
             {
-                // The participant built by addUser is discarded, so this call leaves this
-                // participant unchanged.
-                addUser(id[ax].InnerText, name[ax].InnerText, surname[ax].InnerText, device[ax].InnerText, userId[ax].InnerText);
+                // Each participant built by addUser is added to users; this participant is unchanged.
+                users.Add(addUser(id[ax].InnerText, name[ax].InnerText, surname[ax].InnerText, device[ax].InnerText, userId[ax].InnerText));
             }
         }
 

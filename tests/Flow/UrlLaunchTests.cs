@@ -1,4 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using FlowDomain;
+using garviNo.Flow.Services;
 using Xunit;
 
 namespace Tests.Flow
@@ -43,6 +49,34 @@ namespace Tests.Flow
             Assert.Contains("27 open=ExtendMinimiceView.html", lines);
             Assert.Contains("28 session=Voting", lines);
             Assert.Contains("28 question=2 EE0001=A,EE0002=B", lines);
+        }
+
+        /// <summary>The lite server broadcasts a user list to its connected lite client, which reads it as participants.</summary>
+        [Fact]
+        public void UserListBroadcastReachesTheLiteClientAsParticipants()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            List<FlowParticipant> received = null;
+            ManualResetEventSlim got = new ManualResetEventSlim();
+            HttpLiteClient.userListReceivedEventHandler handler = (source, users) => { received = users; got.Set(); };
+            HttpLiteClient.userListReceived += handler;
+            HttpLiteClient client = new HttpLiteClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            HttpTcpClient served = new HttpTcpClient(listener.AcceptTcpClient());
+            try
+            {
+                string user = "<user><userid>u{0}</userid><studentid>{0}</studentid><name>{1}</name><surname>{2}</surname><deviceid>EE000{0}</deviceid></user>";
+                HttpTcpServer.broadcastMessage("EDM005[<users>" + string.Format(user, 1, "Ann", "Lee") + string.Format(user, 2, "Bob", "Ray") + "</users>]|");
+                Assert.True(got.Wait(10000));
+                Assert.Equal(new[] { "Ann Lee EE0001", "Bob Ray EE0002" }, received.Select(p => p.Student.FirstName + " " + p.Student.LastName + " " + p.FlowDevice.name));
+            }
+            finally
+            {
+                HttpLiteClient.userListReceived -= handler;
+                served.disconnect();
+                client.disconnect();
+                listener.Stop();
+            }
         }
     }
 }

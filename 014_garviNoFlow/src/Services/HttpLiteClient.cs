@@ -415,10 +415,7 @@ namespace garviNo.Flow.Services
             {
                 List<FlowDomain.FlowParticipant> users = new List<FlowDomain.FlowParticipant>();
 
-                foreach (FlowDomain.FlowParticipant u in users)
-                {
-                    u.addUsers(message);
-                }
+                new FlowDomain.FlowParticipant().addUsers(message, users);
 
                 if (userListReceived != null)
                 {

@@ -90,7 +90,7 @@ namespace garviNo.Flow.Services
                 {
                     HttpTcpClient cur = null;
                 //loop through each client
-                    System.Collections.IEnumerator myEnumerator = HttpTcpClient.AllClients.GetEnumerator();
+                    System.Collections.IEnumerator myEnumerator = new ArrayList(HttpTcpClient.AllClients.Values).GetEnumerator();
                     while (myEnumerator.MoveNext())
                     {
                         cur = (HttpTcpClient)myEnumerator.Current;
@@ -128,7 +128,7 @@ namespace garviNo.Flow.Services
             {
                 HttpTcpClient cur = null;
                 //loop through each client
-                System.Collections.IEnumerator myEnumerator = HttpTcpClient.AllClients.GetEnumerator();
+                System.Collections.IEnumerator myEnumerator = HttpTcpClient.AllClients.Values.GetEnumerator();
                 while (myEnumerator.MoveNext())
                 {
                     cur = (HttpTcpClient)myEnumerator.Current;
@@ -152,7 +152,7 @@ namespace garviNo.Flow.Services
             {
                 HttpTcpClient cur = null;
                 //loop through each client
-                System.Collections.IEnumerator myEnumerator = HttpTcpClient.AllClients.GetEnumerator();
+                System.Collections.IEnumerator myEnumerator = HttpTcpClient.AllClients.Values.GetEnumerator();
                 while (myEnumerator.MoveNext())
                 {
                     cur = (HttpTcpClient)myEnumerator.Current;

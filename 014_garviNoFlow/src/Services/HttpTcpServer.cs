@@ -48,7 +48,7 @@ namespace garviNo.Flow.Services
             try
             {
                 HttpTcpClient disClient = null;
-                foreach (HttpTcpClient disClient_loopVariable in HttpTcpClient.AllClients)
+                foreach (HttpTcpClient disClient_loopVariable in HttpTcpClient.AllClients.Values)
                 {
                     try
                     {
