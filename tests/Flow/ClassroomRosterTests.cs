@@ -90,6 +90,37 @@ namespace Tests.Flow
         }
 
         [Fact]
+        public void UpperCaseCsvLoadsAddedStudentTakesAFreeIdAndAFileOfAnotherKindKeepsTheRoster()
+        {
+            ClassroomFlow flow = ClassroomFlow.Started;
+            using (flow.Enter())
+            {
+                FlowSession session = flow.Controller.currentSession;
+                UsersManagementViewModel users = new UsersManagementViewModel();
+                string folder = Path.Combine(Path.GetTempPath(), "flow-roster-" + System.Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                string csv = Path.Combine(folder, "CLASS.CSV");
+                File.WriteAllLines(csv, new[] { "3;Ann;Lee", "4;Bob;Ray" });
+                flow.FileDialog.Answer(csv);
+                users.RemoveStudentsRosterForLoadNewCSV();
+                Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert && session.RosterStudents.Count == 2, 15));
+
+                // The new student would be the third, but 3 is Ann's id.
+                ManualResetEventSlim added = new ManualResetEventSlim();
+                flow.Controller.AddStudent((student, idsFixed) => added.Set());
+                Assert.True(added.Wait(10000));
+                Assert.Equal(new[] { "3", "4", "5" }, session.RosterStudents.Select(s => s.StudentId));
+
+                string other = Path.Combine(folder, "class.txt");
+                File.WriteAllLines(other, new[] { "7;Cid;Moe" });
+                flow.FileDialog.Answer(other);
+                users.RemoveStudentsRosterForLoadNewCSV();
+                Assert.True(ClassroomFlow.WaitFor(() => !users.ShowAlert, 15));
+                Assert.Equal(new[] { "3", "4", "5" }, session.RosterStudents.Select(s => s.StudentId));
+            }
+        }
+
+        [Fact]
         public void ClickerRegistersItselfByTypingAStudentId()
         {
             ClassroomFlow flow = ClassroomFlow.Started;

@@ -691,7 +691,8 @@ namespace garviNo.Flow.Services
             FlowStudent theStudent = new FlowStudent(true);
             theStudent.StudentId = theStudent.InternalId.ToString();
 
-            if (!ValidateStudentId(theStudent.StudentId))
+            // The new student is not in the roster yet, so any roster student with its id is a clash.
+            if (currentSession.RosterStudents.Cast<FlowStudent>().Any(s => s.StudentId == theStudent.StudentId))
             {
                 theStudent.InternalId = GetStudentMaxStudentId() + 1;
                 theStudent.StudentId = theStudent.InternalId.ToString();

@@ -210,15 +210,18 @@ namespace garviNo.Flow.Services
                 currentSession.RosterStudents = new List<IStudent>();
                 FlowStudent.resetInternalId();
 
-                // The extension must match exactly, so ".XLSX" or ".CSV" falls through. Any other
-                // extension loads nothing and leaves the roster empty.
-                switch (Path.GetExtension(filepath))
+                // The extension is compared in lower case, so ".XLSX" or ".CSV" load too. Any other
+                // extension loads nothing and the previous roster is put back.
+                switch (Path.GetExtension(filepath).ToLowerInvariant())
                 {
                     case ".xlsx":
                         LoadStudentsFromExcel(filepath);
                         break;
                     case ".csv":
                         LoadStudentsFromCSV(filepath);
+                        break;
+                    default:
+                        currentSession.RosterStudents = OldRoster;
                         break;
                 }
 
