@@ -55,7 +55,7 @@ namespace FlowDomain
             {
                 // For this type the stored choice is parsed as an invariant-culture number and
                 // reformatted for the UI culture, e.g. "2.5" becomes "2,5" in a comma-decimal
-                // culture; text that does not parse shows as "0".
+                // culture; text that does not parse, such as a letter label, shows as it is.
                 if (choiceType == (int) garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleSelect)
                 {
                     string tempChoice = "0";
@@ -66,7 +66,7 @@ namespace FlowDomain
                     }
                     catch (Exception)
                     {
-                        tempChoice = "0";
+                        tempChoice = _choice;
                     }
 
                     return tempChoice;

@@ -138,6 +138,16 @@ namespace Tests.Flow
             }
         }
 
+        [Fact]
+        public void MultipleSelectStatIsNamedByItsLetterLabel()
+        {
+            using (ClassroomFlow.Started.Enter())
+            {
+                FlowAnswerStat stat = new FlowAnswerStat { choice = "AC", choiceType = (int)garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleSelect };
+                Assert.Equal("AC", stat.choiceName);
+            }
+        }
+
         private static string[] Responses(FlowQuestion question)
         {
             return question.StudentResponses.Cast<FlowResponse>()
