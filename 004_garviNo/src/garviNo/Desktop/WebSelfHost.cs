@@ -398,8 +398,9 @@ namespace garviNo.Desktop
                     resPath = resPath.Substring(1).Replace("/", directorySeparatorString);
                 }
 
-                string resourcePath = Path.Combine(examViewContentPath, resPath);
-                if (File.Exists(resourcePath))
+                // Only files inside the content folder are served; a rooted or climbing path leaves it.
+                string resourcePath = Path.GetFullPath(Path.Combine(examViewContentPath, resPath));
+                if (resourcePath.StartsWith(Path.GetFullPath(examViewContentPath) + directorySeparatorString, StringComparison.Ordinal) && File.Exists(resourcePath))
                 {
                     buffer = File.ReadAllBytes(resourcePath);
                     needsReadingFromManifest = false;
@@ -438,8 +439,9 @@ namespace garviNo.Desktop
                     resPath = resPath.Substring(1).Replace("/", directorySeparatorString);
                 }
 
-                string resourcePath = Path.Combine(examViewContentPath, resPath);
-                if (File.Exists(resourcePath))
+                // Only files inside the content folder are served; a rooted or climbing path leaves it.
+                string resourcePath = Path.GetFullPath(Path.Combine(examViewContentPath, resPath));
+                if (resourcePath.StartsWith(Path.GetFullPath(examViewContentPath) + directorySeparatorString, StringComparison.Ordinal) && File.Exists(resourcePath))
                 {
                     resource = File.ReadAllText(resourcePath);
                     needsReadingFromManifest = false;
