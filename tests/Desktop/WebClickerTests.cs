@@ -164,6 +164,44 @@ namespace Tests.Desktop
             router.HandleMessage(new SessionStateChangeMessage { State = SessionStateChangeMessage.SessionState.Ended, TeachingSession = teaching });
             web.Stop();
         }
+
+        private class Browsers : IWebSelfHost
+        {
+            public readonly List<WebMessage> Sent = new List<WebMessage>();
+
+            public void SendMessageToStudent(string connectionId, WebMessage msg) { lock (Sent) Sent.Add(msg); }
+
+            public void SendMessageToAllStudents(WebMessage msg) { }
+        }
+
+        [Fact]
+        public void AJoinTheSessionControllerRefusesReachesTheStudentAsRefused()
+        {
+            ApplicationContainer c = ApplicationContainer.Instance;
+            c.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadAndWrite, session =>
+            {
+                IPreferencesRepository preferences = c.ResolveConcrete<IPreferencesRepository>();
+                preferences.Save(preferences.Create());
+            });
+            // As the program's start readies it.
+            c.ResolveConcrete<ISrsSessionController>().Init();
+            WebClickerManager web = (WebClickerManager)c.ResolveConcrete<IWebClickerManager>();
+            Browsers browsers = new Browsers();
+            web.WebSelfHost = browsers;
+
+            // The web clicker takes a self-paced session as under way (as its start leaves it), while the session
+            // controller holds no session, so the controller refuses the join of a student of the browser.
+            FieldInfo selfPacedSession = typeof(WebClickerManager).GetField("currentSmaSession", BindingFlags.NonPublic | BindingFlags.Instance);
+            selfPacedSession.SetValue(web, c.ResolveConcrete<ITeachingSession>());
+            web.HandleWebMessageReceived(new JoinWebMessage { ConnectionId = "browser-1", StudentId = string.Empty });
+            selfPacedSession.SetValue(web, null);
+            web.WebSelfHost = null;
+
+            List<JoinResultWebMessage> results;
+            lock (browsers.Sent) results = browsers.Sent.OfType<JoinResultWebMessage>().ToList();
+            Assert.NotEmpty(results);
+            Assert.All(results, r => Assert.False(r.Success));
+        }
     }
 
     /// <summary>The started Desktop program (tests/DesktopStart) takes its session code from the service's stand-in at WebClickerUri (127.0.0.1:8651).</summary>

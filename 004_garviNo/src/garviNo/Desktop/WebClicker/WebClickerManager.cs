@@ -1008,6 +1008,11 @@ namespace garviNo.Desktop.WebClicker
                     this.connectionIdByStudent[result.SessionStudent] = connectionId;
                 }
             }
+            else
+            {
+                // A refused join goes back to the student as the join's error, not as joined.
+                throw new InvalidOperationException("The session refused the join.");
+            }
         }
 
         private void RegurgitatePreviousVotes(string connectionId)
