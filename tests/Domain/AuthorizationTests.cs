@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Security;
 using garviNo.Cornerstone.Configuration;
+using Cryptography;
 using garviNo.Cornerstone.Domain;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
 using Tests.Persistence;
 using Xunit;
@@ -11,7 +14,7 @@ namespace Tests.Domain
 {
     /// <summary>
     /// Signing in against a new SQLite database, whose schema generation seeds the default admin
-    /// user with a hashed password.
+    /// user with a hashed password drawn at random.
     /// </summary>
     [Collection("Container")]
     public class AuthorizationTests : IDisposable
@@ -38,16 +41,23 @@ namespace Tests.Domain
         }
 
         [Fact]
-        public void DefaultAdminSignsInWithItsPasswordAndPassesOnlyTheDemandsItsRoleMeets()
+        public void DefaultAdminSignsInOnlyWithThePasswordChosenForItAndPassesOnlyTheDemandsItsRoleMeets()
         {
             IAuthorizationManager auth = ApplicationContainer.Instance.ResolveConcrete<IAuthorizationManager>();
-            Guid refused = Guid.Empty, session = Guid.Empty;
+            Guid refused = Guid.Empty, nameAsPassword = Guid.Empty, session = Guid.Empty;
             Work(s =>
             {
                 refused = auth.Authorize("admin", "wrong");
-                session = auth.Authorize("admin", "admin");
+                nameAsPassword = auth.Authorize("admin", "admin");
+                // The password the administrator then chooses signs in.
+                IUserRepository users = ApplicationContainer.Instance.ResolveConcrete<IUserRepository>();
+                IUser admin = users.GetByUsername("admin");
+                admin.PasswordHash = ApplicationContainer.Instance.ResolveConcrete<IHasher>().HashPassword("chosen");
+                users.Save(admin);
             });
+            Work(s => session = auth.Authorize("admin", "chosen"));
             Assert.Equal(Guid.Empty, refused);
+            Assert.Equal(Guid.Empty, nameAsPassword);
             Assert.NotEqual(Guid.Empty, session);
 
             Work(s => auth.DemandAdminUser(session));

@@ -384,13 +384,13 @@ namespace garviNo.Cornerstone.Domain.Entities
 
         /// <summary>
         /// Ensures an account named "admin" with the fixed admin role exists; the session argument
-        /// is not used.
+        /// is not used. Its password is drawn at random for each database, so none is known ahead.
         /// </summary>
         public static void CreateDefaultAdminUser(IPersistenceSession session)
         {
             IRole role = ApplicationContainer.Instance.ResolveConcrete<IRoleRepository>().GetFixedAdminRole();
 
-            GuaranteeUserExists("admin", "admin", "admin ", "defaultadmin@vendor.example", "Default", "Admin", role);
+            GuaranteeUserExists("admin", Guid.NewGuid().ToString("N"), "admin ", "defaultadmin@vendor.example", "Default", "Admin", role);
         }
 
         /// <summary>
