@@ -86,20 +86,9 @@ namespace Tests.Flow
                 Assert.True(unmatched.Wait(10000));
                 Assert.Null(dee.IsMatched);
                 Assert.Equal("98", clicker.Student.StudentId);
-            }
-        }
 
-        [Fact]
-        public void UpperCaseCsvLoadsAddedStudentTakesAFreeIdAndAFileOfAnotherKindKeepsTheRoster()
-        {
-            ClassroomFlow flow = ClassroomFlow.Started;
-            using (flow.Enter())
-            {
-                FlowSession session = flow.Controller.currentSession;
-                UsersManagementViewModel users = new UsersManagementViewModel();
-                string folder = Path.Combine(Path.GetTempPath(), "flow-roster-" + System.Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(folder);
-                string csv = Path.Combine(folder, "CLASS.CSV");
+                // An upper-case extension loads too; an added student skips a roster student's id; a file of another kind keeps the roster.
+                csv = Path.Combine(folder, "CLASS.CSV");
                 File.WriteAllLines(csv, new[] { "3;Ann;Lee", "4;Bob;Ray" });
                 flow.FileDialog.Answer(csv);
                 users.RemoveStudentsRosterForLoadNewCSV();
