@@ -692,7 +692,7 @@ namespace garviNo.Flow.Services
             theStudent.StudentId = theStudent.InternalId.ToString();
 
             // The new student is not in the roster yet, so any roster student with its id is a clash.
-            if (currentSession.RosterStudents.Cast<FlowStudent>().Any(s => s.StudentId == theStudent.StudentId))
+            if (currentSession.GetStudentByStudentId(theStudent.StudentId) != null)
             {
                 theStudent.InternalId = GetStudentMaxStudentId() + 1;
                 theStudent.StudentId = theStudent.InternalId.ToString();
