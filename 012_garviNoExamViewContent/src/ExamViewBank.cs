@@ -760,6 +760,7 @@ namespace garviNo.ExamViewContent
             catch (Exception ex)
             {
                 System.Console.Out.WriteLine("Error parsing bank " + ex.ToString());
+                throw;
             }
         }
 

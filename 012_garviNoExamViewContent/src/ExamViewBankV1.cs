@@ -906,6 +906,7 @@ namespace garviNo.ExamViewContent
 			catch (Exception Ex)
 			{
 				Console.Out.WriteLine("Error parsing bank " + Ex.ToString());
+				throw;
 			}
 		}
 

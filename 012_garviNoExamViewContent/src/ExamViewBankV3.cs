@@ -1656,6 +1656,7 @@ namespace garviNo.ExamViewContent
             catch (Exception x)
             {
                 Console.WriteLine("Error parsing bank " + x.ToString());
+                throw;
 
             }
         }

@@ -1581,6 +1581,7 @@ namespace garviNo.ExamViewContent
 			catch (Exception e)
 			{
 				Console.Out.WriteLine("Error parsing bank " + e.ToString());
+				throw;
 			}
 		}
 

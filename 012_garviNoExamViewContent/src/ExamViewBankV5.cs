@@ -668,6 +668,7 @@ namespace garviNo.ExamViewContent
             catch (Exception generalException)
             {
                 Console.Out.WriteLine("Error parsing bank " + generalException.ToString());
+                throw;
             }
 
         }

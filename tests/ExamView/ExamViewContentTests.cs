@@ -136,6 +136,18 @@ namespace Tests.ExamView
         {
             string path = F.Save(System.Text.Encoding.ASCII.GetBytes("NOTANEXAMVIEWFILE..."), ".tst");
             Assert.Throws<System.FormatException>(() => ExamViewFile.Load(path));
+
+            // A bank cut short is rejected too, not returned half read: a version 6 bank without
+            // its last 100 bytes, and banks of the older versions that end inside their header.
+            byte[] bank = F.BankV6(7, "Algebra Bank", MultipleChoice(), TrueFalse());
+            byte[] body = Ionic.Zlib.ZlibStream.UncompressBuffer(bank.Skip(16).ToArray());
+            byte[] cut = bank.Take(16).Concat(Ionic.Zlib.ZlibStream.CompressBuffer(body.Take(body.Length - 100).ToArray())).ToArray();
+            Assert.Throws<System.FormatException>(() => ExamViewFile.Load(F.Save(cut, ".bnk")));
+            foreach (string signature in new[] { "FSCBNK01", "FSCBNK#W#3#1####", "FSCBNK#W#3#60###", "FSCBNK#W#4#0####", "FSCBNK#W#5#0####" })
+            {
+                string shortBank = F.Save(System.Text.Encoding.ASCII.GetBytes(signature).Concat(new byte[64]).ToArray(), ".bnk");
+                Assert.Throws<System.FormatException>(() => ExamViewFile.Load(shortBank));
+            }
         }
 
         [Fact]
