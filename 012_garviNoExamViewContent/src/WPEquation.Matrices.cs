@@ -449,10 +449,9 @@ namespace garviNo.ExamViewContent
                     break;
 
                 case (int)EquationRecord.TemplateFunctions.EQ_DRAW:
-                    // Only the first byte of lParam1 carries the draw origin, split into low and
-                    // high words. Because a byte is at most 255, HIWORD of it is always 0, so y is
-                    // always 0 here.
-                    MatrixDraw(theEquation, whichTemplate, (short)LOWORD(Convert.ToInt64(lParam1[0])), (short)HIWORD(Convert.ToInt64(lParam1[0])));
+                    // lParam2 carries the draw origin packed as two words: the low word is x and
+                    // the high word is y.
+                    MatrixDraw(theEquation, whichTemplate, (short)LOWORD(lParam2), (short)HIWORD(lParam2));
                     break;
 
                 case (int)EquationRecord.TemplateFunctions.EQ_SETDATA:
