@@ -1,5 +1,8 @@
 using System;
 using System.Drawing;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain.Entities;
 using garviNo.Cornerstone.Messaging;
@@ -17,7 +20,8 @@ namespace DesktopStart
         /// Screen — a red window covers the top left quarter of the screen (the Xvfb display); in a class the
         /// screenshot manager takes a screenshot; then a played presenter device connects to the program over
         /// 127.0.0.1 and asks for the video feed; the frame it receives is decoded as the device decodes it. Prints each picture's size and whether it is red
-        /// inside the window's place and outside it.
+        /// inside the window's place and outside it. Then a second device views the stream too, the presenter device closes its feed, the
+        /// window turns blue, and whether the second device still receives frames is printed.
         /// </summary>
         public static void Screen(string argument)
         {
@@ -67,8 +71,51 @@ namespace DesktopStart
                 Program.RunLoop(0.1);
             }
             Program.Print("screen.frame", frame == null ? "none" : Describe(frame));
+
+            // A second device, registered with the stream over a 127.0.0.1 connection of its own, views
+            // the stream and acks each frame; the presenter device closing its feed leaves it its frames.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Socket near = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            near.Connect((IPEndPoint)listener.LocalEndpoint);
+            DeviceMessenger hosted = new DeviceMessenger();
+            hosted.ConnectClient(900, listener.AcceptSocket());
+            listener.Stop();
+            DeviceMessenger viewer = new DeviceMessenger();
+            viewer.ConnectClient(901, near);
+            int viewerFrames = 0;
+            router.AddHandler<VideoFrameDeviceMessage>(m =>
+            {
+                if (m.DeviceId == viewer.DeviceId)
+                {
+                    Interlocked.Increment(ref viewerFrames);
+                    viewer.SendMessage(new VideoFrameAckDeviceMessage { FrameNumber = m.FrameNumber });
+                }
+            });
+            IRemoteVideoStreamController stream = ApplicationContainer.Instance.ResolveConcrete<IRemoteVideoStreamController>();
+            stream.RegisterDevice(hosted);
+            viewer.SendMessage(new ControlVideoFeedDeviceMessage { OpenFeed = true });
+            deadline = DateTime.UtcNow.AddSeconds(20);
+            while (viewerFrames == 0 && DateTime.UtcNow < deadline)
+            {
+                Program.RunLoop(0.1);
+            }
             device.SendMessage(new ControlVideoFeedDeviceMessage { OpenFeed = false });
+            Program.RunLoop(2);
+            Interlocked.Exchange(ref viewerFrames, 0);
+            // Only changed blocks are sent: the window turning blue gives the viewer a frame.
+            red.ModifyBg(Gtk.StateType.Normal, new Gdk.Color(0, 0, 255));
+            deadline = DateTime.UtcNow.AddSeconds(10);
+            while (viewerFrames == 0 && DateTime.UtcNow < deadline)
+            {
+                Program.RunLoop(0.1);
+            }
+            Program.Print("screen.viewer", viewerFrames > 0 ? "frames after the presenter closed" : "none after the presenter closed");
+            viewer.SendMessage(new ControlVideoFeedDeviceMessage { OpenFeed = false });
             Program.RunLoop(0.5);
+            stream.RemoveDevice(hosted);
+            viewer.Disconnect();
+            hosted.Disconnect();
             device.Disconnect();
             red.Destroy();
         }

@@ -41,6 +41,12 @@ namespace garviNo.Desktop
             /// </summary>
             internal long frameNumber = 1;
 
+            /// <summary>
+            /// Whether the device's last control message opened the feed; the shared frame handler
+            /// stays registered while any device views it.
+            /// </summary>
+            internal bool viewsFeed = false;
+
             // We start at a medium quality
             internal RemoteVideoQualityLevel remoteVideoQualityLevel = RemoteVideoQualityLevel.Medium;
 
@@ -370,12 +376,14 @@ namespace garviNo.Desktop
                 return;
             }
 
+            deviceVideoState[device].viewsFeed = controlMsg.OpenFeed;
+
             if (controlMsg.OpenFeed)
             {
                 log.Debug("Opening video feed");
                 ApplicationContainer.Instance.ResolveConcrete<IVideoFeed>().RegisterFrameHandler(SendFrameData);
             }
-            else
+            else if (!deviceVideoState.Values.Any(s => s.viewsFeed))
             {
                 log.Debug("Closing video feed");
                 ApplicationContainer.Instance.ResolveConcrete<IVideoFeed>().UnregisterFrameHandler(SendFrameData);
