@@ -22,7 +22,11 @@ namespace DesktopStart
         /// and attaches; the teacher starts a class and the student joins it (the cloud off); the teacher asks a multiple-choice
         /// question, the student reads it from its messages and answers C. Prints the page's title line, the join result the
         /// student received, whether the question it received is open, its number of choices, the answer stored and the
-        /// acknowledgement the student received.
+        /// acknowledgement the student received. Then the student of pad 5 joins by its number from a page and again from a
+        /// new page, and the first page leaves with an unjoin (as a page of the cloud does): prints both join results, the
+        /// second's pad and whether a student was reported unjoined. With the class ended, the teacher starts a self-paced
+        /// test from the test file at argument: prints whether it started, and whether the test the open page received is
+        /// under way and its number of questions.
         /// </summary>
         public static void SelfHost(string argument)
         {
@@ -49,8 +53,46 @@ namespace DesktopStart
             VoteAckWebMessage ack = null;
             WaitUntil(() => (ack = JsonSerializer.DeserializeFromString<WebMessage[]>(Browse("/GetMessages?id=" + id)).OfType<VoteAckWebMessage>().LastOrDefault()) != null, "the vote acknowledgement reaches the browser");
             Program.Print("selfhost.ack", ack.QuestionNumber + " " + ack.VoteSequenceNumber);
+
+            IMessageRouter router = ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>();
+            bool unjoined = false;
+            router.AddHandler<StudentDisconnectMessage>(m => unjoined |= m.State == DisconnectionState.Unjoined);
+            string first = Browser();
+            JoinResultWebMessage firstJoined = Join(first, "5");
+            string again = Browser();
+            JoinResultWebMessage joinedAgain = Join(again, "5");
+            Send(new UnjoinWebMessage { ConnectionId = first });
+            Program.Print("selfhost.rejoin", firstJoined.Success + " " + joinedAgain.Success + " " + joinedAgain.PadId + " unjoined=" + unjoined);
+            Browse("/Detach?id=" + first);
             Browse("/Detach?id=" + id);
             controller.EndTeachingSession();
+
+            StartSelfPacedTestResultMessage started = null;
+            router.AddHandler<StartSelfPacedTestResultMessage>(m => started = m);
+            router.HandleMessage(new StartSelfPacedTestMessage { TestType = SelfPacedTestType.ExamView, ExamViewFilePath = argument, SessionName = "File test", SelectedCourseId = NewCourse("File test", 6) });
+            WaitUntil(() => started != null, "the test starts");
+            SMATestWebMessage test = null;
+            WaitUntil(() => (test = JsonSerializer.DeserializeFromString<WebMessage[]>(Browse("/GetMessages?id=" + again)).OfType<SMATestWebMessage>().LastOrDefault()) != null, "the test reaches the browser");
+            Program.Print("selfhost.test", started.Success + " " + test.IsActive + " " + test.QuestionTypes.Length);
+            router.HandleMessage(new EndSelfPacedTestMessage());
+            Browse("/Detach?id=" + again);
+        }
+
+        /// <summary>A browser opens a page of the class: takes an id and attaches.</summary>
+        private static string Browser()
+        {
+            string id = JsonSerializer.DeserializeFromString<GuidWebMessage>(Browse("/Guid")).NakedGuid;
+            Browse("/Attach?id=" + id);
+            return id;
+        }
+
+        /// <summary>The page joins by the student id and waits for its join result.</summary>
+        private static JoinResultWebMessage Join(string id, string studentId)
+        {
+            Send(new JoinWebMessage { ConnectionId = id, StudentId = studentId });
+            JoinResultWebMessage joined = null;
+            WaitUntil(() => (joined = JsonSerializer.DeserializeFromString<WebMessage[]>(Browse("/GetMessages?id=" + id)).OfType<JoinResultWebMessage>().LastOrDefault()) != null, "the join result reaches the browser");
+            return joined;
         }
 
         private static string Browse(string path)

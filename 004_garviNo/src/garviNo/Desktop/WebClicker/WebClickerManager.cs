@@ -312,6 +312,8 @@ namespace garviNo.Desktop.WebClicker
 
         public void Stop()
         {
+            // The send lock first, as UseHub takes it before EnsureStarted takes the start lock.
+            lock (sendLock)
             lock (startLock)
             {
                 try
@@ -878,11 +880,14 @@ namespace garviNo.Desktop.WebClicker
                                     }
 
                                     // ...and / or cloud-hosted students.
-                                    UseHub(() =>
+                                    if (IsWebAllowed)
                                     {
-                                        Task task = hubProxy.Invoke("SendToIndividual", payload.Payload, joinMsg.ConnectionId);
-                                        task.Wait(hubWaitMillis);
-                                    });
+                                        UseHub(() =>
+                                        {
+                                            Task task = hubProxy.Invoke("SendToIndividual", payload.Payload, joinMsg.ConnectionId);
+                                            task.Wait(hubWaitMillis);
+                                        });
+                                    }
                                 }
                             }
                         }
@@ -993,14 +998,15 @@ namespace garviNo.Desktop.WebClicker
             {
                 lock (this.studentByConnectionId)
                 {
-                    //Kick any other students with the sticker
-                    foreach (var kvp in this.studentByConnectionId)
+                    //Kick any other students with the sticker, and forget their connections
+                    foreach (var kvp in this.studentByConnectionId.ToList())
                     {
                         if (kvp.Value.Id == result.SessionStudent.Id)
                         {
                             StudentDisconnectWebMessage studentDisconnectWebMessage = new StudentDisconnectWebMessage();
                             studentDisconnectWebMessage.Reason = 1;
                             this.SendMessageToIndividual(studentDisconnectWebMessage, kvp.Key);
+                            this.studentByConnectionId.Remove(kvp.Key);
                         }
                     }
 
@@ -1048,7 +1054,7 @@ namespace garviNo.Desktop.WebClicker
                 this.recordedVotes.Clear();
             }
 
-            if (smaMsg.TestType == SelfPacedTestType.ExamView)
+            if (smaMsg.TestType == SelfPacedTestType.ExamView && IsWebAllowed)
             {
                 string examviewTempDir = ApplicationContainer.Instance.ResolveConcrete<IPlatformPathManager>().ExamViewTempContentFilename;
                 string examviewTempDirOnly = Path.GetDirectoryName(examviewTempDir);
@@ -1086,16 +1092,23 @@ namespace garviNo.Desktop.WebClicker
 
                     zip.Save(tempZip);
                 }
-                using (WebClient client = new WebClient())
+                try
                 {
-                    client.Encoding = Encoding.UTF8;
-                    client.UploadFile(uri, "POST", tempZip);
+                    using (WebClient client = new WebClient())
+                    {
+                        client.Encoding = Encoding.UTF8;
+                        client.UploadFile(uri, "POST", tempZip);
+                    }
+
+
+                    ExamViewContentWebMessage examViewUriMsg = new ExamViewContentWebMessage();
+                    examViewUriMsg.Url = "/ExamView/" + contentId + "/ExamViewContent.html";
+                    this.SendMessageToStudents(examViewUriMsg);
                 }
-
-
-                ExamViewContentWebMessage examViewUriMsg = new ExamViewContentWebMessage();
-                examViewUriMsg.Url = "/ExamView/" + contentId + "/ExamViewContent.html";
-                this.SendMessageToStudents(examViewUriMsg);
+                catch (WebException e)
+                {
+                    log.Error("Failed to upload ExamView content to the Web Clicker service", e);
+                }
             }
             this.currentQuestion = null;
 
@@ -1241,6 +1254,7 @@ namespace garviNo.Desktop.WebClicker
 
                 if (stateChangeMsg.TeachingSession != null && !stateChangeMsg.TeachingSession.IsSelfPaced)
                 {
+                    lock (sendLock)
                     lock (startLock)
                     {
                         if (hubProxy != null)
@@ -1330,6 +1344,7 @@ namespace garviNo.Desktop.WebClicker
             {
                 this.currentQuestion = previousQuestion;
                 this.currentSmaSession = null;
+                lock (this.recordedVotes)
                 lock (this.studentByConnectionId)
                 {
                     foreach (var connectionId in this.studentByConnectionId.Keys)
