@@ -17,16 +17,17 @@ namespace garviNo.Cornerstone.Utility {
 
         public ProducerConsumerQueue(int maxItems) {
 
-            this.maxItems = maxItems;
-            items = new T[maxItems];
+            // One slot more than the items held, so a full buffer never brings writePos back onto readPos.
+            this.maxItems = maxItems + 1;
+            items = new T[this.maxItems];
         }
 
         /// <summary>
         /// Called by the producer to indicate an item is available, and write it to the queue.
         /// </summary>
         public void Enqueue(T item) {
-            // No space check: maxItems writes without a dequeue bring writePos back to readPos,
-            // which Dequeue reads as empty.
+            // No space check: more writes than the queue holds, without a dequeue, bring writePos
+            // back to readPos, which Dequeue reads as empty.
             items[writePos] = item;
             Volatile.Write(ref writePos, writePos + 1 == maxItems ? 0 : writePos + 1);
         }

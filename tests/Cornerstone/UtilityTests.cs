@@ -38,6 +38,18 @@ namespace Tests.Cornerstone
         }
 
         [Fact]
+        public void ProducerQueueHandsOverAFullBufferInOrder()
+        {
+            ProducerConsumerQueue<int> queue = new ProducerConsumerQueue<int>(3);
+            foreach (int i in new[] { 1, 2, 3 })
+                queue.Enqueue(i);
+
+            Assert.Equal(new[] { 1, 2, 3 }, queue.Dequeue());
+            queue.Enqueue(4);
+            Assert.Equal(new[] { 4 }, queue.Dequeue());
+        }
+
+        [Fact]
         public void TcpWebClientPostsThePayloadAndReturnsTheResponseBody()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
