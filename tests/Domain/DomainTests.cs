@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Cryptography;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain;
 using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Domain.Repositories;
 using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Log4NetWrapper;
 using garviNo.Cornerstone.Utility;
@@ -39,6 +42,45 @@ namespace Tests.Domain
                 Entity.EndValidationMode();
             }
             Assert.False(course.CanSave(out errors));
+
+            var fresh = new Course();
+            fresh.AddError("EndDate", DomainStrings.CourseEntityValidationRuleEndDateCannotBeBeforeStartDate);
+            Assert.Equal(DomainStrings.CourseEntityValidationRuleEndDateCannotBeBeforeStartDate, fresh["EndDate"]);
+
+            var privilege = new Privilege { Name = "ReadStudent" };
+            Assert.True(privilege.IsValid);
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, privilege);
+                stream.Position = 0;
+                privilege = (Privilege)new BinaryFormatter().Deserialize(stream);
+            }
+            Assert.True(privilege.IsValid);
+            Assert.Null(privilege["Name"]);
+        }
+
+        [Fact]
+        public void QuestionCopyOnTheClientKeepsTheStandardId()
+        {
+            ApplicationContainer c = ApplicationContainer.Instance;
+            c.RegisterTypeAsSingleton(typeof(IQuestionRepository), typeof(QuestionMemoryRepository));
+            IQuestion question = c.ResolveConcrete<IQuestionRepository>().Create();
+            question.Stem = "2 + 2 = ?";
+            question.StandardId = System.Guid.NewGuid();
+
+            // On the client the standard is not loaded, so the question's Standard is null.
+            c.IsClient = true;
+            IQuestion copy;
+            try
+            {
+                copy = question.CreateCopy();
+            }
+            finally
+            {
+                c.IsClient = false;
+            }
+            Assert.Equal(question.Stem, copy.Stem);
+            Assert.Equal(question.StandardId, copy.StandardId);
         }
 
         [Fact]

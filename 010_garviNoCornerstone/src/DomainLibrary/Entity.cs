@@ -65,8 +65,10 @@ namespace garviNo.Cornerstone.DomainLibrary
 		private Dictionary<string, string> errors;
 
 		/// <summary>
-		/// Excludes among other things, all child entities
+		/// Excludes among other things, all child entities. Not serialized, like errors, so a
+		/// deserialized entity adds its rules again.
 		/// </summary>
+		[NonSerialized]
 		private bool ValidationRulesAdded;
 
 		/// <summary>
@@ -888,8 +890,8 @@ namespace garviNo.Cornerstone.DomainLibrary
 		/// <param name="errorMsg">The error message</param>
 		public virtual void AddError( string propertyName, string errorMsg )
 		{
-			// errors is null until the rules are added. If neither NeedToAddRules nor validation
-			// has run, this line throws.
+			// errors is made when the rules are added.
+			NeedToAddRules();
 			errors[propertyName] = String.IsNullOrEmpty( errorMsg ) ? null : errorMsg;
 			HandlePropertyChanged( propertyName );
 		}
