@@ -419,10 +419,10 @@ namespace garviNo.Cornerstone.Domain.Entities {
 			copy.QuestionType = this.QuestionType;
 			copy.Order = this.Order;
 			copy.AnswerFormat = this.AnswerFormat;
-			copy.StandardId = this.StandardId;
-			// The standard is copied after its id; assigning it resets the id from the standard
-			// object, or to empty when that object is null.
+			// The standard is copied before its id: assigning it resets the id from the standard
+			// object, or to empty when that object is null (not loaded on the client).
 			copy.Standard = this.Standard;
+			copy.StandardId = this.StandardId;
 			copy.QuestionKind = QuestionKind;
 			copy.Topic = Topic;
 			copy.Difficulty = Difficulty;
