@@ -96,7 +96,8 @@ namespace garviNo.Cornerstone.Domain.Repositories
 
         public ICourse GetCourseByCourseIdentifier(string courseIdentifier)
         {
-            return GetByUniqueProperty("CourseId", courseIdentifier);
+            // Not GetByUniqueProperty: its one-row limit would cut the joined Recurrences to one.
+            return GetByProperty("CourseId", courseIdentifier).FirstOrDefault();
         }
 
         public bool IsStudentInAnyCourses(IStudent student)
@@ -254,27 +255,26 @@ namespace garviNo.Cornerstone.Domain.Repositories
                 DateTime currentDate = DateTime.Now;
 
                 ISession session = ((HibernateDatabaseSession)GetSession()).HibernateSession;
-                // The inner join to Recurrences gives one row per recurrence ordered by StartTime,
-                // so a course can appear several times and courses without recurrences are left
-                // out.
+                // The outer join to Recurrences gives one row per recurrence ordered by StartTime
+                // (a course without recurrences gives one row, first); the distinct transformer keeps
+                // each course once, at its earliest recurrence.
                 ICriteria criteria = session.CreateCriteria(typeof(Course))
                     .Add(Restrictions.Le("StartDate", currentDate))
                     .Add(Restrictions.Ge("EndDate", currentDate))
-                    .CreateCriteria("Recurrences",NHibernate.SqlCommand.JoinType.InnerJoin)
-                    .AddOrder(Order.Asc("StartTime"));
-                // Zero or a negative count turns off paging and returns every row; startIndex is
-                // then ignored.
-                if (numberToFetch > 0)
-                {
-                    // Paging is applied to joined rows, not distinct courses, so a page can hold
-                    // repeats of one course.
-                    criteria.SetFirstResult(startIndex)
-                        .SetMaxResults(numberToFetch);
-                }
+                    .CreateCriteria("Recurrences",NHibernate.SqlCommand.JoinType.LeftOuterJoin)
+                    .AddOrder(Order.Asc("StartTime"))
+                    .SetResultTransformer(new DistinctRootEntityResultTransformer());
 
                  criteria.SetFetchMode("Recurrences", FetchMode.Join);
 
-                 IList<Course> courses = criteria.List<Course>();
+                 IEnumerable<Course> courses = criteria.List<Course>();
+                // Zero or a negative count turns off paging and returns every course; startIndex is
+                // then ignored.
+                if (numberToFetch > 0)
+                {
+                    // Paging is applied to the distinct courses, not the joined rows.
+                    courses = courses.Skip(startIndex).Take(numberToFetch);
+                }
 
                  foreach (Course course in courses)
                     yield return course;

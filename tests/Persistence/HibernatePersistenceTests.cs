@@ -108,6 +108,51 @@ namespace Tests.Persistence
         }
 
         [Fact]
+        public void CoursesInTimeOrderArePagedByCourse()
+        {
+            // Art meets at 8 and at 13, Chess at 10, Drama has no meetings yet; all run this term.
+            string artId = null;
+            Work(session =>
+            {
+                foreach (var meetings in new[] { new[] { "Art", "8", "13" }, new[] { "Chess", "10" }, new[] { "Drama" } })
+                {
+                    ICourse course = ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().Create();
+                    course.Name = meetings[0];
+                    course.StartDate = DateTime.Today.AddDays(-1);
+                    course.EndDate = DateTime.Today.AddMonths(1);
+                    foreach (string hour in meetings.Skip(1))
+                    {
+                        ICourseRecurrence recurrence = ApplicationContainer.Instance.ResolveConcrete<ICourseRecurrenceRepository>().Create();
+                        recurrence.StartTime = TimeSpan.FromHours(int.Parse(hour));
+                        recurrence.EndTime = TimeSpan.FromHours(int.Parse(hour) + 1);
+                        course.AddRecurrence(recurrence);
+                    }
+                    ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().Save(course);
+                    artId = artId ?? course.CourseId;
+                }
+            });
+
+            var pages = new List<string>();
+            int count = 0;
+            Work(session =>
+            {
+                ICourseRepository courses = ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>();
+                count = courses.GetNumberOfCoursesInCurrentTerm();
+                for (int start = 0; start < count; start += 2)
+                    pages.Add(string.Join(",", courses.GetCoursesInTimeOrder(start, 2).Select(c => c.Name + c.Recurrences.Count)));
+            });
+
+            Assert.Equal(3, count);
+            Assert.Equal(new[] { "Drama0,Art2", "Chess1" }, pages);
+
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().KillCurrentSession();
+            ICourse art = null;
+            Work(session => art = ApplicationContainer.Instance.ResolveConcrete<ICourseRepository>().GetCourseByCourseIdentifier(artId));
+            Assert.Equal("Art", art.Name);
+            Assert.Equal(2, art.Recurrences.Count);
+        }
+
+        [Fact]
         public void ChangedEntityIdIsFoundUnderTheNewId()
         {
             SaveStudents("Gil");
