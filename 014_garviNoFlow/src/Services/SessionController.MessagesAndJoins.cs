@@ -405,15 +405,11 @@ namespace garviNo.Flow.Services
                             //Reconnection the the studen is already in al session with the same deviceId and StudentId
                             FlowParticipant pc = currentSession.GetParticipantByDeviceId(p.FlowDevice.DeviceId);
 
-                            // The status is changed to connected only when the stored participant
-                            // is not marked Disconnected, and only then is _connectionSuccesfull
-                            // set; otherwise it keeps whatever value the last join left.
-                            if (pc.FlowParticipantStatus != FlowParticipantStatus.Disconected)
-                            {
-                                pc.ChangeParticipantStatusToConnected();
-                                ShowUserReconnectedNotification(p);
-                                _connectionSuccesfull = true;
-                            }
+                            // The stored participant, connected or marked Disconnected after it
+                            // left, is connected again and is sent the welcome below.
+                            pc.ChangeParticipantStatusToConnected();
+                            ShowUserReconnectedNotification(p);
+                            _connectionSuccesfull = true;
                         }
                         else
                         {
