@@ -721,8 +721,9 @@ namespace FlowDomain
                 {
                     foreach (FlowResponse resp in question.StudentResponses)
                     {
-                        // Only the first response by this student is removed from each question.
-                        if (resp.TeachingSessionStudent.Student.StudentId == participant.Student.StudentId)
+                        // Only the first response from this participant's device is removed from
+                        // each question; anonymous participants may share a student id.
+                        if (((FlowParticipant)resp.TeachingSessionStudent).FlowDevice.DeviceId == participant.FlowDevice.DeviceId)
                         {
                             question.StudentResponses.Remove(resp);
                             isResponseRemoved = true;

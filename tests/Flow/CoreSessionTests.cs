@@ -139,6 +139,29 @@ namespace Tests.Flow
         }
 
         [Fact]
+        public void RemovingAnAnonymousParticipantTakesOnlyItsOwnAnswers()
+        {
+            using (ClassroomFlow.Started.Enter())
+            {
+                // Two anonymous participants, neither with a student id, have each answered.
+                FlowSession session = new FlowSession();
+                FlowQuestion question = new FlowQuestion();
+                session.AddQuestion(question);
+                FlowParticipant[] anonymous = new FlowParticipant[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    anonymous[i] = new FlowParticipant { InternalId = i + 1 };
+                    anonymous[i].FlowDevice.DeviceId = "A0000" + i;
+                    session.AddParticipant(anonymous[i]);
+                    question.StudentResponses.Add(new FlowResponse { TeachingSessionStudent = anonymous[i], Response = (i + 1).ToString() });
+                }
+
+                Assert.True(session.RemoveParticipantAndResults(2));
+                Assert.Equal(new[] { "1" }, question.StudentResponses.Cast<FlowResponse>().Select(r => r.Response));
+            }
+        }
+
+        [Fact]
         public void MultipleSelectStatIsNamedByItsLetterLabel()
         {
             using (ClassroomFlow.Started.Enter())
