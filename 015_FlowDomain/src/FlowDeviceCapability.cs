@@ -28,8 +28,7 @@ namespace FlowDomain
         }
 
         /// <summary>
-        /// Unlike the one-argument overload, Co inverts CoQuestions for vPad, and Ping here allows
-        /// Mc but not Ma; callers of the two overloads get different Ping flags.
+        /// Unlike the one-argument overload, Co inverts CoQuestions for vPad.
         /// </summary>
         public void ChangeCapability(FlowDevicesCapabilities cap, bool Co)
         {
@@ -67,7 +66,7 @@ namespace FlowDomain
         }
 
         /// <summary>
-        /// Ping here enables Ma and disables Mc, the reverse of the two-argument overload.
+        /// Sets the same flags as the two-argument overload with Co false.
         /// </summary>
         public void ChangeCapability(FlowDevicesCapabilities cap)
         {
@@ -92,8 +91,8 @@ namespace FlowDomain
                     break;
                 case FlowDevicesCapabilities.Ping:
                     TfQuestions = true;
-                    MaQuestions = true;
-                    McQuestions = false;
+                    MaQuestions = false;
+                    McQuestions = true;
                     StQuestions = false;
                     NuQuestions = false;
                     CoQuestions = false;

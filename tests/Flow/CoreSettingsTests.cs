@@ -50,6 +50,19 @@ namespace Tests.Flow
                 DomainConfig.Grading_max = 10;
                 DomainConfig.Grading_min = 0;
                 DomainConfig.Grading_Decimal_Places = 2;
+
+                // Ping devices saved as the device kind: the session started with them takes no
+                // multiple-select question, as when they are chosen in this window. Its handlers go
+                // to a router of its own, not the classroom's.
+                FlowDevicesCapabilities devices = FlowBaseConfig.DevicesCapabilities;
+                FlowBaseConfig.DevicesCapabilities = FlowDevicesCapabilities.Ping;
+                garviNo.Cornerstone.Configuration.ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Cornerstone.Messaging.IMessageRouter>(new garviNo.Cornerstone.Messaging.MessageRouter());
+                garviNo.Flow.Services.SessionController started = new garviNo.Flow.Services.SessionController();
+                garviNo.Cornerstone.Configuration.ApplicationContainer.Instance.RegisterInstanceAsSingleton<garviNo.Cornerstone.Messaging.IMessageRouter>(flow.Router);
+                FlowBaseConfig.DevicesCapabilities = devices;
+                FlowQuestion multipleSelect = new FlowQuestion();
+                multipleSelect.setQuestionDefinition(new FlowQuestionDefinition { QuestionType = garviNo.Cornerstone.Domain.Entities.QuestionType.MultipleSelect });
+                Assert.True(started.ReviewCapabilities(multipleSelect));
             }
             FlowBaseConfig.IsoLenguage = iso;
             FlowBaseConfig.Lenguage = language;
