@@ -12,7 +12,8 @@ namespace Tests.Flow
     /// <summary>
     /// From the Flow start (tests/FlowStart): the tag editor makes a question's vote://
     /// link; the link, handed to the URL server FlowApplication starts, starts its question, and the
-    /// content viewer shows the question's content while the clickers' votes land.
+    /// content viewer shows the question's content while the clickers' votes land; a drag does not take the link
+    /// off the clipboard.
     /// </summary>
     public class UrlLaunchTests
     {
@@ -26,8 +27,11 @@ namespace Tests.Flow
             string[] launch = { "TagContentEditorView.html/SaveOptions", "TagEditorView.html/Generate", "TagEditorView.html/Close", "link:" };
             // Each question: one clicker answers, the viewer is closed, the other answers.
             string[] votes = { "clicker:EE0001:11:1", "ContentViewerView.html/CloseWindow", "clicker:EE0002:12:2" };
+            // The teacher drags the second question's statistics text out, ends the question and opens the link on the clipboard again.
+            string[] again = { "ExtendMinimiceView.html/QuestionStatistics", "QuestionStatisticsView.html/StartTextDragOperation",
+                "QuestionLaunchViewModel.EndQuestion", "QuestionLaunchViewModel.EndQuestion", "link:" };
             string[] lines = StartTests.Start(new[] { "OnSpinnakerReady", "clicker:EE0001:11", "clicker:EE0002:12" }.Concat(web).Concat(launch).Concat(votes)
-                .Concat(new[] { "QuestionLaunchViewModel.EndQuestion", "QuestionLaunchViewModel.EndQuestion" }).Concat(text).Concat(launch).Concat(votes).ToArray());
+                .Concat(new[] { "QuestionLaunchViewModel.EndQuestion", "QuestionLaunchViewModel.EndQuestion" }).Concat(text).Concat(launch).Concat(votes).Concat(again).ToArray());
 
             // Steps: 12 the first link, 13-15 its votes and the viewer's close, 16-17 its end; 25 the second link, 26-28.
             // The tag editor minimized the main window to the pad, which stays open.
@@ -49,6 +53,9 @@ namespace Tests.Flow
             Assert.Contains("27 open=ExtendMinimiceView.html", lines);
             Assert.Contains("28 session=Voting", lines);
             Assert.Contains("28 question=2 EE0001=A,EE0002=B", lines);
+            // 30 the statistics text is dragged; the link opened at 33 is still the one copied, and starts its question again.
+            Assert.Contains("33 session=Voting", lines);
+            Assert.Contains("33 questions=1:Tag,2:Tag,3:Tag", lines);
         }
 
         /// <summary>The lite server broadcasts a user list to its connected lite client, which reads it as participants.</summary>

@@ -403,12 +403,15 @@ namespace garviNo.LinuxSupport
             target.Children[0].DragDataGet -= HandleWidgetDragDataGet;
             target.Children[0].DragDataGet += HandleWidgetDragDataGet;
             // Static state read by the drag-data handler, so only the most recent drag's data is
-            // served.
+            // served. The clipboard's table is put back once the drag's targets are built, so a
+            // drag leaves what was copied to be pasted.
             currentDataObject = data;
+            Dictionary<string, object> copied = clipboardContents;
             clipboardContents = new Dictionary<string, object>();
             // Without a current GTK event a null-handle event is passed in its place; the drag
             // uses mouse button 1 and offers copy only.
             Gtk.Drag.Begin(target.Children[0], new Gtk.TargetList(BuildTargetTable(data)), Gdk.DragAction.Copy, 1, Gtk.Global.CurrentEvent ?? new Gdk.Event(IntPtr.Zero));
+            clipboardContents = copied;
         }
 
         public static void HandleWidgetDragDataGet(object o, DragDataGetArgs args)
