@@ -95,6 +95,18 @@ namespace Tests.TestBuilder
             Call("QuestionMAVM.setAdvancedMode");
             Assert.True(question.AdvancedMode);
             Assert.False(question.AllowPartialCredit);
+            // A multiple-answer question stored without answers, shown after this one, opens in the
+            // default modes that its four new answers take.
+            Call("AddQuestion");
+            FlowQuestionDefinition bare = Questions[1];
+            bare.QuestionType = QuestionType.MultipleSelect;
+            bare.Answers = new List<FlowAnswer>();
+            Call("PreviewQuestion", question.Id.ToString());
+            Call("PreviewQuestion", bare.Id.ToString());
+            Assert.Equal(4, bare.Answers.Count);
+            Assert.False(Container.QuestionMAVM.AdvancedMode);
+            Call("PreviewQuestion", question.Id.ToString());
+            Assert.True(Container.QuestionMAVM.AdvancedMode);
             int first = rows.FindIndex(r => r.Value == "A");
             tb.MainPage.Set("MainContainterViewModel.QuestionMAVM.MCMAAnswers." + first + ".AMPercentValue", "70");
             Call("QuestionMAVM.updateMAMC_AMPercentValue", rows[first].Key);

@@ -234,26 +234,22 @@ namespace garviNo.TestBuilder.ViewModels
 
             if (resetAnswers) ResetQDefAnswers();
 
-            // A definition with no answers is replaced by the four-answer default. Mode flags are
-            // copied only when answers already exist, because ResetQDefAnswers has just forced
-            // them to their defaults.
+            // A definition with no answers is replaced by the four-answer default, whose mode flags
+            // ResetQDefAnswers forces to their defaults; the flags are then copied either way.
             _numberOfChoices = _questionDefinition.Answers.Count;
             if (_numberOfChoices <= 0)
             {
                 ResetQDefAnswers();
                 _numberOfChoices = _questionDefinition.Answers.Count;
             }
-            else
-            {
-                _advancedMode = _questionDefinition.AdvancedMode;
-                RaisePropertyChanged(() => AdvancedMode);
+            _advancedMode = _questionDefinition.AdvancedMode;
+            RaisePropertyChanged(() => AdvancedMode);
 
-                _partialCredit = _questionDefinition.AllowPartialCredit;
-                RaisePropertyChanged(() => PartialCredit);
+            _partialCredit = _questionDefinition.AllowPartialCredit;
+            RaisePropertyChanged(() => PartialCredit);
 
-                _useLetters = _questionDefinition.UseLetters;
-                RaisePropertyChanged(() => UseLetters);
-            }
+            _useLetters = _questionDefinition.UseLetters;
+            RaisePropertyChanged(() => UseLetters);
             RaisePropertyChanged(() => NumberOfChoices);
             // Rebuilds the answer rows for the loaded count and label style without raising
             // MCMAAnswers; the loop below fills them in.
