@@ -1,3 +1,4 @@
+using PufferFish.Core.DataModel.Entities;
 using Xunit;
 
 namespace Tests.Desktop
@@ -12,7 +13,8 @@ namespace Tests.Desktop
     /// performance summary, item summary) show the answer in their rows. The device stops it, marks B correct on its answer
     /// page and starts a second question, which the tablet and the second student, on a clicker through the Device Manager
     /// stand-in, answer C. The key, the answers, both questions' screenshots and the student's one correct answer are in
-    /// the database, read back in a new session, and no error is logged.
+    /// the database, read back in a new session, and no error is logged. A tablet's packet whose application ID is not
+    /// four bytes long reads back its fields after the ID.
     /// </summary>
     public class StudentTabletTests
     {
@@ -34,6 +36,9 @@ namespace Tests.Desktop
             Assert.Contains("tablet.reports=B:1 7:Ada Byron:B 7:Ada Byron:0 1:0", lines);
             Assert.Contains("tablet.saved=1 key B shot:7 B;2 key B shot:7 C,8 C correct:7 1,8 0", lines);
             Assert.DoesNotContain(lines, l => l.Contains(" ERROR "));
+
+            StudentEntity read = StudentEntity.CreateInstanceFromPacket(StudentEntity.CreateBytePacketFromStudentEntity(new StudentEntity { ApplicationId = "SML", StickerId = 7 }));
+            Assert.Equal(7, read.StickerId);
         }
     }
 }

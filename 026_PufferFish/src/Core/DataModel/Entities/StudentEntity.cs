@@ -691,8 +691,7 @@ namespace PufferFish.Core.DataModel.Entities
             var stickerIdSet = (buffer[HeaderByteIndex] & _kStickerIDSetFlag) == _kStickerIDSetFlag;
             offset += _kHeaderByteSize;
 
-            // The application ID is fixed at 4 bytes on read, but the writer emits its full UTF-8
-            // length without a prefix. Any other length shifts every later field.
+            // The application ID is fixed at 4 bytes, as the writer emits it, without a prefix.
             student.ApplicationId = Encoding.UTF8.GetString(ReadBytes(buffer, offset, _kApplicationIDSize));
             offset += _kApplicationIDSize;
 
@@ -770,7 +769,7 @@ namespace PufferFish.Core.DataModel.Entities
         }
 
         /// <summary>
-        /// Layout: header byte, application ID, then either a 4-byte sticker ID or a
+        /// Layout: header byte, 4-byte application ID, then either a 4-byte sticker ID or a
         /// length-prefixed student ID, then a 16-byte session GUID, a length-prefixed join code, a
         /// guest byte (followed by a length-prefixed name when it is 1), a desktop-request byte,
         /// and a 16-byte device GUID. Zero padding follows. Lengths and integers use BitConverter's
@@ -786,7 +785,11 @@ namespace PufferFish.Core.DataModel.Entities
             var packet = new List<byte>(KMaxPacketSize);
             packet.Add(student.HeaderByte);
             // Throws if ApplicationId is null, because Encoding.GetBytes rejects a null string.
-            packet.AddRange(Encoding.UTF8.GetBytes(student.ApplicationId));
+            // The ID takes the reader's fixed 4 bytes: a shorter one is zero-padded, a longer one
+            // cut, so the fields after it stay in place.
+            var applicationId = Encoding.UTF8.GetBytes(student.ApplicationId);
+            Array.Resize(ref applicationId, _kApplicationIDSize);
+            packet.AddRange(applicationId);
 
             if ((student.HeaderByte & _kStickerIDSetFlag) == _kStickerIDSetFlag)
             {
