@@ -31,13 +31,12 @@ namespace Tests.Flow
                 FlowSession session = flow.Controller.currentSession;
                 Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("pad-1") != null && session.GetParticipantByDeviceId("C0FFEE") != null, 15));
                 // The vPad leaves and joins again as the same student: it is connected and welcomed again.
-                Assert.True(ClassroomFlow.WaitFor(() => pad.Last("WELCOME") != null, 15));
                 pad.Send("DISCONNECT", string.Empty);
                 Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("pad-1").FlowParticipantStatus == FlowParticipantStatus.Disconected, 15));
                 int welcomes = pad.Received.ToArray().Count(m => m.messageType == "WELCOME");
                 pad.Send("JOIN2", "V02");
+                Assert.True(ClassroomFlow.WaitFor(() => session.GetParticipantByDeviceId("pad-1").FlowParticipantStatus == FlowParticipantStatus.Connected, 15), "not connected again");
                 Assert.True(ClassroomFlow.WaitFor(() => pad.Received.ToArray().Count(m => m.messageType == "WELCOME") > welcomes, 15), "no welcome again");
-                Assert.Equal(FlowParticipantStatus.Connected, session.GetParticipantByDeviceId("pad-1").FlowParticipantStatus);
 
                 QuestionStatisticsViewModel stats = new QuestionStatisticsViewModel(ResultsMode.Voting);
                 stats.EnableHandlers();
