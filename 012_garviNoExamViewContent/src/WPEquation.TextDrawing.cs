@@ -371,11 +371,9 @@ namespace garviNo.ExamViewContent
             SymbolCharTable.Add(EQ_CODE_DOWNDOUBLEARROW, 8659);
             SymbolCharTable.Add(EQ_CODE_LOZENGE, 9674);
             SymbolCharTable.Add(EQ_CODE_LEFTANGLEBRACKET, 12296);
-            SymbolCharTable.Add(EQ_CODE_UPDOWNARROW, 63789);
-            SymbolCharTable.Add(EQ_CODE_UPDOWNDOUBLEARROW, 63784);
-            // Values above 65535 are passed to char.ConvertFromUtf32 as they stand and produce a
-            // surrogate pair rather than a single char.
-            SymbolCharTable.Add(EQ_CODE_MAPSTO, 72097);
+            SymbolCharTable.Add(EQ_CODE_UPDOWNARROW, 8597);
+            SymbolCharTable.Add(EQ_CODE_UPDOWNDOUBLEARROW, 8661);
+            SymbolCharTable.Add(EQ_CODE_MAPSTO, 8614);
             SymbolCharTable.Add(EQ_CODE_SUMMATION, 8721);
             SymbolCharTable.Add(EQ_CODE_LEFTPARENTOP, 63640);
             SymbolCharTable.Add(EQ_CODE_LEFTPARENCONNECTOR, 63641);
@@ -391,7 +389,7 @@ namespace garviNo.ExamViewContent
             SymbolCharTable.Add(EQ_CODE_RIGHTANGLEBRACKET, 12297);
             SymbolCharTable.Add(EQ_CODE_INTEGRAL, 8747);
             SymbolCharTable.Add(EQ_CODE_INTEGRALTOP, 8992);
-            SymbolCharTable.Add(EQ_CODE_INTEGRALCONNECTOR, 72348);
+            SymbolCharTable.Add(EQ_CODE_INTEGRALCONNECTOR, 9134);
             SymbolCharTable.Add(EQ_CODE_INTEGRALBOTTOM, 8993);
             SymbolCharTable.Add(EQ_CODE_RIGHTPARENTOP, 63641);
             SymbolCharTable.Add(EQ_CODE_RIGHTPARENCONNECTOR, 63642);

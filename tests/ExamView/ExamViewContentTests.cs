@@ -222,6 +222,14 @@ namespace Tests.ExamView
         }
 
         [Fact]
+        public void SymbolFontArrowsAndIntegralPieceMapToTheirCharacters()
+        {
+            // Symbol-font bytes 226-228 (up-down arrow, up-down double arrow, maps-to) and 244 (integral connector).
+            WPEquation.FillFSCSymbol();
+            Assert.Equal("\u2195\u21D5\u21A6\u23AE", string.Concat(new[] { 226, 227, 228, 244 }.Select(b => char.ConvertFromUtf32(WPEquation.SymbolCharTable[b]))));
+        }
+
+        [Fact]
         public void AGraphRendersToANonEmptyBitmap()
         {
             var font = new globalFontInfo { FontName = "Arial", PointSize = 8 };
