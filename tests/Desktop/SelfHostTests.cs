@@ -9,6 +9,7 @@ namespace Tests.Desktop
     /// HTTP client on 127.0.0.1, attaches and joins (the cloud off) and gets its join result, receives the question the
     /// teacher asks, its answer is stored and it gets the vote's acknowledgement. A student who joins again from a new page
     /// is not reported unjoined when the first page leaves, and joins during the question do not try the cloud's hub. A
+    /// detach or messages request without an id is answered as for an unknown student and the server goes on. A
     /// self-paced test from a test file (the cloud off) reaches the open page.
     /// </summary>
     public class SelfHostTests
@@ -25,6 +26,7 @@ namespace Tests.Desktop
             Assert.Contains("selfhost.stored=C", lines);
             Assert.Contains("selfhost.ack=1 1", lines);
             Assert.Contains("selfhost.rejoin=True True 5 unjoined=False", lines);
+            Assert.Contains("selfhost.noid=|[]|True", lines);
             Assert.DoesNotContain(lines, l => l.Contains("Error while using hub"));
             Assert.Contains("selfhost.test=True True 2", lines);
         }

@@ -24,7 +24,8 @@ namespace DesktopStart
         /// student received, whether the question it received is open, its number of choices, the answer stored and the
         /// acknowledgement the student received. Then the student of pad 5 joins by its number from a page and again from a
         /// new page, and the first page leaves with an unjoin (as a page of the cloud does): prints both join results, the
-        /// second's pad and whether a student was reported unjoined. With the class ended, the teacher starts a self-paced
+        /// second's pad and whether a student was reported unjoined. A detach and a messages request without an id: prints
+        /// both answers and whether the class page still opens after them. With the class ended, the teacher starts a self-paced
         /// test from the test file at argument: prints whether it started, and whether the test the open page received is
         /// under way and its number of questions.
         /// </summary>
@@ -65,6 +66,7 @@ namespace DesktopStart
             Program.Print("selfhost.rejoin", firstJoined.Success + " " + joinedAgain.Success + " " + joinedAgain.PadId + " unjoined=" + unjoined);
             Browse("/Detach?id=" + first);
             Browse("/Detach?id=" + id);
+            Program.Print("selfhost.noid", Browse("/Detach") + "|" + Browse("/GetMessages") + "|" + Browse("/Class").Contains("Join Class"));
             controller.EndTeachingSession();
 
             StartSelfPacedTestResultMessage started = null;

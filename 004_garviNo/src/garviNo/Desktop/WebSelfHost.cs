@@ -190,9 +190,10 @@ namespace garviNo.Desktop
                             // One-off request to retrieve exam view content.
                             else if (request.Url.AbsolutePath == "/ExamView")
                             {
-                                if (examViewContentRootFilename != null)
+                                string rootFilename = examViewContentRootFilename;
+                                if (rootFilename != null)
                                 {
-                                    Respond(context, File.ReadAllText(examViewContentRootFilename), HttpStatusCode.OK, "text/html");
+                                    Respond(context, File.ReadAllText(rootFilename), HttpStatusCode.OK, "text/html");
                                 }
                                 else
                                 {
@@ -215,7 +216,7 @@ namespace garviNo.Desktop
                                 lock (connectedStudents)
                                 {
                                     SelfHostStudent selfHostStudent = null;
-                                    if (connectedStudents.TryGetValue(connectionId, out selfHostStudent))
+                                    if (connectionId != null && connectedStudents.TryGetValue(connectionId, out selfHostStudent))
                                     {
                                         connectedStudents.Remove(connectionId);
                                         log.Debug("Detached student");
@@ -233,7 +234,10 @@ namespace garviNo.Desktop
                                 SelfHostStudent selfHostStudent = null;
                                 lock (connectedStudents)
                                 {
-                                    connectedStudents.TryGetValue(connectionId, out selfHostStudent);
+                                    if (connectionId != null)
+                                    {
+                                        connectedStudents.TryGetValue(connectionId, out selfHostStudent);
+                                    }
                                 }
 
                                 if (selfHostStudent == null)
@@ -390,7 +394,8 @@ namespace garviNo.Desktop
 
             bool needsReadingFromManifest = true;
 
-            if (examViewContentPath != null)
+            string contentPath = examViewContentPath;
+            if (contentPath != null)
             {
                 string resPath = requestedPath;
                 if (resPath.StartsWith("/"))
@@ -399,8 +404,8 @@ namespace garviNo.Desktop
                 }
 
                 // Only files inside the content folder are served; a rooted or climbing path leaves it.
-                string resourcePath = Path.GetFullPath(Path.Combine(examViewContentPath, resPath));
-                if (resourcePath.StartsWith(Path.GetFullPath(examViewContentPath) + directorySeparatorString, StringComparison.Ordinal) && File.Exists(resourcePath))
+                string resourcePath = Path.GetFullPath(Path.Combine(contentPath, resPath));
+                if (resourcePath.StartsWith(Path.GetFullPath(contentPath) + directorySeparatorString, StringComparison.Ordinal) && File.Exists(resourcePath))
                 {
                     buffer = File.ReadAllBytes(resourcePath);
                     needsReadingFromManifest = false;
@@ -431,7 +436,8 @@ namespace garviNo.Desktop
 
             bool needsReadingFromManifest = true;
 
-            if (examViewContentPath != null)
+            string contentPath = examViewContentPath;
+            if (contentPath != null)
             {
                 string resPath = requestedPath;
                 if (resPath.StartsWith("/"))
@@ -440,8 +446,8 @@ namespace garviNo.Desktop
                 }
 
                 // Only files inside the content folder are served; a rooted or climbing path leaves it.
-                string resourcePath = Path.GetFullPath(Path.Combine(examViewContentPath, resPath));
-                if (resourcePath.StartsWith(Path.GetFullPath(examViewContentPath) + directorySeparatorString, StringComparison.Ordinal) && File.Exists(resourcePath))
+                string resourcePath = Path.GetFullPath(Path.Combine(contentPath, resPath));
+                if (resourcePath.StartsWith(Path.GetFullPath(contentPath) + directorySeparatorString, StringComparison.Ordinal) && File.Exists(resourcePath))
                 {
                     resource = File.ReadAllText(resourcePath);
                     needsReadingFromManifest = false;
