@@ -22,9 +22,10 @@ namespace DesktopStart
         /// and attaches; the teacher starts a class and the student joins it (the cloud off); the teacher asks a multiple-choice
         /// question, the student reads it from its messages and answers C. Prints the page's title line, the join result the
         /// student received, whether the question it received is open, its number of choices, the answer stored and the
-        /// acknowledgement the student received. Then the student of pad 5 joins by its number from a page and again from a
-        /// new page, and the first page leaves with an unjoin (as a page of the cloud does): prints both join results, the
-        /// second's pad and whether a student was reported unjoined. With the class ended, the teacher starts a self-paced
+        /// acknowledgement the student received. Then the student of pad 5 joins by its number from a page, draws two strokes
+        /// (a pen and a highlighter) and joins again from a new page, and the first page leaves with an unjoin (as a page of the
+        /// cloud does): prints the drawing the new page received back with its join, both join results, the second's pad and
+        /// whether a student was reported unjoined. With the class ended, the teacher starts a self-paced
         /// test from the test file at argument: prints whether it started, and whether the test the open page received is
         /// under way and its number of questions.
         /// </summary>
@@ -59,8 +60,15 @@ namespace DesktopStart
             router.AddHandler<StudentDisconnectMessage>(m => unjoined |= m.State == DisconnectionState.Unjoined);
             string first = Browser();
             JoinResultWebMessage firstJoined = Join(first, "5");
+            Send(new AnnotationsWebMessage { ConnectionId = first, PointsX = new[] { 0.25, 0.5, 0.75, 0.5 }, PointsY = new[] { 0.25, 0.5, 0.75, 0.25 },
+                IsDowns = new[] { true, true, false, true }, Tools = new[] { 2, 3 }, Sizes = new[] { 1, 3 }, Colors = new[] { 3, 19 } });
             string again = Browser();
-            JoinResultWebMessage joinedAgain = Join(again, "5");
+            Send(new JoinWebMessage { ConnectionId = again, StudentId = "5" });
+            WebMessage[] rejoined = JsonSerializer.DeserializeFromString<WebMessage[]>(Browse("/GetMessages?id=" + again));
+            JoinResultWebMessage joinedAgain = rejoined.OfType<JoinResultWebMessage>().Last();
+            AnnotationsWebMessage replayed = rejoined.OfType<AnnotationsWebMessage>().Single();
+            Program.Print("selfhost.replayed", string.Join(",", replayed.PointsX) + " " + string.Join(",", replayed.PointsY) + " " + string.Join(",", replayed.IsDowns)
+                + " " + string.Join(",", replayed.Tools) + " " + string.Join(",", replayed.Sizes) + " " + string.Join(",", replayed.Colors));
             Send(new UnjoinWebMessage { ConnectionId = first });
             Program.Print("selfhost.rejoin", firstJoined.Success + " " + joinedAgain.Success + " " + joinedAgain.PadId + " unjoined=" + unjoined);
             Browse("/Detach?id=" + first);

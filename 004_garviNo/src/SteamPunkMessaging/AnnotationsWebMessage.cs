@@ -27,7 +27,7 @@ namespace SteamPunkMessaging
         public double[] PointsX { get; set; }
 
         /// <summary>
-        /// Array of doubles containing all Y coordinates (pixels) for the Annotation
+        /// Array of doubles containing all Y coordinates for the Annotation
         /// </summary>
         public double[] PointsY { get; set; }
 

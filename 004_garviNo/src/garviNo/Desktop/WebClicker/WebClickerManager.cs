@@ -905,19 +905,18 @@ namespace garviNo.Desktop.WebClicker
 
                                 annotationWebMsg.PointsX = new double[annotations.Count];
                                 annotationWebMsg.PointsY = new double[annotations.Count];
-                                annotationWebMsg.Colors = new int[annotations.Count];
                                 annotationWebMsg.IsDowns = new bool[annotations.Count];
-                                annotationWebMsg.Tools = new int[annotations.Count];
-                                annotationWebMsg.Sizes = new int[annotations.Count];
+                                // Tool, size and color go once per stroke, at the point where the pen goes down.
+                                var strokeStarts = annotations.Where((a, i) => a.IsLeftButtonDown && (i == 0 || !annotations[i - 1].IsLeftButtonDown)).ToList();
+                                annotationWebMsg.Colors = strokeStarts.Select(a => (int)a.Color).ToArray();
+                                annotationWebMsg.Tools = strokeStarts.Select(a => (int)a.AnnotationToolId).ToArray();
+                                annotationWebMsg.Sizes = strokeStarts.Select(a => (int)a.Width).ToArray();
 
                                 for (int i = 0; i < annotations.Count; i++)
                                 {
-                                    annotationWebMsg.PointsX[i] = annotations[i].PosX;
-                                    annotationWebMsg.PointsY[i] = annotations[i].PosY;
-                                    annotationWebMsg.Colors[i] = annotations[i].Color;
+                                    annotationWebMsg.PointsX[i] = annotations[i].PosX / 1024.0;
+                                    annotationWebMsg.PointsY[i] = annotations[i].PosY / 768.0;
                                     annotationWebMsg.IsDowns[i] = annotations[i].IsLeftButtonDown;
-                                    annotationWebMsg.Tools[i] = annotations[i].AnnotationToolId;
-                                    annotationWebMsg.Sizes[i] = annotations[i].Width;
                                 }
 
                                 this.SendMessageToIndividual(annotationWebMsg, joinMsg.ConnectionId);
