@@ -34,7 +34,7 @@ namespace garviNo.LinuxSupport
 
         private static ClipboardDataObject currentDataObject = null;
 
-        private static ASCIIEncoding _encoding = new ASCIIEncoding ();
+        private static Encoding _encoding = Encoding.UTF8;
 
         private static uint targetIdCounter = 0;
 
@@ -486,8 +486,16 @@ namespace garviNo.LinuxSupport
         {
             Console.WriteLine ("HANDLE GetClipboardContent for " + (string)selection.Target);
             // Throws if GTK asks for a target that was not recorded in clipboardContents when the
-            // data was set.
-            selection.Set (selection.Target, 8, (byte[])clipboardContents[selection.Target.Name]);
+            // data was set. Text is recorded as a string and set through GTK, which writes it in the
+            // encoding of the target asked for (UTF-8, Latin-1 for STRING, compound text).
+            if (clipboardContents[selection.Target.Name] is string)
+            {
+                selection.Text = (string)clipboardContents[selection.Target.Name];
+            }
+            else
+            {
+                selection.Set (selection.Target, 8, (byte[])clipboardContents[selection.Target.Name]);
+            }
         }
 
         private void GetClipboardContent_Func(Clipboard clipboard)
@@ -529,9 +537,9 @@ namespace garviNo.LinuxSupport
                 targets = (TargetEntry[])list;
                 foreach (TargetEntry entry in targets)
                 {
-                    // Every text target returned by GTK maps to the same ASCII bytes; non-ASCII
-                    // characters become '?'.
-                    clipboardContents[entry.Target] = _encoding.GetBytes((string)cdo.getData()[ClipboardDataObject.Formats.STRING]);
+                    // Every text target returned by GTK maps to the same text, which the get handler
+                    // encodes for the target asked for.
+                    clipboardContents[entry.Target] = (string)cdo.getData()[ClipboardDataObject.Formats.STRING];
                 }
             }
             else if (format == ClipboardDataObject.Formats.HTML)
