@@ -85,5 +85,41 @@ namespace Tests.Flow
                 listener.Stop();
             }
         }
+
+        /// <summary>The lite server answers a connecting client with the cross-domain policy naming it, reports it, and echoes one client's data to the others.</summary>
+        [Fact]
+        public void LiteServerGreetsAConnectingClientAndEchoesItsData()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            HttpLiteServer server = new HttpLiteServer { portNumber = port };
+            string connected = null;
+            ManualResetEventSlim got = new ManualResetEventSlim();
+            server.clientConnected += source => { connected = source; got.Set(); };
+            server.startListening();
+            TcpClient first = null, second = new TcpClient();
+            // Reads up to the end character; the timeout keeps a missing reply from hanging the run.
+            string Read(TcpClient c, int end) { c.ReceiveTimeout = 10000; string r = ""; int b; while ((b = c.GetStream().ReadByte()) > 0 && b != end) r += (char)b; return r; }
+            try
+            {
+                for (int i = 0; first == null; i++)
+                    try { first = new TcpClient("127.0.0.1", port); } catch (SocketException) when (i < 50) { Thread.Sleep(100); }
+                Assert.True(got.Wait(10000));
+                Assert.Equal(first.Client.LocalEndPoint.ToString(), connected);
+                Assert.Contains("<cross-domain-policy><!-- $" + connected + "& -->", Read(first, 0));
+                second.Connect("127.0.0.1", port);
+                Assert.Contains("<cross-domain-policy>", Read(second, 0));
+                first.GetStream().Write(System.Text.Encoding.UTF8.GetBytes("hello|"), 0, 6);
+                Assert.Equal("hello", Read(second, '|'));
+            }
+            finally
+            {
+                server.stopListening();
+                first?.Close();
+                second.Close();
+            }
+        }
     }
 }

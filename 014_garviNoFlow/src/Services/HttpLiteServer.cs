@@ -100,6 +100,9 @@ namespace garviNo.Flow.Services
                 catch 
                 {    
                 }
+                HttpTcpClient.whocon -= new HttpTcpClient.whoconEventHandler(whoConnected_changed);
+                HttpTcpClient.whodiscon -= new HttpTcpClient.whodisconEventHandler(whoDisconnected_changed);
+                HttpTcpClient.datain -= new HttpTcpClient.datainEventHandler(datain_changed);
 
                 listenThread.Abort();
                 srv.stopListener();
@@ -116,6 +119,9 @@ namespace garviNo.Flow.Services
         //start the listener
         public void startListening()
         {
+            HttpTcpClient.whocon += new HttpTcpClient.whoconEventHandler(whoConnected_changed);
+            HttpTcpClient.whodiscon += new HttpTcpClient.whodisconEventHandler(whoDisconnected_changed);
+            HttpTcpClient.datain += new HttpTcpClient.datainEventHandler(datain_changed);
             listenThread = new Thread(new ThreadStart(DoListen));
             listenThread.IsBackground = true;
             listenThread.Start();

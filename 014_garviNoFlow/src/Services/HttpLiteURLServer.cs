@@ -195,12 +195,12 @@ namespace garviNo.Flow.Services
             set
             {if (WithEvents_connected != null)
                 {
-                    WithEvents_connected.whocon -= new HttpTcpClient.whoconEventHandler(whoConnected_changed);
+                    HttpTcpClient.whocon -= new HttpTcpClient.whoconEventHandler(whoConnected_changed);
                 }
                 WithEvents_connected = value;
                 if (WithEvents_connected != null)
                 {
-                    WithEvents_connected.whocon += new HttpTcpClient.whoconEventHandler(whoConnected_changed);
+                    HttpTcpClient.whocon += new HttpTcpClient.whoconEventHandler(whoConnected_changed);
                 }
             }
         }
@@ -214,12 +214,12 @@ namespace garviNo.Flow.Services
             {
                 if (WithEvents_disconnected != null)
                 {
-                    WithEvents_disconnected.whodiscon -= new HttpTcpClient.whodisconEventHandler(whoDisconnected_changed);
+                    HttpTcpClient.whodiscon -= new HttpTcpClient.whodisconEventHandler(whoDisconnected_changed);
                 }
                 WithEvents_disconnected = value;
                 if (WithEvents_disconnected != null)
                 {
-                    WithEvents_disconnected.whodiscon += new HttpTcpClient.whodisconEventHandler(whoDisconnected_changed);
+                    HttpTcpClient.whodiscon += new HttpTcpClient.whodisconEventHandler(whoDisconnected_changed);
                 }
             }
         }
@@ -233,12 +233,12 @@ namespace garviNo.Flow.Services
             {
                 if (WithEvents_datain != null)
                 {
-                    WithEvents_datain.datain -= new HttpTcpClient.datainEventHandler(datain_changed);
+                    HttpTcpClient.datain -= new HttpTcpClient.datainEventHandler(datain_changed);
                 }
                 WithEvents_datain = value;
                 if (WithEvents_datain != null)
                 {
-                    WithEvents_datain.datain += new HttpTcpClient.datainEventHandler(datain_changed);
+                    HttpTcpClient.datain += new HttpTcpClient.datainEventHandler(datain_changed);
                 }
             }
         }

@@ -22,8 +22,8 @@ namespace garviNo.Flow.Services
         private string buffer;
 
         public delegate void whoconEventHandler(string whoConnected);
-        private whoconEventHandler whoconEvent;
-        public event whoconEventHandler whocon
+        private static whoconEventHandler whoconEvent;
+        public static event whoconEventHandler whocon
         {
             add
             {
@@ -52,8 +52,8 @@ namespace garviNo.Flow.Services
         }
 
             public delegate void whodisconEventHandler(string whoDisconnected);
-        private whodisconEventHandler whodisconEvent;
-        public event whodisconEventHandler whodiscon
+        private static whodisconEventHandler whodisconEvent;
+        public static event whodisconEventHandler whodiscon
         {
             add
             {
@@ -82,8 +82,8 @@ namespace garviNo.Flow.Services
         }
 
             public delegate void datainEventHandler(string client, string datain);
-        private datainEventHandler datainEvent;
-        public event datainEventHandler datain
+        private static datainEventHandler datainEvent;
+        public static event datainEventHandler datain
         {
             add
             {
