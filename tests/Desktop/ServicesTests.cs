@@ -13,9 +13,11 @@ namespace Tests.Desktop
         public void CoursesFavoritesAndTeachingSessionsAreStoredAcrossARestart()
         {
             string home = StartTests.NewHome();
-            string[] first = StartTests.Run(home, "SaveCourse:Biology", "Teach", "Session", "MoveFavorite:0>1");
+            string[] first = StartTests.Run(home, "SaveCourse:Biology", "Teach", "Session", "Responses", "MoveFavorite:0>1");
             // The anonymous class starts and its session is stored under its own name.
             Assert.Contains(first, l => l.StartsWith("session=Anonymous - ") && l.EndsWith(" students=0"));
+            // What the database refuses comes back as nothing saved: no question, and no response of the refused batch.
+            Assert.Contains("responses=refused=none saved=0 stored=0", first);
 
             string[] second = StartTests.Run(home, "Courses", "Session", "Favorites", "Teach:Biology", "Session");
             Assert.Contains("course.Biology=1 Ann Lee,2 Ann Ray", second);

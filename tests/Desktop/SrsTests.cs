@@ -13,7 +13,8 @@ namespace Tests.Desktop
         /// A class starts; a student tablet (sticker 7) and two clickers of the Device Manager stand-in join; a
         /// verbal question is asked and B marked correct; the tablet answers A, the clickers B: the votes are stored for
         /// their students, each clicker scores one correct, and the answer distribution a presenter device is sent counts
-        /// them, also on the projected screen when the presenter asks.
+        /// them, also on the projected screen when the presenter asks. A batch of short answers holding one the database
+        /// refuses stores none of them, and none is announced as stored.
         /// </summary>
         [Fact]
         public void VerbalQuestionVotesFromATabletAndClickersAreStoredAndCountedInTheReport()
@@ -27,6 +28,7 @@ namespace Tests.Desktop
             Assert.Contains("srs.report=A:1,B:2", lines);
             Assert.Contains("srs.scores=1:1,2:1,7:0", lines);
             Assert.Contains("srs.projected=B:2,A:1", lines);
+            Assert.Contains("srs.refused=announced= stored=0", lines);
         }
 
         /// <summary>
@@ -42,6 +44,7 @@ namespace Tests.Desktop
         }
 
         /// <summary>
+        /// A self-paced test without a class or a name cannot store its session and does not start.
         /// Self-paced tests with no class running, their answers played on the clickers of the Device Manager
         /// stand-in: from an answer key of three questions (keys A, C, B; pad 3 answers A C D, pad 4 B C B) and from
         /// a test file (the multiple-choice question keyed B, the true/false one keyed true; pad 3 answers A B, pad 4
@@ -55,6 +58,7 @@ namespace Tests.Desktop
             string file = F.Save(F.TestV6("Unit 1 Quiz", ExamViewContentTests.MultipleChoice(), ExamViewContentTests.TrueFalse()), ".tst");
             string[] lines = StartTests.Run(StartTests.NewHome(), "SrsAnswerKey", "SrsTestFile:" + file);
 
+            Assert.Contains("srs.unnamed=False EndClass", lines);
             Assert.Contains("srs.test=True StartTest keys=A,C,B gradable=3 dm=1,2,3", lines);
             Assert.Contains("srs.stored=1:A,B;2:C,C;3:D,B", lines);
             Assert.Contains("srs.scores=3:2,4:2", lines);

@@ -29,7 +29,8 @@ namespace DesktopStart
         /// manager connects to it; a class of one student (sticker 7) starts; the student's tablet joins and confirms
         /// its identity, two clickers join through the Device Manager; the teacher asks a multiple-choice question and
         /// marks B correct; the tablet answers A, the clickers B; prints the responses stored, the answer distribution
-        /// a played presenter device is sent, each pad's number correct as announced, and the distribution on the projected screen.
+        /// a played presenter device is sent, each pad's number correct as announced, and the distribution on the projected screen;
+        /// then a short-answer question gets one batch with an answer the database refuses: prints what is announced and stored.
         /// </summary>
         public static void SrsVerbal(string argument)
         {
@@ -79,6 +80,21 @@ namespace DesktopStart
             RiaHost.RiaMessageReceiver pages = (RiaHost.RiaMessageReceiver)ApplicationContainer.Instance.ResolveConcrete<IMessageReceiver>();
             WaitUntil(() => pages.Received("Main").OfType<garviNo.Desktop.Messages.AnswerDistributionReportMessage>().Any(), "the distribution reaches the projected screen");
             Program.Print("srs.projected", string.Join(",", pages.Received("Main").OfType<garviNo.Desktop.Messages.AnswerDistributionReportMessage>().Last().ReportData.Select(d => d.Answer + ":" + d.TotalResponses)));
+
+            // A short-answer question; one batch of votes holds pad 1's answer and pad 2's answer of 80 characters,
+            // which the database refuses, so neither is stored. Prints the votes announced and the number stored.
+            ConcurrentQueue<Srs.Core.Vote> announced = new ConcurrentQueue<Srs.Core.Vote>();
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<LatestJoinsVotesMessage>(m => m.Votes.ForEach(announced.Enqueue));
+            TeachingSessionQuestion shortAnswer = new TeachingSessionQuestion { Question = new Question { QuestionType = QuestionType.ShortAnswer, Description = "Powerhouse" } };
+            Question.CreateShortAnswerResponseChoice(shortAnswer.Question, "Mitochondria", false);
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartVerbalQuestionMessage(shortAnswer, QuestionMode.Verbal));
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new ValidVotesMessage { ValidVotes = new List<Srs.Core.IVote> {
+                new Srs.Core.Vote { PadId = pads["4712"], Answer = "Nucleus" }, new Srs.Core.Vote { PadId = pads["4713"], Answer = new string('x', 80) } } });
+            int stored = -1;
+            Guid shortAnswerId = controller.CurrentTeachingSessionQuestion.Id;
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, s =>
+                stored = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionQuestionRepository>().GetById(shortAnswerId).StudentResponses.Count);
+            Program.Print("srs.refused", "announced=" + string.Join(",", announced.Select(v => v.PadId + ":" + v.Answer)) + " stored=" + stored);
             tablet.Disconnect();
             device.Disconnect();
         }
@@ -113,7 +129,8 @@ namespace DesktopStart
         /// <summary>
         /// SrsAnswerKey — with no class running, the teacher starts a self-paced test of a class of two (pads 3, 4)
         /// from an answer key of three multiple-choice questions (keys A, C, B); the students' clickers answer through
-        /// the Device Manager stand-in (pad 3: A C D, pad 4: B C B); the test ends. Prints the start result, each
+        /// the Device Manager stand-in (pad 3: A C D, pad 4: B C B); the test ends. First prints the start result of
+        /// the same test without a class or a name. Prints the start result, each
         /// question's stored answers, each pad's number correct as last announced, and the ended session's percents.
         /// </summary>
         public static void SrsAnswerKey(string argument)
@@ -137,6 +154,12 @@ namespace DesktopStart
                 ApplicationContainer.Instance.ResolveConcrete<IAnswerKeyRepository>().Save(key);
                 answerKeyId = key.Id;
             });
+            // Without a class or a name the session cannot be stored, so the test does not start.
+            StartSelfPacedTestResultMessage unnamed = null;
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().AddHandler<StartSelfPacedTestResultMessage>(m => unnamed = unnamed ?? m);
+            ApplicationContainer.Instance.ResolveConcrete<IMessageRouter>().HandleMessage(new StartSelfPacedTestMessage { TestType = SelfPacedTestType.AnswerKey, SelectedAnswerKeyId = answerKeyId });
+            WaitUntil(() => unnamed != null, "the unnamed test's start result");
+            Program.Print("srs.unnamed", unnamed.Success + " " + ApplicationContainer.Instance.ResolveConcrete<ISrsSessionController>().State);
             SelfPacedTest(new StartSelfPacedTestMessage { TestType = SelfPacedTestType.AnswerKey, SelectedAnswerKeyId = answerKeyId, SessionName = "Quiz 1" },
                 new[] { "A C D", "B C B" });
         }

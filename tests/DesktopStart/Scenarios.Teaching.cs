@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using garviNo.Cornerstone.Configuration;
 using garviNo.Cornerstone.Domain;
+using garviNo.Cornerstone.Domain.Entities;
+using garviNo.Cornerstone.Domain.Repositories;
+using garviNo.Cornerstone.DomainLibrary;
 using garviNo.Cornerstone.Services.ServiceModel;
 using garviNo.Desktop.SRS;
 using garviNo.Starfish.Services.ServiceModel;
@@ -30,6 +34,32 @@ namespace DesktopStart
         {
             TeachingSessionListServiceResult result = ApplicationContainer.Instance.ResolveConcrete<ITeachingService>().GetCurrentTeachingSession();
             Program.Print("session", result.Success ? result.TeachingSessions[0].SessionName + " students=" + result.TeachingSessions[0].Students.Count : "none");
+        }
+
+        /// <summary>
+        /// Responses — through the teaching service, on the open session: a short-answer question named past the 20
+        /// characters a question name may have, which the database refuses, and one named Powerhouse; two anonymous
+        /// students, pads 1 and 2, answer Powerhouse in one batch, pad 2 with 80 characters, which the database
+        /// refuses. Prints whether the refused question came back, and the responses returned and stored.
+        /// </summary>
+        public static void Responses(string argument)
+        {
+            ITeachingService teaching = ApplicationContainer.Instance.ResolveConcrete<ITeachingService>();
+            Guid sessionId = teaching.GetCurrentTeachingSession().TeachingSessions[0].Id;
+            ITeachingSessionQuestion refused = teaching.AddSessionQuestion(sessionId, QuestionType.ShortAnswer, 0, AnswerFormat.ALPHA, 1, new string('Q', 30),
+                "Mitochondria", 0, false, Guid.Empty, QuestionKind.HandHelds, "", "", "", "");
+            ITeachingSessionQuestion question = teaching.AddSessionQuestion(sessionId, QuestionType.ShortAnswer, 0, AnswerFormat.ALPHA, 1, "Powerhouse",
+                "Mitochondria", 0, false, Guid.Empty, QuestionKind.HandHelds, "", "", "", "");
+            List<ITeachingSessionStudent> students = teaching.AddAnonymousSessionStudents(sessionId, new List<ITeachingSessionStudent> {
+                new TeachingSessionStudent { PadId = 1, StudentIdInputForSession = "1", StudentNameForSession = "One" },
+                new TeachingSessionStudent { PadId = 2, StudentIdInputForSession = "2", StudentNameForSession = "Two" } });
+            List<ITeachingSessionResponse> saved = teaching.AddUpdateSessionResponse(new List<SessionResponseArgs> {
+                new SessionResponseArgs { SessionStudent = students[0], SessionQuestion = question, Response = "Nucleus" },
+                new SessionResponseArgs { SessionStudent = students[1], SessionQuestion = question, Response = new string('x', 80) } });
+            int stored = -1;
+            ApplicationContainer.Instance.ResolveConcrete<IPersistenceSessionManager>().DoTransactedWork(SessionType.ReadOnly, s =>
+                stored = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionQuestionRepository>().GetById(question.Id).StudentResponses.Count);
+            Program.Print("responses", "refused=" + (refused == null ? "none" : "returned") + " saved=" + saved.Count + " stored=" + stored);
         }
 
         /// <summary>Favorites — each favourite page (by its place in the list) with its name and favourites, as the teaching service reads them.</summary>

@@ -443,8 +443,7 @@ namespace garviNo.Desktop.SRS
             try
             {
                 // All session creation and course-student enrollment runs in one transaction. On
-                // any exception it is logged, but teachingSession may still hold the created,
-                // unsaved object instead of null.
+                // any exception it is logged and null is returned.
                 persistenceManager.DoTransactedWork(SessionType.ReadAndWrite, (persistenceSession) =>
                 {
                     IRepository<ITeachingSession> teachingSessionRepository = ApplicationContainer.Instance.ResolveConcrete<ITeachingSessionRepository>();
@@ -505,6 +504,7 @@ namespace garviNo.Desktop.SRS
             catch (Exception ex)
             {
                 log.Error("Failed to start teaching session", ex);
+                teachingSession = null;
             }
             return teachingSession;
         }
@@ -652,10 +652,12 @@ namespace garviNo.Desktop.SRS
             catch (ValidationException ex)
             {
                 log.Debug("Rejecting invalid response due to validation", ex);
+                sessionResponses.Clear();
             }
             catch (Exception ex)
             {
                 log.Error("Error updating sesson students response to a question. ", ex);
+                sessionResponses.Clear();
             }
 
             return sessionResponses;

@@ -414,6 +414,7 @@ namespace garviNo.Starfish.Services.ServiceModel
             catch (Exception ex)
             {
                 log.Error("Failed to add session question", ex);
+                sessionQuestion = null;
             }
 
             return sessionQuestion;
@@ -788,10 +789,12 @@ namespace garviNo.Starfish.Services.ServiceModel
             catch (ValidationException ex)
             {
                 log.Debug("Rejecting invalid response due to validation", ex);
+                sessionResponses.Clear();
             }
             catch (Exception ex)
             {
                 log.Error("Error updating sesson students response to a question. ", ex);
+                sessionResponses.Clear();
             }
 
             return sessionResponses;
